@@ -1,0 +1,18 @@
+using Brireria.Base.Log;
+using Brireria.Core.Program.Interface.Common;
+using Brireria.Core.Program.Interface.Constants;
+using Brireria.Core.Program.Models.JsonModel;
+using Brireria.Core.Program.Models.JsonModel.AssignConvert;
+using Brireria.Core.Program.Model.Data;
+using brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Model.Publish;
+
+namespace Brireria.Core.Program.Convert;
+
+/// <summary>
+/// 协议转化类
+/// </summary>
+public class ConvertNormalProtocol : BaseConvertProtocol
+{
+
+}

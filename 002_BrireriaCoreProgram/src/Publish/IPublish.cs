@@ -1,0 +1,9 @@
+namespace Brireria.Core.Program.Publish
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class IPublish
+    {
+    }
+}

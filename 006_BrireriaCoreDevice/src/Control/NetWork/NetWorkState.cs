@@ -1,0 +1,3 @@
+namespace brireria.Core.Device.Control.NetWork
+{
+}

@@ -1,0 +1,17 @@
+namespace brireria.Core.Device.Control.VideoSource.Model
+{
+    /// <summary>
+    /// 非自定义参数
+    /// </summary>
+    public class ResulutionData
+    {   
+        /// <summary>
+        /// 输出接口  取值见输出接口
+        /// </summary>
+        public DisplayModelEnum OutputInterface { get; set; }
+        /// <summary>
+        /// 分辨率值(101:480i…..18:1920X1080p60(4K@60))  见分辨率定义
+        /// </summary>
+        public int ResulotionValue { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+namespace brireria.Core.Device.Control.VideoSource.Model
+{
+    /// <summary>
+    /// Unlike the int-based south mode calls, VideoMode uses an enum with only the values 1 and 2,
+    /// so 0 (off) has no named member.
+    /// </summary>
+    public class VideoMode
+    {
+
+        /// <summary>
+        /// 南向切换方式（取值见南向切换方式定义）
+        /// </summary>
+        public VideoSouthModes Southmode { get; set; }
+    }
+    public enum VideoSouthModes
+    {
+        CUSTOMMODE = 1,
+        AUTOMODE = 2,
+    }
+}

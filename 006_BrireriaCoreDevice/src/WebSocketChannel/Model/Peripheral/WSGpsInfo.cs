@@ -1,0 +1,22 @@
+using Brireria.Base.Network.WebSocket;
+using Newtonsoft.Json;
+
+namespace Brireria.Core.Device.WebSocketChannel.Model.Peripheral;
+
+/// <summary>
+/// gps状态信息
+/// </summary>
+public class WSGpsInfo : WSBaseData {
+
+    /// <summary>
+    /// 是否使用GPS模块，true：使用，false：不使用
+    /// </summary>
+    [JsonProperty("isGPSModuleInstall")]
+    public bool IsGpsModuleInstall { get; set; }
+
+    /// <summary>
+    /// GPS信号状态 0：未定位 1:已锁定定位
+    /// </summary>
+    [JsonProperty("gpsSignalState")]
+    public int GpsSignalState { get; set; }
+}

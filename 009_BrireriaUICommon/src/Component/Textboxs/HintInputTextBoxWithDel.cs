@@ -1,0 +1,85 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Microsoft.Practices.Composite.Presentation.Commands;
+
+namespace Brireria.UI.Common.Component.Textboxs
+{
+    /// <summary>
+    /// Text box with a built-in clear command, plus validation message properties for its template.
+    /// </summary>
+    public class HintInputTextBoxWithDel : TextBox
+    {
+        public HintInputTextBoxWithDel()
+        {
+            // Each instance gets its own clear command that can always execute, so a template can
+            // bind a delete button without the view model providing one.
+            SetValue(ClearTextCommandProperty,new DelegateCommand<object>(OnClearCommand, arg => true));
+        }
+
+        /// <summary>
+        /// The field name and the registered name differ; bindings and XAML have to use
+        /// "TextContent".
+        /// </summary>
+        public static readonly DependencyProperty InputTextProperty =
+            DependencyProperty.Register("TextContent", typeof(string), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+        /// <summary>
+        ///     输入框内容
+        /// </summary>
+        public string TextContent
+        {
+            get => (string) GetValue(InputTextProperty);
+            set => SetValue(InputTextProperty, value);
+        }
+
+        /// <summary>
+        ///     DP：删除指令
+        /// </summary>
+        public static readonly DependencyProperty ClearTextCommandProperty = DependencyProperty.Register(
+            "ClearTextCommand", typeof(ICommand), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+
+        /// <summary>
+        ///     删除指令
+        /// </summary>
+        public ICommand ClearTextCommand
+        {
+            get => (ICommand)GetValue(ClearTextCommandProperty);
+            set => SetValue(ClearTextCommandProperty, value);
+        }
+
+        public static readonly DependencyProperty ValidationMessageProperty =
+            DependencyProperty.Register("ValidationMessage", typeof(string), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+
+        /// <summary>
+        ///     验证消息内容文本
+        /// </summary>
+        public string ValidationMessage
+        {
+            get => (string)GetValue(ValidationMessageProperty);
+            set => SetValue(ValidationMessageProperty, value);
+        }
+
+        public static readonly DependencyProperty IsShowErrorProperty =
+            DependencyProperty.Register("IsShowError", typeof(bool), typeof(HintInputTextBoxWithDel), new PropertyMetadata(false));
+
+        /// <summary>
+        ///     是否显示验证消息提示
+        /// </summary>
+        public bool IsShowError
+        {
+            get => (bool)GetValue(IsShowErrorProperty);
+            set => SetValue(IsShowErrorProperty, value);
+        }
+
+        /// <summary>
+        ///     清空输入框
+        /// </summary>
+        /// <param name="obj"></param>
+        public void OnClearCommand(object obj)
+        {
+            // Clears Text, which is a different property from TextContent; TextContent is left
+            // unchanged.
+            SetValue(TextProperty, "");
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Brireria.UI.Common.View;
+
+/// <summary>
+/// State of a loading indicator.
+/// </summary>
+public enum LoadType
+{
+    Loading,
+    Success,
+    Error
+}

@@ -1,0 +1,9 @@
+namespace Brireria.Base.Utils.Models
+{
+    /// <summary>
+    /// Currently has no members.
+    /// </summary>
+    public class DeviceParams
+    {
+    }
+}

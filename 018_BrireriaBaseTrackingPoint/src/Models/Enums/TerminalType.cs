@@ -1,0 +1,14 @@
+namespace Brireria.Base.TrackingPoint.Models.Enums
+{
+    /// <summary>
+    /// 终端类型枚举
+    /// </summary>
+    public enum TerminalType
+    {
+        /// <summary>
+        /// Names are kept exactly as written, matching the other event values.
+        /// </summary>
+        Tplayer,
+        VirtualPlayer
+    }
+}

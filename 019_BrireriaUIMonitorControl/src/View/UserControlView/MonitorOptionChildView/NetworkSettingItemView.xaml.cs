@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace Brireria.UI.MonitorControl.View.UserControlView.MonitorOptionChildView
+{
+    /// <summary>
+    /// NetworkSettingItemView.xaml 的交互逻辑
+    /// </summary>
+    public partial class NetworkSettingItemView : UserControl
+    {
+        /// <summary>
+        /// A card view with no code-behind logic; its layout is defined entirely in XAML.
+        /// </summary>
+        public NetworkSettingItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

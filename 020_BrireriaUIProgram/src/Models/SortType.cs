@@ -1,0 +1,11 @@
+namespace Brireria.UI.Program.Models
+{
+    /// <summary>
+    /// Sort direction, either ascending or descending.
+    /// </summary>
+    public enum SortType
+    {
+        Asc,
+        Desc
+    }
+}

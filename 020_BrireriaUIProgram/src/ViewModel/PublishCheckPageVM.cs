@@ -1,0 +1,12 @@
+namespace Brireria.UI.Program.ViewModel
+{
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public class PublishCheckPageVM
+    {
+        public PublishCheckPageVM()
+        {
+        }
+    }
+}

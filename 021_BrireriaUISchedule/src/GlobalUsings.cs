@@ -1,0 +1,12 @@
+global using System;
+global using Brireria.UI.Program.Model;
+global using System.Globalization;
+global using System.IO;
+global using System.Text;
+global using System.Windows;
+global using System.Windows.Controls;
+global using System.Windows.Input;
+global using System.Windows.Media;
+global using System.Windows.Media.Imaging;
+global using Brushes = System.Windows.Media.Brushes;
+global using Brireria.UI.Common.Component.Buttons;
