@@ -38,23 +38,23 @@ public static class LanguageHelper
     {
         switch (lanuage)
         {
-            case LanguageType.Ch:
+            case LanguageType.ZH:
                 return "zh-cn";
-            case LanguageType.En:
+            case LanguageType.EN:
                 return "en-us";
-            case LanguageType.Ja:
+            case LanguageType.JP:
                 return "ja-jp";
-            case LanguageType.Sp:
+            case LanguageType.ES:
                 return "es-es";
-            case LanguageType.Fre:
+            case LanguageType.FR:
                 return "fr-fr";
-            case LanguageType.Kor:
+            case LanguageType.KO:
                 return "ko-kr";
-            case LanguageType.Ita:
+            case LanguageType.IT:
                 return "it-it";
-            case LanguageType.Arabic:
+            case LanguageType.AR:
                 return "ar-sa";
-            case LanguageType.Port:
+            case LanguageType.PT:
                 return "pt-pt";
             default:
                 return "zh-cn";
@@ -70,23 +70,23 @@ public static class LanguageHelper
     {
         switch (lanuage)
         {
-            case LanguageType.Ch:
+            case LanguageType.ZH:
                 return "zh-CN";
-            case LanguageType.En:
+            case LanguageType.EN:
                 return "en-US";
-            case LanguageType.Ja:
+            case LanguageType.JP:
                 return "ja";
-            case LanguageType.Sp:
+            case LanguageType.ES:
                 return "es";
-            case LanguageType.Fre:
+            case LanguageType.FR:
                 return "fr";
-            case LanguageType.Kor:
+            case LanguageType.KO:
                 return "ko";
-            case LanguageType.Ita:
+            case LanguageType.IT:
                 return "it";
-            case LanguageType.Arabic:
+            case LanguageType.AR:
                 return "ar";
-            case LanguageType.Port:
+            case LanguageType.PT:
                 return "pt";
             default:
                 return "en-US";

@@ -20,26 +20,26 @@ public static class LocalCurrentLanguageHelper
         // give null.
         return twoLetter switch
         {
-            "ZH" or "CH" => LanguageType.Ch,     // 中文
-            "EN" => LanguageType.En,             // 英语
-            "FR" => LanguageType.Fre,            // 法语
-            "ES" => LanguageType.Sp,             // 西班牙语
-            "JA" => LanguageType.Ja,             // 日语
-            "KO" => LanguageType.Kor,            // 韩语
-            "AR" => LanguageType.Arabic,         // 阿拉伯语
-            "IT" => LanguageType.Ita,            // 意大利语
-            "PT" => LanguageType.Port,           // 葡萄牙语
+            "ZH" or "CH" => LanguageType.ZH,     // 中文
+            "EN" => LanguageType.EN,             // 英语
+            "FR" => LanguageType.FR,            // 法语
+            "ES" => LanguageType.ES,             // 西班牙语
+            "JA" => LanguageType.JP,             // 日语
+            "KO" => LanguageType.KO,            // 韩语
+            "AR" => LanguageType.AR,         // 阿拉伯语
+            "IT" => LanguageType.IT,            // 意大利语
+            "PT" => LanguageType.PT,           // 葡萄牙语
             _ => threeLetter switch // 兼容三字母格式（Windows 10+原生支持）
             {
-                "ZHO" or "CHI" => LanguageType.Ch,
-                "ENG" => LanguageType.En,
-                "FRA" or "FRE" => LanguageType.Fre,
-                "SPA" => LanguageType.Sp,
-                "JPN" => LanguageType.Ja,
-                "KOR" => LanguageType.Kor,
-                "ARA" => LanguageType.Arabic,
-                "ITA" => LanguageType.Ita,
-                "POR" => LanguageType.Port,
+                "ZHO" or "CHI" => LanguageType.ZH,
+                "ENG" => LanguageType.EN,
+                "FRA" or "FRE" => LanguageType.FR,
+                "SPA" => LanguageType.ES,
+                "JPN" => LanguageType.JP,
+                "KOR" => LanguageType.KO,
+                "ARA" => LanguageType.AR,
+                "ITA" => LanguageType.IT,
+                "POR" => LanguageType.PT,
                 _ => null
             }
         };
