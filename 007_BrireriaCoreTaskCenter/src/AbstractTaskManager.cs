@@ -1,5 +1,4 @@
 using Base.MessageCenter;
-using Log;
 using Brireria.Base.Log;
 using Brireria.Base.TrackingPoint;
 using Brireria.Base.TrackingPoint.Helper;
@@ -14,7 +13,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Brireria.Base.DB.SQLSugar;
 using Brireria.Base.Utils.Helper;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using System.Windows;
-using Log;
 using Brireria.Base.Log;
 using Brireria.Core.TaskCenter.Models.Entity;
 using TaskStatus = System.Threading.Tasks.TaskStatus;

@@ -6,9 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using Log;
 using Brireria.Core.TaskCenter.Models.Entity;
-using Brireria.Core.TaskCenter.Common.Executor;
 using Brireria.Base.Utils.Helper;
 
 namespace Brireria.Core.TaskCenter

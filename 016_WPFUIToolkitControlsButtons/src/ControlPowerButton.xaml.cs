@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using WPF.UI.Toolkit.Helper;
+using Brireria.Base.Utils.Helper;
 
 namespace WPF.UI.Toolkit.Controls.Buttons
 {

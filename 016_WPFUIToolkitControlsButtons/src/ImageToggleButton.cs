@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using WPF.UI.Toolkit.Helper;
 
 namespace WPF.UI.Toolkit.Controls.Buttons
 {

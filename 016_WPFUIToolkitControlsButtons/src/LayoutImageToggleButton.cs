@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using WPF.UI.Toolkit.Helper;
 
 namespace WPF.UI.Toolkit.Controls.Buttons
 {

@@ -1,4 +1,4 @@
-using WPF.UI.Toolkit.Helper;
+using Brireria.Base.Utils.Helper;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;

@@ -10,12 +10,6 @@ using Timer = System.Timers.Timer;
 namespace brireria.Core.Device.Discovery;
 
 /// <summary>
-/// Raised once for every parsed search reply, so the same device is reported again on each
-/// broadcast round.
-/// </summary>
-public delegate void DeviceDiscoveryListener(DeviceModel device);
-
-/// <summary>
 /// Process-wide singleton that broadcasts search packets every few seconds and also probes a
 /// remembered set of single IPs.
 /// </summary>

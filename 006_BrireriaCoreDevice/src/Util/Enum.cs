@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using brireria.Core.Device.Protocol;
 using Brireria.Base.Network.Tcp;
-using static Brireria.Base.Network.Mdns.MdnsDevice;
 
 namespace Brireria.Core.Device.Util
 {

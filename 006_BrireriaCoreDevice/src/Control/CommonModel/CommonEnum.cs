@@ -1,13 +1,6 @@
 using System;
-using Brireria.CloudScreen.Model.Protocol;
-using brireria.Common.Helper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using brireria.Core.Utils.Log;
-using brireria.Core.Device.Control.TimeManager.Model;
-using brireria.Core.Device.Control.Config.Model;
-using Config.System.BasicConfig.Model;
-using brireria.Core.Device.Control.Config.Model.RelayCabinetControl;
 using System.Runtime.Serialization;
 
 namespace brireria.Core.Device.Control.CommonModel;

@@ -1,11 +1,7 @@
-using brireria.Core.Device.Control.ComonApp;
 using brireria.Core.Device.Control.DisplayEcho.Model;
-using brireria.Core.Device.Control.Help;
-using brireria.Core.Device.Control.Wallpaper.Model;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
 using brireria.Core.Device.Protocol;
-using brireria.Core.Utils.Log;
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;

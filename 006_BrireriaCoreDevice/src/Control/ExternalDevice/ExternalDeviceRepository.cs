@@ -1,11 +1,7 @@
-using brireria.Core.Device.Control.Config.Model;
-using brireria.Core.Device.Control.Config.Model.RelayCabinetControl;
 using Brireria.Core.Device.Control.ExternalDevice.Model;
 using Brireria.Core.Device.Control.TimeManager.Model;
 using brireria.Core.Device.Model.Protocol;
-using brireria.Core.Device.PipeData;
 using brireria.Core.Device.Protocol;
-using brireria.Core.Utils.Log;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;

@@ -3,11 +3,7 @@ using Brireria.Base.Log;
 using brireria.Core.Device.Model.Device;
 using Brireria.Core.Device.Model.JTTraffic;
 using brireria.Core.Device.Model.Protocol;
-using Brireria.Core.Device.Model.Protocol.FM;
-using Brireria.Core.Device.Model.Protocol.FM.Response;
-using Brireria.Core.Device.Model.Protocol.JTProtocol;
 using brireria.Core.Device.Protocol;
-using Brireria.Core.Device.Utils;
 using System.Net;
 using System.Text;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Config;
-using brireria.Core.Device.Control.DeviceManager;
 using Brireria.Core.Device.Control.NetWork.model;
 using brireria.Core.Device.Model.Auth;
 using brireria.Core.Device.Model.Device;

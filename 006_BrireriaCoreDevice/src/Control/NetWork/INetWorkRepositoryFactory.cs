@@ -1,4 +1,3 @@
-using brireria.Core.Device.Control.DeviceManager;
 using brireria.Core.Device.Model.Device;
 
 namespace brireria.Core.Device.Control.NetWork

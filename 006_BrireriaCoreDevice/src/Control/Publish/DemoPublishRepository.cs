@@ -1,5 +1,4 @@
 using Base.MessageCenter;
-using Base.Utils;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Core.Device.Program;

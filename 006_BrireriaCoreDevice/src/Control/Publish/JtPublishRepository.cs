@@ -5,7 +5,6 @@ using Brireria.Base.Network.JTT808.HttpProtocol;
 using Brireria.Base.Network.Lis;
 using Brireria.Base.Uitls;
 using Brireria.Base.Utils.Helper;
-using Brireria.Core.Device.Control.Command;
 using Brireria.Core.Device.Control.Publish;
 using Brireria.Core.Device.Control.Publish.Lan;
 using System.Net.Sockets;

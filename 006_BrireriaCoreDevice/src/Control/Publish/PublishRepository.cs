@@ -28,8 +28,6 @@ using Newtonsoft.Json.Serialization;
 using Brireria.Core.Device.Control.Publish;
 using Brireria.Core.Device.Model;
 using Brireria.Core.Device.Model.Publish;
-using Brireria.Core.Device.Enums;
-using Brireria.Core.Device.Interface;
 using FileInfo = brireria.Core.Device.Model.Publish.FileInfo;
 using DirectoryInfo = brireria.Core.Device.Model.Publish.DirectoryInfo;
 

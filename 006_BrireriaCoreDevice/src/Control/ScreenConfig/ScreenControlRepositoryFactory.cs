@@ -1,5 +1,4 @@
 using brireria.Core.Device.Model.Device;
-using brireria.Core.Device.Control.ScreenConfig;
 using Brireria.Base.Log;
 
 

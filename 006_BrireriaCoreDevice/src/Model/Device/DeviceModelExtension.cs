@@ -1,9 +1,4 @@
-using Brireria.Base.Utils.DataBiz;
-using Brireria.Base.Utils.Extensions;
 using Brireria.Base.Utils.Helper;
-using brireria.Core.Database;
-using brireria.Core.Database.Entity;
-using brireria.Core.Device.Helper;
 using brireria.Core.Device.Model.Auth;
 using Config;
 using Newtonsoft.Json;

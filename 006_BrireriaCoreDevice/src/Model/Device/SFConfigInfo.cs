@@ -1,5 +1,4 @@
 using Config;
-using Log;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;

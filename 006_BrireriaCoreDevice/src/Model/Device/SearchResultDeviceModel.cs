@@ -1,9 +1,5 @@
 using Newtonsoft.Json;
 using Brireria.Base.Log;
-using Brireria.Base.Network.Model.Message;
-using brireria.Core.Database.Entity;
-using brireria.Core.Device.Business;
-using brireria.Core.Message.Message;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 

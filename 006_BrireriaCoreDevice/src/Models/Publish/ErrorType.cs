@@ -1,5 +1,4 @@
 using Brireria.Base.Network.Tcp;
-using Brireria.Util;
 
 
 namespace Brireria.Core.Device.Models.Publish

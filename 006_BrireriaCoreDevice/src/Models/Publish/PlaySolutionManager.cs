@@ -1,16 +1,13 @@
 using Brireria.Base.Network.Tcp;
-using Brireria.Core.Device.IModels.Publish;
 using Brireria.Core.Device.Model.Data;
-using Brireria.Core.Device.Model.Preview;
-using Brireria.Core.Device.Model.Protocol;
-using Brireria.Core.Device.Model.Publish;
-using Brireria.Core.Device.Model.Publish.Enum;
+using brireria.Core.Device.Model.Protocol;
+using brireria.Core.Device.Model.Publish;
+using brireria.Core.Device.Model.Publish.Enum;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using Brireria.Core.Device.Request;
 using Brireria.Base.Log;
 
 namespace Brireria.Core.Device.Models.Publish
@@ -225,7 +222,7 @@ namespace Brireria.Core.Device.Models.Publish
             /// <summary>
             /// 目录信息
             /// </summary>
-            public List<Model.Publish.DirectoryInfo> directoryInfos { get; set; }
+            public List<brireria.Core.Device.Model.Publish.DirectoryInfo> directoryInfos { get; set; }
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using brireria.Base.Utils;
 using Brireria.Core.Device.Model.Upgrade;
 
 namespace Brireria.Core.Device.Program.Model

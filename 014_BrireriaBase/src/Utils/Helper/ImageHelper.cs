@@ -13,7 +13,6 @@ using MediaToolkit;
 using MediaToolkit.Model;
 using Brireria.Base.Log;
 using Brireria.Base.Uitls;
-using Brireria.Base.Ui;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Gif;
 using SixLabors.ImageSharp.Formats.Jpeg;
@@ -82,7 +81,7 @@ public static class ImageHelper
                 // removed. Without removing it, viewers would apply the rotation a second time on
                 // the saved file.
                 if (image.Metadata.ExifProfile != null &&
-                    image.Metadata.ExifProfile.TryGetValue(ExifTag.Orientation, out var orientationTag)) // 如果图片有exif方向，先正确旋转
+                    image.Metadata.ExifProfile.GetValue(ExifTag.Orientation) is { } orientationTag) // 如果图片有exif方向，先正确旋转
                 {
                     switch (orientationTag.Value)
                     {
@@ -296,13 +295,13 @@ public static class ImageHelper
     /// <summary>
     /// 获取EXIF方向标记
     /// </summary>
-    private static ExifOrientation GetExifOrientation(SixLabors.ImageSharp.ImageInfo imageInfo)
+    private static ExifOrientation GetExifOrientation(SixLabors.ImageSharp.IImageInfo imageInfo)
     {
         try
         {
             if (imageInfo.Metadata?.ExifProfile != null)
             {
-                if (imageInfo.Metadata.ExifProfile.TryGetValue(ExifTag.Orientation, out var orientationValue))
+                if (imageInfo.Metadata.ExifProfile.GetValue(ExifTag.Orientation) is { } orientationValue)
                 {
                     // The EXIF value is parsed by its numeric text into ExifOrientation, whose
                     // members carry the EXIF numbers 1 to 8. Anything else gives Unknown, which
@@ -1112,7 +1111,7 @@ public static class ImageHelper
             int cacheWidth;
             int cacheHeight;
             if (image.Metadata.ExifProfile != null &&
-                image.Metadata.ExifProfile.TryGetValue(ExifTag.Orientation, out var orientationTag)) // 如果图片有exif方向，先正确旋转
+                image.Metadata.ExifProfile.GetValue(ExifTag.Orientation) is { } orientationTag) // 如果图片有exif方向，先正确旋转
             {
                 switch (orientationTag.Value)
                 {

@@ -1,3 +1,8 @@
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
 using Brireria.Base.Utils.Models;
 
 namespace Brireria.Base.Utils.Helper;

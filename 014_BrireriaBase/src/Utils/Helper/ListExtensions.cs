@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+
 namespace Brireria.Base.Utils.Helper;
 
 public static class ListExtensions

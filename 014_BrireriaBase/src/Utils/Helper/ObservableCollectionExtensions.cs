@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using Brireria.Base.Log;
 
 namespace Brireria.Base.Utils.Helper;

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Brireria.Base.Log;
 
 namespace Brireria.Base.Utils.Helper;

@@ -5,7 +5,6 @@ using System.Linq;
 using NodaTime;
 using NodaTime.TimeZones;
 using Brireria.Base.Log;
-using Brireria.Base.Utils.Extensions;
 using Brireria.Base.Utils.Models;
 
 namespace Brireria.Base.Utils.Helper;

@@ -5,6 +5,7 @@ using Brireria.Base.Utils.Models;
 using NodaTime;
 using System.IO;
 using NodaTime.Extensions;
+using NodaTime.TimeZones;
 
 namespace Brireria.Base.Utils.Helper;
 

@@ -30,7 +30,7 @@ namespace Brireria.Base.Utils.Helper
             return JsonConvert.DeserializeObject(json, type, jsetting);
         }
 
-        public static T DeserializeObject<T>(string json)
+        public static T DeserializeObject<T>(this string json)
         {
             try
             {

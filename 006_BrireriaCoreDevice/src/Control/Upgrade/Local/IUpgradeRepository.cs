@@ -1,4 +1,3 @@
-using brireria.Core.Device.Model.InfoScreen.TVOSSettings;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Core.Device.Model.Upgrade;
 using System;

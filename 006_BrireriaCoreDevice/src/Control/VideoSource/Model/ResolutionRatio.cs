@@ -17,6 +17,11 @@ namespace brireria.Core.Device.Control.VideoSource.Model
         public int WidthValue { get; set; }
         public int HeightValue { get; set; }
         public int RefreshValue { get; set; }
+        /// <summary>
+        /// 分辨率文本，如 "1920x1080p-60"
+        /// </summary>
+        [Newtonsoft.Json.JsonProperty("value")]
+        public string Resolution { get; set; }
 
       
     }

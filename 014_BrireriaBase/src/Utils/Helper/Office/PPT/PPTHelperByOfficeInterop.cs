@@ -1,3 +1,4 @@
+using System.IO;
 using System.Runtime.InteropServices;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper.Office;

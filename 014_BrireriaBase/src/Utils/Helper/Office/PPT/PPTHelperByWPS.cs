@@ -1,5 +1,5 @@
+using System.IO;
 using Brireria.Base.Log;
-using Brireria.Base.Utils.Helper.App.Office;
 using System.Runtime.InteropServices;
 
 namespace Brireria.Base.Utils.Helper.Office.PPT

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows;
-using Brireria.Base.Cache;
 using Brireria.Base.Log;
 using Microsoft.Office.Core;
 
