@@ -223,14 +223,13 @@ namespace Brireria.Core.TaskCenter
                         failureReason = isSuccess ? string.Empty : (singleTask.TaskFailedReason ?? string.Empty);
                         // 统一发送超级程序埋点 - 发布排期（单个设备）
                         TrackingPointManager.Instance.TryTrackSuperProgram(
-                            SuperProgramOperationType.PublishScheduleToDevice,
+                            SuperProgramOperationType.PublishSchedule,
                             () => TrackingPointBuilder.BuildPublishScheduleProperties(
                                 terminalType: terminalType,
-                                deviceSn: singleTask.DeviceSn,
-                                scheduleName: taskName,
-                                isSuccess: isSuccess,
-                                failureReason: failureReason,
-                                businessDurationSeconds: string.Empty));
+                                sn: singleTask.DeviceSn,
+                                programName: taskName,
+                                success: isSuccess,
+                                reason: failureReason));
 
                         NLogHelper.LogDebug($"单个发布排期埋点，batchId={batchId}, taskName={taskName}, finalResult={isSuccess}");
                     }
@@ -269,14 +268,13 @@ namespace Brireria.Core.TaskCenter
 
                 // 生成埋点并发送
                 TrackingPointManager.Instance.TryTrackSuperProgram(
-                    SuperProgramOperationType.PublishScheduleToDeviceBatch,
+                    SuperProgramOperationType.BatchPublishSchedule,
                     () => TrackingPointBuilder.BuildBatchPublishScheduleProperties(
                         terminalType: terminalType,
-                        deviceSnList: string.Join(",", deviceSnList),
-                        scheduleName: taskName,
-                        finalResult: finalResult,
-                        failureReason: failureReason,
-                        businessDurationSeconds: string.Empty));
+                        sn: string.Join(",", deviceSnList),
+                        programName: taskName,
+                        success: finalResult,
+                        reason: failureReason));
                 // The key is added only after the event is sent, so an exception in the tracking
                 // call lets a later completion try again.
                 _batchPublishScheduleTracked.TryAdd(trackKey, true);

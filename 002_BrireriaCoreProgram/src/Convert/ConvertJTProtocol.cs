@@ -4,7 +4,6 @@ using Brireria.Base.Log;
 using Brireria.Core.Program.JtProgram;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
-using Brireria.Core.Program.Models.JsonModel.AssignConvert;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Publish;
 using System.Collections.Generic;

@@ -1,8 +1,5 @@
 using Brireria.Base.Log;
-using Brireria.Core.Program.Interface.Common;
-using Brireria.Core.Program.Interface.Constants;
 using Brireria.Core.Program.Models.JsonModel;
-using Brireria.Core.Program.Models.JsonModel.AssignConvert;
 using Brireria.Core.Program.Model.Data;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Publish;

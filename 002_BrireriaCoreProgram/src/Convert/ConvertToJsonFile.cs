@@ -5,8 +5,6 @@ using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
-using brireria.Core.TaskCenter.Model;
-using brireria.Core.TaskCenter.Models.Common;
 using System;
 using System.Net.Http;
 using System.Security.Cryptography;

@@ -17,10 +17,8 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Microsoft.Practices.Composite;
 using Brireria.Base.Log;
-using Brireria.Base.Utils.Extensions;
 using Brireria.Base.Utils.Helper;
 using Brireria.UI.Program.Models;
-using Brireria.Base.Utils.Logger;
 using unvell.ReoGrid.FontFamilyManager;
 
 namespace Brireria.Core.Program.Helper;

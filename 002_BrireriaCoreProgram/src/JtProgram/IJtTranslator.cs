@@ -1,4 +1,3 @@
-using Brireria.Core.Program.Interface.Sample;
 
 namespace Brireria.Core.Program.JtProgram;
 

@@ -1,6 +1,5 @@
 using Config;
 using Brireria.Base.Log;
-using Brireria.Base.Utils.Extensions;
 using Brireria.Base.Utils.Helper;
 using Brireria.Base.Utils.Models;
 using brireria.Core.Device;
@@ -13,7 +12,6 @@ using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel;
-using Brireria.Core.Program.Models.Resource;
 using Brireria.Core.Program.Overspec;
 using Brireria.Core.Program.ProgramCheck;
 using Brireria.Core.Program.JtProgram;
@@ -28,7 +26,6 @@ using brireria.Core.Device.Model.Publish;
 using Brireria.Base.Uitls;
 using brireria.Core.Device.Model.Publish.Enum;
 using Brireria.Core.Program.Models.JsonModel.AnalogClockMedia;
-using Brireria.Core.Program.Models.JsonModel.Base;
 using FileInfo = brireria.Core.Device.Model.Publish.FileInfo;
 
 namespace Brireria.Core.Program.Publish

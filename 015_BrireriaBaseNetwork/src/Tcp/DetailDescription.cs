@@ -21,6 +21,16 @@ namespace Brireria.Base.Network.Tcp
         /// </remarks>
         public readonly int Code;
 
+        /// <summary>
+        /// Codes for Code: connected, socket error, already connected, connection closed, and
+        /// TLS or any other failure.
+        /// </summary>
+        public const int DD_OK = 0;
+        public const int DD_ESOCKET = 1;
+        public const int DD_EALREADY_CONNECTED = 2;
+        public const int DD_ECONNECTION = 3;
+        public const int DD_EAUTHENTICATION = 4;
+
 		/// <summary>
 		/// Creates a <b>new</b> instance of the DetailDescription <b>class</b>.
 		/// </summary>

@@ -87,7 +87,7 @@ namespace Brireria.Base.Network.Tcp
 					DidSessionDisconnected(sessionWrapper.Session);
 					System.Threading.Thread.Sleep(200);
 				}
-				NetworkSession networkSession = new NetworkSession(sn, DidSessionConnected, DidSessionError, null, connect: true, isPrivate);
+				NetworkSession networkSession = new NetworkSession(sn, DidSessionConnected, DidSessionError, null, autoReceivingData: true, isPrivate);
 				AddSessionWrapper(sn, new SessionWrapper(networkSession, connectionInfo));
 				NLogHelper.LogDebug("new session" + sn, nameof(ConnectAsync));
 				networkSession.Tag = new ConnectionWrapper(sn, connectionInfo);
@@ -117,7 +117,7 @@ namespace Brireria.Base.Network.Tcp
 			{
 				try
 				{
-					NetworkSession networkSession = new NetworkSession(text, DidSessionConnected, DidSessionError, null, connect: true, isPrivate: false);
+					NetworkSession networkSession = new NetworkSession(text, DidSessionConnected, DidSessionError, null, autoReceivingData: true, isPrivate: false);
 					AddSessionWrapper(text, new SessionWrapper(networkSession, connectionInfo));
 					NLogHelper.LogDebug("new session" + text, nameof(ConnectLocalAsync));
 					networkSession.Tag = new ConnectionWrapper(text, connectionInfo);

@@ -172,7 +172,7 @@ namespace Brireria.Base.Network.Tcp
 				_recvHeadBuffer = new byte[24];
 				_recvBuffer = _recvHeadBuffer;
 				byte[] recvBuffer = new byte[_recvBufferSize];
-				_recvThread = new Thread(delegate
+				_recvThread = new Thread(delegate ()
 				{
 					int num2;
 					while (true)

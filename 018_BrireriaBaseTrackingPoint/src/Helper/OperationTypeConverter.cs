@@ -133,7 +133,7 @@ namespace Brireria.Base.TrackingPoint.Helper
         /// <returns>中文操作描述</returns>
         public static string ToChineseString(StartOperationType operationType) => operationType switch
         {
-            StartOperationType.尝试启动 => "启动",
+            StartOperationType.Start => "启动",
             _ => operationType.ToString()
         };
 

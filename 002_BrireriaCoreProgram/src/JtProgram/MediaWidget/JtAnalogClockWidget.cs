@@ -3,7 +3,6 @@ using Brireria.Base.Log;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models;
 using Brireria.Core.Program.Models.JsonModel.AnalogClockMedia;
-using Brireria.Core.Program.Models.JsonModel.InternetClockMedia;
 using Brireria.Core.Program.Models.JsonModel.RichText;
 using Brireria.Core.Program.Models.JsonModel.TimerMedia;
 

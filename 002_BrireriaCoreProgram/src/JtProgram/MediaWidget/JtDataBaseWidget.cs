@@ -6,7 +6,6 @@ using Brireria.Core.Program.Models.JsonModel.DataBase;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Base.Log;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Models.JsonModel.Common;
 using Brireria.Core.Program.Models.JsonModel.Table;
 
 namespace Brireria.Core.Program.JtProgram.MediaWidget

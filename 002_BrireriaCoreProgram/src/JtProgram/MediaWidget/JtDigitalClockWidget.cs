@@ -1,8 +1,6 @@
 using Brireria.Base.Log;
-using Brireria.Core.Program.JtProgram.Manager;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel.DigitalClockMedia;
-using Brireria.Core.Program.Utils;
 using System.Drawing.Imaging;
 
 namespace Brireria.Core.Program.JtProgram.MediaWidget

@@ -1,5 +1,4 @@
 using Brireria.Base.Log;
-using Brireria.Core.Program.JtProgram.Manager;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
 

@@ -2,11 +2,9 @@ using System.Linq;
 using System.Text;
 using Brireria.Base.Log;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.JtProgram.Manager;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.Program.Models.JsonModel.RichText;
-using Brireria.Core.Program.Utils;
 
 namespace Brireria.Core.Program.JtProgram.MediaWidget
 {

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Device.Program.Model;
-using Brireria.Core.Program.Model.Enum;
 
 namespace Brireria.Core.Program.Model.Data
 {

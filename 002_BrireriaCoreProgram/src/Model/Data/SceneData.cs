@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Base.Uitls.Models;
-using Models.TrackingPoint;
 
 namespace Brireria.Core.Program.Model.Data
 {

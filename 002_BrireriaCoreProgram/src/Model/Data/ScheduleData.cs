@@ -1,4 +1,3 @@
-using Base.Uitls.Extention;
 using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
 using System;

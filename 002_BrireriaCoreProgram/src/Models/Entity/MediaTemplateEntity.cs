@@ -1,4 +1,4 @@
-using Brireria.DB.DAL.DBModels;
+using Brireria.Base.DB.DAL.DBModels;
 using System;
 using System.ComponentModel.DataAnnotations;
 

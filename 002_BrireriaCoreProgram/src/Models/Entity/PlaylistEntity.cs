@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using Brireria.Core.Program.Model.Data;
-using Brireria.DB.DAL.DBModels;
+using Brireria.Base.DB.DAL.DBModels;
 using System;
 using System.ComponentModel.DataAnnotations;
 

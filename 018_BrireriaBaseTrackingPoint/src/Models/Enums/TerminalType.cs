@@ -9,6 +9,7 @@ namespace Brireria.Base.TrackingPoint.Models.Enums
         /// Names are kept exactly as written, matching the other event values.
         /// </summary>
         Tplayer,
-        VirtualPlayer
+        VirtualPlayer,
+        Android
     }
 }

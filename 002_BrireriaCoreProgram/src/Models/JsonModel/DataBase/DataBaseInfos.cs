@@ -1,6 +1,5 @@
 using System;
 using Brireria.Core.Program.Models.JsonModel.Table;
-using Brireria.Core.Program.Models.JsonModel.Widget;
 using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
 

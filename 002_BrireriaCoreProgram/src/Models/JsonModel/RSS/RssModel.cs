@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
 using Brireria.Core.Program.Helper;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Models.JsonModel.Display;
 using Brireria.Core.Program.Models.JsonModel.RichText;
 using System.Windows;
 using System.Windows.Media;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Models.JsonModel.SegBase;
 using System.ComponentModel;
 using System.Xml.Serialization;
 

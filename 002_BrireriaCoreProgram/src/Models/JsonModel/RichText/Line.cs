@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
-using Brireria.Core.Program.Models.JsonModel.SegBase;
 using System.Collections.ObjectModel;
 
 namespace Brireria.Core.Program.Models.JsonModel.RichText

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
-using Brireria.Core.Program.Models.JsonModel.SegBase;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 

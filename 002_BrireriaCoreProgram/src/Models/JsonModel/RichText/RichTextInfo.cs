@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Helper;
-using Brireria.Core.Program.Models.Animations;
 using Brireria.Core.Program.Models.Enums;
 using System;
 using System.Collections.ObjectModel;

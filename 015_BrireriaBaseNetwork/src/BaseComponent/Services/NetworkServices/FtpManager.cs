@@ -549,7 +549,7 @@ namespace BaseComponent.Services.NetworkServices
                     // 设置进度回调（如果有提供）
                     if (progressCallback != null)
                     {
-                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.ProgressFunction, new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
+                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.CURLOPT_XFERINFOFUNCTION, new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
                         {
                             // 将当前进度传递给外部的 progressCallback
                             progressCallback(dlNow, dlTotal);
@@ -676,7 +676,7 @@ namespace BaseComponent.Services.NetworkServices
                     // 设置进度条
                     if (progressCallback != null)
                     {
-                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.ProgressFunction, new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
+                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.CURLOPT_XFERINFOFUNCTION, new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
                         {
                             progressCallback(ulNow, ulTotal);
                             return 0;

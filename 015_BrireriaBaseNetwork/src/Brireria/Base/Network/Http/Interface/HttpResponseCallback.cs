@@ -1,0 +1,4 @@
+namespace Brireria.Base.Network.Http.Interface
+{
+    public delegate void HttpResponseCallback<T>(HttpResponseData<T> response);
+}

@@ -1,0 +1,8 @@
+namespace Brireria.Base.Network.JtSdk
+{
+    public enum JtSdkResult
+    {
+        Success,
+        Error
+    }
+}

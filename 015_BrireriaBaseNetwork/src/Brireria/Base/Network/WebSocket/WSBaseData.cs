@@ -1,0 +1,9 @@
+namespace Brireria.Base.Network.WebSocket
+{
+    /// <summary>
+    /// Base of the data models carried in a WSMessage.
+    /// </summary>
+    public class WSBaseData
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Brireria.Base.Network.WebSocket
+{
+    /// <summary>
+    /// One WebSocket message in either direction: {"topic": "...", "data": {...}}.
+    /// </summary>
+    public class WSMessage<T>
+    {
+        public string topic { get; set; }
+
+        public T data { get; set; }
+    }
+}
