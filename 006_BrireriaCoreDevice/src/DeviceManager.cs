@@ -816,7 +816,7 @@ namespace brireria.Core.Device {
 
         private void TcpConnectStatusRefresh(string sn, TcpConnectErrorCode tcpConnectError, LoginType loginType) {
             DeviceUpdateModel updateModel = new DeviceUpdateModel();
-            if (loginType == LoginType.Normal) {
+            if (loginType == LoginType.Screen) {
                 // The login type decides which link flag changes. Passing updateDb false means
                 // link state is only kept in memory and sent to subscribers.
                 updateModel.IsBizLogicConnected = tcpConnectError == TcpConnectErrorCode.Success ? true : false;

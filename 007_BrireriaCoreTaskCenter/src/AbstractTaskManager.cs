@@ -477,6 +477,7 @@ namespace Brireria.Core.TaskCenter
             {
                 task.UpdateStatusProgress(taskStatus, progress, failedReason);
                 PublishMessage("TaskCenter_TaskStatusChanged", task);
+                TaskStatusChanged?.Invoke(this, new TaskStatusChangedEventArgs(task.TaskName, taskStatus));
                 
                 // 计算并发布任务组聚合进度
                 CalculateAndPublishTaskGroupProgress(task.TaskName);

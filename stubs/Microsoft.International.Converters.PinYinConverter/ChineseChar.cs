@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.International.Converters.PinYinConverter: only the members this program calls.
-// The readings come from Unicode's Unihan data (PinyinData.txt, see its header).
+// The readings come from Unicode's Unihan data, in modified form (PinyinData.txt, see its header).
 using System.Collections.ObjectModel;
 using System.IO;
 

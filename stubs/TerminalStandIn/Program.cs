@@ -7,12 +7,4 @@ await using TerminalHost host = await TerminalHost.StartAsync(options, logReques
 Console.WriteLine($"Terminal stand-in {options.Sn}: UDP search {options.BindAddress}:{options.UdpPort}, " +
                   $"gateway https://{options.BindAddress}:{options.HttpsPort}, ws://{options.BindAddress}:{options.WebSocketPort}, " +
                   $"data {options.DataFolder}. Ctrl+C stops.");
-
-TaskCompletionSource stopped = new();
-Console.CancelKeyPress += (_, e) =>
-{
-    e.Cancel = true;
-    stopped.TrySetResult();
-};
-AppDomain.CurrentDomain.ProcessExit += (_, _) => stopped.TrySetResult();
-await stopped.Task;
+await host.WaitForShutdownAsync();

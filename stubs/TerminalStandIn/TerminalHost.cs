@@ -5,6 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace TerminalStandIn;
@@ -60,6 +61,11 @@ public sealed class TerminalHost : IAsyncDisposable
         UdpSearchResponder udp = new(new IPEndPoint(address, options.UdpPort), () => SearchReply(options, state));
         return new TerminalHost(app, udp, state);
     }
+
+    /// <summary>
+    /// Completes when the host is told to stop (Ctrl+C or SIGTERM).
+    /// </summary>
+    public Task WaitForShutdownAsync() => _app.WaitForShutdownAsync();
 
     public async ValueTask DisposeAsync()
     {

@@ -15,23 +15,33 @@ public class TerminalOptions
     public int WebSocketPort { get; set; } = 16675;
     public string Sn { get; set; } = "STANDIN00000001";
     public string UserName { get; set; } = "admin";
-    public string Password { get; set; } = "123456";
+    /// <summary>
+    /// When not given, the password kept in the data folder is used, else "123456".
+    /// </summary>
+    public string Password { get; set; }
     public string AliasName { get; set; } = "StandIn-Terminal";
     public string ProductName { get; set; } = "StandIn-LED";
     public string Platform { get; set; } = "standin";
     public string Version { get; set; } = "V1.6.0";
+    /// <summary>
+    /// Version the OTA check offers; when not given, what the data folder keeps (none at first).
+    /// </summary>
     public string OtaVersion { get; set; }
     public int Width { get; set; } = 1920;
     public int Height { get; set; } = 1080;
-    public string DataFolder { get; set; } = Path.Combine(Environment.CurrentDirectory, "standin-data", "terminal");
+    public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "TerminalStandIn");
 
     /// <summary>
     /// Unknown names are refused so a typo does not start a terminal with other settings than meant.
     /// </summary>
     public static TerminalOptions Parse(string[] args)
     {
+        if (args.Length % 2 != 0)
+        {
+            throw new ArgumentException("option without value: " + args[^1]);
+        }
         TerminalOptions options = new();
-        for (int i = 0; i + 1 < args.Length; i += 2)
+        for (int i = 0; i < args.Length; i += 2)
         {
             string value = args[i + 1];
             switch (args[i])
@@ -52,10 +62,6 @@ public class TerminalOptions
                 case "--data": options.DataFolder = Path.GetFullPath(value); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
-        }
-        if (args.Length % 2 != 0)
-        {
-            throw new ArgumentException("option without value: " + args[^1]);
         }
         return options;
     }

@@ -38,10 +38,15 @@ public class TerminalState
         Directory.CreateDirectory(FilesRoot);
         _statePath = Path.Combine(options.DataFolder, "state.json");
         JsonObject saved = File.Exists(_statePath) ? JsonNode.Parse(File.ReadAllText(_statePath)) as JsonObject : null;
-        _password = saved?["password"]?.ToString() ?? options.Password;
+        _password = options.Password ?? saved?["password"]?.ToString() ?? "123456";
         _routes = saved?["routes"] as JsonObject;
         saved?.Remove("routes");
         _routes ??= Seed(options);
+        _routes[VersionPath]!["sn"] = options.Sn;
+        if (options.OtaVersion != null)
+        {
+            _routes[OtaVersionPath] = OtaOffer(options.OtaVersion);
+        }
         Save();
     }
 
@@ -162,7 +167,23 @@ public class TerminalState
         routes[VersionPath]!["model"] = "V" + numbers;
         routes[VersionPath]!["mainVersion"] = numbers;
         routes[SupportConfigPath]!["version"] = "V" + numbers;
-        routes[OtaVersionPath] = new JsonObject { ["code"] = 0, ["data"] = null, ["msg"] = "latest" };
+        routes[OtaVersionPath] = OtaOffer(null);
+    }
+
+    /// <summary>
+    /// OtaCheckVersionResult with a VersionResult, or with no data when there is nothing newer.
+    /// </summary>
+    private static JsonObject OtaOffer(string version)
+    {
+        JsonObject offer = version == null ? null : new JsonObject
+        {
+            ["url"] = "",
+            ["version"] = version,
+            ["size"] = 0,
+            ["pkgType"] = "3",
+            ["description"] = "stand-in OTA package",
+        };
+        return new JsonObject { ["code"] = 0, ["data"] = offer, ["msg"] = offer == null ? "latest" : "new version" };
     }
 
     private void Save()
@@ -177,14 +198,6 @@ public class TerminalState
     private static JsonObject Seed(TerminalOptions o)
     {
         string numbers = o.Version.TrimStart('V', 'v');
-        JsonObject ota = o.OtaVersion == null ? null : new JsonObject
-        {
-            ["url"] = "",
-            ["version"] = o.OtaVersion,
-            ["size"] = 0,
-            ["pkgType"] = "3",
-            ["description"] = "stand-in OTA package",
-        };
         return new JsonObject
         {
             // Model/Auth/FirmwareVersionInfo.cs
@@ -237,7 +250,7 @@ public class TerminalState
             ["/terminal/core/v1/font/path"] = new JsonObject { ["fontPath"] = "fonts" },
             // Model/Upgrade/OtaUpgradeState.cs, OtaCheckVersionResult.cs
             [UpgradeStatusPath] = new JsonObject { ["status"] = 0, ["stage"] = 0, ["progress"] = 0, ["updateType"] = "" },
-            [OtaVersionPath] = new JsonObject { ["code"] = 0, ["data"] = ota, ["msg"] = ota == null ? "latest" : "new version" },
+            [OtaVersionPath] = OtaOffer(null),
             // Program/Model/DevicePlayListData.cs
             [ProgramPagePath] = new JsonObject { ["total"] = 0, ["programInfos"] = new JsonArray() },
         };

@@ -14,7 +14,7 @@ namespace unvell.ReoGrid.Graphics
         public static readonly SolidColor Red = new SolidColor(255, 255, 0, 0);
         public static readonly SolidColor Green = new SolidColor(255, 0, 128, 0);
 
-        public SolidColor(byte a, byte r, byte g, byte b)
+        internal SolidColor(byte a, byte r, byte g, byte b)
         {
             A = a;
             R = r;
@@ -36,7 +36,7 @@ namespace unvell.ReoGrid.Graphics
             B = (byte)value;
         }
 
-        public byte A { get; }
+        internal byte A { get; }
 
         public byte R { get; }
 
@@ -82,7 +82,7 @@ namespace unvell.ReoGrid.Graphics
 
     public struct Rectangle
     {
-        public Rectangle(float x, float y, float width, float height)
+        internal Rectangle(float x, float y, float width, float height)
         {
             X = x;
             Y = y;
@@ -90,20 +90,18 @@ namespace unvell.ReoGrid.Graphics
             Height = height;
         }
 
-        public float X { get; set; }
+        internal float X { get; }
 
-        public float Y { get; set; }
+        internal float Y { get; }
 
-        public float Width { get; set; }
+        internal float Width { get; }
 
-        public float Height { get; set; }
+        internal float Height { get; }
     }
 
     public enum LineStyles
     {
         Solid,
-        Dash,
-        Dot,
     }
 
     /// <summary>Drawing surface handed to floating objects.</summary>
@@ -170,7 +168,7 @@ namespace unvell.ReoGrid.Drawing
             set => SetBounds(_x, _y, _width, value);
         }
 
-        public Rectangle Bounds => new Rectangle(_x, _y, _width, _height);
+        internal Rectangle Bounds => new Rectangle(_x, _y, _width, _height);
 
         public DrawingObjectStyle Style { get; } = new DrawingObjectStyle();
 

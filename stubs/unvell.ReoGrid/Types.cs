@@ -35,15 +35,15 @@ namespace unvell.ReoGrid
 
         public int Cols { get; set; }
 
-        public int EndRow => Row + Rows - 1;
+        internal int EndRow => Row + Rows - 1;
 
-        public int EndCol => Col + Cols - 1;
+        internal int EndCol => Col + Cols - 1;
 
         public CellPosition StartPos => new CellPosition(Row, Col);
 
-        public bool Contains(int row, int col) => row >= Row && row <= EndRow && col >= Col && col <= EndCol;
+        internal bool Contains(int row, int col) => row >= Row && row <= EndRow && col >= Col && col <= EndCol;
 
-        public bool IntersectWith(RangePosition other) =>
+        internal bool IntersectWith(RangePosition other) =>
             other.Row <= EndRow && other.EndRow >= Row && other.Col <= EndCol && other.EndCol >= Col;
     }
 
@@ -84,8 +84,7 @@ namespace unvell.ReoGrid
         BackColor = 128,
         HorizontalAlign = 256,
         VerticalAlign = 512,
-        TextWrap = 1024,
-        All = 2047,
+        All = 1023,
     }
 
     /// <summary>
@@ -104,7 +103,7 @@ namespace unvell.ReoGrid
 
         public bool Italic { get; set; }
 
-        public bool Strikethrough { get; set; }
+        internal bool Strikethrough { get; set; }
 
         public bool Underline { get; set; }
 
@@ -144,7 +143,6 @@ namespace unvell.ReoGrid
             if (flag.HasFlag(PlainStyleFlag.BackColor)) BackColor = style.BackColor;
             if (flag.HasFlag(PlainStyleFlag.HorizontalAlign)) HAlign = style.HAlign;
             if (flag.HasFlag(PlainStyleFlag.VerticalAlign)) VAlign = style.VAlign;
-            if (flag.HasFlag(PlainStyleFlag.TextWrap)) TextWrap = style.TextWrap;
         }
     }
 
@@ -171,9 +169,7 @@ namespace unvell.ReoGrid
         InsideVertical = 32,
         Slash = 64,
         Backslash = 128,
-        Outside = Top | Bottom | Left | Right,
-        InsideAll = InsideHorizontal | InsideVertical,
-        All = Outside | InsideAll,
+        All = Top | Bottom | Left | Right | InsideHorizontal | InsideVertical,
     }
 
     public class RangeBorderStyle
@@ -209,9 +205,9 @@ namespace unvell.ReoGrid
 
         public RangeBorderStyle Right { get; set; }
 
-        public RangeBorderStyle InsideHorizontal { get; set; }
+        internal RangeBorderStyle InsideHorizontal { get; set; }
 
-        public RangeBorderStyle InsideVertical { get; set; }
+        internal RangeBorderStyle InsideVertical { get; set; }
 
         public RangeBorderStyle Slash { get; set; }
 
@@ -266,8 +262,6 @@ namespace unvell.ReoGrid
 
     public enum WorksheetSelectionMode
     {
-        None,
-        Cell,
         Range,
     }
 
@@ -275,7 +269,6 @@ namespace unvell.ReoGrid
     {
         GridBackground,
         GridLine,
-        GridText,
         SelectionBorder,
         SelectionFill,
         OutlinePanelBorder,
@@ -313,7 +306,6 @@ namespace unvell.ReoGrid
         {
             this[ControlAppearanceColors.GridBackground] = SolidColor.White;
             this[ControlAppearanceColors.GridLine] = SolidColor.FromArgb(255, 208, 215, 229);
-            this[ControlAppearanceColors.GridText] = SolidColor.Black;
             this[ControlAppearanceColors.RowHeadNormal] = mainTheme;
             this[ControlAppearanceColors.ColHeadNormalStart] = mainTheme;
             this[ControlAppearanceColors.RowHeadText] = salientTheme;
@@ -345,7 +337,7 @@ namespace unvell.ReoGrid
             Width = width;
         }
 
-        public int Index { get; }
+        internal int Index { get; }
 
         public int Left { get; }
 
@@ -364,7 +356,7 @@ namespace unvell.ReoGrid.Events
             Range = range;
         }
 
-        public RangePosition Range { get; }
+        internal RangePosition Range { get; }
     }
 
     public class ColumnsWidthChangedEventArgs : EventArgs
@@ -380,7 +372,7 @@ namespace unvell.ReoGrid.Events
 
         public int Count { get; }
 
-        public int Width { get; }
+        internal int Width { get; }
     }
 }
 
@@ -389,7 +381,7 @@ namespace unvell.ReoGrid.Actions
     /// <summary>A change that <see cref="ReoGridControl.DoAction"/> carries out on the current worksheet.</summary>
     public abstract class WorksheetAction
     {
-        public abstract void Do(Worksheet worksheet);
+        internal abstract void Do(Worksheet worksheet);
     }
 
     public class SetColumnsWidthAction : WorksheetAction
@@ -401,13 +393,13 @@ namespace unvell.ReoGrid.Actions
             Width = width;
         }
 
-        public int Col { get; }
+        internal int Col { get; }
 
-        public int Count { get; }
+        internal int Count { get; }
 
-        public ushort Width { get; }
+        internal ushort Width { get; }
 
-        public override void Do(Worksheet worksheet) => worksheet.SetColumnsWidth(Col, Count, Width);
+        internal override void Do(Worksheet worksheet) => worksheet.SetColumnsWidth(Col, Count, Width);
     }
 
     public class SetRowsHeightAction : WorksheetAction
@@ -419,13 +411,13 @@ namespace unvell.ReoGrid.Actions
             Height = height;
         }
 
-        public int Row { get; }
+        internal int Row { get; }
 
-        public int Count { get; }
+        internal int Count { get; }
 
-        public ushort Height { get; }
+        internal ushort Height { get; }
 
-        public override void Do(Worksheet worksheet) => worksheet.SetRowsHeight(Row, Count, Height);
+        internal override void Do(Worksheet worksheet) => worksheet.SetRowsHeight(Row, Count, Height);
     }
 }
 
@@ -444,6 +436,5 @@ namespace unvell.ReoGrid.IO
     {
         /// <summary>Chosen from the file extension.</summary>
         _Auto,
-        Excel2007,
     }
 }

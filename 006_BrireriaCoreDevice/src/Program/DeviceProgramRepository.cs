@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text;
 using Brireria.Base.Log;
 using Brireria.Base.Network.Http.Interface;

@@ -1,6 +1,7 @@
 #nullable enable
 
 using System.IO;
+using System.Net.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Polly;
 using Brireria.Base.Log;

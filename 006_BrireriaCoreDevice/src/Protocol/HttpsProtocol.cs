@@ -121,7 +121,7 @@ public class HttpsProtocol
             return;
         }
 
-        _ = _defaultHttpClient.PostAsync(resourcePath, headers, parameter, content, responseCallBack);
+        _defaultHttpClient.PostAsync(resourcePath, headers, parameter, content, responseCallBack);
     }
 
     /// <summary>

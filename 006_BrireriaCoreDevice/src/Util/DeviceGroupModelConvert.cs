@@ -7,13 +7,13 @@ namespace brireria.Core.Device.Util
     /// Maps device groups between the application model and the storage entity, field by field with
     /// no validation.
     /// </summary>
-    public class DeviceGroupModelConvert
+    public static class DeviceGroupModelConvert
     {
         /// <summary>
         /// Every stored field is copied back, including Id, Pid and Level, so the tree shape read
         /// from storage is kept as is.
         /// </summary>
-        public static DeviceGroupModel DeviceGroupModelByDB(DeviceGroupModelEntity deviceGroupModelEntity)
+        public static DeviceGroupModel DeviceGroupModelByDB(this DeviceGroupModelEntity deviceGroupModelEntity)
         {
             return new DeviceGroupModel
             {
@@ -27,7 +27,7 @@ namespace brireria.Core.Device.Util
             };
         }
 
-        public static DeviceGroupModelEntity DeviceGroupModelToDB(DeviceGroupModel deviceGroupModel)
+        public static DeviceGroupModelEntity DeviceGroupModelToDB(this DeviceGroupModel deviceGroupModel)
         {
             // An empty or null Id leaves Id unset on the entity, so the storage layer decides the
             // key; a non-empty Id is kept to address an existing row.
@@ -59,7 +59,7 @@ namespace brireria.Core.Device.Util
         /// Null or empty input yields an empty list, never null, so callers can iterate without
         /// checking.
         /// </summary>
-        public static List<DeviceGroupModelEntity> DeviceGroupModelToDB(List<DeviceGroupModel> deviceGroupModelList)
+        public static List<DeviceGroupModelEntity> DeviceGroupModelToDB(this List<DeviceGroupModel> deviceGroupModelList)
         {
             if (deviceGroupModelList == null || !deviceGroupModelList.Any())
             {

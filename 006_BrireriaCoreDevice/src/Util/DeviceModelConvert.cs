@@ -7,7 +7,7 @@ namespace brireria.Core.Device.Util
 {
     internal static class DeviceModelConvert
     {
-        internal static DeviceModelEntity DeviceModelToDB(DeviceModel deviceModel)
+        internal static DeviceModelEntity DeviceModelToDB(this DeviceModel deviceModel)
         {
             return new DeviceModelEntity
             {
@@ -44,7 +44,7 @@ namespace brireria.Core.Device.Util
         /// A null list throws here, unlike the group converter, which returns an empty list for
         /// null.
         /// </summary>
-        internal static List<DeviceModelEntity> DeviceModelToDB(List<DeviceModel> deviceModels)
+        internal static List<DeviceModelEntity> DeviceModelToDB(this List<DeviceModel> deviceModels)
         {
             return deviceModels.Select(deviceModel => new DeviceModelEntity
             {

@@ -1,6 +1,7 @@
 using Config;
 using Newtonsoft.Json;
 using Brireria.Base.Utils.Helper;
+using System.IO;
 
 namespace Brireria.Core.Device.Util
 {

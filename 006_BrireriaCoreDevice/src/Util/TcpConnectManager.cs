@@ -179,28 +179,28 @@ namespace Brireria.Core.Device.Util
 
                 // 发送埋点
                 TrackingPointManager.Instance.TryTrackConnectTerminal(
-                    ConnectTerminalOperationType.Configuration,
+                    ConnectTerminalOperationType.ConnectTerminal,
                     () => TrackingPointBuilder.BuildConnectTerminalProperties(
-                        terminalId: string.Empty,
+                        terminalConnectType: string.Empty,
                         terminalName: deviceModel.AliasName ?? string.Empty,
                         terminalType: deviceModel.DeviceType == DeviceType.VirtualDevice
-                        ? OperationTypeConverter.ToTerminalTypeString(TerminalType.Simulator)
-                        : OperationTypeConverter.ToTerminalTypeString(TerminalType.Physical),
-                        ipAddress: deviceModel.IpAddress ?? string.Empty,
-                        serialNumber: sn,
+                        ? OperationTypeConverter.ToTerminalTypeString(TerminalType.VirtualPlayer)
+                        : OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer),
+                        terminalIp: deviceModel.IpAddress ?? string.Empty,
+                        sn: sn,
                         success: success,
                         reason: reason,
                         modelId: deviceModel.ModelId.ToString(),
-                        productionName: deviceModel.ProductName ?? string.Empty,
-                        pixelHight: deviceModel.Height.ToString(),
-                        pixelWidth: deviceModel.Width.ToString(),
-                        osVersion: osVersionVar,
-                        appVersion: appVersionVar,
-                        terminalFpgaVersion: terminalFpgaVersionVar,
-                        recieveCardMcuVersion: recieveCardMcuVersionVar,
-                        recieveCardFpgaVersion: recieveCardFpgaVersionVar,
-                        pixelPointHigh: deviceModel.Height.ToString(),
-                        pixelPointWide: deviceModel.Width.ToString()
+                        modelVar: deviceModel.ProductName ?? string.Empty,
+                        terminalHeightVar: deviceModel.Height.ToString(),
+                        terminalWidthVar: deviceModel.Width.ToString(),
+                        osVersionVar: osVersionVar,
+                        appVersionVar: appVersionVar,
+                        terminalFpgaVersionVar: terminalFpgaVersionVar,
+                        recieveCardMcuVersionVar: recieveCardMcuVersionVar,
+                        recieveCardFpgaVersionVar: recieveCardFpgaVersionVar,
+                        heightVar: deviceModel.Height.ToString(),
+                        widthVar: deviceModel.Width.ToString()
                     )
                 );
             }

@@ -1,6 +1,5 @@
 using System.IO;
 using Brireria.Base.Log;
-using Brireria.Base.Time;
 using Brireria.Base.Uitls;
 using Brireria.Base.Utils.Helper;
 using System.Threading;

@@ -151,7 +151,10 @@ namespace Brireria.Base.Network.Udp
                 // Turns off connection-reset reporting on Windows so an ICMP port-unreachable from
                 // one device does not make later receives fail with error 10054.
                 uint tmp = (uint)SIO_UDP_CONNRESET | IOC_IN | IOC_VENDOR;
-                sendClient.Client.IOControl((int)tmp, new byte[] { Convert.ToByte(false) }, null);
+                // The control code exists only on Windows; elsewhere IOControl throws
+                // PlatformNotSupportedException and the listener would never start.
+                if (OperatingSystem.IsWindows())
+                    sendClient.Client.IOControl((int)tmp, new byte[] { Convert.ToByte(false) }, null);
                 // The wrapper is assigned before the thread starts so Run receives a non-null
                 // session.
                 _sessionWrapper = new SessionWrapper(Recvthread, sendClient);

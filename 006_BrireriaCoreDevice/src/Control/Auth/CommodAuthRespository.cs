@@ -310,17 +310,17 @@ namespace brireria.Core.Device.Control.Auth
             if (!TcpConnectManager.Instance.IsConnected(DeviceModel.Sn, loginType))
             {
                 ConnectTcp(loginType);
-                if (_tcpConnectErrorCode != TcpConnectErrorCode.Complete)
+                if (_tcpConnectErrorCode != TcpConnectErrorCode.Success)
                 {
                     NLogHelper.LogInfo(LogModuleType.Device, $"{DeviceModel.Sn} CommandLogin error {loginType} tcp {DeviceModel.TcpPort} {DeviceModel.SyssetTcpPort} 连接失败");
 
                     // 同步屏转同步端口失败，尝试直接连接默认端口
-                    if (loginType == LoginType.Sync)
+                    if (loginType == LoginType.Screen)
                     {
                         NLogHelper.LogInfo(LogModuleType.Device, $"{DeviceModel.Sn} CommandLogin error {loginType} tcp {DeviceModel.TcpPort} {DeviceModel.SyssetTcpPort} 尝试使用默认端口连接");
                         ConnectTcp(loginType, true);
 
-                        if (_tcpConnectErrorCode != TcpConnectErrorCode.Complete)
+                        if (_tcpConnectErrorCode != TcpConnectErrorCode.Success)
                             return new ResultData<LoginResponseData>(-1);
                     }
                     else
@@ -349,12 +349,12 @@ namespace brireria.Core.Device.Control.Auth
                 ObjectRequest<LoginRequestData, LoginResponseData> request = new ObjectRequest<LoginRequestData, LoginResponseData>((short)0x00, 0x00, 0x00, (short)0x0, requestData,
                     delegate (LoginResponseData o, int c)
                     {
-                        result = new ResultData<LoginResponseData>(code: c, data: o, originalJson: null,
+                        result = new ResultData<LoginResponseData>(code: c, data: o,
                             originalData: iJsonConvert.SerializeObject(o), originalMessage: null);
                     }, delegate (ErrorResult description, int errorCode)
                     {
                         NLogHelper.LogInfo(LogModuleType.Device, $"{DeviceModel.Sn} CommandLogin error {loginType} {errorCode} {description}");
-                        result = new ResultData<LoginResponseData>(code: errorCode, data: null, originalJson: null,
+                        result = new ResultData<LoginResponseData>(code: errorCode, data: null,
                             originalData: iJsonConvert.SerializeObject(description), originalMessage: null);
                     });
                 rQueue.Add(request);

@@ -66,7 +66,7 @@ class GatewayAuthRespository : BaseRepository, IAuthRepository
             }, DeviceIdHelper.UserKey, Environment.MachineName);
 
         var loginTokenRes =
-            GatewayProtocol.Instance.Post<LoginResponseData>(DeviceModel, "/terminal/core/v1/login", loginRequestData);
+            GatewayProtocol.Instance.Post<LoginResponseData>(DeviceModel, "/terminal/core/v1/login", null, loginRequestData);
         if (!loginTokenRes.IsSuccess || loginTokenRes.Data is not { logined: true, validition: true })
         {
             Brireria.Base.Log.NLogHelper.LogError(
@@ -149,7 +149,7 @@ class GatewayAuthRespository : BaseRepository, IAuthRepository
             }, DeviceIdHelper.UserKey, Environment.MachineName);
 
         var loginTokenRes =
-                await GatewayProtocol.Instance.PostTask<LoginResponseData>(DeviceModel, "/terminal/core/v1/login", loginRequestData);
+                await GatewayProtocol.Instance.PostTask<LoginResponseData>(DeviceModel, "/terminal/core/v1/login", null, loginRequestData);
         if (!loginTokenRes.IsSuccess || loginTokenRes.Data is not { logined: true, validition: true })
         {
             Brireria.Base.Log.NLogHelper.LogError(

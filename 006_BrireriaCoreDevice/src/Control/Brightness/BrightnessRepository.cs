@@ -65,7 +65,7 @@ public class BrightnessRepository : BrightnessCommonRepository
 
 
             onResult?.Invoke(result);
-        },DeviceModel, urlSegment: "/terminal/core/v1/brightness/mode");
+        },DeviceModel, resourcePath: "/terminal/core/v1/brightness/mode");
     }
 
     public override void SetModel(BrightnessMode model, Action<ResultData<BrightnessMode>> onResult = null)
@@ -77,7 +77,7 @@ public class BrightnessRepository : BrightnessCommonRepository
             model.AdjustModel = AdjustModel.AUTO;
         }
 
-        GatewayProtocol.Instance.PostAsync<BrightnessMode>((result) => { onResult?.Invoke(result); },DeviceModel, urlSegment: "/terminal/core/v1/brightness/mode",dataModel: model);
+        GatewayProtocol.Instance.PostAsync<BrightnessMode>((result) => { onResult?.Invoke(result); },DeviceModel, resourcePath: "/terminal/core/v1/brightness/mode",content: model);
     }
 
     public override void GetAutoAdjustSolution(Action<ResultData<AutoBrightSolution>> onResult = null)
@@ -112,7 +112,7 @@ public class BrightnessRepository : BrightnessCommonRepository
 
     private void GetOldAdjustSolution(Action<ResultData<BrightSolution>> onResult = null)
     {
-        GatewayProtocol.Instance.GetAsync<BrightSolution>((result) => { onResult?.Invoke(result); },DeviceModel, urlSegment: "/terminal/core/v1/brightness/policy");
+        GatewayProtocol.Instance.GetAsync<BrightSolution>((result) => { onResult?.Invoke(result); },DeviceModel, resourcePath: "/terminal/core/v1/brightness/policy");
     }
 
     public override void SetAutoAdjustSolution(AutoBrightSolution policy, Action<ResultData<AutoBrightSolution>> onResult = null)
@@ -161,7 +161,7 @@ public class BrightnessRepository : BrightnessCommonRepository
             Args = args
         };
         // The posted result is passed on with the code and messages only; the data is always null.
-        GatewayProtocol.Instance.PostAsync<BrightSolution>((setResult) => { onResult?.Invoke(ResultData<AutoBrightSolution>.Create(setResult.Code,null,setResult.OriginalMessage,setResult.OriginalData,setResult.Sn)); }, DeviceModel,urlSegment: "/terminal/core/v1/brightness/policy", dataModel: brightSolution);
+        GatewayProtocol.Instance.PostAsync<BrightSolution>((setResult) => { onResult?.Invoke(ResultData<AutoBrightSolution>.Create(setResult.Code,null,setResult.OriginalMessage,setResult.OriginalData,setResult.Sn)); }, DeviceModel,resourcePath: "/terminal/core/v1/brightness/policy", content: brightSolution);
     }
 
     
@@ -207,7 +207,7 @@ public class BrightnessRepository : BrightnessCommonRepository
             
                 onResult?.Invoke(ResultData<TimesBrightSolution>.Error(getResult.Code, getResult.OriginalMessage,getResult.OriginalData,getResult.Sn));
             }
-        }, DeviceModel, urlSegment: "/terminal/core/v1/brightness/policy");
+        }, DeviceModel, resourcePath: "/terminal/core/v1/brightness/policy");
     }
     
     public override void SetTimesAdjustSolution(TimesBrightSolution policy, Action<ResultData<TimesBrightSolution>> onResult = null)
@@ -232,6 +232,6 @@ public class BrightnessRepository : BrightnessCommonRepository
         // This logs "success" after every post, even when setResult.Code reports a failure.
         GatewayProtocol.Instance.PostAsync<BrightSolution>((setResult) => { onResult?.Invoke(ResultData<TimesBrightSolution>.Create(setResult.Code,null,setResult.OriginalMessage,setResult.OriginalData,setResult.Sn));
             NLogHelper.LogInfo($"Old SetTimesAdjustSolution success sn:{DeviceModel.Sn} code:{setResult.Code} msg:{setResult.OriginalMessage}");
-        },DeviceModel, urlSegment: "/terminal/core/v1/brightness/policy", dataModel: brightSolution);
+        },DeviceModel, resourcePath: "/terminal/core/v1/brightness/policy", content: brightSolution);
     }
 }

@@ -44,7 +44,8 @@ public class CommonEnum
         SCREENPOWER,
         SCREEN_BRIGHTNESS,
         REBOOT,
-        VIDEO_CONTROL
+        VIDEO_CONTROL,
+        BRIGHTNESS
     }
 
     /// <summary>

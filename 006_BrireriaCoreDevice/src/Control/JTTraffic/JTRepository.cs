@@ -15,6 +15,11 @@ namespace Brireria.Core.Device.Control.JTTraffic
     /// </summary>
     public class JTRepository : JtBaseRepository, IJTRepository
     {
+        /// <summary>
+        /// 回复消息体起始位置：TrafficData 的首字节即消息ID
+        /// </summary>
+        private const int Index_Start_Content = 0;
+
         #region Constructor
 
         public JTRepository(DeviceModel deviceModel) : base(deviceModel)

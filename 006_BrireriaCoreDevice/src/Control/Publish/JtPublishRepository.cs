@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Brireria.Base.Log;
 using Brireria.Base.Network.Http.Interface;
-using Brireria.Base.Network.JTT808.HttpProtocol;
-using Brireria.Base.Network.Lis;
 using Brireria.Base.Uitls;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Device.Control.Publish;
@@ -240,7 +238,7 @@ namespace brireria.Core.Device.Control.Publish
             var remotePath = $"{_uploadFontPath}/{Path.GetFileName(FileDetailInfo.FileInfo.Path)}";
 
             // 传输字体文件
-            GatewayProtocol.Instance.UploadAsync<GatewayFilePath>((GatewayProtocolCallBack<GatewayFilePath>)(
+            GatewayProtocol.Instance.UploadAsync((GatewayProtocolCallBack<GatewayFilePath>)(
                 (ResultData<GatewayFilePath> data) => {
                     // A successful font upload must be registered before the next file starts. The
                     // index is advanced in UpdateFontInfo's callback instead.

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Brireria.Base.Log;
-using Brireria.Base.Network.Client;
 using Brireria.Base.Network.Http;
 using Brireria.Base.Network.Http.Enum;
 using Brireria.Base.Network.Http.Interface;
@@ -739,7 +738,7 @@ namespace brireria.Core.Device.Control.Publish
             // The remote file keeps the local file name under the device's font folder.
             var remotePath = $"{_uploadFontPath}/{Path.GetFileName(curFile.FileInfo.Path)}";
 
-            GatewayProtocol.Instance.UploadAsync<GatewayFilePath>(data =>
+            GatewayProtocol.Instance.UploadAsync(data =>
             {
                 //字体执行更新
                 if (data.IsSuccess)
@@ -753,7 +752,7 @@ namespace brireria.Core.Device.Control.Publish
                     _curFileIndex++;
                     TransferNextFile();
                 }              
-            }, DeviceModel, "/terminal/tools/v1/file/uploadUseBinary", curFile.FileInfo.Path, remotePath, HttpProgressCallBack: (transerfered, total) =>
+            }, DeviceModel, "/terminal/tools/v1/file/uploadUseBinary", curFile.FileInfo.Path, remotePath, httpProgressCallback: (transerfered, total) =>
             {
                 // The upload reports a running total, while CalculateProgress expects increments.
                 // For example, reports of 100 then 250 add 100 then 150.

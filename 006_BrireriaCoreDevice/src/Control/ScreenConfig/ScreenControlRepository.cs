@@ -55,7 +55,7 @@ namespace Brireria.Core.Device.Control.ScreenConfig
             GatewayProtocol.Instance.PutAsync<OverLoadInfo>((result) =>
             {
                 onResult?.Invoke(result);
-            }, DeviceModel, "/terminal/core/v1/screen/config", null, screenConfgInfo, timeOut: System.TimeSpan.FromSeconds(30));
+            }, DeviceModel, "/terminal/core/v1/screen/config", null, screenConfgInfo, timeout: System.TimeSpan.FromSeconds(30));
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Brireria.Core.Device.Control.ScreenConfig
             GatewayProtocol.Instance.PostAsync<ResolutionCheckStatus>((result) =>
             {
                 onResult?.Invoke(result);
-            }, DeviceModel, "/terminal/core/v1/screen/config/match-resolution", null, new { width, height }, timeOut: System.TimeSpan.FromMilliseconds(10000));
+            }, DeviceModel, "/terminal/core/v1/screen/config/match-resolution", null, new { width, height }, timeout: System.TimeSpan.FromMilliseconds(10000));
         }
 
         /// <summary>

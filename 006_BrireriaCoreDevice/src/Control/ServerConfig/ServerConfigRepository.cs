@@ -24,7 +24,7 @@ namespace Brireria.Core.Device.Control.ServerConfig
         /// </summary>
         public bool CheckServerEnable(string url)
         {
-            var result = HttpsProtocol.Instance.Post<ServerCheckMode>(url + "/Rest/Host");
+            var result = HttpsProtocol.Instance.Post<ServerCheckMode>(url + "/Rest/Host", null);
             // Indexing [0] on an empty status list throws rather than returning false.
             if (result.Data?.Status?[0] == IServerConfigRepository.RequestOk )
                 return true;
@@ -38,7 +38,7 @@ namespace Brireria.Core.Device.Control.ServerConfig
         /// </summary>
         public ResultData<string> GetPlayerToken(string url, GetPlayerInfo info)
         {
-            var data = HttpsProtocol.Instance.Post<PlayerToken>(url + "/Rest/Players", body: info);
+            var data = HttpsProtocol.Instance.Post<PlayerToken>(url + "/Rest/Players", null, content: info);
             // Status.FirstOrDefault() throws if the reply carries no status array at all.
             if (data != null && data.IsSuccess &&
                 data.Data != null && data.Data.Status.FirstOrDefault() == IServerConfigRepository.RequestOk &&

@@ -1,4 +1,5 @@
 using Brireria.Base.Utils.Helper;
+using Helper = Brireria.Base.Utils.Helper;
 using brireria.Core.Device.Control.CommonModel;
 using brireria.Core.Device.Control.VideoSource.Model;
 using brireria.Core.Device.Model.Device;

@@ -137,7 +137,7 @@ public class DeviceModel : BaseDeviceModel
         get => _status;
         set
         {
-            if (value == DeviceStatus.OFF)
+            if (value == DeviceStatus.Offline)
             {
                 NLogHelper.LogDebug($"设备离线:{Sn} {AliasName}");
             }

@@ -16,13 +16,13 @@ namespace brireria.Core.Device.Model.Device
         private SupportedFunctionConfig? sfConfigInfo;
         private FirmwareVersionInfo? firmwareVersionInfo;
 
-        public DeviceUpdateModel(DeviceStatus? deviceStatus = null, string? token = null, string? user = null, string? password = null, bool? autologin = null, SupportedFunctionConfig? sfConfigInfo = null, FirmwareVersionInfo? firmwareVersionInfo = null)
+        public DeviceUpdateModel(DeviceStatus? Status = null, string? Token = null, string? User = null, string? Password = null, bool? Autologin = null, SupportedFunctionConfig? sfConfigInfo = null, FirmwareVersionInfo? firmwareVersionInfo = null)
         {
-            this.deviceStatus = deviceStatus;
-            this.token = token;
-            this.user = user;
-            this.password = password;
-            this.autologin = autologin;
+            this.deviceStatus = Status;
+            this.token = Token;
+            this.user = User;
+            this.password = Password;
+            this.autologin = Autologin;
             this.sfConfigInfo = sfConfigInfo;
             this.firmwareVersionInfo = firmwareVersionInfo;
         }

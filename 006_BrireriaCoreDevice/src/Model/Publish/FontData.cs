@@ -68,6 +68,15 @@ namespace Brireria.Core.Device.Model.Publish
     public class FontUpdateItem
     {
         /// <summary>
+        /// 以字体名称和终端上的字体文件名构造
+        /// </summary>
+        public FontUpdateItem(string name, string file)
+        {
+            Name = name;
+            Style = new List<string>();
+            File = new List<string> { file };
+        }
+        /// <summary>
         /// 字体名称
         /// </summary>
         [Newtonsoft.Json.JsonProperty("name")]

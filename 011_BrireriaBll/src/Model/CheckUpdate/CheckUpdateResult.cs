@@ -84,20 +84,20 @@ namespace Brireria.Bll.Model.CheckUpdate
             // may be null when the server omits that language.
             switch (CommonAppConfig.AppCurrentLanguage)
             {
-                case LanguageType.Chinese:
+                case LanguageType.ZH:
                     descriptionString = ZhDesc;
                     break;
-                case LanguageType.Japan:
+                case LanguageType.JP:
                     descriptionString = JpDesc;
                     break;
-                case LanguageType.Spain:
+                case LanguageType.ES:
                     descriptionString = EsDesc;
                     break;
-                case LanguageType.Korean:
+                case LanguageType.KO:
 
                     descriptionString = KpDesc;
                     break;
-                case LanguageType.French:
+                case LanguageType.FR:
                     descriptionString = FrDesc;
                     break;
                 default:

@@ -24,6 +24,11 @@ namespace Brireria.Base.Utils.Helper
             return formatting == 1 ? JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, jsetting) : JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.None, jsetting);
         }
 
+        /// <summary>
+        /// Same as the int form; Formatting.Indented is 1 and Formatting.None is 0.
+        /// </summary>
+        public static string SerializeObject(object obj, Newtonsoft.Json.Formatting formatting) => SerializeObject(obj, (int)formatting);
+
         public static object DeserializeObject(string json, Type type)
         {
             InitSettings();

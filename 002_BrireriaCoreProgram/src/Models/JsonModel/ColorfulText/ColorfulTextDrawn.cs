@@ -6,6 +6,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel.RichText;
+using Nova.Draw.Colorful;
 using Color = System.Drawing.Color;
 
 namespace Brireria.Core.Program.Models.JsonModel.ColorfulText;

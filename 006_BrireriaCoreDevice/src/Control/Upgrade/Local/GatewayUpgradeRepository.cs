@@ -47,7 +47,7 @@ namespace Brireria.Core.Device.Control.Upgrade.Local
         /// </summary>
         public async Task<ResultData<bool>> FeasibilityVerification(string upgradePageInfo)
         {
-            var res = await GatewayProtocol.Instance.PutTask<object>(DeviceModel, $"/terminal/core/v1/upgrade/verify/feasibility", body: upgradePageInfo);
+            var res = await GatewayProtocol.Instance.PutTask<object>(DeviceModel, $"/terminal/core/v1/upgrade/verify/feasibility", content: upgradePageInfo);
             if (res.IsSuccess)
                 return ResultData<bool>.Success(true);
             else
@@ -89,7 +89,7 @@ namespace Brireria.Core.Device.Control.Upgrade.Local
                     onResult?.Invoke(ResultData<bool>.Success(true));
                 else
                     onResult?.Invoke(ResultData<bool>.Error(res.Code, null, res.OriginalData));
-            }), DeviceModel, $"/terminal/emergency/v1/upgrade", body: upgradeParameter);
+            }), DeviceModel, $"/terminal/emergency/v1/upgrade", content: upgradeParameter);
         }
 
         /// <summary>

@@ -23,5 +23,12 @@ namespace brireria.Core.Device.Control.VideoSource.Model
         /// ○ 保留，设置为0x0c0c
         /// </summary>
         public int SourceMode { get; set; }
+        /// <summary>
+        /// EDID 分辨率宽、高与场频，及所属信号源序号
+        /// </summary>
+        public int EDIDWidth { get; set; }
+        public int EDIDHeight { get; set; }
+        public int FieldRate { get; set; }
+        public int sourceIndex { get; set; }
     }
 }

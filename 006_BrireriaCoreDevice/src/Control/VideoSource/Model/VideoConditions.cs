@@ -37,5 +37,10 @@ namespace brireria.Core.Device.Control.VideoSource.Model
         /// Bool flag sent with the other conditions.
         /// </summary>
         public bool DefaultPowerEnable { get; set; }
+        /// <summary>
+        /// 视频源切换策略是否启用及其定时条件
+        /// </summary>
+        public bool Enable { get; set; }
+        public List<VideoCondition> conditions { get; set; }
     }
 }

@@ -11,6 +11,14 @@ namespace brireria.Core.Device.Control.VideoSource.Model
         /// 南向切换方式（取值见南向切换方式定义）
         /// </summary>
         public VideoSouthModes Southmode { get; set; }
+        /// <summary>
+        /// 模块类型，如 "VIDEO_SOURCE_SWITCH"
+        /// </summary>
+        public string Type { get; set; }
+        /// <summary>
+        /// 视频源切换模式
+        /// </summary>
+        public int VideoModeType { get; set; }
     }
     public enum VideoSouthModes
     {

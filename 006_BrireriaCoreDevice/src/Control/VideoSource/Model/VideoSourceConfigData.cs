@@ -16,8 +16,20 @@ namespace brireria.Core.Device.Control.VideoSource.Model
     /// <summary>
     /// 视频源接入参数数据[屏蔽IN3HDMI视频]
     /// </summary>
-    public struct VideoSourceConfigData
+    public class VideoSourceConfigData
     {   
+        /// <summary>
+        /// HDMI闲时策略：模块类型、来源、调节方式、所选视频源、缩放与偏移，以及定时条件
+        /// </summary>
+        public string Type { get; set; }
+        public brireria.Core.Device.Control.CommonModel.Source Source { get; set; }
+        public int AdjustMode { get; set; }
+        public int VideoSource { get; set; }
+        public bool IsScale { get; set; }
+        public int OffsetX { get; set; }
+        public int OffsetY { get; set; }
+        public List<Condition> Conditions { get; set; }
+
         /// <summary>
         /// 视频源取值(0-终端节目源,1-HDMI视频) 1B
         /// </summary>

@@ -18,7 +18,12 @@ namespace brireria.Core.Device.Model.Publish.Enum
         /// <summary>
         /// 自动恢复方案
         /// </summary>
-        AUTO_RECOVERY
+        AUTO_RECOVERY,
+
+        /// <summary>
+        /// 常规方案
+        /// </summary>
+        REGULAR
     }
 
     /// <summary>
@@ -70,7 +75,12 @@ namespace brireria.Core.Device.Model.Publish.Enum
         /// <summary>
         /// U盘
         /// </summary>
-        UDisk
+        UDisk,
+
+        /// <summary>
+        /// 由终端自动选择
+        /// </summary>
+        AUTO
     }
 
     /// <summary>

@@ -102,6 +102,14 @@ namespace Brireria.Base.DB.DAL.DapperData
         }
 
         /// <summary>
+        /// Updates every entity in one transaction; false, with nothing written, when one fails.
+        /// </summary>
+        public bool Update(IEnumerable<T> entities)
+        {
+            return RunInTransaction(() => entities.All(Update));
+        }
+
+        /// <summary>
         /// Deletes the row with the entity's key; true when the statement ran, whether or not a row
         /// was there.
         /// </summary>

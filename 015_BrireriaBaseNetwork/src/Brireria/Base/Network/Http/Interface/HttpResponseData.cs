@@ -12,6 +12,11 @@ namespace Brireria.Base.Network.Http.Interface
 
         public T Data { get; set; }
 
+        /// <summary>
+        /// True for an HTTP 200 reply.
+        /// </summary>
+        public bool IsSuccess => Code == 200;
+
         public static HttpResponseData<T> Create(int code, T data, string message)
         {
             return new HttpResponseData<T> { Code = code, Data = data, Message = message };
