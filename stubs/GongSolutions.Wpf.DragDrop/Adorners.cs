@@ -42,7 +42,7 @@ namespace GongSolutions.Wpf.DragDrop
     }
 
     /// <summary>Draws a line before or after the target item, or after the last item.</summary>
-    public class DropTargetInsertionAdorner : DropTargetAdorner
+    internal class DropTargetInsertionAdorner : DropTargetAdorner
     {
         public DropTargetInsertionAdorner(UIElement adornedElement, IDropInfo dropInfo)
             : base(adornedElement, dropInfo)
@@ -70,7 +70,7 @@ namespace GongSolutions.Wpf.DragDrop
     }
 
     /// <summary>Frames the target, in red when the drop is refused.</summary>
-    public class DropTargetHintAdorner : DropTargetAdorner
+    internal class DropTargetHintAdorner : DropTargetAdorner
     {
         public DropTargetHintAdorner(UIElement adornedElement, IDropInfo dropInfo)
             : base(adornedElement, dropInfo)

@@ -250,7 +250,7 @@ namespace GongSolutions.Wpf.DragDrop
     }
 
     /// <summary>The drag as the source sees it.</summary>
-    public class DragInfo : IDragInfo
+    internal class DragInfo : IDragInfo
     {
         internal DragInfo(UIElement visualSource, DependencyObject originalSource)
         {
@@ -281,7 +281,7 @@ namespace GongSolutions.Wpf.DragDrop
     }
 
     /// <summary>The drag as the target under the pointer sees it.</summary>
-    public class DropInfo : IDropInfo
+    internal class DropInfo : IDropInfo
     {
         internal DropInfo(UIElement visualTarget, DragEventArgs e, DragInfo dragInfo)
         {

@@ -18,11 +18,8 @@ namespace Microsoft.International.Converters.PinYinConverter
             {
                 throw new ArgumentException($"'{ch}' is not a Chinese character with a known reading.", nameof(ch));
             }
-            ChineseCharacter = ch;
             Pinyins = Array.AsReadOnly(pinyins);
         }
-
-        public char ChineseCharacter { get; }
 
         /// <summary>
         /// Readings, most common first, in upper case with the tone as the last digit

@@ -144,7 +144,7 @@ namespace unvell.ReoGrid
         private const double Padding = 2;
 
         private readonly ReoGridControl _owner;
-        private readonly TextBox _editor = new TextBox { Visibility = Visibility.Collapsed, BorderThickness = new Thickness(0), Padding = new Thickness(Padding - 2, 0, 0, 0) };
+        private readonly TextBox _editor = new TextBox { Visibility = Visibility.Collapsed, BorderThickness = new Thickness(0) };
         private readonly Dictionary<string, FontFamily> _fonts = new Dictionary<string, FontFamily>();
         private double[] _colLeft = { 0 };
         private double[] _rowTop = { 0 };

@@ -302,5 +302,15 @@ namespace Program.Tests
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(target));
             Assert.Equal(70_000, last);
         }
+
+        [Fact]
+        public void FtpDeleteWithoutServerReportsCurlError()
+        {
+            var ftp = new FtpManager("127.0.0.1", FreePort(), "admin", "pw");
+            Assert.True(ftp.InitCurl());
+            ftp.ConnectCurl(2, 5);
+            Assert.Equal(7, (int)ftp.DeleteFile("/media", "a.mp4")); // CURLE_COULDNT_CONNECT
+            ftp.CloseCurl();
+        }
     }
 }

@@ -19,6 +19,8 @@ using Brireria.Core.Program.Models.JsonModel.DataBase;
 using Brireria.Core.Program.Models.JsonModel.Office;
 using Brireria.Core.Program.Models.JsonModel.RichText;
 using Brireria.Core.Program.Models.JsonModel.Table;
+using TextAttribute = Brireria.Core.Program.Models.JsonModel.RichText.TextAttribute;
+using Paragraph = System.Windows.Documents.Paragraph;
 using brireria.Core.Device.Model.Device;
 using FileInfo = brireria.Core.Device.Model.Publish.FileInfo;
 using Brireria.Base.Uitls;

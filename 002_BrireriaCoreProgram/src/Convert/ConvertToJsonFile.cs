@@ -9,6 +9,7 @@ using System;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Windows;
+using System.IO;
 
 namespace Brireria.Core.Program.Convert;
 

@@ -6,6 +6,7 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.DbAccess.Media;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel;
+using System.IO;
 
 namespace Brireria.Core.Program.Helper
 {

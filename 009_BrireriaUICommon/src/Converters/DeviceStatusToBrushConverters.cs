@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows.Media;
 using System.Windows.Data;
 using System.Windows;
-using static brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Model.Device;
 using Brireria.Base.Utils.Helper;
 
 namespace Brireria.UI.Common.Converters;

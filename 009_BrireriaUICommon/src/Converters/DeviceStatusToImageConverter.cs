@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using static brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Model.Device;
 using Brireria.Base.Utils.Helper;
 
 namespace Brireria.UI.Common.Converters;

@@ -8,6 +8,7 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.Component.Buttons;
+using WPF.UI.Toolkit.Controls.Buttons;
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.Common.ViewModel.Child;

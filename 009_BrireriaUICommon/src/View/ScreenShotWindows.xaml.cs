@@ -1,6 +1,5 @@
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device;
-using Brireria.UI.Common.Base;
 using Brireria.UI.Common.Component.Buttons;
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.UI.Common.Enum;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Brireria.UI.Common.Base;
 using Brireria.UI.Common.Component;
 
 namespace Brireria.UI.Common.View

@@ -1,4 +1,3 @@
-using Brireria.Base.Diagnostics;
 using Brireria.Base.FrameRouter.Attributes;
 using System.Threading.Tasks;
 using System.Collections.Generic;

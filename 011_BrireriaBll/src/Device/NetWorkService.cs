@@ -1,6 +1,5 @@
 using Brireria.Base.Log;
 using brireria.Core.Device;
-using brireria.Core.Device.Control.Logging;
 using brireria.Core.Device.Control.NetWork;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;

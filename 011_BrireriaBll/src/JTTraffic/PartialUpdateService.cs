@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Converters;
 using brireria.Core.Device;
 using Brireria.Core.Device.Control.JTTraffic;
-using brireria.Core.Device.Control.ScreenData;
 using brireria.Core.Device.Model.Device;
 using Brireria.Core.Device.Model.JTTraffic;
 using brireria.Core.Device.Model.Protocol;

@@ -1,7 +1,4 @@
-using Model.Template.Device;
 using brireria.Core.Device.Model.Device;
-using brireria.Core.Device.Model.Screen;
-using brireria.Core.ProgramModel.Template;
 using System;
 
 namespace Brireria.Bll.OldVersionUpgrade

@@ -1,4 +1,3 @@
-using Brireria.UI.Program.BLL;
 using Brireria.UI.Program.Helper;
 using Brireria.UI.Program.ViewModel.BottomTab;
 using System.Windows;

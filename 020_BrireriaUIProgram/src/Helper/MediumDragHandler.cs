@@ -11,9 +11,7 @@ using System.Windows;
 using GongSolutions.Wpf.DragDrop;
 using System.Collections.ObjectModel;
 using Brireria.UI.Program.Helper;
-using Brireria.UI.Program.Views.Medium;
 using GongSolutions.Wpf.DragDrop.Utilities;
-using Brireria.UI.Programs.Models;
 namespace Brireria.UI.Program.Helper
 {
     /// <summary>

@@ -2,7 +2,6 @@ using Brireria.Base.Utils.Helper.Office.Excel;
 using Brireria.Base.Utils.Helper.Office.PPT;
 using Brireria.Base.Utils.Helper.Office.Word;
 using Brireria.Base.Utils.Helper.Office;
-using Brireria.Core.Program.Model.Config;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models;
 using System;

@@ -1,25 +1,14 @@
 using GongSolutions.Wpf.DragDrop.Utilities;
 using GongSolutions.Wpf.DragDrop;
-using Brireria.Base.DB.Dao;
-using Brireria.Base.DB.Model;
 using Brireria.Base.Log;
 using Brireria.Base.Network;
-using Brireria.Base.Network.Model;
-using Brireria.Base.Utils.General.CacheHelper;
 using Brireria.Base.Utils.Helper;
-using Brireria.Bll.ManagerCenter;
-using Brireria.Bll.Model.Common;
-using Brireria.Config.ProgramConfig;
 using Brireria.Core.Device.Model;
 using Brireria.Core.Device.Models;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Models.Core;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel.WeatherMedia;
-using Brireria.UI.Common.CommonControl.DialogWindow;
-using Brireria.UI.Common.CommonControl.Models;
 using Brireria.UI.Program.Models;
-using Brireria.UI.Program.Modules.Common.Models;
 using System.Windows;
 using System.Windows.Controls;
 

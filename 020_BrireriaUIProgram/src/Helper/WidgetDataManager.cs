@@ -11,7 +11,6 @@ using Brireria.Core.Program.Models.JsonModel.Office;
 using Brireria.Core.Program.Models.JsonModel.RichText;
 using Newtonsoft.Json;
 using Brireria.UI.Program.Models;
-using Brireria.UI.Common.Helper;
 using System.Collections.Generic;
 
 namespace Brireria.UI.Program.Helper

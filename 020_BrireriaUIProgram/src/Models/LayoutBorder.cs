@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Brireria.UI.Common.AViewModel;
 
 namespace Brireria.UI.Program.Models;
 

@@ -1,12 +1,9 @@
 using Config;
-using Configuration;
 using Brireria.Core.Program.Model.Data;
-using Brireria.UI.Program.Component;
 using Brireria.UI.Program.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using Brireria.UI.Common.Component.Lifecycle;
-using Base.Utils;
 
 namespace Brireria.UI.Program.View;
 

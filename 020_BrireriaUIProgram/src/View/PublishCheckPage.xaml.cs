@@ -1,6 +1,5 @@
 using Config;
 using Brireria.Core.Program.ProgramCheck.Models;
-using Brireria.UI.Program.Component;
 using Brireria.UI.Program.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

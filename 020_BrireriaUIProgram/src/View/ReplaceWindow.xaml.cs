@@ -6,7 +6,6 @@ using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.UI.Common.Component.Buttons;
 using Brireria.UI.Common.ViewModel;
-using Brireria.UI.Program.Component;
 using Brireria.UI.Program.ViewModel;
 
 namespace Brireria.UI.Program.View;

@@ -5,7 +5,6 @@ namespace Brireria.UI.Program.ViewModel;
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Core.Program.ProgramCheck.Models;
 using Brireria.Base.Utils.Helper;
 using System.Windows.Media;
 

@@ -5,7 +5,6 @@ namespace Brireria.UI.Program.ViewModel;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
-using Core.Program.ProgramCheck.Models;
 using Brireria.Base.Utils.Helper;
 
 public class ImageSourceMultiConverter : IMultiValueConverter

@@ -1,19 +1,11 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Brireria.Base.Language;
-using Brireria.Base.MessageCenter;
-using Brireria.Base.Uitls.Helper;
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Program.Model.Data;
 using Brireria.Core.Program.ProgramCheck;
 using Brireria.Core.Program.ProgramCheck.Models;
-using Brireria.Core.Program.ProgramCheck.Services;
-using Brireria.Core.Program.Search.DataController;
-using Brireria.Core.Program.Utils;
 using Brireria.UI.Program.Helper;
 using Brireria.UI.Program.ViewModel;
-using Brireria.UI.Program.Views;
 using System.Collections.ObjectModel;
 using System.Windows;
 

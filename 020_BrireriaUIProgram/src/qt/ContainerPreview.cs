@@ -1,4 +1,3 @@
-using Brireria.UI.Program.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Brireria.Base.Uitls;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
-using Brireria.Log;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Metrics;

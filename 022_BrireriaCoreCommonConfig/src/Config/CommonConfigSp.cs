@@ -61,7 +61,7 @@ public class CommonConfigSp : SharePreference
         // Unlike the language setting, a missing theme defaults to light. Only an unparsable
         // stored value gives null.
         if (string.IsNullOrEmpty(appThemeType))
-            return AppThemeType.light;
+            return AppThemeType.Light;
         if (Enums.TryParse(appThemeType, out AppThemeType type))
             return type;
 

@@ -282,7 +282,7 @@ public class LangUsedToView : ViewModelBase
     {
         // Set through the property, not the field, so DatetimePickerLang is also set to en-US on
         // startup.
-        CurrentLang = LanguageType.LANG_EN;
+        CurrentLang = LanguageType.EN;
     }
 
     public static LangUsedToView Instance => _instance;
@@ -298,31 +298,31 @@ public class LangUsedToView : ViewModelBase
             // Values without a case fall back to zh-CN, not to English.
             switch (_currentLang)
             {
-                case LanguageType.LANG_CN:
+                case LanguageType.ZH:
                     DatetimePickerLang = XmlLanguage.GetLanguage("zh-CN");
                     break;
-                case LanguageType.LANG_EN:
+                case LanguageType.EN:
                     DatetimePickerLang = XmlLanguage.GetLanguage("en-US");
                     break;
-                case LanguageType.LANG_FR:
+                case LanguageType.FR:
                     DatetimePickerLang = XmlLanguage.GetLanguage("fr-FR");
                     break;
-                case LanguageType.LANG_ES:
+                case LanguageType.ES:
                     DatetimePickerLang = XmlLanguage.GetLanguage("es-ES");
                     break;
-                case LanguageType.LANG_JP:
+                case LanguageType.JP:
                     DatetimePickerLang = XmlLanguage.GetLanguage("ja-JP");
                     break;
-                case LanguageType.LANG_KR:
+                case LanguageType.KO:
                     DatetimePickerLang = XmlLanguage.GetLanguage("ko-KR");
                     break;
-                case LanguageType.LANG_ARA:
+                case LanguageType.AR:
                     DatetimePickerLang = XmlLanguage.GetLanguage("ar-SA");
                     break;
-                case LanguageType.LANG_IT:
+                case LanguageType.IT:
                     DatetimePickerLang = XmlLanguage.GetLanguage("it-IT");
                     break;
-                case LanguageType.LANG_PT:
+                case LanguageType.PT:
                     DatetimePickerLang = XmlLanguage.GetLanguage("pt-PT");
                     break;
                 default:
@@ -345,5 +345,9 @@ public class LangUsedToView : ViewModelBase
 
 public enum ConfigFileType
 {
-    specDatabase = 0
+    specDatabase = 0,
+    /// <summary>
+    /// 媒体规检依赖的元数据
+    /// </summary>
+    MediaMetadata = 1
 }

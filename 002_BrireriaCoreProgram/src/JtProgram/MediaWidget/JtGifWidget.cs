@@ -1,6 +1,7 @@
 using Brireria.Base.Log;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
+using System.IO;
 
 namespace Brireria.Core.Program.JtProgram.MediaWidget
 {

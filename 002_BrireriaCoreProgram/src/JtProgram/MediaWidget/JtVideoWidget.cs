@@ -1,5 +1,6 @@
 using Brireria.Base.Log;
 using Brireria.Core.Program.Model.Data;
+using System.IO;
 
 namespace Brireria.Core.Program.JtProgram.MediaWidget
 {

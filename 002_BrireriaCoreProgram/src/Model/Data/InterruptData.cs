@@ -110,7 +110,7 @@ public class InterruptData : ViewModelBase
             now=now.AddMinutes(30);
             // Seconds since midnight, 30 minutes from now. For example, at 23:45 this gives 00:15,
             // which is 900, so the value wraps past midnight.
-            StarTime = Convert.ToInt64(now.TimeOfDay.TotalSeconds);
+            StarTime = System.Convert.ToInt64(now.TimeOfDay.TotalSeconds);
 			IsImmediateMode = true;
 			IsDelayMode = false;
 			IsTimingMode = false;
@@ -125,7 +125,7 @@ public class InterruptData : ViewModelBase
             var now = DateTime.Now;
 
             now=now.AddMinutes(30);
-            StarTime = Convert.ToInt64(now.TimeOfDay.TotalSeconds);
+            StarTime = System.Convert.ToInt64(now.TimeOfDay.TotalSeconds);
 			this.SpotsType = interruptData.SpotsType;
 			// Setting the flags after SpotsType makes the handler derive the same SpotsType again.
 			// Any other SpotsType leaves the flags as they were.

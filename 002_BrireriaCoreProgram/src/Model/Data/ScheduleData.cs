@@ -238,9 +238,9 @@ namespace Brireria.Core.Program.Model.Data
         {
             // Convert.ToDateTime throws on text it cannot parse; a null StartDate or EndDate
             // becomes DateTime.MinValue instead.
-            if (Convert.ToDateTime(StartDate).Date == Convert.ToDateTime("1970-01-01").Date)
+            if (System.Convert.ToDateTime(StartDate).Date == System.Convert.ToDateTime("1970-01-01").Date)
             {
-                if (Convert.ToDateTime(EndDate).Date == Convert.ToDateTime("4012-01-01").Date)
+                if (System.Convert.ToDateTime(EndDate).Date == System.Convert.ToDateTime("4012-01-01").Date)
                 {
                     return ResourceDictionaryManager.GetResource("Control_ForeverValid");
                 }

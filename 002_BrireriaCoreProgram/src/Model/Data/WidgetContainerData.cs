@@ -158,7 +158,7 @@ namespace Brireria.Core.Program.Model.Data
             {
                 // SetProperty comes from ViewModelBase and receives the property name as a string,
                 // so renaming this property also means updating the string.
-                SetProperty(ref _zorder, value, notify: true, "ZOrder");
+                SetProperty(ref _zorder, value, true, "ZOrder");
             }
             get
             {
@@ -237,7 +237,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _audioGroup, value, notify: true, "AudioGroup");
+                SetProperty(ref _audioGroup, value, true, "AudioGroup");
             }
             get
             {
@@ -252,7 +252,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _wctype, value, notify: true, "WCtype");
+                SetProperty(ref _wctype, value, true, "WCtype");
             }
             get
             {
@@ -298,7 +298,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _layout, value, notify: true, "Layout");
+                SetProperty(ref _layout, value, true, "Layout");
             }
             get
             {
@@ -311,7 +311,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _fold, value, notify: true, "Fold");
+                SetProperty(ref _fold, value, true, "Fold");
             }
             get
             {
@@ -327,7 +327,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _border, value, notify: true, "Border");
+                SetProperty(ref _border, value, true, "Border");
             }
             get
             {
@@ -359,7 +359,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _selectWidget, value, notify: true, "SelectWidget");
+                SetProperty(ref _selectWidget, value, true, "SelectWidget");
             }
             get
             {

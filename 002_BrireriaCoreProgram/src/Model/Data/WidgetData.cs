@@ -115,7 +115,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _id, value, notify: true, "Id");
+                SetProperty(ref _id, value, true, "Id");
             }
             get
             {
@@ -131,7 +131,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _uuid, value, notify: true, "Uuid");
+                SetProperty(ref _uuid, value, true, "Uuid");
             }
             get
             {
@@ -147,7 +147,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _name, value, notify: true, "Name");
+                SetProperty(ref _name, value, true, "Name");
             }
             get
             {
@@ -163,7 +163,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _enable, value, notify: true, "Enable");
+                SetProperty(ref _enable, value, true, "Enable");
             }
             get
             {
@@ -179,7 +179,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _duration, value, notify: true, "Duration");
+                SetProperty(ref _duration, value, true, "Duration");
             }
             get
             {
@@ -194,7 +194,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _repeatcount, value, notify: true, "RepeatCount");
+                SetProperty(ref _repeatcount, value, true, "RepeatCount");
             }
             get
             {
@@ -210,7 +210,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _originalType, value, notify: true, "OriginalType");
+                SetProperty(ref _originalType, value, true, "OriginalType");
             }
             get
             {
@@ -226,7 +226,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _type, value, notify: true, "Type");
+                SetProperty(ref _type, value, true, "Type");
             }
             get
             {
@@ -241,7 +241,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _displayRatio, value, notify: true, "DisplayRatio");
+                SetProperty(ref _displayRatio, value, true, "DisplayRatio");
             }
             get
             {
@@ -256,7 +256,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _fileSize, value, notify: true, "FileSize");
+                SetProperty(ref _fileSize, value, true, "FileSize");
             }
             get
             {
@@ -272,7 +272,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _originalDataSource, value, notify: true, "OriginalDataSource");
+                SetProperty(ref _originalDataSource, value, true, "OriginalDataSource");
             }
             get
             {
@@ -288,7 +288,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _zOrder, value, notify: true, "ZOrder");
+                SetProperty(ref _zOrder, value, true, "ZOrder");
             }
             get
             {
@@ -304,7 +304,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _dataSource, value, notify: true, "DataSource");
+                SetProperty(ref _dataSource, value, true, "DataSource");
             }
             get
             {
@@ -320,7 +320,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _backgroundColor, value, notify: true, "BackgroundColor");
+                SetProperty(ref _backgroundColor, value, true, "BackgroundColor");
             }
             get
             {
@@ -336,7 +336,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _backgroundDrawable, value, notify: true, "BackgroundDrawable");
+                SetProperty(ref _backgroundDrawable, value, true, "BackgroundDrawable");
             }
             get
             {
@@ -352,7 +352,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _backgroundMusic, value, notify: true, "BackgroundMusic");
+                SetProperty(ref _backgroundMusic, value, true, "BackgroundMusic");
             }
             get
             {
@@ -368,7 +368,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _fold, value, notify: true, "Fold");
+                SetProperty(ref _fold, value, true, "Fold");
             }
             get
             {
@@ -387,7 +387,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _viewOrder, value, notify: true, "ViewOrder");
+                SetProperty(ref _viewOrder, value, true, "ViewOrder");
             }
             get
             {
@@ -403,7 +403,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _layout, value, notify: true, "Layout");
+                SetProperty(ref _layout, value, true, "Layout");
                 // OldLayout keeps the first non-null width and height it receives. Later layouts
                 // do not overwrite them, so it keeps the size from the first assignment. For
                 // example, setting a layout of width 200 and then one of width 400 leaves
@@ -431,7 +431,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _oldLayout, value, notify: true, "OldLayout");
+                SetProperty(ref _oldLayout, value, true, "OldLayout");
             }
             get
             {
@@ -447,7 +447,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _inAnimation, value, notify: true, "InAnimation");
+                SetProperty(ref _inAnimation, value, true, "InAnimation");
             }
             get
             {
@@ -463,7 +463,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _outAnimation, value, notify: true, "OutAnimation");
+                SetProperty(ref _outAnimation, value, true, "OutAnimation");
             }
             get
             {
@@ -479,7 +479,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _border, value, notify: true, "Border");
+                SetProperty(ref _border, value, true, "Border");
             }
             get
             {
@@ -495,7 +495,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _constraints, value, notify: true, "Constraints");
+                SetProperty(ref _constraints, value, true, "Constraints");
             }
             get
             {
@@ -512,7 +512,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _metadata, value, notify: true, "Metadata");
+                SetProperty(ref _metadata, value, true, "Metadata");
             }
             get
             {
@@ -529,7 +529,7 @@ namespace Brireria.Core.Program.Model.Data
             // and whether it then raises the "SetMetadata" notification depends on its equality
             // check.
             _metadata = value;
-            SetProperty(ref _metadata, value, notify: true, "SetMetadata");
+            SetProperty(ref _metadata, value, true, "SetMetadata");
         }
 
         /// <summary>
@@ -570,7 +570,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _isSelected, value, notify: true, "IsSelected");
+                SetProperty(ref _isSelected, value, true, "IsSelected");
             }
             get
             {
@@ -586,7 +586,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _isCanXYZWH, value, notify: true, "IsCanXYZWH");
+                SetProperty(ref _isCanXYZWH, value, true, "IsCanXYZWH");
             }
             get
             {
@@ -602,7 +602,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _showPic, value, notify: true, "ShowPic");
+                SetProperty(ref _showPic, value, true, "ShowPic");
             }
             get
             {
@@ -685,7 +685,7 @@ namespace Brireria.Core.Program.Model.Data
             }
             set
             {
-                SetProperty(ref _audioGroup, value, notify: true, "AudioGroup");
+                SetProperty(ref _audioGroup, value, true, "AudioGroup");
             }
         }
         /// <summary>
@@ -696,7 +696,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _canModifyDuration, value, notify: true, "CanModifyDuration");
+                SetProperty(ref _canModifyDuration, value, true, "CanModifyDuration");
             }
             get
             {
@@ -718,7 +718,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _emptyContent, value, notify: true, "EmptyContent");
+                SetProperty(ref _emptyContent, value, true, "EmptyContent");
             }
             get
             {
@@ -733,7 +733,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _emptyPixelSize, value, notify: true, "EmptyPixelSize");
+                SetProperty(ref _emptyPixelSize, value, true, "EmptyPixelSize");
             }
             get
             {
@@ -749,7 +749,7 @@ namespace Brireria.Core.Program.Model.Data
         {
             set
             {
-                SetProperty(ref _singleLine, value, notify: true, "singleLine");
+                SetProperty(ref _singleLine, value, true, "singleLine");
             }
             get
             {

@@ -332,7 +332,7 @@ namespace Brireria.Core.Program.Models.JsonModel
             {
                 if (w.Contains("%"))
                     SetProperty(ref _width, w);
-                else if (Convert.ToDouble(w) + Convert.ToDouble(x) > this.screenWidth)
+                else if (System.Convert.ToDouble(w) + System.Convert.ToDouble(x) > this.screenWidth)
                     SetProperty(ref _width, (screenWidth - CustomConvert.ToDouble(x)).ToString(NumberFormatInfo.InvariantInfo));
                 else
                     SetProperty(ref _width, w);
@@ -341,7 +341,7 @@ namespace Brireria.Core.Program.Models.JsonModel
             {
                 if (h.Contains("%"))
                     SetProperty(ref _height, h);
-                else if (Convert.ToDouble(h) + Convert.ToDouble(y) > this.screenHeight)
+                else if (System.Convert.ToDouble(h) + System.Convert.ToDouble(y) > this.screenHeight)
                     SetProperty(ref _height, (screenHeight - CustomConvert.ToDouble(y)).ToString(NumberFormatInfo.InvariantInfo));
                 else
                     SetProperty(ref _height, h);
@@ -398,15 +398,15 @@ namespace Brireria.Core.Program.Models.JsonModel
             switch (type)
             {
                 case "x":
-                    max = Convert.ToInt32(screenWidth - value);
+                    max = System.Convert.ToInt32(screenWidth - value);
                     this.WMax = max;
                     return;
                 case "y":
-                    max = Convert.ToInt32(screenHeight - value);
+                    max = System.Convert.ToInt32(screenHeight - value);
                     this.HMax = max;
                     return;
                 case "w":
-                    max = Convert.ToInt32(screenWidth - value);
+                    max = System.Convert.ToInt32(screenWidth - value);
                     this.XMax = max;
                     return;
                 case "h":
@@ -414,7 +414,7 @@ namespace Brireria.Core.Program.Models.JsonModel
                     {
                         break;
                     }
-                    max = Convert.ToInt32(screenHeight - value);
+                    max = System.Convert.ToInt32(screenHeight - value);
                     this.YMax = max;
                     break;
             }

@@ -128,7 +128,7 @@ namespace Brireria.Core.Program.Models.JsonModel
             {
                 // Convert.ToInt32 rounds to the nearest even integer, so 2.5 writes 2 and 3.5
                 // writes 4.
-                writer.WriteValue(Convert.ToInt32(value));
+                writer.WriteValue(System.Convert.ToInt32(value));
             }
             else if (value is string strValue && int.TryParse(strValue, out int convertedValue))
             {
@@ -146,7 +146,7 @@ namespace Brireria.Core.Program.Models.JsonModel
             if (reader.TokenType == JsonToken.Integer || reader.TokenType == JsonToken.Float)
             {
                 // A JSON float such as 4.6 comes back as 5 through the same rounding.
-                return Convert.ToInt32(reader.Value);
+                return System.Convert.ToInt32(reader.Value);
             }
             else if (reader.TokenType == JsonToken.String)
             {

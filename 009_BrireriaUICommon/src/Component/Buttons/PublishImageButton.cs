@@ -1,4 +1,5 @@
 using System.Windows;
+using WPF.UI.Toolkit.Controls.Buttons;
 
 namespace Brireria.UI.Common.Component.Buttons;
 

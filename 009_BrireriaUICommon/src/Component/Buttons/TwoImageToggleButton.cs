@@ -1,4 +1,5 @@
 using System.Windows;
+using WPF.UI.Toolkit.Controls.Buttons;
 using System.Windows.Media;
 
 namespace Brireria.UI.Common.Component.Buttons;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using brireria.Base.MessageCenter;
 
 
 namespace Brireria.UI.Common.Component.Controls

@@ -1,4 +1,5 @@
 using Brireria.UI.Common.Component.Buttons;
+using WPF.UI.Toolkit.Controls.Buttons;
 using Brireria.UI.Common.Converters;
 using System;
 using System.Collections.Generic;

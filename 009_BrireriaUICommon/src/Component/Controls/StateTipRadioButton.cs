@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Microsoft.Xaml.Behaviors.Core;
 
 namespace Brireria.UI.Common.Component.Controls;
 

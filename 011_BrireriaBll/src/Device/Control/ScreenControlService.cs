@@ -1,6 +1,5 @@
 using Brireria.Base.Log;
 using Brireria.Base.Network.Http.Interface;
-using Brireria.Base.Network.Http.MultipartFilter;
 using Brireria.Bll.Model.ScreenConfig;
 using brireria.Core.Device;
 using Brireria.Core.Device.Control.ScreenConfig;

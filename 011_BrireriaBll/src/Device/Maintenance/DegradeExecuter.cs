@@ -4,7 +4,6 @@ using Brireria.Base.Network.WebSocket;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Monitor;
 using Brireria.Bll.Model.Upgrade;
-using Brireria.Bll.Rest.Download;
 using Brireria.Core.Device.Control.Upgrade.Local;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;

@@ -2,7 +2,6 @@ using Brireria.Base.Log;
 using Brireria.Base.Uitls;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Model.Upgrade;
-using Brireria.Bll.Rest.Download;
 using brireria.Core.Device.Protocol;
 using System.Collections.Concurrent;
 

@@ -1,13 +1,6 @@
-using Base.Network.WebSocket.Common;
 using Brireria.Base.Log;
-using brireria.Core.Device.Control.System.File;
-using brireria.Core.Device.Control.System.MiniReadingParam;
 using brireria.Core.Device.Model.Device;
 using Brireria.Bll.Device;
-using Brireria.Bll.Helper;
-using Brireria.Bll.Model.Control.DevReboot;
-using Brireria.Bll.Model.Device.NowPlaying;
-using Brireria.Bll.NowPlaying;
 using System;
 using System.Collections.ObjectModel;
 

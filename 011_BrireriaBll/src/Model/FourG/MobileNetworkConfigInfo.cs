@@ -64,7 +64,7 @@ public class MobileNetworkConfigInfo : ViewModelBase
     public bool IsAirplaneModeEnable
     {
         get => _isAirplaneModeEnable;
-        set => SetProperty(ref _isAirplaneModeEnable, value, notify: true);
+        set => SetProperty(ref _isAirplaneModeEnable, value, true);
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ public class MobileNetworkConfigInfo : ViewModelBase
     public bool IsMobileDataOpen
     {
         get => _isMobileDataOpen;
-        set => SetProperty(ref _isMobileDataOpen, value, notify: true);
+        set => SetProperty(ref _isMobileDataOpen, value, true);
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ public class MobileNetworkConfigInfo : ViewModelBase
     public string DataRoamingStateStr
     {
         get => _dataRoamingStateStr;
-        set => SetProperty(ref _dataRoamingStateStr, value, notify: true);
+        set => SetProperty(ref _dataRoamingStateStr, value, true);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public class MobileNetworkConfigInfo : ViewModelBase
     public ImageSource SignalStrengthSource
     {
         get => _signalStrengthSource;
-        set => SetProperty(ref _signalStrengthSource, value, notify: true);
+        set => SetProperty(ref _signalStrengthSource, value, true);
     }
 
     /// <summary>
@@ -100,7 +100,7 @@ public class MobileNetworkConfigInfo : ViewModelBase
     public ObservableCollection<ApnInfo> ApnInfos
     {
         get => _apnInfos;
-        set => SetProperty(ref _apnInfos, value, notify: true);
+        set => SetProperty(ref _apnInfos, value, true);
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ public class MobileNetworkConfigInfo : ViewModelBase
     public ApnInfo ApnInfo
     {
         get => _apnInfo;
-        set => SetProperty(ref _apnInfo, value, notify: true);
+        set => SetProperty(ref _apnInfo, value, true);
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ public class MobileNetworkModuleInfo : ViewModelBase
     public string Type
     {
         get => _type;
-        set => SetProperty(ref _type, value, notify: true);
+        set => SetProperty(ref _type, value, true);
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ public class MobileNetworkModuleInfo : ViewModelBase
     public string MobileImei
     {
         get => _mobileImei;
-        set => SetProperty(ref _mobileImei, value, notify: true);
+        set => SetProperty(ref _mobileImei, value, true);
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ public class MobileNetworkModuleInfo : ViewModelBase
         get => _deviceKey;
         set
         {
-            SetProperty(ref _deviceKey, value, notify: true);
+            SetProperty(ref _deviceKey, value, true);
             // Flags the key whenever it is null, empty or holds anything besides ASCII letters and
             // digits, because the pattern needs at least one character. The flag is recomputed on
             // every set, including when the value is unchanged.
@@ -102,7 +102,7 @@ public class MobileNetworkModuleInfo : ViewModelBase
     public bool IsShowDeviceKeyErrorInfo
     {
         get => _isShowDeviceKeyErrorInfo;
-        set => SetProperty(ref _isShowDeviceKeyErrorInfo, value, notify: true);
+        set => SetProperty(ref _isShowDeviceKeyErrorInfo, value, true);
     }
 
     #endregion

@@ -5,7 +5,7 @@ namespace Brireria.Base.Utils.Helper
 {
     public static class CustomConvert
     {
-        public static double ToDouble(string value)
+        public static double ToDouble(this string value)
         {
             if (string.IsNullOrWhiteSpace(value))
             {

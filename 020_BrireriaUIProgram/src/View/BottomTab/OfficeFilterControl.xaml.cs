@@ -1,8 +1,5 @@
-using Base.Config;
-using Brireria.UI.Common.Theme;
 using Brireria.UI.Program.Helper;
 using Brireria.UI.Program.Models;
-using Brireria.UI.Program.View.Popups;
 using Brireria.UI.Program.ViewModel.BottomTab;
 using System.Windows;
 using System.Windows.Controls;

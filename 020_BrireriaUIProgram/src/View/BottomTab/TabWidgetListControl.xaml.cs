@@ -1,5 +1,4 @@
 using GongSolutions.Wpf.DragDrop;
-using Brireria.Core.Program.Manager;
 using Brireria.UI.Program.Helper;
 using System.Windows;
 using System.Windows.Controls;

@@ -12,7 +12,6 @@ using Brireria.UI.Common.ViewModel;
 using Brireria.UI.Program.ViewModel;
 using Brireria.UI.Common;
 using Brireria.UI.Program.Models;
-using IsEditDataGrid;
 
 namespace Brireria.UI.Program.View.LeftProgramList
 {

@@ -1,14 +1,9 @@
 using Brireria.Core.Program.Models;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Models.EnviromentData;
 using Brireria.UI.Common;
-using Brireria.UI.Common.Base.Helpers;
 using Brireria.UI.Common.Component.Controls;
-using Brireria.UI.Common.Component.VirtualizingWrapPanels;
-using Brireria.UI.Program.Helpers;
 using Brireria.UI.Program.ViewModel;
 using Brireria.UI.Program.ViewModel.RightProperty;
-using Brireria.UI.Program.ViewModel.RightProperty.Time;
 using Brireria.UI.Program.ViewModel.RightProperty.Weather;
 
 using System;

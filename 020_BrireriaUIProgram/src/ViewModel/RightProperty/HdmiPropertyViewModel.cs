@@ -1,13 +1,9 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Brireria.Base.MessageCenter;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Sched.Model.Data;
-using Brireria.Core.Program.Search.DataController;
 using Brireria.UI.Program.qt;
 using Brireria.UI.Program.qt.widgets;
-using Brireria.UI.Program.Utils;
 using Brireria.UI.Program.ViewModel;
 using System.ComponentModel;
 using System.Windows;

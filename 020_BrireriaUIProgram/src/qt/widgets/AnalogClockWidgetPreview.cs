@@ -1,9 +1,6 @@
-using Brireria.Core.Program.Enum;
 using Brireria.Core.Program.Helper;
 using Brireria.Core.Program.Models.JsonModel.AnalogClockMedia;
 using Brireria.Core.Program.Models.JsonModel.RichText;
-using Brireria.Core.Program.Models.JsonModel.TimeDateMedia;
-using Brireria.Core.Program.Models.JsonModel.WeatherForecast;
 using Brireria.Base.Utils.Helper;
 using Brireria.Base.Utils.Models;
 using Brireria.Core.Program.Model.Data;

@@ -7,7 +7,6 @@ using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel.ColorfulText;
 using Brireria.Core.Program.Models.JsonModel.RichText;
-using Brireria.UI.Program.ViewModels.Widgets;
 
 namespace Brireria.UI.Program.qt.widgets
 {

@@ -1,5 +1,4 @@
 using Brireria.Core.Program.Model.Data;
-using Microsoft.WindowsAPICodePack.Shell;
 using System;
 
 namespace Brireria.UI.Program.qt.widgets

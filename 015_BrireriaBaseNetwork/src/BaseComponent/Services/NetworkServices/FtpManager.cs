@@ -918,7 +918,7 @@ namespace BaseComponent.Services.NetworkServices
             finally
             {
                 if (cmdList != IntPtr.Zero)
-                    CurlDll.curl_easy_cleanup(cmdList);
+                    CurlDll.curl_slist_free_all(cmdList);
 
                 // 关闭连接确保状态清洁
                 ResetCurlConnection();
@@ -998,7 +998,7 @@ namespace BaseComponent.Services.NetworkServices
             finally
             {
                 if (cmdList != IntPtr.Zero)
-                    CurlDll.curl_easy_cleanup(cmdList);
+                    CurlDll.curl_slist_free_all(cmdList);
 
                 // 关闭连接确保状态清洁
                 ResetCurlConnection();

@@ -1,17 +1,11 @@
-using Brireria.Core.Program.Instances;
 using Brireria.UI.Common;
 using Brireria.UI.Common.Component.Controls;
-using Brireria.UI.Program.DataAgent.Program.Community;
-using Brireria.UI.Program.Helpers;
-using Brireria.UI.Program.View.ProgramAssistant;
 using Brireria.UI.Program.ViewModel;
 using Brireria.UI.Program.ViewModel.RightProperty.Office;
 
 using System.Windows;
 using System.Windows.Controls;
 
-using UI.Common.Windows;
-using UI.Program.View.SyncCommunity;
 
 namespace Brireria.UI.Program.View.RightProperty.Office
 {

@@ -1,15 +1,8 @@
-using Brireria.Core.Program.Instances;
 using Brireria.UI.Common.Component.Controls;
-using Brireria.UI.Program.DataAgent.Program.Community;
-using Brireria.UI.Program.Helpers;
-using Brireria.UI.Program.View.ProgramAssistant;
 using Brireria.UI.Program.ViewModel.RightProperty.Office;
 
 using System.Windows.Controls;
 
-using UI.Common.Windows;
-using UI.Program.View.SyncCommunity;
-using UI.Program.ViewModel.RightProperty.Office;
 
 namespace Brireria.UI.Program.View.RightProperty.Office
 {

@@ -1,4 +1,3 @@
-using Brireria.Base.DB.OperationData.OperationForProgramData;
 using Brireria.Base.Log;
 using Brireria.Base.Uitls.Models;
 using Brireria.Core.Program.Helper;
@@ -7,9 +6,6 @@ using Brireria.Core.Program.Models;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel.RichText;
 using Brireria.UI.Program.Helper;
-using Brireria.UI.Program.Helper.Utils;
-using Brireria.UI.Program.Helper.Utils.Extend;
-using Brireria.UI.Program.Helper.Utils.NativeMethod;
 using Brireria.UI.Program.Models;
 using System;
 using System.Collections.Generic;

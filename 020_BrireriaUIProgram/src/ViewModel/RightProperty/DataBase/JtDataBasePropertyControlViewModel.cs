@@ -1,11 +1,9 @@
 using System.ComponentModel;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Uitls.Models;
-using Brireria.Core.Common.Extras.Skin.Color;
 using Brireria.Core.Program.Model.Data;
 using Brireria.UI.Program.qt;
 using Brireria.UI.Program.qt.widgets;
-using Brireria.UI.Program.Services;
 using Brireria.UI.Program.View;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.DataBase;

@@ -1,6 +1,4 @@
-using Base.Uitls.Models;
 using Config;
-using Media;
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
@@ -15,8 +13,6 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows.Media;
 using static Brireria.UI.Program.Service.CloneService;
-using Brireria.UI.Program.qt.widget_attribute;
-using Brireria.UI.Program.routes.widget_attribute_handlers;
 namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
 {
     /// <summary>

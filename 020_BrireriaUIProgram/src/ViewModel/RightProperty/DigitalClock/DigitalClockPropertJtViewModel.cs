@@ -1,6 +1,5 @@
 using Brireria.Base.Log;
 using Brireria.Base.Uitls.Models;
-using Brireria.Core.Common.Extras.Skin.Color;
 using Brireria.Core.Program.Model.Data;
 using Brireria.UI.Program.qt;
 using Brireria.UI.Program.qt.widgets;

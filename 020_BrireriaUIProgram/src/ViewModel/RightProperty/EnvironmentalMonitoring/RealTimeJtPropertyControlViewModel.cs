@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Base.Common;
 using Microsoft.Practices.Composite.Presentation.Commands;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring

@@ -2,7 +2,6 @@ using Brireria.Base.Uitls;
 using Brireria.Core.Program.Model;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Widget;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Program.qt;
@@ -11,23 +10,10 @@ using Brireria.UI.Program.View;
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
-using Base.Common;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Brireria.UI.Program.ViewModel.UndoRedo;
 using System.Windows;
 using static Brireria.UI.Program.Handler.ProgramActionHandler;
-using Brireria.Base.Uitls.Utils;
-using Brireria.Core.Program.Model.Screen;
-using Brireria.Core.Program.Widget.Common;
-using Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Core.Program.Properties;
-using Brireria.UI.Program.Handler;
-using Brireria.UI.Program.Model.Screen;
-using Brireria.UI.Program.Model.Widget;
-using Brireria.UI.Program.Properties;
-using Brireria.Widgets.Media.Gif;
-using Brireria.UI.Program.Util;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.Gif
 {

@@ -2,10 +2,8 @@ using Brireria.Base.Uitls;
 using Brireria.Core.Program.Model;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Widget;
 using Brireria.UI.Program.View;
 using System.Windows.Input;
-using Base.Common;
 using Microsoft.Practices.Composite.Presentation.Commands;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.Gif

@@ -1,8 +1,6 @@
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Widget;
 using System.ComponentModel;
 using Brireria.Base.Utils.Helper;
-using Brireria.UI.Program.Util;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.Gif
 {

@@ -2,26 +2,16 @@ using Brireria.Base.Utils.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.Core.Program.Widget;
 using Brireria.UI.Common.Enum;
-using Brireria.UI.Common.Utils;
 using Brireria.UI.Common.View;
-using Brireria.UI.Program.ViewModel.UndoRedo;
 using Brireria.UI.Program.qt;
 using Brireria.UI.Program.qt.widgets;
 using System;
 using System.ComponentModel;
 using System.Timers;
-using Base.Common;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Brireria.Core.Program.Model.Screen;
-using Brireria.UI.Program.Handler;
-using Brireria.UI.Program.Model.Screen;
-using Brireria.UI.Program.Util;
 using Brireria.UI.Program.View;
-using Log;
 using Brireria.Base.Uitls;
-using Brireria.Core.Program.Util;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.HTML
 {

@@ -1,9 +1,6 @@
-using Base.Utils;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Widget;
 using System;
 using Brireria.Base.Utils.Helper;
-using Brireria.UI.Program.Util;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.HTML
 {

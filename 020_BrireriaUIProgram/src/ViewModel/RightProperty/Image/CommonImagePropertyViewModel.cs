@@ -5,8 +5,6 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
-using Brireria.Core.Program.Utils;
-using Brireria.UI.Common.Entity;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Program.qt;

@@ -2,7 +2,6 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Core.Program.Model;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
-using Brireria.Core.Program.Utils;
 using Brireria.UI.Program.View;
 using System.Windows.Input;
 using Brireria.Core.Program.Models.Enums;

@@ -1,7 +1,6 @@
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Utils;
 using System.ComponentModel;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.Image

@@ -5,8 +5,6 @@ using System.Windows.Media;
 
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Config;
-using Brireria.Config.GeneralCategory;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel.TimerMedia;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 
 using Brireria.Base.Utils.Helper;
-using Brireria.Config.GeneralCategory;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.UI.Program.View;

@@ -6,9 +6,7 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Config.DB;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Models.ElementEntities;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.UI.Program.View;
 using Brireria.UI.Program.ViewModel.RightProperty.Common;

@@ -122,5 +122,8 @@ namespace Brireria.Base.Network.Ftp
         {
             return curl_slist_append(list, Encoding.UTF8.GetString(value).TrimEnd('\0'));
         }
+
+        [DllImport(LibCurl, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void curl_slist_free_all(IntPtr list);
     }
 }

@@ -1,0 +1,1 @@
+namespace Brireria.UI.Schedule.Models { public class ScheduleModel {} public class ScheduleThumb {} public class ScheduleDropHandler{} }
