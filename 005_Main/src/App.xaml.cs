@@ -112,7 +112,7 @@ namespace Main
         private void ReadConfigInfo()
         {
             TaskAsyncHelper.Run(
-                asyncFunc: () =>
+                asyncFunction: () =>
                 {
                     SoftVersion softVersion = null;
                     OEMInfo oemInfo = null;
@@ -169,7 +169,7 @@ namespace Main
                     // 返回结果（元组包含两项配置）
                     return Tuple.Create(softVersion, oemInfo);
                 },
-                onSuccess: (tuple) =>
+                mainCallback: (tuple) =>
                 {
                     if (tuple == null) return;
 
@@ -211,14 +211,14 @@ namespace Main
                             // 获取所有设备并区分在线/离线
                             var deviceModels = DeviceManager.Instance.QueryDeviceModels(d => true)?.ToList() ??
                                                new List<DeviceModel>();
-                            // LedScreenUnlock counts as online. Devices with any other status than
+                            // OnlineNotLogged counts as online. Devices with any other status than
                             // these three appear in neither list.
                             var onlineDevices = deviceModels
-                                .Where(d => d.Status == DeviceStatus.Connected ||
-                                            d.Status == DeviceStatus.LedScreenUnlock)
+                                .Where(d => d.Status == DeviceStatus.OnlineLogged ||
+                                            d.Status == DeviceStatus.OnlineNotLogged)
                                 .ToList();
                             var offlineDevices = deviceModels
-                                .Where(d => d.Status == DeviceStatus.Disconnected)
+                                .Where(d => d.Status == DeviceStatus.Offline)
                                 .ToList();
 
                             // 转换为 {ProductName, Sn} 列表并序列化为 JSON
@@ -237,14 +237,13 @@ namespace Main
                             string onlineDeviceListJson = Newtonsoft.Json.JsonConvert.SerializeObject(onlineDeviceList);
                             string offlineDeviceListJson = Newtonsoft.Json.JsonConvert.SerializeObject(offlineDeviceList);
 
-                            TrackingPointManager.Instance.TryTrackConnectList(ConnectListOperationType.Startup,
+                            TrackingPointManager.Instance.TryTrackConnectList(ConnectListOperationType.DeviceStatusReport,
                                 () => TrackingPointBuilder.BuildConnectListProperties(
                                     onlineDeviceListJson,
                                     offlineDeviceListJson));
                         });
                     }
                 },
-                enableErrorLog: false,
                 priority: DispatcherPriority.Normal
             );
         }

@@ -22,6 +22,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using MediaInfo = Brireria.Core.Program.Overspec.DAL.MediaInfo;
+using PageItem = Brireria.Core.Program.Overspec.DAL.PageItem;
 
 namespace Brireria.Core.Program.Overspec
 {
@@ -490,7 +491,7 @@ namespace Brireria.Core.Program.Overspec
                         string fileLoadRemote = CommonFolderHelper.GetVideoConvertPath(md5File, true); //必须是临时资源文件，否则cbb验证失败
                         widget.TemporiginalDataSource = md5File;
 
-                        widget.specMediaTranscodingReJson = new SpecMediaTranscodingReJson();
+                        widget.specMediaTranscodingReJson = new Brireria.Core.Program.Model.Data.SpecMediaTranscodingReJson();
                         widget.specMediaTranscodingReJson.mediaInfo = new Brireria.Core.Program.Model.Data.MediaInfo();
                         widget.specMediaTranscodingReJson.mediaInfo.Width = mediaInfo.Width;
                         widget.specMediaTranscodingReJson.mediaInfo.Height = mediaInfo.Height;
@@ -550,7 +551,7 @@ namespace Brireria.Core.Program.Overspec
                 // Transcoding is serialized across publish tasks. Every path that gets past this
                 // wait must call ReleaseTranscoding exactly once, which the two catches and the
                 // normal return below each do.
-                PublichTaskManager.GetInstance().WaitForTranscodingAsync(cancelToken.Token).GetAwaiter().GetResult();
+                PublichTaskManager.GetInstance().WaitForTranscodingAsync(cancelToken.Token);
 
                 OverSpecCode result;
                 try

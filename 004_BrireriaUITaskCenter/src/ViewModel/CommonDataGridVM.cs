@@ -8,7 +8,6 @@ using brireria.Core.Device.Model.Device;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.TaskCenter;
-using static Brireria.Core.TaskCenter.TaskTypeStringConstans;
 
 namespace Brireria.UI.TaskCenter.ViewModel
 {

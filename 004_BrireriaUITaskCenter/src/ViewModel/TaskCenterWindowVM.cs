@@ -4,7 +4,6 @@ using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.TaskCenter;
-using Brireria.Core.TaskCenter.Interfaces;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Device.ViewModel;
@@ -25,7 +24,20 @@ namespace Brireria.UI.TaskCenter.ViewModel
         All = 0,
         Running = 1,
         Failed = 2,
-        Completed = 3
+        Completed = 3,
+
+        // Names the other pages send for the same four tabs.
+        AllTask = All,
+        Anything = All,
+        DownLoadTask = All,
+        UnderwayTask = Running,
+        Unfinished = Running,
+        Downloading = Running,
+        TASK_RUNNING = Running,
+        Abnormal = Failed,
+        TASK_FAILED = Failed,
+        DistributeTask = Completed,
+        Downloaded = Completed
     }
 
     public class TaskCenterViewModel : ViewModelBase

@@ -48,7 +48,7 @@ namespace Brireria.Bll.Device
         /// <param name="actionTag">调用者身份</param>
         public void CheckAndAutoLogin(DeviceModel res, bool checkAutoFlag = true,Action<bool> loginCallback = null, string actionTag = "def")
         {
-            if (res.DeviceType!=DeviceType.Player)
+            if (res.DeviceType!=DeviceType.CommonDevice)
             {
                 return;
             }
@@ -89,7 +89,7 @@ namespace Brireria.Bll.Device
         /// </summary>
         /// <param name="device"></param>
         /// <returns></returns>
-        public (bool, DeviceAutoLoginStatus?) ShouldAutoLogin(DeviceModel device, bool checkAutoFlag = true)
+        public (bool shouldLogin, DeviceAutoLoginStatus? status) ShouldAutoLogin(DeviceModel device, bool checkAutoFlag = true)
         {
             bool autoLogin;
             if (!string.IsNullOrEmpty(device.Password))
@@ -111,7 +111,7 @@ namespace Brireria.Bll.Device
             }
 
             var status = GetDeviceAutoLoginInfo(device.Sn)?.LoginStatus;
-            var canAutoLogin = device.Status == DeviceStatus.Online && !string.IsNullOrEmpty(device.Password);
+            var canAutoLogin = device.Status == DeviceStatus.OnlineNotLogged && !string.IsNullOrEmpty(device.Password);
             if (checkAutoFlag)
             {
                 canAutoLogin &= autoLogin;
@@ -248,7 +248,7 @@ namespace Brireria.Bll.Device
 
                     // After a success the device may already show Online (connected but not logged
                     // in) again, so the whole check is re-run. That can queue it once more.
-                    if (status == DeviceAutoLoginStatus.LoginSuccess && DeviceManager.Instance.QueryDeviceModelsBySn(sn, out var deviceModel) && deviceModel != null &&  deviceModel.Status == DeviceStatus.Online)
+                    if (status == DeviceAutoLoginStatus.LoginSuccess && DeviceManager.Instance.QueryDeviceModelsBySn(sn, out var deviceModel) && deviceModel != null &&  deviceModel.Status == DeviceStatus.OnlineNotLogged)
                     {
                         NLogHelper.LogInfo(sn + " 设备登录成功，但是状态为在线未登录，重新检测是否需要再次登录");// 登录成功后，可能断开了设备，导致状态为未登录；此时再次检查是否需要登录
                         CheckAndAutoLogin(deviceModel);
@@ -263,7 +263,7 @@ namespace Brireria.Bll.Device
             {
                 ConnectResult res;
                 //重复点击登录,这个时候检查是否已经登录
-                if (device.Status == DeviceStatus.Login && device.Version != null && device.SFConfig != null)
+                if (device.Status == DeviceStatus.OnlineLogged && device.Version != null && device.SFConfig != null)
                 {
                     NLogHelper.LogInfo("设备 " + device.Sn + " 已经登录，不需要自动登录");
                     res = new ConnectSuccess(
@@ -293,7 +293,7 @@ namespace Brireria.Bll.Device
             }
         }
 
-        public void HandleLoginResult(string sn, ConnectResult result, bool autoLogin)
+        public void HandleLoginResult(string sn, ConnectResult result, bool autoLogin = false)
         {
             // Any result other than ConnectSuccess counts as a failure.
             var newStatus = result is ConnectSuccess ? DeviceAutoLoginStatus.LoginSuccess : DeviceAutoLoginStatus.LoginFailed;
@@ -301,9 +301,9 @@ namespace Brireria.Bll.Device
 
             var action = DeviceManager.Instance.GetDeviceAction(sn);
             // 不会触发自动登录进来的，LogOut的记录删除；自动登录的：非重连的情况下的LogOut不用删除
-            if (!autoLogin || action == DeviceAction.LogOut)
+            if (!autoLogin || action == DeviceAction.Login)
             {
-                if (action != DeviceAction.Connenting)
+                if (action != DeviceAction.Reboot)
                 {
                     DeviceManager.Instance.UpdateDeviceAction(sn, DeviceAction.None);
                 }

@@ -73,7 +73,7 @@ namespace Brireria.Bll.Device
             // background work starts, so it is not dispatched.
             onBinding?.Invoke(Brireria.Bll.Model.Control.ServerBind.ServerBindingStatusCode.Success, Brireria.Bll.Model.Control.ServerBind.ServerBindingState.Init);
 
-            TaskAsyncHelper.Run(function: () =>
+            TaskAsyncHelper.Run(asyncFunction: () =>
             {
                 var model = configModel;
                 var info = new GetPlayerInfo(model.UserName, model.Password, 2);
@@ -146,7 +146,7 @@ namespace Brireria.Bll.Device
                 }
 
                 return StartBinding(model, null);
-            }, onComplete: (ResultData<MessData.PlayerListData> result) =>
+            }, mainCallback: (ResultData<MessData.PlayerListData> result) =>
             {
                 // A null result means an earlier step already reported its own failure on the UI
                 // thread, or the repository was null. Only a log line is written, so no Bind state

@@ -113,13 +113,13 @@ namespace Brireria.Bll.Device
                 _treeGroupDic.Clear();
                 DeviceTreeModel = null;
                 var deviceGroupModels =
-                DeviceManager.Instance.GetDeviceGroupModels(isDemoModel ? GroupType.Demo : GroupType.Real);
+                DeviceManager.Instance.GetDeviceGroupModels(isDemoModel ? GroupType.VirtualGroup : GroupType.CommonGroup);
                 List<DeviceModel> deviceModels = DeviceManager.Instance.InitDeviceModels(
-                        [isDemoModel ? DeviceType.Demo : DeviceType.Real]);
+                        [isDemoModel ? DeviceType.VirtualDevice : DeviceType.CommonDevice]);
                 if (isDemoModel)
                 {
                     // Demo devices have no network presence, so they are always shown as Online.
-                    deviceModels.ToList().ForEach(item=>item.Status = DeviceStatus.Online);
+                    deviceModels.ToList().ForEach(item=>item.Status = DeviceStatus.OnlineLogged);
                 }
                 List<TreeDeviceItemModel> treeDeviceItems = [];
                 foreach (var deviceModel in deviceModels)
@@ -728,7 +728,7 @@ namespace Brireria.Bll.Device
                 NLogHelper.LogDebug($"登录设备成功:{deviceModel.Sn}");
                 var connectSuccess = (ConnectSuccess)connectResult;
                 DeviceManager.Instance.UpdateDeviceStatusInfo(connectSuccess.Sn,
-                       new DeviceUpdateModel(DeviceStatus.Online, connectSuccess.Token, connectSuccess.User, connectSuccess.Password, connectSuccess.AutoLogin, connectSuccess.SfConfig, connectSuccess.FirmwareVersion));
+                       new DeviceUpdateModel(DeviceStatus.OnlineLogged, connectSuccess.Token, connectSuccess.User, connectSuccess.Password, connectSuccess.AutoLogin, connectSuccess.SfConfig, connectSuccess.FirmwareVersion));
                 UpdateDeviceScreenInfo(deviceControlRepositorys, deviceModel);
             }
             else
@@ -769,7 +769,7 @@ namespace Brireria.Bll.Device
                 NLogHelper.LogDebug($"异步登录设备成功:{deviceModel.Sn}");
                 var connectSuccess = (ConnectSuccess)connectResult;
                 DeviceManager.Instance.UpdateDeviceStatusInfo(connectSuccess.Sn,
-                       new DeviceUpdateModel(DeviceStatus.Online, connectSuccess.Token, connectSuccess.User, connectSuccess.Password, connectSuccess.AutoLogin, connectSuccess.SfConfig, connectSuccess.FirmwareVersion));
+                       new DeviceUpdateModel(DeviceStatus.OnlineLogged, connectSuccess.Token, connectSuccess.User, connectSuccess.Password, connectSuccess.AutoLogin, connectSuccess.SfConfig, connectSuccess.FirmwareVersion));
                 UpdateDeviceScreenInfo(deviceControlRepositorys, deviceModel);
             }
             else
@@ -821,17 +821,17 @@ namespace Brireria.Bll.Device
 
                 // 构建终端登录类型埋点
                 TrackingPointManager.Instance.TryTrackConnectTerminal(
-                    Base.TrackingPoint.Models.Enums.ConnectTerminalOperationType.Login,
+                    Base.TrackingPoint.Models.Enums.ConnectTerminalOperationType.LoginTerminal,
                     () => TrackingPointBuilder.BuildLoginTerminalProperties(
-                        accountIdVar: string.Empty,
-                        terminalNameVar: deviceModel.AliasName ?? string.Empty,
-                        terminalTypeVar: deviceModel.DeviceType == DeviceType.Demo ? OperationTypeConverter.ToTerminalTypeString(Base.TrackingPoint.Models.Enums.TerminalType.AI云屏) : OperationTypeConverter.ToTerminalTypeString(Base.TrackingPoint.Models.Enums.TerminalType.普通终端),
-                        terminalIpVar: deviceModel.IpAddress ?? string.Empty,
-                        terminalDeviceIdVar: deviceModel.Sn ?? string.Empty,
-                        resultVar: success,
-                        reasonVar: reason,
-                        terminalModelIdVar: deviceModel.ModelId.ToString(),
-                        terminalProductNameVar: deviceModel.ProductName ?? string.Empty,
+                        terminalConnectType: string.Empty,
+                        terminalName: deviceModel.AliasName ?? string.Empty,
+                        terminalType: deviceModel.DeviceType == DeviceType.VirtualDevice ? OperationTypeConverter.ToTerminalTypeString(Base.TrackingPoint.Models.Enums.TerminalType.VirtualPlayer) : OperationTypeConverter.ToTerminalTypeString(Base.TrackingPoint.Models.Enums.TerminalType.Tplayer),
+                        terminalIp: deviceModel.IpAddress ?? string.Empty,
+                        sn: deviceModel.Sn ?? string.Empty,
+                        success: success,
+                        reason: reason,
+                        modelId: deviceModel.ModelId.ToString(),
+                        modelVar: deviceModel.ProductName ?? string.Empty,
                         terminalHeightVar: deviceModel.Height.ToString(),
                         terminalWidthVar: deviceModel.Width.ToString(),
                         osVersionVar: osVersionVar,
@@ -839,8 +839,8 @@ namespace Brireria.Bll.Device
                         terminalFpgaVersionVar: terminalFpgaVersionVar,
                         recieveCardMcuVersionVar: recieveCardMcuVersionVar,
                         recieveCardFpgaVersionVar: recieveCardFpgaVersionVar,
-                        signalSource4kHeightVar: deviceModel.Height.ToString(),
-                        signalSource4kWidthVar: deviceModel.Width.ToString()
+                        heightVar: deviceModel.Height.ToString(),
+                        widthVar: deviceModel.Width.ToString()
                     ));
             }
             catch (Exception ex)
@@ -883,7 +883,6 @@ namespace Brireria.Bll.Device
             if (deviceModel.SFConfig is not null
              && deviceModel.SFConfig.ConfigInfo is not null
              && deviceModel.SFConfig.ConfigInfo.ScreenConfig is not null
-             && deviceModel.SFConfig.ConfigInfo.ScreenConfig.RealScreenResolution is not null
              && deviceModel.SFConfig.ConfigInfo.ScreenConfig.RealScreenResolution is true)
             {
                 if (deviceControlRepositorys.ScreenControlRepository is null)
@@ -937,7 +936,7 @@ namespace Brireria.Bll.Device
                     address.country = userInfo.UserRegisterAddress.Country;
                     address.county = userInfo.UserRegisterAddress.County;
                     address.province = userInfo.UserRegisterAddress.Province;
-                    var callResult = new ScreenInfo(userInfo.AliasName, address);
+                    var callResult = new brireria.Core.Device.Model.Auth.ScreenInfo(userInfo.AliasName, address);
                     deviceControlRepositorys.AuthRepository?.ModifyScreenUserInfo((ResultData<object> modifyReult) =>
                     {
                         observer(modifyReult);
@@ -1070,9 +1069,9 @@ namespace Brireria.Bll.Device
                 deviceModel.Token = null;
 
                 // 2. 如果设备当前处于在线状态，先将其设置为未登录状态
-                if (deviceModel.Status == DeviceStatus.Online)
+                if (deviceModel.Status == DeviceStatus.OnlineLogged)
                 {
-                    deviceModel.Status = DeviceStatus.NotLoggedIn;
+                    deviceModel.Status = DeviceStatus.OnlineNotLogged;
                 }
                 
                 // 3. 触发自动登录流程
@@ -1181,7 +1180,7 @@ namespace Brireria.Bll.Device
         /// <param name="deviceDeviceModel"></param>
         public void LoginOut(DeviceModel deviceDeviceModel)
         {
-            NLogHelper.LogDebug($"{deviceDeviceModel?.Name} 退出登录后，修改自动登录状态为false");
+            NLogHelper.LogDebug($"{deviceDeviceModel?.AliasName} 退出登录后，修改自动登录状态为false");
             // AutoLogin is persisted as false before disconnecting, so the device is not logged in
             // again automatically.
             deviceDeviceModel.AutoLogin = false;
@@ -1775,7 +1774,7 @@ namespace Brireria.Bll.Device
             var info = AutoLoginHelper.Instance.GetDeviceAutoLoginInfo(sn);
             // The callback is registered under actionTag only while auto-login is pending or
             // running. TryAdd keeps the first callback for a given tag.
-            if (info is not null && (info.LoginStatus == DeviceAutoLoginStatus.None || info.LoginStatus == DeviceAutoLoginStatus.LoggingIn))
+            if (info is not null && (info.LoginStatus == DeviceAutoLoginStatus.Waiting || info.LoginStatus == DeviceAutoLoginStatus.LoggingIn))
             {
                 NLogHelper.LogInfo(sn + " check device is auto logining 添加成功");
                 info.LoginCallbackDic.TryAdd(actionTag, loginCallback);

@@ -360,15 +360,15 @@ namespace Brireria.Bll.Device
         {
             if (mobileNetStatus.State == 1)
             {
-                mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.Entity_MobileNetConnected : Model.FourG.MobileNetworkStatus.MobileNetConnected;
+                mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.EntitySimSuccess : Model.FourG.MobileNetworkStatus.SoftSimSuccess;
             }
             else if (mobileNetStatus.State == 2)
             {
-                mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.Entity_NoInternetAccess : Model.FourG.MobileNetworkStatus.NoInternetAccess;
+                mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.EntitySimUnknown : Model.FourG.MobileNetworkStatus.SoftSimUnknown;
             }
             else if (mobileNetStatus.State == 0)
             {
-                mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.Entity_MobileNetDisconnected : Model.FourG.MobileNetworkStatus.MobileNetDisconnected;
+                mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.EntitySimFailed : Model.FourG.MobileNetworkStatus.SoftSimFailed;
             }
             else
             {

@@ -182,7 +182,7 @@ namespace Brireria.Bll.Device
             // The delete key is built from the address with the current time, a null serial number
             // and the Cloud service type. The callback receives whether the delete reported
             // success.
-            action.Invoke(TimeManagerDBAccess.Instance.DeleteServices(new brireria.Core.Device.DAL.DBModel.CustomServerEntity(server.Url, DateTime.Now, null, Brireria.Core.Device.Model.Device.NTPServiceType.Cloud)));
+            action.Invoke(TimeManagerDBAccess.Instance.DeleteServices(new brireria.Core.Device.DAL.DBModel.CustomServerEntity(server.Url, DateTime.Now, null, Brireria.Core.Device.Model.Device.NTPServiceType.Service)));
         }
 
         #region 设备交互

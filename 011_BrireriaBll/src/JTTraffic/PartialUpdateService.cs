@@ -39,7 +39,7 @@ namespace Brireria.Bll.JTTraffic
             // When no device is set the callback is never invoked, so a caller waiting on it will
             // not be notified.
             if (!ValidateDeviceData()) return;
-            _jtRepository?.GetFileNameList(JtFileType.PartialUpdateFile, onResult);
+            _jtRepository?.GetFileNameList(JtFileType.PartialUpdate, onResult);
         }
 
         public void RemovePartialUpdate(int index, Action<ResultData<bool>> onResult)

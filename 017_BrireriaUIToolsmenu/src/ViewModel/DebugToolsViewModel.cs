@@ -1676,7 +1676,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             var filename = CommonAppConfig.DefaultAppDataFolderName + "_" + task?.TaskTime.ToString("yyyyMMddHHmmss") + ".zip";
             task.TaskContent = iJsonConvert.SerializeObject(new DownloadModel
             {
-                DownloadType = DownloadType.ServerLog,
+                DownloadType = DownloadType.ViplexLog,
                 FileFolder = this.LogPath,
                 FileName = filename
             });

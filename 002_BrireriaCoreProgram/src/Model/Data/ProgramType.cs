@@ -14,5 +14,10 @@ public enum ProgramType
     /// <summary>
     /// 交通节目
     /// </summary>
-    JtProgram = 1
+    JtProgram = 1,
+
+    /// <summary>
+    /// 超级屏节目
+    /// </summary>
+    SUPER_SCREEN = 2
 }

@@ -77,13 +77,13 @@ namespace Brireria.Bll.Device.Control
             ScreenStatusData screenStatusData = new ScreenStatusData();
             if (isNormal)
             {
-                // The enum name is sent upper-cased, so the wire value is the text "NORMAL" or
-                // "BLACK".
-                screenStatusData.Status = brireria.Core.Device.Control.CommonModel.CommonEnum.StatusModel.NORMAL.ToString().ToUpper();
+                // The enum name is sent upper-cased, so the wire value is the text "OPEN" or
+                // "CLOSE".
+                screenStatusData.Status = brireria.Core.Device.Control.CommonModel.CommonEnum.StatusModel.OPEN.ToString().ToUpper();
             }
             else
             {
-                screenStatusData.Status = brireria.Core.Device.Control.CommonModel.CommonEnum.StatusModel.BLACK.ToString().ToUpper();
+                screenStatusData.Status = brireria.Core.Device.Control.CommonModel.CommonEnum.StatusModel.CLOSE.ToString().ToUpper();
             }
             // Runs even when this service has no device set, unlike the other calls here.
             ScreenStatusService.Instance.SetScreenState(screenStatusData, onResult);

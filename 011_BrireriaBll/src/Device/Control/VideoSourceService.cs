@@ -163,7 +163,7 @@ namespace Brireria.Bll.Device.Control
         public void SwitchSource(int currentSource, Action<ResultData<int>> onResult)
         {
             CurrentSource source = new CurrentSource();
-            source.Source = currentSource;
+            source.VideoSourceType = currentSource;
             _videoSourceRepository?.SwitchSource(source, (ResultData<CurrentSource> result) =>
             {
                 // Data defaults to 0 when the device returns no payload, so 0 is indistinguishable
@@ -176,7 +176,7 @@ namespace Brireria.Bll.Device.Control
                 };
                 if (result.Data != null)
                 {
-                    resultData.Data = result.Data.Source;
+                    resultData.Data = result.Data.VideoSourceType;
                 }
                 onResult?.Invoke(resultData);
             });

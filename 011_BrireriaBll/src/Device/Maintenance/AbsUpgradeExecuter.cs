@@ -78,7 +78,7 @@ public abstract class AbsUpgradeExecuter
         var deviceControlRepositories = new DeviceControlRepositories(_deviceModel);
         if (deviceControlRepositories.OtaUpgradeRespository == null)
         {
-            getUpgradePackageResultAction(ResultData<GetUpgradePackageResult?>.Error());
+            getUpgradePackageResultAction(ResultData<GetUpgradePackageResult?>.Error(-1));
             return;
         }
 
@@ -152,8 +152,8 @@ public abstract class AbsUpgradeExecuter
         // Progress polling continues only when the running device upgrade matches the requested
         // direction. A normal upgrade accepts UpdateMain or no type; a downgrade accepts Degrade
         // or no type. Any other type in progress is reported as FailUpgrading.
-        if (!isDegrade && updateType is null or UpdateType.UpdateMain ||
-            isDegrade && updateType is null or UpdateType.Degrade)
+        if (!isDegrade && updateType is null or UpdateType.UPDATE ||
+            isDegrade && updateType is null or UpdateType.DEMOTE)
         {
             GetUpgradeProgress(upgradeCallback, isSystemPackage,
                 version, isOnlineTrigger);

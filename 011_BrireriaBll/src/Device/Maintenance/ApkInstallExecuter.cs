@@ -35,7 +35,7 @@ namespace Brireria.Bll.Device.Maintenance
 
         protected override async Task SendUpgradeCommand(IUpgradeRepository upgradeRepository, BaseUpgradeRequest localUpgradeRequest, UpgradeCallback upgradeCallback, bool isOnlineTrigger = false)
         {
-            await SendUpgradeCommand(upgradeRepository, localUpgradeRequest, upgradeCallback, UpdateType.Upgrade, isOnlineTrigger);
+            await SendUpgradeCommand(upgradeRepository, localUpgradeRequest, upgradeCallback, UpdateType.REPLACE, isOnlineTrigger);
         }
         protected async Task SendUpgradeCommand(IUpgradeRepository upgradeRepository, BaseUpgradeRequest localUpgradeRequest, UpgradeCallback upgradeCallback, UpdateType updateType, bool isOnlineTrigger = false)
         {

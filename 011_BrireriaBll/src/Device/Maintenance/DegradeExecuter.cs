@@ -51,7 +51,7 @@ namespace Brireria.Bll.Device.Maintenance
             Upgrade(baseUpgradeRequest, upgradeCallback, false, true);
         }
 
-        private DeviceStatus _deviceStatus = DeviceStatus.OnlineAuthed;
+        private DeviceStatus _deviceStatus = DeviceStatus.OnlineLogged;
         private CancellationTokenSource cts = new CancellationTokenSource();
         /// <summary>
         /// async void, so exceptions from AddDeviceModel are not seen by the caller. The status
@@ -126,10 +126,10 @@ namespace Brireria.Bll.Device.Maintenance
 
             // Messages for other serial numbers or topics are ignored and do not reset the silence
             // timer.
-            BatchDeviceWebSocketService.Instance.SubscribeForDevice(_deviceModel.Sn, MessageTopic.AgentConfig, false, new Core.Device.WebSocketChannel.WebSocketMessageRouter.MessageHandler(
+            BatchDeviceWebSocketService.Instance.SubscribeForDevice(_deviceModel.Sn, MessageTopic.upgrade_status, false, new Core.Device.WebSocketChannel.WebSocketMessageRouter.MessageHandler(
                 (topic, sn, data) =>
                 {
-                    if (_deviceModel.Sn != sn || topic != MessageTopic.AgentConfig.ToString())
+                    if (_deviceModel.Sn != sn || topic != MessageTopic.upgrade_status.ToString())
                     {
                         return;
                     }
@@ -167,12 +167,12 @@ namespace Brireria.Bll.Device.Maintenance
 
         private void UnRegisterUpgradeProgressEvent()
         {
-            BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(_deviceModel.Sn, Core.Device.WebSocketChannel.Model.MessageTopic.AgentConfig, "");
+            BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(_deviceModel.Sn, Core.Device.WebSocketChannel.Model.MessageTopic.upgrade_status, "");
         }
 
         protected override async Task SendUpgradeCommand(IUpgradeRepository upgradeRepository, BaseUpgradeRequest localUpgradeRequest, UpgradeCallback upgradeCallback, bool isOnlineTrigger = false)
         {
-            await SendUpgradeCommand(upgradeRepository, localUpgradeRequest, upgradeCallback, UpdateType.Demote, isOnlineTrigger);
+            await SendUpgradeCommand(upgradeRepository, localUpgradeRequest, upgradeCallback, UpdateType.DEMOTE, isOnlineTrigger);
         }
 
         private void OnDeviceModelChanged(UpgradeCallback upgradeCallback)
@@ -238,7 +238,7 @@ namespace Brireria.Bll.Device.Maintenance
                     }
                 }
             }
-            else if (_deviceStatus == DeviceStatus.Offline && device.Status == DeviceStatus.OnlineAuthed)
+            else if (_deviceStatus == DeviceStatus.Offline && device.Status == DeviceStatus.OnlineLogged)
             {
                 _deviceStatus = device.Status;
                 //上线后不再等待，取消任务

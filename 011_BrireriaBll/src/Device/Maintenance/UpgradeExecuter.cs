@@ -137,7 +137,7 @@ namespace Brireria.Bll.Device.Maintenance
             BaseUpgradeRequest localUpgradeRequest,
             UpgradeCallback upgradeCallback, bool isOnlineTrigger = false)
         {
-            await SendUpgradeCommand(upgradeRepository, localUpgradeRequest, upgradeCallback, UpdateType.生产调测模式,
+            await SendUpgradeCommand(upgradeRepository, localUpgradeRequest, upgradeCallback, UpdateType.UPDATE,
                 isOnlineTrigger);
         }
 
@@ -302,9 +302,9 @@ namespace Brireria.Bll.Device.Maintenance
 
                 Thread.Sleep(1000);
                 upgradeCallback(UpgradeState.Restarting, null);
-                DeviceManager.Instance.UpdateDeviceAction(_deviceModel.Sn, DeviceAction.Upgrade);
+                DeviceManager.Instance.UpdateDeviceAction(_deviceModel.Sn, DeviceAction.UpgradeReboot);
             }
-            else if (isOffline && device.Status == DeviceStatus.Online && !device.AutoLogin)
+            else if (isOffline && device.Status == DeviceStatus.OnlineNotLogged && !device.AutoLogin)
             {
                 NLogHelper.LogInfo(LogModuleType.RemoteControl,device.Sn + " 设备离线在上线 CheckAndAutoLogin start");
                 AutoLoginHelper.Instance.CheckAndAutoLogin(device, false, loginSuccess =>

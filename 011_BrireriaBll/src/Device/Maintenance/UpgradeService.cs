@@ -1,6 +1,6 @@
 using global::Base.MessageCenter;
 using Brireria.Base.Log;
-using Brireria.Base.Utils;
+using Helper = Brireria.Base.Utils.Helper;
 using Brireria.Bll.Model.Upgrade;
 using brireria.Core.Device.Model.Device;
 using Brireria.Core.Device.Model.Upgrade;
@@ -185,7 +185,7 @@ namespace Brireria.Bll.Device.Maintenance
         {
             // Only one device is started per call, and only if it is Online; offline waiting
             // devices stay queued until a later slot release finds them online.
-            var upgradeDeviceModel = UpgradeDeviceList.FirstOrDefault(x => x.UpgradeState == UpgradeState.Waiting && x.Status == DeviceStatus.Online);
+            var upgradeDeviceModel = UpgradeDeviceList.FirstOrDefault(x => x.UpgradeState == UpgradeState.Waiting && x.Status == DeviceStatus.OnlineLogged);
             if (upgradeDeviceModel != null)
             {
                 UpgradeSingle(upgradeDeviceModel);
@@ -276,7 +276,7 @@ namespace Brireria.Bll.Device.Maintenance
             #region 参数检查
             if (PkgVersionInfoModel == null)
             {
-                if (UpgradeMethodType == UpgradeMethodType.Local
+                if (UpgradeMethodType == UpgradeMethodType.LocalUpgrade
                         || UpgradeMethodType == UpgradeMethodType.LocalDegrade)
                 {
                     NLogHelper.LogInfo(LogModuleType.UpgradeService, upgradeDevice.DeviceModel.Sn + " 升级包信息为空");
@@ -289,7 +289,7 @@ namespace Brireria.Bll.Device.Maintenance
 
             // For Local and LocalDegrade the null package case has already failed and returned
             // above, so the inner null check here never skips work in practice.
-            if (UpgradeMethodType == UpgradeMethodType.Local
+            if (UpgradeMethodType == UpgradeMethodType.LocalUpgrade
                         || UpgradeMethodType == UpgradeMethodType.LocalDegrade)
             {
                 if (PkgVersionInfoModel != null)
@@ -691,7 +691,7 @@ namespace Brireria.Bll.Device.Maintenance
                 Version = "", // APK安装不需要版本号
                 Size = fileInfo.Length,
                 IsSystemPackage = false,
-                PackageType = PackageType.APK,
+                PackageType = PackageType.APP,
                 StartupAfterInstalled = isAutoRun,
                 StartupAfterBoot = isAutoStart
             };

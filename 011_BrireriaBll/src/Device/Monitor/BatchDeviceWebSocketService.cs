@@ -93,7 +93,7 @@ namespace Brireria.Bll.Device.Monitor
                 return;
             // Virtual, unsupported and offline devices are never stored. Such a device stays out
             // of GetConnectedDeviceSns, and status changes are ignored for it.
-            if (deviceModel.DeviceType == DeviceType.Virtual)
+            if (deviceModel.DeviceType == DeviceType.VirtualDevice)
             {
                 NLogHelper.LogInfo(Brireria.Base.Log.LogModuleType.DEVICE, "BatchDeviceWebSocketService 虚拟设备，无需连接：" + deviceModel.Sn);
                 return;
@@ -105,7 +105,7 @@ namespace Brireria.Bll.Device.Monitor
                 return;
             }
 
-            if (deviceModel.Status != DeviceStatus.Card_Plug)
+            if (deviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 NLogHelper.LogInfo(Brireria.Base.Log.LogModuleType.DEVICE, "BatchDeviceWebSocketService 设备未登录，无需连接：" + deviceModel.Sn);
                 return;
@@ -240,11 +240,11 @@ namespace Brireria.Bll.Device.Monitor
             SubcriptionData data = new SubcriptionData(_messageRouter.GetTopicsBySn(sn), true);
             WSMessage<SubcriptionData> subcriptionData = new WSMessage<SubcriptionData>
             {
-                topic = MessageTopic.SUBSCRIBE.ToString(),
+                topic = MessageTopic.subscriptions_topic.ToString(),
                 data = data
             };
             var webSocket = _websocketManager.GetWebSocket(sn);
-            webSocket?.SendMessageAsync(MessageTopic.SUBSCRIBE.ToString(), subcriptionData);
+            webSocket?.SendMessageAsync(MessageTopic.subscriptions_topic.ToString(), subcriptionData);
             NLogHelper.LogInfo(Brireria.Base.Log.LogModuleType.DEVICE, $"BatchDeviceWebSocketService.SubscribeAllRegisteredTopics：{sn}");
         }
 
@@ -322,11 +322,11 @@ namespace Brireria.Bll.Device.Monitor
             SubcriptionData data = new SubcriptionData(topicList, isSticky);
             WSMessage<SubcriptionData> subcriptionData = new WSMessage<SubcriptionData>
             {
-                topic = MessageTopic.SUBSCRIBE.ToString(),
+                topic = MessageTopic.subscriptions_topic.ToString(),
                 data = data
             };
             var webSocket = _websocketManager.GetWebSocket(sn);
-            webSocket?.SendMessageAsync(MessageTopic.SUBSCRIBE.ToString(), subcriptionData);
+            webSocket?.SendMessageAsync(MessageTopic.subscriptions_topic.ToString(), subcriptionData);
         }
 
         /// <summary>
@@ -404,12 +404,12 @@ namespace Brireria.Bll.Device.Monitor
                 return;
 
             // 如果设备上线，重新建立WebSocket连接
-            if (newDeviceModel.Status == DeviceStatus.Card_Plug)
+            if (newDeviceModel.Status == DeviceStatus.OnlineLogged)
             {
                 // Reconnects only on a transition into Card_Plug, or when no old state came with
                 // the message. A repeated Card_Plug notice for a device that is already online
                 // falls through without touching the socket.
-                if (oldDeviceModel is null || oldDeviceModel.Status != DeviceStatus.Card_Plug)
+                if (oldDeviceModel is null || oldDeviceModel.Status != DeviceStatus.OnlineLogged)
                 {
                     // 如果设备IP发生变化，需要关闭之前的WebSocket连接
                     if (oldDeviceModel != null && newDeviceModel.IpAddress != oldDeviceModel.IpAddress)
@@ -425,7 +425,7 @@ namespace Brireria.Bll.Device.Monitor
                 }
             }
             // 如果设备下线，关闭WebSocket连接
-            else if (newDeviceModel.Status == DeviceStatus.Off_Line)
+            else if (newDeviceModel.Status == DeviceStatus.Offline)
             {
                 // The device goes offline, so the socket is closed and dropped, but the model
                 // stays tracked so a later Card_Plug can reconnect it.

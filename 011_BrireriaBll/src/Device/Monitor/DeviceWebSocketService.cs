@@ -173,10 +173,10 @@ namespace Brireria.Bll.Device.Monitor
             var subcriptionData = new SubcriptionData(topics, isSticky);
             var wsMessage = new WSMessage<SubcriptionData>()
             {
-                topic = MessageTopic.Subscribe.ToString(),
+                topic = MessageTopic.subscriptions_topic.ToString(),
                 data = subcriptionData,
             };
-            _websocketManager.GetCurrentWebSocketClient()?.SendMessageAsync(MessageTopic.Subscribe.ToString(), wsMessage);
+            _websocketManager.GetCurrentWebSocketClient()?.SendMessageAsync(MessageTopic.subscriptions_topic.ToString(), wsMessage);
         }
 
         /// <summary>
@@ -204,10 +204,10 @@ namespace Brireria.Bll.Device.Monitor
             var subcriptionData = new SubcriptionData(_messageRouter.GetTopics(), true);
             var wsMessage = new WSMessage<SubcriptionData>()
             {
-                topic = MessageTopic.Subscribe.ToString(),
+                topic = MessageTopic.subscriptions_topic.ToString(),
                 data = subcriptionData,
             };
-            _websocketManager.GetCurrentWebSocketClient()?.SendMessageAsync(MessageTopic.Subscribe.ToString(), wsMessage);
+            _websocketManager.GetCurrentWebSocketClient()?.SendMessageAsync(MessageTopic.subscriptions_topic.ToString(), wsMessage);
             NLogHelper.LogInfo(LogModuleType.SocketClient, $"DeviceWebSocketService.SubscribeAllRegisteredTopics：");
         }
 
@@ -224,10 +224,10 @@ namespace Brireria.Bll.Device.Monitor
             var subcriptionData = new UnsubscriptionData(_messageRouter.GetTopics());
             var wsMessage = new WSMessage<UnsubscriptionData>()
             {
-                topic = MessageTopic.Unsubscribe.ToString(),
+                topic = MessageTopic.unsubscriptions_topic.ToString(),
                 data = subcriptionData,
             };
-            _websocketManager.GetCurrentWebSocketClient()?.SendMessageAsync(MessageTopic.Unsubscribe.ToString(), wsMessage);
+            _websocketManager.GetCurrentWebSocketClient()?.SendMessageAsync(MessageTopic.unsubscriptions_topic.ToString(), wsMessage);
         }
 
         private void RegisterDeviceStateListener(DeviceModel deviceModel)
@@ -267,9 +267,9 @@ namespace Brireria.Bll.Device.Monitor
                 oldDeviceModel = oldDevice;
             }
             NLogHelper.LogInfo(LogModuleType.SocketClient, $"DeviceWebSocketService.OnDeviceStatusChanged {deviceModel.Sn},{deviceModel.IpAddress},{deviceModel.Status} old ip {oldDeviceModel?.IpAddress} {oldDeviceModel?.Status} ");
-            if (deviceModel.Sn == _deviceModel?.Sn && deviceModel.Status == DeviceStatus.Online)
+            if (deviceModel.Sn == _deviceModel?.Sn && deviceModel.Status == DeviceStatus.OnlineLogged)
             {
-                if (oldDeviceModel == null || oldDeviceModel.Status != DeviceStatus.Online)
+                if (oldDeviceModel == null || oldDeviceModel.Status != DeviceStatus.OnlineLogged)
                 {
                     // An address change means the cached client points at the old address, so it
                     // is closed first and ConnectWebsocket then builds a new one.

@@ -149,7 +149,7 @@ namespace Brireria.Bll.Model.Device
         }
 
         public override string IpAddress => "";
-        public override DeviceStatus Status => DeviceStatus.DeviceUnknow;
+        public override DeviceStatus Status => DeviceStatus.Offline;
     }
 
     /// <summary>

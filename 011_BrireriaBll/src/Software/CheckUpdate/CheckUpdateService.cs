@@ -100,7 +100,7 @@ namespace Brireria.Bll.Software.CheckUpdate
                     {
                         callback(ResultData<CheckUpdateResult>.Error(response.Code, response.Message?.ToString()));
                     }
-                }, url);
+                }, url, null);
                 return updateConfig.CheckCycle ?? 1440;
             }
         }

@@ -23,7 +23,12 @@ namespace brireria.Core.Device.Model.Publish.Enum
         /// <summary>
         /// 常规方案
         /// </summary>
-        REGULAR
+        REGULAR,
+
+        /// <summary>
+        /// 节目发布方案
+        /// </summary>
+        Smil
     }
 
     /// <summary>

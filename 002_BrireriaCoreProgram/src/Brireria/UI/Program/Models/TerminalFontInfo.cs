@@ -73,7 +73,7 @@ namespace Brireria.UI.Program.Models
 
                     if (FontFamilyName == Brireria.Core.Program.Helper.CustomFontManager.DefaultFontName)
                     {
-                        if (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.Chinese)
+                        if (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.ZH)
                         {
                             return "默认字体";
                         }
@@ -103,7 +103,7 @@ namespace Brireria.UI.Program.Models
                         // 如果是默认字体，使用国际化配置
                         if (FontFamilyName == Brireria.Core.Program.Helper.CustomFontManager.DefaultFontName)
                         {
-                            if (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.Chinese)
+                            if (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.ZH)
                             {
                                 localizedDisplayName = "默认字体";
                             }
@@ -147,7 +147,7 @@ namespace Brireria.UI.Program.Models
                                           !string.Equals(fontFamilyName, "Arial", StringComparison.OrdinalIgnoreCase)))
                                     {
                                         // 如果当前是英文环境，但名称包含中文字符，则不使用
-                                        bool isChineseFont = (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.English &&
+                                        bool isChineseFont = (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.EN &&
                                             ContainsChineseCharacters(currentLanguageName));
                                         if (!isChineseFont)
                                         {
@@ -159,7 +159,7 @@ namespace Brireria.UI.Program.Models
                                 else
                                 {
                                     // 中文环境下尝试简体中文名称
-                                    if (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.Chinese &&
+                                    if (Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.ZH &&
                                         fontFamilyNames.Count > 0)
                                     {
                                         // 中文环境优先查找中文名称

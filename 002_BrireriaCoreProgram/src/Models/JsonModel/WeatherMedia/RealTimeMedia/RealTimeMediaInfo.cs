@@ -408,7 +408,7 @@ namespace Brireria.Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia
             }
         }
 
-        private TemperatureUnit _temperatureUnit = Enums.TemperatureUnit.DEGREE_CENTIGRADE;
+        private TemperatureUnit _temperatureUnit = Enums.TemperatureUnit.Celsius;
         [JsonProperty("temperatureUnit")]
         public TemperatureUnit TemperatureUnit
         {
