@@ -3,10 +3,8 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Threading;
 using Base.MessageCenter;
-using Brireria.Base.Db;
 using Brireria.Base.Utils.Helper;
 using Brireria.Base.Utils.Models;
-using Brireria.Core.Device.BusinessModel.Result;
 using Brireria.Core.ProgramImport.Model;
 using Brireria.Core.ProgramImport.TaskImpl;
 using Brireria.Core.Program;
@@ -101,9 +99,9 @@ public class ProgramImportFromDeviceTaskManager : NormalSingleton<ProgramImportF
         var executor = new ImportFromDeviceTaskExecutor();
         executor.ExecuteAsync(task, (status, progress, failCode) =>
         {
-            if (status == ProgramImportFromDeviceTaskStatus.ImportCompleted)
+            if (status == ProgramImportFromDeviceTaskStatus.ImportSuccess)
             {
-                UpdateTaskStatusAndProgress(task, ProgramImportFromDeviceTaskStatus.ImportCompleted, 100);
+                UpdateTaskStatusAndProgress(task, ProgramImportFromDeviceTaskStatus.ImportSuccess, 100);
                 _semaphore.Release();
             }
             else if (status == ProgramImportFromDeviceTaskStatus.Importing)
@@ -137,7 +135,7 @@ public class ProgramImportFromDeviceTaskManager : NormalSingleton<ProgramImportF
             
             if (task.ProgramListData != null)
             {
-                if (status == ProgramImportFromDeviceTaskStatus.ImportCompleted ||
+                if (status == ProgramImportFromDeviceTaskStatus.ImportSuccess ||
                     status == ProgramImportFromDeviceTaskStatus.ImportFailed)
                 {
                     task.ProgramListData.ImportTaskStatus = (int)status;

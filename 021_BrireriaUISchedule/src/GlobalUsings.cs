@@ -1,5 +1,4 @@
 global using System;
-global using Brireria.UI.Program.Model;
 global using System.Globalization;
 global using System.IO;
 global using System.Text;

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using parameter;
 using Brireria.Base.Log;
 using Brireria.Base.Overspec;
 using Brireria.Base.Utils.Helper;

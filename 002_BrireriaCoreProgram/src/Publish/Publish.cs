@@ -126,11 +126,11 @@ namespace Brireria.Core.Program.Publish
             OverspecManager overspecOur = new OverspecManager();
             overspecOur.PicTranscodingProtocolConversion(playlists);
             string errorDescription=string.Empty;
-            ProgramErrorCode transcodingResult = overspecOur.VideoTranscodingProtocolConversion(playlists, deviceModel, cancelToken, progressCallback, out errorDescription);
+            OverspecManager.OverSpecCode transcodingResult = overspecOur.VideoTranscodingProtocolConversion(playlists, deviceModel, cancelToken, progressCallback, ref errorDescription);
             // A transcoding failure is reported through requestCallback but returns true, meaning
             // the task was handled and the error already delivered; false is kept for failures
             // that were only logged.
-            if (transcodingResult != ProgramErrorCode.ERROR_SUCCESS)
+            if (transcodingResult != OverspecManager.OverSpecCode.Success)
             {
                 if (requestCallback!=null)
                 {
@@ -155,7 +155,7 @@ namespace Brireria.Core.Program.Publish
                 convertProtocolBase.PointToPointConverter(playListModel, deviceModel);
             }
             List<FileInfo> PageThumbnailList = new List<global::brireria.Core.Device.Model.Publish.FileInfo>();
-            Planlist PlanlistData = convertProtocolBase.ToJson(scheduleModel, deviceModel, playlists, out mediaList,null,PageThumbnailList);
+            Planlist PlanlistData = convertProtocolBase.ToJson(scheduleModel, deviceModel, playlists, ref mediaList,null,PageThumbnailList);
             if (PlanlistData == null)
             {
                 NLogHelper.LogError(LogModuleType.ProgramManager, "planlistData == null");
@@ -217,7 +217,7 @@ namespace Brireria.Core.Program.Publish
             List<DesUnit> mediaList = new List<DesUnit>();
             ConvertToJsonFile convertToJsonFile = new ConvertToJsonFile();
 
-            Planlist PlanlistData = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).ToJson(playListModel1, deviceModel, out mediaList);
+            Planlist PlanlistData = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).ToJson(playListModel1, deviceModel, ref mediaList);
             if (PlanlistData == null)
             {
                 NLogHelper.LogError(LogModuleType.ProgramManager, "planlistData == null");
@@ -306,8 +306,8 @@ namespace Brireria.Core.Program.Publish
             overspecManager.PicTranscodingProtocolConversion(new List<PlayListData>() { playListModel });
 
             string errorDescription = string.Empty;
-            ProgramErrorCode transcodingResult = overspecManager.VideoTranscodingProtocolConversion(new List<PlayListData> { playListModel }, deviceModel, cancelToken, progressCallback, out errorDescription);
-            if (transcodingResult != ProgramErrorCode.ERROR_SUCCESS)
+            OverspecManager.OverSpecCode transcodingResult = overspecManager.VideoTranscodingProtocolConversion(new List<PlayListData> { playListModel }, deviceModel, cancelToken, progressCallback, ref errorDescription);
+            if (transcodingResult != OverspecManager.OverSpecCode.Success)
             {
                 if (requestCallback != null)
                 {
@@ -335,7 +335,7 @@ namespace Brireria.Core.Program.Publish
                     isCheckAudit = true;
                 }
             }
-            Planlist PlanlistData = convertProtocolBase.ToJson(playListModel, deviceModel, out mediaList,null,PageThumbnailList, isCheckAudit:isCheckAudit);
+            Planlist PlanlistData = convertProtocolBase.ToJson(playListModel, deviceModel, ref mediaList,null,PageThumbnailList);
             if (PlanlistData == null)
             {
                 NLogHelper.LogError(LogModuleType.ProgramManager, "planlistData == null");
@@ -484,7 +484,7 @@ namespace Brireria.Core.Program.Publish
                     NLogHelper.LogError(LogModuleType.ProgramManager, "ScheduleConstraints json not exsit");
                     return false;
                 }
-                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.Json, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
+                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.PlaySolution, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
             }
             foreach (var item in PlanlistData.PlaySolutions)
             {
@@ -494,7 +494,7 @@ namespace Brireria.Core.Program.Publish
                     NLogHelper.LogError(LogModuleType.ProgramManager, "PlaySolutions json not exsit");
                     return false;
                 }
-                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.Json, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
+                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.PlaySolution, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
             }
             foreach (var item in PlanlistData.PlayRelations)
             {
@@ -504,7 +504,7 @@ namespace Brireria.Core.Program.Publish
                     NLogHelper.LogError(LogModuleType.ProgramManager, "PlayRelations json not exsit");
                     return false;
                 }
-                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.Json, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
+                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.PlaySolution, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
             }
             foreach (var item in PlanlistData.Playlists)
             {
@@ -514,7 +514,7 @@ namespace Brireria.Core.Program.Publish
                     NLogHelper.LogError(LogModuleType.ProgramManager, "Playlists json not exsit");
                     return false;
                 }
-                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.Json, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
+                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.PlaySolution, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path), FileHelper.GetFileSize(path))));
             }
             foreach (var item in PlanlistData.Audiolists)
             {
@@ -524,7 +524,7 @@ namespace Brireria.Core.Program.Publish
                     NLogHelper.LogError(LogModuleType.ProgramManager, "Audiolists json not exsit");
                     return false;
                 }
-                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.Json, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path),0)));
+                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.PlaySolution, new global::brireria.Core.Device.Model.Publish.FileInfo(path, FileManager.GetMD5WithFilePath(path),0)));
             }
             //预览图
             foreach (var item in pageThumbnailList)
@@ -535,7 +535,7 @@ namespace Brireria.Core.Program.Publish
                     NLogHelper.LogError(LogModuleType.ProgramManager, path + " json not exsit");
                     return false;
                 }
-                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.Picture, new global::brireria.Core.Device.Model.Publish.FileInfo(item.Path, item.MD5,item.FileSize, item.Name)));
+                fileList.Add(new FileDetailInfo(global::brireria.Core.Device.Model.Publish.Enum.FileType.ProgramThumbnailPic, new global::brireria.Core.Device.Model.Publish.FileInfo(item.Path, item.MD5,item.FileSize, item.Name)));
             }
             foreach (var item in mediaList)
             {

@@ -79,8 +79,8 @@ public class PublishPlayListExecutor : ITaskExecutor
 						// logs and never changes the publish result already reported.
 						var playListData = JsonConvert.DeserializeObject<PlayListData>(taskFullInfo.TaskContent);
 						DeviceModel deviceModel = null;
-						DeviceManager.Instance.QueryDeviceModelsBySn(task.DeviceSn, ref deviceModel);
-						PublishOperationType tp = PublishOperationType.PublishSingleProgram;
+						DeviceManager.Instance.QueryDeviceModelsBySn(task.DeviceSn, out deviceModel);
+						PublishOperationType tp = PublishOperationType.PublishSingle;
 						// 批量推送节目数大于1
 						if (!string.IsNullOrEmpty(task.BatchId))
 						{
@@ -90,23 +90,22 @@ public class PublishPlayListExecutor : ITaskExecutor
 								r.BatchId == task.BatchId && (r.TaskType == TaskType.PublishPlaylist || r.TaskType == TaskType.PublishMiniProgram));
 							if (tasks is { Count: > 1 })
 							{
-								tp = PublishOperationType.PublishBatchProgram;
+								tp = PublishOperationType.PublishBatch;
 							}
 						}
 						//发送发布节目的埋点
 						TrackingPointManager.Instance.TryTrackPublish(tp,
 							() => TrackingPointBuilder.BuildPublishProgramProperties(
 								operationType: tp,
-								terminalType: deviceModel?.DeviceType == DeviceType.PIDisplay ? OperationTypeConverter.ToTerminalTypeString(TerminalType.PiDisplay) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Player),
+								terminalType: deviceModel?.DeviceType == DeviceType.VirtualDevice ? OperationTypeConverter.ToTerminalTypeString(TerminalType.VirtualPlayer) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer),
 								//终端标识使用终端序列号 
-								terminalId: task.DeviceSn,
+								sn: task.DeviceSn,
 								programName: playListData?.Name ?? string.Empty,
 								programId: playListData?.Uuid ?? string.Empty,
 								programType: "节目",
-								detecteResult: success,
-								failedReason: reason,
-								failedDescription: string.Empty,
-								deviceType: deviceModel?.ModelId.ToString() ?? string.Empty
+								success: success,
+								reason: reason,
+								modelId: deviceModel?.ModelId.ToString() ?? string.Empty
 							));
 					}
 					catch (Exception ex)

@@ -92,7 +92,7 @@ public static class ImportProgram
                     // A local blank page with a positive duration is kept unchanged; otherwise it
                     // is given a 10000 ms duration and DURATION rule.
                     if (sceneData.Duration is > 0) continue;
-                    sceneData.Rules = DisMode.DURATION.ToString();
+                    sceneData.Rules = PlayRule.DURATION.ToString();
                     sceneData.Duration = 10000;
                 }
 
@@ -134,9 +134,9 @@ public static class ImportProgram
                     if (widgetData.Duration < 1000)
                         widgetData.Duration *= 1000;
 
-                    if (widgetData.Type == MediaTypeEnum.Picture.ToString() ||
-                        widgetData.Type == MediaTypeEnum.Audio.ToString()
-                        || widgetData.Type == MediaTypeEnum.Video.ToString())
+                    if (widgetData.Type == MediaTypeEnum.PICTURE.ToString() ||
+                        widgetData.Type == MediaTypeEnum.AUDIO.ToString()
+                        || widgetData.Type == MediaTypeEnum.VIDEO.ToString())
                     {
                         MediaWidgetRecover(widgetData, mediaStoreDataAccess,
                             mediaList);
@@ -145,18 +145,18 @@ public static class ImportProgram
 
                     // Must be tested before the general Word case below, or rich text would be
                     // turned into a picture container.
-                    if (widgetData.Type == MediaTypeEnum.Word.ToString() &&
-                        widgetData.OriginalType == MediaTypeEnum.Arch_Text.ToString())
+                    if (widgetData.Type == MediaTypeEnum.PICTURE_GROUP.ToString() &&
+                        widgetData.OriginalType == MediaTypeEnum.ARCH_TEXT.ToString())
                     {
                         ArchTextWidgetRecover(widgetData, mediaList);
                         continue;
                     }
 
-                    if (widgetData.Type == MediaTypeEnum.PictureGroup.ToString() ||
-                        widgetData.Type == MediaTypeEnum.Word.ToString())
+                    if (widgetData.Type == MediaTypeEnum.PICTURE_GROUP.ToString() ||
+                        widgetData.Type == MediaTypeEnum.PICTURE_GROUP.ToString())
                     {
                         //本地导入需求(当前媒体资源是办公类型的话)：将办公在本地基础形式的PictureGroup类型转换式每张图片一个widget，
-                        if (isLocalImport && widgetData.Type == MediaTypeEnum.PictureGroup.ToString())
+                        if (isLocalImport && widgetData.Type == MediaTypeEnum.PICTURE_GROUP.ToString())
                         {
                             // The office source file is queued by its own file name, then its page
                             // images are queued separately.
@@ -178,7 +178,7 @@ public static class ImportProgram
                         continue;
                     }
 
-                    if (widgetData.Type == MediaTypeEnum.Timer.ToString())
+                    if (widgetData.Type == MediaTypeEnum.COUNT_TIMER.ToString())
                     {
                         TimerMedia? timerMedia = widgetData.GetMetadata<TimerMedia>();
                         if (timerMedia != null)
@@ -305,7 +305,7 @@ public static class ImportProgram
                 mediaSource.FileName = mediaSource.Name;
                 mediaSource.Url = Path.Combine(CommonFolderHelper.OfficeImagesFolder, fileName, mediaSource.Name);
                 mediaSource.DesType = DesUnitType.Media;
-                mediaSource.Type = MediaTypeEnum.Word.ToString();
+                mediaSource.Type = MediaTypeEnum.PICTURE_GROUP.ToString();
 
                 mediaList.Add(mediaSource);
                 newImagePath.Add(mediaSource.Url);
@@ -421,7 +421,7 @@ public static class ImportProgram
                         FileName = source.DataSource
                     };
                     mediaInfo.Url = CommonFolderHelper.GetMediaPath(Path.GetFileName(mediaInfo.FileName));
-                    mediaInfo.Type = MediaTypeEnum.Picture.ToString();
+                    mediaInfo.Type = MediaTypeEnum.PICTURE.ToString();
                     mediaInfo.Size = widgetData.FileSize;
                     mediaList.Add(mediaInfo);
 
@@ -464,7 +464,7 @@ public static class ImportProgram
                 // Pictures are cached under Word/<play list uuid>, so groups from different play
                 // lists do not overwrite each other.
                 var cacheMediaPath = CommonFolderHelper.GetCachePath(Path.GetFileName(pItem.DataSource),
-                    Path.Combine(MediaTypeEnum.Word.ToString(), $"{playList.Uuid}"));
+                    Path.Combine(MediaTypeEnum.PICTURE_GROUP.ToString(), $"{playList.Uuid}"));
                 //本地文件不存在
                 if (!File.Exists(pItem.OriginalDataSource) && !File.Exists(cacheMediaPath))
                 {
@@ -474,7 +474,7 @@ public static class ImportProgram
                         FileName = pItem.DataSource
                     };
                     mediaInfo.Url = cacheMediaPath;
-                    mediaInfo.Type = MediaTypeEnum.Word.ToString();
+                    mediaInfo.Type = MediaTypeEnum.PICTURE_GROUP.ToString();
                     mediaInfo.Size = widgetData.FileSize;
                     mediaList.Add(mediaInfo);
 
@@ -493,7 +493,7 @@ public static class ImportProgram
                 // Copies are named with the group name plus a running index starting at 0, e.g.
                 // Slides0, Slides1.
                 widgetDataCopy.Name = $"{widgetData.Name}{zOrder2++}";
-                widgetDataCopy.Type = MediaTypeEnum.Picture.ToString();
+                widgetDataCopy.Type = MediaTypeEnum.PICTURE.ToString();
                 widgetDataCopy.DataSource = pItem.DataSource;
                 widgetDataCopy.OriginalDataSource = pItem.OriginalDataSource;
                 widgetDataCopy.Duration = pItem.Duration;

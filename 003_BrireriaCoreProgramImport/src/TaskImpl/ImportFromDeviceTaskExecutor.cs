@@ -12,6 +12,7 @@ using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.ProgramImport.Common;
 using Brireria.Core.ProgramImport.Model;
 using Config;
+using System.IO;
 
 namespace Brireria.Core.ProgramImport.TaskImpl;
 

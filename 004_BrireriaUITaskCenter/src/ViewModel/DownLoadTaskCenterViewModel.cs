@@ -300,7 +300,7 @@ namespace Brireria.UI.TaskCenter.ViewModel
             string contentMain = string.Format(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TaskCenter_CancelConfirmTip") as string, task.TaskName);
             // A single cancel only runs from the dialog's confirm callback; dismissing the dialog
             // leaves the task untouched.
-            ShowCallBackDialog(DialogType.SingleButton, contentMain, "", Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Confirm") as string, () =>
+            ShowCallBackDialog(DialogType.Notice, contentMain, "", Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Confirm") as string, () =>
             {
                 DownloadTaskManager.GetInstance().CancelTask(task);
             });

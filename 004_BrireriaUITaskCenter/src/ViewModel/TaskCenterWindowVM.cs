@@ -116,7 +116,7 @@ namespace Brireria.UI.TaskCenter.ViewModel
 
             // The tab switch runs at DataBind dispatcher priority; the message data must be a
             // TableItemIndex or it is ignored.
-            global::Base.MessageCenter.MessageCenter.Instance.Subscribe("TaskCenterSwitchTabMessage", OnTaskCenterSwitchTabAction, dispatcherPriority: System.Windows.Threading.DispatcherPriority.DataBind);
+            global::Base.MessageCenter.MessageCenter.Instance.Subscribe("TaskCenterSwitchTabMessage", OnTaskCenterSwitchTabAction, priority: System.Windows.Threading.DispatcherPriority.DataBind);
         }
 
         /// <summary>
@@ -356,7 +356,7 @@ namespace Brireria.UI.TaskCenter.ViewModel
             // The cancel is carried out only if the user confirms the dialog; closing it otherwise
             // leaves the job running.
             var contentText = $"{string.Format(ResourceDictionaryManager.GetResource("TaskCenter_CancelConfirmTip"), task.TaskName)}";
-            ShowCallBackDialog(DialogType.Default, contentText, "", ResourceDictionaryManager.GetResource("Confirm"), () =>
+            ShowCallBackDialog(DialogType.Notice, contentText, "", ResourceDictionaryManager.GetResource("Confirm"), () =>
             {
                 PublichTaskManager.GetInstance().CancelTask(task);
             });

@@ -14,13 +14,13 @@ public class DeviceStatusToBrushConverters : IValueConverter
     {
         // The status is matched by its ToString name, so a DeviceStatus value or its name as a
         // string both work.
-        if (Enum.TryParse<DeviceStatus>(value.ToString(), out var deviceStatus))
+        if (System.Enum.TryParse<DeviceStatus>(value.ToString(), out var deviceStatus))
         {
-            if (deviceStatus == DeviceStatus.Online)
+            if (deviceStatus == DeviceStatus.OnlineLogged)
             {
                 return new SolidColorBrush(ColorHelper.HexToColor(@"#FF00D933"));
             }
-            else if (deviceStatus == DeviceStatus.OnlineWorking)
+            else if (deviceStatus == DeviceStatus.OnlineNotLogged)
             {
                 return new SolidColorBrush(ColorHelper.HexToColor("#FFEC980D"));
             }

@@ -14,10 +14,10 @@ class DeviceStatusToImageConverter : IValueConverter
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        if (Enum.TryParse<DeviceStatus>(value.ToString(), out DeviceStatus deviceStatus))
+        if (System.Enum.TryParse<DeviceStatus>(value.ToString(), out DeviceStatus deviceStatus))
         {
             System.Windows.Media.ImageSource imageSource = null;
-            if (deviceStatus == DeviceStatus.Online)
+            if (deviceStatus == DeviceStatus.OnlineLogged)
             {
                 // Both lookups pass null as the fallback, so a missing resource makes the binding
                 // receive null and show no image.

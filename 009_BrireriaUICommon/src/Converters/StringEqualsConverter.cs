@@ -38,7 +38,7 @@ namespace Brireria.UI.Common.Converters
             if (targetType.IsEnum)
             {
                 // An unparsable name returns null rather than throwing.
-                return Enum.TryParse(targetType, param, out var enumValue) ? enumValue : null;
+                return System.Enum.TryParse(targetType, param, out var enumValue) ? enumValue : null;
             }
 
             return param;
@@ -78,7 +78,7 @@ namespace Brireria.UI.Common.Converters
 
             if (targetType.IsEnum)
             {
-                return Enum.TryParse(targetType, param, out var enumValue) ? enumValue : null;
+                return System.Enum.TryParse(targetType, param, out var enumValue) ? enumValue : null;
             }
 
             return param;

@@ -135,6 +135,14 @@ namespace Brireria.UI.Common.View
         }
 
         /// <summary>
+        /// Switches the toast to the loading look and keeps the message it shows.
+        /// </summary>
+        private void ShowLoadingMessage()
+        {
+            SetUpStatus(OperationStatus.Loading, txtMessage.Text);
+        }
+
+        /// <summary>
         /// Runs the detail action before hiding, so the action still runs while the toast is on
         /// screen.
         /// </summary>

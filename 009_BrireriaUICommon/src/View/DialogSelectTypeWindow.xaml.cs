@@ -24,11 +24,11 @@ namespace Brireria.UI.Common.View
         {
             InitializeComponent();
             DataContext = new DialogSelectTypeViewModel();
-            Owner = App.Current.MainWindow;
+            Owner = Application.Current.MainWindow;
             // Falls back to 1920x1080 when there is no main window, so the mask still covers a
             // typical full screen.
-            Width = App.Current.MainWindow == null ? 1920 : App.Current.MainWindow.ActualWidth;
-            Height = App.Current.MainWindow == null ? 1080 : App.Current.MainWindow.ActualHeight;
+            Width = Application.Current.MainWindow == null ? 1920 : Application.Current.MainWindow.ActualWidth;
+            Height = Application.Current.MainWindow == null ? 1080 : Application.Current.MainWindow.ActualHeight;
             //让提示窗能在属性窗的前面显示
             
             Activated += Dialog_Activated;

@@ -13,12 +13,12 @@ namespace Brireria.UI.Common.View
         {
             InitializeComponent();
             this.DataContext = new GeneralPromptBoxViewModel(null);
-            this.Owner = App.Current.MainWindow;
+            this.Owner = Application.Current.MainWindow;
             this.ResizeMode = ResizeMode.CanResize;
-            // Reads the main window's size directly, so App.Current.MainWindow must be set before
+            // Reads the main window's size directly, so Application.Current.MainWindow must be set before
             // this prompt is built.
-            this.Width = App.Current.MainWindow.ActualWidth;
-            this.Height = App.Current.MainWindow.ActualHeight;
+            this.Width = Application.Current.MainWindow.ActualWidth;
+            this.Height = Application.Current.MainWindow.ActualHeight;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -17,9 +17,9 @@ namespace Brireria.UI.Common.View
         {
             InitializeComponent();
             DataContext = new HighLevelLoginViewModel(this, authAction);
-            this.Owner = App.Current.MainWindow;
-            this.Width = App.Current.MainWindow.ActualWidth;
-            this.Height = App.Current.MainWindow.ActualHeight;
+            this.Owner = Application.Current.MainWindow;
+            this.Width = Application.Current.MainWindow.ActualWidth;
+            this.Height = Application.Current.MainWindow.ActualHeight;
         }
 
 

@@ -222,7 +222,7 @@ namespace Brireria.Bll.Device
                     continue;
                 }
 
-                if (device.Status == DeviceStatus.LogOut)
+                if (device.Status == DeviceStatus.OnlineNotLogged)
                 {
                     LogFailure(device, "设备在线未登录");
                     deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.LogOut, null, "");

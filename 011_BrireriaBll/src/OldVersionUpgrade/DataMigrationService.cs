@@ -2,7 +2,6 @@ using Config;
 using brireria.Core.Device;
 using brireria.Core.Device.Model.Device;
 using Brireria.Base.DB;
-using Brireria.Base.DB.DAL.Upgrade;
 using Brireria.Base.DB.DapperData;
 using Brireria.Base.DB.UpgradeTask;
 using Brireria.Base.Log;
@@ -365,7 +364,7 @@ namespace Brireria.Bll.OldVersionUpgrade
                         // Any file content other than exactly "LightColor", including text with a
                         // trailing newline, selects BlackColor. The theme is applied even when the
                         // config file is missing or invalid.
-                        var themeType = themeTypeStr == "LightColor" ? AppThemeType.LightColor : AppThemeType.BlackColor;
+                        var themeType = themeTypeStr == "LightColor" ? AppThemeType.Light : AppThemeType.Dark;
                         Brireria.Core.CommonConfig.Config.CommonConfigSp.GetInstance().UpdateCurAppTheme(themeType);
                         Config.CommonAppConfig.UpdateCurrentThemeType(themeType);
                     }

@@ -4,7 +4,7 @@ using Brireria.Base.Log;
 
 namespace Brireria.Bll.OldVersionUpgrade
 {
-    public static class OldDbDataConvertToNew
+    public static partial class OldDbDataConvertToNew
     {
         public static bool ConvertToSchedule(dynamic oldSchedule, out ScheduleData scheduleData)
         {

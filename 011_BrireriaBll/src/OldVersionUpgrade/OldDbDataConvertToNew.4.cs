@@ -5,7 +5,7 @@ using System;
 
 namespace Brireria.Bll.OldVersionUpgrade
 {
-    public static class OldDbDataConvertToNew
+    public static partial class OldDbDataConvertToNew
     {
         /// <summary>
         /// 将旧的计划与节目单的转换关系转成新的计划与节目单的转换关系

@@ -1,5 +1,4 @@
 using Brireria.Base.Log;
-using Brireria.Core.Program.Model.Base;
 using Brireria.Core.Program.Model.Data;
 using System;
 using System.Collections.Generic;

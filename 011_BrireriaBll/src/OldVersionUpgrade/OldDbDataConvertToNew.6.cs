@@ -9,7 +9,7 @@ namespace Brireria.Bll.OldVersionUpgrade
     /// 需要把旧结构的数据转换成新结构
     /// 注意所有类型的属性都要在list中
     /// </summary>
-    public static class OldDbDataConvertToNew
+    public static partial class OldDbDataConvertToNew
     {
         public static bool ConvertToScene(dynamic oldDbData, out SceneData sceneData)
         {

@@ -7,7 +7,7 @@ using Brireria.Core.Program.Models.JsonModel;
 
 namespace Brireria.Bll.OldVersionUpgrade
 {
-    public static class OldDbDataConvertToNew
+    public static partial class OldDbDataConvertToNew
     {
         /// <summary>
         /// Maps one dynamic record from the older store onto a new WidgetData. Any field that fails

@@ -1,11 +1,7 @@
 using MediaToolkit;
 using Newtonsoft.Json;
-using TalleDex.Core.Device.Switch.Model;
-using TalleDex.Core.Network.Downloader;
 using Brireria.Base.Log;
 using brireria.Core.Device.Model.Device;
-using brireria.Core.Device.Model.Enums;
-using Brireria.Core.Program.BLL.Interface;
 using Brireria.Core.Program.Convert;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
@@ -19,8 +15,6 @@ using System.Net.Http;
 using System.Text;
 using Brireria.Base.Utils.Helper;
 using System.Threading;
-using TalleDex.Base.IOC;
-using Base.Utils.Helper;
 using brireria.Core.Device.Model.Publish;
 
 namespace Brireria.Bll.ProgramScheduleCommon
@@ -46,7 +40,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             if (isPlay)
             {
                 //U盘播放的时候进行优先级转换
-                ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Http).PointToPointConverter(playlistData, deviceModel);
+                ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).PointToPointConverter(playlistData, deviceModel);
             }
             List<DesUnit> mediaList = new List<DesUnit>();
             string jsonFileMd5 = string.Empty;
@@ -113,7 +107,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             string programPath = Path.Combine(exportRootPath, "program", playlistData.Name);
             //Json文件生成
             ConvertToJsonFile convertToJsonFile = new ConvertToJsonFile();
-            BaseConvertProtocol baseConvertProtocol = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Http);
+            BaseConvertProtocol baseConvertProtocol = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal);
             List<brireria.Core.Device.Model.Publish.FileInfo> thumbList = new List<brireria.Core.Device.Model.Publish.FileInfo>();
             Planlist publishPlanlist = baseConvertProtocol.ToJson(playlistData, deviceModel, ref mediaList, null, thumbList, !isUDiskPlay, false, isUDiskPlay);
             if (publishPlanlist == null)
@@ -168,7 +162,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 // An animation's FileName is replaced by the file name of its Url. Several
                 // animations that share one Url then land on the same target file instead of being
                 // copied under different names.
-                if (desUnit.Type == MediaTypeEnum.Animation.ToString())
+                if (desUnit.Type == MediaTypeEnum.GIF.ToString())
                 {
                     //动画素材有多个文件，这里改成通过文件名来判断
                     //多个动画使用同一个url，会导致重复拷贝。

@@ -1,11 +1,11 @@
 using System.Collections.ObjectModel;
+using System.IO;
 using BLL.Program;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
 using Brireria.Base.Utils.Models;
 using Brireria.Core.Program.Helper;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Model.Project;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.Program.Models.JsonModel.USBProgram;
 using Brireria.Core.ProgramImport.Common;
@@ -116,7 +116,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             playListData.Uuid = Guid.NewGuid().ToString();
             playListData.Name = ImportExportShared.GetUniqueProgramName(playListData.Name, ref programNames);
             playListData.DesktopCreatetime = DateTime.Now;
-            var mediaList = Common.ImportProgram.GetMediaFiles(playListData, true);
+            var mediaList = ImportProgram.GetMediaFiles(playListData, true);
             if (mediaList == null)
             {
                 NLogHelper.LogError("StartImport failed,mediaList == null");
@@ -166,7 +166,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                         double fileProgress = (fileCopyProgress / 100.0) * copyProgressWeight;
                         currentProgress = i * copyProgressWeight + fileProgress;
                         updateFileProgress?.Invoke(currentProgress);
-                    }) != ImportErrorCode.Success)
+                    }) != ResultStatus.Success)
                 {
                     NLogHelper.LogError("CopyFileToDesPath failed");
                     return (false, null);

@@ -46,7 +46,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             // file is built, so the JSON reflects the converted data.
             if (isPlay)
             {
-                BaseConvertProtocol baseConvertProtocol = ConvertProtocolFactory.CreateProtocolConvert();
+                BaseConvertProtocol baseConvertProtocol = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal);
                 foreach (PlayListData playListDataList in playListDataLists)
                     baseConvertProtocol.PointToPointConverter(playListDataList, deviceModel);
             }
@@ -118,7 +118,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             string name = scheduleModel.Name;
             string folderPath = Path.Combine(destFolder, name);
             ConvertToJsonFile convertToJsonFile = new ConvertToJsonFile();
-            Planlist planlist = ConvertProtocolFactory.CreateProtocolConvert().ToJson(scheduleModel, deviceModel, playListDataLists, ref mediaList, (InterruptData)null, (List<brireria.Core.Device.Model.Publish.FileInfo>)null, isPlay);
+            Planlist planlist = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).ToJson(scheduleModel, deviceModel, playListDataLists, ref mediaList, (InterruptData)null, (List<brireria.Core.Device.Model.Publish.FileInfo>)null, isPlay);
             if (planlist == null)
             {
                 NLogHelper.LogError("CreateScheduleJsonFile planlistData == null", (Exception)null, nameof(CreateScheduleJsonFile));

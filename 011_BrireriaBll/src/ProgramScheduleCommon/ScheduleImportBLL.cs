@@ -1,4 +1,5 @@
 using ICSharpCode.SharpZipLib.Zip;
+using System.IO;
 using Brireria.Base.Log;
 using BLL.Program;
 using Brireria.Bll.Schedule;
@@ -10,7 +11,6 @@ using Brireria.Core.Program.Models.JsonModel.USBProgram;
 using Brireria.Core.ProgramImport.Common;
 using Brireria.Base.Utils.Helper;
 using static Brireria.Bll.ProgramScheduleCommon.ImportExportShared;
-using static Brireria.Bll.ProgramScheduleCommon.ProgramImportBLL;
 
 namespace Brireria.Bll.ProgramScheduleCommon
 {
@@ -168,7 +168,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                         double itemCopyProgress = (fileCopyProgress / 100.0) * copyProgressWeight;
                         currentProgress = (i * copyProgressWeight) + itemCopyProgress;
                         updateFileProgress?.Invoke(currentProgress);
-                    }) != FileDeclarationError.NoError)
+                    }) != ResultStatus.Success)
                     {
                         NLogHelper.LogError($"CopyFileToDesPath failed");
                         return false;

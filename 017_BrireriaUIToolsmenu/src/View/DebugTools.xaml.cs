@@ -12,7 +12,6 @@ using Base.MessageCenter;
 using Brireria.UI.TaskCenter.View;
 using Brireria.Core.TaskCenter;
 using Brireria.Core.Device.DownLoadLog;
-using Brireria.Core.Device.Entity;
 using Brireria.UI.TaskCenter.ViewModel;
 using Brireria.UI.Toolsmenu.ViewModel;
 using Brireria.Base.Log;

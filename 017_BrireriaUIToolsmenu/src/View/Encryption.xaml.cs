@@ -4,14 +4,10 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using Brireria.Core.Entity;
 using Brireria.UI.Toolsmenu.ViewModel;
 using Brireria.Base.Utils.Helper;
-using Brireria.UI.Common.Component.Dialog;
 using Brireria.UI.Common.Component.Textboxs;
 using System.Windows.Media;
-using Brireria.Bll.SystemBll;
-using Brireria.Bll.SystemBll.SystemHelper;
 
 namespace Brireria.UI.Toolsmenu.View
 {

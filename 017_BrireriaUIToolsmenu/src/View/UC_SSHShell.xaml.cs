@@ -100,7 +100,7 @@ public partial class UC_SSHShell
     {
         // A connection is attempted only for a device whose status is Running. Any other device
         // only logs a message.
-        if (deviceModel != null && deviceModel.Status == DeviceStatus.Running)
+        if (deviceModel != null && deviceModel.Status == DeviceStatus.OnlineLogged)
         {
             NLogHelper.LogDebug($"开始连接设备: {deviceModel.AliasName}");
             try

@@ -26,7 +26,7 @@ using Brireria.Bll.JTTraffic;
 using Brireria.Bll.Model.Device;
 using Brireria.Core.CommonConfig.Config;
 using Brireria.Core.Device.Control.Tools.Model;
-using Brireria.Core.Device.DownLoadLog.DownLoadLog;
+using static Brireria.Core.Device.DownLoadLog.DownLoadLog;
 using Brireria.Core.Device.Log.Model;
 using Brireria.Core.TaskCenter;
 using Brireria.UI.Common.Component;
@@ -271,15 +271,15 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 {
                     NLogHelper.LogDebug($"设备 {CurrentDeviceModel.Sn} 正在安装APK，跳过列表刷新");
                 }
-                CanUseDeviceSSH = deviceItem.DeviceModel.DeviceType == DeviceType.Device;
-                CanUseDeviceFileManager = deviceItem.DeviceModel.DeviceType == DeviceType.Device;
+                CanUseDeviceSSH = deviceItem.DeviceModel.DeviceType == DeviceType.CommonDevice;
+                CanUseDeviceFileManager = deviceItem.DeviceModel.DeviceType == DeviceType.CommonDevice;
 
                 SetIsSupport();
                 NLogHelper.LogDebug("设备切换(调试工具)完成");
                 // The login window only opens when no automatic login is already running for this
                 // SN and the device is behind a gateway that is offline. The callback passed here
                 // does nothing.
-                if (!DeviceListService.Instance.CheckDeviceIsAutoLoginingAndCallback(CurrentDeviceModel.Sn, (success) => { }, "debugtools") && CurrentDeviceModel.Status == DeviceStatus.OffGateway)
+                if (!DeviceListService.Instance.CheckDeviceIsAutoLoginingAndCallback(CurrentDeviceModel.Sn, (success) => { }, "debugtools") && CurrentDeviceModel.Status == DeviceStatus.OnlineNotLogged)
                 {
                     MessageCenter.Instance.Publish(this, new MessageEventArgs("ShowLoginWindow", CurrentDeviceModel));
                 }
@@ -760,7 +760,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 {
                     foreach (var f in copyfiles)
                     {
-                        f.TryDeleteFile();
+                        FileHelper.TryDeleteFile(f);
                     }
                 }
 
@@ -843,8 +843,8 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 }
                 // A leftover copy from an earlier run is removed first so the copy below starts
                 // clean.
-                tempFile.TryDeleteFile();
-                if (file.Copy(tempFile, true))
+                FileHelper.TryDeleteFile(tempFile);
+                if (FileHelper.Copy(file, tempFile, true))
                 {
                     // 计算相对路径
                     string relativePath = Path.GetRelativePath(basePath, tempFile);
@@ -1125,7 +1125,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 {
                     foreach (var f in tempFileList)
                     {
-                        f.TryDeleteFile();
+                        FileHelper.TryDeleteFile(f);
                     }
                 }
                 // 3. 将压缩包解压到内存或临时文件夹，再重打包新文件
@@ -1581,7 +1581,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         }
         private void OnRevertMain(object obj)
         {
-            RouterManager.Instance.MainBasePageRouter.NavigateTo(MainBasePageRouterName.DevicePage);
+            RouterManager.Instance.MainBasePageRouter.NavigateTo(MainBasePageRouterName.MainFunctionPage);
         }
 
         #endregion
@@ -2076,8 +2076,8 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     foreach (var app in ProgramList)
                     {
                         var newStatus = runningPackageNames.Contains(app.PackageName)
-                            ? SoftwareStatus.runing
-                            : SoftwareStatus.stop;
+                            ? SoftwareStatus.Running
+                            : SoftwareStatus.NotRunning;
                         if (app.Status != newStatus)
                         {
                             app.Status = newStatus;
@@ -2147,8 +2147,8 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                                 // running list. If the running query fails, every app shows as
                                 // stopped.
                                 app.Status = runningPackageNames.Contains(app.PackageName)
-                                    ? SoftwareStatus.runing
-                                    : SoftwareStatus.stop;
+                                    ? SoftwareStatus.Running
+                                    : SoftwareStatus.NotRunning;
                                 ProgramList.Add(app);
                             }
                             _programListView?.Refresh();
@@ -2230,7 +2230,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                appInfo.Status = SoftwareStatus.runing;
+                                appInfo.Status = SoftwareStatus.Running;
                                 _programListView?.Refresh();
                                 SetDeviceSoftwareOperatingStatus(deviceSn, false);
                             });
@@ -2283,7 +2283,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                appInfo.Status = SoftwareStatus.stop;
+                                appInfo.Status = SoftwareStatus.NotRunning;
                                 _programListView?.Refresh();
                                 SetDeviceSoftwareOperatingStatus(deviceSn, false);
                             });

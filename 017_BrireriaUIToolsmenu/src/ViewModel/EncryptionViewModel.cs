@@ -8,7 +8,7 @@ using Brireria.Bll.Model.Device;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
-using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode.NetWorkPageVM;
+using Brireria.Core.Program.Models.JsonModel;
 using System;
 using System.Collections.ObjectModel;
 using System.IO.Compression;

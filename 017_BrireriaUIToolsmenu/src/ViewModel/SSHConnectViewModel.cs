@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Microsoft.Practices.Composite.Presentation.Commands;
 
-using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode.NetWorkPageVM;
 using System.Threading.Tasks;
 using Brireria.Base.Log;
 using Brireria.UI.Toolsmenu.View.SSHResource;

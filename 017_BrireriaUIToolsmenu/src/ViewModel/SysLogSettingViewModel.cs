@@ -4,14 +4,11 @@ using brireria.Core.Device.Model.Protocol;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Log;
-using Brireria.Bll.Device.Screen;
 using Brireria.Bll.Model.Device;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
-using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode.NetWorkPageVM;
-using Brireria.UI.Toolsmenu.Enum;
-using Brireria.Config;
+using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.Device.Log.Model;
 using System;
 using System.Collections.ObjectModel;
@@ -65,7 +62,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             }
         }
 
-        public SysLogSettingViewModel():base(isAddAllDev : true)
+        public SysLogSettingViewModel():base()
         {
             Loaded = new DelegateCommand<object>(OnLoad, (arg) =>
             {

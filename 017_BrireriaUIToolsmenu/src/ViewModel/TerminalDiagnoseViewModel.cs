@@ -1,9 +1,7 @@
 using Brireria.Base.Log;
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
-using Brireria.Bll.Base.Ssh;
 using Brireria.Bll.Model.Device;
-using Brireria.Config;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Toolsmenu.View;

@@ -102,7 +102,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
         {
             RebootData rebootData = new RebootData();
             // The execution type is sent as the upper-cased enum name.
-            rebootData.ExecutionType = ExecutionTypeEnum.NMeKeep.ToString().ToUpper();
+            rebootData.ExecutionType = ExecutionTypeEnum.BY_CONDITIONS.ToString().ToUpper();
             rebootData.Conditions = new List<Condition>();
 
             for (int i = 0; i < items.Count; i++)
@@ -260,7 +260,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
                 {
                     //解析corn表达式里面的时间
                     bool[] tempList = [];
-                    if (CronExpressionGenerat.IsWeekCheck(corn, out tempList))
+                    if (CronExpressionGenerat.IsWeekCheck(corn, ref tempList))
                     {
                         SetSelecteValue(blackScreenInfo, tempList);
                         blackScreenInfo.RepeatType = RepeatEnum.RepeatEveryWeek;
@@ -269,7 +269,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
                     {
                         // The result of the monthly check is ignored, so whatever array it returns
                         // is applied and the row is marked monthly.
-                        CronExpressionGenerat.IsMonthCheck(corn, out tempList);
+                        CronExpressionGenerat.IsMonthCheck(corn, ref tempList);
                         SetSelecteValue(blackScreenInfo, tempList);
                         blackScreenInfo.RepeatType = RepeatEnum.RepeatEveryMonth;
                     }

@@ -14,7 +14,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _name; }
             set
             {
-                SetProperty(ref _name, value, isNotify: true);
+                SetProperty(ref _name, value, true);
             }
         }
 

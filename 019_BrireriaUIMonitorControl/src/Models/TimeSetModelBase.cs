@@ -13,7 +13,7 @@ namespace Brireria.UI.MonitorControl.Models
         public bool IsChecked
         {
             get => _isChecked;
-            set => SetProperty(ref _isChecked, value, isNotify: true);
+            set => SetProperty(ref _isChecked, value, true);
         }
         private TimeSpan _setTime;
         public TimeSpan SetTime
@@ -21,7 +21,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _setTime; }
             set
             {
-                SetProperty(ref _setTime, value, isNotify: true);
+                SetProperty(ref _setTime, value, true);
                 // Runs after the value is stored, so derived classes read the new time.
                 OnSetTimeChanged(value);
             }
@@ -32,7 +32,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _repeatType; }
             set
             {
-                SetProperty(ref _repeatType, value, isNotify: true);// 设置_repeat属性
+                SetProperty(ref _repeatType, value, true);// 设置_repeat属性
                 // The repeat text is rebuilt only here; changing WeekSelect or MonthSelect alone
                 // does not refresh RepeatWay, so set RepeatType after the day choices.
                 SetRepeatStr();
@@ -48,7 +48,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _repeatWay; }
             set
             {
-                SetProperty(ref _repeatWay, value, isNotify: true);
+                SetProperty(ref _repeatWay, value, true);
             }
         }
 
@@ -61,7 +61,7 @@ namespace Brireria.UI.MonitorControl.Models
             get => _index;
             set
             {
-                SetProperty(ref _index, value, isNotify: true);
+                SetProperty(ref _index, value, true);
             }
         }
 
@@ -74,7 +74,7 @@ namespace Brireria.UI.MonitorControl.Models
             get => _weekSelect;
             set
             {
-                SetProperty(ref _weekSelect, value, isNotify: true);
+                SetProperty(ref _weekSelect, value, true);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Brireria.UI.MonitorControl.Models
             get => _monthSelect;
             set
             {
-                SetProperty(ref _monthSelect, value, isNotify: true);
+                SetProperty(ref _monthSelect, value, true);
             }
         }
 
@@ -97,7 +97,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _startDate; }
             set
             {
-                SetProperty(ref _startDate, value, isNotify: true);
+                SetProperty(ref _startDate, value, true);
                 // Either date change rebuilds the validity text.
                 UpdateEffectDateStr();
             }
@@ -111,7 +111,7 @@ namespace Brireria.UI.MonitorControl.Models
             }
             set
             {
-                SetProperty(ref _endDate, value, isNotify: true);
+                SetProperty(ref _endDate, value, true);
                 UpdateEffectDateStr();
             }
         }
@@ -124,7 +124,7 @@ namespace Brireria.UI.MonitorControl.Models
             {
                 // Changing this flag does not rebuild EffectDateStr; set it before StartDate or
                 // EndDate so the text reflects it.
-                SetProperty(ref isPermanent, value, isNotify: true);
+                SetProperty(ref isPermanent, value, true);
             }
         }
         /// <summary>
@@ -136,7 +136,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _effectDate; }
             set
             {
-                SetProperty(ref _effectDate, value, isNotify: true);
+                SetProperty(ref _effectDate, value, true);
             }
         }
 

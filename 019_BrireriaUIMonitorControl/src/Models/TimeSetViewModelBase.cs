@@ -24,7 +24,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _repeatUCViewMode; }
             set
             {
-                SetProperty(ref _repeatUCViewMode, value, isNotify: true);
+                SetProperty(ref _repeatUCViewMode, value, true);
             }
         }
 
@@ -54,7 +54,7 @@ namespace Brireria.UI.MonitorControl.Models
             get => _isCheckedAll;
             set
             {
-                SetProperty(ref _isCheckedAll, value, isNotify: true);
+                SetProperty(ref _isCheckedAll, value, true);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _dataList; }
             set
             {
-                SetProperty(ref _dataList, value, isNotify: true);
+                SetProperty(ref _dataList, value, true);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Brireria.UI.MonitorControl.Models
             get { return _dataSelectedItem; }
             set
             {
-                SetProperty(ref _dataSelectedItem, value, isNotify: true);
+                SetProperty(ref _dataSelectedItem, value, true);
                 // The edit panel is shown only while an item is selected.
                 if (value == null)
                 {

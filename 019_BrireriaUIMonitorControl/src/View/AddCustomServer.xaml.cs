@@ -1,4 +1,3 @@
-using Brireria.UI.Common.Component.Utils;
 using Brireria.UI.Common.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

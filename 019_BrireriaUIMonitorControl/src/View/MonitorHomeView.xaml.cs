@@ -1,7 +1,5 @@
 using BLL.Program;
 using Brireria.Base.FrameRouter.Attributes;
-using Brireria.Base.FrameRouter.RouteConfig;
-using Brireria.Base.FrameRouter.RouteConfig.RouteInfos;
 using Brireria.Base.FrameRouter.Service;
 using Brireria.Base.Utils.Models;
 using Brireria.UI.Common.Component;
@@ -9,16 +7,12 @@ using Brireria.UI.Common.Component.Controls;
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.MonitorControl.View.Home;
-using Brireria.UI.MonitorControl.View.ServerControl;
 using Brireria.UI.MonitorControl.ViewModel;
 using System.Data.Common;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows;
 using System.Windows.Controls;
-using Core.Device;
-using Core.Program.Program.Model;
 using System.Runtime.CompilerServices;
-using Core.Program.Program.DataSynchronization;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 
 namespace Brireria.UI.MonitorControl.View

@@ -24,7 +24,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows.Media;
 using Brireria.Bll.Device.Control;
-using Brireria.UI.Common.Command;
 using Newtonsoft.Json;
 using System.Windows;
 using Base.MessageCenter;

@@ -1,6 +1,5 @@
 using Brireria.Bll.Model.Device;
 using Brireria.Base.Utils.Helper;
-using Brireria.Core.Device.WebSocketChannel.WebSocketMessageRouter;
 using Brireria.Base.Network.WebSocket;
 using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Bll.Device.Monitor;

@@ -4,7 +4,6 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
-using Brireria.Core.Program.Utils;
 using Config;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,6 @@ using Brireria.Base.Utils.Models;
 using Brireria.Bll.Schedule;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
-using Brireria.UI.Schedule.Helper;
 using Brireria.UI.Schedule.Models;
 using Brireria.UI.Schedule.View;
 using Brireria.UI.Schedule.View.Component;
@@ -338,7 +337,7 @@ namespace Brireria.UI.Schedule.ViewModel
                 return;
             }
             SetChangeAction(item);
-            DrawDateToGrid(item, StartTimeItem, EndTimeItem, list, isEdit: false, dragType: DragTypeEnum.New);
+            DrawDateToGrid(item, StartTimeItem, EndTimeItem, list, isEdit: false, dragType: DragTypeEnum.Add);
         }
 
         /// <summary>
@@ -364,7 +363,7 @@ namespace Brireria.UI.Schedule.ViewModel
             {
                 return;
             }
-            DrawDateToGrid(item, StartTimeItem, EndTimeItem, list, index, false, dragType: DragTypeEnum.moveTimeDelta, marginIndex: marginIndex);
+            DrawDateToGrid(item, StartTimeItem, EndTimeItem, list, index, false, dragType: DragTypeEnum.Edit, marginIndex: marginIndex);
         }
 
         private void ClearScheduleAndThumb(Schedule2Playlist item, ref int index)
@@ -403,7 +402,7 @@ namespace Brireria.UI.Schedule.ViewModel
         /// <param name="StartTimeItem">开始时间</param>
         /// <param name="EndTimeItem">结束时间</param>
         /// <param name="dates">此排期的所有日期</param>
-        private void DrawDateToGrid(Schedule2Playlist item, DateTime StartTimeItem, DateTime EndTimeItem, List<DateTime> dates, int index = -1, bool isEdit = true, DragTypeEnum dragType = DragTypeEnum.moveTimeDelta, int marginIndex = -1)
+        private void DrawDateToGrid(Schedule2Playlist item, DateTime StartTimeItem, DateTime EndTimeItem, List<DateTime> dates, int index = -1, bool isEdit = true, DragTypeEnum dragType = DragTypeEnum.Edit, int marginIndex = -1)
         {
 
             foreach (var itemDate in dates)
@@ -516,7 +515,7 @@ namespace Brireria.UI.Schedule.ViewModel
         /// <param name="row"></param>
         /// <param name="rowSpan"></param>
         /// <param name="isEdit">是否是编辑一个已经存在的排期，true不需要新建一个节目,需要新建schedule2plalyList传false</param>
-        public void BuildSchedulingItem(Schedule2Playlist itemData, int col, int row, int rowSpan, bool isEdit = false, int index = -1, DragTypeEnum dragType = DragTypeEnum.lrDrag, int marginIndex = 0)
+        public void BuildSchedulingItem(Schedule2Playlist itemData, int col, int row, int rowSpan, bool isEdit = false, int index = -1, DragTypeEnum dragType = DragTypeEnum.HorDrag, int marginIndex = 0)
         {
             ScheduleConstriant scheduleConstriant = new ScheduleConstriant();
 
@@ -610,17 +609,17 @@ namespace Brireria.UI.Schedule.ViewModel
             // pick a new one.
             if (isUpDownDrag)
             {
-                dragType = DragTypeEnum.upDownDrag;
+                dragType = DragTypeEnum.UpdownDrag;
             }
             switch (dragType)
             {
-                case DragTypeEnum.New:
+                case DragTypeEnum.Add:
                     {
                         scheduleConstriant.ConstriantParm.MarginIndex = GetNextMarginIndex(scheduleConstriant);
                         scheduleConstriant.RelData.MarginIndex = scheduleConstriant.ConstriantParm.MarginIndex;
                     }
                     break;
-                case DragTypeEnum.lrDrag:
+                case DragTypeEnum.HorDrag:
                     {
                         for (int i = 1; i <= 7; i++)
                         {
@@ -628,7 +627,7 @@ namespace Brireria.UI.Schedule.ViewModel
                         }
                     }
                     break;
-                case DragTypeEnum.upDownDrag:
+                case DragTypeEnum.UpdownDrag:
                     {
                         scheduleConstriant.ConstriantParm.MarginIndex = marginIndex;
                         scheduleConstriant.RelData.MarginIndex = marginIndex;
@@ -1389,7 +1388,7 @@ namespace Brireria.UI.Schedule.ViewModel
 
             // The row and column are passed swapped, so the day becomes the column and the span
             // covers all 1440 minutes from row 0.
-            BuildSchedulingItem(data, row2, col2, 1440, false, dragType: DragTypeEnum.lrDrag);
+            BuildSchedulingItem(data, row2, col2, 1440, false, dragType: DragTypeEnum.HorDrag);
         }
 
         /// <summary>

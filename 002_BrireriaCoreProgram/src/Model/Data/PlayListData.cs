@@ -331,6 +331,12 @@ namespace Brireria.Core.Program.Model.Data
 			get => _programModel;
 		}
 
+		/// <summary>
+		/// 审核序列号，非空时发布前检查审核信息
+		/// </summary>
+		[JsonProperty("auditSn")]
+		public string AuditSn { get; set; }
+
 		[JsonProperty("sceneItems")]
 		public ObservableCollection<SceneData> SceneItems
 		{

@@ -14,4 +14,24 @@ public enum DesUnitType
     /// 仅导入
     /// </summary>
     OnlyImport = 1,
+
+    /// <summary>
+    /// 媒体文件
+    /// </summary>
+    Media = 2,
+
+    /// <summary>
+    /// 源文件（如办公文档）
+    /// </summary>
+    File = 3,
+
+    /// <summary>
+    /// 已在本地服务器，不需下载
+    /// </summary>
+    LocalServer = 4,
+
+    /// <summary>
+    /// RSS 资源
+    /// </summary>
+    Rss = 5,
 }

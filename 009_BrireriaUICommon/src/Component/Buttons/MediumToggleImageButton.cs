@@ -1,4 +1,5 @@
 using System.Windows;
+using WPF.UI.Toolkit.Controls.Buttons;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Brireria.Base.Utils.Helper;
+using Helper = Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.Component.Buttons;
 
 namespace Brireria.UI.Common.Component.Controls;

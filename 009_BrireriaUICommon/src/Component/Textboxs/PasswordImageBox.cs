@@ -18,6 +18,7 @@ namespace Brireria.UI.Common.Component.Textboxs
         public static readonly DependencyProperty IsVisibleDisplayProperty;
         public static readonly DependencyProperty FilterTypeProperty;
         public static readonly DependencyProperty WatermarkProperty;
+        public static readonly DependencyProperty ClassifyProperty;
 
         #region  静态构造函数
         /// <summary>
@@ -35,6 +36,7 @@ namespace Brireria.UI.Common.Component.Textboxs
             // FilterType defaults to 1.
             FilterTypeProperty = DependencyProperty.Register("FilterType", typeof(int), typeof(PasswordImageBox), new PropertyMetadata(1));
             WatermarkProperty = DependencyProperty.Register("Watermark", typeof(string), typeof(PasswordImageBox), new PropertyMetadata(null));
+            ClassifyProperty = DependencyProperty.Register("Classify", typeof(string), typeof(PasswordImageBox), new PropertyMetadata(null));
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(PasswordImageBox), new FrameworkPropertyMetadata(typeof(PasswordImageBox)));
 
@@ -203,6 +205,19 @@ namespace Brireria.UI.Common.Component.Textboxs
             set
             {
                 this.SetValue(WatermarkProperty, value);
+            }
+        }
+
+        // 使用场景分类（如 UsbPlay），供样式区分
+        public string Classify
+        {
+            get
+            {
+                return (string)this.GetValue(ClassifyProperty);
+            }
+            set
+            {
+                this.SetValue(ClassifyProperty, value);
             }
         }
 

@@ -13,11 +13,7 @@ using Brireria.Bll.Device.Control;
 using brireria.Core.Device.Model.Device;
 using Help = Brireria.Base.Utils.Helper.ResourceDictionaryManager;
 using Brireria.Bll.Model.Device;
-using brireria.Core.Device.Model.Device.Event;
-using brireria.Core.Device.Model.Screenshot;
-using brireria.Core.Device.Model.Videosouce;
 using Brireria.Base.Utils.Helper;
-using Brireria.Base.Config;
 using brireria.Core.Device.Model.Protocol;
 
 

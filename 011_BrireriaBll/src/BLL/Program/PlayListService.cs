@@ -136,7 +136,7 @@ public class PlayListService : Brireria.Base.Utils.Models.NormalSingleton<PlayLi
         int maxNumber = 0;
         var programs = PlayListManager.Instance?.QueryPlayListsByProgramType(isJTProgram
             ? ProgramType.JtProgram
-            : ProgramType.Program);
+            : ProgramType.Common);
         if (programs != null)
         {
             foreach (var program in programs)
@@ -168,7 +168,7 @@ public class PlayListService : Brireria.Base.Utils.Models.NormalSingleton<PlayLi
         {
             playListData = new PlayListData
             {
-                ProgramType = ProgramType.Program,
+                ProgramType = ProgramType.Common,
             };
         }
 
@@ -393,7 +393,7 @@ public class PlayListService : Brireria.Base.Utils.Models.NormalSingleton<PlayLi
                 foreach (var widgetData in widgetContainerData.Contents.Widgets)
                 {
                     widgetData.Uuid = Guid.NewGuid(); //更新控件uuid
-                    if (widgetData.Type == MediaTypeEnum.Html.ToString())
+                    if (widgetData.Type == MediaTypeEnum.HTML.ToString())
                     {
                         // HTML widgets get a copy of their source file named after the new widget
                         // id, so the two playlists do not share one file. File.Copy throws if that

@@ -55,7 +55,7 @@ namespace Brireria.Base.Utils.Helper
 
         }
 
-        public static T CopyObject<T>(T originalT)
+        public static T CopyObject<T>(this T originalT)
         {
             try
             {

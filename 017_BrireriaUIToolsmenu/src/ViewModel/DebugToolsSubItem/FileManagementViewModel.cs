@@ -174,7 +174,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
         public bool? SelectChanged()
         {
             var result = FileList.Count(x => x.IsChecked);
-            var selectAll = result == 0 ? false : result == FileList.Count ? true : null;
+            bool? selectAll = result == 0 ? false : result == FileList.Count ? true : null;
             // 设置下载按钮是否禁用  若存在选中项则启用
             IsDownloadEnable = result > 0;
             return selectAll;
@@ -388,7 +388,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
             // The final code is always reported, including success. Cancellation and failure then
             // reach the progress callback's error branch.
             updateProgress?.Invoke((int)res, progress, null);
-            return res == CurlCode.Success;
+            return res == CurlCode.Ok;
         }
 
 
@@ -554,7 +554,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                         }
                     }
                 }));
-                if (status != CurlCode.Success)
+                if (status != CurlCode.Ok)
                 {
                     updateProgress?.Invoke((int)status, progress, null);
                     return false;

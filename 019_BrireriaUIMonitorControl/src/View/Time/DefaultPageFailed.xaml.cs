@@ -1,4 +1,3 @@
-using Brireria.UI.Common.Constants;
 using Brireria.UI.MonitorControl.ViewModel.Time;
 using System.Windows.Controls;
 

@@ -1,6 +1,5 @@
 using Brireria.Base.FrameRouter.Attributes;
 using Brireria.UI.Common.Component.Lifecycle;
-using Brireria.UI.Common.Component.Uc;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.MonitorControl.ViewModel.Time;
 using System;

@@ -1,13 +1,8 @@
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Core.Config;
-using Brireria.Core.Device.CusInfoBase;
-using Brireria.Core.Device.CusInfoBase.Voicing;
 using Brireria.Core.Program;
 using Brireria.UI.Common.Component.Lifecycle;
-using Brireria.UI.Common.Component.Loading;
-using Brireria.UI.Common.Component.MessageBoxs;
 using Brireria.UI.Common.Component.Textboxs;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System.Collections.ObjectModel;
@@ -20,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 
-using Core.Device.CusInfoBase;
 
 namespace Brireria.UI.MonitorControl.View.UserControlView
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Keyboard = System.Windows.Input.Keyboard;
-using MessageBox = Brireria.Base.Utils.Helper.MessageBox;
 
 namespace Brireria.UI.MonitorControl.View.UserControlView
 {

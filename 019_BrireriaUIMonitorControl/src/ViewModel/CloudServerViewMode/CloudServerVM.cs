@@ -12,7 +12,6 @@ using Brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Protocol;
 using Brireria.Core.Device.WebSocketChannel.Model;
-using Brireria.Core.Device.WebSocketChannel.WebSocketMessageRouter;
 using Brireria.Core.Program;
 using Brireria.UI.Common.Component.Controls;
 using Brireria.UI.Common.Enum;

@@ -1,6 +1,4 @@
 using brireria.Core.Device.Model.Protocol;
-using Brireria.Base.Uitls.Model;
-using Brireria.Base.Uitls.Net.Enums;
 using Brireria.Bll.Device.Control;
 using Brireria.Core.Device.Control.Power.Model;
 using Brireria.UI.Common.Enum;

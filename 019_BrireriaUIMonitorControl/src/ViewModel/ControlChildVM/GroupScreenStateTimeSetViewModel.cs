@@ -1,4 +1,3 @@
-using brireria.Core.Device.Control.Black.Model;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.View;

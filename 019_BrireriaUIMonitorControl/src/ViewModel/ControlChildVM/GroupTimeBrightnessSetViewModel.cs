@@ -6,7 +6,6 @@ using Brireria.UI.MonitorControl.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using brireria.Core.Device.Control.Black.Model;
 
 
 namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM

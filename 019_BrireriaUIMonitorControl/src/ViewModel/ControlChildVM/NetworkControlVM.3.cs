@@ -8,7 +8,6 @@ using brireria.Core.Device.Model.Device;
 using Brireria.Core.Device.WebSocketChannel.Model.Network;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
-using Brireria.UI.Common.View.Window;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System;

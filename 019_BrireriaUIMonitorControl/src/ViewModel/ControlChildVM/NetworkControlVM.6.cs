@@ -5,7 +5,6 @@ using Brireria.Bll.Device;
 using Brireria.Bll.Model.Device;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
-using Brireria.UI.Common.View.BatchOperationResultBox;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System;

@@ -5,7 +5,6 @@ using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
 using Brireria.Core.Device.Control.Power.Model;
-using Brireria.Core.Device.Model.Protocol;
 using Brireria.UI.Common.View;
 using Brireria.UI.MonitorControl.DataConvert;
 using Brireria.UI.MonitorControl.Models;

@@ -1,5 +1,4 @@
 using Config;
-using Microsoft.Extensions.DependencyInjection;
 using Brireria.Base.FrameRouter.Attributes;
 using Brireria.Base.FrameRouter.ViewModel;
 using Brireria.Base.Utils.Helper;

@@ -4,7 +4,6 @@ using Brireria.UI.MonitorControl.View.Group;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 using Brireria.Bll.Model.Device;
 using Brireria.Base.Uitls.Models;
-using Brireria.UI.Common.Enum.Group;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;

@@ -21,9 +21,7 @@ using Brireria.Core.Device.WebSocketChannel;
 using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
-using Brireria.UI.MonitorControl.Models.LEDScreen;
 using Brireria.UI.MonitorControl.Models.ScanBoardModels;
-using Brireria.UI.MonitorControl.ViewModel.ScanBoard;
 using Brireria.UI.MonitorControl.View.LEDScreen;
 
 

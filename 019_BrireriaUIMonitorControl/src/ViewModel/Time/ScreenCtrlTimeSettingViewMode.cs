@@ -14,6 +14,7 @@ using Brireria.Core.Device.Model.Device;
 using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Core.Device.WebSocketChannel.Model.Network;
 using Brireria.Core.Device.WebSocketChannel.Model.Peripheral;
+using WSGpsInfo = Brireria.Core.Device.WebSocketChannel.Model.Network.WSGpsInfo;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.Component.Controls;
 using Brireria.UI.Common.Enum;

@@ -1,6 +1,6 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
 using brireria.Core.Device.Control.CommonModel;
-using brireria.Core.Device.Control.CommonModel.CommonEnum;
+using static brireria.Core.Device.Control.CommonModel.CommonEnum;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Bll.Device.Control;
@@ -165,7 +165,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     // MANUAL is only a placeholder here; on failure the mode flags are not changed
                     // and the state is not read.
-                    UpdateBlackScreenModel(false, AdjustModel.MANUAL);
+                    UpdateBlackScreenModel(false, AdjustModel.MANUALLY);
                 }
             });
         }
@@ -175,7 +175,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 switch (mode)
                 {
-                    case AdjustModel.MANUAL:
+                    case AdjustModel.MANUALLY:
                         ManualState = true;
                         AutoState = false;
                         break;
@@ -237,7 +237,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             ScreenStatusMode model = new ScreenStatusMode();
             if (ManualState)
             {
-                model.AdjustModel = AdjustModel.MANUAL;
+                model.AdjustModel = AdjustModel.MANUALLY;
             }
             else
             {
@@ -257,7 +257,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             });
             // The refresh is sent right after SetModel without waiting for its result, so it can
             // read the state before the mode change is applied.
-            if (model.AdjustModel == AdjustModel.MANUAL)
+            if (model.AdjustModel == AdjustModel.MANUALLY)
             {
                 GetBlackScreenValue();
             }

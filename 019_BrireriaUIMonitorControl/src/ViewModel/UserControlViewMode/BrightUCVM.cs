@@ -3,7 +3,6 @@ using brireria.Core.Device.Control.Brightness.Model;
 using brireria.Core.Device.Control.CommonModel;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Base.Log;
-using Brireria.Base.Utils.Base;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
 using Brireria.Bll.Model.Device;

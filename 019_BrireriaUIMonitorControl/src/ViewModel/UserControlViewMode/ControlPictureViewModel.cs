@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Base.MessageCenter;
-using Base.Network.WebSocket;
-using Base.TrackingPoint;
 using Brireria.Base.Utils.Helper;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Log;
@@ -16,33 +14,24 @@ using Brireria.Base.Network;
 using Brireria.Base.Network.WebSocket;
 using Brireria.Base.TrackingPoint.Models;
 using Brireria.Bll.Device.Control;
-using Brireria.Bll.Device.Device;
 using Brireria.Bll.Device.Log;
 using Brireria.Bll.Device.Monitor;
 using brireria.Core.Device.Control.Brightness.Model;
 using brireria.Core.Device.Control.ColorTemperature.Model;
 using brireria.Core.Device.Control.PlayControl.Model;
-using Brireria.Core.Device.Control.Resolution.Model;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using brireria.Core.Device.Control.CommonModel;
-using brireria.Core.Device.Device.Log.Model;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
-using brireria.Core.Device.Model.TrackingPoint;
-using Brireria.Core.Device.ProtocolModel;
 using Brireria.Core.Device.WebSocketChannel;
 using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Core.Device.WebSocketChannel.Model.ScreenSource;
 using Brireria.Core.TaskCenter;
 using Brireria.UI.Common.Enum;
-using Brireria.UI.Common.HandyControl;
 using Brireria.UI.Common.View;
-using Brireria.UI.Common.View.ItemView.Parameter;
-using Brireria.UI.Common.View.UpdateApplyStrage;
 using Brireria.UI.MonitorControl.Models;
 using Brireria.UI.MonitorControl.View.UserControlView.ControlChildView;
 using Brireria.UI.MonitorControl.ViewModel.ControlChildVM;
-using Brireria.UI.MonitorControl.ViewModel.Hardware;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 
 namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
@@ -53,7 +42,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
 
     private float _brightnessValue;
     private bool _manualBriEnable = true;
-    private string _brightnessModelStr = CommonEnum.AdjustModel.MANUAL.ToString();
+    private string _brightnessModelStr = CommonEnum.AdjustModel.MANUALLY.ToString();
     private System.Windows.Visibility _brightnessModelAutoVisibility ;
     private bool _briControlEnable = true;
     private float _rollBACKbrightValue;
@@ -136,7 +125,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         {
             NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 更新BrightnessModelStr：{_brightnessModelStr} => {value}");
             SetProperty(ref _brightnessModelStr, value);
-            ManualBriEnable = value==CommonEnum.AdjustModel.MANUAL.ToString();
+            ManualBriEnable = value==CommonEnum.AdjustModel.MANUALLY.ToString();
         }
     }
 
@@ -1170,7 +1159,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
 
         // This read runs alongside the SetModel call, so it can come back before the mode change
         // has been applied.
-        if (model.AdjustModel == CommonEnum.AdjustModel.MANUAL)
+        if (model.AdjustModel == CommonEnum.AdjustModel.MANUALLY)
         {
             NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 设置亮度模式，手动模式主动获取亮度");
             await GetBrightValue();
@@ -1351,13 +1340,13 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// The manual branch sets ScreenStateManualEnable, which also sets ScreenControlStateEnable.
     /// The AUTO branch changes neither of them.
     /// </summary>
-    private void UpdateBlackScreenModel(bool isSuccess,CommonEnum.AdjustModel mode = CommonEnum.AdjustModel.MANUAL)
+    private void UpdateBlackScreenModel(bool isSuccess,CommonEnum.AdjustModel mode = CommonEnum.AdjustModel.MANUALLY)
     {
         if (isSuccess)
         {
             switch (mode)
             {
-                case CommonEnum.AdjustModel.MANUAL:
+                case CommonEnum.AdjustModel.MANUALLY:
                     ScreenStateManualEnable = true;
                     ScreenStateAutoState = false;
                     break;
@@ -1458,7 +1447,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
 
         if (ScreenStateAutoState)
         {
-            mode.AdjustModel = CommonEnum.AdjustModel.MANUAL;
+            mode.AdjustModel = CommonEnum.AdjustModel.MANUALLY;
         }
         else
         {
@@ -1491,7 +1480,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         
         // When switching to manual, the current black or normal state is read again without
         // waiting for the mode change to be confirmed.
-        if (model.AdjustModel == CommonEnum.AdjustModel.MANUAL)
+        if (model.AdjustModel == CommonEnum.AdjustModel.MANUALLY)
         {
             await  GetBlackScreenValue();
         }

@@ -1,7 +1,6 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Base.Utils.Helper.Json;
 using Brireria.Base.Utils.Helper.Office.Excel;
 using Brireria.Bll.Device;
 using Brireria.Bll.Model.Device;

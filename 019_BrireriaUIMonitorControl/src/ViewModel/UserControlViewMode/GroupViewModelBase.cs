@@ -1,19 +1,13 @@
 using Brireria.Base.Utils.Helper;
 using Brireria.UI.Common;
 using Brireria.UI.Common.View;
-using Brireria.UI.MonitorControl.Model;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 using System.Runtime.CompilerServices;
 using Brireria.Bll;
 using Brireria.Base.Log;
-using Brireria.UI.MonitorControl.View.Device;
-using Brireria.UI.MonitorControl.Common.Helper;
-using brireria.Core.Device.Control.IrRemote.Model;
-using brireria.Core.Device.Control.IrRemote;
 using Brireria.Bll.Device.Control;
-using Brireria.Base.Event;
 using Brireria.Base.Uitls.Models;
 using System.Collections.ObjectModel;
 

@@ -3,7 +3,6 @@ using Brireria.Bll.Device.Control;
 using Brireria.Base.Log;
 using brireria.Core.Device.Control.VideoSource.Model;
 using brireria.Core.Device.Model.Protocol;
-using Brireria.UI.MonitorControl.Common.Helper;
 using Brireria.UI.MonitorControl.Models;
 using Brireria.UI.MonitorControl.View;
 using System.Windows;

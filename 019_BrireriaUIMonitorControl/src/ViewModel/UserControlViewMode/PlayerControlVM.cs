@@ -1,5 +1,4 @@
 using Brireria.Bll.Model.Device;
-using Brireria.Bll.OrgDevice;
 using Brireria.UI.Common.ViewModel;
 
 namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode

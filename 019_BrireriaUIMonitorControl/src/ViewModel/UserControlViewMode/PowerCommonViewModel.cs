@@ -11,7 +11,6 @@ using Brireria.Base.Log;
 using Brireria.Base.Uitls.Models;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
-using Brireria.Core.Device.Control.Extend.AccessModel;
 using Brireria.Core.Device.Control.Power.Model;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;

@@ -1,12 +1,9 @@
 using Base.MessageCenter;
-using Base.Utils.Extensions;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Microsoft.WindowsAPICodePack.Shell;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Bll.Common;
 using Brireria.Bll.Device.Control;
 using Brireria.UI.Common;
 using Brireria.UI.Common.Component;

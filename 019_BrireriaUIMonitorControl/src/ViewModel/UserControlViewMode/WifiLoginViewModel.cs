@@ -12,7 +12,6 @@ using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Core.Device.WebSocketChannel.Model.Network;
 using brireria.Core.Device.Control.NetWork;
 using brireria.Core.Device.Model.Protocol;
-using brireria.Core.Util;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -18,7 +18,6 @@ using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.Schedule.Models;
-using Brireria.UI.Schedule.Helper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Uitls.Models;
-using Brireria.Core.Program.Api;
 using Brireria.Core.Program.Model.Data;
 using System;
 using System.Windows.Input;

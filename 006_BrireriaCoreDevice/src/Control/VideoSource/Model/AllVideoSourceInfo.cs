@@ -21,5 +21,11 @@ namespace brireria.Core.Device.Control.VideoSource.Model
         /// 当前南向模式，主要用来捕获自定义时钟致用户手动切换南向模式的情况，目前暂时只有5和7吋小板电视支持
         /// </summary>
         public int CurrentSouthMode { get; set; }
+
+        /// <summary>
+        /// 当前视频源编号
+        /// </summary>
+        public int CurrentSource { get; set; }
+        public List<VideoSourceInfo> VideoSourceList { get; set; }
     }
 }

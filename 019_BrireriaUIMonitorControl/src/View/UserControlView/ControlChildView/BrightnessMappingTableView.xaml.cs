@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Brireria.Base.MessageCenter;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.MonitorControl.ViewModel.ControlChildVM;
-using MessageBox = Brireria.Base.Utils.Helper.MessageBox;
 
 namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
 {

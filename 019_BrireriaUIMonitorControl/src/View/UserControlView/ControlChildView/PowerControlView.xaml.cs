@@ -1,8 +1,5 @@
 using Brireria.Base.FrameRouter.Attributes;
-using Brireria.Base.FrameRouter.Messages;
-using Brireria.UI.Common.Classes;
 using Brireria.UI.Common.Component.Lifecycle;
-using Brireria.UI.Common.Const;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,4 @@
-using Brireria.UI.Common.Bll;
 using Brireria.UI.Common.Component.Windows;
-using Brireria.UI.Common.Const;
-using Brireria.UI.Common.Model;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.MonitorControl.ViewModel.ControlChildVM;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Base.MessageCenter;
-using BLL.Tool;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Uitls.Models;
 using Brireria.UI.Common.Component;

@@ -2,7 +2,6 @@ using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.FrameRouter.Service;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.ViewModel;
-using brireria.UI.Device.Models.Device;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;

@@ -3,7 +3,6 @@ using Config;
 using brireria.Core.Device.Model.Device;
 using Brireria.Core.Device.Control.ServerConfig.Model;
 using Brireria.UI.Common.Component;
-using Brireria.UI.Common.Component.RouterRegion;
 using Brireria.Base.Utils.Helper;
 
 namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem;

@@ -2,7 +2,6 @@ using Config;
 using brireria.Core.Device.Model.Device;
 using Brireria.UI.Device.Models.Upgrade;
 using Brireria.UI.Common.Component;
-using Brireria.UI.Common.Component.RouterRegion;
 using System.Collections.Generic;
 using Brireria.Base.Utils.Helper;
 

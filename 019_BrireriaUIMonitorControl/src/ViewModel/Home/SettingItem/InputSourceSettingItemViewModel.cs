@@ -4,7 +4,6 @@ using Brireria.Bll.Device.Monitor;
 using Brireria.Bll.Model.Device;
 using Brireria.UI.Common.Component;
 using Brireria.UI.MonitorControl.Models;
-using Brireria.UI.MonitorControl.View.Click;
 using brireria.Core.Device.Model.Device;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.Component;
 using Brireria.UI.MonitorControl.Models;
-using Brireria.UI.MonitorControl.View.Click;
 using Base.MessageCenter;
 using brireria.Core.Device.Model.Device;
 

@@ -6,7 +6,6 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
 using Brireria.UI.Common.Component;
 using Brireria.UI.MonitorControl.Models;
-using Brireria.UI.MonitorControl.View.Click;
 using brireria.Core.Device.Model.Device;
 using System.Threading.Tasks;
 

@@ -2,8 +2,6 @@ using Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.Component;
 using Brireria.UI.MonitorControl.Models;
 using Brireria.UI.MonitorControl.View;
-using Brireria.UI.MonitorControl.View.Click;
-using Brireria.UI.MonitorControl.ViewModel.DeviceControl;
 using brireria.Core.Device.Model.Device;
 
 

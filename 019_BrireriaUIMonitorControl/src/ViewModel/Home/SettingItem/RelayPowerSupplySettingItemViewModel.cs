@@ -1,3 +1,4 @@
+using Brireria.UI.MonitorControl.Helpers;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
@@ -34,7 +35,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             // Null means no resource key is known yet, so a language change leaves the "--"
             // placeholder as it is.
             currentStatusDescResourceStr = null;
-            Title = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_RelayPowerSupply);
+            Title = ResourceDictionaryManager.GetResource(ResourceDefine.Control_RelayPowerSupply);
             CommonAppConfig.AppLanguageChanged += RefreshText;
         }
 
@@ -51,8 +52,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                 viewModel.SetDialogType(DialogType.Warning);
                 // The warning text follows the state before the click: when _isStop is true the
                 // confirm will start the supplies, otherwise it will stop them.
-                viewModel.Content = ResourceDictionaryManager.GetResource(_isStop ? ResourceDictionaryManager.Control_RelayPowerSupplyStopWarning : ResourceDictionaryManager.Control_RelayPowerSupplyStatrWarning);
-                viewModel.ContentTip = ResourceDictionaryManager.GetResource(_isStop ? ResourceDictionaryManager.Control_RelayPowerSupplyStopWarningTip : ResourceDictionaryManager.Control_RelayPowerSupplyStatrWarningTip);
+                viewModel.Content = ResourceDictionaryManager.GetResource(_isStop ? ResourceDefine.Control_RelayPowerSupplyStopWarning : ResourceDefine.Control_RelayPowerSupplyStatrWarning);
+                viewModel.ContentTip = ResourceDictionaryManager.GetResource(_isStop ? ResourceDefine.Control_RelayPowerSupplyStopWarningTip : ResourceDefine.Control_RelayPowerSupplyStatrWarningTip);
                 viewModel.TipsVisibility = Visibility.Visible;
                 viewModel.ConfirmCallback = async () =>
                 {
@@ -63,14 +64,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                     if (result)
                     {
                         _isStop = !_isStop;
-                        CurrentStatusDesc = ResourceDictionaryManager.GetResource(_isStop ? ResourceDictionaryManager.Control_ClickStop : ResourceDictionaryManager.Control_ClickStart);
+                        CurrentStatusDesc = ResourceDictionaryManager.GetResource(_isStop ? ResourceDefine.Control_ClickStop : ResourceDefine.Control_ClickStart);
                         // The key is stored beside the translated text so RefreshText can
                         // translate the label again after a language change.
-                        currentStatusDescResourceStr = _isStop ? ResourceDictionaryManager.Control_ClickStop : ResourceDictionaryManager.Control_ClickStart;
+                        currentStatusDescResourceStr = _isStop ? ResourceDefine.Control_ClickStop : ResourceDefine.Control_ClickStart;
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_RelayPowerSupplySetFailed));
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_RelayPowerSupplySetFailed));
                     }
                     IsLoading = false;
                 };
@@ -128,7 +129,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             var status = _powerCommonViewModel.GetPowersStatus();
             // This card uses the Open/Close keys here but the ClickStop/ClickStart keys after a
             // toggle, so the label wording depends on how the status was last reached.
-            currentStatusDescResourceStr = status ? ResourceDictionaryManager.Control_MFN_Grid_Btn_Open : ResourceDictionaryManager.Control_MFN_Grid_Btn_Close;
+            currentStatusDescResourceStr = status ? ResourceDefine.Control_MFN_Grid_Btn_Open : ResourceDefine.Control_MFN_Grid_Btn_Close;
             CurrentStatusDesc = ResourceDictionaryManager.GetResource(currentStatusDescResourceStr);
             if (deviceModel.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching != null && deviceModel.SFConfig.ConfigInfo.Resolution.CustomVideoSourceModeSwitching == true)
             {
@@ -152,7 +153,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             {
                 CurrentStatusDesc = ResourceDictionaryManager.GetResource(currentStatusDescResourceStr);
             }
-            Title = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_RelayPowerSupply);
+            Title = ResourceDictionaryManager.GetResource(ResourceDefine.Control_RelayPowerSupply);
         }
 
         ~RelayPowerSupplySettingItemViewModel()

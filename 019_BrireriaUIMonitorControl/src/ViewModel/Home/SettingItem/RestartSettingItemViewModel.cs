@@ -1,3 +1,4 @@
+using Brireria.UI.MonitorControl.Helpers;
 using Brireria.Base.Log;
 using Base.MessageCenter;
 using Brireria.Base.Utils.Helper;
@@ -13,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows;
 using Brireria.UI.Device.ViewModel;
 using System.Threading.Tasks;
-using Brireria.Device.Extens;
 
 namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
 {
@@ -51,8 +51,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             if (dlg.DataContext is DialogBoxViewModel viewModel)
             {
                 viewModel.SetDialogType(DialogType.Warning);
-                viewModel.Content = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_ReStatrWarning);
-                viewModel.ContentTip = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_ReStatrWarningTip);
+                viewModel.Content = ResourceDictionaryManager.GetResource(ResourceDefine.Control_ReStatrWarning);
+                viewModel.ContentTip = ResourceDictionaryManager.GetResource(ResourceDefine.Control_ReStatrWarningTip);
                 viewModel.TipsVisibility = Visibility.Visible;
                 viewModel.ConfirmCallback = DeveiceRestart;
                 dlg.ShowDialog();

@@ -1,3 +1,4 @@
+using Brireria.UI.MonitorControl.Helpers;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
@@ -44,6 +45,6 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             RouterManager.Instance.MonitorRouter?.NavigateTo(MonitorRouterName.SourceTypePage);
         }
 
-        private const string TitleResourceName = ResourceDictionaryManager.Control_ScreenTopology;
+        private const string TitleResourceName = ResourceDefine.Control_ScreenTopology;
     }
 }

@@ -1,3 +1,4 @@
+using Brireria.UI.MonitorControl.Helpers;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
@@ -5,7 +6,7 @@ using Brireria.UI.Common.Component;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Config;
-using brireria.Core.Device.Control.CommonModel.CommonEnum;
+using static brireria.Core.Device.Control.CommonModel.CommonEnum;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using brireria.Core.Device.Model.Device;
 using System;
@@ -15,7 +16,6 @@ using brireria.Core.Device.Model.Protocol;
 using Brireria.Base.Network.WebSocket;
 using Brireria.Core.Device.WebSocketChannel.Model.ScreenSource;
 using Brireria.Core.Device.WebSocketChannel.Model;
-using Brireria.Core.Device.WebSocketChannel.WebSocketMessageRouter;
 using Brireria.Bll.Device.Monitor;
 
 namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
@@ -35,7 +35,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             IsSingleZoneButton = false;
             CurrentStatusDesc = "--";
             currentStatusDescResourceStr = null;
-            Title = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_ScreenState);
+            Title = ResourceDictionaryManager.GetResource(ResourceDefine.Control_ScreenState);
             CommonAppConfig.AppLanguageChanged += RefreshText;
         }
 
@@ -76,8 +76,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         if (data != null)
                         {
                             _screenStatusData = data;
-                            CurrentStatusDesc = ResourceDictionaryManager.GetResource(data.Status == "OPEN" ? ResourceDictionaryManager.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen);
-                            currentStatusDescResourceStr = data.Status == "OPEN" ? ResourceDictionaryManager.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen;
+                            CurrentStatusDesc = ResourceDictionaryManager.GetResource(data.Status == "OPEN" ? ResourceDefine.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen);
+                            currentStatusDescResourceStr = data.Status == "OPEN" ? ResourceDefine.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen;
                             tcs.TrySetResult(true);
                             return;
                         }
@@ -137,15 +137,15 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_ScreenStateSetFailed));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_ScreenStateSetFailed));
                 }
                 else
                 {
                     // The cache is replaced only on success, so a failed set leaves the next
                     // toggle aimed at the same target.
                     _screenStatusData = setValue;
-                    CurrentStatusDesc = ResourceDictionaryManager.GetResource(setValue.Status == "OPEN" ? ResourceDictionaryManager.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen);
-                    currentStatusDescResourceStr = setValue.Status == "OPEN" ? ResourceDictionaryManager.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen;
+                    CurrentStatusDesc = ResourceDictionaryManager.GetResource(setValue.Status == "OPEN" ? ResourceDefine.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen);
+                    currentStatusDescResourceStr = setValue.Status == "OPEN" ? ResourceDefine.Control_NormalDisplay : ResourceDictionaryManager.BlackScreen;
                 }
                 IsLoading = false;
             });
@@ -157,7 +157,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             {
                 CurrentStatusDesc = ResourceDictionaryManager.GetResource(currentStatusDescResourceStr);
             }
-            Title = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_ScreenState);
+            Title = ResourceDictionaryManager.GetResource(ResourceDefine.Control_ScreenState);
         }
 
         public override void OnUnLoad()
@@ -191,7 +191,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         // as it was, so a language change can show the old text again.
                         if (data.Data != null && data.Data.IsInternalSource)
                         {
-                            CurrentStatusDesc = ResourceDictionaryManager.GetResource(ResourceDictionaryManager.Control_NormalDisplay);
+                            CurrentStatusDesc = ResourceDictionaryManager.GetResource(ResourceDefine.Control_NormalDisplay);
                             if (_screenStatusData != null)
                             {
                                 // The cache is updated so the next click toggles to blackout.

@@ -7,8 +7,6 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.View;
-using Brireria.UI.Common.ViewModel.Converters.Common;
-using Brireria.UI.Common.ViewModel.Converters.SpecifyLang;
 using Brireria.UI.MonitorControl.View.UserControlView;
 using System.Windows;
 using System.Windows.Media;
