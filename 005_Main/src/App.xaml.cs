@@ -16,6 +16,8 @@ using Brireria.Base.TrackingPoint.Helper;
 using Brireria.Base.TrackingPoint.Models.Enums;
 using Brireria.Base.Utils.Helper;
 using brireria.Core.Device;
+using Brireria.Core.Program.Publish;
+using Brireria.Core.TaskCenter;
 using brireria.Core.Device.Model.Device;
 using Brireria.Core.CommonConfig.Config;
 using Main.UiMonitor;
@@ -48,6 +50,8 @@ namespace Main
             // straight away.
             NLogHelper.Init(CommonFolderHelper.LogFilesFolder);
             ReadConfigInfo();
+            PublichTaskManager.GetInstance().AddTaskExecutor(TaskType.Play, new PublishPlayListExecutor());
+            PublichTaskManager.GetInstance().AddTaskExecutor(TaskType.Schedule, new PublishScheduleTaskExecutor());
 
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             DispatcherUnhandledException += Application_DispatcherUnhandledException;

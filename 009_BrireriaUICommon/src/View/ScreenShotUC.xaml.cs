@@ -206,7 +206,7 @@ namespace Brireria.UI.Common.View
                 if(deviceModelScreenShotInfo != null)
                 {
                     //手动截图
-                    if (deviceModelScreenShotInfo.ScreenShotState == ScreenShotState.NotShotted)
+                    if (deviceModelScreenShotInfo.ScreenShotState == ScreenShotState.None)
                     {
                         //手动截图
                         deviceModelScreenShotInfo.OnManualScreenShot();

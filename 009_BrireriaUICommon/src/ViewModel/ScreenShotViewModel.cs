@@ -248,14 +248,14 @@ namespace Brireria.UI.Common.ViewModel
             if (models != null)
             {
                 ScreenShots.AddRange(models);
-                // When paging is on, the grid is padded with Off placeholders up to nine. Every
+                // When paging is on, the grid is padded with UnDisplay placeholders up to nine. Every
                 // page then keeps the same layout; for example, 4 devices on the last page get 5
                 // blank tiles. On a single-page screen it is not padded.
                 for (var i = models.Count; IsNeedFlipPages && i < MaxScreenShotCount; i++)
                 {
                     ScreenShots.Add(new DeviceModelScreenShotInfo
                     {
-                        ScreenShotState = ScreenShotState.Off
+                        ScreenShotState = ScreenShotState.UnDisplay
                     });
                 }
 
@@ -326,16 +326,16 @@ namespace Brireria.UI.Common.ViewModel
         }
         private void SubscribeSourceSwitch(string sn, DeviceModelScreenShotInfo deviceModelScreenShotInfo)
         {
-            BatchDeviceWebSocketService.Instance.SubscribeForDevice(sn, MessageTopic.source_switch,
+            BatchDeviceWebSocketService.Instance.SubscribeForDevice(sn, MessageTopic.source_switch_step,
                 false, (topic, resultSn, result) =>
                 {
                     // The callback checks topic and serial again and handles only the final step
                     // of a switch that carries data.
-                    if (topic == MessageTopic.source_switch.ToString() && resultSn.Equals(sn))
+                    if (topic == MessageTopic.source_switch_step.ToString() && resultSn.Equals(sn))
                     {
                         var message = iJsonConvert.DeserializeObject<WSMessage<WSSourceSwitchStep>>(System.Text
                             .Encoding.UTF8.GetString(result.Span));
-                        if (message?.data != null && message.data.Step == SourceSwitchStep.OverStep &&
+                        if (message?.data != null && message.data.Step == SourceSwitchStep.AfterSwitch &&
                             message.data.Data != null)
                         {
                             // Stored before the state check, because the play-event handler reads
@@ -354,11 +354,11 @@ namespace Brireria.UI.Common.ViewModel
             {
                 // Going back to the internal source resets only a tile that showed the external
                 // marker. Otherwise play events drive the state.
-                if (ScreenShotState.ExternalSource == deviceModelScreenShotInfo.ScreenShotState)
+                if (ScreenShotState.OutsideSource == deviceModelScreenShotInfo.ScreenShotState)
                 {
                     NLogHelper.LogInfo(LogModuleType.UiControl,
                         $"{deviceModelScreenShotInfo.Sn} SubscribeSourceSwitch {data.IsInternalSource} {data.Name} 外源切内源");
-                    deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.InternalSource, null, "");
+                    deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.None, null, "");
                 }
                 else
                 {
@@ -377,7 +377,7 @@ namespace Brireria.UI.Common.ViewModel
                 // continuation runs on a thread-pool thread, not the UI thread.
                 Task.Delay(1000).ContinueWith(x =>
                 {
-                    deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.ExternalSource, null, data.Name);
+                    deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.OutsideSource, null, data.Name);
                 });
             }
         }
@@ -410,7 +410,7 @@ namespace Brireria.UI.Common.ViewModel
                                 // overwriting the stopped-playback state.
                                 Task.Delay(1000).ContinueWith(x =>
                                 {
-                                    deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.InternalSource, null,
+                                    deviceModelScreenShotInfo.SetScreenShotState(ScreenShotState.None, null,
                                         "");
                                 });
                             }
@@ -449,7 +449,7 @@ namespace Brireria.UI.Common.ViewModel
 
         private void UnSubscribeSourceSwitchChanged(string sn)
         {
-            BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(sn, MessageTopic.source_switch,
+            BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(sn, MessageTopic.source_switch_step,
                 _currentGuid);
         }
 
@@ -480,11 +480,11 @@ namespace Brireria.UI.Common.ViewModel
                         BatchGetScreenShotService.Instance.RemoveGetScreenShotTask(screenShotInfo);
                         screenShotInfo.SetScreenShotState(ScreenShotState.Offline, null, "");
                     }
-                    else if (device.Status == DeviceStatus.Online)
+                    else if (device.Status == DeviceStatus.OnlineNotLogged)
                     {
                         NLogHelper.LogInfo(LogModuleType.UiControl, device.Sn + " DeviceModelChanged 设备在线未登录");
                         BatchGetScreenShotService.Instance.RemoveGetScreenShotTask(screenShotInfo);
-                        screenShotInfo.SetScreenShotState(ScreenShotState.NotLogged_in, null, "");
+                        screenShotInfo.SetScreenShotState(ScreenShotState.LogOut, null, "");
                     }
                     else
                     {

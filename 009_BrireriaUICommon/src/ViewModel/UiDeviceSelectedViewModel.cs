@@ -154,12 +154,12 @@ namespace Brireria.UI.Common.ViewModel
             if (SelectedTreeItemModel is TreeDeviceItemModel selectTreeDeviceItemModel && selectTreeDeviceItemModel.SN == newDevice.Sn)
             {
                 //处理设备登录或者退出状态变更的状态，其他内部状态影响不了界面
-                if (oldDevice.Status == DeviceStatus.Offline && newDevice.Status == DeviceStatus.Online)
+                if (oldDevice.Status == DeviceStatus.Offline && newDevice.Status == DeviceStatus.OnlineLogged)
                 {
                     //归属设备登录成功
                     OnTreeDeviceItemLogined(selectTreeDeviceItemModel, oldDevice.Status);
                 }
-                else if (oldDevice.Status == DeviceStatus.Online && newDevice.Status == DeviceStatus.Offline)
+                else if (oldDevice.Status == DeviceStatus.OnlineLogged && newDevice.Status == DeviceStatus.Offline)
                 {
                     //归属设备退出登录
                     OnTreeDeviceItemLogout(selectTreeDeviceItemModel, oldDevice.Status);

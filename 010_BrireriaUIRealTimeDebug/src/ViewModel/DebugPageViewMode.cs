@@ -428,7 +428,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                     var model = dlg.DataContext as DialogBoxViewModel;
                     if (model != null)
                     {
-                        model.SetDialogType(DialogType.Info);
+                        model.SetDialogType(DialogType.Notice);
                         model.Content = $"{ResourceDictionaryManager.GetResource("DebugPage_RemoveTip")}";
                         model.ContentTip = SelectedPublish.Value == 0 ? $@"{ResourceDictionaryManager.GetResource("DebugPage_RemoveTip2")}" : $"{ResourceDictionaryManager.GetResource("DebugPage_RemoveTip1")}";
                         model.TipsVisibility = System.Windows.Visibility.Visible;
@@ -470,12 +470,12 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                         }
                         else
                         {
-                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Fail);
+                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Error);
                         }
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Fail);
+                        ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Error);
                     }
                 });
         }
@@ -499,12 +499,12 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                         }
                         else
                         {
-                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Fail);
+                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Error);
                         }
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Fail);
+                        ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_RemoveFail")}", ResultType.Error);
                     }
                 });
         }
@@ -679,7 +679,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                         TestRead = "";
                         if (!_isLoading)
                         {
-                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Fail);
+                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Error);
 
                             NLogHelper.LogDebug("回读失败：读取节目页内容失败");
                         }
@@ -734,7 +734,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                             // flag is set.
                             if (DeviceModel.Status != DeviceStatus.Offline)
                             {
-                                ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Fail);
+                                ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Error);
 
                                 NLogHelper.LogDebug("回读失败：读取节目页内容失败");
                             }
@@ -771,7 +771,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                 // 读取失败
                 IsShowReadOverlay = false;
                 IsShowReadError = true;
-                ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Fail);
+                ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Error);
                 NLogHelper.LogDebug("回读失败：读取局部更新内容失败");
             });
         }
@@ -821,7 +821,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                         else
                         {
                             IsShowReadError = true;
-                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Fail);
+                            ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Error);
 
                             NLogHelper.LogDebug("回读失败：读取局部更新文件失败");
                         }
@@ -844,7 +844,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_WriteFail")}", ResultType.Fail);
+                        ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_WriteFail")}", ResultType.Error);
                     }
                 });
         }
@@ -879,7 +879,7 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_WriteFail")}", ResultType.Fail);
+                    ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_WriteFail")}", ResultType.Error);
                 }
             });
         }

@@ -32,5 +32,6 @@ namespace Brireria.Bll.Device
         Failed,
         Processing,
         None,
+        ManualLocking,//手动截图被锁定（自动截图中），界面短暂提示
     }
 }

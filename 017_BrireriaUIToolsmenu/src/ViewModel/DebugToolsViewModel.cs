@@ -256,7 +256,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 LogService.Instance.SetDeviceModel(this.CurrentDeviceModel);
                 ToolsService.Instance.SetDeviceModel(this.CurrentDeviceModel);
                 // 设备状态变更（比如原在线→离线）也会触发，状态改变则有效性变更
-                ValidDevice = CurrentDeviceModel.Status == DeviceStatus.Online;
+                ValidDevice = CurrentDeviceModel.Status == DeviceStatus.OnlineLogged;
                 // 统一走tab刷新逻辑（无变化则加载也会执行）
                 RefreshActiveTabData();
                 // 切换设备时清空搜索条件
@@ -305,7 +305,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         {
             // The property pattern also matches a null item, so a null or non-online item with the
             // same SN marks the page invalid.
-            if (treeDeviceItemModel?.SN == CurrentDeviceModel?.Sn && (treeDeviceItemModel is not { Status: DeviceStatus.Online }))
+            if (treeDeviceItemModel?.SN == CurrentDeviceModel?.Sn && (treeDeviceItemModel is not { Status: DeviceStatus.OnlineLogged }))
             {
                 ValidDevice = false;
                 IsSupport = true;
@@ -322,7 +322,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             // Offline devices and devices with no version keep IsSupport true, so the
             // update-needed page is only shown for an online device that reports itself
             // unsupported.
-            if (CurrentDeviceModel is not { Status: DeviceStatus.Online } || CurrentDeviceModel.Version is null)
+            if (CurrentDeviceModel is not { Status: DeviceStatus.OnlineLogged } || CurrentDeviceModel.Version is null)
             {
                 return;
             }
@@ -345,7 +345,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         private void LoadUserSoftwareData()
         {
             // 通过协议读用户软件开关状态
-            if (CurrentDeviceModel is { Status: DeviceStatus.Online })
+            if (CurrentDeviceModel is { Status: DeviceStatus.OnlineLogged })
             {
                 GetADBState();
                 Get485State();
@@ -367,7 +367,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         // 检查当前设备是否可用（在线且已登录）
         private bool IsDeviceOnlineAndLoggedIn()
         {
-            return CurrentDeviceModel is { Status: DeviceStatus.Online };
+            return CurrentDeviceModel is { Status: DeviceStatus.OnlineLogged };
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         }
         public void OnClearConfig(object obj)
         {
-            ShowDialogWindow(DialogType.ConfirmCancel,ResourceDictionaryManager.GetResource("Debugging_ensureclear"), "", () =>
+            ShowDialogWindow(DialogType.Notice,ResourceDictionaryManager.GetResource("Debugging_ensureclear"), "", () =>
             {
                 LogService.Instance.CleanSysLog(result =>
                 {
@@ -624,7 +624,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 }
                 if (string.IsNullOrWhiteSpace(logPath))
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warn);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
                     NLogHelper.LogDebug("获取软件日志路径为空返回");
                     IsDownLoadingSoftLog = false;
                     return;
@@ -680,7 +680,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                         else
                         {
                             NLogHelper.LogDebug("软件日志下载失败：" + result.Message);
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warn);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
                         }
                         IsDownLoadingSoftLog = false;
                     }, (long percent, long total) =>
@@ -934,7 +934,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 }
                 if (string.IsNullOrWhiteSpace(logPath))
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warn);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
                     NLogHelper.LogDebug("获取系统日志路径为空返回");
                     IsDownLoadingSysLog = false;
                     return;
@@ -980,7 +980,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                         else
                         {
                             NLogHelper.LogDebug("系统日志下载失败：" + result.Message);
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warn);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
                         }
                         IsDownLoadingSysLog = false;
                     }, (long percent, long total) =>
@@ -1117,7 +1117,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     // A missing log folder ends here with the busy flag cleared and a warning. No
                     // archive is produced.
                     IsDownLoadingViplexExpressLog = false;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warn);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
                     return;
                 }
                 //Delete Temp copy files
@@ -1195,7 +1195,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             {
                 NLogHelper.LogDebug("下载上位机日志，压缩过程中出现错误: " + ex.Message);
                 IsDownLoadingViplexExpressLog = false;
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warn);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
                 return;
             }
         }        
@@ -1214,7 +1214,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             {
                 // The dialog is modal, so one of the callbacks has set isClosing before the return
                 // below. Without an active download, closing is allowed without asking.
-                this.ShowDialogWindow(DialogType.ConfirmCancel, ResourceDictionaryManager.GetResource("Debugging_ensureclose"), "", () =>
+                this.ShowDialogWindow(DialogType.Notice, ResourceDictionaryManager.GetResource("Debugging_ensureclose"), "", () =>
                 {
                     isClosing = true;
                 }, () =>
@@ -1540,7 +1540,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         }
         public void UpdataPorgramList()
         {
-            if (CurrentDeviceModel is not { Status: DeviceStatus.Online })
+            if (CurrentDeviceModel is not { Status: DeviceStatus.OnlineLogged })
             {
                 return;
             }
@@ -2039,7 +2039,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                 }
             });
         }
@@ -2049,7 +2049,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         /// <param name="hideOverlayAfterComplete">是否在完成后隐藏遮罩（用于区分操作类型）</param>
         private void RefreshRunningStatus(bool hideOverlayAfterComplete = false)
         {
-            if (CurrentDeviceModel == null || CurrentDeviceModel.Status != DeviceStatus.Online)
+            if (CurrentDeviceModel == null || CurrentDeviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 // The overlay is cleared even when the device is offline, so an operation that
                 // expected a refresh does not leave the overlay up.
@@ -2099,7 +2099,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
         /// <param name="hideOverlayAfterComplete">是否在完成后隐藏软件操作遮罩（用于区分操作类型）</param>
         private void LoadInstalledSoftwareList(bool hideOverlayAfterComplete = false)
         {
-            if (CurrentDeviceModel == null || CurrentDeviceModel.Status != DeviceStatus.Online)
+            if (CurrentDeviceModel == null || CurrentDeviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 // 在 UI 线程中更新集合
                 Application.Current.Dispatcher.Invoke(() =>
@@ -2237,7 +2237,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                         }
                         else
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                             // The failure path clears the flag directly without a dispatcher call.
                             SetDeviceSoftwareOperatingStatus(deviceSn, false);
                         }
@@ -2245,7 +2245,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     catch (Exception ex)
                     {
                         NLogHelper.LogError("运行软件异常: " + ex.Message);
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                         SetDeviceSoftwareOperatingStatus(deviceSn, false);
                     }
                 });
@@ -2290,14 +2290,14 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                         }
                         else
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                             SetDeviceSoftwareOperatingStatus(deviceSn, false);
                         }
                     }
                     catch (Exception ex)
                     {
                         NLogHelper.LogError("停止软件异常: " + ex.Message);
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                         SetDeviceSoftwareOperatingStatus(deviceSn, false);
                     }
                 });
@@ -2319,7 +2319,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             if (obj is InstalledAppInfo appInfo && CurrentDeviceModel != null)
             {
                 // 先弹窗确认
-                ShowDialogWindow(DialogType.ConfirmCancel, $"确认卸载软件 \"{appInfo.Label}\"？", "", () =>
+                ShowDialogWindow(DialogType.Notice, $"确认卸载软件 \"{appInfo.Label}\"？", "", () =>
                 {
                     // The SN is read when the user confirms and not when the dialog opened.
                     var deviceSn = CurrentDeviceModel?.Sn ?? string.Empty;
@@ -2355,7 +2355,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                             }
                             else
                             {
-                                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                                 // 卸载失败时立即隐藏遮罩
                                 SetDeviceSoftwareOperatingStatus(deviceSn, false);
                             }
@@ -2363,7 +2363,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                         catch (Exception ex)
                         {
                             NLogHelper.LogError("卸载软件异常: " + ex.Message);
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warn);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Warning);
                             SetDeviceSoftwareOperatingStatus(deviceSn, false);
                         }
                     });

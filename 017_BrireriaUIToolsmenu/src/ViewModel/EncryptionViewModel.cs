@@ -212,15 +212,15 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 }
                 else if (result != null && result.Data != null && result.Data.Encry == 2)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_OldKeyError"), ResultType.Fail, 3, null);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_OldKeyError"), ResultType.Error, 3, null);
                 }
                 else if (result != null && result.Data != null && result.Data.Encry == 3)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_PWDError"), ResultType.Fail, 3, null);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_PWDError"), ResultType.Error, 3, null);
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Fail, 3, null);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), ResultType.Error, 3, null);
                 }
             });
         }

@@ -314,7 +314,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             {
                 if (result != null && result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                     // On success the dialog closes. On failure it stays open so the user can
                     // retry.
                     OnCancel(_win);
@@ -322,7 +322,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     return ;
                 }
                 //设置失败
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), UI.Common.Enum.ResultType.Failure);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), UI.Common.Enum.ResultType.Error);
 
             });
         }

@@ -269,7 +269,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult("设置日志配置失败", ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult("设置日志配置失败", ResultType.Error, 3);
                     NLogHelper.LogDebug("设置日志配置失败");
                 }
             });

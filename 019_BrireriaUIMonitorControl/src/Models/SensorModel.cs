@@ -122,7 +122,7 @@ public class SensorModel : ViewModelBase
     private SensorList _sensorList;
     public SensorList SensorList
     {
-        get => _sensorList; set => SetProperty(ref _sensorList, value, () => { }, nameof(SensorList));
+        get => _sensorList; set => SetProperty(ref _sensorList, value, propertyName: nameof(SensorList));
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ public class SensorModel : ViewModelBase
     private ObservableCollection<ComboBoxMenuItem> _vendors;
     public ObservableCollection<ComboBoxMenuItem> Vendors
     {
-        get => _vendors; set => SetProperty(ref _vendors, value, () => { }, nameof(Vendors));
+        get => _vendors; set => SetProperty(ref _vendors, value, propertyName: nameof(Vendors));
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ public class SensorModel : ViewModelBase
     {
         get => _selectedVendor; set
         {
-            SetProperty(ref _selectedVendor, value, () => { }, nameof(SelectedVendor));
+            SetProperty(ref _selectedVendor, value, propertyName: nameof(SelectedVendor));
             UpdateFilteredSensors();
         }
     }
@@ -168,7 +168,7 @@ public class SensorModel : ViewModelBase
                     sensor.PropertyChanged -= OnSensorPropertyChanged;
                 }
             }
-            SetProperty(ref _filteredSensors, value, () => { }, nameof(FilteredSensors));
+            SetProperty(ref _filteredSensors, value, propertyName: nameof(FilteredSensors));
             if (_filteredSensors != null)
             {
                 _filteredSensors.CollectionChanged += OnFilteredSensorsCollectionChanged;
@@ -237,7 +237,7 @@ public class SensorModel : ViewModelBase
     private bool _canSensorApply;
     public bool CanSensorApply
     {
-        get => _canSensorApply; set => SetProperty(ref _canSensorApply, value, () => { }, nameof(CanSensorApply));
+        get => _canSensorApply; set => SetProperty(ref _canSensorApply, value, propertyName: nameof(CanSensorApply));
     }
 
     /// <summary>

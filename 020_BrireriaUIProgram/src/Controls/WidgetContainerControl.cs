@@ -1,3 +1,4 @@
+using Brireria.Core.Program.Models.Enums;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -45,7 +45,7 @@ namespace Brireria.UI.Program.DataAccess
                 // it.
                 widgetMediaStore.IsExist = File.Exists(model.FilePath);
                 // Only video shows a duration. The stored string must equal the enum name exactly.
-                widgetMediaStore.IsVisDurationTime = model.MediaType == MediaStoreType.Video.ToString();
+                widgetMediaStore.IsVisDurationTime = model.MediaType == MediaStoreType.VIDEO.ToString();
                 // Load state depends only on whether the thumbnail file exists. IsProcessed is
                 // false on both branches.
                 if (File.Exists(model.ThumbPath))
@@ -112,13 +112,13 @@ namespace Brireria.UI.Program.DataAccess
         {
             return fileExtendType switch
             {
-                MediaStoreType.Image => MediaTypeEnum.Image,
-                MediaStoreType.Video => MediaTypeEnum.Video,
+                MediaStoreType.PICTURE => MediaTypeEnum.Image,
+                MediaStoreType.VIDEO => MediaTypeEnum.Video,
                 MediaStoreType.Audio => MediaTypeEnum.Audio,
                 MediaStoreType.Pdf => MediaTypeEnum.Document,
-                MediaStoreType.Doc => MediaTypeEnum.Document,
-                MediaStoreType.Ppt => MediaTypeEnum.Document,
-                MediaStoreType.Excel => MediaTypeEnum.Table,
+                MediaStoreType.WORD => MediaTypeEnum.Document,
+                MediaStoreType.PPT => MediaTypeEnum.Document,
+                MediaStoreType.EXCEL => MediaTypeEnum.Table,
                 MediaStoreType.Template => MediaTypeEnum.TemplateWidget,
                 _ => MediaTypeEnum.None,
             };

@@ -46,7 +46,7 @@ namespace Brireria.UI.Program.Helper
                 }
                 // Only images, video and audio drag as a group; any other type drags alone as a
                 // single widget.
-                if (sourceItem?.FileExtendType != Base.Utils.Models.Enum.MediaStoreType.Image&&sourceItem?.FileExtendType != Base.Utils.Models.Enum.MediaStoreType.Video&&sourceItem?.FileExtendType != Base.Utils.Models.Enum.MediaStoreType.Audio)
+                if (sourceItem?.FileExtendType != Base.Utils.Models.Enum.MediaStoreType.PICTURE&&sourceItem?.FileExtendType != Base.Utils.Models.Enum.MediaStoreType.VIDEO&&sourceItem?.FileExtendType != Base.Utils.Models.Enum.MediaStoreType.Audio)
                 {
                     selectedList = new List<WidgetMediaStore>() { sourceItem };
                 }

@@ -38,7 +38,7 @@ namespace Brireria.UI.Program.Helper
             // Runs on the background task's completion; results are applied on the UI dispatcher
             // because officeData and the callback belong to the UI side.
             Action<OfficeConvertImageGroupResult> action = (OfficeConvertImageGroupResult result) => {
-                if (result.Code == OfficeHelperResultCode.None)
+                if (result.Code == OfficeHelperResultCode.Success)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
@@ -49,7 +49,7 @@ namespace Brireria.UI.Program.Helper
                             officeData.HeadImagePath = result.Header;
                         }
                         officeData.ImagePaths = result.ImagePaths;
-                        completeCallback(OfficeHelperResultCode.None);
+                        completeCallback(OfficeHelperResultCode.Success);
                     }));
                 }
                 else
@@ -83,7 +83,7 @@ namespace Brireria.UI.Program.Helper
 
             Base.Utils.Helper.TaskAsyncHelper.RunWithParam(new Base.Utils.Helper.TaskAsyncHelper.AsyncFunctionWithParam<OfficeConvertImageGroupResult, ExcelConversionParameters>((param) =>
             {
-                if (param is null) return new OfficeConvertImageGroupResult(OfficeHelperResultCode.UnknownError, new List<string>(), "");
+                if (param is null) return new OfficeConvertImageGroupResult(OfficeHelperResultCode.OtherError, new List<string>(), "");
                 return ExcelToImageGroupSync(widgetData, conversionParameters);
 
             }), conversionParameters, (result) => { convertCallback?.Invoke(result); });
@@ -103,12 +103,12 @@ namespace Brireria.UI.Program.Helper
             {
                 IOfficeHelper officeHelper = new ExcelHelperByOfficeInterop();
                 List<string> outputImages;
-                OfficeHelperResultCode code = OfficeHelperResultCode.None;
+                OfficeHelperResultCode code = OfficeHelperResultCode.Success;
                 // A cache hit leaves code as None, so cached images are reported as success
                 // without calling Excel.
                 if (!GetCacheOfficeResult(outFolder, out outputImages))
                 {
-                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, ref outputImages, conversionParameters);
+                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, out outputImages, conversionParameters);
                 }
                 var header = "";
                 if (conversionParameters.FixedRows > 0)
@@ -127,7 +127,7 @@ namespace Brireria.UI.Program.Helper
             catch (Exception ex)
             {
                 NLogHelper.LogError("ExcelToImageGroup error", ex);
-                return new OfficeConvertImageGroupResult(OfficeHelperResultCode.InternalError, new List<string>(),"");
+                return new OfficeConvertImageGroupResult(OfficeHelperResultCode.OtherError, new List<string>(),"");
             }
         }
 
@@ -138,7 +138,7 @@ namespace Brireria.UI.Program.Helper
             WordConversionParameters conversionParameters = new WordConversionParameters(width, height, isAutomaticTypesetting, isHasMargin);
             Base.Utils.Helper.TaskAsyncHelper.RunWithParam(new Base.Utils.Helper.TaskAsyncHelper.AsyncFunctionWithParam<OfficeConvertImageGroupResult, WordConversionParameters>((param) =>
             {
-                if (param is null) return new OfficeConvertImageGroupResult(OfficeHelperResultCode.UnknownError, new List<string>(),"");
+                if (param is null) return new OfficeConvertImageGroupResult(OfficeHelperResultCode.OtherError, new List<string>(),"");
                 return WordToImageGroupSync(widgetData, conversionParameters);
 
             }), conversionParameters, (result) => { convertCallback?.Invoke(result); });
@@ -160,12 +160,12 @@ namespace Brireria.UI.Program.Helper
                 string cacheFolder = $"{Path.GetFileName(widgetData.DataSource)}-{conversionParameters.Width}-{conversionParameters.Height}-{conversionParameters.IsAutomaticTypesetting}-{conversionParameters.IsHasMargin}";
                 var outFolder = Path.Combine(CommonFolderHelper.OfficeImagesFolder, cacheFolder);
                 List<string> outputImages;
-                OfficeHelperResultCode code= OfficeHelperResultCode.None;
+                OfficeHelperResultCode code= OfficeHelperResultCode.Success;
                 if (!GetCacheOfficeResult(outFolder, out outputImages))
                 {
-                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, ref outputImages, conversionParameters);
+                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, out outputImages, conversionParameters);
                 }
-                if (code == OfficeHelperResultCode.None)
+                if (code == OfficeHelperResultCode.Success)
                 {
                     return new OfficeConvertImageGroupResult(code, outputImages, "");
                 }
@@ -181,19 +181,19 @@ namespace Brireria.UI.Program.Helper
                 string cacheFolder = $"{Path.GetFileName(widgetData.DataSource)}-{conversionParameters.Width}-{conversionParameters.Height}-{conversionParameters.IsAutomaticTypesetting}-{conversionParameters.IsHasMargin}";
                 var outFolder = Path.Combine(CommonFolderHelper.OfficeImagesFolder, cacheFolder);
                 List<string> outputImages;
-                OfficeHelperResultCode code = OfficeHelperResultCode.None;
+                OfficeHelperResultCode code = OfficeHelperResultCode.Success;
                 // Shares the cache folder name with the WPS attempt, so images WPS left behind are
                 // reused here.
                 if (!GetCacheOfficeResult(outFolder, out outputImages))
                 {
-                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, ref outputImages, conversionParameters);
+                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, out outputImages, conversionParameters);
                 }
                 return new OfficeConvertImageGroupResult(code, outputImages, "");
             }
             catch (Exception ex)
             {
                 NLogHelper.LogError("WordToImageGroup error", ex);
-                return new OfficeConvertImageGroupResult(OfficeHelperResultCode.InternalError, new List<string>(), "");
+                return new OfficeConvertImageGroupResult(OfficeHelperResultCode.OtherError, new List<string>(), "");
             }
 
            
@@ -222,12 +222,12 @@ namespace Brireria.UI.Program.Helper
                 var file_name = Path.GetFileName(widgetData.DataSource) ?? "";
                 var outFolder = Path.Combine(CommonFolderHelper.OfficeImagesFolder, file_name);
                 List<string> outputImages;
-                OfficeHelperResultCode code = OfficeHelperResultCode.None;
+                OfficeHelperResultCode code = OfficeHelperResultCode.Success;
                 if (!GetCacheOfficeResult(outFolder, out outputImages))
                 {
-                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, ref outputImages, new PptConversionParameters());
+                    code = officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, out outputImages, new PptConversionParameters());
                 }
-                if (code == OfficeHelperResultCode.None)
+                if (code == OfficeHelperResultCode.Success)
                 {
                     return new OfficeConvertImageGroupResult(code, outputImages, "");
                 }
@@ -244,12 +244,12 @@ namespace Brireria.UI.Program.Helper
                 var outFolder = Path.Combine(CommonFolderHelper.OfficeImagesFolder, file_name);
                 // The Office fallback skips the cache check and always converts.
                 List<string>? outputImages = null;
-                return new OfficeConvertImageGroupResult(officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, ref outputImages, new PptConversionParameters()), outputImages, "");
+                return new OfficeConvertImageGroupResult(officeHelper.GetImages(widgetData.OriginalDataSource, outFolder, out outputImages, new PptConversionParameters()), outputImages, "");
             }
             catch (Exception ex)
             {
                 NLogHelper.LogError("Office PptToImageGroup error", ex);
-                return new OfficeConvertImageGroupResult(OfficeHelperResultCode.InternalError, new List<string>(), "");
+                return new OfficeConvertImageGroupResult(OfficeHelperResultCode.OtherError, new List<string>(), "");
             }
         }
         /// <summary>

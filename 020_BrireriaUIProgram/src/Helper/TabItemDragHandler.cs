@@ -162,7 +162,7 @@ namespace Brireria.UI.Program.Helper
             WidgetList program = new WidgetList(new List<WidgetData>());
             // A Media-type drag carries every checked item. Any other type carries only the first
             // checked item, so at most one widget.
-            var ResourceModel = mediaItem.Type == WidgetType.Media ? sourceList : new List<DragWidgetItem<WidgetMediaStore>> { sourceList.FirstOrDefault() }.Where(x => x is not null).ToList();
+            var ResourceModel = mediaItem.Type == WidgetTabType.Media ? sourceList : new List<DragWidgetItem<WidgetMediaStore>> { sourceList.FirstOrDefault() }.Where(x => x is not null).ToList();
 
             foreach (var media in ResourceModel)
             {
@@ -197,7 +197,7 @@ namespace Brireria.UI.Program.Helper
             if (dragInfo.SourceItem is AbsDragWidgetItem)
             {
                 var item = dragInfo.SourceItem as DragWidgetItem<WidgetMediaStore>;
-                if (item != null && item.Type == WidgetType.Media)
+                if (item != null && item.Type == WidgetTabType.Media)
                 {
                     if (item.ItemData == null || item.ItemData?.IsLoadcompleted == false)
                     {

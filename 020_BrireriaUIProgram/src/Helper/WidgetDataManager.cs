@@ -131,7 +131,7 @@ namespace Brireria.UI.Program.Helper
                                 officeData.OfficeType = OfficeDataType.Pdf;
                                 officeData.Type = SwitchingType.Jump;
                             }
-                            else if (item.FileExtendType == Base.Utils.Models.Enum.MediaStoreType.Ppt)
+                            else if (item.FileExtendType == Base.Utils.Models.Enum.MediaStoreType.PPT)
                             {
                                 officeData.OfficeType = OfficeDataType.Ppt;
                                 officeData.Type = SwitchingType.Alpha;
@@ -238,7 +238,7 @@ namespace Brireria.UI.Program.Helper
         /// <param name="item"></param>
         /// <param name="minSize"></param>
         /// <returns></returns>
-        public WidgetData CreateWidgetData(DragWidgetItem<DragItemData> item, int minSize = 0, ProgramType programType = ProgramType.ExtendDisplayAreas, int height = 0)
+        public WidgetData CreateWidgetData(DragWidgetItem<DragItemData> item, int minSize = 0, ProgramType programType = ProgramType.SUPER_SCREEN, int height = 0)
         {
             if (item != null && item.ItemData != null)
             {

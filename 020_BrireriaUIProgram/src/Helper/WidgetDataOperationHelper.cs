@@ -600,21 +600,21 @@ namespace Brireria.UI.Program.Helper
             widget.Type = type.ToString();
             switch (type)
             {
-                case MediaStoreType.Picture:
+                case MediaStoreType.PICTURE:
                     widget.DataSource = item.Md5 + "." + fileExtension;
                     widget.Duration = 10000;
                     widget.FileSize = item.FileSize;
                     widget.RepeatCount = 1;
                     widget.ShowPic = item.ThumbnailPath;
                     break;
-                case MediaStoreType.Gif:
+                case MediaStoreType.GIF:
                     string gifMd5 = item.Md5;
                     widget.FileSize = item.FileSize;
                     widget.DataSource = gifMd5 + "." + fileExtension;
                     widget.RepeatCount = 1;
                     widget.ShowPic = item.ThumbnailPath;
                     break;
-                case MediaStoreType.Video:
+                case MediaStoreType.VIDEO:
                     widget.DataSource = item.Md5 + "." + fileExtension;
                     widget.FileSize = item.FileSize;
                     widget.Duration = 10000;

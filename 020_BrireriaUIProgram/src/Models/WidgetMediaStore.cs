@@ -77,7 +77,7 @@ namespace Brireria.UI.Program.Models
                 IsProcessed = needLoading,
                 IsLoadcompleted = !needLoading,
                 IsExist = File.Exists(filePath),
-                IsVisDurationTime = ext == MediaStoreType.Video
+                IsVisDurationTime = ext == MediaStoreType.VIDEO
             };
             // Must run after FilePath, FileSize and LastUpdateTime are set, because the hash is
             // built from them.
@@ -262,23 +262,23 @@ namespace Brireria.UI.Program.Models
             {
                 // Image, video and Html show their generated thumbnail, office formats a fixed
                 // icon, and everything else falls back to the base icon.
-                if (FileExtendType == MediaStoreType.Image || FileExtendType == MediaStoreType.Video ||
+                if (FileExtendType == MediaStoreType.PICTURE || FileExtendType == MediaStoreType.VIDEO ||
                     FileExtendType == MediaStoreType.Html)
                 {
                     return ThumbnailPath;
                 }
 
-                if (FileExtendType == MediaStoreType.Word)
+                if (FileExtendType == MediaStoreType.WORD)
                 {
                     return "pack://application:,,,/UI.Resource;component/Image/Common/widget_icon_word.png";
                 }
 
-                if (FileExtendType == MediaStoreType.Excel || FileExtendType == MediaStoreType.Csv)
+                if (FileExtendType == MediaStoreType.EXCEL || FileExtendType == MediaStoreType.EXCEL)
                 {
                     return "pack://application:,,,/UI.Resource;component/Image/Common/widget_icon_excel.png";
                 }
 
-                if (FileExtendType == MediaStoreType.PowerPoint)
+                if (FileExtendType == MediaStoreType.PPT)
                 {
                     return "pack://application:,,,/UI.Resource;component/Image/Common/widget_icon_ppt.png";
                 }

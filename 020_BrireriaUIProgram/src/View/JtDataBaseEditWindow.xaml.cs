@@ -37,7 +37,6 @@ using DataObject = System.Windows.DataObject;
 using DragDropEffects = System.Windows.DragDropEffects;
 using DragEventArgs = System.Windows.DragEventArgs;
 using IDataObject = System.Windows.IDataObject;
-using MessageBox = Brireria.UI.Common.Component.Dialogs.MessageBox;
 using Point = unvell.ReoGrid.Graphics.Point;
 using Color = System.Windows.Media.Color;
 using Brireria.UI.Program.Models;

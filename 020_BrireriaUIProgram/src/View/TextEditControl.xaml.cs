@@ -27,7 +27,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Threading;
 using static Brireria.Core.Program.Helper.CustomFontManager;
-using static Brireria.UI.Common.Enum.JsonEnum;
 using Paragraph = System.Windows.Documents.Paragraph;
 
 namespace Brireria.UI.Program.View

@@ -13,7 +13,6 @@ using Brireria.UI.Program.Models;
 using Brireria.UI.Program.qt;
 using Brireria.UI.Program.View;
 using Brireria.UI.Program.ViewModel.BottomTab;
-using static BLL.Helper.DeviceModelExtensions;
 using static Brireria.Core.Program.Utils;
 using BLL.Program;
 using Config;

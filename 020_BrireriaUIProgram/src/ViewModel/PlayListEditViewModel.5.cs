@@ -42,11 +42,6 @@ using Brireria.UI.Program.View;
 using Brireria.UI.Program.View.RightProperty;
 using Brireria.UI.Program.ViewModel.RightProperty;
 using Brireria.UI.Program.ViewModel.RightProperty.Text;
-using static Brireria.UI.Program.View.PlayListEditWidget;
-using CanvasScaleChangedAction = Brireria.UI.Program.ViewModel.RightProperty.ConvertedAction.CanvasScaleChangedAction;
-using DataBaseCacheService = brireria.Core.Device.Service.DataBaseCacheService;
-using DeviceSettingViewModel = Brireria.UI.Program.ViewModel.RightProperty.DeviceSettingViewModel;
-using DeviceViewModel = Brireria.UI.Program.ViewModel.DeviceViewModel;
 using Device = brireria.Core.Device.Model.Device;
 using DeviceManager = brireria.Core.Device.DeviceManager;
 

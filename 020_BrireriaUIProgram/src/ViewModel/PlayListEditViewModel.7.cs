@@ -32,7 +32,6 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Windows.Controls.Primitives;
 using GongSolutions.Wpf.DragDrop;
 using Brireria.UI.Program.ViewModel.RightProperty.Weather;
-using WM = Brireria.Core.Program.Model.WM;
 using Brireria.Core.ProgramImport.Model;
 using Brireria.UI.TaskCenter.ViewModel;
 using Brireria.Core.Program;

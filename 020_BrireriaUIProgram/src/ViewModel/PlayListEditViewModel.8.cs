@@ -34,7 +34,6 @@ using Brireria.UI.Common;
 
 using CommonView = Brireria.UI.Program.View;
 using CommonViewModel = Brireria.UI.Common.ViewModel;
-using Command = brireria.Base.MessageCenter.Command;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 using Brireria.Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia;
 using Brireria.Base.TrackingPoint;

@@ -130,54 +130,6 @@ namespace Brireria.UI.Program.ViewModel
             return s.Page.Name.Equals(this._selectedSceneListItem.Page.Name);
         }
 
-        /// <summary>
-        /// Only a device node in the tree can be published to; any other selection does nothing.
-        /// </summary>
-        private async void OnPublishCommand(PlayListData playListData)
-        {
-            if (SelectedTreeItemModel == null) return;
-            if (SelectedTreeItemModel is TreeDeviceItemModel deviceItemModel
-                && deviceItemModel.DeviceModel is brireria.Core.Device.Model.Device.DeviceModel deviceModel)
-            {
-                ClearRelatedProgramsAction?.Invoke();  //清除节目信息
-                TopSelectedRelatedProgramAction?.Invoke(playListData.Uuid);
-                NLogHelper.LogDebug($"发布节目，更新关联关系Sn{deviceModel.Sn}, Uuid={playListData.Uuid}");
-                // The device-to-program link is updated before publishing, so it changes even if
-                // the publish later fails.
-                DeviceManager.Instance.UpdateDeviceRelatedPrograms(deviceModel.Sn, playListData.Uuid, 0);
-
-                //获取新的节目数据，避免旧的，防止错乱，如同一节目发布两次等情况
-                BLL.Program.PlayListService PlayListService = NormalSingleton<BLL.Program.PlayListService>.Instance;
-                PlayListData newplayListData = PlayListService.GetPlayListDataByUuid(playListData.Uuid);
-                // The freshly loaded copy is the one that gets published, so it takes the
-                // partial-update settings from the edited copy. The edited copy takes back the
-                // stored program id.
-                if (playListData is JtPlayListData jtp && newplayListData is JtPlayListData jtp2)
-                {
-                    jtp.JTProgramId = jtp2.JTProgramId;
-                    jtp2.IsPartialUpdate = jtp.IsPartialUpdate;
-                    jtp2.PartialUpdateID = jtp.PartialUpdateID;
-                }
-                // The screenshot is awaited before the task id is made and the publish starts.
-                await OnScreenShot();
-                var guid = System.Guid.NewGuid();
-                var taskId = guid.ToString();
-                //根据vm中获得的数据，构建spyder，进行发布。
-                global::Brireria.Core.Program.Publish.Publish.StartPublish(deviceModel, newplayListData ?? playListData, taskId);
-                // This log line reads SceneItems[0] on both lists, so it throws on a playlist with
-                // no scenes.
-                NLogHelper.LogInfo($"------------------------------------------{newplayListData?.SceneItems[0].Page.Name} = {playListData?.SceneItems[0].Page.Name} ");
-                // Both publish buttons are disabled once the publish has started; this method
-                // never turns them back on.
-                IsExsitPublishError = false;
-
-                //控件发布按钮不可用
-                IsPublishButtonEnabled = false;
-                //播放列表发布按钮不可用
-                IsBatchPublishButtonEnabled = false;
-            }
-        }
-
         private async void OnBatchPublishCommand()
         {
             if (SelectedTreeItemModel == null) return;

@@ -229,7 +229,7 @@ namespace Brireria.UI.Schedule.ViewModel
                 var addModel = window.DataContext as DialogBoxViewModel;
                 if (addModel != null)
                 {
-                    addModel.SetDialogType(DialogType.Confirm, "");
+                    addModel.SetDialogType(DialogType.Notice, "");
                     addModel.Content = ResourceDictionaryManager.GetResource("AddSchedule_Tip1");
                     addModel.ContentTip = ResourceDictionaryManager.GetResource("AddSchedule_Tip2");
                     addModel.TipsVisibility = Visibility.Visible;
@@ -270,7 +270,7 @@ namespace Brireria.UI.Schedule.ViewModel
             if (playListData == null || ScheduleModel == null)
             {
                 NLogHelper.LogInfo("AddNewSchedule playListData is null");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Time_AddFail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Time_AddFail"), ResultType.Error);
                 return;
             }
             var relation = new Schedule2Playlist()
@@ -288,7 +288,7 @@ namespace Brireria.UI.Schedule.ViewModel
             if (!NormalSingleton<Schedule2PlayListService>.Instance.AddScheduleRelation(relation))
             {
                 NLogHelper.LogInfo("新建排期保存数据库失败！");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Time_AddFail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Time_AddFail"), ResultType.Error);
                 return;
             }
             // 更新本地排期

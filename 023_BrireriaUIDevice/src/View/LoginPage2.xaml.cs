@@ -3,12 +3,10 @@ using System.Windows.Controls;
 using Brireria.Base.FrameRouter.Service;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.Base.Utils.Misc;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.Component.Buttons;
 using Brireria.UI.Common.Component.Controls;
 using Brireria.UI.Common.Component.Lifecycle;
-using Brireria.UI.Common.Component.MessageBox;
 using Brireria.UI.Device.ViewModel;
 
 namespace Brireria.UI.Device.View;

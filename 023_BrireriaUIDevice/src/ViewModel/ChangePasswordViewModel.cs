@@ -182,7 +182,7 @@ namespace Brireria.UI.Device.ViewModel
             }
 
             // An offline screen is rejected before any password checks run.
-            if (_deviceModel.Status != DeviceStatus.Online)
+            if (_deviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_NotOnline"), ResultType.Error);
                 return;

@@ -1,6 +1,4 @@
 using Base.MessageCenter;
-using Base.Utils.Helper;
-using Bll.Device;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using brireria.Core.Device;
 using brireria.Core.Device.Model.Device;
@@ -11,7 +9,6 @@ using Brireria.UI.Common.Component.Menus;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
-using Brireria.UI.Device.Pages.ScreenOnline.Windows;
 using Brireria.UI.Device.View;
 using Brireria.UI.Device.ViewModel.List;
 using System;
@@ -22,7 +19,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.UI.Device.Pages.DebuggingTool.ViewModel;
 
 namespace Brireria.UI.Device.ViewModel
 {
@@ -145,7 +141,7 @@ namespace Brireria.UI.Device.ViewModel
         /// </summary>
         protected override void CreateDeviceContextMenu(TreeDeviceItemModel itemModelDeviceModel)
         {
-            if (itemModelDeviceModel.DeviceModel.Status != brireria.Core.Device.Model.Device.DeviceStatus.Online)
+            if (itemModelDeviceModel.DeviceModel.Status != brireria.Core.Device.Model.Device.DeviceStatus.OnlineNotLogged)
             {
                 ContextMenu menu = new ContextMenu()
                 {
@@ -160,7 +156,7 @@ namespace Brireria.UI.Device.ViewModel
                     TopMenuItem deviceDeleteItem = CreateTopMenuItem(ResourceDictionaryManager.GetResource("Device_RightItemDelete"), DeviceDeleteCommand, itemModelDeviceModel, "RightItemDeleteDrawingImage", "TextColor1");
                     menu.Items.Add(deviceDeleteItem);
                 }
-                else if (itemModelDeviceModel.DeviceModel.Status == brireria.Core.Device.Model.Device.DeviceStatus.NoPermission)
+                else if (itemModelDeviceModel.DeviceModel.Status == brireria.Core.Device.Model.Device.DeviceStatus.OnlineLogged)
                 {
                     TopMenuItem deviceResizeItem = CreateTopMenuItem(ResourceDictionaryManager.GetResource("Device_ResetScreenWidth"), DeviceReSizeCommand, itemModelDeviceModel.DeviceModel, "RightItemResizeDrawingImage", "TextColor1");
                     menu.Items.Add(deviceResizeItem);

@@ -279,7 +279,7 @@ namespace Brireria.UI.Device.ViewModel
             if (currentdeviceModel != null)
             {
                 NLogHelper.LogDebug($"切换到设备{model?.Name},状态:{model?.Status}");
-                if (currentdeviceModel.Status != DeviceStatus.Online)
+                if (currentdeviceModel.Status != DeviceStatus.OnlineNotLogged)
                 {
                     CloseWindow();
                     return;
@@ -323,7 +323,7 @@ namespace Brireria.UI.Device.ViewModel
                 }
                 // The default pane is chosen after the login decision, so it is set whether the
                 // login window was shown or skipped.
-                if (currentdeviceModel.DeviceModel != null && currentdeviceModel.DeviceModel.Status == DeviceStatus.Online)
+                if (currentdeviceModel.DeviceModel != null && currentdeviceModel.DeviceModel.Status == DeviceStatus.OnlineNotLogged)
                 {
                     // Product names containing "jt" in any case open on protocol debugging with
                     // that pane visible. All others hide that pane and open on the program pane.

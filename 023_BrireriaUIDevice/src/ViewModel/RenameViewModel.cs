@@ -151,7 +151,7 @@ namespace Brireria.UI.Device.ViewModel
             {
                 _window = window;
             }
-            if (_deviceModel.Status != DeviceStatus.Online)
+            if (_deviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_NotOnline")!, ResultType.ERROR);
                 return;

@@ -1,7 +1,7 @@
 using Base.MessageCenter;
 using Core.CommonConfig.Language;
-using Core.Device;
-using Core.Device.Model.Device;
+using brireria.Core.Device;
+using brireria.Core.Device.Model.Device;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Log;
 using Brireria.Base.TrackingPoint;
@@ -108,8 +108,8 @@ namespace Brireria.UI.Device.ViewModel
 
             // Having no old data counts as not logged in, so a first event showing Login still
             // sets IsLogin.
-            var oldLogined = oldDevice != null && oldDevice.Status == DeviceStatus.Login;
-            var newLogined = newDevice.Status == DeviceStatus.Login;
+            var oldLogined = oldDevice != null && oldDevice.Status == DeviceStatus.OnlineLogged;
+            var newLogined = newDevice.Status == DeviceStatus.OnlineLogged;
 
             // Only a change in login state moves IsLogin; a move between two non-login states
             // leaves it as it is.
@@ -499,7 +499,7 @@ namespace Brireria.UI.Device.ViewModel
                 var deviceAction = DeviceManager.Instance.GetDeviceAction(model.SN);
                 // Any pending device action except None and GetDeviceInterAddr counts as a restart
                 // in progress.
-                IsDeviceRestart = deviceAction != DeviceAction.None && deviceAction != DeviceAction.GetDeviceInterAddr;
+                IsDeviceRestart = deviceAction != DeviceAction.None && deviceAction != DeviceAction.Login;
             }
             else
             {
@@ -562,7 +562,7 @@ namespace Brireria.UI.Device.ViewModel
             }
 
             // Replaces the temporary true set above with the real status.
-            IsLogin = treeDeviceItemModel.DeviceModel.Status == DeviceStatus.Login;
+            IsLogin = treeDeviceItemModel.DeviceModel.Status == DeviceStatus.OnlineLogged;
             IsDeviceOffline = treeDeviceItemModel.DeviceModel.Status == DeviceStatus.Offline;
             // Becomes the baseline that OnTreeDeviceItemStatusChanged uses to detect an
             // offline-to-online change.
@@ -627,7 +627,7 @@ namespace Brireria.UI.Device.ViewModel
             if (MonitoringBtnCheck)
             {
                 IsAutoLogining = DeviceListService.Instance.CheckDeviceIsAutoLoginingAndCallback(sn, success => { }, "loginPage");
-                IsDeviceRestart = deviceAction != DeviceAction.None && deviceAction != DeviceAction.GetDeviceInterAddr;
+                IsDeviceRestart = deviceAction != DeviceAction.None && deviceAction != DeviceAction.Login;
             }
             else
             {
@@ -645,7 +645,7 @@ namespace Brireria.UI.Device.ViewModel
             }
 
             var deviceAction = DeviceManager.Instance.GetDeviceAction(_treeDeviceItemModel.SN);
-            IsDeviceRestart = deviceAction != DeviceAction.None && deviceAction != DeviceAction.GetDeviceInterAddr;
+            IsDeviceRestart = deviceAction != DeviceAction.None && deviceAction != DeviceAction.Login;
         }
 
         private DeviceStatus? _lastDeviceStatus;
@@ -666,7 +666,7 @@ namespace Brireria.UI.Device.ViewModel
             }
             else
             {
-                IsLogin = device.Status == DeviceStatus.Login;
+                IsLogin = device.Status == DeviceStatus.OnlineLogged;
             }
 
             // Only monitoring and live debugging swap pages on a status change; other tabs keep
@@ -681,7 +681,7 @@ namespace Brireria.UI.Device.ViewModel
             {
                 // An offline device that comes back but is not yet logged in keeps the current
                 // page; only Login brings the tab page back.
-                if (device.Status == DeviceStatus.Login)
+                if (device.Status == DeviceStatus.OnlineLogged)
                 {
                     if (MonitoringBtnCheck)
                     {
@@ -731,7 +731,7 @@ namespace Brireria.UI.Device.ViewModel
         protected override void OnTreeDeviceItemLogout(TreeDeviceItemModel? treeDeviceItemModel, DeviceStatus oldDeviceStatus)
         {
             // A null item counts as neither logged in nor offline.
-            IsLogin = (treeDeviceItemModel != null && treeDeviceItemModel.Status == DeviceStatus.Login);
+            IsLogin = (treeDeviceItemModel != null && treeDeviceItemModel.Status == DeviceStatus.OnlineLogged);
             IsDeviceOffline = (treeDeviceItemModel != null && treeDeviceItemModel.Status == DeviceStatus.Offline);
 
             NLogHelper.LogWarn($"OnTreeDeviceItemLogout:{treeDeviceItemModel?.Name},treeDeviceItemModel?.Status = {treeDeviceItemModel?.Status}");
@@ -753,7 +753,7 @@ namespace Brireria.UI.Device.ViewModel
                 return;
             }
 
-            if (_treeDeviceItemModel.DeviceModel.Status == DeviceStatus.Unlogin)
+            if (_treeDeviceItemModel.DeviceModel.Status == DeviceStatus.OnlineNotLogged)
             {
                 var loginPage = new LoginPage();
                 //提前加载设备别名，避免登录框打开后延时显示别名

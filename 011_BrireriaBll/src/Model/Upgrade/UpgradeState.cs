@@ -120,7 +120,15 @@ namespace Brireria.Bll.Model.Upgrade
         /// <summary>
         /// 空 不可升级
         /// </summary>
-        None
+        None,
+        /// <summary>
+        /// 已是最新版本
+        /// </summary>
+        AlreadyLatest,
+        /// <summary>
+        /// 需先升级过渡版本
+        /// </summary>
+        NeedUpgradeTransitionalVersion
     }
 
 

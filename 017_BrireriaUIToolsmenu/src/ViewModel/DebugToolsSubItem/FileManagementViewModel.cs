@@ -98,7 +98,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
 
         private void LoadFilesInfo(bool isUpdate = false)
         {
-            if (_deviceModel==null || _deviceModel.Status != DeviceStatus.Online || !isUpdate)
+            if (_deviceModel==null || _deviceModel.Status != DeviceStatus.OnlineLogged || !isUpdate)
             {
                 return;
             }
@@ -258,7 +258,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                 var result = true;
                 if (d.DataContext is DialogBoxViewModel vm)
                 {
-                    vm.SetDialogType(DialogType.TwoButton, ResourceDictionaryManager.GetResource("Update_DuplicateNameTip")!);
+                    vm.SetDialogType(DialogType.Notice, ResourceDictionaryManager.GetResource("Update_DuplicateNameTip")!);
                     vm.ConfirmCallback = () =>
                     {
                         result = true;
@@ -319,7 +319,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                             {
                                 if (!string.IsNullOrEmpty(msg))
                                 {
-                                    ResultBox.Instance.ShowResult(msg, ResultType.Fail, 3, ParentWindow);
+                                    ResultBox.Instance.ShowResult(msg, ResultType.Error, 3, ParentWindow);
                                 }
                                 else
                                 {
@@ -333,7 +333,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                                     {
                                         msg = ResourceDictionaryManager.GetResource("Update_LocalReadError")!;
                                     }
-                                    ResultBox.Instance.ShowResult(msg, ResultType.Fail, 3, ParentWindow);
+                                    ResultBox.Instance.ShowResult(msg, ResultType.Error, 3, ParentWindow);
                                 }
                             }
                         }
@@ -478,7 +478,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                             {
                                 if (!string.IsNullOrEmpty(msg))
                                 {
-                                    ResultBox.Instance.ShowResult(msg, ResultType.Fail, 3, ParentWindow);
+                                    ResultBox.Instance.ShowResult(msg, ResultType.Error, 3, ParentWindow);
                                 }
                                 else
                                 {
@@ -487,7 +487,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                                     {
                                         msg = ResourceDictionaryManager.GetResource("Download_LocalWriteError");
                                     }
-                                    ResultBox.Instance.ShowResult(msg!, ResultType.Fail, 3, ParentWindow);
+                                    ResultBox.Instance.ShowResult(msg!, ResultType.Error, 3, ParentWindow);
                                 }
                             }
                         }
@@ -659,7 +659,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                                 result
                                     ? ResourceDictionaryManager.GetResource("ConfigFiles_DeleteSuccess")!
                                     : ResourceDictionaryManager.GetResource("ConfigFiles_DeleteFail")!,
-                                result ? ResultType.Success : ResultType.Fail,3, ParentWindow);
+                                result ? ResultType.Success : ResultType.Error,3, ParentWindow);
                             GetCurrentPathFilesInfo();
                             IsLoading = false;
                         }); 

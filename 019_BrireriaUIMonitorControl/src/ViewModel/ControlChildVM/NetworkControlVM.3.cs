@@ -16,7 +16,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using static Brireria.UI.Common.Util.SessionManager;
 
 namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 {

@@ -20,7 +20,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Windows;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
-using static Brireria.UI.MonitorControl.ViewModel.UserControlViewMode.SettingsByDeviceFactory;
 
 namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 {

@@ -25,7 +25,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static Brireria.UI.MonitorControl.ViewModel.Http.HttpControlVM;
 using Config;
 
 namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM

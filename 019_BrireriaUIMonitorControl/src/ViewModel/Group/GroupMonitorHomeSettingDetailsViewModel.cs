@@ -1,4 +1,5 @@
 using Config;
+using Microsoft.Extensions.DependencyInjection;
 using Brireria.Base.FrameRouter.Attributes;
 using Brireria.Base.FrameRouter.ViewModel;
 using Brireria.Base.Utils.Helper;

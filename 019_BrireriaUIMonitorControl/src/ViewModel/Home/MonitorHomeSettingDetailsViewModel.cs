@@ -1,4 +1,5 @@
 using Config;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using brireria.Core.Device.Model;
 using Brireria.Base.FrameRouter.Attributes;

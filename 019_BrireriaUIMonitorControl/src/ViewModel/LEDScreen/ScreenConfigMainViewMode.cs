@@ -18,7 +18,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Brireria.UI.MonitorControl.Models.ScreenConfig;
 using Brireria.UI.MonitorControl.Revoke;
-using static Config.AppManager;
 using UserControl = System.Windows.Controls.UserControl;
 using Brireria.Base.Log;
 using MessageBox = System.Windows.MessageBox;

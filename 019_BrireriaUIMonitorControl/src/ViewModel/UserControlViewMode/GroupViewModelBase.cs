@@ -21,6 +21,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
     {
         protected List<DeviceModel> _deviceModels = null;
 
+        /// <summary>
+        /// 分组面板隐藏了应用按钮，没有要应用的内容
+        /// </summary>
+        public override Task<bool> OnApply()
+        {
+            return Task.FromResult(true);
+        }
+
         // 通用的单个设备操作方法
         protected static async Task<(DeviceModel, int)> SingleOperation<T, S>(Action<T, Action<ResultData<S>>> action, DeviceModel deviceModel, T parameter)
         {

@@ -9,7 +9,6 @@ using Brireria.UI.Common;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
-using Brireria.UI.Device.View;
 using Brireria.UI.Device.ViewModel;
 using Brireria.UI.MonitorControl.Models;
 using Brireria.UI.MonitorControl.View;

@@ -26,7 +26,6 @@ using Brireria.Core.Device.WebSocketChannel.Model.Program;
 using Brireria.Core.Program.Model.Data;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
-using Brireria.UI.Device.View;
 using Brireria.UI.Device.ViewModel;
 using Brireria.UI.MonitorControl.Models;
 using Brireria.UI.MonitorControl.ViewModel.Home;

@@ -10,7 +10,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using EventCommand = Brireria.UI.Common.Commands.EventCommand;
 
 namespace Brireria.UI.Program.View.RightProperty
 {

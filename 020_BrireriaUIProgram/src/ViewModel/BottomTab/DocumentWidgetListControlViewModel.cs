@@ -364,13 +364,13 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
             switch (FilterType)
             {
                 case OfficeFilterType.Word:
-                    fileType = MediaStoreType.Word;
+                    fileType = MediaStoreType.WORD;
                     break;
                 case OfficeFilterType.Ppt:
-                    fileType = MediaStoreType.Ppt;
+                    fileType = MediaStoreType.PPT;
                     break;
                 case OfficeFilterType.Excel:
-                    fileType = MediaStoreType.Excel;
+                    fileType = MediaStoreType.EXCEL;
                     break;
             }
 
@@ -524,7 +524,7 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
     {
         List<MediaStoreType> mediaStoreTypes = new()
         {
-            MediaStoreType.Ppt, MediaStoreType.Word, MediaStoreType.Excel,
+            MediaStoreType.PPT, MediaStoreType.WORD, MediaStoreType.EXCEL,
         };
 
         var list = MediaStoreManager.GetInstance().GetAllWidgetMediaStores(mediaStoreTypes).ToList();
@@ -545,13 +545,13 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
         switch (FilterType)
         {
             case OfficeFilterType.Word:
-                fileExtendType = MediaStoreType.Word;
+                fileExtendType = MediaStoreType.WORD;
                 break;
             case OfficeFilterType.Ppt:
-                fileExtendType = MediaStoreType.Ppt;
+                fileExtendType = MediaStoreType.PPT;
                 break;
             case OfficeFilterType.Excel:
-                fileExtendType = MediaStoreType.Excel;
+                fileExtendType = MediaStoreType.EXCEL;
                 break;
         }
 

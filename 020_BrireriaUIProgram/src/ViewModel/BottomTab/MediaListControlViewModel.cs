@@ -456,7 +456,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 return true;
             }
 
-            if (MediumSearchPictureChecked && media.FileExtendType == MediaStoreType.PhotoImage)
+            if (MediumSearchPictureChecked && media.FileExtendType == MediaStoreType.PICTURE)
             {
                 return true;
             }
@@ -466,7 +466,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 return true;
             }
 
-            if (MediumSearchGifChecked && media.FileExtendType == MediaStoreType.GifImage)
+            if (MediumSearchGifChecked && media.FileExtendType == MediaStoreType.GIF)
             {
                 return true;
             }
@@ -987,7 +987,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
 
         public override void OnRefreshList()
         {
-            List<MediaStoreType> types = [MediaStoreType.PhotoImage, MediaStoreType.VideoPlaylist, MediaStoreType.GifImage];
+            List<MediaStoreType> types = [MediaStoreType.PICTURE, MediaStoreType.VideoPlaylist, MediaStoreType.GIF];
             // Media is loaded from the database off the UI thread. The stored list, the widget
             // list and the menu are updated in the result callback.
             TaskAsyncHelper.RunWithParam<(List<WidgetMediaStore>, List<ResolutionItem>, bool), List<MediaStoreType>>(types =>

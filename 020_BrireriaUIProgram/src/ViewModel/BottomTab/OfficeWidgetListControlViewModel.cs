@@ -304,9 +304,9 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         {
             var mediaStoreTypes = new List<MediaStoreType>()
             {
-                MediaStoreType.Powerpoint,
-                MediaStoreType.Word,
-                MediaStoreType.Excel
+                MediaStoreType.PPT,
+                MediaStoreType.WORD,
+                MediaStoreType.EXCEL
             };
             var mediaStoreList =
                 MediaStoreManager.GetInstance().GetAllWidgetMediaStores(mediaStoreTypes).ToList();
@@ -334,13 +334,13 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
             switch (FilterType)
             {
                 case OfficeFilterType.Word:
-                    fileExtendType = MediaStoreType.Word;
+                    fileExtendType = MediaStoreType.WORD;
                     break;
                 case OfficeFilterType.Ppt:
-                    fileExtendType = MediaStoreType.Powerpoint;
+                    fileExtendType = MediaStoreType.PPT;
                     break;
                 case OfficeFilterType.Excel:
-                    fileExtendType = MediaStoreType.Excel;
+                    fileExtendType = MediaStoreType.EXCEL;
                     break;
                 default:
                     break;

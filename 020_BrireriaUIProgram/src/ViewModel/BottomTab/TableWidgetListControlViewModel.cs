@@ -118,7 +118,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
             }
 
             WidgetMediaStore mediaStore = WidgetMediaStore.CreateByFile(filePath, true);
-            mediaStore.FileExtendType = MediaStoreType.ExcelType;
+            mediaStore.FileExtendType = MediaStoreType.EXCEL;
             mediaStore.MediaType = MediaTypeEnum.Excel;
 
             WidgetMediaStore mediaStoreResult = MediaStoreManager.GetInstance().QueryMediaStore(mediaStore);
@@ -169,7 +169,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         {
             List<MediaStoreType> mediaStoreTypes =
             [
-                MediaStoreType.ExcelType
+                MediaStoreType.EXCEL
             ];
 
             List<WidgetMediaStore> mediaStoreList =
@@ -186,7 +186,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 mediaStoreList = mediaStoreList.Where(x => x.FileName.Contains(FilterText)).ToList();
             }
 
-            mediaStoreList = mediaStoreList.Where(x => x.FileExtendType == MediaStoreType.ExcelType).ToList();
+            mediaStoreList = mediaStoreList.Where(x => x.FileExtendType == MediaStoreType.EXCEL).ToList();
             mediaStoreList.Sort((a, b) =>
             {
                 // op flips the comparison; for example, sizes 10 and 20 with Desc give -1 * -1 =

@@ -16,7 +16,6 @@ using Brireria.UI.Program.Models;
 using Brireria.UI.Program.View;
 using Directory = System.IO.Directory;
 using File = System.IO.File;
-using Util = MediaToolkit.Util;
 
 namespace Brireria.UI.Program.ViewModel.BottomTab;
 

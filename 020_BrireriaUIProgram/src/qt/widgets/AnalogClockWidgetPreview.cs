@@ -1,3 +1,4 @@
+using Brireria.Core.Program.Enum;
 using Brireria.Core.Program.Helper;
 using Brireria.Core.Program.Models.JsonModel.AnalogClockMedia;
 using Brireria.Core.Program.Models.JsonModel.RichText;

@@ -107,18 +107,18 @@ namespace Brireria.UI.Program.qt.widgets
                             global::Base.MessageCenter.MessageCenter.Instance.Publish(this, new global::Base.MessageCenter.MessageEventArgs("ProgramRealTimeCheckMessage", this),
                                 System.Windows.Threading.DispatcherPriority.DataBind);
                             break;
-                        case OfficeHelperResultCode.OfficeIsOccupied:
+                        case OfficeHelperResultCode.FileOccupied:
                             ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("OfficeParseFailed", "Office Parse Failed:"), ResourceDictionaryManager.GetResource("OfficeParseFailed_FileOccupied", "File is Occupied")),
                                 ResultType.Error, 3);
                             break;
-                        case OfficeHelperResultCode.OfficeNoInstall:
+                        case OfficeHelperResultCode.OfflineAndWpsNotInstalled:
                             ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("OfficeParseFailed", "Office Parse Failed:"), ResourceDictionaryManager.GetResource("OfficeParseFailed_NoWps", "WPS Or Office not install")),
                                 ResultType.Error, 3);
                             break;
                         // These failures share one generic message; the exact code is only logged.
-                        case OfficeHelperResultCode.CompressFailed:
-                        case OfficeHelperResultCode.SaveToUSID_Error:
-                        case OfficeHelperResultCode.FileNoExsit:
+                        case OfficeHelperResultCode.CreateOutputPathFailed:
+                        case OfficeHelperResultCode.InconsistentRequestParameterTypes:
+                        case OfficeHelperResultCode.OtherError:
                             NLogHelper.LogInfo($"OfficeToImageGroup error code {code}");
                             ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("OfficeParseFailed", "Office Parse Failed:"), ResourceDictionaryManager.GetResource("OfficeParseFailed_Error", "Office Parse Error")),
                                 ResultType.Error, 3);

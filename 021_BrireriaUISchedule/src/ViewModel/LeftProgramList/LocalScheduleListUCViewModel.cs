@@ -416,7 +416,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                     // 如果是失败状态，则不再更新进度
                     if (taskStatus == ProgressStatus.Failed)
                     {
-                        ResultBox.Instance.ShowResult(!string.IsNullOrEmpty(errorMsg) ? errorMsg : ResourceDictionaryManager.GetResource("Program_Import_Failed_Retry"), ResultType.Fail);
+                        ResultBox.Instance.ShowResult(!string.IsNullOrEmpty(errorMsg) ? errorMsg : ResourceDictionaryManager.GetResource("Program_Import_Failed_Retry"), ResultType.Error);
                         return;
                     }
 
@@ -618,7 +618,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                         // starts only after the dialog closes.
                         if (string.IsNullOrEmpty(password))
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("UDiskPlay_PleaseInputDevicePwd"), ResultType.Fail);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("UDiskPlay_PleaseInputDevicePwd"), ResultType.Error);
                             return;
                         }
 
@@ -660,7 +660,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 DialogWindow window = new DialogWindow(true);
                 if (window.DataContext is DialogBoxViewModel viewModel)
                 {
-                    viewModel.SetDialogType(DialogType.Normal, "");
+                    viewModel.SetDialogType(DialogType.Notice, "");
                     viewModel.Content = string.Format(ResourceDictionaryManager.GetResource("Schedule_Export_CancelConfirmTip") ?? "", scheduleData.Name);
                     viewModel.ConfirmCallback = () => cts.Cancel();
                     window.ShowDialog();
@@ -674,7 +674,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                     // 如果是失败状态，则不再更新进度
                     if (taskStatus == ProgressStatus.Failed)
                     {
-                        ResultBox.Instance.ShowResult(!string.IsNullOrEmpty(errorMsg) ? errorMsg : ResourceDictionaryManager.GetResource("Program_Export_Failed"), ResultType.Fail);
+                        ResultBox.Instance.ShowResult(!string.IsNullOrEmpty(errorMsg) ? errorMsg : ResourceDictionaryManager.GetResource("Program_Export_Failed"), ResultType.Error);
                         return;
                     }
 
@@ -822,7 +822,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Error);
                 }
             }
             else
@@ -854,7 +854,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                         }
                         else
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Fail);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Error);
                         }
                     };
                     dialogWindow.ShowDialog();
@@ -1019,7 +1019,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             if (string.IsNullOrEmpty(newName))
             {
                 ResetPlayListName();
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameEmpty"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameEmpty"), ResultType.Error);
                 return;
             }
 
@@ -1028,14 +1028,14 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             if (!RegexHelper.IsTryMatch(newName, "^[\\p{L}\\p{N}\\p{M} ~!@#\\$^&\\-_+=.]{1,64}$"))
             {
                 ResetPlayListName();
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"), ResultType.Error);
                 return;
             }
 
             if (NormalSingleton<ScheduleListService>.Instance.CheckScheduleNameIsExists(newName))
             {
                 ResetPlayListName();
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_NameExists"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_NameExists"), ResultType.Error);
                 return;
             }
 
@@ -1044,7 +1044,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             if (RegexHelper.IsTryMatch(newName, "^[\\p{P}\\p{S}]+$"))
             {
                 ResetPlayListName();
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed"), ResultType.Error);
                 return;
             }
 
@@ -1058,7 +1058,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Error);
             }
         }
         #endregion
@@ -1123,7 +1123,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 DialogWindow window = new DialogWindow(true);
                 if (window.DataContext is DialogBoxViewModel viewModel)
                 {
-                    viewModel.SetDialogType(DialogType.Normal, "");
+                    viewModel.SetDialogType(DialogType.Notice, "");
                     viewModel.Content = string.Format(ResourceDictionaryManager.GetResource("Schedule_Export_CancelConfirmTip") ?? "", scheduleData.Name);
                     viewModel.ConfirmCallback = () => cts.Cancel();
                     window.ShowDialog();
@@ -1137,7 +1137,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                     // 如果是失败状态，则不再更新进度
                     if (taskStatus == ProgressStatus.Failed)
                     {
-                        ResultBox.Instance.ShowResult(!string.IsNullOrEmpty(errorMsg) ? errorMsg : ResourceDictionaryManager.GetResource("Program_Export_Failed"), ResultType.Fail);
+                        ResultBox.Instance.ShowResult(!string.IsNullOrEmpty(errorMsg) ? errorMsg : ResourceDictionaryManager.GetResource("Program_Export_Failed"), ResultType.Error);
                         return;
                     }
 
@@ -1202,7 +1202,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
 
             if (_deviceModel == null)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Schedule_RenameFailed"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Schedule_RenameFailed"), ResultType.Error);
                 return;
             }
 
@@ -1255,7 +1255,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                         scheduleName,
                         IsCreateSuccess: false,
                         failureReason: "创建排期失败"));
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Schedule_RenameFailed"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Schedule_RenameFailed"), ResultType.Error);
             }
         }
         #endregion
@@ -1423,7 +1423,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 }
             }
 
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Fail);
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Error);
         }
 
         private bool RenameOrCopyScheduleData(string uuid, string newName, bool isRename)
@@ -1470,7 +1470,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Error);
                 return false;
             }
         }

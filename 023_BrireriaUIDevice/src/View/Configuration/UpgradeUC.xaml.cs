@@ -1,5 +1,3 @@
-using Brireria.Base.Frame.Attributes;
-using Brireria.Base.Frame;
 using Brireria.UI.Device.ViewModel.Configuration;
 using System.Windows;
 using System.Windows.Controls;

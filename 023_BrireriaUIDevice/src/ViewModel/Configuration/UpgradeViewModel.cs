@@ -225,7 +225,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             UpgradeDeviceList.Clear();
             RefreshUpgradeCount();
 
-            var devicelist = DeviceManager.Instance.QueryDeviceModels(x => x.Status == DeviceStatus.Online);
+            var devicelist = DeviceManager.Instance.QueryDeviceModels(x => x.Status == DeviceStatus.OnlineLogged);
             if (devicelist is not null)
             {
                 var deviceList = new List<DeviceModel>();
@@ -694,7 +694,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             }
 
             // 将未升级的设备升级
-            var tempList = UpgradeDeviceList.Where(x => x.UpgradeState == UpgradeState.None && x.Status == DeviceStatus.Online && x.CheckIsCanUpgradeResult == CheckIsCanUpgradeResult.CanUpgrade && x.IsVisibility).ToList();
+            var tempList = UpgradeDeviceList.Where(x => x.UpgradeState == UpgradeState.None && x.Status == DeviceStatus.OnlineLogged && x.CheckIsCanUpgradeResult == CheckIsCanUpgradeResult.Can && x.IsVisibility).ToList();
             foreach (var upgradeDevice in tempList)
             {
                 AddUpgrading(upgradeDevice);
@@ -764,7 +764,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             updateExplanationWindow.SizeText.Text = byteConverter.Convert(upgradeDevice.UpgradePackageInfo.GetUpgradePackageResult1.Size, null, null, (CultureInfo)null).ToString()!;
 
             // 设置是否可操作
-            updateExplanationWindow.ConfirmButton.IsEnabled = (upgradeDevice.UpgradeState == UpgradeState.None || upgradeDevice.UpgradeState == UpgradeState.Failed) && upgradeDevice.Status == DeviceStatus.Online;
+            updateExplanationWindow.ConfirmButton.IsEnabled = (upgradeDevice.UpgradeState == UpgradeState.None || upgradeDevice.UpgradeState == UpgradeState.Failed) && upgradeDevice.Status == DeviceStatus.OnlineLogged;
             updateExplanationWindow.UpgradeAction = () =>
             {
                 AddUpgrading(upgradeDevice);
@@ -920,7 +920,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                             // Only these three results put a device in the list; any other result
                             // leaves the device out. AlreadyLatest devices are still shown, and
                             // NeedUpgradeTransitionalVersion is carried through to the row model.
-                            case CheckIsCanUpgradeResult.CanUpgrade:
+                            case CheckIsCanUpgradeResult.Can:
                             case CheckIsCanUpgradeResult.AlreadyLatest:
                             case CheckIsCanUpgradeResult.NeedUpgradeTransitionalVersion:
                                 // 可以升级，则添加
@@ -977,7 +977,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                 return await ExecuterCheckIsCanDegrade(item, pkgVersionInfoModel);
             }
             NLogHelper.LogError(LogModuleType.GUI, "ExecuterCheckUpgrade " + item.Sn + " 错误的升级类型");
-            return CheckIsCanUpgradeResult.Error;
+            return CheckIsCanUpgradeResult.None;
         }
 
         /// <summary>
@@ -1168,7 +1168,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
         /// </summary>
         /// <param name="deviceModel">设备模型</param>
         /// <param name="getUpgradePackageResult">获取升级包结果。</param>
-        private void AddUpgradeDevice(DeviceModel deviceModel, GetUpgradePackageResult getUpgradePackageResult, CheckIsCanUpgradeResult checkIsCanUpgradeResult = CheckIsCanUpgradeResult.CanUpgrade)
+        private void AddUpgradeDevice(DeviceModel deviceModel, GetUpgradePackageResult getUpgradePackageResult, CheckIsCanUpgradeResult checkIsCanUpgradeResult = CheckIsCanUpgradeResult.Can)
         {
             // Called from parallel worker threads. The ObservableCollection is bound to the UI, so
             // it may only be changed on the dispatcher thread. Invoke also serializes the adds

@@ -18,8 +18,6 @@ using Brireria.UI.Common.Component.Menus;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
-using Brireria.UI.Device.Component;
-using Brireria.UI.Device.Component.DeviceDrap;
 using Brireria.UI.Device.Models;
 using brireria.Core.Device.Model.Device;
 

@@ -8,7 +8,7 @@ using Brireria.UI.Device.View.Demo;
 using Brireria.UI.Device.ViewModel.List;
 using System.Windows;
 using System.Windows.Controls;
-using static brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Model.Device;
 
 namespace Brireria.UI.Device.ViewModel.list
 {

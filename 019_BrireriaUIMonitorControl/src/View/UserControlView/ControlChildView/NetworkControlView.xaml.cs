@@ -4,7 +4,6 @@ using Brireria.Base.Uitls.Models;
 using Brireria.UI.Common.Component.Textboxs;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.MonitorControl.ViewModel.ControlChildVM;
-using Brireria.UI.MonitorControl.ViewModel.ScreenControlView;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System;
 using System.ComponentModel;
@@ -16,14 +15,8 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using System.Collections.ObjectModel;
 using Brireria.Base.Utils.Helper;
-using WPFTools.Net.Converters;
-using Brireria.Core.Device.Net.GPRS;
-using Brireria.Core.Network.Model;
-using Brireria.Core.Network;
 using NPOI.Util;
 using Brireria.Core.Program;
-using Brireria.Core.Device.Net.WIFI;
-using Brireria.Base.Tip;
 
 namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
 {

@@ -22,7 +22,7 @@ using System.Threading.Tasks;
 
 namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
 {
-    public class ErrorInfoSettingItemViewModel : AbsSettingControlViewModel
+    public class ErrorInfoSettingItemViewModel : AbsSettingViewModel
     {
         private readonly object LockObj = new object();
         private ErrorInfoViewModelBase _baseViewModel = new ErrorInfoViewModelBase();

@@ -4,6 +4,7 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.Program.Models.JsonModel.DigitalClockMedia;
+using DigitalClockMedia = Brireria.Core.Program.Models.JsonModel.DigitalClockMedia;
 using Brireria.UI.Program.ViewModel.RightProperty.AnalogClock;
 using Brireria.UI.Program.ViewModel.RightProperty.Common;
 using Brireria.UI.Program.qt;
@@ -12,7 +13,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Text;
 using System.Windows.Media;
-using static Brireria.UI.Program.Service.CloneService;
 namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
 {
     /// <summary>

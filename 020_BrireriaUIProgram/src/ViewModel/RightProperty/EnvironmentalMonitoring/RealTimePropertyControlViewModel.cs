@@ -29,7 +29,6 @@ using Microsoft.Win32;
 using Color = System.Windows.Media.Color;
 using Brushes = System.Windows.Media.Brushes;
 using FontFamily = System.Windows.Media.FontFamily;
-using MessageBox = Brireria.UI.Program.View.MessageBox;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring
 {

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using System.Windows.Input;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using System.Windows;
-using static Brireria.UI.Program.Handler.ProgramActionHandler;
 using Brireria.Base.Utils.Helper;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.Gif

@@ -32,7 +32,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static Brireria.Base.Utils.Helper;
+using Brireria.Base.Utils.Helper;
 
 namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
 {
@@ -974,10 +974,10 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             string url = urlModel.WeatherUrlModel.WeatherCityList + "?location=" + CityName + "&lang=" + CommonAppConfig.AppCurrentLanguage.ToString() + "&number=50";
             var httpClient = new NetHttpClient(new HttpClient());
             // The request runs asynchronously, and the result arrives in HandleNodeResponseData.
-            httpClient.GetAsync<Core.Program.Models.JsonModel.WeatherMedia.WeatherData.CityProperty.WeatherCityResponse>(url, new Dictionary<string, string>(), null, null, HandleNodeResponseData);
+            httpClient.GetAsync<CityProperty.WeatherCityResponse>(url, new Dictionary<string, string>(), null, null, HandleNodeResponseData);
         }
 
-        private void HandleNodeResponseData(HttpResponseData<Core.Program.Models.JsonModel.WeatherMedia.WeatherData.CityProperty.WeatherCityResponse> result)
+        private void HandleNodeResponseData(HttpResponseData<CityProperty.WeatherCityResponse> result)
         {
             if (result == null || result.Data == null)
             {

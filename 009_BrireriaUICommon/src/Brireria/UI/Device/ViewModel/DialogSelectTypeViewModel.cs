@@ -16,13 +16,13 @@ namespace Brireria.UI.Device.ViewModel
 {
     /// <summary>
     /// Dialog for choosing one item from a list. It has the same notice, warning and error styling
-    /// as DialogBoxViewModel but inherits the device-selection base with grouping on.
+    /// as DialogBoxViewModel but inherits the device-selection base, loading at once.
     /// </summary>
     public class DialogSelectTypeViewModel : UiDeviceSelectedViewModel
     {
         private ObservableCollection<DialogSelectedItem> _dialogSelectedItems;
 
-        public DialogSelectTypeViewModel() : base(needGroup: true)
+        public DialogSelectTypeViewModel() : base(needLoad: true)
         {
             Title = ResourceDictionaryManager.GetResource("DialogTitle_Notice");
             LeftButtonText = ResourceDictionaryManager.GetResource("DialogTitle_Cancel");

@@ -1,0 +1,127 @@
+using System.Collections.ObjectModel;
+using brireria.Core.Device.Model.Device;
+using Brireria.Base.Utils.Helper;
+using Brireria.Core.Program;
+using Brireria.Core.Program.Convert;
+using Brireria.Core.Program.Model.Data;
+using Brireria.Core.Program.Models.Enums;
+using Brireria.Core.Program.Models.JsonModel;
+using Brireria.Core.Program.ProgramCheck;
+using Brireria.Core.Program.ProgramCheck.Models;
+using Brireria.Core.ProgramImport.Common;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using FileInfo = brireria.Core.Device.Model.Publish.FileInfo;
+
+namespace Program.Tests
+{
+    [CollectionDefinition(nameof(ProgramCoreTests), DisableParallelization = true)]
+    public class ProgramCoreCollection
+    {
+    }
+
+    /// <summary>
+    /// Classes holding WPF types (ScheduleData, colorful text) cannot load here, so the whole-program
+    /// ToJson and the schedule publish are covered through the steps beneath them.
+    /// </summary>
+    [Collection(nameof(ProgramCoreTests))]
+    public class ProgramCoreTests
+    {
+        private readonly string _dir = Directory.CreateTempSubdirectory().FullName;
+
+        public ProgramCoreTests() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
+
+        private static WidgetContainerData Container(string type, object metadata, string x, string file = null) => new WidgetContainerData
+        {
+            Name = type,
+            Layout = new Layout { x = x, y = "0", width = "100", height = "50" },
+            Contents = new Contents { Widgets = new ObservableCollection<WidgetData> { new WidgetData { Name = type, Type = type, Metadata = metadata, Duration = 10000, OriginalDataSource = file, DataSource = file == null ? null : "abc.png" } } }
+        };
+
+        private PlayListData NewProgram(string image) => new PlayListData
+        {
+            Name = "p1", Uuid = Guid.NewGuid().ToString(), Width = 400, Height = 100,
+            SceneItems = { new SceneData { Page = new PageData { WidgetContainers = new ObservableCollection<WidgetContainerData>
+            {
+                Container(MediaTypeEnum.SingleLineText.ToString(), JObject.Parse("{\"text\":\"hi\"}"), "0"),
+                Container(MediaTypeEnum.PICTURE.ToString(), null, "100", image),
+                Container(MediaTypeEnum.DIGITAL_CLOCK.ToString(), JObject.Parse("{\"zone\":\"Asia/Shanghai\"}"), "200"),
+            } } } }
+        };
+
+        [Fact]
+        public void ProgramConvertsToTerminalJsonAndReadsBack()
+        {
+            var image = Path.Combine(_dir, "a.png");
+            File.WriteAllBytes(image, new byte[] { 1, 2, 3 });
+            var convert = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal);
+            var converted = convert.ConvertPlaylist(NewProgram(image), new DeviceModel { Sn = "SN1", MaxWidth = 1920 });
+            var planlist = convert.ConvertPlanlist([], [convert.ConvertPlaySolution()], [converted], [], [], [], "p1", new List<FileInfo>());
+
+            var planPath = new ConvertToJsonFile().ExportConvertProtocolToFile(planlist, _dir);
+
+            var plan = JObject.Parse(File.ReadAllText(planPath));
+            var playlistText = File.ReadAllText(Path.Combine(_dir, "playlist0.json"));
+            Assert.Equal("playlist0.json", (string)plan["playlists"][0]["fileName"]);
+            Assert.Equal(FileManager.GetMD5WithString(playlistText), (string)plan["playlists"][0]["md5"]);
+            Assert.True(File.Exists(Path.Combine(_dir, "play_solution.json")));
+            var containers = JObject.Parse(playlistText)["sceneItems"][0]["page"]["widgetContainers"];
+            Assert.Equal(new[] { "SingleLineText", "PICTURE", "DIGITAL_CLOCK" }, containers.Select(c => (string)c["contents"]["widgets"][0]["type"]));
+            Assert.Equal(new[] { "0%", "25%", "50%" }, containers.Select(c => (string)c["layout"]["x"]));
+            Assert.Equal("Asia/Shanghai", (string)containers[2]["contents"]["widgets"][0]["metadata"]["zone"]);
+        }
+
+        [Fact]
+        public void ProgramCheckReportsEmptyPageEmptyWindowAndMissingMedia()
+        {
+            var program = NewProgram(Path.Combine(_dir, "missing.png"));
+            program.SceneItems[0].Page.WidgetContainers.Add(new WidgetContainerData { Contents = new Contents() });
+            program.SceneItems.Add(new SceneData { Page = new PageData() });
+            var errors = new ObservableCollection<PageErrorData>();
+            var check = ProgramCheckManager.GetInstance();
+
+            check.GetPlayListEmpty(program, errors, null, null);
+            check.GetMediaNotExsit(program, errors, null, null);
+
+            Assert.Equal(new[] { PublishErrorType.WidgetExistEmpty, PublishErrorType.MediaNotExist }, errors[0].Errors.Select(e => e.PublishErrorType));
+            Assert.Equal("abc.png", errors[0].Errors[1].ErrorDataLists.Single().FileName);
+            Assert.Equal(PublishErrorType.PageExistEmpty, errors[1].Errors.Single().PublishErrorType);
+        }
+
+        [Fact]
+        public void ScheduleRelationsLeadToTheirPlaylists()
+        {
+            var program = NewProgram(null);
+            var schedule = Guid.NewGuid().ToString();
+            Assert.True(PlayListManager.Instance.AddPlayList(program));
+            Assert.True(Schedule2PlaylistManager.Instance.AddData(new Schedule2Playlist { Uuid = Guid.NewGuid().ToString(), ScheduleUuid = schedule, PlaylistUuid = program.Uuid, ConstraintStartTime = "08:00:00" }));
+            Assert.True(Schedule2PlaylistManager.Instance.AddData(new Schedule2Playlist { Uuid = Guid.NewGuid().ToString(), ScheduleUuid = "other", PlaylistUuid = program.Uuid }));
+
+            var relation = Assert.Single(Schedule2PlaylistManager.Instance.QueryScheduleRelationsByScheduleUuid(schedule));
+
+            Assert.Equal("08:00:00", relation.ConstraintStartTime);
+            var playList = PlayListManager.Instance.QueryPlayList(relation.PlaylistUuid);
+            Assert.Equal(3, playList.SceneItems.Single().Page.WidgetContainers.Count);
+        }
+
+        [Fact]
+        public void ImportTurnsTerminalProgramBackIntoLocalProgram()
+        {
+            var playList = iJsonConvert.DeserializeObject<PlayListData>("""
+                {"uuid":"u1","name":"p1","width":400,"height":100,"sceneItems":[{"page":{"widgetContainers":[
+                 {"layout":{"x":"25%","y":"0%","width":"25%","height":"50%"},"contents":{"widgets":[{"type":"PICTURE","duration":10,"dataSource":"abc.png","originalDataSource":"/x/abc.png"}]}},
+                 {"layout":{"x":"0%","y":"0%","width":"25%","height":"50%"},"contents":{"widgets":[]}}]}}]}
+                """);
+
+            var media = ImportProgram.GetMediaFiles(playList);
+
+            var unit = Assert.Single(media);
+            Assert.Equal((DesUnitType.Media, "abc", "abc.png"), (unit.DesType, unit.Md5, unit.FileName));
+            var container = Assert.Single(playList.SceneItems.Single().Page.WidgetContainers);
+            Assert.Equal(("100", "50"), (container.Layout.x, container.Layout.height));
+            var widget = container.Contents.Widgets.Single();
+            Assert.Equal((10000L, unit.Url), ((long)widget.Duration, widget.OriginalDataSource));
+            Assert.Equal("10000", playList.Duration);
+        }
+    }
+}
