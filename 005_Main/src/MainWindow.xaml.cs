@@ -500,7 +500,7 @@ namespace Main
         /// <param name="e"></param>
         private void TopMenuItem_Click_1(object sender, RoutedEventArgs e)
         {
-            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.ClickAboutUs,
+            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.AboutUs,
                  () => TrackingPointBuilder.BuildAboutUsProperties());
             var aboutWindow = new AboutWindowNew();
             aboutWindow.ShowDialog();
@@ -510,7 +510,7 @@ namespace Main
         {
             // Any mouse press anywhere in the window broadcasts a request to close the canvas
             // context menu.
-            MessageCenter.Instance.Publish(this, new MessageEventArgs("CloseCanvasRightMenu"));
+            MessageCenter.Instance.Publish(this, new MessageEventArgs("CloseCanvasRightMenu", null));
         }
 
         private void UIElement_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -140,16 +140,16 @@ namespace Main
 
 			// Routes must be registered before SetHomeRoute below and before any NavigateTo. If
 			// the router is null, registration and navigation are both skipped silently.
-			RouterManager.Instance.MainWindowRouter?.RegisterRoute(MainRouterName.主页面, typeof(View.MainPage));
-			RouterManager.Instance.MainWindowRouter?.RegisterRoute(MainRouterName.AppUp主页面, typeof(View.SelfUpgradePage));
-			RouterManager.Instance.MainWindowRouter?.RegisterRoute(MainRouterName.设置页面, typeof(ConfigurationPage));
+			RouterManager.Instance.MainWindowRouter?.RegisterRoute(MainRouterName.MainPage, typeof(View.MainPage));
+			RouterManager.Instance.MainWindowRouter?.RegisterRoute(MainRouterName.SelfUpgradePage, typeof(View.SelfUpgradePage));
+			RouterManager.Instance.MainWindowRouter?.RegisterRoute(MainRouterName.UpgradeConfigPage, typeof(ConfigurationPage));
 
 			// This starts the migration in the background and returns immediately. Everything
 			// after this block runs while the migration may still be in progress.
 			if (OldVersionUpagrde())
 			{
 				//如果进行了旧版本数据迁移，加载更新引导界面
-				RouterManager.Instance.MainWindowRouter?.SetHomeRoute(MainRouterName.AppUp主页面);
+				RouterManager.Instance.MainWindowRouter?.SetHomeRoute(MainRouterName.SelfUpgradePage);
                 // The theme is applied again after the home route switches to the upgrade guide
                 // page.
                 AppThemeManager.ChangeTheme(CommonAppConfig.AppCurrentThemeType);
@@ -157,7 +157,7 @@ namespace Main
             else
 			{
 				//加载主界面
-				RouterManager.Instance.MainWindowRouter?.SetHomeRoute(MainRouterName.主页面);
+				RouterManager.Instance.MainWindowRouter?.SetHomeRoute(MainRouterName.MainPage);
 			}
 
 
@@ -284,7 +284,7 @@ namespace Main
 				{
 					ToolBarIsEnabled = true;
 					ClosebtnIsEnabled=true;
-					RouterManager.Instance.MainWindowRouter?.SetHomeRoute(MainRouterName.主页面,isClearHistory:true);
+					RouterManager.Instance.MainWindowRouter?.SetHomeRoute(MainRouterName.MainPage,isClearCache:true);
 				});
 				// A true return makes OnLoaded show the upgrade guide page as home while the
 				// migration runs. The main page replaces it only in the completion callback.
@@ -312,27 +312,27 @@ namespace Main
             switch (mediaType)
             {
                 //图片，视频，GIF 占位图改为 jpg
-                case MediaTypeEnum.图片媒体 or MediaTypeEnum.视频媒体  or MediaTypeEnum.GIF媒体:
+                case MediaTypeEnum.PICTURE or MediaTypeEnum.VIDEO  or MediaTypeEnum.GIF:
                     // The thumbnail is named after the data source file, with the extension
                     // swapped for .jpg. For example, a DataSource of "clip.mp4" gives the
                     // thumbnail "clip.jpg" under the media thumbnail folder.
                     var previewFileName = Path.GetFileNameWithoutExtension(oldDbWidgetData.DataSource);
                     oldDbWidgetData.ShowPic = oldDbWidgetData.ShowPic = CommonFolderHelper.GetMediasThumbnailPath(previewFileName + ".jpg");
                     break;
-                case MediaTypeEnum.实时媒体:
+                case MediaTypeEnum.RT_MEDIA:
                     // The returned value is discarded, and the call is kept for its effect on the
                     // record. The Office and timer cases read Metadata right after the same call.
                     _ = oldDbWidgetData.GetMetadata<RealTimeMediaInfo>();
                     break;
-                case MediaTypeEnum.天气媒体:
+                case MediaTypeEnum.SIMPLE_WEATHER:
                     _ = oldDbWidgetData.GetMetadata<WeatherMediaInfo>();
                     break;
-                case MediaTypeEnum.图文媒体:
+                case MediaTypeEnum.RICH_TEXT:
                     var richTextInfo = oldDbWidgetData.GetMetadata<RichTextInfo>();
                     if (richTextInfo != null)
                     {
                         new RichTextInfoAndFlowDocConverter().ConvertToRichTextInfo(richTextInfo.RichText, richTextInfo, false);
-                        if (richTextInfo.Type == SwitchingType.单页切换)
+                        if (richTextInfo.Type == SwitchingType.PAGE_SWITCH)
                         {
                             //之前是秒，现改为ms
                             richTextInfo.Content.DisplayStyle.PageSwitchAttributes.RemainDuration =
@@ -340,7 +340,7 @@ namespace Main
                         }
                     }
                     break;
-                case MediaTypeEnum.Office媒体:
+                case MediaTypeEnum.OfficeControl:
                     _ = oldDbWidgetData.GetMetadata<OfficeData>();
                     if (oldDbWidgetData.Metadata is OfficeData od)
                     {
@@ -349,31 +349,28 @@ namespace Main
 						oldDbWidgetData.ShowPic = od.GetShowPic();
 					}
                     break;
-                case MediaTypeEnum.多彩字媒体:
+                case MediaTypeEnum.COLORFUL_TEXT:
                     _ = oldDbWidgetData.GetMetadata<ColorfulTextMediaInfo>();
                     break;
-                case MediaTypeEnum.大钟表媒体:
-                    _ = oldDbWidgetData.GetMetadata<AnalogClock>();
-                    break;
-                case MediaTypeEnum.蒸汽波媒体:
+                case MediaTypeEnum.STREAM_MEDIA:
                     _ = oldDbWidgetData.GetMetadata<SteamMediaData>();
                     break;
-                case MediaTypeEnum.RSS媒体:
+                case MediaTypeEnum.SIMPLE_RSS:
                     _ = oldDbWidgetData.GetMetadata<RssMediaInfo>();
                     break;
-                case MediaTypeEnum.表格媒体:
+                case MediaTypeEnum.TABLE:
                     _ = oldDbWidgetData.GetMetadata<TableInfo>();
                     break;
-                case MediaTypeEnum.数据库媒体:
+                case MediaTypeEnum.DATABASE:
                     _ = oldDbWidgetData.GetMetadata<DataBaseInfos>();
                     break;
-                case MediaTypeEnum.指针表媒体:
+                case MediaTypeEnum.ANALOG_CLOCK:
                     _ = oldDbWidgetData.GetMetadata<AnalogClock>();
                     break;
-                case MediaTypeEnum.数字表媒体:
+                case MediaTypeEnum.DIGITAL_CLOCK:
                     _ = oldDbWidgetData.GetMetadata<DigitalClock>();
                     break;
-                case MediaTypeEnum.计时器媒体:
+                case MediaTypeEnum.COUNT_DOWNER:
                     _ = oldDbWidgetData.GetMetadata<TimerMedia>();
                     if (oldDbWidgetData.Metadata is TimerMedia timerDatas)
                     {
@@ -400,7 +397,7 @@ namespace Main
             if (string.IsNullOrWhiteSpace(url)) return;
             // The dataSource argument is stored in the Md5 field, and the type is always recorded
             // as video media, whatever kind of file the url points to.
-            ProgramMediaHelper.ImportMediumFileInfo(new DesUnit { Url = url, Md5 = dataSource, Type = MediaTypeEnum.视频媒体.ToString() });
+            ProgramMediaHelper.ImportMediumFileInfo(new DesUnit { Url = url, Md5 = dataSource, Type = MediaTypeEnum.VIDEO.ToString() });
         }
 
         /// <summary>
@@ -416,15 +413,15 @@ namespace Main
             }
             switch (mediaType)
             {
-                case MediaTypeEnum.实时媒体:
+                case MediaTypeEnum.RT_MEDIA:
                     break;
-                case MediaTypeEnum.图片媒体:
+                case MediaTypeEnum.PICTURE:
                     if (FileHelper.IsNetworkPath(oldDbWidgetData.OriginalDataSource))
                     {
                         return false;
                     }
                     break;
-                case MediaTypeEnum.视频媒体:
+                case MediaTypeEnum.VIDEO:
                     if (FileHelper.IsNetworkPath(oldDbWidgetData.OriginalDataSource))
                     {
                         return false;
@@ -433,7 +430,7 @@ namespace Main
                     // record is kept.
                     _ = oldDbWidgetData.GetMetadata<VideoMediaData>();
                     break;
-                case MediaTypeEnum.GIF媒体:
+                case MediaTypeEnum.GIF:
                     if (FileHelper.IsNetworkPath(oldDbWidgetData.OriginalDataSource))
                     {
                         return false;
@@ -461,12 +458,12 @@ namespace Main
 
         public void ShowDebugWindow()
         {
-            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.调试器, () =>
+            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.DebugTool, () =>
                 TrackingPointBuilder.BuildDebugToolProperties());
 
             NLogHelper.LogDebug("调试窗口打开");
 
-            RouterManager.Instance.MainBasePageRouter?.NavigateTo(MainBasePageRouterName.调试窗口);
+            RouterManager.Instance.MainBasePageRouter?.NavigateTo(MainBasePageRouterName.DebugToolsPage);
         }
         #endregion
 
@@ -625,7 +622,7 @@ namespace Main
                     MessageCenter.Instance.Publish("IsHighLevelLoginMessage", new MessageEventArgs("IsHighLevelLoginMessage", false), DispatcherPriority.DataBind);
                 }
 
-                TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.高级登录, () =>
+                TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.AdvancedLogin, () =>
                     TrackingPointBuilder.BuildAdvancedLoginProperties());
             }
         }
@@ -653,7 +650,7 @@ namespace Main
             // ignored, and no tracking event is sent for them.
             if (obj is string modelKey && Enum.TryParse<AppWorkModel>(modelKey, out var target))
             {
-                TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.应用模式更改, () =>
+                TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.WorkModeSwitch, () =>
                     TrackingPointBuilder.BuildWorkModeSwitchProperties(target.GetAppWorkModelName()));
                 // The bound property is updated before the config, so the UI reflects the new mode
                 // even if the config update throws.
@@ -674,14 +671,14 @@ namespace Main
         /// <param name="obj"></param>
         private async void OnUpgrade(object obj)
         {
-            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.固件升级, () =>
+            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.FirmwareUpdate, () =>
                 TrackingPointBuilder.BuildFirmwareUpdateProperties());
 
             if (RouterManager.Instance.MainWindowRouter != null)
             {
                 // Navigation is awaited. A null page, or one whose DataContext is not a
                 // ConfigurationViewModel, is only logged.
-                var page = await RouterManager.Instance.MainWindowRouter.NavigateTo(MainRouterName.设置页面)
+                var page = await RouterManager.Instance.MainWindowRouter.NavigateTo(MainRouterName.UpgradeConfigPage)
                     as ConfigurationPage;
                 //判断数据是否加载完成
                 if (page == null || page.DataContext is not ConfigurationViewModel)
@@ -724,7 +721,7 @@ namespace Main
                 // that is not a device, turns all three off.
                 if (deviceItemModel.DeviceModel != null 
                     && deviceItemModel.DeviceModel.DeviceType == DeviceType.DPOPlayer 
-                    && deviceItemModel.DeviceModel.Status == DeviceStatus.Online
+                    && deviceItemModel.DeviceModel.Status == DeviceStatus.OnlineLogged
                     && deviceItemModel.DeviceModel.SFConfig != null
                     && deviceItemModel.DeviceModel.SFConfig.ConfigInfo.Traffic.Monitoring_Control)
                 {
@@ -756,7 +753,7 @@ namespace Main
                 NLogHelper.LogDebug("设备状态改变,设置加密、SDK、切换协议菜单可见性");
                 if (deviceItemModel.DeviceModel != null
                     && deviceItemModel.DeviceModel.DeviceType == DeviceType.DPOPlayer
-                    && deviceItemModel.DeviceModel.Status == DeviceStatus.Online
+                    && deviceItemModel.DeviceModel.Status == DeviceStatus.OnlineLogged
                     && deviceItemModel.DeviceModel.SFConfig != null
                     && deviceItemModel.DeviceModel.SFConfig.ConfigInfo.Traffic.Monitoring_Control)
                 {
@@ -882,9 +879,9 @@ namespace Main
             {
                 return;
             }
-            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.Check_Update, () =>
+            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.CheckUpdate, () =>
                 TrackingPointBuilder.BuildCheckUpdateProperties());
-            _checkUpdateWindow = new CheckUpdateWindow();
+            _checkUpdateWindow = new CheckUpdateWindow(null);
             _checkUpdateWindow.ShowDialog();
             _checkUpdateWindow = null;
         }
@@ -910,7 +907,7 @@ namespace Main
 
         private void OnUserHelp(object obj)
         {
-            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.User_Manual, () =>
+            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.UserManual, () =>
                 TrackingPointBuilder.BuildUserManualProperties());
             string lang = CommonAppConfig.AppCurrentLanguage.ToString();
             // The manual folder is chosen by the same rule as checkOEMUserHelp. A missing file is
@@ -966,7 +963,7 @@ namespace Main
 		public ICommand ShowAboutWnd => new DelegateCommand<object>(OnShowAboutWnd, arg => true);
         public void OnShowAboutWnd(object obj)
         {
-            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.About_Us, () =>
+            TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.AboutUs, () =>
                 TrackingPointBuilder.BuildAboutUsProperties());
             // The window is empty, modal and owned by the main window, and it blocks that window
             // until it is closed.
@@ -1001,7 +998,7 @@ namespace Main
 				{
 					// Any theme other than Light is tracked as dark mode.
 					string appearance = target == AppThemeType.Light ? "浅色模式" : "深色模式";
-					TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.外观切换, () =>
+					TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.AppearanceSwitch, () =>
 						TrackingPointBuilder.BuildAppearanceSwitchProperties(appearance));
                     // The order is: BeforeChanged, apply the theme, update the property and
                     // config, persist, notify subscribers, then AfterChanged. Subscribers to
@@ -1055,7 +1052,7 @@ namespace Main
                 //设置语言，针对新开窗口使用
                 if (!Enum.TryParse(obj?.ToString() ?? "", out LanguageType languageType))
                 {
-                    languageType = LanguageType.English;
+                    languageType = LanguageType.EN;
                 }
 
                 UpdateLanguage(languageType);
@@ -1073,25 +1070,25 @@ namespace Main
                 //更新数据绑定源属性
                 string language = changelangType switch
                 {
-                    LanguageType.Chinese => "中文",
-                    LanguageType.English => "英文",
-                    LanguageType.French => "法语",
-                    LanguageType.Spanish => "西班牙语",
-                    LanguageType.Japanese => "日本语",
-                    LanguageType.Korean => "韩语",
-                    LanguageType.Arabic => "阿拉伯语",
-                    LanguageType.Italian => "意大利语",
-                    LanguageType.Portuguese => "葡萄牙语",
+                    LanguageType.ZH => "中文",
+                    LanguageType.EN => "英文",
+                    LanguageType.FR => "法语",
+                    LanguageType.ES => "西班牙语",
+                    LanguageType.JP => "日本语",
+                    LanguageType.KO => "韩语",
+                    LanguageType.AR => "阿拉伯语",
+                    LanguageType.IT => "意大利语",
+                    LanguageType.PT => "葡萄牙语",
                     _ => changelangType.ToString(),
                 };
-                TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.语言切换, () =>
+                TrackingPointManager.Instance.TryTrackSettings(SettingsOperationType.LanguageSwitch, () =>
                     TrackingPointBuilder.BuildLanguageSwitchProperties(language));
 
                 CurrentLang = changelangType;
 
                 // The pack URI is built from the enum name, so every LanguageType value needs a
-                // matching Language/<Name>.xaml in UI.Resource. For example, LanguageType.French
-                // loads Language/French.xaml.
+                // matching Language/<Name>.xaml in UI.Resource. For example, LanguageType.FR
+                // loads Language/FR.xaml.
                 ResourceDictionary resourceDictionary = new ResourceDictionary { Source = new Uri($"pack://application:,,,/UI.Resource;component/Language/{changelangType.ToString()}.xaml") };
                 // Walk the merged dictionaries from the end so that RemoveAt does not shift an
                 // index still to be visited. Only entries whose Source equals the new language
@@ -1152,7 +1149,7 @@ namespace Main
 						else
 						{
 							//英语
-							UpdateLanguage(LanguageType.English);
+							UpdateLanguage(LanguageType.EN);
 						}
 					}
 					//删除配置文件,控制只执行一次；如果删除失败，最坏即下次打开应用，检测到语言配置文件存在->设置指定语言
@@ -1182,7 +1179,7 @@ namespace Main
 						else
 						{
 							//英语
-							UpdateLanguage(LanguageType.English);
+							UpdateLanguage(LanguageType.EN);
 						}
 					}
 				}

@@ -74,7 +74,7 @@ public class SingleScreenRightSelector : Brireria.Base.Utils.Helper.WpfPageHelpe
         {
             // A device status other than OFFLINE, ONLINE or LOGIN sets no path, so the previous
             // page stays.
-            if (currentItem.DeviceModel.Status == DeviceStatus.OFFLINE)
+            if (currentItem.DeviceModel.Status == DeviceStatus.Offline)
             {
                 _pagePathByScreenState = PagePathScreenOnline;
                 NLogHelper.LogDebug("右侧页面地址 , 设备已离线 >>" + _pagePathByScreenState);
@@ -83,12 +83,12 @@ public class SingleScreenRightSelector : Brireria.Base.Utils.Helper.WpfPageHelpe
                 // page instead of the one just set.
                 CheckDeviceUpgardeState(currentItem.DeviceModel.Sn);
             }
-            else if (currentItem.DeviceModel.Status == DeviceStatus.ONLINE ||
-                     currentItem.DeviceModel.Status == DeviceStatus.LOGIN)
+            else if (currentItem.DeviceModel.Status == DeviceStatus.OnlineNotLogged ||
+                     currentItem.DeviceModel.Status == DeviceStatus.OnlineLogged)
             {
                 // Only a plain ONLINE device that fails IsSupport gets the update page; a LOGIN
                 // device always goes on to the online page.
-                if (!currentItem.DeviceModel.IsSupport() && currentItem.DeviceModel.Status == DeviceStatus.ONLINE)
+                if (!currentItem.DeviceModel.IsSupport() && currentItem.DeviceModel.Status == DeviceStatus.OnlineNotLogged)
                 {
                     _pagePathByScreenState = PagePathScreenNeedUpdate;
                     NLogHelper.LogDebug("右侧页面地址 , 在线需升级 >>" + _pagePathByScreenState);

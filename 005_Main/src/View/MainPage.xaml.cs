@@ -76,7 +76,7 @@ public partial class MainPage : LifecyclePage
 
     private void ZoomProgram_OnNavigating(object sender, NavigatingCancelEventArgs e)
     {
-        if (e.NavigationMode == NavigationMode.New)
+        if (e.NavigationMode != NavigationMode.New)
         {
             e.Cancel = true;
         }

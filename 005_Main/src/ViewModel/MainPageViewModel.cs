@@ -97,7 +97,7 @@ namespace Main.ViewModel
         /// </summary>
         private string GetResourceByLanguage(string resourceKey)
         {
-            if (CommonAppConfig.AppCurrentLanguage == LanguageType.Chinese)
+            if (CommonAppConfig.AppCurrentLanguage == LanguageType.ZH)
             {
                 return ResourceDictionaryManager.GetResource(resourceKey);
             }
@@ -581,13 +581,13 @@ namespace Main.ViewModel
 
         /// <summary>
         /// Switches to the mini display and tells the stream manager that media display is now
-        /// Show. ShowScreenList is the exact inverse.
+        /// SmallDisplay. ShowScreenList is the exact inverse.
         /// </summary>
         private void HideScreenList(object obj)
         {
             IsShowScreenList = Visibility.Collapsed;
             IsShowSamllDisplay = Visibility.Visible;
-            StreamManager.Instance.DisplayState = MediaDisplayState.Show;
+            StreamManager.Instance.DisplayState = MediaDisplayState.SmallDisplay;
             StreamManager.Instance.GetOnMediaDisplayStateChanged()?.Invoke(obj, StreamManager.Instance.DisplayState);
         }
 
@@ -597,7 +597,7 @@ namespace Main.ViewModel
         {
             IsShowScreenList = Visibility.Visible;
             IsShowSamllDisplay = Visibility.Collapsed;
-            StreamManager.Instance.DisplayState = MediaDisplayState.Hide;
+            StreamManager.Instance.DisplayState = MediaDisplayState.MainDisplay;
             StreamManager.Instance.GetOnMediaDisplayStateChanged()?.Invoke(obj, StreamManager.Instance.DisplayState);
         }
 
@@ -710,7 +710,7 @@ namespace Main.ViewModel
                     SendHomeTabClickTracking(HomeTabClickOperationType.Online);
                     break;
                 case "Offline":
-                    this.CurDeviceListViewModel.CurrentFilterType = AbsDeviceListViewModel.DeviceFilterType.OfflineDevice;
+                    this.CurDeviceListViewModel.CurrentFilterType = AbsDeviceListViewModel.DeviceFilterType.Offline;
                     IsCheckAll = false;
                     IsCheckOffLine = true;
                     IsCheckOther = false;
@@ -783,7 +783,7 @@ namespace Main.ViewModel
                     }
                     break;
                 case "Offline":
-                    this.CurDeviceListViewModel.CurrentFilterType = AbsDeviceListViewModel.DeviceFilterType.OfflineDevice;
+                    this.CurDeviceListViewModel.CurrentFilterType = AbsDeviceListViewModel.DeviceFilterType.Offline;
                     IsCheckAll = false;
                     IsCheckOffLine = true;
                     IsCheckOther = false;
@@ -837,8 +837,8 @@ namespace Main.ViewModel
         }
         private LoginPage _loginPage;
         /// <summary>
-        /// Shows the login dialog only for a selected device item whose status is Online, and only
-        /// when no earlier login page is still visible. ShowDialog blocks until the dialog closes.
+        /// Shows the login dialog only for a selected device item whose status is OnlineNotLogged,
+        /// and only when no earlier login page is still visible. ShowDialog blocks until the dialog closes.
         /// </summary>
         public void ShowLogin(object data, MessageEventArgs message)
         {
@@ -852,7 +852,7 @@ namespace Main.ViewModel
                 return;
             }
 
-            if (treeDeviceItemModel.Status != DeviceStatus.Online)
+            if (treeDeviceItemModel.Status != DeviceStatus.OnlineNotLogged)
             {
                 return;
             }

@@ -16,6 +16,10 @@ namespace Brireria.Bll.DisplayEcho
         /// <summary>
         /// 设备控制中显示
         /// </summary>
-        DisplayInDeviceControl
+        DisplayInDeviceControl,
+        /// <summary>
+        /// 加载中
+        /// </summary>
+        Loading
     }
 }

@@ -838,7 +838,7 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ModeFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ModeFailedTip"), ResultType.Error);
                 }
             });
             // Mode type 1 on V2 devices reloads the source list right after sending, without
@@ -865,7 +865,7 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                     resultAction?.Invoke(false);
                 }
             });
@@ -1064,7 +1064,7 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ModeFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ModeFailedTip"), ResultType.Error);
                     resultAction?.Invoke(false);
                 }
             });
@@ -1388,13 +1388,13 @@ namespace Brireria.UI.MonitorControl.Models
                 if (!int.TryParse(_selectResolution.Split('x')[0], out int width))
                 {
                     NLogHelper.LogInfo($"SetRecommended set failed {_selectResolution}");
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                     return;
                 }
                 if (!int.TryParse(_selectResolution.Split('x')[1].Split('p')[0], out int height))
                 {
                     NLogHelper.LogInfo($"SetRecommended set failed {_selectResolution}");
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                     return;
                 }
                 CustomerWidth = width;
@@ -1419,13 +1419,13 @@ namespace Brireria.UI.MonitorControl.Models
             if (!int.TryParse(_selectResolution.Split('x')[0], out int width))
             {
                 NLogHelper.LogInfo($"SetRecommended set failed {_selectResolution}");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                 return;
             }
             if (!int.TryParse(_selectResolution.Split('x')[1].Split('p')[0], out int height))
             {
                 NLogHelper.LogInfo($"SetRecommended set failed {_selectResolution}");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                 return;
             }
 
@@ -1434,7 +1434,7 @@ namespace Brireria.UI.MonitorControl.Models
             if (!double.TryParse(_frameRateStr.Replace("Hz", ""), out double frameRate))
             {
                 NLogHelper.LogInfo($"SetRecommended set failed  rate {_selectResolution}");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                 return;
             }
 
@@ -1461,7 +1461,7 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                 }
 
                 // 埋点
@@ -1588,14 +1588,14 @@ namespace Brireria.UI.MonitorControl.Models
                     success = false;
                     reason = "分辨率超带载";
                     NLogHelper.LogInfo($"SetCustomize set failed resolution over {resolution}");
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenConfigOverLoad3"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenConfigOverLoad3"), ResultType.Error);
                     ApplyBtnEnable = true;
                 }
                 else
                 {
                     success = false;
                     reason = result?.OriginalMessage ?? string.Empty;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                     ApplyBtnEnable = true;
                 }
 
@@ -1680,7 +1680,7 @@ namespace Brireria.UI.MonitorControl.Models
                         }
                         else
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                             tcs.SetResult(false);
                         }
 
@@ -1715,7 +1715,7 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                 }
             });
         }
@@ -1744,7 +1744,7 @@ namespace Brireria.UI.MonitorControl.Models
                             else
                             {
                                 NLogHelper.LogDebug($"{_deviceModel.DeviceModel.Sn}:HDMI输出方式设置失败");
-                                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                             }
                         });
                     }, () =>

@@ -275,7 +275,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult("重启失败", Common.Enum.ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult("重启失败", Common.Enum.ResultType.Error, 3);
                 }
             });
         }

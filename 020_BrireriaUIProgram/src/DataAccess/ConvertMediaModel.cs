@@ -112,13 +112,13 @@ namespace Brireria.UI.Program.DataAccess
         {
             return fileExtendType switch
             {
-                MediaStoreType.PICTURE => MediaTypeEnum.Image,
-                MediaStoreType.VIDEO => MediaTypeEnum.Video,
-                MediaStoreType.Audio => MediaTypeEnum.Audio,
-                MediaStoreType.Pdf => MediaTypeEnum.Document,
-                MediaStoreType.WORD => MediaTypeEnum.Document,
-                MediaStoreType.PPT => MediaTypeEnum.Document,
-                MediaStoreType.EXCEL => MediaTypeEnum.Table,
+                MediaStoreType.PICTURE => MediaTypeEnum.PICTURE,
+                MediaStoreType.VIDEO => MediaTypeEnum.VIDEO,
+                MediaStoreType.Audio => MediaTypeEnum.AUDIO,
+                MediaStoreType.Pdf => MediaTypeEnum.OfficeControl,
+                MediaStoreType.WORD => MediaTypeEnum.OfficeControl,
+                MediaStoreType.PPT => MediaTypeEnum.OfficeControl,
+                MediaStoreType.EXCEL => MediaTypeEnum.TABLE,
                 MediaStoreType.Template => MediaTypeEnum.TemplateWidget,
                 _ => MediaTypeEnum.None,
             };

@@ -101,17 +101,17 @@ namespace Brireria.UI.Program.Helper
 
         public void Dropped(IDropInfo dropInfo)
         {
-            NLogHelper.LogDebug(loggerMsg: "MediumDropSource.Dropped");
+            NLogHelper.LogDebug(message: "MediumDropSource.Dropped");
         }
 
         public void DragDropOperationFinished(DragDropEffects operationResult, IDragInfo dragInfo)
         {
-            NLogHelper.LogDebug(loggerMsg: "MediumDropSource.DragDropOperationFinished");
+            NLogHelper.LogDebug(message: "MediumDropSource.DragDropOperationFinished");
         }
 
         public void DragCancelled()
         {
-            NLogHelper.LogDebug(loggerMsg: "MediumDropSource.DragCancelled");
+            NLogHelper.LogDebug(message: "MediumDropSource.DragCancelled");
         }
 
         /// <summary>

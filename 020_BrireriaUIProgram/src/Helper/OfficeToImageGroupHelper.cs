@@ -72,7 +72,7 @@ namespace Brireria.UI.Program.Helper
                     // SingleLook switching is passed as the scroll flag.
                     ExcelToImageGroup(widgetData, (int)widgetData.Layout.widthNum, (int)widgetData.Layout.heightNum, officeData.Type == SwitchingType.SingleLook, officeData.FixedRows, action);
                     break;
-                case OfficeDataType.PowerPoint:
+                case OfficeDataType.Ppt:
                     PptToImageGroup(widgetData, action);
                     break;
             }

@@ -91,7 +91,7 @@ namespace Brireria.UI.Program.Helper
             // For this program type the analog clock is sent as a copy with each hand and
             // background drawable prefixed by the image folder. The widget data that was created
             // stays unprefixed.
-            if (ProgramType.IsJtProgram() && dragItem.ItemData.MediaType == MediaTypeEnum.ANALOGCLOCK)
+            if (ProgramType.IsJtProgram() && dragItem.ItemData.MediaType == MediaTypeEnum.ANALOG_CLOCK)
             {
                 var data = iJsonConvert.CopyObject<WidgetData>(widgetData);
                 var metaData = data?.GetMetadata<AnalogClock>();

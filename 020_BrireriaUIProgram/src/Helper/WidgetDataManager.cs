@@ -59,7 +59,7 @@ namespace Brireria.UI.Program.Helper
                 WidgetData widgetData = new WidgetData();
                 switch (item.MediaType)
                 {
-                    case MediaTypeEnum.Image:
+                    case MediaTypeEnum.PICTURE:
                         try
                         {
 
@@ -72,7 +72,7 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
                         break;
-                    case MediaTypeEnum.Video:
+                    case MediaTypeEnum.VIDEO:
                         {
                             // Measures how long video parsing takes, for the log.
                             var timer = System.DateTime.Now;
@@ -94,7 +94,7 @@ namespace Brireria.UI.Program.Helper
                             }
                         }
                         break;
-                    case MediaTypeEnum.Audio:
+                    case MediaTypeEnum.AUDIO:
                         widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
                         widgetData.IsLoadingInfo = false;
                         widgetData.IsLoadingInfo = false;
@@ -155,13 +155,13 @@ namespace Brireria.UI.Program.Helper
                     var copyData = widgetData.CopyObject();
                     // The preview of a video is its thumbnail: the copy shows ShowPic as an image
                     // instead of pointing at the video file.
-                    if ((copyData.Type == MediaTypeEnum.Video.ToString()))
+                    if ((copyData.Type == MediaTypeEnum.VIDEO.ToString()))
                     {
                         copyData.DataSource = copyData.ShowPic;
-                        copyData.Type = MediaTypeEnum.Image.ToString();
+                        copyData.Type = MediaTypeEnum.PICTURE.ToString();
                     }
-                    else if ((copyData.Type == MediaTypeEnum.Image.ToString()
-                              || copyData.Type == MediaTypeEnum.Audio.ToString()))
+                    else if ((copyData.Type == MediaTypeEnum.PICTURE.ToString()
+                              || copyData.Type == MediaTypeEnum.AUDIO.ToString()))
                     {
                         // Images and audio preview from the file on disk, not from the stored name
                         // that DataSource holds.
@@ -185,7 +185,7 @@ namespace Brireria.UI.Program.Helper
                         // Office documents preview as a Picture widget of the original file. The
                         // pictureList entry is removed from the preview metadata, so the preview
                         // carries none of it.
-                        copyData.Type = MediaTypeEnum.Picture.ToString();
+                        copyData.Type = MediaTypeEnum.PICTURE.ToString();
                         copyData.DataSource = copyData.OriginalDataSource;
                         // When no OfficeData could be obtained, the preview gets an empty metadata
                         // dictionary rather than null.
@@ -211,7 +211,7 @@ namespace Brireria.UI.Program.Helper
         public (int, int) GetWidgetWidthAndHeight(MediaTypeEnum mediaType, int programWidth, int programHeight)
         {
             int widgetWidth, widgetHeight;
-            if (mediaType == MediaTypeEnum.ColorfulOneLineText || mediaType == MediaTypeEnum.singleLineText_Traffic)
+            if (mediaType == MediaTypeEnum.SingleLineColorfulText || mediaType == MediaTypeEnum.singleLineText_Traffic)
             {
                 widgetWidth = programWidth;
                 // Single-line text gets the full program width and a fixed-feel strip height:
@@ -261,9 +261,9 @@ namespace Brireria.UI.Program.Helper
                             CommonFolderHelper.GetStartupPath("Template.xlsx", "Config"));
                         break;
                     //外接数据 - 数据库
-                    case MediaTypeEnum.DataBase:
+                    case MediaTypeEnum.DATABASE:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_DataBase");
-                        widgetData.Type = MediaTypeEnum.DataBase.ToString();
+                        widgetData.Type = MediaTypeEnum.DATABASE.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Duration = 10000;
                         widgetData.RepeatCount = 1;
@@ -275,7 +275,7 @@ namespace Brireria.UI.Program.Helper
                             CommonFolderHelper.GetStartupPath("TemplateDB.xlsx", "Config"));
                         break;
                     //倒计时
-                    case MediaTypeEnum.CountDown:
+                    case MediaTypeEnum.TimerCountDown:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountDown");
                         // Count-down and count-up both use the Timer type. Only the CountdownType
                         // given to TimerMedia tells them apart.
@@ -289,7 +289,7 @@ namespace Brireria.UI.Program.Helper
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
                     //计时器
-                    case MediaTypeEnum.CountUp:
+                    case MediaTypeEnum.TimerCountUp:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountUp");
                         widgetData.Type = MediaTypeEnum.Timer.ToString();
                         widgetData.BackgroundColor = "#00000000";
@@ -312,9 +312,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
-                    case MediaTypeEnum.DigitalClock:
+                    case MediaTypeEnum.DIGITAL_CLOCK:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_DigitalClock");
-                        widgetData.Type = MediaTypeEnum.DigitalClock.ToString();
+                        widgetData.Type = MediaTypeEnum.DIGITAL_CLOCK.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Metadata = new Core.Program.Models.JsonModel.DigitalClockMedia.DigitalClock();
                         widgetData.Duration = 10000;
@@ -323,9 +323,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
-                    case MediaTypeEnum.AnalogClock:
+                    case MediaTypeEnum.ANALOG_CLOCK:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("AnalogClock_Text");
-                        widgetData.Type = MediaTypeEnum.AnalogClock.ToString();
+                        widgetData.Type = MediaTypeEnum.ANALOG_CLOCK.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Metadata = new Core.Program.Models.JsonModel.AnalogClockMedia.AnalogClock(programType);
                         widgetData.Duration = 10000;
@@ -334,9 +334,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
-                    case MediaTypeEnum.RealTime:
+                    case MediaTypeEnum.RT_MEDIA:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("RT_MediaName");
-                        widgetData.Type = MediaTypeEnum.RealTime.ToString();
+                        widgetData.Type = MediaTypeEnum.RT_MEDIA.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Metadata = new Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia.RealTimeMediaInfo(programType);
                         ((Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia.RealTimeMediaInfo)widgetData.Metadata).initRegularContents();
@@ -405,12 +405,12 @@ namespace Brireria.UI.Program.Helper
                     //彩色文字 - 多行文本
                     case MediaTypeEnum.ColorfulMultiText:
                     //彩色文字 - 单行文本
-                    case MediaTypeEnum.ColorfulOneLineText:
+                    case MediaTypeEnum.SingleLineColorfulText:
                         // Single-line colorful text sizes its font from the height the same way as
                         // the traffic text (72%, clamped to 8..512). The multiline variant always
                         // starts at 20.
-                        Core.Program.Models.JsonModel.ColorfulText.ColorfulTextMediaInfo colorfulTextMediaInfo = new Core.Program.Models.JsonModel.ColorfulText.ColorfulTextMediaInfo(item.ItemData.MediaType == MediaTypeEnum.ColorfulOneLineText ? Math.Max(8, Math.Min(512, (int)(height * 0.72))) : 20);
-                        if (item.ItemData.MediaType == MediaTypeEnum.ColorfulOneLineText)
+                        Core.Program.Models.JsonModel.ColorfulText.ColorfulTextMediaInfo colorfulTextMediaInfo = new Core.Program.Models.JsonModel.ColorfulText.ColorfulTextMediaInfo(item.ItemData.MediaType == MediaTypeEnum.SingleLineColorfulText ? Math.Max(8, Math.Min(512, (int)(height * 0.72))) : 20);
+                        if (item.ItemData.MediaType == MediaTypeEnum.SingleLineColorfulText)
                         {
                             widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineColorfulText");
                             widgetData.singleLine = true;
@@ -450,9 +450,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.ShowPic = item.ItemData.IconSource;
                         break;
-                    case MediaTypeEnum.HDMIIn:
+                    case MediaTypeEnum.HDMI:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_HDMIIN");
-                        widgetData.Type = MediaTypeEnum.HDMIIn.ToString();
+                        widgetData.Type = MediaTypeEnum.HDMI.ToString();
                         widgetData.BackgroundColor = Base.Utils.Helper.ResourceDictionaryManager.GetResourceObj<System.Windows.Media.SolidColorBrush>("ProgramEditBackground")?.ToString() ?? "#FFFFFF";
                         widgetData.Duration = 10000;
                         widgetData.RepeatCount = 1;
@@ -461,9 +461,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.ShowPic = item.ItemData.IconSource;
                         break;
-                    case MediaTypeEnum.RSS:
+                    case MediaTypeEnum.SIMPLE_RSS:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
-                        widgetData.Type = MediaTypeEnum.RSS.ToString();
+                        widgetData.Type = MediaTypeEnum.SIMPLE_RSS.ToString();
                         widgetData.BackgroundColor = Base.Utils.Helper.ResourceDictionaryManager.GetResourceObj<System.Windows.Media.SolidColorBrush>("ProgramEditBackground")?.ToString() ?? "#FFFFFF";
                         widgetData.Metadata = new Core.Program.Models.JsonModel.RSS.RssMediaInfo();
                         widgetData.Duration = 10000;
@@ -473,9 +473,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.FileSize = 1024;
                         widgetData.ShowPic = item.ItemData.IconSource;
                         break;
-                    case MediaTypeEnum.SteamVideo:
+                    case MediaTypeEnum.STREAM_VIDEO:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
-                        widgetData.Type = MediaTypeEnum.SteamVideo.ToString();
+                        widgetData.Type = MediaTypeEnum.STREAM_VIDEO.ToString();
                         widgetData.BackgroundColor = Base.Utils.Helper.ResourceDictionaryManager.GetResourceObj<System.Windows.Media.SolidColorBrush>("ProgramEditBackground")?.ToString() ?? "#FFFFFF";
                         widgetData.OriginalDataSource = @"qrc:/preview/qml/svg/stream.svg";
                         widgetData.Duration = 10000;
@@ -498,7 +498,7 @@ namespace Brireria.UI.Program.Helper
                     // A database widget is previewed as a data table, and its query is removed
                     // from the preview. The copy is made before the query is cleared, so only the
                     // stored metadata object is changed here.
-                    if (copyData.Type == MediaTypeEnum.DataBase.ToString())
+                    if (copyData.Type == MediaTypeEnum.DATABASE.ToString())
                     {
                         copyData.Type = MediaTypeEnum.DataTable.ToString();
                         var metaData = widgetData.GetMetadata<DataBaseInfos>();
@@ -535,7 +535,7 @@ namespace Brireria.UI.Program.Helper
                 case MediaTypeEnum.Weather:
 
                     break;
-                case MediaTypeEnum.RealTime:
+                case MediaTypeEnum.RT_MEDIA:
                     if (widget.Metadata is Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia.RealTimeMediaInfo realTimeMediaInfo)
                     {
                         // The real-time widget keeps the layout height, so its contents can be

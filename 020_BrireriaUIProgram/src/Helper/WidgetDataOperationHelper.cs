@@ -553,7 +553,7 @@ namespace Brireria.UI.Program.Helper
             }
             switch (type)
             {
-                case MediaTypeEnum.Picture:
+                case MediaTypeEnum.PICTURE:
                     // Media is stored under its content MD5 plus extension, so identical files
                     // share one copy in the media folder.
                     widget.DataSource = FileManager.GetMD5WithFilePath(filePath) + "." + fileExtension;
@@ -564,13 +564,13 @@ namespace Brireria.UI.Program.Helper
                     break;
                 // GIFs are not copied into the media folder here, unlike pictures and videos, and
                 // get no default duration.
-                case MediaTypeEnum.Gif:
+                case MediaTypeEnum.GIF:
                     string gifMd5 = FileManager.GetMD5WithFilePath(filePath);
                     widget.FileSize = FileManager.GetFileSizeByFilePath(filePath);
                     widget.DataSource = gifMd5 + "." + fileExtension;
                     widget.RepeatCount = 1;
                     break;
-                case MediaTypeEnum.Video:
+                case MediaTypeEnum.VIDEO:
                     widget.DataSource = FileManager.GetMD5WithFilePath(filePath) + "." + fileExtension;
                     widget.FileSize = FileManager.GetFileSizeByFilePath(filePath);
                     widget.Duration = 10000;

@@ -266,7 +266,7 @@ public class ProgramModel : ViewModelBase
             SetProperty(ref _importTask, value);
             //根据不同状态判断是否导入成功
             IsImportSuccess = ImportTask == null || (ImportTask != null &&
-                                                     ImportTask.Status == ProgramImportFromDeviceTaskStatus.Success);
+                                                     ImportTask.Status == ProgramImportFromDeviceTaskStatus.ImportSuccess);
         }
     }
 

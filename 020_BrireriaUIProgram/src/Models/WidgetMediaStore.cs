@@ -37,7 +37,7 @@ namespace Brireria.UI.Program.Models
         /// Parameterless form for deserialization and designers. Name starts empty and the type is
         /// DataItem until properties are filled in.
         /// </summary>
-        public WidgetMediaStore() : this(MediaTypeEnum.DataItem, "")
+        public WidgetMediaStore() : this(MediaTypeEnum.None, "")
         {
         }
 

@@ -181,7 +181,7 @@ namespace Brireria.UI.Program.View {
                 // message and still returns the window that is already open for the other file. A
                 // request for the same file brings that window to the front.
                 if (!string.Equals(_instance.FilePath, filePath)) {
-                    ResultBox.Instance.ShowResult("有编辑窗口未关闭，请关闭后再打开", ResultType.Failing, 3);
+                    ResultBox.Instance.ShowResult("有编辑窗口未关闭，请关闭后再打开", ResultType.Error, 3);
                 } else {
                     _instance.Activate();
                 }
@@ -598,7 +598,7 @@ namespace Brireria.UI.Program.View {
                 // selection stays as it was.
                 FontFamily fontFamily = CustomFontManager.AddFontToSystem(fontPath);
                 if (fontFamily == null) {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Failing, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Error, 3);
                     return;
                 } else {
                     var font = new TerminalFontInfo {

@@ -1664,7 +1664,7 @@ namespace Brireria.UI.Program.View
 
                 if (name == null)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Error);
                     return;
                 }
                 //实例化一个字库对象

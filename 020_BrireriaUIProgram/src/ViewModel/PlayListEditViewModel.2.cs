@@ -734,7 +734,7 @@ namespace Brireria.UI.Program.ViewModel
             var exsitTask = ProgramImportFromDeviceTaskManager.Instance.FindTask(PlayListModel?.Uuid);
             // An import that finished while this program was not shown is reported and removed
             // when the program is opened again.
-            if (exsitTask != null && exsitTask.Status == ProgramImportFromDeviceTaskStatus.Success)
+            if (exsitTask != null && exsitTask.Status == ProgramImportFromDeviceTaskStatus.ImportSuccess)
             {
                 // 如果任务存在且已成功，则移除任务并提示导入成功
                 ImportTask = null;
@@ -756,12 +756,12 @@ namespace Brireria.UI.Program.ViewModel
                     ProgramImportFromDeviceTaskManager.Instance.AddTaskEventHandler(exsitTask.TaskId, OnTaskChangedHandler);
                 }
             }
-            this.Importing = exsitTask is not null and not { Status: ProgramImportFromDeviceTaskStatus.Success };
+            this.Importing = exsitTask is not null and not { Status: ProgramImportFromDeviceTaskStatus.ImportSuccess };
         }
 
         private void OnTaskChangedHandler(object sender, ProgramImportFromDeviceTask e)
         {
-            if (e.Status == ProgramImportFromDeviceTaskStatus.Success)
+            if (e.Status == ProgramImportFromDeviceTaskStatus.ImportSuccess)
             {
                 // 如果任务已成功，则移除任务并提示导入成功
                 ImportTask = null;
@@ -775,7 +775,7 @@ namespace Brireria.UI.Program.ViewModel
                     LoadParams(PlayListModel, initQtAction: InitQtAction);
                 }
             }
-            else if (e.Status == ProgramImportFromDeviceTaskStatus.Error)
+            else if (e.Status == ProgramImportFromDeviceTaskStatus.ImportFailed)
             {
                 // 如果任务存在且已失败，则显示任务
                 ImportTask = e;

@@ -495,19 +495,19 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
         _ = Enum.TryParse(widget.Type, out MediaTypeEnum type);
         switch (type)
         {
-            case MediaTypeEnum.Picture:
+            case MediaTypeEnum.PICTURE:
                 widgetPreview = new PictureWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.Video:
+            case MediaTypeEnum.VIDEO:
                 widgetPreview = new VideoThumbWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.Gif:
+            case MediaTypeEnum.GIF:
                 widgetPreview = new GifWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.Realtime:
+            case MediaTypeEnum.RT_MEDIA:
                 widgetPreview = new RealTimeWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.SimpleWeather:
+            case MediaTypeEnum.SIMPLE_WEATHER:
                 widgetPreview = new SimpleWeatherWidgetPreview(containerId, widget,isCreate);
                 break;
             case MediaTypeEnum.Text:
@@ -524,34 +524,34 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
             case MediaTypeEnum.Doc:
                 widgetPreview = new DocumentWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.ColorText:
+            case MediaTypeEnum.COLORFUL_TEXT:
                 widgetPreview = new ColorTextWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.Htmlwb:
+            case MediaTypeEnum.HTML:
                 widgetPreview = new HtmlWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.Hdmiin:
+            case MediaTypeEnum.HDMI:
                 widgetPreview = new HdmiWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.ExternalStream:
+            case MediaTypeEnum.STREAM_MEDIA:
                 widgetPreview = new StreamMediaWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.Rss:
+            case MediaTypeEnum.SIMPLE_RSS:
                 widgetPreview = new RssWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.Countdown:
+            case MediaTypeEnum.COUNT_DOWNER:
                 widgetPreview = new CountdownWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.Table:
+            case MediaTypeEnum.TABLE:
                 widgetPreview = new TableWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.Database:
+            case MediaTypeEnum.DATABASE:
                 widgetPreview = new DataBaseWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.AnalogClock:
+            case MediaTypeEnum.ANALOG_CLOCK:
                 widgetPreview = new AnalogClockWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.DigitalClock:
+            case MediaTypeEnum.DIGITAL_CLOCK:
                 widgetPreview = new DigitalClockWidgetPreview(containerId, widget, isCreate);
                 break;
             case MediaTypeEnum.TimerTask:

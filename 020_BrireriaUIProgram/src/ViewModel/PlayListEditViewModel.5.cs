@@ -418,7 +418,7 @@ namespace Brireria.UI.Program.ViewModel
             //如果当前选中的页面中容器个数已经等于20，则跳过
             if (SelectedSceneListItem?.Page.WidgetContainers.Count >= 20)
             {
-                ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("Program_MaxWindowCount"), 20), ResultType.Warn, 3);
+                ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("Program_MaxWindowCount"), 20), ResultType.Warning, 3);
                 return;
             }
             //生成新创建的容器的布局参数
@@ -974,7 +974,7 @@ namespace Brireria.UI.Program.ViewModel
                 if (CheckContainerHasExcelFixedRowsWidget(currentContainer))
                 {
                     DeleteWidgetById(widgetData.Uuid.ToString(), currentContainer);
-                    ResultBox.Instance.ShowResult("固定行数/非固定行数excel不能在同一个容器添加", ResultType.Warn);
+                    ResultBox.Instance.ShowResult("固定行数/非固定行数excel不能在同一个容器添加", ResultType.Warning);
                     widgetData = null;
                 }
                 else

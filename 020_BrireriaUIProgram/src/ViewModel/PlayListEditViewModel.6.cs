@@ -46,7 +46,7 @@ namespace Brireria.UI.Program.ViewModel
             WidgetContainerData widgetContainerData)
         {
             // 是否是单行文字
-            if (lastWidget.Type != MediaTypeEnum.RichText.ToString() && lastWidget.Type != MediaTypeEnum.ColorfulText.ToString())
+            if (lastWidget.Type != MediaTypeEnum.RICH_TEXT.ToString() && lastWidget.Type != MediaTypeEnum.COLORFUL_TEXT.ToString())
             {
                 return;
             }
@@ -59,7 +59,7 @@ namespace Brireria.UI.Program.ViewModel
             }
 
             var widgetPreview = PreviewManager.Instance.GetWidgetPreview(lastWidget?.Uuid.ToString());
-            if (lastWidget?.Type == MediaTypeEnum.RichText.ToString())
+            if (lastWidget?.Type == MediaTypeEnum.RICH_TEXT.ToString())
             {
                 // 更新富文本字号
                 var richTextInfo = lastWidget.GetMetadata<RichTextInfo>();
@@ -93,7 +93,7 @@ namespace Brireria.UI.Program.ViewModel
                     textPreview.setSource(richTextInfo.Content);
                 }
             }
-            else if (lastWidget?.Type == MediaTypeEnum.ColorfulText.ToString())
+            else if (lastWidget?.Type == MediaTypeEnum.COLORFUL_TEXT.ToString())
             {
                 // 更新组合特效字号
                 var underlier = lastWidget.GetMetadata<ColorfulTextMediaInfo>();
@@ -428,7 +428,7 @@ namespace Brireria.UI.Program.ViewModel
                     // the playlist always keeps at least one page this way.
                     if (PlayListModel.SceneItems.Count <= 1)
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PublishCheck_Tips_PageOnlyOne_CannotDelete"), ResultType.Failed, 3);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PublishCheck_Tips_PageOnlyOne_CannotDelete"), ResultType.Error, 3);
                         return;
                     }
 
@@ -601,7 +601,7 @@ namespace Brireria.UI.Program.ViewModel
                         if (string.IsNullOrEmpty(newName))
                         {
                             NLogHelper.LogInfo("页面重命名- Common_RenameEmpty");
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameEmpty"), ResultType.Failed, 3);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameEmpty"), ResultType.Error, 3);
                             // Each rejection pushes the bound name back into the box so the old
                             // name shows again.
                             textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
@@ -610,7 +610,7 @@ namespace Brireria.UI.Program.ViewModel
                         else if (!RegexHelper.IsTryMatch(newName, @"^[\p{L}\p{N}\p{M} ~!@#\$^&\-_+=.]{1,64}$", RegexOptions.None))
                         {
                             NLogHelper.LogInfo("页面重命名- Common_RenameFailed");
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"), ResultType.Failed, 3);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"), ResultType.Error, 3);
                             textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
                             return;
                         }
@@ -620,7 +620,7 @@ namespace Brireria.UI.Program.ViewModel
                         if (NormalSingleton<PlayListService>.Instance.CheckPageNameIsExists(PlayListModel?.Uuid.ToString(), newName))
                         {
                             NLogHelper.LogInfo("页面重命名- Program_NameExists");
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_NameExists"), ResultType.Failed, 3);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_NameExists"), ResultType.Error, 3);
                             textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateTarget();
                             return;
                         }
@@ -643,7 +643,7 @@ namespace Brireria.UI.Program.ViewModel
                         else
                         {
                             NLogHelper.LogDebug("页面重命名- Device_RenameFailed");
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Failed, 3);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed"), ResultType.Error, 3);
                         }
                     }
                 }, arg => true);

@@ -80,7 +80,7 @@ namespace Brireria.UI.Program.ViewModel
             {
                 // A missing Effects, or any move type other than ClockWise, shows as
                 // anticlockwise, so exactly one of the two flags is always set.
-                if (ContainerSelected.Border.Effects?.MoveType == MoveType.ClockWise)
+                if (ContainerSelected.Border.Effects?.MoveType == MoveType.CLOCK_WISE)
                 {
                     _isClockWise = true;
                     _isAntiClockWise = false;

@@ -339,7 +339,7 @@ namespace Brireria.UI.Program.ViewModel
             {
                 SetProperty(ref _programType, value);
                 // IsJtProgram follows the type and is true only for traffic programs.
-                IsJtProgram = value == ProgramType.Traffic;
+                IsJtProgram = value == ProgramType.JtProgram;
             }
         }
 
@@ -597,7 +597,7 @@ namespace Brireria.UI.Program.ViewModel
                                 return;
                             }
 
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_CopyClipboard"), ResultType.Successs);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_CopyClipboard"), ResultType.Success);
 
                             return;
                         });

@@ -78,16 +78,16 @@ namespace Brireria.UI.Program.qt
         {
             // Style0 means there is no border, so all border settings are skipped. Missing colours
             // default to fully transparent, #00000000.
-            if (containerData.Border != null && containerData.Border.Style != Core.Program.Models.Enums.FrameStyleEnum.Style0)
+            if (containerData.Border != null && containerData.Border.Style != 0)
             {
-                SetWidgetBorderType((Core.Program.Models.Enums.FrameStyleEnum)containerData.Border.Style, containerData.Border.BorderSource);
+                SetWidgetBorderType(containerData.Border.Style, containerData.Border.BorderSource);
                 SetWidgetBorderWidth(containerData.Border.Width);
                 SetWidgetBorderScrollSpeed(containerData.Border.Effects?.Speed ?? 0);
                 SetWidgetBorderBackColor(string.IsNullOrEmpty(containerData.Border.BackgroundColor) ? "#00000000" : containerData.Border.BackgroundColor);
                 SetWidgetBorderGraColor(string.IsNullOrEmpty(containerData.Border.ForegroundColor) ? "#00000000" : containerData.Border.ForegroundColor);
-                // Only MoveType.Down sends direction 0. Every other value, including a missing
+                // Only MoveType.MARQUEE_DOWN sends direction 0. Every other value, including a missing
                 // Effects, sends 1.
-                SetWidgetBorderDirection(containerData.Border.Effects?.MoveType != Core.Program.Models.Enums.MoveType.Down ? 1 : 0);
+                SetWidgetBorderDirection(containerData.Border.Effects?.MoveType != Core.Program.Models.Enums.MoveType.MARQUEE_DOWN ? 1 : 0);
                 if (containerData.Border.AudioListData != null)
                 {
                     // Background music is set only when the audio list has at least one entry. A

@@ -7,6 +7,7 @@ using Brireria.Base.Utils.Models;
 using Brireria.Bll.Schedule;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
+using Brireria.UI.Schedule.Helper;
 using Brireria.UI.Schedule.Models;
 using Brireria.UI.Schedule.View;
 using Brireria.UI.Schedule.View.Component;

@@ -81,12 +81,11 @@ namespace Brireria.UI.Schedule.ViewModel
             {
                 foreach (var pageErrData in schErrData.PageErrors)
                 {
-                    // Only these four error types mark entries. WidgetContainerEmpty, and any
-                    // other type, leaves the entry unflagged here even though the delete handler
-                    // below acts on WidgetContainerEmpty.
-                    foreach (var errorInfo in pageErrData.Errors.Where(x => x.PublishErrorType == PublishErrorType.ProgramNotExist ||
-                                                                            x.PublishErrorType == PublishErrorType.PageEmpty ||
-                                                                            x.PublishErrorType == PublishErrorType.WidgetEmpty ||
+                    // Only these four error types mark entries; any other type leaves the entry
+                    // unflagged.
+                    foreach (var errorInfo in pageErrData.Errors.Where(x => x.PublishErrorType == PublishErrorType.ScheduleProgramNotExist ||
+                                                                            x.PublishErrorType == PublishErrorType.PageExistEmpty ||
+                                                                            x.PublishErrorType == PublishErrorType.WidgetExistEmpty ||
                                                                             x.PublishErrorType == PublishErrorType.MediaNotExist))
                     {
                         // Only entries whose playlist matches the error's playlist are flagged;
@@ -99,18 +98,18 @@ namespace Brireria.UI.Schedule.ViewModel
 
                             //节目不存在，高亮标识并可删除
                             string checkErrorTip = string.Empty;
-                            if (errorInfo.PublishErrorType == PublishErrorType.ProgramNotExist)
+                            if (errorInfo.PublishErrorType == PublishErrorType.ScheduleProgramNotExist)
                             {
                                 // Only a missing program marks the entry as deletable; the other
                                 // errors only highlight it and set a tooltip.
                                 schedule2Playlist.IsDeleted = true;
                                 checkErrorTip = "PublishCheck_ScheduleCheck_HoverTip_ProgramNotExist";
                             }
-                            else if (errorInfo.PublishErrorType == PublishErrorType.PageEmpty)
+                            else if (errorInfo.PublishErrorType == PublishErrorType.PageExistEmpty)
                             {
                                 checkErrorTip = "PublishCheck_ScheduleCheck_HoverTip_PageEmpty";
                             }
-                            else if (errorInfo.PublishErrorType == PublishErrorType.WidgetEmpty)
+                            else if (errorInfo.PublishErrorType == PublishErrorType.WidgetExistEmpty)
                             {
                                 checkErrorTip = "PublishCheck_ScheduleCheck_HoverTip_WidgetEmpty";
                             }
@@ -491,7 +490,7 @@ namespace Brireria.UI.Schedule.ViewModel
             var playListData = NormalSingleton<PlayListService>.Instance.GetPlayListDataByUuid(playListUuid);
             if (playListData == null)
             {
-                if (errorContent.PublishErrorType == PublishErrorType.ProgramNotExist)
+                if (errorContent.PublishErrorType == PublishErrorType.ScheduleProgramNotExist)
                 {
                     ScheduleCheck_DeleteProgramRelation(scheduleUuid, playListUuid);
                 }
@@ -507,16 +506,15 @@ namespace Brireria.UI.Schedule.ViewModel
                         break;
                     }
 
-                case PublishErrorType.PageEmpty:
+                case PublishErrorType.PageExistEmpty:
                     {
                         ScheduleCheck_DeletePage(playListData, sceneUuid, errorContent);
                         break;
                     }
 
-                // Both error kinds remove the entire container that the error points to, not just
+                // A widget error removes the entire container that the error points to, not just
                 // a single widget.
-                case PublishErrorType.WidgetContainerEmpty:
-                case PublishErrorType.WidgetEmpty:
+                case PublishErrorType.WidgetExistEmpty:
                     {
                         ScheduleCheck_DeleteWidgetContainer(playListData, sceneUuid, errorContent);
 
@@ -638,7 +636,7 @@ namespace Brireria.UI.Schedule.ViewModel
 
         private void ScheduleCheck_DeletePage(PlayListData playListData, Guid sceneUuid, ErrorContent errorContent)
         {
-            if (errorContent.PublishErrorType != PublishErrorType.PageEmpty)
+            if (errorContent.PublishErrorType != PublishErrorType.PageExistEmpty)
             {
                 return;
             }
@@ -677,8 +675,7 @@ namespace Brireria.UI.Schedule.ViewModel
         /// <param name="errorContent"></param>
         private void ScheduleCheck_DeleteWidgetContainer(PlayListData playListData, Guid sceneUuid, ErrorContent errorContent)
         {
-            if (errorContent.PublishErrorType != PublishErrorType.WidgetEmpty
-                && errorContent.PublishErrorType != PublishErrorType.WidgetContainerEmpty)
+            if (errorContent.PublishErrorType != PublishErrorType.WidgetExistEmpty)
             {
                 return;
             }

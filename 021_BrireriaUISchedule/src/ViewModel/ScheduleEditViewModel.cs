@@ -538,7 +538,7 @@ namespace Brireria.UI.Schedule.ViewModel
         public void LoadPlaylist(DeviceModel deviceModel)
         {
             _deviceModel = deviceModel;
-            AllPlayListDatas = NormalSingleton<BLL.Program.PlayListService>.Instance.GetPlayListDatasByProgramType(ProgramType.Original);
+            AllPlayListDatas = NormalSingleton<BLL.Program.PlayListService>.Instance.GetPlayListDatasByProgramType(ProgramType.Common);
             ProgramCheckAll(AllPlayListDatas);
             PlayListDatas = SortPlaylist(AllPlayListDatas, deviceModel);
             // With a null list, PlayListDatas?.Count == 0 is false, so the "no programs" hint
@@ -575,17 +575,17 @@ namespace Brireria.UI.Schedule.ViewModel
             foreach (PlayListData playListData in playListDatas)
             {
                 // A program counts as fitting only when its width and height, truncated to int,
-                // both equal the device's. With a null device every program falls into the Out
-                // group. For example, 1920.0x1080.0 on a 1920x1080 device goes to In, and
-                // 1080x1920 goes to Out.
+                // both equal the device's. With a null device every program falls into the Other
+                // group. For example, 1920.0x1080.0 on a 1920x1080 device goes to Current, and
+                // 1080x1920 goes to Other.
                 if (deviceModel != null && (int)playListData.Width == deviceModel.Width && (int)playListData.Height == deviceModel.Height)
                 {
-                    playListData.GroupType = Core.Program.Models.Enums.ProgramGroupEnum.In;
+                    playListData.GroupType = Core.Program.Models.Enums.ProgramGroupEnum.Current;
                     inPlayListData.Add(playListData);
                 }
                 else
                 {
-                    playListData.GroupType = Core.Program.Models.Enums.ProgramGroupEnum.Out;
+                    playListData.GroupType = Core.Program.Models.Enums.ProgramGroupEnum.Other;
                     outPlayListData.Add(playListData);
                 }
             }
@@ -1070,7 +1070,7 @@ namespace Brireria.UI.Schedule.ViewModel
         {
             // Saving only records a tracking event and shows the success message. Schedule changes
             // are already persisted when they are made.
-            string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.BigScreen);
+            string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
             TrackingPointManager.Instance.TryTrackSuperProgram(
                 SuperProgramOperationType.GenerateSchedule,
                 () => TrackingPointBuilder.BuildGenerateScheduleProperties(terminalType, DeviceModel?.Sn ?? "", ScheduleModel?.Name ?? "", true)
@@ -1112,7 +1112,7 @@ namespace Brireria.UI.Schedule.ViewModel
             // LoadPlaylist, not the local deviceModel taken from the tree selection. When the user
             // cannot publish yet, LoginAction is invoked to show the login popup and nothing is
             // published.
-            if (deviceModel.Status == DeviceStatus.OnlineNotLoggedIn || DeviceModel.Status == DeviceStatus.Offline)
+            if (deviceModel.Status == DeviceStatus.OnlineNotLogged || DeviceModel.Status == DeviceStatus.Offline)
             {
                 NLogHelper.LogInfo($"LoginAction == null?{LoginAction == null}");
                 LoginAction?.Invoke();

@@ -392,7 +392,7 @@ public class DeviceDropHandler : IDropTarget
                 var viewModel = dialogWindow.DataContext as Device.ViewModel.DialogBoxViewModel;
                 if (viewModel != null)
                 {
-                    viewModel.SetDialogType(DialogType.CustomView,
+                    viewModel.SetDialogType(DialogType.UserDefined,
                         string.Format(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Device_GroupMergeTipTitle") ?? "",
                             Array.Empty<object>()));
                     viewModel.TipsVisibility = Visibility.Visible;
@@ -520,7 +520,7 @@ public class DeviceDropHandler : IDropTarget
         var viewModel = dialogWindow.DataContext as Device.ViewModel.DialogBoxViewModel;
         if (viewModel != null)
         {
-            viewModel.SetDialogType(DialogType.CustomView,
+            viewModel.SetDialogType(DialogType.UserDefined,
                 string.Format(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Device_GroupOverLevel") ?? "", Array.Empty<object>()));
             viewModel.CancelCallback = () => { };
             viewModel.ConfirmCallback = () => { };
@@ -569,7 +569,7 @@ public class DeviceDropHandler : IDropTarget
         var viewModel = dialogWindow.DataContext as Device.ViewModel.DialogBoxViewModel;
         if (viewModel != null)
         {
-            viewModel.SetDialogType(DialogType.CustomView,
+            viewModel.SetDialogType(DialogType.UserDefined,
                 string.Format(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Device_GroupMergeTipTitle") ?? "",
                     Array.Empty<object>()));
             viewModel.TipsVisibility = Visibility.Visible;

@@ -144,7 +144,7 @@ namespace Brireria.UI.Device.View
                     if (string.IsNullOrEmpty(newName))
                     {
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameEmpty"),
-                            Common.Enum.ResultType.FAILED);
+                            Common.Enum.ResultType.Error);
                         return;
                     }
 
@@ -161,7 +161,7 @@ namespace Brireria.UI.Device.View
                             // This reverts both the box and the model to the name read at entry.
                             textBox.Text = treeItemModel.Name = oldName;
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"),
-                                Common.Enum.ResultType.FAILED);
+                                Common.Enum.ResultType.Error);
                             NLogHelper.LogDebug("分组名称长度不符,旧值为：" + oldName);
                             return;
                         }
@@ -175,7 +175,7 @@ namespace Brireria.UI.Device.View
                             NLogHelper.LogDebug("分组名称已存在,旧值为：" + oldName);
                             textBox.Text = treeItemModel.Name = oldName;
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("GroupNameExit"),
-                                Common.Enum.ResultType.FAILED);
+                                Common.Enum.ResultType.Error);
                             return;
                         }
 
@@ -185,7 +185,7 @@ namespace Brireria.UI.Device.View
                         {
                             treeItemModel.IsEditing = false;
                         }
-                        DeviceListService.Instance.UpdateDeviceGroupModel(treeItemModel);
+                        DeviceListService.Instance.UpdateDeviceGroupModel(treeItemModel, null);
                     }
                 }
             }
@@ -260,7 +260,7 @@ namespace Brireria.UI.Device.View
                     if (string.IsNullOrEmpty(newName) && treeGroupItem != null)
                     {
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameEmpty"),
-                            Common.Enum.ResultType.FAILED);
+                            Common.Enum.ResultType.Error);
                         // This returns before the Tag update below, so the recorded name stays the
                         // same.
                         treeGroupItem.Name = oldName ?? string.Empty;
@@ -276,7 +276,7 @@ namespace Brireria.UI.Device.View
                             // last shown value.
                             textBox.Text = treeGroupItem.Name = oldName;
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"),
-                                Common.Enum.ResultType.FAILED);
+                                Common.Enum.ResultType.Error);
                             NLogHelper.LogDebug("分组名称长度不符,旧值为：" + oldName);
                         }
                         else
@@ -290,7 +290,7 @@ namespace Brireria.UI.Device.View
                                 NLogHelper.LogDebug("分组名称已存在,旧值为：" + oldName);
                                 textBox.Text = treeGroupItem.Name = oldName;
                                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("GroupNameExit"),
-                                    Common.Enum.ResultType.FAILED);
+                                    Common.Enum.ResultType.Error);
                             }
                             else
                             {
@@ -299,7 +299,7 @@ namespace Brireria.UI.Device.View
                                 {
                                     treeGroupItem.IsEditing = false;
                                 }
-                                DeviceListService.Instance.UpdateDeviceGroupModel(treeGroupItem);
+                                DeviceListService.Instance.UpdateDeviceGroupModel(treeGroupItem, null);
                             }
                         }
                         // Tag now holds whatever is shown, whether accepted or restored, so the

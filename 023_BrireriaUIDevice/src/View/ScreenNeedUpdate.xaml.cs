@@ -21,7 +21,7 @@ public partial class ScreenNeedUpdate : LifecyclePage
 	{
 		Application.Current.Dispatcher.Invoke(delegate
 		{
-			RouterManager.Instance.MainWindowRouter?.NavigateTo(MainRouterName.LoginPage, null);
+			RouterManager.Instance.MainWindowRouter?.NavigateTo(MainRouterName.MainPage, null);
 		});
 	}
 }

@@ -35,9 +35,9 @@ public partial class ScreenOnlineBasePage : LifecyclePage
 	{
 		base.OnPage_Loaded(sender, e);
 		RouterManager.Instance.InitMainBasePageRouter(MainBasePageFrame, null);
-		RouterManager.Instance.MainBasePageRouter?.RegisterRoute(MainBasePageRouterName.ScreenControlsPage, typeof(ScreenControls), Base.FrameRouter.Navigation.RouterPageStartType.MultiInstance);
-		RouterManager.Instance.MainBasePageRouter?.RegisterRoute(MainBasePageRouterName.DeveloperToolPage, typeof(DebugTools), Base.FrameRouter.Navigation.RouterPageStartType.MultiInstance);
-		RouterManager.Instance.MainBasePageRouter?.SetHomeRoute(MainBasePageRouterName.ScreenControlsPage, needToRefreshFirstPageData: false);
+		RouterManager.Instance.MainBasePageRouter?.RegisterRoute(MainBasePageRouterName.MainFunctionPage, typeof(ScreenControls), Base.FrameRouter.Navigation.RouterPageStartType.New);
+		RouterManager.Instance.MainBasePageRouter?.RegisterRoute(MainBasePageRouterName.DebugToolsPage, typeof(DebugTools), Base.FrameRouter.Navigation.RouterPageStartType.New);
+		RouterManager.Instance.MainBasePageRouter?.SetHomeRoute(MainBasePageRouterName.MainFunctionPage, false);
 	}
 
 	/// <summary>

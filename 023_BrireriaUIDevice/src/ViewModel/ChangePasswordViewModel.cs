@@ -163,7 +163,7 @@ namespace Brireria.UI.Device.ViewModel
                 _deviceModel.Password = NewPassword;
                 DeviceListService.Instance.UpdateDeviceModel2DB(_deviceModel);
                 _window?.Close();
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_ChangePwdSuccess"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_ChangePwdSuccess"), ResultType.Success);
                 DeviceListService.Instance.ReLoginDeviceAfterPasswordChange(_deviceModel);
             }
             else

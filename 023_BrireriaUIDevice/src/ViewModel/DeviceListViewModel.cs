@@ -223,7 +223,7 @@ namespace Brireria.UI.Device.ViewModel
             // view's constructor.
             if (device != null && !device.IsSupport())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Error, 3);
                 return;
             }
            
@@ -235,7 +235,7 @@ namespace Brireria.UI.Device.ViewModel
         public void ShowDebugWindow()
         {
             NLogHelper.LogDebug("调试窗口,右键启动获取窗口");
-            RouterManager.Instance.MainBasePageRouter?.NavigateTo(MainBasePageRouterName.DebuggingTool);
+            RouterManager.Instance.MainBasePageRouter?.NavigateTo(MainBasePageRouterName.DebugToolsPage);
         }
 
 
@@ -244,7 +244,7 @@ namespace Brireria.UI.Device.ViewModel
         {
             if (device != null && !device.IsSupport())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Error, 3);
                 return;
             }
             RenameView sdbi = new RenameView(device);
@@ -255,7 +255,7 @@ namespace Brireria.UI.Device.ViewModel
         {
             if (device != null && !device.IsSupport())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Error, 3);
                 return;
             }
             DeviceReSizeView sdbi = new DeviceReSizeView(device);
@@ -373,7 +373,7 @@ namespace Brireria.UI.Device.ViewModel
             }
             if (!device.IsSupport())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("DebugTool_NotSupport"), ResultType.Error, 3);
                 return;
             }
             ChangePasswordView changePwdView = new ChangePasswordView(device);

@@ -375,7 +375,7 @@ namespace Brireria.UI.Device.ViewModel
                         // asking the user to change it.
                         if (Password == "123456" || Password == "SN2008@+")
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PleaseChangePWD")!, ResultType.WARN);
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PleaseChangePWD")!, ResultType.Warning);
                         }
                         BtnName = ResourceDictionaryManager.GetResource("Text_Device_Login");
                         this.IsShowLoadingPic = false;

@@ -153,7 +153,7 @@ namespace Brireria.UI.Device.ViewModel
             }
             if (_deviceModel.Status != DeviceStatus.OnlineLogged)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_NotOnline")!, ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_NotOnline")!, ResultType.Error);
                 return;
             }
             string newName = Alias.Trim();
@@ -163,7 +163,7 @@ namespace Brireria.UI.Device.ViewModel
             if (RegexHelper.IsTryMatch(newName, @"^[\p{P}\p{S}]+$", RegexOptions.None))
             {
 
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed")!, ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed")!, ResultType.Error);
                 return;
             }
             DeviceListService.Instance.Rename(_deviceModel, newName, OnEventOccure);
@@ -201,23 +201,23 @@ namespace Brireria.UI.Device.ViewModel
                     // On success the dialog closes first and then the confirmation is shown.
                     // Failures keep the dialog open.
                     _window?.Close();
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameSuccess")!, ResultType.INFO);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameSuccess")!, ResultType.Success);
                 }
                 else
                 {
                     if (result?.Code == 72)
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed")!, ResultType.ERROR);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed")!, ResultType.Error);
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed")!, ResultType.ERROR);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed")!, ResultType.Error);
                     }
                 }
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed")!, ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameFailed")!, ResultType.Error);
             }
         }
 

@@ -1,5 +1,4 @@
 using Base.MessageCenter;
-using Core.CommonConfig.Language;
 using brireria.Core.Device;
 using brireria.Core.Device.Model.Device;
 using Microsoft.Practices.Composite.Presentation.Commands;
@@ -23,7 +22,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using UI.MonitorControl.ViewModel;
 
 namespace Brireria.UI.Device.ViewModel
 {

@@ -20,13 +20,13 @@ public class ScreenSelectedEmptyViewModel : UiDeviceSelectedViewModel
         // payload. Delivery at DataBind priority puts the setter calls on the dispatcher, so the
         // bound counts change on the UI thread.
         MessageCenter.Instance.Subscribe("DeviceStateChanged_AllCount",
-            OnAllCountAction, dispatcherPriority: DispatcherPriority.DataBind);
+            OnAllCountAction, priority: DispatcherPriority.DataBind);
         MessageCenter.Instance.Subscribe("DeviceStateChanged_OnlineLoggedCount",
-            OnOnlineLoggedCountAction, dispatcherPriority: DispatcherPriority.DataBind);
+            OnOnlineLoggedCountAction, priority: DispatcherPriority.DataBind);
         MessageCenter.Instance.Subscribe("DeviceStateChanged_OnlineNotLoggedCount",
-            OnOnlineNotLoggedCountAction, dispatcherPriority: DispatcherPriority.DataBind);
+            OnOnlineNotLoggedCountAction, priority: DispatcherPriority.DataBind);
         MessageCenter.Instance.Subscribe("DeviceStateChanged_OfflineCount",
-            OnOfflineAction, dispatcherPriority: DispatcherPriority.DataBind);
+            OnOfflineAction, priority: DispatcherPriority.DataBind);
     }
 
     /// <summary>

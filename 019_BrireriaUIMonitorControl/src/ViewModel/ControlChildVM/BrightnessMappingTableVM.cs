@@ -193,7 +193,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     // and do not enable confirm by themselves.
                     EnvironBrightInfo.CollectCycle = 3;
                     EnvironBrightInfo.CollectCount = 5;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Error, 3);
                 }
 
                 UpdateOldInfo();
@@ -216,11 +216,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 }
                 else if (result != null && result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_AutoBrightFail"), ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_AutoBrightFail"), ResultType.Error, 3);
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Error, 3);
                 }
                 UpdateOldInfo();
             });
@@ -247,7 +247,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         {
             if (Vaildation())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParameterEmptyTip"), ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParameterEmptyTip"), ResultType.Error, 3);
                 return;
             }
             // When the cycle and count are unchanged, only the mapping table and fallback settings
@@ -317,7 +317,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 else
                 {
                     NLogHelper.LogInfo($"SetAutoAdjustSolution fail  code:{result?.Code} msg:{result?.OriginalMessage}");
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Error, 3);
                     onResultAction?.Invoke(false);
                 }
             });
@@ -337,7 +337,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 else
                 {
                     NLogHelper.LogInfo($"UpdateAutoBrightAcquicent fail  code:{result?.Code} msg:{result?.OriginalMessage}");
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_FailTip"), ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_FailTip"), ResultType.Error, 3);
                     onResultAction?.Invoke(false);
                 }
             });

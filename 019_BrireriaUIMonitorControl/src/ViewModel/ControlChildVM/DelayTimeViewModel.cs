@@ -50,7 +50,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 if (result == null || !result.IsSuccess)
                 {
                     IsSetSucceed = false;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Failed, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error, 3);
                     return;
                 }
 

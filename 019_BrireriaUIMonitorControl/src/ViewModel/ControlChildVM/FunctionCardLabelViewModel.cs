@@ -95,7 +95,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         {
             if (string.IsNullOrEmpty(RelayPowerName))
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_PowerLableIsNullTip"), ResultType.Failed, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_PowerLableIsNullTip"), ResultType.Error, 3);
                 return;
             }
 
@@ -146,7 +146,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 if (result == null||!result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_RelayPowerLableFailedTip"), ResultType.Failed, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_RelayPowerLableFailedTip"), ResultType.Error, 3);
                     tcs.SetResult(false);
                 }
                 else
@@ -192,7 +192,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 if (result == null||!result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_FunPowerLableFailedTip"), ResultType.Failed, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_FunPowerLableFailedTip"), ResultType.Error, 3);
                     tcs.SetResult(false);
                 }else
                 {

@@ -78,7 +78,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // Vaildation returns true when a row is incomplete, so true here means stop.
             if (Vaildation())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParameterEmptyTip"), ResultType.Failed, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParameterEmptyTip"), ResultType.Error, 3);
                 return;
             }
        

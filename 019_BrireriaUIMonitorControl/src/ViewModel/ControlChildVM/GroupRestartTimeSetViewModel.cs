@@ -73,7 +73,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // Fewer distinct times than rows means at least one duplicate.
             if (timeSpans.Count != DataList.Count)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), Common.Enum.ResultType.Failed, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), Common.Enum.ResultType.Error, 3);
                 return true;
             }
 

@@ -76,7 +76,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 
             if (timeSpans.Count != blackScreenInfos.Count)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), Common.Enum.ResultType.Failed, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), Common.Enum.ResultType.Error, 3);
                 return false;
             }
 

@@ -124,7 +124,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Error);
             }
         }
         private void UpdateListV2(bool isSuccess, VideoConditions data)
@@ -139,7 +139,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Error);
             }
         }
         private void SendScreenAdjustInfo()//发送屏幕设置
@@ -157,7 +157,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Error);
                 }
             });
         }
@@ -176,7 +176,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Error);
                 }
             });
         }
@@ -217,14 +217,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 // 08:00:00 and 08:00:30 clash.
                 if (list[i + 1] - list[i] < TimeSpan.FromMinutes(1))
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), ResultType.Error);
                     return false;
                 }
             }
             // A count smaller than DataList means two rules share the exact same time.
             if (list.Count != DataList.Count)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), ResultType.Error);
                 return false;
             }
             return true;

@@ -238,14 +238,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             //【3.1.1】 获取继电器设备定时策略
             if (!await GetRelayPowerPolicyInfo())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), Brireria.UI.Common.Enum.ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), Brireria.UI.Common.Enum.ResultType.Error, 3);
                 return;
             }
 
             //【3.1.2】 获取功放设备定时策略
             if (!await GetFunPowerPolicyInfo())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), Brireria.UI.Common.Enum.ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), Brireria.UI.Common.Enum.ResultType.Error, 3);
                 return;
             }
         }
@@ -726,18 +726,18 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             //【1.1.1】 设置继电器设备定时策略
             if (!await SetRelayPowerPolicyInfo())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), Brireria.UI.Common.Enum.ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), Brireria.UI.Common.Enum.ResultType.Error, 3);
                 return;
             }
 
             //【1.1.2】 设置功放设备定时策略
             if (!await SetFunPowerPolicyInfo())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), Brireria.UI.Common.Enum.ResultType.Fail, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), Brireria.UI.Common.Enum.ResultType.Error, 3);
                 return;
             }
 
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"));
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), ResultType.Success);
 
             IsSetSucceed = true;
 
@@ -756,7 +756,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     // A failed send shows this tip here, and SetPowerPolicyInfo then shows a
                     // second failure message.
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Error, 3);
                     tcs.SetResult(false);
                 }
                 else
@@ -775,7 +775,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Fail, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Error, 3);
                     tcs.SetResult(false);
                 }
                 else

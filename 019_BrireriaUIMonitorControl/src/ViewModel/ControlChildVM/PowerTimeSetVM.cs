@@ -251,7 +251,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             AllPowerLabelPolicyList.Clear();
             if (!await GetPowerLabelPolicyInfo())
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), ResultType.Error);
                 tcs.SetResult(false);
                 return tcs.Task.Result;
             }
@@ -491,7 +491,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     if (TemplateList.FirstOrDefault(t => t.Name == newName && t != control.DataContext) != null)
                     {
                         // 提示重名
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_NameExists"), ResultType.Fail);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_NameExists"), ResultType.Error);
                         // The old name is put back on the model so the control shows it again.
                         templateModel.Name = oldName;
                         return;
@@ -500,7 +500,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     // 检查空白或非法字符
                     if (!RegexHelper.IsTryMatch(newName, @"^[\p{L}\p{N}\p{M} ~!@#\$^&\-_+=.]{1,64}$"))
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"), ResultType.Fail);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_RenameFailed"), ResultType.Error);
                         templateModel.Name = oldName;
                         return;
                     }
@@ -854,7 +854,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             var allPolicy = CombinePowerLabelPolicy(AllPowerLabelPolicyList, CurrentPowerTimingPolicyList);
             if (!await SetPowerLabelPolicyInfo(allPolicy))
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), ResultType.Error);
                 tcs.SetResult(false);
                 return tcs.Task.Result;
             }
@@ -883,7 +883,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     // On failure this message is shown, and SetPowerPolicyInfo then shows its own
                     // failure message as well.
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
                     tcs.SetResult(false);
                 }
             });

@@ -81,7 +81,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             else
             {
                 // On failure the list is left untouched and only a message is shown.
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), UI.Common.Enum.ResultType.Failed);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), UI.Common.Enum.ResultType.Error);
             }
         }
 
@@ -99,11 +99,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 if (result != null && result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), UI.Common.Enum.ResultType.Succeed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), UI.Common.Enum.ResultType.Success);
                 }
                 else
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), UI.Common.Enum.ResultType.Failed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), UI.Common.Enum.ResultType.Error);
                 }
             });
         }
@@ -175,7 +175,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // 08:00 and 09:00 give 2 distinct times against 3 rows.
             if (sameTimeList.Count != DataList.Count)
             {
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), UI.Common.Enum.ResultType.Failed);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), UI.Common.Enum.ResultType.Error);
                 return true;
             }
 

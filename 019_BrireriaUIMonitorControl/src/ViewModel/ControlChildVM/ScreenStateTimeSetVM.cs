@@ -115,7 +115,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             }
             else
             {
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), UI.Common.Enum.ResultType.Failed);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), UI.Common.Enum.ResultType.Error);
             }
         }
 
@@ -133,11 +133,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 if (result != null && result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), UI.Common.Enum.ResultType.Succeed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), UI.Common.Enum.ResultType.Success);
                 }
                 else
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), UI.Common.Enum.ResultType.Failed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), UI.Common.Enum.ResultType.Error);
                 }
             });
         }
@@ -167,7 +167,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     Common.View.ResultBox.Instance.ShowResult(
                         ResourceDictionaryManager.GetResource(RuleExsitResourceName),
-                        UI.Common.Enum.ResultType.Failed);
+                        UI.Common.Enum.ResultType.Error);
                 }
             }
         }
@@ -254,7 +254,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // Fewer distinct times than rows means a time occurs more than once.
             if (sameTimeList.Count != DataList.Count)
             {
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), UI.Common.Enum.ResultType.Failed);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), UI.Common.Enum.ResultType.Error);
                 return false;
             }
             return true;

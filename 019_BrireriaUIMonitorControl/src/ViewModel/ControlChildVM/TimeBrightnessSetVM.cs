@@ -155,12 +155,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     // On success with no data the list is set to an empty collection, so later
                     // sends start from nothing.
                     DataList = new System.Collections.ObjectModel.ObservableCollection<IntelligentBrightnessAdjustInfo>();
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimesBrightFail"), Common.Enum.ResultType.Failed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimesBrightFail"), Common.Enum.ResultType.Error);
                 }
                 else
                 {
                     // A failed call leaves the current list untouched.
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), Common.Enum.ResultType.Failed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_GetInfoFail"), Common.Enum.ResultType.Error);
                 }
             }
         }
@@ -181,14 +181,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 if (result != null && result.IsSuccess)
                 {
                     NLogHelper.LogInfo("下发定时亮度列表成功"); 
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), UI.Common.Enum.ResultType.Succeed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), UI.Common.Enum.ResultType.Success);
                     // This passes false when the list is empty, letting the owner tell that no
                     // timed rules are active.
                     ClosedAction?.Invoke(DataList.Any());                
                 }
                 else
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), UI.Common.Enum.ResultType.Failed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetFail"), UI.Common.Enum.ResultType.Error);
                 }
                 IsConfirmEnable = true;
             });
@@ -257,7 +257,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // 08:00, 08:00 and 20:00 give 2 distinct times.
             if (sameTimeList.Count != DataList.Count)
             {
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), Common.Enum.ResultType.Failed);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(RuleExsitResourceName), Common.Enum.ResultType.Error);
                 return true;
             }
 

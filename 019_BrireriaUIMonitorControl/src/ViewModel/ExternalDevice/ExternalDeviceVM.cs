@@ -720,7 +720,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
             if (MultiFunctionCardDelayEnabled && !await SetFunDelayTime())
             {
                 NLogHelper.LogError("SetFunDelayTime Failed！");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.Error);
                 IsMFNApplyBtnLoadingShow = false;
                 return false;
             }
@@ -729,7 +729,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
             if (!mfnState)
             {
                 NLogHelper.LogError("SetMFNInfo Failed！");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.Error);
                 IsMFNApplyBtnLoadingShow = false;
                 return false;
             }
@@ -1408,7 +1408,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
             if (!await SetSensorVendor())
             {
                 NLogHelper.LogError("SetSensorVendor Failed！");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.Error);
                 IsSensorApplyBtnLoadingShow = false;
                 BoardSensorModel.CanSensorApply = true;
                 return false;
@@ -1417,7 +1417,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
             if (!await SetSensorData())
             {
                 NLogHelper.LogError("SetSensorData Failed！");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_Error"), ResultType.Error);
                 IsSensorApplyBtnLoadingShow = false;
                 BoardSensorModel.CanSensorApply = true;
                 return false;
@@ -1567,7 +1567,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
 
                 if (!CheckSensorConfig(sourceFilePath, out var vendorAliasName))
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_Sensor_AddSensorVendor_Failed"), ResultType.ERROR);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_Sensor_AddSensorVendor_Failed"), ResultType.Error);
                     return;
                 }
 
@@ -1576,7 +1576,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
 
                 FileManager.CopyFile(sourceFilePath, targetFile);
 
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_Sensor_AddSensorVendor_Success"), ResultType.SUCCESS);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_Sensor_AddSensorVendor_Success"), ResultType.Success);
                 BoardSensorModel.ReloadComboBox();
             }
         }
@@ -2157,7 +2157,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
             // Auto sync cannot be enabled when the terminal reported no Lora module.
             if (!IsRfExpanded && IsAutoChecked)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_LoraNotExist"), ResultType.ERROR);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ExternalDevice_LoraNotExist"), ResultType.Error);
                 return Task.FromResult(false);
             }
 
@@ -2487,11 +2487,11 @@ public void download(string obj)
         });
         if (downloadState)
         {
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadSuccess"));
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadSuccess"), ResultType.Success);
         }
         else
         {
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.ERROR);
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Error);
         }
     }
 }
@@ -2505,10 +2505,10 @@ public void delete(string obj)
     ConfigFilesList = curlHelper.GetFtpFileList(to).Select(x => new ConfigFileItem { FileName = x }).ToList();
     if (ConfigFilesList.Any(x => x.FileName == obj))
     {
-        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_DeleteFail"), ResultType.ERROR);
+        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_DeleteFail"), ResultType.Error);
         return;
     }
-    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_DeleteSuccess"), ResultType.SUCCESS);
+    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_DeleteSuccess"), ResultType.Success);
     OnLoadTextBox(null);
 }
 public ICommand ApplyTextBox
@@ -2546,12 +2546,12 @@ public void OnApplyTextBox(object obj)
             // Reports success when at least one file uploaded, even if others failed.
             if (uploadSucesStatus.Values.Any(x => x))
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_LoadSuccess"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_LoadSuccess"), ResultType.Success);
                 OnLoadTextBox(null);
                 return;
             }
         }
-        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_LoadFail"), ResultType.ERROR);
+        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ConfigFiles_LoadFail"), ResultType.Error);
     }
 }
 

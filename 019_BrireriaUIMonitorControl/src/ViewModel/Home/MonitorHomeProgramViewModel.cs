@@ -647,7 +647,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             if (SelectDeviceModel == null)
             {
                 Brireria.Base.Log.NLogHelper.LogInfo($"PlayProgram {playListData.Name} 节目未找到设备");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"), ResultType.Error);
                 return;
             }
             PlayControlService.Instance.SetDeviceModel(SelectDeviceModel.DeviceModel!);
@@ -664,7 +664,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"), ResultType.Error);
                 }
             }, playListData.Identifier);
         }
@@ -678,7 +678,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             if (SelectDeviceModel == null)
             {
                 Brireria.Base.Log.NLogHelper.LogInfo($"resumeProgram {playListData.Name} 节目未找到设备");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"), ResultType.Error);
                 return;
             }
             PlayControlService.Instance.SetDeviceModel(SelectDeviceModel.DeviceModel!);
@@ -690,7 +690,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_play_fail"), ResultType.Error);
                 }
             }, playListData.Identifier);
         }
@@ -704,7 +704,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             if (SelectDeviceModel == null)
             {
                 Brireria.Base.Log.NLogHelper.LogInfo($"PauseProgram {playListData.Name} 节目未找到设备");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_pause_fail"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_pause_fail"), ResultType.Error);
                 return;
             }
             PlayControlService.Instance.SetDeviceModel(SelectDeviceModel.DeviceModel!);
@@ -716,7 +716,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_pause_fail"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_pause_fail"), ResultType.Error);
                 }
             }, playListData.Identifier);
         }

@@ -847,7 +847,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 {
                     if (result == null || !result.IsSuccess)
                     {
-                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                     }
                     else
                     {
@@ -856,7 +856,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                         {
                             if (a == null || !a.IsSuccess)
                             {
-                                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                             }
                         });
                     }
@@ -879,7 +879,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 }
                 else
                 {
@@ -995,7 +995,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 }
             });
         }
@@ -1011,7 +1011,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 }
             });
         }
@@ -1026,7 +1026,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 }
             });
         }
@@ -1404,24 +1404,24 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                                         ResourceDictionaryManager.GetResource("ScreenConfig_PortMaxLoad")!,
                                         data1.portsLoadInfo[0].PortMaxLoad == 0 ? 65 : data1.portsLoadInfo[0].PortMaxLoad / 10000);
                                     string str5 = $"{ResourceDictionaryManager.GetResource("ScreenConfigOverLoad")}({str4})";
-                                    Common.View.ResultBox.Instance.ShowResult(str5, ResultType.Fail);
+                                    Common.View.ResultBox.Instance.ShowResult(str5, ResultType.Error);
                                     break;
 
                                 case 2:
                                     string str1 = ResourceDictionaryManager.GetResource("ScreenConfigOverLoad2")!;
-                                    Common.View.ResultBox.Instance.ShowResult(str1, ResultType.Fail);
+                                    Common.View.ResultBox.Instance.ShowResult(str1, ResultType.Error);
                                     result = false;
                                     break;
 
                                 case 3:
                                     string str2 = ResourceDictionaryManager.GetResource("ScreenConfigOverLoad3")!;
-                                    Common.View.ResultBox.Instance.ShowResult(str2, ResultType.Fail);
+                                    Common.View.ResultBox.Instance.ShowResult(str2, ResultType.Error);
                                     result = false;
                                     break;
 
                                 case 4:
                                     string str3 = ResourceDictionaryManager.GetResource("ScreenConfigOverLoad4")!;
-                                    Common.View.ResultBox.Instance.ShowResult(str3, ResultType.Fail);
+                                    Common.View.ResultBox.Instance.ShowResult(str3, ResultType.Error);
                                     result = false;
                                     break;
                                 case 5:
@@ -1460,12 +1460,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             catch (OperationCanceledException)
             {
                 NLogHelper.LogInfo("screen_display_configScreen_result  timeout");
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_Operation_Timeout")!, ResultType.Fail);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_Operation_Timeout")!, ResultType.Error);
             }
             catch (Exception ex)
             {
                 NLogHelper.LogError("screen_display_configScreen_result exception ", ex);
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_Operation_Failed")!, ResultType.Fail);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_Operation_Failed")!, ResultType.Error);
             }
             finally
             {
@@ -1486,7 +1486,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 }
             });
         }
@@ -1721,7 +1721,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 mainVM.IsLongScreen = true;
                 if (!mainVM.MainViewMode.ValidOverlengthScreen())
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_OverLenthScreenFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_OverLenthScreenFailedTip")!, ResultType.Error);
                     mainVM.IsShowLoading = false;
                     return;
                 }
@@ -1777,7 +1777,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                             break;
                         case 5:
                             string str1 = ResourceDictionaryManager.GetResource("SuperClockTip")!;
-                            ResultBox.Instance.ShowResult(str1, ResultType.Fail);
+                            ResultBox.Instance.ShowResult(str1, ResultType.Error);
                             mainVM.IsShowLoading = false;
                             return;
                         case 6:
@@ -1823,7 +1823,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 {
                     if (result == null || !result.IsSuccess)
                     {
-                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendFailedTip")!, ResultType.Fail);
+                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendFailedTip")!, ResultType.Error);
                         NLogHelper.LogInfo("下发配屏冗余信息失败!SetBackupPortsInfo()");
                     }
                 });
@@ -1847,25 +1847,25 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                             // e.g. 650000 is shown as 65.
                             string str4 = string.Format(ResourceDictionaryManager.GetResource("ScreenConfig_PortMaxLoad")!, result.Data.portsLoadInfo[0].PortMaxLoad == 0 ? 65 : result.Data.portsLoadInfo[0].PortMaxLoad / 10000);
                             string str5 = $"{ResourceDictionaryManager.GetResource("ScreenConfigOverLoad")}({str4})";
-                            Common.View.ResultBox.Instance.ShowResult(str5, ResultType.Fail);
+                            Common.View.ResultBox.Instance.ShowResult(str5, ResultType.Error);
                             mainVM.IsShowLoading = false;
                             return;
 
                         case 2:
                             string str1 = ResourceDictionaryManager.GetResource("ScreenConfigOverLoad2")!;
-                            Common.View.ResultBox.Instance.ShowResult(str1, ResultType.Fail);
+                            Common.View.ResultBox.Instance.ShowResult(str1, ResultType.Error);
                             mainVM.IsShowLoading = false;
                             return;
 
                         case 3:
                             string str2 = ResourceDictionaryManager.GetResource("ScreenConfigOverLoad3")!;
-                            Common.View.ResultBox.Instance.ShowResult(str2, ResultType.Fail);
+                            Common.View.ResultBox.Instance.ShowResult(str2, ResultType.Error);
                             mainVM.IsShowLoading = false;
                             return;
 
                         case 4:
                             string str3 = ResourceDictionaryManager.GetResource("ScreenConfigOverLoad4")!;
-                            Common.View.ResultBox.Instance.ShowResult(str3, ResultType.Fail);
+                            Common.View.ResultBox.Instance.ShowResult(str3, ResultType.Error);
                             mainVM.IsShowLoading = false;
                             return;
                     }
@@ -1901,7 +1901,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 }
                 else
                 {
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                     NLogHelper.LogInfo("下发配屏信息失败!SetScreenConfigInfo()");
                     mainVM.IsShowLoading = false;
                     return;
@@ -1974,7 +1974,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                     }
                     else
                     {
-                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                     }
                 });
             }
@@ -1992,7 +1992,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                         }
                     }
                     NLogHelper.LogInfo("GetHDMIConfig Failed");
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 });
             }
         }
@@ -2014,7 +2014,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 else
                 {
                     NLogHelper.LogInfo("SetHDMIConfig Failed");
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Fail);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip")!, ResultType.Error);
                 }
             });
         }

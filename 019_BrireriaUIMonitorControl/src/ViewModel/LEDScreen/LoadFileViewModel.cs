@@ -308,12 +308,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParmErrorTip"), ResultType.Failed, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParmErrorTip"), ResultType.Error, 3);
                 }
             }
             catch
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParmErrorTip"), ResultType.Failed, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ParmErrorTip"), ResultType.Error, 3);
             }
         }
 
@@ -378,12 +378,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 {
                     if (SBPositionList == null || SBPositionList.Count == 0)
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_PostionFailedTip"), ResultType.Failed, 3);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_PostionFailedTip"), ResultType.Error, 3);
                         return;
                     }
                     if (!VaildAndRedayData())
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_PostionFailedTip"), ResultType.Failed, 3);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_PostionFailedTip"), ResultType.Error, 3);
                         return;
                     }
                 }
@@ -418,7 +418,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_FileErrorTip"), ResultType.Failed, 3);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_FileErrorTip"), ResultType.Error, 3);
             }
         }
 
@@ -622,7 +622,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             Application.Current.Dispatcher.Invoke(() =>
            {
                IsShowLoading = false;
-               ResultBox.Instance.ShowResult(result ? ResourceDictionaryManager.GetResource("Control_SendFileSuccess") : ResourceDictionaryManager.GetResource("Control_SendFileError"), result ? ResultType.Success : ResultType.Failed, 3);
+               ResultBox.Instance.ShowResult(result ? ResourceDictionaryManager.GetResource("Control_SendFileSuccess") : ResourceDictionaryManager.GetResource("Control_SendFileError"), result ? ResultType.Success : ResultType.Error, 3);
            });
         }
 
@@ -637,11 +637,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 }
                 else if (code == -1004 || code == -998)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_HttpError1004"), ResultType.Failed, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_HttpError1004"), ResultType.Error, 3);
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendFileError"), ResultType.Failed, 3);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendFileError"), ResultType.Error, 3);
                 }
             });
         }

@@ -135,7 +135,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 // limit warning is shown.
                 if (col == value)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Failure);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Error);
                     return;
                 }
                 bool isIncrease = value > col;
@@ -165,7 +165,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 ColRowChangedAction?.Invoke(0.0);
                 if (showcomand)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Failure);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Error);
                 }
             }
         }
@@ -204,7 +204,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
 
                 if (row == value)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Failure);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Error);
                     return;
                 }
 
@@ -230,7 +230,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 ColRowChangedAction?.Invoke(0.0);
                 if (showcomand)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Failure);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MaxRowColTip"), ResultType.Error);
                 }
             }
         }
@@ -2085,11 +2085,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
         {
             if (IsSupportFreeTrack)
             {
-                ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("ScreenConfig_SinglePortOverloadTB"), SinglePortOverLoad), ResultType.Failure);
+                ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("ScreenConfig_SinglePortOverloadTB"), SinglePortOverLoad), ResultType.Error);
             }
             else
             {
-                ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("ScreenConfig_SinglePortOverloadTU"), SinglePortOverLoad), ResultType.Failure);
+                ResultBox.Instance.ShowResult(string.Format(ResourceDictionaryManager.GetResource("ScreenConfig_SinglePortOverloadTU"), SinglePortOverLoad), ResultType.Error);
             }
         }
 

@@ -15,6 +15,7 @@ using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Core.Device.WebSocketChannel.Model.Network;
 using Brireria.Core.Device.WebSocketChannel.Model.Peripheral;
 using WSGpsInfo = Brireria.Core.Device.WebSocketChannel.Model.Network.WSGpsInfo;
+using Helper = Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.Component;
 using Brireria.UI.Common.Component.Controls;
 using Brireria.UI.Common.Enum;
@@ -882,7 +883,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
             if (deletedComboBoxMenuItem != null)
             {
                 NtpServerList.Remove(deletedComboBoxMenuItem);
-                ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Ok);
+                ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Success);
             }
         }
 
@@ -901,11 +902,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                     {
                         add.Close();
                         RefreshNTPServerList();
-                        ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Time_AddSuccess"), ResultType.Ok);
+                        ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Time_AddSuccess"), ResultType.Success);
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Time_AddFail"), ResultType.Ok);
+                        ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Time_AddFail"), ResultType.Success);
                     }
                 }
             });
@@ -1133,7 +1134,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                 if (result != null && result.IsSuccess)
                 {
                     NLogHelper.LogDebug("设置同步播放成功:");
-                    ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Ok);
+                    ResultBox.Instance.ShowResult(Helper.ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 }
                 else
                 {

@@ -146,7 +146,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 // Any failure, including a null result, reverts the shown volume to the last
                 // confirmed value.
                 AudioValue = _rollBACKValue;
-                ResultBox.Instance.ShowResult(message, ResultType.Failed);
+                ResultBox.Instance.ShowResult(message, ResultType.Error);
             });
         }
         private void RetryCommand()

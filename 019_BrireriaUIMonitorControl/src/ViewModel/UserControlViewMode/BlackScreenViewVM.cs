@@ -218,8 +218,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 ErrorUCViewMode.SetSuccess();
                 // The device status is compared with the upper-cased enum name, so it must match
-                // "NORMAL" exactly, case included.
-                NormalChecked = value == StatusModel.NORMAL.ToString().ToUpper() ? true : false;
+                // "OPEN" exactly, case included.
+                NormalChecked = value == StatusModel.OPEN.ToString().ToUpper() ? true : false;
                 BlackChecked = !NormalChecked;
                 ControlEnable = true;
             }
@@ -228,7 +228,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 ErrorUCViewMode.SetFail();
                 // On failure the value is empty, so NormalChecked becomes false while BlackChecked
                 // keeps its previous value.
-                NormalChecked = value == StatusModel.NORMAL.ToString().ToUpper() ? true : false;
+                NormalChecked = value == StatusModel.OPEN.ToString().ToUpper() ? true : false;
                 ControlEnable = false;
             }
         }
@@ -252,7 +252,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult("屏幕状态切换失败", ResultType.Failed);
+                    ResultBox.Instance.ShowResult("屏幕状态切换失败", ResultType.Error);
                 }
             });
             // The refresh is sent right after SetModel without waiting for its result, so it can
@@ -271,7 +271,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 // Status strings sent must match the upper-case form used when reading in
                 // UpdateBlackValue.
-                model.Status = StatusModel.NORMAL.ToString().ToUpper();
+                model.Status = StatusModel.OPEN.ToString().ToUpper();
             }
             else
             {
@@ -281,7 +281,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult("屏幕状态下发失败", ResultType.Failed);
+                    ResultBox.Instance.ShowResult("屏幕状态下发失败", ResultType.Error);
                 }
             });
         }

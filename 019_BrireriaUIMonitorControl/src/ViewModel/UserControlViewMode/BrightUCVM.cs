@@ -29,7 +29,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
     {
         private double _rollBACKbrightValue = 0;
         private double _brightnessValue;
-        private string _brightnessModelStr = CommonEnum.AdjustModel.Static.ToString();
+        private string _brightnessModelStr = CommonEnum.AdjustModel.MANUALLY.ToString();
         private Visibility _brightnessModelAutoVisibility;
         private bool _brightnessControlEnable = true;
 
@@ -94,7 +94,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 // slider editable.
                 SetProperty(ref _brightnessModelStr, value);
                 // 获取亮度成功才能操作对应UI
-                BrightnessControlEnable = value == CommonEnum.AdjustModel.Static.ToString();
+                BrightnessControlEnable = value == CommonEnum.AdjustModel.MANUALLY.ToString();
             }
         }
         // 自动框是否可見
@@ -231,7 +231,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 this.BrightnessValue = value;
                 this.RollBACKBrightValue = value;
                 // 获取这个状态并改变相关UI
-                this.BrightnessControlEnable = BrightnessModelStr == CommonEnum.AdjustModel.Static.ToString();
+                this.BrightnessControlEnable = BrightnessModelStr == CommonEnum.AdjustModel.MANUALLY.ToString();
             }
             else
             {
@@ -239,7 +239,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 this.BrightnessValue = value;
                 this.RollBACKBrightValue = value;
                 // 获取这个状态并改变相关UI
-                this.BrightnessControlEnable = BrightnessModelStr == CommonEnum.AdjustModel.Static.ToString();
+                this.BrightnessControlEnable = BrightnessModelStr == CommonEnum.AdjustModel.MANUALLY.ToString();
             }
         }
 
@@ -275,14 +275,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         return;
                     if (result.Code == (int)CodeEnum.msgLoraNoSync)
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Lora_SyncTip"), ResultType.Fail);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Lora_SyncTip"), ResultType.Error);
                         return;
                     }
                 }
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Brightness_SetMode_Fail"), ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Brightness_SetMode_Fail"), ResultType.Error);
             });
 
-            if (model.AdjustModel == CommonEnum.AdjustModel.Static)
+            if (model.AdjustModel == CommonEnum.AdjustModel.MANUALLY)
             {
                 // 获取亮度值（下发亮度值需要成功，否则获取的还是自动亮度）
                 GetBrightValue();
@@ -438,7 +438,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 if (result.Code == (int)CodeEnum.msgLoraNoSync) 
                 {
                     BrightnessValue = _rollBACKbrightValue;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Lora_SyncTip"), ResultType.Fail);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Lora_SyncTip"), ResultType.Error);
                     NLogHelper.LogError($"亮度设置失败 Lora_SyncTip: {nextBrightnessValue}");
                     return;
                 }
@@ -446,7 +446,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // A null reply or any other failure code rolls back and shows the generic failure
             // message.
             BrightnessValue = _rollBACKbrightValue;
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Control_Brightness_Set_fail"), ResultType.Fail);
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Control_Brightness_Set_fail"), ResultType.Error);
             NLogHelper.LogError($"亮度设置失败: {nextBrightnessValue}");
         }
     }

@@ -184,7 +184,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     // Any failure, including a null reply, restores the last accepted value.
                     ColorTemperature = _rollBACKValue;
-                    ResultBox.Instance.ShowResult("色温设置失败", Common.Enum.ResultType.Fail);
+                    ResultBox.Instance.ShowResult("色温设置失败", Common.Enum.ResultType.Error);
                 }
                 // Signals the debouncer that this request has finished, on success and failure
                 // alike.

@@ -774,7 +774,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
                 // The backing field is written directly, so the confirmed value is kept without
                 // raising a property change for RollBACKBrightValue.
                 _rollBACKbrightValue = nextBrightnessValue;
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 NLogHelper.LogDebug($"亮度设置成功: {nextBrightnessValue}");
                 var data = new KeyValuePair<string,int>(afu?.Sn, (int)nextBrightnessValue);
                 MessageCenter.Instance.Publish("DEVICE_BRIGHTNESS_CHANGED", new MessageEventArgs("DEVICE_BRIGHTNESS_CHANGED", data));
@@ -969,7 +969,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
             if (result != null && result.IsSuccess)
             {
                 _rollBACKColorTValue = colorTemperature;
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 // Other views receive the kelvin value actually sent to the device, not the slider
                 // step.
                 var resData = new KeyValuePair<string,int>(afu?.Sn, data.Value);
@@ -1145,7 +1145,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
             {
                 if (result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                     return;
                 }
                 else if(result.Code == 37)
@@ -1421,7 +1421,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         if (isSuccess)
         {
             ScreenErrorViewMode.SetSuccess();
-            NormalChecked = value == CommonEnum.StatusModel.NORMAL.ToString().ToUpper() ? true : false;
+            NormalChecked = value == CommonEnum.StatusModel.OPEN.ToString().ToUpper() ? true : false;
             BlackChecked = !NormalChecked;
             BlackControlEnable = true;
         }
@@ -1430,7 +1430,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
             // On failure the value is the empty default, so BlackChecked becomes false and
             // NormalChecked becomes true.
             ScreenErrorViewMode.SetFail();
-            BlackChecked = value == CommonEnum.StatusModel.NORMAL.ToString().ToUpper() ? true : false;
+            BlackChecked = value == CommonEnum.StatusModel.OPEN.ToString().ToUpper() ? true : false;
             NormalChecked = !BlackChecked;
             BlackControlEnable = false;
         }
@@ -1465,7 +1465,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
                 if (result.IsSuccess)
                 {
                     ScreenStateAutoState = model.AdjustModel == CommonEnum.AdjustModel.AUTO;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 }
                 else
                 {
@@ -1495,7 +1495,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         ScreenStatusData data = new ScreenStatusData();
         if (NormalChecked)
         {
-            data.Status = CommonEnum.StatusModel.NORMAL.ToString().ToUpper();
+            data.Status = CommonEnum.StatusModel.OPEN.ToString().ToUpper();
         }
         else
         {
@@ -1507,7 +1507,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
             {
                 if (result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 }
                 else
                 {
@@ -1706,7 +1706,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
             {
                 if (result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                     // The backing fields are used directly, so AudioValueBack does not raise a
                     // property change here.
                     _audioValueBack = _audioValue;

@@ -250,14 +250,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     {
                         NLogHelper.LogError(LogModuleType.NetWork, "复制 IMEI异常", exception);
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MobileNetwork_CopyFailed")!,
-                            ResultType.Fail, 3);
+                            ResultType.Error, 3);
                     }
                 }
                 else
                 {
                     NLogHelper.LogInfo(LogModuleType.NetWork, "IMEI为空");
                     ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("MobileNetwork_CopyFailed")!,
-                        ResultType.Fail, 3);
+                        ResultType.Error, 3);
                 }
 
             }, arg => true);
@@ -288,7 +288,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 "DeviceKey设置失败");
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                                ResultType.Fail,
+                                ResultType.Error,
                                 3);
                         }
 
@@ -302,7 +302,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         "DeviceKey为空");
                     ResultBox.Instance.ShowResult(
                         ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                        ResultType.Fail,
+                        ResultType.Error,
                         3);
                     DeviceKeyIsSetting = false;
                 }
@@ -337,7 +337,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             MobileNetworkConfigInfo.IsAirplaneModeEnable = !MobileNetworkConfigInfo.IsAirplaneModeEnable;
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                                ResultType.Fail,
+                                ResultType.Error,
                                 3);
                         }
 
@@ -350,7 +350,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         "网络配置信息为空");
                     ResultBox.Instance.ShowResult(
                         ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                        ResultType.Fail,
+                        ResultType.Error,
                         3);
                 }
             }, arg => true);
@@ -378,7 +378,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             MobileNetworkConfigInfo.IsMobileDataOpen = !MobileNetworkConfigInfo.IsMobileDataOpen;
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                                ResultType.Fail,
+                                ResultType.Error,
                                 3);
                         }
 
@@ -391,7 +391,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         "网络配置信息为空");
                     ResultBox.Instance.ShowResult(
                         ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                        ResultType.Fail,
+                        ResultType.Error,
                         3);
                 }
             }, arg => true);
@@ -446,7 +446,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             action.Invoke();
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                                ResultType.Fail,
+                                ResultType.Error,
                                 3);
                         }
 
@@ -511,7 +511,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             MobileNetworkConfigInfo.ApnInfos.Remove(result);
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                                ResultType.Fail,
+                                ResultType.Error,
                                 3);
                         }
 
@@ -602,7 +602,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                         ResultBox.Instance.ShowResult(
                             ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                            ResultType.Fail,
+                            ResultType.Error,
                             3);
                     }
                 });
@@ -702,7 +702,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     mobileNetworkConfigInfo.ApnInfos.Add(apnInfo);
                     ResultBox.Instance.ShowResult(
                         ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode")!,
-                        ResultType.Fail,
+                        ResultType.Error,
                         3);
                 }
 
@@ -778,7 +778,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     case MobileNetworkStatus.VirtualSimFailed:
                         ResultBox.Instance.ShowResult(
                             ResourceDictionaryManager.GetResource("MobileNetwork_FourG_Failed")!,
-                            ResultType.Fail,
+                            ResultType.Error,
                             3);
                         break;
                     case MobileNetworkStatus.EntitySimUnknown:
@@ -791,7 +791,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     default:
                         ResultBox.Instance.ShowResult(
                             ResourceDictionaryManager.GetResource("MobileNetwork_ReadFailed")!,
-                            ResultType.Fail,
+                            ResultType.Error,
                             3);
                         break;
                 }

@@ -35,7 +35,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         private float _brightnessValueBack = 0;
         private float _brightnessValue = 0;
         private bool _manualBriEnable = true;
-        private string _brightnessModelStr = AdjustModel.manual.ToString();
+        private string _brightnessModelStr = AdjustModel.MANUALLY.ToString();
         private readonly ActionDebouncer<float> _brightDebouncer = new(TimeSpan.FromMilliseconds(400));
         private readonly ActionDebouncer<float> _colorTempDebouncer = new(TimeSpan.FromMilliseconds(400));
 
@@ -69,7 +69,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             _brightnessValueBack = 50;
             BrightnessValue = 50;
             ManualBriEnable = true;
-            BrightnessModelStr = AdjustModel.manual.ToString();
+            BrightnessModelStr = AdjustModel.MANUALLY.ToString();
             _colorTemperatureBack = 1;
             ColorTemperature = 1;
             _audioValueBack = 50;
@@ -100,7 +100,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             set
             {
                 SetProperty(ref _brightnessModelStr, value);
-                ManualBriEnable = value == AdjustModel.manual.ToString();
+                ManualBriEnable = value == AdjustModel.MANUALLY.ToString();
             }
         }
 
@@ -113,7 +113,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             if (obj is not string modeStr)
             {
                 NLogHelper.LogError($"obj is not string modeStr:{obj}");
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_Brightness_mode_Set_fail), ResultType.Failed, 3, null);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_Brightness_mode_Set_fail), ResultType.Error, 3, null);
                 return;
             }
 
@@ -124,7 +124,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 modeInfo.AdjustModel = adjustModel;
                 switch (adjustModel)
                 {
-                    case AdjustModel.manual:
+                    case AdjustModel.MANUALLY:
                         {
                             if (await OnSetBrightnessModel(modeInfo))
                             {
@@ -132,7 +132,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             }
                         }
                         break;
-                    case AdjustModel.auto:
+                    case AdjustModel.AUTO:
                         OnAutoBright();
                         break;
                     case AdjustModel.timing:
@@ -142,7 +142,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             }
             else
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_Brightness_mode_Set_fail), ResultType.Failed, 3, null);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_Brightness_mode_Set_fail), ResultType.Error, 3, null);
             }
         }
 
@@ -183,7 +183,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 else
                 {
-                    var modeInfo = new BrightnessMode { AdjustModel = AdjustModel.manual };
+                    var modeInfo = new BrightnessMode { AdjustModel = AdjustModel.MANUALLY };
                     await OnSetBrightnessModel(modeInfo);
                 }
             };
@@ -219,12 +219,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     if (await OnSetAutoBright(autoBrightSolution, brightnessAcquicent))
                     {
-                        BrightnessModelStr = AdjustModel.auto.ToString();
+                        BrightnessModelStr = AdjustModel.AUTO.ToString();
                     }
                 }
                 else
                 {
-                    var modeInfo = new BrightnessMode { AdjustModel = AdjustModel.manual };
+                    var modeInfo = new BrightnessMode { AdjustModel = AdjustModel.MANUALLY };
                     await OnSetBrightnessModel(modeInfo);
                 }
             };
@@ -405,11 +405,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             var mode = new ScreenStatusMode();
             if (ScreenStateAutoState.Equals(true))
             {
-                mode.AdjustModel = AdjustModel.manual;
+                mode.AdjustModel = AdjustModel.MANUALLY;
             }
             else
             {
-                mode.AdjustModel = AdjustModel.auto;
+                mode.AdjustModel = AdjustModel.AUTO;
             }
 
             // 设置成功后，更新值
@@ -450,7 +450,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 else
                 {
-                    var modeInfo = new ScreenStatusMode { AdjustModel = AdjustModel.manual };
+                    var modeInfo = new ScreenStatusMode { AdjustModel = AdjustModel.MANUALLY };
                     await OnSetScreenStateMode(modeInfo);
                 }
             };

@@ -336,7 +336,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
                 else
                 {
                     if (_isNotifyNTPServiceDelected)
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Failure);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Error);
                 }
             });
         }
@@ -370,7 +370,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
                 else
                 {
                     ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Time_AddFail"),
-                        ResultType.Failure);
+                        ResultType.Error);
                 }
             }
         };

@@ -133,7 +133,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     {
                         NLogHelper.LogInfo("调用自检接口失败！Message=" + startModel?.Message + "");
 
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Monitor_SelfCheckFailed"), ResultType.FAILED, 3);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Monitor_SelfCheckFailed"), ResultType.Error, 3);
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             // The finally block also clears IsChecking, so this early reset only
@@ -243,11 +243,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             {
                                 if (a.Code == 0)
                                 {
-                                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadSuccess"), ResultType.SUCCESS, 3);
+                                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadSuccess"), ResultType.Success, 3);
                                 }
                                 else
                                 {
-                                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.FAILED, 3);
+                                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Error, 3);
                                 }
                             });
                         });

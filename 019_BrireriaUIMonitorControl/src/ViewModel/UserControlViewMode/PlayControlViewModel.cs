@@ -587,7 +587,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                          else
                          {
                              NLogHelper.LogDebug("设置渲染模式失败");
-                             ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                             ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                          }
                      }, renderType);
         }
@@ -614,7 +614,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         _isOpenAfbc = !_isOpenAfbc;
                         OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsOpenAfbc)));
                         NLogHelper.LogDebug("设置AFBC失败");
-                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                     }
                 }
                 else
@@ -622,7 +622,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     _isOpenAfbc = !_isOpenAfbc;
                     OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsOpenAfbc)));
                     NLogHelper.LogDebug("设置AFBC失败");
-                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                 }
             }, isOpen);
         }
@@ -1191,7 +1191,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         }
                     }
                     IsBaseBtnEnabled = true;
-                    ResultBox.Instance.ShowResult(info, Brireria.UI.Common.Enum.ResultType.Fail);
+                    ResultBox.Instance.ShowResult(info, Brireria.UI.Common.Enum.ResultType.Error);
                 });
             });
         }
@@ -1230,7 +1230,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 // On failure the slider returns to the last confirmed volume.
                 AudioValue = _audioValueBack;
-                ResultBox.Instance.ShowResult(info, Brireria.UI.Common.Enum.ResultType.Fail);
+                ResultBox.Instance.ShowResult(info, Brireria.UI.Common.Enum.ResultType.Error);
             });
         }
         #endregion
@@ -1287,11 +1287,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     IsBaseBtnEnabled = true;
                     if (result?.Code == -1004)
                     {
-                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                     }
                 }
             });
@@ -1350,11 +1350,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     IsBaseBtnEnabled = true;
                     if (result?.Code == -1004)
                     {
-                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                     }
                 }
             });
@@ -1512,11 +1512,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                     IsBaseBtnEnabled = true;
                                     if (info?.Code == -1004)
                                     {
-                                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                                     }
                                     else
                                     {
-                                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                                     }
                                 }
                             });
@@ -1610,7 +1610,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     Brireria.Base.Utils.Helper.TaskAsyncHelper.ToUiDispatcher(() =>
                     {
-                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_PresetPictureError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_PresetPictureError"), Brireria.UI.Common.Enum.ResultType.Error);
                     }, false);
 
                     Brireria.Base.Log.NLogHelper.LogError("图片文件过大，请重新选择图片");
@@ -1772,11 +1772,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 Brireria.Base.Log.NLogHelper.LogDebug("PublishTaskExecutor TaskId=执行【失败】。");
                                 if (data?.Code == -1004)
                                 {
-                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                                 }
                                 else
                                 {
-                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                                 }
                             }
                         }, false);
@@ -1817,11 +1817,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 IsBaseBtnEnabled = true;
                                 if (info?.Code == -1004)
                                 {
-                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                                 }
                                 else
                                 {
-                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                                 }
                             }
                         });
@@ -2291,11 +2291,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             Brireria.Base.Log.NLogHelper.LogDebug("设置单机播放失败");
                             if (info?.Code == -1004)
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                             }
                             else
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                             }
                         }
                     });
@@ -2556,11 +2556,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             Brireria.Base.Log.NLogHelper.LogDebug("设置多屏拼接失败");
                             if (info?.Code == -1004)
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"), Brireria.UI.Common.Enum.ResultType.Error);
                             }
                             else
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"), Brireria.UI.Common.Enum.ResultType.Error);
                             }
                         }
                     });
@@ -2689,7 +2689,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Fail);
+                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Error);
                 }
             });
         }
@@ -2848,7 +2848,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 else
                 {
                     IsVirtualConnectionBtnEnabled = true;
-                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Fail);
+                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Debug_SetFailedTip"), Brireria.UI.Common.Enum.ResultType.Error);
                 }
             });
         }
@@ -2928,7 +2928,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                                 Brireria.Base.Log.NLogHelper.LogDebug("断网图片删除，【失败】" + tempPath);
                                                 Application.Current.Dispatcher.InvokeAsync(() =>
                                                 {
-                                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Error);
                                                 });
                                             }
                                         });
@@ -2938,7 +2938,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                         Brireria.Base.Log.NLogHelper.LogDebug("断网图片删除，设备路径为空");
                                         Application.Current.Dispatcher.InvokeAsync(() =>
                                         {
-                                            ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                            ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Error);
                                         });
                                     }
                                     return;
@@ -2948,7 +2948,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             Brireria.Base.Log.NLogHelper.LogDebug("断网图片删除，图片信息不存在");
                             Application.Current.Dispatcher.InvokeAsync(() =>
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Error);
                             });
                         }
                         else
@@ -2956,7 +2956,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             Brireria.Base.Log.NLogHelper.LogDebug("断网图片删除，获取断网图片信息失败");
                             Application.Current.Dispatcher.InvokeAsync(() =>
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureDelError"), Brireria.UI.Common.Enum.ResultType.Error);
                             });
                         }
                     });
@@ -3139,7 +3139,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                                                     Application.Current.Dispatcher.InvokeAsync(() =>
                                                     {
-                                                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                                        ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Error);
                                                     });
                                                 }
                                             });
@@ -3153,7 +3153,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                                         Application.Current.Dispatcher.InvokeAsync(() =>
                                         {
-                                            ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                            ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Error);
                                         });
                                     }
                                     return;
@@ -3166,7 +3166,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                             Application.Current.Dispatcher.InvokeAsync(() =>
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Error);
                             });
                         }
                         else
@@ -3176,7 +3176,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             CustomizeImageBitMap = null;
                             Application.Current.Dispatcher.InvokeAsync(() =>
                             {
-                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                                ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureSetError"), Brireria.UI.Common.Enum.ResultType.Error);
                             });
                         }
                     });
@@ -3199,7 +3199,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                    {
-                       ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                       ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureError"), Brireria.UI.Common.Enum.ResultType.Error);
                    });
                     return false;
                 }
@@ -3209,7 +3209,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 Brireria.Base.Log.NLogHelper.LogError("设置失败，请选择其他文件", ex);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureControlError"), Brireria.UI.Common.Enum.ResultType.Fail);
+                    ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TX_OfflinePictureControlError"), Brireria.UI.Common.Enum.ResultType.Error);
                 });
                 return false;
             }

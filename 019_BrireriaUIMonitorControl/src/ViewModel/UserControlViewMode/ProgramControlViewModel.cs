@@ -1307,7 +1307,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
                             NLogHelper.LogDebug("删除失败");
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("Debug_SetFailedTip").ToString(),
-                                ResultType.Fail);
+                                ResultType.Error);
                         }
                     });
                 }
@@ -1338,7 +1338,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
                             NLogHelper.LogDebug("删除失败");
                             ResultBox.Instance.ShowResult(
                                 ResourceDictionaryManager.GetResource("Debug_SetFailedTip").ToString(),
-                                ResultType.Fail);
+                                ResultType.Error);
                         }
                     });
                 }

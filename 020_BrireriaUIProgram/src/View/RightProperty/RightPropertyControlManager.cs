@@ -82,7 +82,7 @@ namespace Brireria.UI.Program.View.RightProperty
             // 缓存未命中时创建新实例
             switch (type)
             {
-                case MediaTypeEnum.Image:
+                case MediaTypeEnum.PICTURE:
                     control = new ImagePropertyControl();
                     if (isJtProgram)
                         model = new JtImagePropertyViewModel();
@@ -91,7 +91,7 @@ namespace Brireria.UI.Program.View.RightProperty
                     control.DataContext = model;
                     break;
 
-                case MediaTypeEnum.Video:
+                case MediaTypeEnum.VIDEO:
                     control = new VideoPropertyControl();
                     if (isJtProgram)
                         model = new JtVideoPropertyViewModel();
@@ -99,7 +99,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new CommonVideoPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.Gif:
+                case MediaTypeEnum.GIF:
                     control = new GifPropertyControl();
                     if (isJtProgram)
                         model = new JtGifPropertyViewModel();
@@ -136,12 +136,12 @@ namespace Brireria.UI.Program.View.RightProperty
                     }
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.ColorText:
+                case MediaTypeEnum.COLORFUL_TEXT:
                     control = new ColorTextPropertyControl();
                     model = new ColorTextPropertyControlViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.Table:
+                case MediaTypeEnum.TABLE:
                     control = new TablePropertyControl();
                     if (isJtProgram)
                         model = new JtTablePropertyControlViewModel();
@@ -152,7 +152,7 @@ namespace Brireria.UI.Program.View.RightProperty
                 case MediaTypeEnum.Document:
                     control = GetOfficePropertyControl(officeSubType);
                     break;
-                case MediaTypeEnum.DataBase:
+                case MediaTypeEnum.DATABASE:
                     control = new DataBasePropertyControl();
                     if (isJtProgram)
                         model = new JtDataBasePropertyControlViewModel();
@@ -160,7 +160,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new DataBasePropertyControlViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.AnalogClock:
+                case MediaTypeEnum.ANALOG_CLOCK:
                     control = new AnalogClockPropertControl();
                     if (isJtProgram)
                         model = new AnalogClockPropertJtViewModel();
@@ -168,7 +168,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new AnalogClockPropertCommonViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.DigitalClock:
+                case MediaTypeEnum.DIGITAL_CLOCK:
                     control = new DigitalClockPropertControl();
                     if (isJtProgram)
                         model = new DigitalClockPropertJtViewModel();
@@ -189,7 +189,7 @@ namespace Brireria.UI.Program.View.RightProperty
                     model = new HdmiPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.RSS:
+                case MediaTypeEnum.SIMPLE_RSS:
                     control = new RssPropertyControl();
                     model = new RssPropertyViewModel();
                     control.DataContext = model;
@@ -199,7 +199,7 @@ namespace Brireria.UI.Program.View.RightProperty
                     model = new CountdownPropertViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.StreamMedia:
+                case MediaTypeEnum.STREAM_MEDIA:
                     control = new StreamMediaPropertyControl();
                     if (isJtProgram)
                         model = new JtStreamMediaPropertyViewModel();

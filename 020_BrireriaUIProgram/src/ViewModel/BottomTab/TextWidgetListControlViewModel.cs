@@ -111,7 +111,7 @@ public class TextWidgetListControlViewModel : AbsTabWidgetListControlViewModel
         WidgetItems = [
             new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.SingleLineText, ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineText"), true, langKey: "Program_MediaType_SingleLineText")),
             new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.MultipleText, ResourceDictionaryManager.GetResource("Program_MediaType_MultilineText"), true, langKey: "Program_MediaType_MultilineText")),
-            new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.SingleLineColor, ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineColorfulText"),true, langKey: "Program_MediaType_SingleLineColorfulText")),
+            new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.SingleLineColorfulText, ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineColorfulText"),true, langKey: "Program_MediaType_SingleLineColorfulText")),
             new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.MultipleColor, ResourceDictionaryManager.GetResource("Program_MediaType_MultilineColorfulText"),true, langKey: "Program_MediaType_MultilineColorfulText")),
             ];
         // Unsubscribing before subscribing keeps one handler even if the static event was already

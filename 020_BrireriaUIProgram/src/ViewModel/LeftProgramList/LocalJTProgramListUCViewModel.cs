@@ -72,7 +72,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             // The ProgramType argument is ignored. This list always loads JT play lists.
             return
                 NormalSingleton<PlayListService>.Instance.GetPlayListDatasByProgramType(
-                    ProgramType.JT);
+                    ProgramType.JtProgram);
         }
 
         public Action<int> SelectJtProgramIdChangeAction { get; set; }

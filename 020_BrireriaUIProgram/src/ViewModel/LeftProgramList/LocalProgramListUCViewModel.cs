@@ -599,7 +599,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         private List<ProgramModel> InitPlayLists()
         {
             NLogHelper.LogDebug("节目测试：GetPlayListFromDB 开始");
-            var playListDatas = GetPlayListFromDB(IsJT ? ProgramType.Jt : ProgramType.Public);
+            var playListDatas = GetPlayListFromDB(IsJT ? ProgramType.JtProgram : ProgramType.Public);
             NLogHelper.LogDebug("节目测试：GetPlayListFromDB 结束");
 
             NLogHelper.LogDebug("节目测试：ProgramModelsByDB 开始");
@@ -1733,7 +1733,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
 
         private void SelectedProgramModel(ProgramModel programModel)
         {
-            if (programModel.ImportTask != null && programModel.ImportTask.Status == ProgramImportFromDeviceTaskStatus.NotStart)
+            if (programModel.ImportTask != null && programModel.ImportTask.Status == ProgramImportFromDeviceTaskStatus.Wait)
             {
                 ProgramImportFromDeviceTaskManager.Instance.RemoveTask(programModel.ImportTask);
                 programModel.ImportTask = null;
@@ -1813,7 +1813,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         {
             // 如果数据库中未保存导入状态，尝试根据状态构造导入记录
             var importTask = ProgramImportFromDeviceTaskManager.Instance.FindTask(playListData.Uuid);
-            if (importTask == null && playListData.ImportTaskStatus != (int)ProgramImportFromDeviceTaskStatus.NotStart &&
+            if (importTask == null && playListData.ImportTaskStatus != (int)ProgramImportFromDeviceTaskStatus.Wait &&
                 !string.IsNullOrEmpty(playListData.ImportBySn))
             {
                 importTask = new ProgramImportFromDeviceTask(
@@ -1825,10 +1825,10 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                     (ProgramImportFromDeviceFailCode)playListData.ImportTaskFailCode
                 );
                 // 区分程序重启和失败两种状态
-                if (playListData.ImportTaskStatus == (int)ProgramImportFromDeviceTaskStatus.Running ||
+                if (playListData.ImportTaskStatus == (int)ProgramImportFromDeviceTaskStatus.Importing ||
                     playListData.ImportTaskStatus == (int)ProgramImportFromDeviceTaskStatus.Restart)
                 {
-                    importTask.Status = ProgramImportFromDeviceTaskStatus.Failed;
+                    importTask.Status = ProgramImportFromDeviceTaskStatus.ImportFailed;
                     importTask.FailCode = ProgramImportFromDeviceFailCode.ProgramRestart;
                 }
 

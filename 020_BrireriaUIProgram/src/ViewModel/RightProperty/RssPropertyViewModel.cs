@@ -129,7 +129,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty
                         {
                             return;
                         }
-                        RssMediaInfoData.DisplayStyle.Type = SwitchingType.Page_Switch;
+                        RssMediaInfoData.DisplayStyle.Type = SwitchingType.PAGE_SWITCH;
                         break;
                     case "RemainDuration":
                         RssMediaInfoData.DisplayStyle.PageSwitchAttributes.RemainDuration = RemainDuration;
@@ -149,7 +149,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty
                         {
                             return;
                         }
-                        RssMediaInfoData.DisplayStyle.Type = SwitchingType.Page_Scroll;
+                        RssMediaInfoData.DisplayStyle.Type = SwitchingType.SCROLL;
                         // Switching to scroll with no scroll type chosen picks the first entry and
                         // writes its move type directly. This happens because setting
                         // SelectedScrollType here raises its own change.
@@ -229,7 +229,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty
 
         private void initAnimation()
         {
-            IsPageSwitch = RssMediaInfoData.DisplayStyle.Type == SwitchingType.Page_Switch;
+            IsPageSwitch = RssMediaInfoData.DisplayStyle.Type == SwitchingType.PAGE_SWITCH;
             // The two display flags are kept mutually exclusive.
             IsScroll = !IsPageSwitch;
             // No break, so the last matching entry wins if there are duplicate values.

@@ -163,7 +163,7 @@ namespace Brireria.UI.Program.qt.widgets
             if (metadata is not AnalogClock analogClock)
             {
                 //因为在自动刷新的时候，传的数据的类型是 string
-                json = Helper.iJsonConvert.DeserializeObject<AnalogClock>(metadata.ToString());
+                json = Base.Utils.Helper.iJsonConvert.DeserializeObject<AnalogClock>(metadata.ToString());
             }
             else
             {
@@ -179,7 +179,7 @@ namespace Brireria.UI.Program.qt.widgets
 
             // Later defaults and path joins change this copy, so the source AnalogClock passed in
             // is not changed by them. If the copy comes back null, the base handling is used.
-            var analogClockCopy = Helper.iJsonConvert.CopyObject(json);
+            var analogClockCopy = Base.Utils.Helper.iJsonConvert.CopyObject(json);
 
             if (analogClockCopy == null)
             {

@@ -720,9 +720,9 @@ namespace Brireria.UI.Program.qt.widgets
             SetFontSize(textProperty.Font.Size);
 
             // BoldAndItalic sets both the bold and the italic flag.
-            bool textBoldEnable = textProperty.Font.Style == CustomFontStyle.Bold || textProperty.Font.Style == CustomFontStyle.BoldAndItalic;
+            bool textBoldEnable = textProperty.Font.Style == CustomFontStyle.BOLD || textProperty.Font.Style == CustomFontStyle.BOLD_ITALIC;
             SetFontBold(textBoldEnable);
-            bool textItalicEnable = textProperty.Font.Style == CustomFontStyle.Italic || textProperty.Font.Style == CustomFontStyle.BoldAndItalic;
+            bool textItalicEnable = textProperty.Font.Style == CustomFontStyle.ITALIC || textProperty.Font.Style == CustomFontStyle.BOLD_ITALIC;
             SetFontItalic(textItalicEnable);
 
             SetFontUnderline(textProperty.Font.IsUnderline);

@@ -100,7 +100,7 @@ namespace Brireria.UI.Program.qt.widgets
             NCountDown_setFontSize(WidgetId, textProperty.Font.Size);
             // Only Bold sets bold. BoldAndItalic sends false here, whereas the colour text preview
             // treats it as bold.
-            NCountDown_setBold(WidgetId, textProperty.Font.Style == Brireria.Core.Program.Models.Enums.CustomFontStyle.Bold);
+            NCountDown_setBold(WidgetId, textProperty.Font.Style == Brireria.Core.Program.Models.Enums.CustomFontStyle.BOLD);
         }
 
         //设置背景色 属性->背景色

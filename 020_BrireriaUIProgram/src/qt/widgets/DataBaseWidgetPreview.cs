@@ -34,7 +34,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override string GetWidgetPreviewType(WidgetData widgetData)
         {
-            return MediaTypeEnum.TYPE_DATABASE.ToString();
+            return MediaTypeEnum.DATABASE.ToString();
         }
 
         /// <summary>

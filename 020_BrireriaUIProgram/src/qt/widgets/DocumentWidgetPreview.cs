@@ -98,7 +98,7 @@ namespace Brireria.UI.Program.qt.widgets
                             WidgetData.Duration = data.OnePageDuration * data.ImagePaths.Count;
                             SetWidgetDuration(WidgetData.Duration);
                             // Only presentations get a header image.
-                            if (data.OfficeType == Core.Program.Models.Enums.OfficeDataType.OfficeData_PPT)
+                            if (data.OfficeType == Core.Program.Models.Enums.OfficeDataType.Ppt)
                             {
                                 SetHeaderPath(data.HeadImagePath);
                             }

@@ -33,7 +33,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override string GetWidgetPreviewType(WidgetData widgetData)
         {
-            return Core.Program.Models.Enums.MediaTypeEnum.TYPE_HDMIIN.ToString();
+            return Core.Program.Models.Enums.MediaTypeEnum.HDMI.ToString();
         }
 
         protected override int GetWidgetType()

@@ -34,7 +34,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override string GetWidgetPreviewType(WidgetData widgetData)
         {
-            return Core.Program.Models.Enums.MediaTypeEnum.TYPE_HTML.ToString();
+            return Core.Program.Models.Enums.MediaTypeEnum.HTML.ToString();
         }
 
         protected override int GetWidgetType()

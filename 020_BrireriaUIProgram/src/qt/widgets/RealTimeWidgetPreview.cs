@@ -113,13 +113,13 @@ namespace Brireria.UI.Program.qt.widgets
             {
                 // A null metadata would throw here, because ToString() is called without a null
                 // check.
-                realTimeMedia = Helper.iJsonConvert.DeserializeObject<RealTimeMediaInfo>(metadata.ToString());
+                realTimeMedia = Base.Utils.Helper.iJsonConvert.DeserializeObject<RealTimeMediaInfo>(metadata.ToString());
             }
             if (realTimeMedia == null) return base.ProcessWidgetDataMetadata(metadata);
 
             // The speed is rewritten on a copy, so the caller's metadata object keeps the speed
             // the user entered.
-            RealTimeMediaInfo info = Helper.iJsonConvert.CopyObject<RealTimeMediaInfo>(realTimeMedia);
+            RealTimeMediaInfo info = Base.Utils.Helper.iJsonConvert.CopyObject<RealTimeMediaInfo>(realTimeMedia);
             // The speed goes through GetSpeedByPix, the same conversion SetScrollSpeed applies, so
             // a preview built from metadata scrolls like one set directly.
             info.DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(info.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, info.DisplayStyle.ScrollAttributes.Effect.Speed);

@@ -36,7 +36,7 @@ namespace Brireria.UI.Program.qt.widgets
         {
             // The placeholder is set on a copy, so the caller's WidgetData keeps its real
             // OriginalDataSource.
-            WidgetData data = Helper.iJsonConvert.CopyObject<WidgetData>(widgetData);
+            WidgetData data = Base.Utils.Helper.iJsonConvert.CopyObject<WidgetData>(widgetData);
             data.OriginalDataSource = "qrc:/preview/qml/svg/rss.svg";
             return base.GetDefaultContent(data);
         }

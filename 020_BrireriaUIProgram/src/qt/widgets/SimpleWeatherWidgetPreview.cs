@@ -77,11 +77,11 @@ namespace Brireria.UI.Program.qt.widgets
             }
             else
             {
-                weatherMedia = Helper.iJsonConvert.DeserializeObject<WeatherMediaInfo>(metadata.ToString());
+                weatherMedia = Base.Utils.Helper.iJsonConvert.DeserializeObject<WeatherMediaInfo>(metadata.ToString());
             }
             if (weatherMedia == null) return base.ProcessWidgetDataMetadata(metadata);
 
-            WeatherMediaInfo info = Helper.iJsonConvert.CopyObject<WeatherMediaInfo>(weatherMedia);
+            WeatherMediaInfo info = Base.Utils.Helper.iJsonConvert.CopyObject<WeatherMediaInfo>(weatherMedia);
 
             CopyOfScrollEffect ef = info.Effects;
             // Speed is cast to int for the conversion, so any fractional part is dropped.
@@ -210,7 +210,7 @@ namespace Brireria.UI.Program.qt.widgets
 
             // Effects is copied before conversion, so the caller's speed is not overwritten. A
             // null weatherMedia would throw here.
-            CopyOfScrollEffect ef = Helper.iJsonConvert.CopyObject<CopyOfScrollEffect>(weatherMedia.Effects);
+            CopyOfScrollEffect ef = Base.Utils.Helper.iJsonConvert.CopyObject<CopyOfScrollEffect>(weatherMedia.Effects);
             //通过设备能力上限转换速度值
             ef.Speed = GetSpeedByPix(ef.SpeedByPixelEnable, (int)ef.Speed);
 

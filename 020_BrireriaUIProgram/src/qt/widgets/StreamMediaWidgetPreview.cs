@@ -35,7 +35,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override string GetWidgetPreviewType(WidgetData widgetData)
         {
-            return MediaTypeEnum.Stream.ToString();
+            return MediaTypeEnum.STREAM_MEDIA.ToString();
         }
 
         protected override int GetWidgetType()
@@ -46,7 +46,7 @@ namespace Brireria.UI.Program.qt.widgets
         protected override string GetDefaultContent(WidgetData widgetData)
         {
             // The placeholder path is set on a copy so the caller's WidgetData is not changed.
-            WidgetData data = Helper.iJsonConvert.CopyObject<WidgetData>(widgetData);
+            WidgetData data = Base.Utils.Helper.iJsonConvert.CopyObject<WidgetData>(widgetData);
             data.OriginalDataSource = "qrc:/preview/qml/svg/stream.svg";
             return base.GetDefaultContent(data);
         }

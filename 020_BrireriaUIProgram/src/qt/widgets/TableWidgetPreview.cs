@@ -46,13 +46,13 @@ namespace Brireria.UI.Program.qt.widgets
             {
                 // Here metadata?.ToString() passes null to the deserializer instead of throwing,
                 // which differs from the other previews.
-                tableInfo = Helper.iJsonConvert.DeserializeObject<TableInfo>(metadata?.ToString());
+                tableInfo = Base.Utils.Helper.iJsonConvert.DeserializeObject<TableInfo>(metadata?.ToString());
             }
             if (tableInfo == null) return base.ProcessWidgetDataMetadata(metadata);
 
             // The speed is converted on a copy, so the caller's TableInfo keeps the value the user
             // entered.
-            TableInfo info = Helper.iJsonConvert.CopyObject<TableInfo>(tableInfo);
+            TableInfo info = Base.Utils.Helper.iJsonConvert.CopyObject<TableInfo>(tableInfo);
             info.Content.DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(info.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, info.Content.DisplayStyle.ScrollAttributes.Effect.Speed);
             return base.ProcessWidgetDataMetadata(info);
         }
@@ -66,7 +66,7 @@ namespace Brireria.UI.Program.qt.widgets
         {
             try
             {
-                TableInfo info = Helper.iJsonConvert.CopyObject<TableInfo>(tableInfo);
+                TableInfo info = Base.Utils.Helper.iJsonConvert.CopyObject<TableInfo>(tableInfo);
                 info.Content.DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(info.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, info.Content.DisplayStyle.ScrollAttributes.Effect.Speed);
 
                 // Once the speed has been converted, the flag is cleared so the native side does

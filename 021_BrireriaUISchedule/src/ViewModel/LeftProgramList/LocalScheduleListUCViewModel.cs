@@ -18,6 +18,7 @@ using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
 using Brireria.UI.Schedule.Models;
+using Brireria.UI.Schedule.Helper;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -37,7 +38,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
     public class LocalScheduleListUCViewModel : Brireria.UI.Common.ViewModel.UiDeviceSelectedViewModel
     {
         public LocalScheduleListUCViewModel() :
-            base(isSendRequest: true)
+            base(needLoad: true)
         {
             // Each device change in the tree reloads the list from the database.
             // OnTreeItemSelectChanged sets _deviceModel before invoking this action.
@@ -446,16 +447,16 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 // returns. On success the whole list is reloaded so the imported schedules appear.
                 progressWindow.Close();
 
-                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.OptiBoard);
+                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
                 string scheduleName = "";
                 TrackingPointManager.Instance.TryTrackSuperProgram(
-                    SuperProgramOperationType.ImportSchedule,
+                    SuperProgramOperationType.ImportSuperProgram,
                     () => TrackingPointBuilder.BuildImportSuperProgramProperties(
                         terminalType,
-                        deviceSn: (DeviceModel?.Sn) ?? "",
+                        sn: (DeviceModel?.Sn) ?? "",
                         scheduleName,
                         result,
-                        failureReason: result ? "" : "导入失败",
+                        reason: result ? "" : "导入失败",
                         "本地导入",
                         DeviceModel?.ModelId.ToString() ?? ""));
 
@@ -805,15 +806,15 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             if (NormalSingleton<ScheduleListService>.Instance.CheckScheduleIsNull(uuid))
             {
                 var isDeleteSuccess = NormalSingleton<ScheduleListService>.Instance.DeleteScheduleData(uuid);
-                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.OptiBoard);
+                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
                 TrackingPointManager.Instance.TryTrackSuperProgram(
                     SuperProgramOperationType.DeleteSchedule,
                     () => TrackingPointBuilder.BuildDeleteScheduleProperties(
                         terminalType,
-                        deviceSn: (DeviceModel?.Sn) ?? "",
+                        sn: (DeviceModel?.Sn) ?? "",
                         name,
                         isDeleteSuccess,
-                        failureReason: isDeleteSuccess ? "" : "删除排期失败"));
+                        reason: isDeleteSuccess ? "" : "删除排期失败"));
                 if (isDeleteSuccess)
                 {
                     FilterSchedules();
@@ -837,15 +838,15 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                     viewModel.ConfirmCallback = () =>
                     {
                         var isDeleteSuccess = NormalSingleton<ScheduleListService>.Instance.DeleteScheduleData(uuid);
-                        string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.OptiBoard);
+                        string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
                         TrackingPointManager.Instance.TryTrackSuperProgram(
                             SuperProgramOperationType.DeleteSchedule,
                             () => TrackingPointBuilder.BuildDeleteScheduleProperties(
                                 terminalType,
-                                deviceSn: (DeviceModel?.Sn) ?? "",
+                                sn: (DeviceModel?.Sn) ?? "",
                                 name,
                                 isDeleteSuccess,
-                                failureReason: isDeleteSuccess ? "" : "删除排期失败"));
+                                reason: isDeleteSuccess ? "" : "删除排期失败"));
                         if (isDeleteSuccess)
                         {
                             FilterSchedules();
@@ -1209,14 +1210,14 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             if (NormalSingleton<ScheduleListService>.Instance.CreateDefaultScheduleData(_deviceModel.Width, _deviceModel.Height, out ScheduleData scheduleData))
             {
                 // 埋点
-                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.OptiBoard);
+                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
                 TrackingPointManager.Instance.TryTrackSuperProgram(
                     SuperProgramOperationType.NewSchedule,
                     () => TrackingPointBuilder.BuildNewScheduleProperties(
                         terminalType,
-                        deviceSn: (DeviceModel?.Sn) ?? "",
+                        sn: (DeviceModel?.Sn) ?? "",
                         scheduleData.Name,
-                        IsCreateSuccess: true));
+                        success: true));
 
                 ScheduleModel model = new ScheduleModel(scheduleData.Uuid,
                 scheduleData.Name, (int)scheduleData.Width, (int)scheduleData.Height,
@@ -1243,7 +1244,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             }
             else
             {
-                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.OptiBoard);
+                string terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
 
                 // 生成新排期名称（与创建逻辑一致）
                 string scheduleName = ResourceDictionaryManager.GetResource("Schedule_New") + DateTime.Now.ToString("yyyyMMddHHmmss");
@@ -1251,10 +1252,10 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                     SuperProgramOperationType.NewSchedule,
                     () => TrackingPointBuilder.BuildNewScheduleProperties(
                         terminalType,
-                        deviceSn: (DeviceModel?.Sn) ?? "",
+                        sn: (DeviceModel?.Sn) ?? "",
                         scheduleName,
-                        IsCreateSuccess: false,
-                        failureReason: "创建排期失败"));
+                        success: false,
+                        reason: "创建排期失败"));
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Schedule_RenameFailed"), ResultType.Error);
             }
         }

@@ -12,7 +12,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
 
         public ConfigurationViewModel()
         {
-            UpgradeViewModel.SwitchUpgradeMethod(UpgradeMethodType.Online);
+            UpgradeViewModel.SwitchUpgradeMethod(UpgradeMethodType.OnLine);
         }
     }
 }

@@ -171,12 +171,12 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             _searchText = string.Empty;
             _cancellationTokenSource = new CancellationTokenSource();
             _deviceModels = new List<DeviceModel>();
-            _upgradeMethodType = UpgradeMethodType.Online;
+            _upgradeMethodType = UpgradeMethodType.OnLine;
             _noUpgradingStateList = new List<UpgradeState>
             {
-                UpgradeState.None,
-                UpgradeState.Failed,
-                UpgradeState.Yes
+                UpgradeState.NotStart,
+                UpgradeState.UpgradeFailed,
+                UpgradeState.UpgradeSuccessed
             };
             NLogHelper.LogInfo(LogModuleType.GUI, "UpgradeViewModel 构造");
 
@@ -198,7 +198,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
         {
             // The success text depends on both the language and the current mode, so it is looked
             // up again whenever the language changes.
-            UpgradeSuccessText = ResourceDictionaryManager.GetResource(_upgradeMethodType == UpgradeMethodType.Degrade ? "Degrade_SuccessText" : "Upgrade_SuccessText")!;
+            UpgradeSuccessText = ResourceDictionaryManager.GetResource(_upgradeMethodType == UpgradeMethodType.LocalDegrade ? "Degrade_SuccessText" : "Upgrade_SuccessText")!;
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                 _deviceModels = new List<DeviceModel>();
             }
 
-            IsShowDegradeToolTip = upgradeMethodType == UpgradeMethodType.Degrade;
+            IsShowDegradeToolTip = upgradeMethodType == UpgradeMethodType.LocalDegrade;
             // The resource key used here for a downgrade is Text_Degrade_Success. LanguageChanged
             // uses a different key for the same case.
             UpgradeSuccessText = ResourceDictionaryManager.GetResource(IsShowDegradeToolTip ? "Text_Degrade_Success" : "Upgrade_SuccessText")!;
@@ -274,7 +274,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
 
                     // Any mode other than Online uses a package file, so the package selection
                     // area is shown again for the restored package.
-                    if (upgradeMethodType != UpgradeMethodType.Online)
+                    if (upgradeMethodType != UpgradeMethodType.OnLine)
                     {
                         IsShowUpgradePackageCheck = true;
                     }
@@ -322,12 +322,12 @@ namespace Brireria.UI.Device.ViewModel.Configuration
 
                 // Offline upgrade and Degrade both need a package file on disk, so they share the
                 // local path. Online gets its package information from the update server.
-                if (_upgradeMethodType == UpgradeMethodType.Offline || _upgradeMethodType == UpgradeMethodType.Degrade)
+                if (_upgradeMethodType == UpgradeMethodType.LocalUpgrade || _upgradeMethodType == UpgradeMethodType.LocalDegrade)
                 {
                     // 离线升级和在线降级
                     await ShowLocalUpgrade();
                 }
-                else if (_upgradeMethodType == UpgradeMethodType.Online)
+                else if (_upgradeMethodType == UpgradeMethodType.OnLine)
                 {
                     // 在线升级
                     await ShowOnlineUpgrade();
@@ -653,7 +653,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                 {
                     // Only the row's state changes here. The service is not called and the counts
                     // are not refreshed.
-                    upgradeDevice.UpgradeState = UpgradeState.None;
+                    upgradeDevice.UpgradeState = UpgradeState.NotStart;
                 }
             }
             else
@@ -680,7 +680,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             bool isConfirm = true;
             if (dialogWindow.DataContext is DialogBoxViewModel viewModel)
             {
-                viewModel.SetDialogType(DialogType.AlertOk, ResourceDictionaryManager.GetResource("Upgrade_AllTip1")!);
+                viewModel.SetDialogType(DialogType.Notice, ResourceDictionaryManager.GetResource("Upgrade_AllTip1")!);
                 viewModel.TipsVisibility = Visibility.Visible;
                 viewModel.ContentTip = ResourceDictionaryManager.GetResource("Upgrade_AllTip2")!;
                 viewModel.ConfirmCallback = () => { isConfirm = true; };
@@ -694,7 +694,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             }
 
             // 将未升级的设备升级
-            var tempList = UpgradeDeviceList.Where(x => x.UpgradeState == UpgradeState.None && x.Status == DeviceStatus.OnlineLogged && x.CheckIsCanUpgradeResult == CheckIsCanUpgradeResult.Can && x.IsVisibility).ToList();
+            var tempList = UpgradeDeviceList.Where(x => x.UpgradeState == UpgradeState.NotStart && x.Status == DeviceStatus.OnlineLogged && x.CheckIsCanUpgradeResult == CheckIsCanUpgradeResult.Can && x.IsVisibility).ToList();
             foreach (var upgradeDevice in tempList)
             {
                 AddUpgrading(upgradeDevice);
@@ -760,11 +760,11 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                 ConentText = { Text = upgradeDevice.UpgradePackageInfo.GetUpgradePackageResult1.VersionDescription.Zh },
                 VersionText = { Text = upgradeDevice.UpgradePackageInfo.GetUpgradePackageResult1.Version }
             };
-            var byteConverter = new ByteToShowConverter();
+            var byteConverter = new FileSizeConverter();
             updateExplanationWindow.SizeText.Text = byteConverter.Convert(upgradeDevice.UpgradePackageInfo.GetUpgradePackageResult1.Size, null, null, (CultureInfo)null).ToString()!;
 
             // 设置是否可操作
-            updateExplanationWindow.ConfirmButton.IsEnabled = (upgradeDevice.UpgradeState == UpgradeState.None || upgradeDevice.UpgradeState == UpgradeState.Failed) && upgradeDevice.Status == DeviceStatus.OnlineLogged;
+            updateExplanationWindow.ConfirmButton.IsEnabled = (upgradeDevice.UpgradeState == UpgradeState.NotStart || upgradeDevice.UpgradeState == UpgradeState.UpgradeFailed) && upgradeDevice.Status == DeviceStatus.OnlineLogged;
             updateExplanationWindow.UpgradeAction = () =>
             {
                 AddUpgrading(upgradeDevice);
@@ -967,12 +967,12 @@ namespace Brireria.UI.Device.ViewModel.Configuration
         private async Task<CheckIsCanUpgradeResult> ExecuterCheckUpgrade(DeviceModel item, PkgVersionInfoModel pkgVersionInfoModel)
         {
             // 离线升级
-            if (_upgradeMethodType == UpgradeMethodType.Offline)
+            if (_upgradeMethodType == UpgradeMethodType.LocalUpgrade)
             {
                 return await ExecuterCheckIsCanUpgrade(item, pkgVersionInfoModel);
             }
             // 在线降级
-            if (_upgradeMethodType == UpgradeMethodType.Degrade)
+            if (_upgradeMethodType == UpgradeMethodType.LocalDegrade)
             {
                 return await ExecuterCheckIsCanDegrade(item, pkgVersionInfoModel);
             }
@@ -1215,7 +1215,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                 // The callback is always called exactly once, with an empty string when the reply
                 // has no domain.
                 action(domainUrl);
-            }, otaUrl);
+            }, otaUrl, null);
 
         }
 
@@ -1250,9 +1250,9 @@ namespace Brireria.UI.Device.ViewModel.Configuration
             // The example counts: with 5 visible rows where 1 is None, 1 Failed, 2 Yes and 1
             // Waiting, the total is 4, failed is 1 and success is 2. Hidden rows are not counted.
             var tempList = UpgradeDeviceList.Where(x => x.IsVisibility).ToList();
-            UpgradeTotalCount = tempList.Count(x => x.UpgradeState != UpgradeState.None);
-            UpgradeFailedCount = tempList.Count(x => x.UpgradeState == UpgradeState.Failed);
-            UpgradeSuccessCount = tempList.Count(x => x.UpgradeState == UpgradeState.Yes);
+            UpgradeTotalCount = tempList.Count(x => x.UpgradeState != UpgradeState.NotStart);
+            UpgradeFailedCount = tempList.Count(x => x.UpgradeState == UpgradeState.UpgradeFailed);
+            UpgradeSuccessCount = tempList.Count(x => x.UpgradeState == UpgradeState.UpgradeSuccessed);
 
             // Unlike the counts, this looks at all rows, hidden ones included. Any row outside
             // None, Failed or Yes, such as Waiting, means an upgrade is in progress, and that

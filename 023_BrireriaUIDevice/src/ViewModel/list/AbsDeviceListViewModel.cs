@@ -221,9 +221,9 @@ namespace Brireria.UI.Device.ViewModel.List
         private void OnUninstallGroupCommand(object obj)
         {
             NLogHelper.LogInfo("开始解散组");
-            DialogWindow dialogWindow = new DialogWindow(allowMove: true);
+            DialogWindow dialogWindow = new DialogWindow(true);
             DialogBoxViewModel dialogModel = (DialogBoxViewModel)dialogWindow.DataContext;
-            dialogModel.SetDialogType(DialogType.Confirm);
+            dialogModel.SetDialogType(DialogType.Warning);
             dialogModel.Content = ResourceDictionaryManager.GetResource("Device_DissolveGroup");
             dialogModel.ContentTip = ResourceDictionaryManager.GetResource("Device_DissolveGroupInfo");
             dialogModel.TipsVisibility = System.Windows.Visibility.Visible;
@@ -365,7 +365,7 @@ namespace Brireria.UI.Device.ViewModel.List
             //发送选中消息
             MessageCenter.Instance.Publish(this, new MessageEventArgs("SelectDeviceTreeItem", item),
                 DispatcherPriority.ContextIdle);
-            if (CommonAppConfig.AppCurrentWorkModel == AppWorkModel.Center)
+            if (CommonAppConfig.AppCurrentWorkModel == AppWorkModel.Async)
             {
                 //添加选中项缓存
                 SharePreference.GetInstance("EvtavoSharePreference.json").SetValue("TreeItemModelSelected", item?.Id ?? "");
@@ -396,9 +396,9 @@ namespace Brireria.UI.Device.ViewModel.List
 
         private void OnDeviceDeleteCommand(TreeDeviceItemModel device)
         {
-            DialogWindow dialogWindow = new DialogWindow(allowMove: true);
+            DialogWindow dialogWindow = new DialogWindow(true);
             DialogBoxViewModel dialogVM = (DialogBoxViewModel)dialogWindow.DataContext;
-            dialogVM.SetDialogType(DialogType.Confirm);
+            dialogVM.SetDialogType(DialogType.Warning);
             dialogVM.Content = ResourceDictionaryManager.GetResource("Device_RightItemDeleteTipTitle");
             dialogVM.ContentTip = ResourceDictionaryManager.GetResource("Device_RightItemDeleteTipContent");
             dialogVM.TipsVisibility = System.Windows.Visibility.Visible;

@@ -59,16 +59,16 @@ namespace Brireria.UI.Device.ViewModel.list
         {
             // Root-level groups take their next free name from the "Root" scope, while subgroups
             // use the parent's Id, so names are unique per parent rather than globally.
-            string name = DeviceListService.GetMaxName(GroupType.virtualDevice, "Root");
+            string name = DeviceListService.GetMaxName(GroupType.VirtualGroup, "Root");
             NLogHelper.LogInfo($"添加分组，名称：{name}");
-            AddGroup(TreeViewItems, name, GroupType.virtualDevice);
+            AddGroup(TreeViewItems, name, GroupType.VirtualGroup);
         }
 
         protected override void OnAddSubGroup(TreeGroupItemModel group)
         {
-            string name = DeviceListService.GetMaxName(GroupType.virtualDevice, group.Id);
+            string name = DeviceListService.GetMaxName(GroupType.VirtualGroup, group.Id);
             NLogHelper.LogInfo($"添加子分组，名称：{name}");
-            AddGroup(group, name, GroupType.virtualDevice);
+            AddGroup(group, name, GroupType.VirtualGroup);
         }
 
         protected override bool OnCheckGroupNameExists(TreeItemModel deviceGroup)

@@ -331,7 +331,7 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
         {
             // The copied notice is shown in finally, so it appears even when copying failed or the
             // value was empty.
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_CopyClipboard"));
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_CopyClipboard"), ResultType.Success);
             NLogHelper.LogError("复制到剪贴板");
         }
     }
@@ -356,7 +356,7 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
         }
         finally
         {
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_CopyClipboard"));
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_CopyClipboard"), ResultType.Success);
             NLogHelper.LogError("复制到剪贴板");
         }
     }

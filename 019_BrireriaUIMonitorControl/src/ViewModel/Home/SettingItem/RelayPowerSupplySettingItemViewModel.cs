@@ -71,7 +71,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_RelayPowerSupplySetFailed));
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_RelayPowerSupplySetFailed), ResultType.Error);
                     }
                     IsLoading = false;
                 };

@@ -605,7 +605,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                 // message is shown and nothing is registered.
                 if (font == null)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Wrong);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Error);
                     return;
                 }
                 var terminalFont = new TerminalFontInfo()
@@ -661,7 +661,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                         // Removal is by family name in the manager and by reference in the list.
                         CustomFontManager.Instance.RemoveFont(fontInfo.FontFamilyName);
                         FontList.Remove(fontInfo);
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Correct);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Success);
                     };
                     dialog.ShowDialog();
                 }
@@ -1213,14 +1213,14 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
             CustomFontStyle fontStyle = CustomFontStyle.NotSet;
             if (BoldFS)
             {
-                fontStyle = CustomFontStyle.Bold;
+                fontStyle = CustomFontStyle.BOLD;
                 if (ItalicFS) {
-                    fontStyle = CustomFontStyle.BoldItalic;
+                    fontStyle = CustomFontStyle.BOLD_ITALIC;
                 }
             }
             else if (ItalicFS)
             {
-                fontStyle = CustomFontStyle.Italic;
+                fontStyle = CustomFontStyle.ITALIC;
             }
 
             ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.TextProperty.Font.
@@ -1451,15 +1451,15 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                 switch (((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.
                             TextProperty.Font.Style)
                 {
-                    case CustomFontStyle.Bold:
+                    case CustomFontStyle.BOLD:
                         BoldFS = true;
                         ItalicFS = false;
                         break;
-                    case CustomFontStyle.Italic:
+                    case CustomFontStyle.ITALIC:
                         BoldFS = false;
                         ItalicFS = true;
                         break;
-                    case CustomFontStyle.BoldItalic:
+                    case CustomFontStyle.BOLD_ITALIC:
                         BoldFS = true;
                         ItalicFS = true;
                         break;

@@ -325,15 +325,15 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Common
                     CustomFontStyle fontStyle = CustomFontStyle.None;
                     if (BoldChecked)
                     {
-                        fontStyle = CustomFontStyle.Bold;
+                        fontStyle = CustomFontStyle.BOLD;
                     }
                     if (ItalicChecked)
                     {
-                        fontStyle = CustomFontStyle.Italic;
+                        fontStyle = CustomFontStyle.ITALIC;
                     }
                     if (BoldChecked && ItalicChecked)
                     {
-                        fontStyle = CustomFontStyle.BoldItalic;
+                        fontStyle = CustomFontStyle.BOLD_ITALIC;
                     }
                     TextPropertyInfo.Font.Style = fontStyle;
                     break;
@@ -397,8 +397,8 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Common
             // The handler is detached so the values pulled from TextPropertyInfo are not written
             // straight back into it. The owner is told only once, at the end.
             PropertyChanged -= ModelPropertyChanged;
-            BoldChecked = TextPropertyInfo.Font.Style == CustomFontStyle.Bold || TextPropertyInfo.Font.Style == CustomFontStyle.BoldItalic;
-            ItalicChecked = TextPropertyInfo.Font.Style == CustomFontStyle.Italic || TextPropertyInfo.Font.Style == CustomFontStyle.BoldItalic;
+            BoldChecked = TextPropertyInfo.Font.Style == CustomFontStyle.BOLD || TextPropertyInfo.Font.Style == CustomFontStyle.BOLD_ITALIC;
+            ItalicChecked = TextPropertyInfo.Font.Style == CustomFontStyle.ITALIC || TextPropertyInfo.Font.Style == CustomFontStyle.BOLD_ITALIC;
             UnderlineChecked = TextPropertyInfo.Font.IsUnderline;
             FontSize = TextPropertyInfo.Font.Size;
             if (TextPropertyInfo.Font.Family.Count > 0)

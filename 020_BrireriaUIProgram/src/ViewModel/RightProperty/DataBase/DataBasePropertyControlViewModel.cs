@@ -212,7 +212,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 {
                     return;
                 }
-                DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.Paging;
+                DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.PAGE_SWITCH;
                 if (SelectedAnimationType == null)
                 {
                     // First entry into paging with no animation chosen falls back to the first
@@ -236,7 +236,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 {
                     return;
                 }
-                DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.Scroll;
+                DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.SCROLL;
                 // Scrolling always uses right-to-left movement with per-pixel speed off;
                 // InitAnimation forces the same values on load.
                 DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = (MoveType)Enum.Parse(typeof(MoveType), MoveType.RightToLeft.ToString());
@@ -303,7 +303,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
         // else gets an error box.
         if (string.IsNullOrEmpty(path) || !TableEditWindow.Excel.ContainsIgnoreCase(Path.GetExtension(path)) || !File.Exists(path))
         {
-            ResultType result = ResultType.FAIL;
+            ResultType result = ResultType.Error;
             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaNoSupport"), result);
             return;
         }
@@ -358,7 +358,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
             var mediaInfo = widgetDataNewInfo?.GetMetadata<DataBaseInfos>();
             if (mediaInfo == null)
             {
-                ResultType result = ResultType.FAIL;
+                ResultType result = ResultType.Error;
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaOpenError"), result);
                 return;
             }
@@ -426,13 +426,13 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
         DataBaseMediaInfoData.Content.DisplayStyle.PageSwitchAttributes ??= new PageSwitchAttributes();
         DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes ??= new ScrollAttributes();
         DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect ??= new ScrollEffect();
-        if (DataBaseMediaInfoData.Content.DisplayStyle.Type == SwitchingType.Paging)
+        if (DataBaseMediaInfoData.Content.DisplayStyle.Type == SwitchingType.PAGE_SWITCH)
         {
             IsPageSwitch = true;
         }
         else
         {
-            if (DataBaseMediaInfoData.Content.DisplayStyle.Type == SwitchingType.Scroll)
+            if (DataBaseMediaInfoData.Content.DisplayStyle.Type == SwitchingType.SCROLL)
             {
                 IsScroll = true;
             }

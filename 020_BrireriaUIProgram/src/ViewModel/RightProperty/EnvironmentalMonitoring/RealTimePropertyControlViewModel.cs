@@ -945,16 +945,16 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring
         {
             if (MediaInfo == null)
             {
-                return CustomFontStyle.FONT_STYLE_NORMAL;
+                return CustomFontStyle.NORMAL;
             }
 
             CustomFontStyle font = MediaInfo.IsItalicChecked
                 ? MediaInfo.IsBoldChecked
-                    ? CustomFontStyle.FONT_STYLE_BOLD_ITALIC
-                    : CustomFontStyle.FONT_STYLE_ITALICS
+                    ? CustomFontStyle.BOLD_ITALIC
+                    : CustomFontStyle.ITALIC
                 : MediaInfo.IsBoldChecked
-                    ? CustomFontStyle.FONT_STYLE_BOLD
-                    : CustomFontStyle.FONT_STYLE_NORMAL;
+                    ? CustomFontStyle.BOLD
+                    : CustomFontStyle.NORMAL;
 
             return font;
         }
@@ -1026,25 +1026,25 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring
             {
                 switch (MediaInfo.TextInfo.Font.Style)
                 {
-                    case CustomFontStyle.FONT_STYLE_NORMAL:
+                    case CustomFontStyle.NORMAL:
                         MediaInfo.IsBoldChecked = false;
                         MediaInfo.IsItalicChecked = false;
                         previewWidget?.SetBold(false);
                         previewWidget?.SetItalic(false);
                         break;
-                    case CustomFontStyle.FONT_STYLE_BOLD:
+                    case CustomFontStyle.BOLD:
                         MediaInfo.IsBoldChecked = true;
                         MediaInfo.IsItalicChecked = false;
                         // Only the flags turning on are pushed to the preview here. In BOLD the
                         // preview's italic is not reset, and in ITALICS its bold is not reset.
                         previewWidget?.SetBold(true);
                         break;
-                    case CustomFontStyle.FONT_STYLE_ITALICS:
+                    case CustomFontStyle.ITALIC:
                         MediaInfo.IsBoldChecked = false;
                         MediaInfo.IsItalicChecked = true;
                         previewWidget?.SetItalic(true);
                         break;
-                    case CustomFontStyle.FONT_STYLE_BOLD_ITALIC:
+                    case CustomFontStyle.BOLD_ITALIC:
                         MediaInfo.IsBoldChecked = true;
                         MediaInfo.IsItalicChecked = true;
                         previewWidget?.SetBold(true);
@@ -1280,7 +1280,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring
                     : iJsonConvert.CopyObject<
                         ObservableCollection<EnvironmentDataItem>>
                         (DisplayItems),
-                MediaTypeEnum.Realtime, false, IsJt);
+                MediaTypeEnum.RT_MEDIA, false, IsJt);
             if (wnd.DataContext is not EnviromentDataViewModel environmentDataViewModel)
             {
                 return;

@@ -233,7 +233,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Image
 
         private void OnApplyPic(WidgetPreviewBase previewWidget, WidgetData item, MediaTypeEnum mediaTypeEnum)
         {
-            if (mediaTypeEnum == MediaTypeEnum.Picture)
+            if (mediaTypeEnum == MediaTypeEnum.PICTURE)
             {
                 if (item != null)
                 {

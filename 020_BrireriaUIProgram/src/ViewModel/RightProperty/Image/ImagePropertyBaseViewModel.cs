@@ -34,7 +34,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Image
         private void OnReplaceBtnCommand(object obj)
         {
             if (SelectWidget == null) return;
-            ReplaceWindow replaceWindow = new(MediaTypeEnum.Picture, SelectWidget);
+            ReplaceWindow replaceWindow = new(MediaTypeEnum.PICTURE, SelectWidget);
             replaceWindow.ShowDialog();
         }
         /// <summary>

@@ -99,7 +99,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Office
                 FiledRows = OfficeData.FixedRows;
                 // These assignments run after the handler is attached and raise OnPropertyChanged,
                 // so they may write back to OfficeData and start an image reload.
-                IsCheckedPlayTypeScroll = OfficeData.Type == SwitchingType.Roll ? true : false;
+                IsCheckedPlayTypeScroll = OfficeData.Type == SwitchingType.SCROLL ? true : false;
                 MaxAnimation = OfficeData.OnePageDuration;
                 SpeedStep = OfficeData.ScrollAttributes.Effect.Speed;
             }
@@ -136,8 +136,8 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Office
                     if (SelectWidget != null && OfficeData != null)
                     {
                         OfficeData.Type = IsCheckedPlayTypeScroll
-                            ? SwitchingType.Roll
-                            : SwitchingType.Page;
+                            ? SwitchingType.SCROLL
+                            : SwitchingType.PAGE_SWITCH;
                         if (!IsCheckedPlayTypeScroll)
                         {
                             OfficeData.FixedRows = 0;
@@ -173,7 +173,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Office
                         if (FiledRows > 0 && isMulUuid)
                         {
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ExcelFixRowsTips"),
-                                ResultType.Failed);
+                                ResultType.Error);
                             // Setting this raises the handler again with the old value, which
                             // passes the check and triggers a reload.
                             FiledRows = OfficeData.FixedRows;

@@ -131,11 +131,11 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 		
 
 		// Any type other than PageSwitch or Scroll, Unknown included, is shown as static.
-		if (TabMediaInfoData.Content.DisplayStyle.Type == SwitchingType.PageSwitch)
+		if (TabMediaInfoData.Content.DisplayStyle.Type == SwitchingType.PAGE_SWITCH)
 		{
 			IsPageSwitch = true;
 		}
-		else if (TabMediaInfoData.Content.DisplayStyle.Type == SwitchingType.Scroll)
+		else if (TabMediaInfoData.Content.DisplayStyle.Type == SwitchingType.SCROLL)
 		{
 			IsScroll = true;
 		}
@@ -215,7 +215,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 					return;
 				}
 
-				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.PageSwitch;
+				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.PAGE_SWITCH;
 				if (SelectedAnimationType == null)
 				{
 					SelectedAnimationType = AnimationTypeList.FirstOrDefault();
@@ -252,7 +252,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 					return;
 				}
 
-				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.Scroll;
+				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.SCROLL;
 				
 				TabMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = Enum.Parse<MoveType>(Brireria.Core.Program.Models.Enums.MoveType.Loop.ToString()); 
 				TabMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;

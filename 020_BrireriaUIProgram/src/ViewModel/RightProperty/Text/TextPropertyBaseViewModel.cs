@@ -994,7 +994,7 @@ public abstract class TextPropertyBaseViewModel : WidgetPropertyBaseViewModel
 
     private string GetPlayerType(RichTextInfo textInfo)
     {
-        SwitchingType switchingType = textInfo?.Content?.DisplayStyle?.Type ?? SwitchingType.Static;
+        SwitchingType switchingType = textInfo?.Content?.DisplayStyle?.Type ?? SwitchingType.STATIC;
         return switchingType.ToString();
     }
 
@@ -1345,11 +1345,11 @@ public abstract class TextPropertyBaseViewModel : WidgetPropertyBaseViewModel
                         textPreviewWidget?.setPageSwitchAnimationTime(TextInfo?.Content?.DisplayStyle
                             ?.PageSwitchAttributes?.InAnimation.Duration ?? 0);
                     }
-                    else if (switchingType == SwitchingType.Scroll)
+                    else if (switchingType == SwitchingType.SCROLL)
                     {
                         textPreviewWidget?.setScrollSpeed(ScrollEffect?.SpeedByPixelEnable ?? false,
                             ScrollEffect?.Speed ?? 3);
-                        textPreviewWidget?.setScrollDirection(ScrollEffect?.MoveType ?? MoveType.Left);
+                        textPreviewWidget?.setScrollDirection(ScrollEffect?.MoveType ?? MoveType.MARQUEE_LEFT);
                         textPreviewWidget?.setScrollIsEndToEnd(ScrollEffect?.IsHeadTail ?? false);
                     }
                 }

@@ -106,7 +106,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.TimerMedia
             Date = TimerMedia.DateTime;
             Time = TimerMedia.TimeStr;
 
-            if (TimerMedia.CountdownType == CountdownType.CountDown)
+            if (TimerMedia.CountdownType == CountdownType.COUNT_DOWN)
             {
                 DateStr = ResourceDictionaryManager.GetResource("TimerMedia_EndDate");
                 TimeStr = ResourceDictionaryManager.GetResource("TimerMedia_EndTime");
@@ -474,7 +474,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.TimerMedia
         /// </summary>
         private void OnLanguageChanged(object s, Config.LanguageType e)
         {
-            if (TimerMedia.CountdownType == CountdownType.CountDown)
+            if (TimerMedia.CountdownType == CountdownType.COUNT_DOWN)
             {
                 DateStr = ResourceDictionaryManager.GetResource("TimerMedia_EndDate");
                 TimeStr = ResourceDictionaryManager.GetResource("TimerMedia_EndTime");

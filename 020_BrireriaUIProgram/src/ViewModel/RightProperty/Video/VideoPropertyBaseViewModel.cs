@@ -70,7 +70,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Video
         {
             if (this.SelectWidget == null)
                 return;
-            ReplaceWindow replaceWindow = new ReplaceWindow(MediaTypeEnum.Video, SelectWidget);
+            ReplaceWindow replaceWindow = new ReplaceWindow(MediaTypeEnum.VIDEO, SelectWidget);
             replaceWindow.ShowDialog();
         }
         protected override void OnSetWidgetData(WidgetData widgetData)

@@ -232,19 +232,19 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
                 // through SetStyle, so the two stay consistent.
                 switch (MediaInfo.TextInfo.Font.Style)
                 {
-                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.Normal:
+                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.NORMAL:
                         MediaInfo.IsBoldChecked = false;
                         MediaInfo.IsItalicChecked = false;
                         break;
-                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.Bold:
+                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.BOLD:
                         MediaInfo.IsBoldChecked = true;
                         MediaInfo.IsItalicChecked = false;
                         break;
-                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.Italic:
+                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.ITALIC:
                         MediaInfo.IsBoldChecked = false;
                         MediaInfo.IsItalicChecked = true;
                         break;
-                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.BoldItalic:
+                    case Brireria.Core.Program.Models.Enums.CustomFontStyle.BOLD_ITALIC:
                         MediaInfo.IsBoldChecked = true;
                         MediaInfo.IsItalicChecked = true;
                         break;
@@ -467,22 +467,22 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             {
                 if (MediaInfo.IsBoldChecked)
                 {
-                    style = CustomFontStyle.BoldItalic;
+                    style = CustomFontStyle.BOLD_ITALIC;
                 }
                 else
                 {
-                    style = CustomFontStyle.Italic;
+                    style = CustomFontStyle.ITALIC;
                 }
             }
             else
             {
                 if (MediaInfo.IsBoldChecked)
                 {
-                    style = CustomFontStyle.Bold;
+                    style = CustomFontStyle.BOLD;
                 }
                 else
                 {
-                    style = CustomFontStyle.Normal;
+                    style = CustomFontStyle.NORMAL;
                 }
             }
             return style;
@@ -532,7 +532,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
                 // message and the list stays as it was.
                 if (fontFamily == null)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Failure);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), ResultType.Error);
                     return;
                 }
                 TerminalFontInfo fontInfo = new TerminalFontInfo()
