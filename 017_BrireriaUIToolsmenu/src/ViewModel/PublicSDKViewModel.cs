@@ -314,7 +314,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel
             {
                 if (result != null && result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), UI.Common.Enum.ResultType.Success);
                     // On success the dialog closes. On failure it stays open so the user can
                     // retry.
                     OnCancel(_win);

@@ -265,7 +265,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
                 {
                     //解析corn表达式里面的时间
                     bool[] tempList = [];
-                    if (CronExpressionGenerat.IsWeekCheck(corn, out tempList))
+                    if (CronExpressionGenerat.IsWeekCheck(corn, ref tempList))
                     {
                         SetSelecteValue(blackScreenInfo, tempList);
                         blackScreenInfo.RepeatType = RepeatEnum.RepeatEveryWeek;
@@ -274,7 +274,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
                     {
                         // The monthly check result is ignored; the row is marked monthly
                         // regardless.
-                        CronExpressionGenerat.IsMonthCheck(corn, out tempList);
+                        CronExpressionGenerat.IsMonthCheck(corn, ref tempList);
                         SetSelecteValue(blackScreenInfo, tempList);
                         blackScreenInfo.RepeatType = RepeatEnum.RepeatEveryMonth;
                     }

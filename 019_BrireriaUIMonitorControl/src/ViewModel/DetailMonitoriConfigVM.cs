@@ -264,7 +264,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
                         // and no message happen.
                         if (!string.IsNullOrEmpty(snTemp))
                         {
-                            DeviceManager.Instance.UpdateDeviceStatusInfo(snTemp, new DeviceUpdateModel(DeviceStatus.Disconnect));
+                            DeviceManager.Instance.UpdateDeviceStatusInfo(snTemp, new DeviceUpdateModel(DeviceStatus.Offline));
                             // Published at DispatcherPriority.Send, the highest dispatcher
                             // priority, so subscribers handle the restart ahead of other queued UI
                             // work.

@@ -61,7 +61,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
                    (topic, sn, data) =>
                 {
                     // Updates arriving while the device is not online are dropped.
-                    if (deviceModel != null && deviceModel.Status == brireria.Core.Device.Model.Device.DeviceStatus.OnLine)
+                    if (deviceModel != null && deviceModel.Status == brireria.Core.Device.Model.Device.DeviceStatus.OnlineLogged)
                     {
                         var model = deviceModel as TreeDeviceItemModel;
                         // Messages from other devices or other topics are ignored; only the
@@ -89,11 +89,11 @@ namespace Brireria.UI.MonitorControl.ViewModel
             base.OnLoaded();
 
             //注册首页路由
-            RouterManager.Instance.MonitorRouter?.RegisterRoute(MonitorRouterName.MonitorPage, typeof(MonitorHomeView), Base.FrameRouter.Navigation.RouterPageStartType.UseAlways);
-            RouterManager.Instance.MonitorRouter?.RegisterRoute(MonitorRouterName.ScreenConfig, typeof(View.LEDScreen.LEDScreenConfigView), Base.FrameRouter.Navigation.RouterPageStartType.UseAlways);
+            RouterManager.Instance.MonitorRouter?.RegisterRoute(MonitorRouterName.MonitorHome, typeof(MonitorHomeView), Base.FrameRouter.Navigation.RouterPageStartType.SingleTop);
+            RouterManager.Instance.MonitorRouter?.RegisterRoute(MonitorRouterName.ScreenLedConfig, typeof(View.LEDScreen.LEDScreenConfigView), Base.FrameRouter.Navigation.RouterPageStartType.SingleTop);
             // The home route is set after both routes are registered so MonitorPage exists when it
             // is chosen.
-            RouterManager.Instance.MonitorRouter?.SetHomeRoute(MonitorRouterName.MonitorPage, false);
+            RouterManager.Instance.MonitorRouter?.SetHomeRoute(MonitorRouterName.MonitorHome, false);
         }
 
         public override void OnUnLoad()

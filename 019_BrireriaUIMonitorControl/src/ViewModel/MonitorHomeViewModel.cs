@@ -32,12 +32,12 @@ namespace Brireria.UI.MonitorControl.ViewModel
         {
             base.OnLoaded();
             //注册首页路由
-            RouterManager.Instance.MonitorHomeSettingRouter?.RegisterRoute(MonitorHomeSettingNavigationRouterName.HomeSetting, typeof(MonitorHomeSettingView), Base.FrameRouter.Navigation.RouterPageStartType.UseAlways);
+            RouterManager.Instance.MonitorHomeSettingRouter?.RegisterRoute(MonitorHomeSettingNavigationRouterName.MonitorHomeSetting, typeof(MonitorHomeSettingView), Base.FrameRouter.Navigation.RouterPageStartType.SingleTop);
           
             // The details page uses NewAlways while the setting page uses UseAlways, so the
             // details page gets a new view each time it is opened.
-            RouterManager.Instance.MonitorHomeSettingRouter?.RegisterRoute(MonitorHomeSettingNavigationRouterName.HomeSettingNext, typeof(MonitorHomeSettingDetailsView), Base.FrameRouter.Navigation.RouterPageStartType.NewAlways);
-            RouterManager.Instance.MonitorHomeSettingRouter?.SetHomeRoute(MonitorHomeSettingNavigationRouterName.HomeSetting, false);
+            RouterManager.Instance.MonitorHomeSettingRouter?.RegisterRoute(MonitorHomeSettingNavigationRouterName.MonitorHomeSettingDetails, typeof(MonitorHomeSettingDetailsView), Base.FrameRouter.Navigation.RouterPageStartType.New);
+            RouterManager.Instance.MonitorHomeSettingRouter?.SetHomeRoute(MonitorHomeSettingNavigationRouterName.MonitorHomeSetting, false);
         }
 
         public override void OnUnLoad()

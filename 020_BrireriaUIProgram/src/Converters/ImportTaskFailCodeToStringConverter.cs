@@ -10,13 +10,13 @@ namespace Brireria.UI.Program.Converters
     {
         /// <summary>
         /// Matches by enum name, so either the enum value or its name string works. Succeeded shows
-        /// empty text. Null and any unlisted code show the generic error text.
+        /// empty text (the import sets None on success). Null and any unlisted code show the generic error text.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string? code = value?.ToString();
 
-            if (code == ProgramImportFromDeviceFailCode.Succeeded.ToString())
+            if (code == ProgramImportFromDeviceFailCode.None.ToString())
             {
                 return "";
             }
@@ -24,7 +24,7 @@ namespace Brireria.UI.Program.Converters
             {
                 return ResourceDictionaryManager.GetResource("Program_Import_Fail_Protocol_Error");
             }
-            else if(code == ProgramImportFromDeviceFailCode.WriteFileError.ToString())
+            else if(code == ProgramImportFromDeviceFailCode.SaveMediaFail.ToString())
             {
                 return ResourceDictionaryManager.GetResource("Program_Import_Fail_Write_File_Error");
             }

@@ -1,5 +1,6 @@
 #pragma warning disable CA1416
 
+using System.IO;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;

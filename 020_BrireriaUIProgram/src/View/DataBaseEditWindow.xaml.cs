@@ -196,6 +196,20 @@ namespace Brireria.UI.Program.View {
         /// and refreshing the toolbar here therefore does not push sizes or styles back into the
         /// sheet.
         /// </summary>
+        private DataBaseEditWindow(int screenWidth, int screenHeight, string filePath, DBInfo dbInfo, Action<string, DBInfo> tableSavedAction) {
+            TableCellFontSizeList = new List<string> { "8", "9", "10", "11", "12", "14", "16", "18", "20", "22", "24", "26", "28", "36", "48", "72", "96" };
+            DbTypeList = new List<string> { "MySQL", "SQLServer" };
+            InitializeComponent();
+            DataContext = this;
+            ScreenWidth = screenWidth;
+            ScreenHeight = screenHeight;
+            FilePath = filePath;
+            _dbInfo = dbInfo;
+            _tableSavedAction = tableSavedAction;
+            DataBaseEditGrid.Load(filePath, unvell.ReoGrid.IO.FileFormat._Auto, System.Text.Encoding.UTF8);
+            Loaded += DatabaseEditWindow_Loaded;
+        }
+
         private void DatabaseEditWindow_Loaded(object sender, RoutedEventArgs e) {
             _isUpdatingProperty = true;
 

@@ -15,5 +15,6 @@ namespace Brireria.UI.Program.View
         public FontWeight FontWeight { get; set; }
         public FontStyle FontStyle { get; set; }
         public FontStretch FontStretch { get; set; }
+        public TextDecorationCollection TextDecorations { get; set; }
     }
 }

@@ -440,6 +440,23 @@ namespace Brireria.UI.Program.View
 
         private bool _isUpdatingProperty = false;
 
+        private JtDataBaseEditWindow(int screenWidth, int screenHeight, string filePath, DBInfo dbInfo, Action<string, DBInfo> tableSavedAction)
+        {
+            TableCellFontSizeList = new List<string> { "8", "9", "10", "11", "12", "14", "16", "18", "20", "22", "24", "26", "28", "36", "48", "72", "96" };
+            DbTypeList = new List<string> { "MySQL", "SQLServer" };
+            InitializeComponent();
+            DataContext = this;
+            ScreenWidth = screenWidth;
+            ScreenHeight = screenHeight;
+            FilePath = filePath;
+            _dbInfo = dbInfo;
+            _tableSavedAction = tableSavedAction;
+            DataBaseType.ItemsSource = DbTypeList;
+            CbxFontSize.ItemsSource = TableCellFontSizeList;
+            reoGridControl.Load(filePath, unvell.ReoGrid.IO.FileFormat._Auto, System.Text.Encoding.UTF8);
+            Loaded += JtDataBaseEditWindow_Loaded;
+        }
+
         /// <summary>
         /// Only one editor window can exist at a time. The path is checked before the instance
         /// lookup, so an invalid or missing file always throws, even when a window is already open.
@@ -468,7 +485,7 @@ namespace Brireria.UI.Program.View
                 // told to close it, and the existing window is returned without being activated.
                 if (!string.Equals(_instance.FilePath, filePath))
                 {
-                    ResultBox.Instance.ShowResult("有编辑窗口未关闭，请关闭后再打开");
+                    ResultBox.Instance.ShowResult("有编辑窗口未关闭，请关闭后再打开", ResultType.Error);
                     return _instance;
                 }
                 _instance.Activate();

@@ -78,7 +78,7 @@ namespace Brireria.UI.Program.View
             }
             else if (!string.Equals(_instance._filePath, filePath))
             {
-                ResultBox.Instance.ShowResult("有编辑窗口未关闭，请关闭后再打开");
+                ResultBox.Instance.ShowResult("有编辑窗口未关闭，请关闭后再打开", Brireria.UI.Common.Enum.ResultType.Error);
             }
             else
             {
@@ -113,6 +113,18 @@ namespace Brireria.UI.Program.View
         // 防止循环计算
         private bool _isSnapping = false;
         #endregion
+        private TableEditWindow(int screenWidth, int screenHeight, string filePath, Action<string> tableSavedAction)
+        {
+            TableCellFontSizeList.AddRange(new[] { "8", "9", "10", "11", "12", "14", "16", "18", "20", "22", "24", "26", "28", "36", "48", "72", "96" });
+            InitializeComponent();
+            ScreenWidth = screenWidth;
+            ScreenHeight = screenHeight;
+            _filePath = filePath;
+            _tableSavedAction = tableSavedAction;
+            TableEditGrid.Load(filePath, unvell.ReoGrid.IO.FileFormat._Auto, System.Text.Encoding.UTF8);
+            Loaded += TableEditWindow_Loaded;
+        }
+
         private void TableEditWindow_Loaded(object sender, RoutedEventArgs e)
         {
 

@@ -209,7 +209,7 @@ namespace Brireria.UI.Program.ViewModel
         private bool IsSupportPublishDeviceModel(DeviceModel deviceModel)
         {
             // 1. 批量发布只能发布在线终端
-            if (deviceModel.Status != DeviceStatus.IsOnline) return false;
+            if (deviceModel.Status != DeviceStatus.OnlineLogged) return false;
 
             // 2. 节目列表支持JT设备
             if (_isJtProgram && !deviceModel.GetIsSupportProtocolDebugging()

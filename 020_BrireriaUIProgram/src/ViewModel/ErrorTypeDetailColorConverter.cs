@@ -5,11 +5,12 @@ namespace Brireria.UI.Program.ViewModel;
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using Brireria.Core.Program.ProgramCheck.Models;
 using Brireria.Base.Utils.Helper;
 using System.Windows.Media;
 
 /// <summary>
-/// Hdmiin errors are shown in a text colour; every other type, and any non-enum value, gets the
+/// UnSupportHDMI errors are shown in a text colour; every other type, and any non-enum value, gets the
 /// danger colour.
 /// </summary>
 public class ErrorTypeDetailColorConverter : IValueConverter
@@ -18,7 +19,7 @@ public class ErrorTypeDetailColorConverter : IValueConverter
     {
         if (value is PublishErrorType type)
         {
-            if (type == PublishErrorType.Hdmiin)
+            if (type == PublishErrorType.UnSupportHDMI)
             {
                 return ResourceDictionaryManager.GetResourceObj<SolidColorBrush>("TextColor7");
             }

@@ -5,6 +5,7 @@ namespace Brireria.UI.Program.ViewModel;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media;
+using Brireria.Core.Program.ProgramCheck.Models;
 using Brireria.Base.Utils.Helper;
 
 public class ImageSourceMultiConverter : IMultiValueConverter

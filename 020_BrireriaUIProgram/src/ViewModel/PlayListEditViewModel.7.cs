@@ -37,6 +37,7 @@ using Brireria.UI.TaskCenter.ViewModel;
 using Brireria.Core.Program;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
+using Brireria.Core.ProgramImport;
 
 namespace Brireria.UI.Program.ViewModel
 {

@@ -33,6 +33,7 @@ using brireria.Core.Program;
 using Brireria.UI.Common;
 
 using CommonView = Brireria.UI.Program.View;
+using Brireria.Core.Program.Publish;
 using CommonViewModel = Brireria.UI.Common.ViewModel;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 using Brireria.Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia;

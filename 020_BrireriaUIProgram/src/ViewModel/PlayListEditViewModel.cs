@@ -42,6 +42,7 @@ using System.Windows.Threading;
 using Config;
 using System.Text.Json;
 using Brireria.UI.Program.ViewModel;
+using Brireria.Core.TaskCenter;
 
 
 namespace Brireria.UI.Program.ViewModel

@@ -78,7 +78,7 @@ namespace Brireria.UI.Device.ViewModel
                 var dc = dialog.DataContext as DialogBoxViewModel;
                 if (dc != null)
                 {
-                    dc.SetDialogType(DialogType.Load, "");
+                    dc.SetDialogType(DialogType.Notice, "");
 
                     dc.Content = ResourceDictionaryManager.GetResource("UdpPortTip");
                     dc.RightButtonIsVisible = Visibility.Hidden;
@@ -268,7 +268,7 @@ namespace Brireria.UI.Device.ViewModel
             // This is a direct cast, unlike the 'as' checks elsewhere, so a dialog with any other
             // DataContext throws here.
             var dc = (DialogBoxViewModel)dialog.DataContext;
-            dc.SetDialogType(DialogType.Input, "");
+            dc.SetDialogType(DialogType.Warning, "");
             dc.Content = ResourceDictionaryManager.GetResource("Device_RightItemLoginOutTipTitle");
             dc.ContentTip = ResourceDictionaryManager.GetResource("Device_RightItemLoginOutTipContent");
             dc.TipsVisibility = Visibility.Visible;
@@ -384,17 +384,17 @@ namespace Brireria.UI.Device.ViewModel
         {
             // A top-level group's name is derived from the existing local groups under the "Root"
             // parent.
-            string groupName = DeviceListService.GetMaxName(GroupType.Local, "Root");
+            string groupName = DeviceListService.GetMaxName(GroupType.CommonGroup, "Root");
             NLogHelper.LogInfo("添加分组，名称：" + groupName);
-            AddGroup(TreeViewItems, groupName, GroupType.Local);
+            AddGroup(TreeViewItems, groupName, GroupType.CommonGroup);
         }
 
         protected override void OnAddSubGroup(TreeGroupItemModel group)
         {
             // A subgroup's name is derived from the siblings under the parent group's Id, so it is
             // only unique within that parent.
-            string groupName = DeviceListService.GetMaxName(GroupType.Local, group.Id);
-            AddGroup(group, groupName, GroupType.Local);
+            string groupName = DeviceListService.GetMaxName(GroupType.CommonGroup, group.Id);
+            AddGroup(group, groupName, GroupType.CommonGroup);
         }
         #endregion
     }

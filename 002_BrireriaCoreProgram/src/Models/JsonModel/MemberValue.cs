@@ -1,4 +1,7 @@
 using Brireria.Base.Utils.Helper;
+using Brireria.Core.Program.Models.Enums;
+using System.ComponentModel;
+using System.Reflection;
 using Config;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -123,6 +126,34 @@ namespace Brireria.Core.Program.Models.JsonModel
             for (int i = 0; i <= 2; i++)
             {
                 list.Add(Create("RealTime_DisplayBit" + i, i.ToString(), i, i.ToString()));
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 入场动画列表，Mvalue 为 AnimationType 的值，Svalue 为枚举名，显示名称缺省为其 Description
+        /// </summary>
+        public List<MemberValue> GetAnimationTypeList()
+        {
+            var list = new List<MemberValue>();
+            foreach (AnimationType type in System.Enum.GetValues(typeof(AnimationType)))
+            {
+                string name = type.ToString();
+                string description = typeof(AnimationType).GetField(name)?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? name;
+                list.Add(Create("AnimationType_" + name, description, (int)type, name));
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 时区列表，Svalue 为时区ID，显示名称为当前语言的时区名
+        /// </summary>
+        public static ObservableCollection<MemberValue> GetTimeZone()
+        {
+            var list = new ObservableCollection<MemberValue>();
+            foreach (var timeZone in TimeZoneTool.GetTimeZoneList())
+            {
+                list.Add(new MemberValue { Member = timeZone.Name, Svalue = timeZone.TimeZoneID });
             }
             return list;
         }

@@ -10,7 +10,7 @@ using Brireria.Base.Utils.Models;
 namespace Brireria.Base.Utils.Helper;
 
 public class TimeZoneTool {
-    public enum DeviceTimeZoneType { Android5 = 0, Android11 = 1}
+    public enum DeviceTimeZoneType { Android5 = 0, Android11 = 1, Win, QT}
 
     /// <summary>
     /// Exact, case-sensitive platform names that select the Android5 list in GetDeviceTimeZoneType.

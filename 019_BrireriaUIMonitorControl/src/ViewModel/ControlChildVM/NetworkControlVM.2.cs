@@ -45,7 +45,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     NLogHelper.LogDebug("IP参数不合法", "OnDHCPSet");
                     BatchOperationResultManager.Instance.ShowPopup(
-                        BatchOperationResultBox.OperationStatus.FAILURE,
+                        BatchOperationResultBox.OperationStatus.Failed,
                         string.Format(ResourceDictionaryManager.GetResource("ParameterError"), ResourceDictionaryManager.GetResource("ScreenCtl_NetConfig_IP")));
                     return;
                 }
@@ -54,7 +54,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     NLogHelper.LogDebug("子网掩码参数不合法", "OnDHCPSet");
                     BatchOperationResultManager.Instance.ShowPopup(
-                        BatchOperationResultBox.OperationStatus.FAILURE,
+                        BatchOperationResultBox.OperationStatus.Failed,
                         string.Format(ResourceDictionaryManager.GetResource("ParameterError"), ResourceDictionaryManager.GetResource("ScreenCtl_NetConfig_Mask")));
                     return;
                 }
@@ -63,7 +63,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     NLogHelper.LogDebug("网关参数不合法", "OnDHCPSet");
                     BatchOperationResultManager.Instance.ShowPopup(
-                        BatchOperationResultBox.OperationStatus.FAILURE,
+                        BatchOperationResultBox.OperationStatus.Failed,
                         string.Format(ResourceDictionaryManager.GetResource("ParameterError"), ResourceDictionaryManager.GetResource("ScreenCtl_NetConfig_Gateway")));
                     return;
                 }
@@ -137,7 +137,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     {
                         NLogHelper.LogDebug("设置有线成功", "SetEthernetInfo");
                         BatchOperationResultManager.Instance.ShowPopup(
-                            BatchOperationResultBox.OperationStatus.SUCCESS,
+                            BatchOperationResultBox.OperationStatus.Success,
                             ResourceDictionaryManager.GetResource("Control_NetWire") + ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"));
                         // The backup copy is updated only on success, so it always holds the last
                         // configuration the device accepted.
@@ -154,13 +154,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         if (result?.Code == -1004)
                         {
                             BatchOperationResultManager.Instance.ShowPopup(
-                            BatchOperationResultBox.OperationStatus.FAILURE,
+                            BatchOperationResultBox.OperationStatus.Failed,
                             ResourceDictionaryManager.GetResource("Control_NetWire") + ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"));
                         }
                         else
                         {
                             BatchOperationResultManager.Instance.ShowPopup(
-                            BatchOperationResultBox.OperationStatus.FAILURE,
+                            BatchOperationResultBox.OperationStatus.Failed,
                             ResourceDictionaryManager.GetResource("Control_NetWire") + ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"));
                         }
                     }

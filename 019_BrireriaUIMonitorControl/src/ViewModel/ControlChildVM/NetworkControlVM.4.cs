@@ -477,11 +477,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     IsWifiOpen = !IsWifiOpen;
                     if (result?.Code == -1004)
                     {
-                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Error, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"));
+                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Failed, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"));
                     }
                     else
                     {
-                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Error, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"));
+                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Failed, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"));
                     }
                 }
                 // Only the failure branch reaches this line, because the success branch returns
@@ -519,12 +519,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         NLogHelper.LogDebug($"关闭WIFI失败");
                         if (result?.Code == -1004)
                         {
-                            BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Error, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"));
+                            BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Failed, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout"));
                             // The return stops the generic error popup from also being shown after
                             // the timeout popup.
                             return;
                         }
-                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Error, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"));
+                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Failed, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode"));
                     }
                 });
             }

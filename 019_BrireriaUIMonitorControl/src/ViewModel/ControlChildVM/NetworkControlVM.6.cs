@@ -41,7 +41,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
                             // One request goes out per connected network, and none waits for
                             // another. With two networks connected, two popups can appear.
                             NetWorkService.Instance.Disconnect(WifiListConnect[i].Name, (result) => {
-                                BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Successful, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
+                                BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Success, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
                                 if (result != null && result.IsSuccess) {
                                     NLogHelper.LogDebug($"断开WIFI【{wifiName}】成功", nameof(OnMenuItemConnectedCommand));
                                     return;
@@ -60,7 +60,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
                         string wifiName = WifiListConnect[i].Name;
                         NLogHelper.LogDebug($"断开WIFI【{wifiName}】开始", nameof(OnMenuItemConnectedCommand));
                         NetWorkService.Instance.Disconnect(WifiListConnect[i].Name, (result) => {
-                            BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Successful, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
+                            BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Success, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
                             if (result != null && result.IsSuccess) {
                                 NLogHelper.LogDebug($"断开WIFI【{wifiName}】成功", nameof(OnMenuItemConnectedCommand));
                                 return;

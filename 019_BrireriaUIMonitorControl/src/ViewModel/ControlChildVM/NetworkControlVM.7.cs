@@ -99,12 +99,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     if (result?.Code == -1004)
                     {
                         var temp = ResourceDictionaryManager.GetResource("ScreenCtl_Detection") + ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorTimeout");
-                        BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Fail, temp);
+                        BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Failed, temp);
                     }
                     else
                     {
                         var temp = ResourceDictionaryManager.GetResource("ScreenCtl_Detection") + ResourceDictionaryManager.GetResource("ScreenCtl_SetReturnErrorCode");
-                        BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Fail, temp);
+                        BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Failed, temp);
                     }
                 }
             });

@@ -6,6 +6,7 @@ using Brireria.Base.Utils.Helper;
 using Brireria.Bll.Device.Control;
 using Brireria.Core.Device.Control.Power.Model;
 using Brireria.UI.Common.View;
+using Brireria.UI.Common.Enum;
 using Brireria.UI.MonitorControl.DataConvert;
 using Brireria.UI.MonitorControl.Models;
 using Brireria.UI.MonitorControl.View.UserControlView.ControlChildView;

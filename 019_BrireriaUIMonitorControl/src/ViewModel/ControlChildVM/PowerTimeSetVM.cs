@@ -810,7 +810,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // 08:00, 09:00 and 10:00 give three distinct times, and 3 != 4 stops the send.
             if (timeSpanCollection.Count != CurrentPowerTimingPolicyList.Count)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_RuleExsit"), ResultType.Stop);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_RuleExsit"), ResultType.Error);
                 return false;
             }
             return true;
@@ -858,7 +858,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 tcs.SetResult(false);
                 return tcs.Task.Result;
             }
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), ResultType.OK);
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_TimeSetSuccess"), ResultType.Success);
             // The list is replaced with the combined result only after the send succeeds; on
             // failure it keeps whatever CombinePowerLabelPolicy already changed in place.
             AllPowerLabelPolicyList = allPolicy;

@@ -307,8 +307,8 @@ public class GroupMonitorHomeSettingViewModel : UiDeviceSelectedViewModel, IRout
             // 累加当前节点数量（设备节点直接计算）
             totalCount++; // 设备本身占1个数量
                           // 根据状态累加统计（只计会占数量的状态，比如禁用状态的不占数量）
-            onlineCount = treeItem.Status == DeviceStatus.Online ? 1 : 0;
-            offlineCount = treeItem.Status == DeviceStatus.OffLine ? 1 : 0;
+            onlineCount = treeItem.Status == DeviceStatus.OnlineLogged ? 1 : 0;
+            offlineCount = treeItem.Status == DeviceStatus.Offline ? 1 : 0;
             dangerCount = treeItem.Status == DeviceStatus.Alert ? 1 : 0;
         }
 

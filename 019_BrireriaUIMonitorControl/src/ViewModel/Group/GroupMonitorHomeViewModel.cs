@@ -208,11 +208,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Group
             base.OnLoaded();
             // The settings home page and the details page are both registered on every load. The
             // ?. makes this a no-op until that router exists.
-            RouterManager.Instance.GroupMonitorHomeSettingRouter?.RegisterRoute(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorSettingHome, typeof(GroupMonitorHomeSettingView));
-            RouterManager.Instance.GroupMonitorHomeSettingRouter?.RegisterRoute(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorSettingHomeDetails, typeof(GroupMonitorHomeSettingDetailsView));
+            RouterManager.Instance.GroupMonitorHomeSettingRouter?.RegisterRoute(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorHomeSetting, typeof(GroupMonitorHomeSettingView));
+            RouterManager.Instance.GroupMonitorHomeSettingRouter?.RegisterRoute(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorHomeSettingDetails, typeof(GroupMonitorHomeSettingDetailsView));
             // Makes the settings home page the router's home route, so the card navigation in the
             // setting items starts from this page.
-            RouterManager.Instance.GroupMonitorHomeSettingRouter?.SetHomeRoute(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorSettingHome, false);
+            RouterManager.Instance.GroupMonitorHomeSettingRouter?.SetHomeRoute(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorHomeSetting, false);
         }
         public override void OnUnLoad()
         {

@@ -492,7 +492,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             }
 
             // 只有上线时才请求数据
-            if (treeDeviceModel.Status != DeviceStatus.Online)
+            if (treeDeviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 if (treeDeviceModel.Status == DeviceStatus.Offline)
                 {

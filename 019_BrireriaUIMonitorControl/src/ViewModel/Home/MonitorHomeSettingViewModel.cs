@@ -115,7 +115,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             {
                 // An offline device is only logged; child view models keep their previous device.
                 // A non-device item still passes through.
-                if (treeItemModel is TreeDeviceItemModel deviceItemModel && deviceItemModel.Status != brireria.Core.Device.Model.Device.DeviceStatus.Online)
+                if (treeItemModel is TreeDeviceItemModel deviceItemModel && deviceItemModel.Status != brireria.Core.Device.Model.Device.DeviceStatus.OnlineLogged)
                 {
                     NLogHelper.LogInfo($"MonitorHomeSettingViewModel OnTreeItemSelectChanged device status {deviceItemModel.Status}");
                     return;

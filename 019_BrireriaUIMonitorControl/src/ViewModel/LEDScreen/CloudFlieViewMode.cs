@@ -234,13 +234,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 //请求异常时增加请求机制
                 bool isGetRcfgx = true;
-                var rcfgxTreeNodeRes = Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType._01_CHN ? _pingBossServer.GetRcfgxResponseNew("https://www.cloud-files.example/backend/lct-api/wholesales/base-info") : _pingBossServer.GetRcfgxResponseNew("https://us.cloud-gateway.example/gateway/apis?calrano=djEvY2FyZTIwd2ViLWJhY2tlbmQvYXBpL2xjdC1hcGkvd2hvbGVzYWxlcy9iYXNlLWluZm8vb3ZlcnNlYT9pc0Zpcm13YXJlUGFja2FnZT0x");
+                var rcfgxTreeNodeRes = Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.ZH ? _pingBossServer.GetRcfgxResponseNew("https://www.cloud-files.example/backend/lct-api/wholesales/base-info") : _pingBossServer.GetRcfgxResponseNew("https://us.cloud-gateway.example/gateway/apis?calrano=djEvY2FyZTIwd2ViLWJhY2tlbmQvYXBpL2xjdC1hcGkvd2hvbGVzYWxlcy9iYXNlLWluZm8vb3ZlcnNlYT9pc0Zpcm13YXJlUGFja2FnZT0x");
                 if (_isClose) return;
                 // A null response is retried once with the same endpoint. There is no further
                 // retry.
                 if (rcfgxTreeNodeRes is null)
                 {
-                    rcfgxTreeNodeRes = Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType._01_CHN ? _pingBossServer.GetRcfgxResponseNew("https://www.cloud-files.example/backend/lct-api/wholesales/base-info") : _pingBossServer.GetRcfgxResponseNew("https://us.cloud-gateway.example/gateway/apis?calrano=djEvY2FyZTIwd2ViLWJhY2tlbmQvYXBpL2xjdC1hcGkvd2hvbGVzYWxlcy9iYXNlLWluZm8vb3ZlcnNlYT9pc0Zpcm13YXJlUGFja2FnZT0x");
+                    rcfgxTreeNodeRes = Config.CommonAppConfig.AppCurrentLanguage == Config.LanguageType.ZH ? _pingBossServer.GetRcfgxResponseNew("https://www.cloud-files.example/backend/lct-api/wholesales/base-info") : _pingBossServer.GetRcfgxResponseNew("https://us.cloud-gateway.example/gateway/apis?calrano=djEvY2FyZTIwd2ViLWJhY2tlbmQvYXBpL2xjdC1hcGkvd2hvbGVzYWxlcy9iYXNlLWluZm8vb3ZlcnNlYT9pc0Zpcm13YXJlUGFja2FnZT0x");
                 }
                 // Top-level nodes are ordered by their pinyin spelling, so Chinese names sort
                 // alongside Latin ones.

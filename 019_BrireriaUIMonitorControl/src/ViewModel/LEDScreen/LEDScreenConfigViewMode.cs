@@ -512,7 +512,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 this.Device = treeDeviceItemModel.DeviceModel;
 
-                if (this.Device.Status == DeviceStatus.LogIn)
+                if (this.Device.Status == DeviceStatus.OnlineLogged)
                 {
                     if (!CheckIsSupportScreenConfig(treeDeviceItemModel))
                     {
@@ -534,7 +534,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             {
                 IsSupportScreenConfig = true;
                 Init();
-                if (Device.Status == DeviceStatus.LogIn)
+                if (Device.Status == DeviceStatus.OnlineLogged)
                 {
                     MainViewMode.IsSupportFreeTrack = !Device.SFConfig.ConfigInfo.ScreenConfig.IsSupportFreeTrack;
                 }
@@ -830,7 +830,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
         /// </summary>
         private void SendDisplayControl()
         {
-            if (Device?.Status != DeviceStatus.LogIn)
+            if (Device?.Status != DeviceStatus.OnlineLogged)
             {
                 return;
             }

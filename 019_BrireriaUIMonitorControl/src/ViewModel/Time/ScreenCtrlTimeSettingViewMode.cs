@@ -844,7 +844,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
             Dictionary<string, object> parameter = new Dictionary<string, object>();
             parameter.Add("ViewType", MonitorHomeSettingDetailsViewType.MonitorExternalDevice);
             parameter.Add("DisplayTab", 2);
-            RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(UI.Common.Component.MonitorHomeSettingNavigationRouterName.Detail, parameter);
+            RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(UI.Common.Component.MonitorHomeSettingNavigationRouterName.MonitorHomeSettingDetails, parameter);
         }
         private void OnServesDeleted(object parameter)
         {
@@ -1369,7 +1369,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         {
             // Only online devices are asked for the sync mode; offline ones resolve at once,
             // leaving the previous sync status shown.
-            if (DeviceModel != null && DeviceModel.Status == DeviceStatus.Online)
+            if (DeviceModel != null && DeviceModel.Status == DeviceStatus.OnlineLogged)
             {
                 _isLoadingCorrectTimeMode = true;
                 // Clears any parked sync time so an old value is not formatted into the next
@@ -2093,7 +2093,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
             ntp.Server = SelectedNTPServer?.Value;
             if (this.SelectedNTPServer != null)
             {
-                var deList = Brireria.Bll.Device.DeviceListService.Instance.QueryDeviceModels((d) => d.Status == DeviceStatus.Online)?.ToList();
+                var deList = Brireria.Bll.Device.DeviceListService.Instance.QueryDeviceModels((d) => d.Status == DeviceStatus.OnlineLogged)?.ToList();
                 if (deList != null)
                 {
                     // A server whose Value matches the SN of an online device is marked as a local

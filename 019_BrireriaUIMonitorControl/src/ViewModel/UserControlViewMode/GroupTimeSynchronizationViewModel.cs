@@ -946,7 +946,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         {
             var devices =
                 DeviceListService.Instance.QueryDeviceModels(x =>
-                    x is { Status: DeviceStatus.Online, SFConfig.ConfigInfo.RadioFrequencyManage.IsSupportLoraInfo: true });
+                    x is { Status: DeviceStatus.OnlineLogged, SFConfig.ConfigInfo.RadioFrequencyManage.IsSupportLoraInfo: true });
             if (devices == null) return;
             foreach (var device in devices.ToList())
             {

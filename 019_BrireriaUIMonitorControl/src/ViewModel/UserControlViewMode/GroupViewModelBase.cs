@@ -79,14 +79,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 // Devices that are neither online nor online-without-login are recorded as -998
                 // and never called.
-                if (deviceModel.Status != DeviceStatus.ON_LINE && deviceModel.Status != DeviceStatus.ON_LINE_NO_LOGIN)
+                if (deviceModel.Status != DeviceStatus.OnlineLogged && deviceModel.Status != DeviceStatus.OnlineNotLogged)
                 {
                     resultList.Add((deviceModel, -998));
                     continue;
                 }
                 // Online but not logged in is recorded as -999, separately from offline, so the
                 // detail list shows a different reason.
-                if (deviceModel.Status == DeviceStatus.ON_LINE_NO_LOGIN)
+                if (deviceModel.Status == DeviceStatus.OnlineNotLogged)
                 {
                     resultList.Add((deviceModel, -999));
                     continue;
@@ -143,7 +143,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // 显示成功
             string body = title + ResourceDictionaryManager.GetResource("Control_SetSuccessTip");
 
-            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.SUCCESS, body, null, 3);
+            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, body, null, 3);
         }
 
         private void ShowErrorTips(string title, string detailWindowTitle, List<DeviceOperation> details)
@@ -154,7 +154,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
             // The failure popup is shown with a 5 passed where the other popups pass 3. The
             // callback opens a detail window listing each failed device and its reason.
-            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.FAILED, body, () =>
+            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Failed, body, () =>
             {
                 if (detailsInfo == null)
                 {
@@ -178,7 +178,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // 显示loading
             string body = title + ResourceDictionaryManager.GetResource("Control_SettingLoading");
 
-            int key = BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.LOADING, body, null, 3);
+            int key = BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Loading, body, null, 3);
             return key;
         }
 

@@ -363,7 +363,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         await Task.Delay(3000);
                         if (!string.IsNullOrEmpty(snTemp))
                         {
-                            DeviceManager.Instance.UpdateDeviceStatusInfo(snTemp!, new DeviceUpdateModel(DeviceStatus.OFFLINE), false);//将设备修改为离线状态
+                            DeviceManager.Instance.UpdateDeviceStatusInfo(snTemp!, new DeviceUpdateModel(DeviceStatus.Offline), false);//将设备修改为离线状态
                             MessageCenter.Instance.Publish(this, new MessageEventArgs(MessageHub.Restarting, snTemp));
                         }
                     }

@@ -84,7 +84,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 ResultBox.Instance.ShowResult(
                     ResourceDictionaryManager.GetResource("Program_MediaNoSupport"),
                     ResultType.Warning,
-                    durationSeconds: 3
+                    second: 3
                 );
             }
 
@@ -325,7 +325,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                     ResultBox.Instance.ShowResult(
                         ResourceDictionaryManager.GetResource("Program_MediaNoSupport"),
                         ResultType.Warning,
-                        durationSeconds: 3
+                        second: 3
                     );
                 });
         }

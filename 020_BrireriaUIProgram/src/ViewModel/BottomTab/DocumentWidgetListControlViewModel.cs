@@ -422,7 +422,7 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
             return;
         }
 
-        if (pages.Any(x => x.Errors.Any(y => y.PublishErrorType == PublishErrorType.MatchOfficeFileError)))
+        if (pages.Any(x => x.Errors.Any(y => y.PublishErrorType == PublishErrorType.OfficeAnalysisFailed)))
         {
             OnRefreshList();
         }

@@ -461,7 +461,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 return true;
             }
 
-            if (MediumSearchVideoChecked && media.FileExtendType == MediaStoreType.VideoPlaylist)
+            if (MediumSearchVideoChecked && media.FileExtendType == MediaStoreType.VIDEO)
             {
                 return true;
             }
@@ -830,7 +830,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 return;
             }
             // 删除了内容刷新
-            if (publishMessages.Any(x => x.Errors.Any(y => y.PublishErrorType == PublishErrorType.DataSource)))
+            if (publishMessages.Any(x => x.Errors.Any(y => y.PublishErrorType == PublishErrorType.MediaNotExist)))
             {
                 OnRefreshList();
             }
@@ -987,7 +987,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
 
         public override void OnRefreshList()
         {
-            List<MediaStoreType> types = [MediaStoreType.PICTURE, MediaStoreType.VideoPlaylist, MediaStoreType.GIF];
+            List<MediaStoreType> types = [MediaStoreType.PICTURE, MediaStoreType.VIDEO, MediaStoreType.GIF];
             // Media is loaded from the database off the UI thread. The stored list, the widget
             // list and the menu are updated in the result callback.
             TaskAsyncHelper.RunWithParam<(List<WidgetMediaStore>, List<ResolutionItem>, bool), List<MediaStoreType>>(types =>

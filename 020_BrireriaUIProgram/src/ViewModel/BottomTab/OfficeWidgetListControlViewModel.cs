@@ -227,7 +227,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
             // 监听资源删除问题 -> 从素材库中删除对应的素材
             if (pageErrorDatas.Any(
                     x => x.Errors.Any(
-                        y => y.PublishErrorType == PublishErrorType.MaterialContentDeleted)))
+                        y => y.PublishErrorType == PublishErrorType.MediaNotExist)))
             {
                 // One deleted-material error anywhere on any page is enough to reload the whole
                 // list from the store.

@@ -158,7 +158,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty
                             SelectedScrollType = ScrollTypeList.FirstOrDefault();
                             RssMediaInfoData.DisplayStyle.ScrollAttributes.Effect.MoveType =
                                 (MoveType)Enum.Parse(typeof(MoveType),
-                                    SelectedScrollType?.Svalue ?? MoveType.NO_ANIMATION.ToString());
+                                    SelectedScrollType?.Svalue ?? MoveType.NONE.ToString());
                             // Saving happens once after the switch, so this path saves twice, the
                             // nested change included.
                             RssMediaInfoData.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;
@@ -167,7 +167,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty
                     case "SelectedScrollType":
                         RssMediaInfoData.DisplayStyle.ScrollAttributes.Effect.MoveType =
                             (MoveType)Enum.Parse(typeof(MoveType),
-                                SelectedScrollType?.Svalue ?? MoveType.NO_ANIMATION.ToString());
+                                SelectedScrollType?.Svalue ?? MoveType.NONE.ToString());
                         break;
                     case "SpeedStep":
                         RssMediaInfoData.DisplayStyle.ScrollAttributes.Effect.Speed = SpeedStep;

@@ -776,7 +776,7 @@ namespace Brireria.UI.Program.qt.widgets
             //设置颜色列表
             //ColorList:颜色列表
             int effectType = (int)effectTypeInfo.EffectType;
-            if (effectType == (int)ColorfulTextEffectType.Texture)
+            if (effectType == (int)ColorfulTextEffectType.TEXTURE)
             {
                 SetTexturePath(effectTypeInfo.TempTexturePath);
             }

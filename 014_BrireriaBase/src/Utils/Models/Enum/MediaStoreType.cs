@@ -21,5 +21,13 @@ public enum MediaStoreType
 
     DATABASE,
 
-    NONE
+    NONE,
+
+    Audio,
+
+    Html,
+
+    Pdf,
+
+    Template
 }

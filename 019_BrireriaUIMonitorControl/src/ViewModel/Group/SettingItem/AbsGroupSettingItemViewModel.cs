@@ -132,7 +132,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Group.SettingItem
             dictionary.Add("ViewType", GetDetailsPageViewType());
             AddDetailsPageParam(dictionary);
             // Does nothing when the router has not been created yet.
-            RouterManager.Instance.GroupMonitorHomeSettingRouter?.NavigateTo(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorSettingHomeDetails, dictionary);
+            RouterManager.Instance.GroupMonitorHomeSettingRouter?.NavigateTo(GroupMonitorHomeSettingNavigationRouterName.GroupMonitorHomeSettingDetails, dictionary);
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Group.SettingItem {
                                 continue;
                             }
 
-                            if (deviceModel.Status == DeviceStatus.OnlineNotLogin) {
+                            if (deviceModel.Status == DeviceStatus.OnlineNotLogged) {
                                 Details.Add(new()
                                 {
                                     DeviceName = deviceModel.AliasName,
@@ -217,7 +217,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Group.SettingItem {
             // A copy is taken so the detail window does not change if Details is cleared by a
             // later run.
             ObservableCollection<DeviceOperation> detailsInfo = new(details);
-            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Error,
+            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Failed,
                 title + ResourceDictionaryManager.GetResource("Control_SetFailedTip"),
                 () => {
                     if (detailsInfo == null) {

@@ -181,7 +181,7 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
     {
         // Only a connected device refreshes the card. A null or disconnected model leaves the last
         // values on screen.
-        if (deviceModel != null && deviceModel.Status == DeviceStatus.Connected)
+        if (deviceModel != null && deviceModel.Status == DeviceStatus.OnlineLogged)
         {
             // Stops the uptime clock before new device info arrives, so ticks cannot mix the old
             // device's seconds with the new device's data.

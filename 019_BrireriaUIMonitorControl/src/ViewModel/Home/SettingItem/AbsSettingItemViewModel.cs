@@ -147,7 +147,7 @@ public abstract class AbsSettingItemViewModel : AbsSettingViewModel
         keyValues.Add("ViewType", GetDetailsPageViewType());
         AddDetailsPageParam(keyValues);
         // Does nothing when the settings router has not been created.
-        RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(MonitorHomeSettingNavigationRouterName.Detail,
+        RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(MonitorHomeSettingNavigationRouterName.MonitorHomeSettingDetails,
             keyValues);
     }
 

@@ -84,7 +84,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                 // Only online devices are subscribed again. The order is important: InitProgram
                 // fills the selection before SupscribeMediaError, and the error handler drops
                 // reports from devices that have no selection yet.
-                if (deviceModel.Status is DeviceStatus.Online)
+                if (deviceModel.Status is DeviceStatus.OnlineLogged)
                 {
                     await InitProgram(deviceModel);
                     await BatchDeviceWebSocketService.Instance.AddDeviceModel(deviceModel);
@@ -369,7 +369,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                             if (pp == null)
                             {
                                 // 重新拉取一次节目信息
-                                if (deviceModel.Status is DeviceStatus.Online)
+                                if (deviceModel.Status is DeviceStatus.OnlineLogged)
                                 {
                                     await DeviceProgramManager.Instance.UpdateDeviceProgramList(deviceModel, null);
                                 }
@@ -836,7 +836,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                 {
                     // Offline devices are skipped completely and get no subscriptions, so they
                     // never show alarms.
-                    if (deviceModel.Status is DeviceStatus.Online)
+                    if (deviceModel.Status is DeviceStatus.OnlineLogged)
                     {
                         _deviceModelList.Add(deviceModel);
                         // The program list and selection are awaited first, so media_error reports

@@ -61,7 +61,7 @@ public class InputSourceSettingItemViewModel : AbsSettingItemViewModel
     {
         base.OnTreeItemModelChanged(model);
 
-        if (model is TreeDeviceItemModel deviceItem && deviceItem.Status == DeviceStatus.Connected)
+        if (model is TreeDeviceItemModel deviceItem && deviceItem.Status == DeviceStatus.OnlineLogged)
         {
             //主页面card--单区单屏
             if (deviceItem.DeviceModel.IsJtDevice() || deviceItem.DeviceModel.SFConfig?.ConfigInfo.VideoSource.InputSource.IsSupport != true || deviceItem.DeviceModel.SFConfig?.ConfigInfo.VideoSource.IsSupport != true)

@@ -113,7 +113,7 @@ public class NetworkSettingItemViewModel : AbsSettingItemViewModel
         // shows "--" and a language change keeps it.
         stateKey = State = DefaultState;
         NetImage = ResourceDictionaryManager.GetResourceObj<DrawingImage>(DefaultNetImageKey)!;
-        if (model is TreeDeviceItemModel deviceItem && deviceItem.Status == DeviceStatus.Connected)
+        if (model is TreeDeviceItemModel deviceItem && deviceItem.Status == DeviceStatus.OnlineLogged)
         {
             // Both services are pointed at the device before subscribing so the messages that
             // arrive belong to it.

@@ -41,7 +41,7 @@ public class PeripheralSettingItemViewModel : AbsSettingItemViewModel
     protected override  void OnUpdateDeviceModel(DeviceModel? deviceModel)
     {
         // A null or disconnected model leaves the previously stored device in place.
-        if (deviceModel != null && deviceModel.Status == DeviceStatus.Connected)
+        if (deviceModel != null && deviceModel.Status == DeviceStatus.OnlineLogged)
         {
             this.Device = deviceModel;
         }

@@ -249,10 +249,10 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.AnalogClock
         private static ScaleShape GetScaleShape(bool isDigital, bool isOval, bool isRectangle = false)
         {
             if (isDigital)
-                return ScaleShape.Digit;
+                return ScaleShape.DIGITAL;
             if (isOval)
-                return ScaleShape.Oval;
-            return ScaleShape.Rectangle;
+                return ScaleShape.OVAL;
+            return ScaleShape.RECTANGLE;
         }
         #endregion
 
@@ -365,13 +365,13 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.AnalogClock
             {
                 // Only the flag that matches is set to true here. The other flags keep their
                 // current values.
-                case ScaleShape.Digit:
+                case ScaleShape.DIGITAL:
                     HourDigital = true;
                     break;
-                case ScaleShape.Oval:
+                case ScaleShape.OVAL:
                     HourOval = true;
                     break;
-                case ScaleShape.Rectangle:
+                case ScaleShape.RECTANGLE:
                     HourRectangle = true;
                     break;
                 default:
@@ -439,10 +439,10 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.AnalogClock
             {
                 // Digit has no minute flag, so a Digit minute shape leaves every minute flag
                 // unchanged.
-                case ScaleShape.Oval:
+                case ScaleShape.OVAL:
                     MinuteOval = true;
                     break;
-                case ScaleShape.Rectangle:
+                case ScaleShape.RECTANGLE:
                     MinuteRectangle = true;
                     break;
                 default:

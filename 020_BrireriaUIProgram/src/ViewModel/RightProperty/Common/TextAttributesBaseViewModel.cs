@@ -322,7 +322,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Common
                 case nameof(ItalicChecked):
                     // When both boxes are checked, BoldItalic takes priority over either single
                     // style.
-                    CustomFontStyle fontStyle = CustomFontStyle.None;
+                    CustomFontStyle fontStyle = CustomFontStyle.NORMAL;
                     if (BoldChecked)
                     {
                         fontStyle = CustomFontStyle.BOLD;

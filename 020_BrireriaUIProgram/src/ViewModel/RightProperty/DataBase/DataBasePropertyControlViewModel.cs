@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -205,7 +206,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 {
                     return;
                 }
-                DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.Normal;
+                DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.STATIC;
                 break;
             case nameof(IsPageSwitch):
                 if (!IsPageSwitch)

@@ -83,7 +83,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Gif
             // The success tip is shown even when the container or its contents are null and
             // nothing was applied.
             SaveWidgetData();
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ModeSuccessTip"));
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ModeSuccessTip"), ResultType.Success);
         }
 
         private WidgetPreviewBase? ApplyPic(WidgetPreviewBase previewWidget, WidgetData item,

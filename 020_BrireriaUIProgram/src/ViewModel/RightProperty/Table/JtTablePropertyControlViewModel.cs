@@ -98,11 +98,11 @@ public class JtTablePropertyControlViewModel : TablePropertyControlViewModel
 		var content = newTableInfo.Content;
 		if (content?.DisplayStyle?.Type == SwitchingType.SCROLL)
 		{
-			newTableInfo.Content.DisplayStyle.Type = SwitchingType.Jump;
+			newTableInfo.Content.DisplayStyle.Type = SwitchingType.SCROLL_TABLE;
 			newTableInfo.Content.DisplayStyle.ScrollAttributes.TabEffects.ScrollPixel = Brireria.Core.Program.JtProgram.JtWidgetContainer.GetScrollSpeedByPix(newTableInfo.Content.DisplayStyle.ScrollAttributes.Effect.Speed);
 		} else if(content?.DisplayStyle?.Type == SwitchingType.PAGE_SWITCH)
 		{
-			newTableInfo.Content.DisplayStyle.Type = SwitchingType.Unknown;
+			newTableInfo.Content.DisplayStyle.Type = SwitchingType.PAGE_SWITCH_TABLE;
 			newTableInfo.Content.DisplayStyle.PageSwitchAttributes.JtPageSwitchAnimation.SwitchPixel = TabMediaInfoData.Content.DisplayStyle.PageSwitchAttributes.PageHeight;
 		}
 		

@@ -207,7 +207,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 					return;
 				}
 
-				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.Immediately;
+				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.STATIC;
 				break;
 			case nameof(IsPageSwitch):
 				if (IsPageSwitch is false)

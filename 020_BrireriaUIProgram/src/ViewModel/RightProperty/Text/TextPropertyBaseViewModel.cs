@@ -1333,9 +1333,9 @@ public abstract class TextPropertyBaseViewModel : WidgetPropertyBaseViewModel
                     }
 
                     textPreviewWidget?.setDisplayType(switchingType);
-                    // Switching to instant mode sends all page-switch settings; 1000 ms is the
+                    // Switching to page-switch mode sends all page-switch settings; 1000 ms is the
                     // preview fallback for the remain duration.
-                    if (switchingType == SwitchingType.Instant)
+                    if (switchingType == SwitchingType.PAGE_SWITCH)
                     {
                         textPreviewWidget?.setPageSwitchTime(TextInfo?.Content?.DisplayStyle?.PageSwitchAttributes
                                 ?.RemainDuration ??
