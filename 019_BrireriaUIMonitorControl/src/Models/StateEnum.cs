@@ -19,10 +19,10 @@ public enum StateEnum
     Normal = 0,
 
     [EnumOperationTag("异常", "System_State_MoreWarn")]
-    MoreDanger = 1,
+    MoreWarn = 1,
 
     [EnumOperationTag("非常异常", "System_State_MoreDanger")]
-    MoreWarn = 2,
+    MoreDanger = 2,
 
     /// <summary>
     /// Disconnected states sit at 100 and 101, apart from the range levels; Warn is 999.

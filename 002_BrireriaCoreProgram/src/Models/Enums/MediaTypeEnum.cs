@@ -185,5 +185,7 @@ public enum MediaTypeEnum : byte
     /// Page and None take the top byte values 254 and 255, the limit of the byte backing type.
     /// </summary>
     Page = 254,
-    None = 255
+    None = 255,
+
+    TemplateWidget = 210
 }

@@ -17,5 +17,9 @@ namespace brireria.Core.Device.Model.Device
         /// 已登录。
         /// </summary>
         OnlineLogged = 2,
+        /// <summary>
+        /// 告警
+        /// </summary>
+        Alert = 3,
     }
 }

@@ -138,5 +138,9 @@ namespace Brireria.Core.Device.WebSocketChannel.Model
         /// 接收卡实时分辨率
         /// </summary>
         screen_display_realScreenResolution,
+        /// <summary>
+        /// 屏幕分辨率
+        /// </summary>
+        screenSize,
     }
 }

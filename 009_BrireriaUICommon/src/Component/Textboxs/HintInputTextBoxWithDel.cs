@@ -81,5 +81,71 @@ namespace Brireria.UI.Common.Component.Textboxs
             // unchanged.
             SetValue(TextProperty, "");
         }
+
+        public static readonly DependencyProperty HintProperty =
+            DependencyProperty.Register("Hint", typeof(string), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+        /// <summary>
+        ///     提示文字
+        /// </summary>
+        public string Hint
+        {
+            get => (string)GetValue(HintProperty);
+            set => SetValue(HintProperty, value);
+        }
+
+        public static readonly DependencyProperty StandardTxtProperty =
+            DependencyProperty.Register("StandardTxt", typeof(string), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+        /// <summary>
+        ///     输入规则说明
+        /// </summary>
+        public string StandardTxt
+        {
+            get => (string)GetValue(StandardTxtProperty);
+            set => SetValue(StandardTxtProperty, value);
+        }
+
+        public static readonly DependencyProperty InputsProperty =
+            DependencyProperty.Register("Inputs", typeof(string), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+        /// <summary>
+        ///     输入内容
+        /// </summary>
+        public string Inputs
+        {
+            get => (string)GetValue(InputsProperty);
+            set => SetValue(InputsProperty, value);
+        }
+
+        public static readonly DependencyProperty IsShowErrorTxtProperty =
+            DependencyProperty.Register("IsShowErrorTxt", typeof(bool), typeof(HintInputTextBoxWithDel), new PropertyMetadata(false));
+        /// <summary>
+        ///     是否显示错误文字
+        /// </summary>
+        public bool IsShowErrorTxt
+        {
+            get => (bool)GetValue(IsShowErrorTxtProperty);
+            set => SetValue(IsShowErrorTxtProperty, value);
+        }
+
+        public static readonly DependencyProperty IsSupportPasteProperty =
+            DependencyProperty.Register("IsSupportPaste", typeof(bool), typeof(HintInputTextBoxWithDel), new PropertyMetadata(true));
+        /// <summary>
+        ///     是否允许粘贴
+        /// </summary>
+        public bool IsSupportPaste
+        {
+            get => (bool)GetValue(IsSupportPasteProperty);
+            set => SetValue(IsSupportPasteProperty, value);
+        }
+
+        public static readonly DependencyProperty ErrorTextProperty =
+            DependencyProperty.Register("ErrorText", typeof(string), typeof(HintInputTextBoxWithDel), new PropertyMetadata(null));
+        /// <summary>
+        ///     错误文字
+        /// </summary>
+        public string ErrorText
+        {
+            get => (string)GetValue(ErrorTextProperty);
+            set => SetValue(ErrorTextProperty, value);
+        }
     }
 }

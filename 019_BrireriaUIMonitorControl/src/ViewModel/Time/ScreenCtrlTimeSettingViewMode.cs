@@ -842,7 +842,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         private void LoraSetting(object o)
         {
             Dictionary<string, object> parameter = new Dictionary<string, object>();
-            parameter.Add("ViewType", MonitorHomeSettingDetailsViewType.MonitorExternalDevice);
+            parameter.Add("ViewType", MonitorHomeSettingDetailsViewType.ExternalDevces);
             parameter.Add("DisplayTab", 2);
             RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(UI.Common.Component.MonitorHomeSettingNavigationRouterName.MonitorHomeSettingDetails, parameter);
         }

@@ -428,7 +428,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     // Opens the external equipment details on its first tab.
                     var param = new Dictionary<string, object>
                     {
-                        { "ViewType", MonitorHomeSettingDetailsViewType.ExternalEquipment },
+                        { "ViewType", MonitorHomeSettingDetailsViewType.ExternalDevces },
                         { "DisplayTab", 0 }
                     };
 

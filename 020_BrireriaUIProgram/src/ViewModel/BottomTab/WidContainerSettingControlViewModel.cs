@@ -296,16 +296,15 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
 
                 try
                 {
-                    // AddNewPage fills pageUuid and order through ref; they stay Guid.Empty and 0
-                    // only if the call leaves them unchanged.
+                    // AddNewPage fills pageUuid and order through out parameters.
                     Guid pageUuid = Guid.Empty;
                     string pageName = CreatePageName(playListModel);
                     int order = 0;
                     if (NormalSingleton<PlayListService>.Instance.AddNewPage(
                             pageName,
                             playListModel.Uuid,
-                            ref pageUuid,
-                            ref order))
+                            out pageUuid,
+                            out order))
                     {
                         // The playlist is read again after the add so the page list is rebuilt
                         // from stored data, including the new page's thumbnail name and position.
@@ -450,7 +449,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                     var isConfirmDeleteWindow = new DialogWindow(true);
                     if (isConfirmDeleteWindow.DataContext is DialogBoxViewModel dialogBoxViewModel)
                     {
-                        dialogBoxViewModel.SetDialogType(DialogType.Delete, "");
+                        dialogBoxViewModel.SetDialogType(DialogType.Warning, "");
                         dialogBoxViewModel.Content =
                             string.Format(ResourceDictionaryManager.GetResource("Page_DeleteTip1") ?? "",
                                 "\"" + pageToDelete.Name + "\"");
@@ -776,7 +775,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 var playListModel = GetPlayListModelAction?.Invoke();
                 if (playListModel != null &&
                     NormalSingleton<PlayListService>.Instance.CopyPage(pageUuid, newName, playListModel.Uuid,
-                        ref newPageId))
+                        out newPageId))
                 {
                     var updatedPlaylistModel = NormalSingleton<PlayListService>.Instance
                         .GetPlayListDataByUuid(playListModel.Uuid);

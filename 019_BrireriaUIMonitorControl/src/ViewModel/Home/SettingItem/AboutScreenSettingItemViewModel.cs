@@ -174,7 +174,7 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.AboutScreenSettingView;
+        return MonitorHomeSettingDetailsViewType.AboutScreen;
     }
 
     protected override void OnUpdateDeviceModel(DeviceModel deviceModel)

@@ -45,7 +45,7 @@ public class DeviceDegradationSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.AboutScreenSettingView;
+        return MonitorHomeSettingDetailsViewType.AboutScreen;
     }
     
     ~DeviceDegradationSettingItemViewModel()

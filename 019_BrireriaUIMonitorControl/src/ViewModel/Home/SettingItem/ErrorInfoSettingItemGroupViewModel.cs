@@ -137,7 +137,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         NLogHelper.LogDebug($"收到消息:{tData}");
                         var monitorInfo = new MonitorInfo();
                         monitorInfo.WarnInfoType = WarnInfoEnum.FPGA_Load_Status_On_SendingCard;
-                        monitorInfo.State = tData.State ? StateEnum.Normal : StateEnum.Error;
+                        monitorInfo.State = tData.State ? StateEnum.Normal : StateEnum.Warn;
                         monitorInfo.Value = string.Empty;
                         AddOrUpdate(deviceModel, monitorInfo);
                     }
@@ -169,7 +169,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                             monitorInfo.Unit = "%";
                             // Only strictly above 95 raises the memory alarm, so exactly 95 still
                             // counts as Normal and removes any earlier memory alarm.
-                            monitorInfo.State = memoryUsage > 95 ? StateEnum.Error : StateEnum.Normal;
+                            monitorInfo.State = memoryUsage > 95 ? StateEnum.Warn : StateEnum.Normal;
                             AddOrUpdate(deviceModel, monitorInfo);
                         }
                     }
@@ -305,7 +305,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         monitorInfo.Value = $"{tData.Value}";
                         monitorInfo.WarnInfoType = WarnInfoEnum.ChassisFan;
                         monitorInfo.Unit = "r/m";
-                        monitorInfo.State = tData.IsAbnormality ? StateEnum.Error : StateEnum.Normal;
+                        monitorInfo.State = tData.IsAbnormality ? StateEnum.Warn : StateEnum.Normal;
                         AddOrUpdate(deviceModel, monitorInfo);
                     }
                 }

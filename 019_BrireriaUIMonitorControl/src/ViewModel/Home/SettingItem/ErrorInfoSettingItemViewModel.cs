@@ -198,7 +198,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                      {
                          NLogHelper.LogDebug($"收到消息:{fpgaState}");
                          MonitorInfo info = new MonitorInfo(); info.WarnInfoType = WarnInfoEnum.FPGA_Load_Status_On_SendingCard;
-                         info.State = fpgaState.State ? StateEnum.Normal : StateEnum.AbNormal; info.Value = string.Empty;
+                         info.State = fpgaState.State ? StateEnum.Normal : StateEnum.Warn; info.Value = string.Empty;
                          AddOrUpdate(info);
                      }
 
@@ -233,7 +233,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                            // The threshold is inclusive: 95 still counts as Normal, anything above
                            // it is AbNormal and stays in the fault list until a later reading
                            // drops back to 95 or below.
-                           info.State = memoryUsage <= 95 ? StateEnum.Normal : StateEnum.AbNormal;
+                           info.State = memoryUsage <= 95 ? StateEnum.Normal : StateEnum.Warn;
                            AddOrUpdate(info);
                        }
 
@@ -367,7 +367,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                       NLogHelper.LogDebug($"收到消息monitor_fan_speed:{iJsonConvert.SerializeObject(fanSpeed)}");
                       MonitorInfo info = new MonitorInfo();
                       info.Value = $"{fanSpeed.Value}"; info.WarnInfoType = WarnInfoEnum.ChassisFan;
-                      info.Unit = "r/m"; info.State = fanSpeed.IsAbnormality ? StateEnum.AbNormal : StateEnum.Normal;
+                      info.Unit = "r/m"; info.State = fanSpeed.IsAbnormality ? StateEnum.Warn : StateEnum.Normal;
                       AddOrUpdate(info);
                   }
               }

@@ -94,7 +94,7 @@ public class NetworkSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.Net;
+        return MonitorHomeSettingDetailsViewType.NetworkMode;
     }
 
     /// <summary>

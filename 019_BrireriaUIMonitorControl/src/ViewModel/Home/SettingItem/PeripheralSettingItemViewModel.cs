@@ -31,7 +31,7 @@ public class PeripheralSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.Peripheral;
+        return MonitorHomeSettingDetailsViewType.ExternalDevces;
     }
 
     /// <summary>

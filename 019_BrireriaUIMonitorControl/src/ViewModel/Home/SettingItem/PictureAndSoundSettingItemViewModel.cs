@@ -38,7 +38,7 @@ public class PictureAndSoundSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.PictureAndSound;
+        return MonitorHomeSettingDetailsViewType.ScreenMode;
     }
 
     /// <summary>

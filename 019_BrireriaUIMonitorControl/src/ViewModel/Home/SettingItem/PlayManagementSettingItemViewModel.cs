@@ -36,6 +36,6 @@ public class PlayManagementSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.PlayManagement;
+        return MonitorHomeSettingDetailsViewType.ProgramControl;
     }
 }

@@ -56,7 +56,7 @@ public class TimeSynchronizationSettingItemViewModel : AbsSettingItemViewModel
 
     protected override MonitorHomeSettingDetailsViewType GetDetailsPageViewType()
     {
-        return MonitorHomeSettingDetailsViewType.TimeSynchronization;
+        return MonitorHomeSettingDetailsViewType.ScreenControlSettingPage;
     }
 
     /// <summary>
