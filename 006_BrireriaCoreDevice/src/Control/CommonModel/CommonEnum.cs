@@ -56,7 +56,8 @@ public class CommonEnum
     {
         MANUALLY,
         TIMES,
-        AUTO
+        AUTO,
+        CONDITION
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
@@ -64,6 +65,7 @@ public class CommonEnum
     {
         OPEN,
         CLOSE,
+        LOCK,
     }
 }
 

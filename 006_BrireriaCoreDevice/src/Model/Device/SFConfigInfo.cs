@@ -254,7 +254,7 @@ namespace brireria.Core.Device.Model.Device
         public bool Reset_info;//恢复出厂是否保留信息
 
         [JsonProperty("ZipRunningLog")]
-        public object ZipRunningLog; //远程日志
+        public dynamic ZipRunningLog; //远程日志
 
         [JsonProperty("SourceOutMode")]
         public object SourceOutMode { get; set; }//信号源输出模式
