@@ -139,7 +139,7 @@ namespace Main
             var viewModel = dialogWindow.DataContext as DialogBoxViewModel;
             if (viewModel != null)
             {
-                viewModel.SetDialogType(DialogType.TwoButton, "");
+                viewModel.SetDialogType(DialogType.Notice, "");
                 viewModel.TipsVisibility = Visibility.Visible;
                 viewModel.ContentTip = ResourceDictionaryManager.GetResource("MainWindow_CloseConfirmTip");
                 viewModel.Content = ResourceDictionaryManager.GetResource("MainWindow_CloseConfirmTitle");

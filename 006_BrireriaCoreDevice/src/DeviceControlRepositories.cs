@@ -27,7 +27,7 @@ namespace brireria.Core.Device
     /// <summary>
     /// 设备控制合集
     /// </summary>
-    public class DeviceControlRepositories
+    public partial class DeviceControlRepositories
     {
         /// <summary>
         /// Every repository below is built on first access from this same model and then cached for

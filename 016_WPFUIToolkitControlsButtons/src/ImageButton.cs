@@ -147,6 +147,34 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             }
         }
 
+        /// <summary>
+        /// 按下、经过时的背景色，按下时的画刷名
+        /// </summary>
+        public static readonly DependencyProperty PressBGColorProperty =
+            DependencyProperty.Register("PressBGColor", typeof(Brush), typeof(ImageButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty HoverBGColorProperty =
+            DependencyProperty.Register("HoverBGColor", typeof(Brush), typeof(ImageButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty PressBrushProperty =
+            DependencyProperty.Register("PressBrush", typeof(string), typeof(ImageButton), new PropertyMetadata(null));
+
+        public Brush PressBGColor
+        {
+            get { return (Brush)GetValue(PressBGColorProperty); }
+            set { SetValue(PressBGColorProperty, value); }
+        }
+
+        public Brush HoverBGColor
+        {
+            get { return (Brush)GetValue(HoverBGColorProperty); }
+            set { SetValue(HoverBGColorProperty, value); }
+        }
+
+        public string PressBrush
+        {
+            get { return (string)GetValue(PressBrushProperty); }
+            set { SetValue(PressBrushProperty, value); }
+        }
+
 
         /// <summary>
         /// CustomToolTip

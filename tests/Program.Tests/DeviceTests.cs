@@ -101,7 +101,7 @@ namespace Program.Tests
         }
 
         /// <summary>Answers HTTPS requests on 127.0.0.1:16674 with a self-signed certificate.</summary>
-        private static TcpListener ServeGateway(List<(string, string, string)> requests, Func<string, string> reply)
+        internal static TcpListener ServeGateway(List<(string, string, string)> requests, Func<string, string> reply)
         {
             var cert = new CertificateRequest("CN=127.0.0.1", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
                 .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));

@@ -1,5 +1,9 @@
 using Brireria.Bll.Device.Maintenance;
 using Brireria.Bll.Model.Upgrade;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using brireria.Core.Device;
+using brireria.Core.Device.DAL.DbAccess;
 using brireria.Core.Device.Model.Auth;
 using brireria.Core.Device.Model.Device;
 using Xunit;
@@ -8,8 +12,11 @@ namespace Program.Tests
 {
     /// <summary>
     /// The device page's view models are WPF throughout (DeviceListService builds a
-    /// DispatcherTimer); the local upgrade check the upgrade page runs per device is not.
+    /// DispatcherTimer); the local upgrade check the upgrade page runs per device is not. The local
+    /// upgrade itself (AbsUpgradeExecuter.Upgrade) runs only through repository callbacks that post
+    /// through the WPF dispatcher (TaskAsyncHelper, ToUiThread), so it is not run here.
     /// </summary>
+    [Collection(nameof(DeviceTests))]
     public class UIDeviceTests
     {
         private static DeviceModel T1(string systemVersion) => new DeviceModel
@@ -38,6 +45,27 @@ namespace Program.Tests
         public async Task DeviceBelowTransitionalVersionCannotTakeNewerPackage()
         {
             Assert.Equal(CheckIsCanUpgradeResult.VersionLower, await Check(T1("TAURUSV020200"), "TAURUSV020400", "T1"));
+        }
+
+        /// <summary>
+        /// The rule beneath the tree's rename and add-group checks (DeviceListService.CheckGroupNameExists):
+        /// a name is taken only by another group of the same parent and type.
+        /// </summary>
+        [Fact]
+        public void GroupNameIsTakenOnlyUnderTheSameParent()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+            // DeviceManager's constructor subscribes through the WPF dispatcher.
+            var manager = (DeviceManager)RuntimeHelpers.GetUninitializedObject(typeof(DeviceManager));
+            GC.SuppressFinalize(manager);
+            typeof(DeviceManager).GetField("_deviceGroupModelDBAccess", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .SetValue(manager, DeviceGroupModelDBAccess.Instance);
+            var group = new DeviceGroupModel { Id = Guid.NewGuid().ToString(), Pid = "Root", Name = "G-" + Guid.NewGuid(), GroupType = GroupType.CommonGroup };
+            Assert.True(manager.AddOrUpdateDeviceGroupModel(group));
+
+            Assert.False(manager.CheckGroupNameExists(group));
+            Assert.True(manager.CheckGroupNameExists(new DeviceGroupModel { Id = "other", Pid = "Root", Name = group.Name, GroupType = GroupType.CommonGroup }));
+            Assert.False(manager.CheckGroupNameExists(new DeviceGroupModel { Id = "other", Pid = group.Id, Name = group.Name, GroupType = GroupType.CommonGroup }));
         }
     }
 }

@@ -6,11 +6,9 @@ using System.Windows.Navigation;
 using Main.ViewModel;
 using Brireria.Base.Log;
 using Brireria.Base.Utils.Helper;
-using Brireria.UI.Common.Component.Dialog;
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.UI.Common.Component.Windows;
 using Brireria.UI.Device.ViewModel.List;
-using Brireria.UI.Program.View.ProgramEditMode.Pages;
 
 namespace Main.View;
 

@@ -7,5 +7,6 @@ public enum MainRouterName
 {
     MainPage,
     SelfUpgradePage,
-    UpgradeConfigPage
+    UpgradeConfigPage,
+    ThirdPartyController
 }

@@ -32,5 +32,17 @@ public enum DialogType
     /// <summary>
     /// 用户自定义
     /// </summary>
-    UserDefined
+    UserDefined,
+    /// <summary>
+    /// 确认
+    /// </summary>
+    Confirm,
+    /// <summary>
+    /// 仅确认
+    /// </summary>
+    OnlyConfirm,
+    /// <summary>
+    /// 取消
+    /// </summary>
+    Cancel
 }

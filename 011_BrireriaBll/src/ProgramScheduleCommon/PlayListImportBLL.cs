@@ -24,7 +24,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
         /// <param name="programNames">已添加的节目，用于重名判断限制</param>
         /// <param name="updateProgress"></param>
         /// <returns>1.执行是否成功;2.是否有任意周期外的节目;3.添加的节目</returns>
-        public static (bool, bool, PlayListData) ImportPlayList(string selectPath,
+        public static (bool result, bool isSelfProgram, PlayListData planPlayListData) ImportPlayList(string selectPath,
             List<string> programNames, Action<ProgressStatus, int, string> updateProgress)
         {
             var importRootPath = ImportExportShared.GetImportPath(selectPath);

@@ -77,4 +77,24 @@ public enum EnterEnum
     TextBox, // 通用输入框界面
     VirtualConnection, //2025-03-05 添加变量虚拟连接功能界面
     ConfigFiles, // 2025-12-08 添加配置文件界面
+
+    SingleScreen, // 单屏
+
+    DualScreen, // 双屏
+
+    MultiScreen, // 多屏
+
+    AutoSplice, // 自动拼接
+
+    PictureAdjustment, // 画面调节
+
+    UdiskPlay, // U盘播放
+
+    SimpleUDiskprogram, // 简易U盘节目
+
+    ChildHandle, // 子页面操作
+
+    ChildProgramControl, // 子页面节目控制
+
+    ChildDevice, // 子页面设备
 }

@@ -707,7 +707,7 @@ namespace Brireria.UI.MonitorControl.Models
                     {
                         // Runs on a continuation, so IsAutoModel may be set off the UI thread and
                         // after the rest of this method.
-                        IsAutoModel = result.Result.Data == VideoSouthModes.Auto.GetHashCode();
+                        IsAutoModel = result.Result.Data == VideoSouthModes.AUTOMODE.GetHashCode();
                     }
                 });
             }
@@ -1465,16 +1465,16 @@ namespace Brireria.UI.MonitorControl.Models
                 }
 
                 // 埋点
-                TrackingPointManager.Instance.TryTrackTerminalControl(TerminalControlOperationType.SetCustomResolution,
+                TrackingPointManager.Instance.TryTrackTerminalControl(TerminalControlOperationType.ScreenResolution,
                     () => TrackingPointBuilder.BuildScreenResolutionProperties(
-                        controlPageName: ControlPageName.MonitorControlScreenResolution,
-                        terminalType: this._deviceModel?.DeviceModel?.DeviceType == DeviceType.DynamicScreen ? OperationTypeConverter.ToTerminalTypeString(TerminalType.DynamicScreen) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Player),
-                        terminalSn: _deviceModel?.DeviceModel?.Sn ?? string.Empty,
-                        screenResolutionHorizontal: width,
-                        screenResolutionVertical: height,
-                        isSuccess: success,
-                        failureReason: reason,
-                        productionId: this._deviceModel?.DeviceModel?.ModelId.ToString() ?? string.Empty));
+                        pageName: ControlPageName.DeviceControl,
+                        terminalType: this._deviceModel?.DeviceModel?.DeviceType == DeviceType.VirtualDevice ? OperationTypeConverter.ToTerminalTypeString(TerminalType.VirtualPlayer) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer),
+                        sn: _deviceModel?.DeviceModel?.Sn ?? string.Empty,
+                        width: width,
+                        height: height,
+                        success: success,
+                        reason: reason,
+                        modelId: this._deviceModel?.DeviceModel?.ModelId.ToString() ?? string.Empty));
             });
         }
 
@@ -1602,16 +1602,16 @@ namespace Brireria.UI.MonitorControl.Models
                 // 埋点
                 if (immediatelySetUp)
                 {
-                    TrackingPointManager.Instance.TryTrackTerminalControl(TerminalControlOperationType.SetCustomResolution,
+                    TrackingPointManager.Instance.TryTrackTerminalControl(TerminalControlOperationType.ScreenResolution,
                     () => TrackingPointBuilder.BuildScreenResolutionProperties(
-                        controlPageName: ControlPageName.MonitorControlScreenResolution,
-                        terminalType: this._deviceModel?.DeviceModel?.DeviceType == DeviceType.DynamicScreen ? OperationTypeConverter.ToTerminalTypeString(TerminalType.DynamicScreen) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Player),
-                        terminalSn: _deviceModel?.DeviceModel?.Sn ?? string.Empty,
-                        screenResolutionHorizontal: CustomerWidth,
-                        screenResolutionVertical: CustomerHeight,
-                        isSuccess: success,
-                        failureReason: reason,
-                        productionId: this._deviceModel?.DeviceModel?.ModelId.ToString() ?? string.Empty));
+                        pageName: ControlPageName.DeviceControl,
+                        terminalType: this._deviceModel?.DeviceModel?.DeviceType == DeviceType.VirtualDevice ? OperationTypeConverter.ToTerminalTypeString(TerminalType.VirtualPlayer) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer),
+                        sn: _deviceModel?.DeviceModel?.Sn ?? string.Empty,
+                        width: CustomerWidth,
+                        height: CustomerHeight,
+                        success: success,
+                        reason: reason,
+                        modelId: this._deviceModel?.DeviceModel?.ModelId.ToString() ?? string.Empty));
                 }
             });
         }
@@ -1685,16 +1685,16 @@ namespace Brireria.UI.MonitorControl.Models
                         }
 
                         // 埋点
-                        TrackingPointManager.Instance.TryTrackTerminalControl(TerminalControlOperationType.SetCustomResolution,
+                        TrackingPointManager.Instance.TryTrackTerminalControl(TerminalControlOperationType.ScreenResolution,
                     () => TrackingPointBuilder.BuildScreenResolutionProperties(
-                        controlPageName: ControlPageName.MonitorControlScreenResolution,
-                        terminalType: this._deviceModel?.DeviceModel?.DeviceType == DeviceType.DynamicScreen ? OperationTypeConverter.ToTerminalTypeString(TerminalType.DynamicScreen) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Player),
-                        terminalSn: _deviceModel?.DeviceModel?.Sn ?? string.Empty,
-                        screenResolutionHorizontal: resolution.EDIDWidth,
-                        screenResolutionVertical: resolution.EDIDHeight,
-                        isSuccess: success,
-                        failureReason: reason,
-                        productionId: this._deviceModel?.DeviceModel?.ModelId.ToString() ?? string.Empty));
+                        pageName: ControlPageName.DeviceControl,
+                        terminalType: this._deviceModel?.DeviceModel?.DeviceType == DeviceType.VirtualDevice ? OperationTypeConverter.ToTerminalTypeString(TerminalType.VirtualPlayer) : OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer),
+                        sn: _deviceModel?.DeviceModel?.Sn ?? string.Empty,
+                        width: resolution.EDIDWidth,
+                        height: resolution.EDIDHeight,
+                        success: success,
+                        reason: reason,
+                        modelId: this._deviceModel?.DeviceModel?.ModelId.ToString() ?? string.Empty));
                     });
 
             return await tcs.Task;
@@ -1734,7 +1734,7 @@ namespace Brireria.UI.MonitorControl.Models
                     showTip.ShowDialogWindow(DialogType.Confirm, ResourceDictionaryManager.GetResource("DialogTitle_Notice"), string.Format(ResourceDictionaryManager.GetResource("HDMISwitchWarningTips"), []), () =>
                     {
                         NLogHelper.LogInfo($"{_deviceModel.DeviceModel.Sn}:用户确认更改HDMI输出方式");
-                        VideoSourceService.Instance.SetVideoSouthMode(VideoSouthModes.Auto.GetHashCode(), resultData =>
+                        VideoSourceService.Instance.SetVideoSouthMode(VideoSouthModes.AUTOMODE.GetHashCode(), resultData =>
                         {
                             if (resultData != null && resultData.IsSuccess)
                             {
@@ -2354,9 +2354,9 @@ namespace Brireria.UI.MonitorControl.Models
             {
                 // All three topics share the "InputSourceChange" key, so unsubscribing removes
                 // this page's handlers together.
-                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.ScreenSwitch, "InputSourceChange");
-                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.ScreenSourceChange, "InputSourceChange");
-                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.ScreenSourceStateChange, "InputSourceChange");
+                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.source_switch_step, "InputSourceChange");
+                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.screen_source_change, "InputSourceChange");
+                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.screen_source_state_change, "InputSourceChange");
             }
         }
 
@@ -2364,11 +2364,11 @@ namespace Brireria.UI.MonitorControl.Models
         {
             if (deviceModel is not null && deviceModel.DeviceModel is not null)
             {
-                DeviceWebSocketService.Instance.Subscribe(MessageTopic.ScreenSwitch, false, (topic, sn, data) =>
+                DeviceWebSocketService.Instance.Subscribe(MessageTopic.source_switch_step, false, (topic, sn, data) =>
                 {
                     // Messages are filtered by device serial and topic because the subscription is
                     // not device specific.
-                    if (deviceModel.DeviceModel.Sn != sn || topic != MessageTopic.ScreenSwitch.ToString())
+                    if (deviceModel.DeviceModel.Sn != sn || topic != MessageTopic.source_switch_step.ToString())
                     {
                         return;
                     }
@@ -2382,7 +2382,7 @@ namespace Brireria.UI.MonitorControl.Models
                         return;
                     }
 
-                    if (tData.Step == SourceSwitchStep.CutToTargetSource)
+                    if (tData.Step == SourceSwitchStep.AfterSwitch)
                     {
                         var sourceId = SelectSourceModel?.Index;
                         // Reloads only when the switch landed on a source other than the one
@@ -2395,9 +2395,9 @@ namespace Brireria.UI.MonitorControl.Models
 
                     }
                 }, "InputSourceChange");
-                DeviceWebSocketService.Instance.Subscribe(MessageTopic.ScreenSourceStateChange, false, (topic, sn, data) =>
+                DeviceWebSocketService.Instance.Subscribe(MessageTopic.screen_source_state_change, false, (topic, sn, data) =>
                 {
-                    if (topic == MessageTopic.ScreenSourceStateChange.ToString() && sn.Equals(deviceModel.DeviceModel.Sn))
+                    if (topic == MessageTopic.screen_source_state_change.ToString() && sn.Equals(deviceModel.DeviceModel.Sn))
                     {
                         var wsData = iJsonConvert.DeserializeObject<WSMessage<WSScreenSourceStateChange>>(System.Text.Encoding.UTF8.GetString(data.Span));
                         NLogHelper.LogDebug($"收到消息 :{wsData}");
@@ -2411,9 +2411,9 @@ namespace Brireria.UI.MonitorControl.Models
                         GetReportSourceAndUpdateInfo(tData);
                     }
                 }, "InputSourceChange");
-                DeviceWebSocketService.Instance.Subscribe(MessageTopic.ScreenSourceChange, false, (topic, sn, data) =>
+                DeviceWebSocketService.Instance.Subscribe(MessageTopic.screen_source_change, false, (topic, sn, data) =>
                 {
-                    if (topic == MessageTopic.ScreenSourceChange.ToString() && sn.Equals(deviceModel.DeviceModel.Sn))
+                    if (topic == MessageTopic.screen_source_change.ToString() && sn.Equals(deviceModel.DeviceModel.Sn))
                     {
                         var wsData = iJsonConvert.DeserializeObject<WSMessage<WSScreenSourceStateChange>>(System.Text.Encoding.UTF8.GetString(data.Span));
                         NLogHelper.LogDebug($"收到消息 :{wsData}");

@@ -1,5 +1,6 @@
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Brireria.Base.Utils;
+using Helper = Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
@@ -98,7 +99,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
             }
         }
 
-        public DetailMonitoriConfigVM() : base(mulitSubscribe: true)
+        public DetailMonitoriConfigVM() : base(needLoad: true)
         {
 
         }
@@ -254,8 +255,8 @@ namespace Brireria.UI.MonitorControl.ViewModel
                 // A null result is treated the same as a failed reboot.
                 if (result != null && result.IsSuccess)
                 {
-                    // Devices of type HJZ get no status change here after a successful reboot.
-                    if (deviceType != DeviceType.HJZ)
+                    // Large-size monitors get no status change here after a successful reboot.
+                    if (deviceType != DeviceType.Large_Size_Monitor)
                     {
                         // Waits 3000 ms after the reboot succeeds before the device is marked
                         // Disconnect and the "Restarting" message is published.

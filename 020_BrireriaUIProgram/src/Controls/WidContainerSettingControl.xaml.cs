@@ -303,7 +303,7 @@ namespace Brireria.UI.Program.Controls
                         audioData?.SetDurationTime();
                         // Total duration is recalculated only after the per-track durations are
                         // stored, since it depends on them.
-                        if (_vm?.SelectedSceneListItem != null) { Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.Board);}
+                        if (_vm?.SelectedSceneListItem != null) { Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.JtProgram);}
                         _vm?.SaveData();
                     });
                     _vm?.SaveData();
@@ -347,7 +347,7 @@ namespace Brireria.UI.Program.Controls
             // Per-track durations are summed before the page total is derived from them.
             audioData.SetDurationTime();
             // widget加载时统一设置totalDuration
-            Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.Board);
+            Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.JtProgram);
         }
 
         private void btn_delete_Click(object sender, RoutedEventArgs e)
@@ -378,7 +378,7 @@ namespace Brireria.UI.Program.Controls
                     }
                     audioData.SetDurationTime();
                     // audio删除后统一设置totalDuration
-                    if (_vm?.SelectedSceneListItem != null) { Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.Board);}
+                    if (_vm?.SelectedSceneListItem != null) { Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.JtProgram);}
                     // Indices are renumbered after removal so they stay contiguous from 1.
                     UpdateIndex();
                     _vm.SaveData(true);
@@ -415,7 +415,7 @@ namespace Brireria.UI.Program.Controls
             if (_vm == null || _vm.SelectedSceneListItem == null) return;
             // Changing the duration mode changes how the page total is derived, so it is
             // recalculated and saved.
-            Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.Board);
+            Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(_vm.SelectedSceneListItem, _vm.ProgramType==ProgramType.JtProgram);
             _vm.SaveData(true);
         }
 

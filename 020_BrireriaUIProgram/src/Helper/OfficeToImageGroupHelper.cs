@@ -69,8 +69,8 @@ namespace Brireria.UI.Program.Helper
                     WordToImageGroup(widgetData, (int)widgetData.Layout.widthNum, (int)widgetData.Layout.heightNum, officeData.IsAuto, officeData.HasMargin, action);
                     break;
                 case OfficeDataType.Excel:
-                    // SingleLook switching is passed as the scroll flag.
-                    ExcelToImageGroup(widgetData, (int)widgetData.Layout.widthNum, (int)widgetData.Layout.heightNum, officeData.Type == SwitchingType.SingleLook, officeData.FixedRows, action);
+                    // Scroll switching is passed as the scroll flag.
+                    ExcelToImageGroup(widgetData, (int)widgetData.Layout.widthNum, (int)widgetData.Layout.heightNum, officeData.Type == SwitchingType.SCROLL, officeData.FixedRows, action);
                     break;
                 case OfficeDataType.Ppt:
                     PptToImageGroup(widgetData, action);

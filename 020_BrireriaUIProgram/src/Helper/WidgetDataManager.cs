@@ -99,7 +99,7 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.IsLoadingInfo = false;
                         break;
-                    case MediaTypeEnum.Ppt:
+                    case MediaTypeEnum.OfficeControl:
                         {
                             widgetData = new WidgetData();
                             widgetData.Name = item.FileName;
@@ -108,7 +108,7 @@ namespace Brireria.UI.Program.Helper
                             // extension, so identical files map to the same name. The local path
                             // is kept in OriginalDataSource.
                             widgetData.DataSource = item.Md5 + System.IO.Path.GetExtension(item.FilePath);
-                            widgetData.Type = MediaTypeEnum.Ppt.ToString();
+                            widgetData.Type = MediaTypeEnum.OfficeControl.ToString();
                             widgetData.BackgroundColor = "#00000000";
                             widgetData.Metadata = new PictureList();
                             widgetData.Duration = 10000;
@@ -123,23 +123,22 @@ namespace Brireria.UI.Program.Helper
                             {
                                 OfficeOrgPath = item.FilePath
                             };
-                            // PDFs switch pages by jumping; PowerPoint and every other document
-                            // type fade with Alpha. Any type that is neither Pdf nor Ppt is
-                            // treated as Word.
+                            // PDFs, PowerPoint and every other document type switch pages. Any
+                            // type that is neither Pdf nor Ppt is treated as Word.
                             if (item.FileExtendType == Base.Utils.Models.Enum.MediaStoreType.Pdf)
                             {
                                 officeData.OfficeType = OfficeDataType.Pdf;
-                                officeData.Type = SwitchingType.Jump;
+                                officeData.Type = SwitchingType.PAGE_SWITCH;
                             }
                             else if (item.FileExtendType == Base.Utils.Models.Enum.MediaStoreType.PPT)
                             {
                                 officeData.OfficeType = OfficeDataType.Ppt;
-                                officeData.Type = SwitchingType.Alpha;
+                                officeData.Type = SwitchingType.PAGE_SWITCH;
                             }
                             else
                             {
                                 officeData.OfficeType = OfficeDataType.Word;
-                                officeData.Type = SwitchingType.Alpha;
+                                officeData.Type = SwitchingType.PAGE_SWITCH;
                             }
 
                             widgetData.Metadata = officeData;
@@ -167,7 +166,7 @@ namespace Brireria.UI.Program.Helper
                         // that DataSource holds.
                         copyData.DataSource = copyData.OriginalDataSource;
                     }
-                    else if ((copyData.Type == MediaTypeEnum.Ppt.ToString()))
+                    else if ((copyData.Type == MediaTypeEnum.OfficeControl.ToString()))
                     {
                         // Metadata may already be an OfficeData object, or it may be serialized
                         // data that has to be parsed back before it can be used.
@@ -211,7 +210,7 @@ namespace Brireria.UI.Program.Helper
         public (int, int) GetWidgetWidthAndHeight(MediaTypeEnum mediaType, int programWidth, int programHeight)
         {
             int widgetWidth, widgetHeight;
-            if (mediaType == MediaTypeEnum.SingleLineColorfulText || mediaType == MediaTypeEnum.singleLineText_Traffic)
+            if (mediaType == MediaTypeEnum.SingleLineColorfulText || mediaType == MediaTypeEnum.SingleLineText)
             {
                 widgetWidth = programWidth;
                 // Single-line text gets the full program width and a fixed-feel strip height:
@@ -246,9 +245,9 @@ namespace Brireria.UI.Program.Helper
                 switch (item.ItemData.MediaType)
                 {
                     //外接数据 - Excel
-                    case MediaTypeEnum.DataTable:
+                    case MediaTypeEnum.TABLE:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Excel");
-                        widgetData.Type = MediaTypeEnum.DataTable.ToString();
+                        widgetData.Type = MediaTypeEnum.TABLE.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Duration = 10000;
                         widgetData.RepeatCount = 1;
@@ -279,9 +278,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountDown");
                         // Count-down and count-up both use the Timer type. Only the CountdownType
                         // given to TimerMedia tells them apart.
-                        widgetData.Type = MediaTypeEnum.Timer.ToString();
+                        widgetData.Type = MediaTypeEnum.COUNT_TIMER.ToString();
                         widgetData.BackgroundColor = "#00000000";
-                        widgetData.Metadata = new Core.Program.Models.JsonModel.TimerMedia.TimerMedia(CountdownType.Normal, programType.IsJtProgram());
+                        widgetData.Metadata = new Core.Program.Models.JsonModel.TimerMedia.TimerMedia(CountdownType.COUNT_DOWN, programType.IsJtProgram());
                         widgetData.Duration = 10000;
                         widgetData.RepeatCount = 1;
                         widgetData.FileSize = 1024;
@@ -291,9 +290,9 @@ namespace Brireria.UI.Program.Helper
                     //计时器
                     case MediaTypeEnum.TimerCountUp:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountUp");
-                        widgetData.Type = MediaTypeEnum.Timer.ToString();
+                        widgetData.Type = MediaTypeEnum.COUNT_TIMER.ToString();
                         widgetData.BackgroundColor = "#00000000";
-                        widgetData.Metadata = new Core.Program.Models.JsonModel.TimerMedia.TimerMedia(CountdownType.Count, programType.IsJtProgram());
+                        widgetData.Metadata = new Core.Program.Models.JsonModel.TimerMedia.TimerMedia(CountdownType.COUNT_UP, programType.IsJtProgram());
                         widgetData.Duration = 10000;
                         widgetData.RepeatCount = 1;
                         widgetData.FileSize = 1024;
@@ -301,9 +300,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
                     //倒数日
-                    case MediaTypeEnum.CountdownDay:
+                    case MediaTypeEnum.COUNT_DOWNER:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("Countdown_Text");
-                        widgetData.Type = MediaTypeEnum.CountdownDay.ToString();
+                        widgetData.Type = MediaTypeEnum.COUNT_DOWNER.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Metadata = new Core.Program.Models.JsonModel.CountdownMedia.Countdown();
                         widgetData.Duration = 10000;
@@ -346,9 +345,9 @@ namespace Brireria.UI.Program.Helper
                         widgetData.IsLoadingInfo = false;
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
-                    case MediaTypeEnum.Weather:
+                    case MediaTypeEnum.SIMPLE_WEATHER:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
-                        widgetData.Type = MediaTypeEnum.Weather.ToString();
+                        widgetData.Type = MediaTypeEnum.SIMPLE_WEATHER.ToString();
                         widgetData.BackgroundColor = "#00000000";
                         widgetData.Metadata = new Core.Program.Models.JsonModel.WeatherMedia.WeatherMediaInfo();
                         widgetData.Duration = 10000;
@@ -358,7 +357,7 @@ namespace Brireria.UI.Program.Helper
                         break;
 
                     //在交通进行的地方，如果输入框的排版是单向的，输入框的液要和输入框的大小一样
-                    case MediaTypeEnum.singleLineText_Traffic:
+                    case MediaTypeEnum.SingleLineText:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineText");
                         // Plain and traffic text share the ARCH_TEXT type. Single-line behavior
                         // comes only from the singleLine flag.
@@ -380,7 +379,7 @@ namespace Brireria.UI.Program.Helper
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
                     //多行文本
-                    case MediaTypeEnum.Text:
+                    case MediaTypeEnum.ARCH_TEXT:
                         widgetData.Name = Base.Utils.Helper.ResourceDictionaryManager.GetResource("Program_MediaType_MultilineText");
                         widgetData.Type = "ARCH_TEXT";
                         widgetData.BackgroundColor = Base.Utils.Helper.ResourceDictionaryManager.GetResourceObj<System.Windows.Media.SolidColorBrush>("ProgramEditBackground")?.ToString() ?? "";
@@ -403,7 +402,7 @@ namespace Brireria.UI.Program.Helper
                         widgetData.ShowPic = item.ItemData.IconSource ?? "";
                         break;
                     //彩色文字 - 多行文本
-                    case MediaTypeEnum.ColorfulMultiText:
+                    case MediaTypeEnum.COLORFUL_TEXT:
                     //彩色文字 - 单行文本
                     case MediaTypeEnum.SingleLineColorfulText:
                         // Single-line colorful text sizes its font from the height the same way as
@@ -500,7 +499,7 @@ namespace Brireria.UI.Program.Helper
                     // stored metadata object is changed here.
                     if (copyData.Type == MediaTypeEnum.DATABASE.ToString())
                     {
-                        copyData.Type = MediaTypeEnum.DataTable.ToString();
+                        copyData.Type = MediaTypeEnum.TABLE.ToString();
                         var metaData = widgetData.GetMetadata<DataBaseInfos>();
                         if (metaData != null)
                         {
@@ -532,7 +531,7 @@ namespace Brireria.UI.Program.Helper
             MediaTypeEnum type = (MediaTypeEnum)System.Enum.Parse(typeof(MediaTypeEnum), widget.Type);
             switch (type)
             {
-                case MediaTypeEnum.Weather:
+                case MediaTypeEnum.SIMPLE_WEATHER:
 
                     break;
                 case MediaTypeEnum.RT_MEDIA:

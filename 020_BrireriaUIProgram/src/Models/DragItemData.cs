@@ -50,7 +50,7 @@ namespace Brireria.UI.Program.Models
             MediaTypeEnum.TABLE => "Widget_Table.png",
             MediaTypeEnum.DATABASE => "Widget_DataBase.png",
             MediaTypeEnum.HTML => "widget_Html.png",
-            MediaTypeEnum.STREAM_MEDIA => "widget_stream_video.png",
+            MediaTypeEnum.STREAM_VIDEO => "widget_stream_video.png",
             MediaTypeEnum.SIMPLE_WEATHER => "widget_weather.png",
             MediaTypeEnum.ANALOG_CLOCK => "Widget_AnalogClock.png",
             MediaTypeEnum.DIGITAL_CLOCK => "Widget_DigitalClock.png",

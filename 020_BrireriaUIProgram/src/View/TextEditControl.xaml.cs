@@ -1766,7 +1766,7 @@ namespace Brireria.UI.Program.View
                     DialogBoxViewModel? dialogContent = dialogWindow.DataContext as DialogBoxViewModel;
                     if (dialogContent != null)
                     {
-                        dialogContent.SetDialogType(DialogType.WarningConfirmCancel, "");
+                        dialogContent.SetDialogType(DialogType.Warning, "");
                         dialogContent.Content = string.Format(ResourceDictionaryManager.GetResource("Program_Font_DeleteTip1") ?? "");
                         dialogContent.ContentTip = ResourceDictionaryManager.GetResource("Program_Font_DeleteTip2");
                         dialogContent.TipsVisibility = Visibility.Visible;

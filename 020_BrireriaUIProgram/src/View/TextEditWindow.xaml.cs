@@ -1244,7 +1244,7 @@ public partial class TextEditWindow : Window
             var font = CustomFontManager.AddFontToSystem(filePath);
             if (font == null)
             {
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), Common.Enum.ResultType.Fail);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"), Brireria.UI.Common.Enum.ResultType.Error);
                 return;
             }
 
@@ -1318,7 +1318,7 @@ public partial class TextEditWindow : Window
             var viewModel = window.DataContext as Device.ViewModel.DialogBoxViewModel;
             if (viewModel != null)
             {
-                viewModel.SetDialogType(Common.Enum.DialogType.Delete);
+                viewModel.SetDialogType(Brireria.UI.Common.Enum.DialogType.Warning);
 
                 viewModel.Content = string.Format(ResourceDictionaryManager.GetResource("Program_Font_DeleteTip1")??"");
                 viewModel.ContentTip =
@@ -1329,7 +1329,7 @@ public partial class TextEditWindow : Window
                         CustomFontManager.Instance.RemoveFont(selectedItem.FontFamilyName);
                         FontList.Remove(selectedItem);
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"),
-                            Common.Enum.ResultType.Success);
+                            Brireria.UI.Common.Enum.ResultType.Success);
                     };
                 
                 window.ShowDialog();

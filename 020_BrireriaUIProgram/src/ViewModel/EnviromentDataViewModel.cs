@@ -69,7 +69,7 @@ namespace Brireria.UI.Program.ViewModel
         /// This value is static and shared by every instance. Each constructor call overwrites it
         /// with its own media type.
         /// </summary>
-        public static MediaTypeEnum MediaType { get; set; } = MediaTypeEnum.Text;
+        public static MediaTypeEnum MediaType { get; set; } = MediaTypeEnum.RT_MEDIA;
         private readonly bool _isJtProgram;
 
         public EnviromentDataViewModel(ObservableCollection<EnvironmentDataItem> items, MediaTypeEnum mediaType, bool isWeather = false, bool isJtProgram = false)
@@ -80,7 +80,7 @@ namespace Brireria.UI.Program.ViewModel
 
             if (items == null)
             {
-                Items = SetDefault(IsWeather ? MediaTypeEnum.Weather : MediaTypeEnum.Text, _isJtProgram);
+                Items = SetDefault(IsWeather ? MediaTypeEnum.SIMPLE_WEATHER : MediaTypeEnum.RT_MEDIA, _isJtProgram);
                 UpdateAllSelectedState();
                 foreach (EnvironmentDataItem item in Items)
                 {
@@ -199,14 +199,14 @@ namespace Brireria.UI.Program.ViewModel
             mediaType != (MediaTypeEnum)byte.MaxValue
                 ? mediaType switch
                 {
-                    MediaTypeEnum.Weather => WeatherRTdataItems.SetWeatherDefault(isJtProgram),
-                    MediaTypeEnum.Text => WeatherRTdataItems.SetRTDefault(),
+                    MediaTypeEnum.SIMPLE_WEATHER => WeatherRTdataItems.SetWeatherDefault(isJtProgram),
+                    MediaTypeEnum.RT_MEDIA => WeatherRTdataItems.SetRTDefault(),
                     _ => WeatherRTdataItems.SetRTDefault()
                 }
                 : MediaType switch
                 {
-                    MediaTypeEnum.Weather => WeatherRTdataItems.SetWeatherDefault(isJtProgram),
-                    MediaTypeEnum.Text => WeatherRTdataItems.SetRTDefault(),
+                    MediaTypeEnum.SIMPLE_WEATHER => WeatherRTdataItems.SetWeatherDefault(isJtProgram),
+                    MediaTypeEnum.RT_MEDIA => WeatherRTdataItems.SetRTDefault(),
                     _ => WeatherRTdataItems.SetRTDefault()
                 };
 

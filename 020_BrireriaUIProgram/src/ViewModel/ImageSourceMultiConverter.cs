@@ -26,8 +26,8 @@ public class ImageSourceMultiConverter : IMultiValueConverter
         {
             switch (value.Value)
             {
-                case PublishErrorType.Media:
-                    // Only Media errors may pick their own icon through the supplied key; an empty
+                case PublishErrorType.MediaNotExist:
+                    // Only MediaNotExist errors may pick their own icon through the supplied key; an empty
                     // key falls back to the missing-media image.
                     if (!string.IsNullOrEmpty(nameOfImageSource))
                     {
@@ -36,10 +36,10 @@ public class ImageSourceMultiConverter : IMultiValueConverter
 
                     return ResourceDictionaryManager.GetResourceObj<ImageSource>(
                         "PublishCheck_MediaNotExistDrawingImage");
-                case PublishErrorType.Hdmiin:
+                case PublishErrorType.UnSupportHDMI:
                     return
                         ResourceDictionaryManager.GetResourceObj<ImageSource>("PublishCheck_UnSupportHDMIINDrawingImage");
-                case PublishErrorType.Widget:
+                case PublishErrorType.WidgetExistEmpty:
                     return
                         ResourceDictionaryManager.GetResourceObj<ImageSource>(
                             "PublishCheck_MediaNotExistDrawingImage");

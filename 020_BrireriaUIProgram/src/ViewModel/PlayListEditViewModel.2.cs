@@ -111,8 +111,8 @@ namespace Brireria.UI.Program.ViewModel
                 if (e.Data is DragWidgetItem<DragItemData> dragWidgetItem && dragWidgetItem.ItemData != null)
                 {
                     // 判断是否为设备视图数据
-                    isDeviceViewMode = dragWidgetItem.ItemData.MediaType == MediaType.DeviceVideoView ||
-                                       dragWidgetItem.ItemData.MediaType == MediaType.DeviceView;
+                    isDeviceViewMode = dragWidgetItem.ItemData.MediaType == Core.Program.Models.Enums.MediaTypeEnum.DeviceVideoView ||
+                                       dragWidgetItem.ItemData.MediaType == Core.Program.Models.Enums.MediaTypeEnum.DeviceView;
 
                     // 计算新容器的宽高
                     containerSize = WidgetDataManager.Instance.GetWidgetWidthAndHeight(
@@ -603,9 +603,9 @@ namespace Brireria.UI.Program.ViewModel
             if (data is PlayListData selectPro)
             {
                 // 将终端类型转换为字符串
-                var terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.ClientApp);
+                var terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.HostComputer);
                 TrackingPointManager.Instance.TryTrackProgramManagement(
-                    ProgramManagementOperationType.READ_PROGRAM,
+                    ProgramManagementOperationType.ReadProgram,
                     () => TrackingPointBuilder.BuildReadProgramProperties(
                         terminalType,
                         DeviceModel?.Sn ?? "",
@@ -772,7 +772,7 @@ namespace Brireria.UI.Program.ViewModel
                 // now; imports for other programs only show the result message.
                 if (PlayListModel?.Uuid == e.ProgramListData?.Uuid)
                 {
-                    LoadParams(PlayListModel, initQtAction: InitQtAction);
+                    LoadParams(PlayListModel, _selectSceneIndex, sceneDataQtChanged: InitQtAction);
                 }
             }
             else if (e.Status == ProgramImportFromDeviceTaskStatus.ImportFailed)

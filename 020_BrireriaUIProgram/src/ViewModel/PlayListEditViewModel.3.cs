@@ -39,7 +39,7 @@ namespace Brireria.UI.Program.ViewModel
         {
             vm.GetPlayListModelAction = () => this.PlayListModel;
             vm.GetDeviceModelAction = () => this.DeviceModel;
-            vm.OnPageChangedAction = (page) => this.SelectedSceneListItem = page;
+            vm.OnPageChangedAction = (page) => this.LoadParams(PlayListModel, IndexOfScene(PlayListModel, page?.Uuid));
             vm.OnPageAddedAction = (sourceUuid,sourceIndex) => this.AddSceneData(sourceUuid, sourceIndex);
             vm.OnPageDeletedAction = (uuid) => this.DeleteSceneData(uuid);
             vm.OnPageCopiedAction = (sourceUuid) => this.CopySceneData(sourceUuid);
@@ -53,6 +53,50 @@ namespace Brireria.UI.Program.ViewModel
                 this.PlayListModel = model;
                 UpdateJtProgramProtocol();
             };
+        }
+
+        /// <summary>
+        /// 页面在节目中的序号，找不到时为0
+        /// </summary>
+        private static int IndexOfScene(PlayListData playList, Guid? pageUuid)
+        {
+            return Math.Max(0, playList?.SceneItems.ToList().FindIndex(s => s.Uuid == pageUuid) ?? 0);
+        }
+
+        /// <summary>
+        /// 页面添加后，载入新页面
+        /// </summary>
+        private void AddSceneData(Guid pageUuid, int index)
+        {
+            LoadParams(PlayListModel, index);
+        }
+
+        /// <summary>
+        /// 页面删除后，从数据库重新载入节目，显示当前选中的页面
+        /// </summary>
+        private void DeleteSceneData(Guid pageUuid)
+        {
+            var model = PlayListService.Instance.GetPlayListDataByUuid(PlayListModel?.Uuid);
+            LoadParams(model, IndexOfScene(model, WidContainerSettingControlViewModel?.SelectedPage?.Uuid));
+        }
+
+        /// <summary>
+        /// 页面复制后，从数据库重新载入节目，显示复制出的页面
+        /// </summary>
+        private void CopySceneData(Guid pageUuid)
+        {
+            var model = PlayListService.Instance.GetPlayListDataByUuid(PlayListModel?.Uuid);
+            LoadParams(model, IndexOfScene(model, pageUuid));
+        }
+
+        /// <summary>
+        /// 页面变化后，更新设备与节目的关联关系
+        /// </summary>
+        private void UpdateCurrentDeviceRelatedPrograms(string sn, string uuid)
+        {
+            ClearRelatedProgramsAction?.Invoke();
+            TopSelectedRelatedProgramAction?.Invoke(uuid);
+            brireria.Core.Device.DeviceManager.Instance.UpdateDeviceRelatedPrograms(sn, uuid);
         }
         /// <summary>
         /// 模板选中的区域
@@ -328,7 +372,7 @@ namespace Brireria.UI.Program.ViewModel
                 vm.CallBack = res => {
                     switch (res)
                     {
-                        case GeneralPromptBoxResultType.Yes:
+                        case GeneralPromptBoxResultType.Confirm:
                             name = vm.TextBoxText;
                             break;
                         default:

@@ -73,7 +73,7 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
     private void SetJtTextDuration(WidgetData widget, WidgetPreviewBase widgetPreviewBase, long duration)
     {
         //如果是文本控件且开启音频
-        if (widget.Type == MediaTypeEnum.Text.ToString())
+        if (widget.Type == MediaTypeEnum.ARCH_TEXT.ToString())
         {
             var richTextModel = widget.GetMetadata<RichTextInfo>();
             if (richTextModel != null && richTextModel.Content.AudioAttribute != null && richTextModel.Content.AudioAttribute.Enable)
@@ -231,7 +231,7 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
             {
                 // Each layout border becomes one new empty container named and z-ordered by
                 // AddWidgetConToEditArea.
-                AddWidgetConToEditArea(SelectedSceneListItem, MediaTypeEnum.NewArea, null, -1,true, lb);
+                AddWidgetConToEditArea(SelectedSceneListItem, MediaTypeEnum.WidgetContainer, null, -1,true, lb);
             }
         }
 
@@ -256,7 +256,7 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
         var result = true;
         if (dialog.DataContext is DialogBoxViewModel data)
         {
-            data.SetDialogType(DialogType.PlayLis_Main_ReplaceLayout, ResourceDictionaryManager.GetResource("PlayList_ChangeLayoutTips"));
+            data.SetDialogType(DialogType.Warning, ResourceDictionaryManager.GetResource("PlayList_ChangeLayoutTips"));
             data.ContentTip = "";
             data.TipsVisibility = Visibility.Visible;
             data.ConfirmCallback = () => { result = true; };
@@ -510,7 +510,7 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
             case MediaTypeEnum.SIMPLE_WEATHER:
                 widgetPreview = new SimpleWeatherWidgetPreview(containerId, widget,isCreate);
                 break;
-            case MediaTypeEnum.Text:
+            case MediaTypeEnum.ARCH_TEXT:
                 // Text widgets use the JT preview only in JT program mode.
                 if (IsJtProgram)
                 {
@@ -521,7 +521,7 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
                     widgetPreview = new TextWidgetPreview(containerId, widget,isCreate);
                 }
                 break;
-            case MediaTypeEnum.Doc:
+            case MediaTypeEnum.OfficeControl:
                 widgetPreview = new DocumentWidgetPreview(containerId, widget,isCreate);
                 break;
             case MediaTypeEnum.COLORFUL_TEXT:
@@ -554,7 +554,7 @@ public partial class PlayListEditViewModel : UiDeviceSelectedViewModel
             case MediaTypeEnum.DIGITAL_CLOCK:
                 widgetPreview = new DigitalClockWidgetPreview(containerId, widget, isCreate);
                 break;
-            case MediaTypeEnum.TimerTask:
+            case MediaTypeEnum.COUNT_TIMER:
                 widgetPreview = new TimerMediaWidgetPreview(containerId, widget,isCreate);
                 break;
         }

@@ -64,7 +64,7 @@ namespace Brireria.UI.Program.ViewModel
                 _fileItems = value;
                 MediumDropHandler.AllFileItems = _fileItems;
                 MediumDragHandler.AllFileItems = _fileItems;
-                RaisePropertyChanged(() => FileItems);
+                RaisePropertyChanged(nameof(FileItems));
             }
         }
 
@@ -81,7 +81,7 @@ namespace Brireria.UI.Program.ViewModel
                 if (_selectedTabIndex != value)
                 {
                     _selectedTabIndex = value;
-                    RaisePropertyChanged(() => SelectedTabIndex);
+                    RaisePropertyChanged(nameof(SelectedTabIndex));
                 }
             }
         }
@@ -97,7 +97,7 @@ namespace Brireria.UI.Program.ViewModel
                 if (_selectedPropertySettingIndex != value)
                 {
                     _selectedPropertySettingIndex = value;
-                    RaisePropertyChanged(() => SelectedPropertySettingIndex);
+                    RaisePropertyChanged(nameof(SelectedPropertySettingIndex));
                 }
             }
         }
@@ -125,7 +125,7 @@ namespace Brireria.UI.Program.ViewModel
         }
         public ICommand BatchPublishCommand
         {
-            get { return batchPublishCommand ?? (batchPublishCommand = new DelegateCommand<object>(OnBatchPublishCommand)); }
+            get { return batchPublishCommand ?? (batchPublishCommand = new DelegateCommand<object>(_ => OnBatchPublishCommand())); }
         }
         public async Task OnScreenShot()
         {
@@ -154,9 +154,9 @@ namespace Brireria.UI.Program.ViewModel
         /// <param name="obj"></param>
         private void OnPublishCommand(object obj)
         {
-            // A device that is not authorised, or whose status is unknown, triggers the login flow
-            // instead of a publish.
-            if (_deviceModel.Status == Device.DeviceStatus.NonAuth || DeviceModel.Status == Device.DeviceStatus.Unknown)
+            // A device that is online but not logged in triggers the login flow instead of a
+            // publish.
+            if (_deviceModel.Status == brireria.Core.Device.Model.Device.DeviceStatus.OnlineNotLogged)
             {
                 LoginAction?.Invoke();
             }
@@ -171,8 +171,8 @@ namespace Brireria.UI.Program.ViewModel
             }
         }
         /// <summary>
-        /// This overload does all its work on a pool thread. Any UI feedback from inside it
-        /// therefore has to go through DispatcherHelper.
+        /// This overload does all its work on a pool thread. The publish runs as a task-center
+        /// task, whose progress and result come back through the TaskCenter messages.
         /// </summary>
         private async void OnPublishCommand(PlayListData playListData)
         {
@@ -186,177 +186,10 @@ namespace Brireria.UI.Program.ViewModel
                 // publish carries on.
                 OnScreenShot();
 
-                // GT programs go through their own publish-info path and skip the scene flattening
-                // below.
-                if (playListData.GetProgramType() == ProgramTypeEnum.GT)
-            {
-                this.OnReceivePublishInfo(playListData);
-                return;
-            }
-            foreach (var sceneItem in playListData.SceneItems)
-            {
-                // Every scene is published starting from its first page.
-                sceneItem.Page.PageIndex = 0;
-            }
-            PublishResult result;
-                // A JT program with exactly one scene and no "TIMING" entry is published as a
-                // single scene. It gets a new Uuid, takes the program name, sits at z-order 0, and
-                // its enable window spans the full MILLISECOND_MIN to MILLISECOND_MAX range so it
-                // always plays.
-                if (playListData.SceneItems.Count == 1 && playListData.GetProgramType() == ProgramTypeEnum.JT && !playListData.Scenes.Contains("TIMING"))
-            {
-                var scene = playListData.SceneItems[0];
-                scene.Uuid = Guid.NewGuid();
-                scene.Name = playListData.Name;
-                scene.IsSingle = true;
-                scene.ZOrder = 0;
-                scene.SceneEnableTime.StartTimeStamp = TimeUtility.MILLISECOND_MIN;
-                    scene.SceneEnableTime.EndTimeStamp = TimeUtility.MILLISECOND_MAX;
-                    // Clear and re-add keeps the same scene object, now marked IsSingle, as the
-                    // only entry in the list.
-                    playListData.SceneItems.Clear();
-                    playListData.SceneItems.Add(scene);
-                    result = ProgramManagerHelper.Instance.PublishProgramToDevice(
-                        (ProgramTypeEnum) Enum.Parse(typeof(ProgramTypeEnum), playListData.Type),
-                        playListData, this.HasSchedule, this.DeviceModel.Sn, this.publishPlayListName, this.IsPublishImmediately);
-
-                    if (result == null)
-                    {
-                        // A null result means the publish failed, and the error box has to be
-                        // shown on the UI thread.
-                        DispatcherHelper.Instance.DispatchAction(() =>
-                        {
-                            ResultBox.Instance.ShowResult(
-                                ResourceDictionaryManager.GetResource("Program_ProgramPublishFailed"),
-                                ResultType.Error);
-                        });
-
-                        return;
-                    }
-                    foreach (var p in result.NotReadyFileInfos)
-                    {
-                        NLogHelper.LogInfo(LogModuleType.Device, $"OnPublishCommand Not ready file name: {p.Name}, path: {p.Path}");
-                    }
-                    foreach (var p in result.ReadyFileInfos)
-                    {
-                        NLogHelper.LogInfo(LogModuleType.Device, $"OnPublishCommand ready file name: {p.Name}, path: {p.Path}, " +
-                                                                 $"dest path: {p.DestDevicePath}, front dest path: {p.FrontDestDevicePath}");
-                    }
-                    // The single-scene path returns here without posting UpdateComplete, unlike
-                    // the general path below.
-                    return;
-                }
-
-                result = ProgramManagerHelper.Instance.PublishProgramToDevice(
-                    (ProgramTypeEnum) Enum.Parse(typeof(ProgramTypeEnum), playListData.Type),
-                    playListData, this.HasSchedule, this.DeviceModel.Sn, this.publishPlayListName, this.IsPublishImmediately);
-
-                if (result == null)
-                {
-                    DispatcherHelper.Instance.DispatchAction(() =>
-                    {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_ProgramPublishFailed"),
-                            ResultType.Error);
-                    });
-
-                    return;
-                }
-                foreach (var p in result.NotReadyFileInfos)
-                {
-                    NLogHelper.LogInfo(LogModuleType.Device, $"OnPublishCommand Not ready file name: {p.Name}, path: {p.Path}");
-                }
-                foreach (var p in result.ReadyFileInfos)
-                {
-                    NLogHelper.LogInfo(LogModuleType.Device, $"OnPublishCommand ready file name: {p.Name}, path: {p.Path}, " +
-                                                             $"dest path: {p.DestDevicePath}, front dest path: {p.FrontDestDevicePath}");
-                }
-                // UpdateComplete is posted with a null DeviceModel once the publish has been
-                // handed off.
-                if (this.TryGetInnerMessageCenter(out var innerMessageCenter))
-                {
-                    innerMessageCenter.PostMessage(InnerMessageType.UpdateComplete,
-                    new InnerMessageState() { DeviceModel = null });
-                }
+                // Each publish gets a fresh uuid, so repeated publishes of the same program are
+                // separate tasks.
+                Core.Program.Publish.Publish.StartPublish(DeviceModel, playListData, Guid.NewGuid().ToString());
             });
-        }
-
-        /// <summary>
-        /// 批量发布命令
-        /// </summary>
-        /// <param name="obj"></param>
-        private async void OnBatchPublishCommand(object obj)
-        {
-            await Task.Run(()=>
-            { 
-                if (PlayListModel == null)
-            {
-                NLogHelper.LogInfo(LogModuleType.Program, "PlayListModel is null");
-                return;
-            }
-
-            if (!CheckIpAddress())
-            {
-                NLogHelper.LogInfo(LogModuleType.Program, "IP Address not match");
-                ResultBox.Instance.ShowResult(
-                    ResourceDictionaryManager.GetResource("Program_IpAddressOutOfRange", null),
-                    ResultType.Error);
-                return;
-            }
-
-            DeviceModel = MainWindowViewModel.Instance.CurrentDeviceModel;
-            if (DeviceModel != null)
-            {
-                IsShowPopup = false;
-                 var innerMessageCenter = this.GetInnerMessageCenter();
-                // If this device and program show a changed publish state, that state is reported
-                // first. Only Success or IsNotAllow lets the batch dialog open.
-                if (ProgramDataHelper.Instance.ProgramData.IsProgramStateChange(DeviceModel.Sn,
-                                        PlayListModel.Uuid.ToString(), PlayListModel.Type, out var programData))
-                {
-                    var ret = ProgramManagerHelper.Instance.ReceiveProgramPublishState(PlayListModel.Type, programData,
-                        DeviceModel.Sn);
-                    if (ret != (int)Device.DeviceCommonStatus.Success && ret != (int)Device.DeviceUpgradeOtaStatus.IsNotAllow) 
-                    {
-                        return;
-                    }
-                }
-                // The batch window is modal and must be created on the UI thread, so this thread
-                // waits until the dialog is closed.
-                DispatcherHelper.Instance.DispatchAction(() =>
-                {
-                    var batchPublishViewModel = new BatchPublishViewModel();
-                    batchPublishViewModel.IsPublishImmediately = IsPublishImmediately;
-                    batchPublishViewModel.PlaylistName = publishPlayListName;
-                    batchPublishViewModel.HasSchedule = HasSchedule;
-
-                    if (PlayListModel is JtPlayListData)
-                    {
-                        batchPublishViewModel.PublishProgram = PlayListModel;
-                        batchPublishViewModel.PublishEntity = PublishProgramEntity.jtProgram;
-                    }
-
-                    if (PlayListModel is GTPlayListData)
-                    {
-                        batchPublishViewModel.PublishProgram = PlayListModel;
-                        batchPublishViewModel.PublishEntity = PublishProgramEntity.gtProgram;
-                    }
-
-                    // The currently selected device is placed at the front of the batch selection.
-                    batchPublishViewModel.SelectedItems?.Insert(0, MainWindowViewModel.Instance.GetRightPoSelectedData(null));
-                    var viewWin = new BatchPublishWindow(batchPublishViewModel);
-                    // Removing the handler before adding it ensures it is attached exactly once.
-                    viewWin.Close -= batchPublishWindow_Close;
-                    viewWin.Close += batchPublishWindow_Close;
-                    viewWin.ShowDialog();
-                });
-
-            if (innerMessageCenter != null)
-                {
-                    innerMessageCenter.PostMessage(InnerMessageType.UpdateComplete,
-                    new InnerMessageState() { DeviceModel = null });
-                }
-            }
-             });
         }
 
         private void batchPublishWindow_Close(object sender, EventArgs e)
@@ -739,12 +572,12 @@ namespace Brireria.UI.Program.ViewModel
 
             if (playListModel != null)
             {
-                var terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Local);
+                var terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.HostComputer);
                 TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.SaveProgramData,
                     () => TrackingPointBuilder.BuildGenerateProgramProperties(terminalType, DeviceModel?.Sn ?? "", this.playListModel.Name, true));
             }
 
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_SaveSuccess"));
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_SaveSuccess"), ResultType.Success);
         }
         #endregion
 
@@ -815,7 +648,7 @@ namespace Brireria.UI.Program.ViewModel
                     if (SelectedSceneListItem.Rules.ToUpper().Equals("TIMES"))
                     {
                         //刷新节目列表中的节目时长
-                        SelectedSceneListItem.SetTotalDurationByPlayListData(
+                        Brireria.Core.Program.Utils.SetTotalDurationByPlayListData(SelectedSceneListItem,
                             ProgramType.IsJtProgram());
                     }
                 }
@@ -969,7 +802,7 @@ namespace Brireria.UI.Program.ViewModel
                 // Every widget shares its container's Layout instance, so moving the container
                 // moves its widgets.
                 widgetData.Layout = currentContainer.Layout;
-                WidgetDataManager.Instance.UpdateMetaData(widgetData, nWData: currentContainer.Layout);
+                WidgetDataManager.Instance.UpdateMetaData(widgetData, currentContainer.Layout);
                 //判断选中新增的部件中，如果存在容器中存在excel固定行数部件 /非固定行数部件 则删除当前部件
                 if (CheckContainerHasExcelFixedRowsWidget(currentContainer))
                 {
@@ -1017,7 +850,7 @@ namespace Brireria.UI.Program.ViewModel
             SaveData();
 
             ProgramRealTimeCheck();
-            RaisePropertyChanged(() => ClearIsEnabled);
+            RaisePropertyChanged(nameof(ClearIsEnabled));
         }
     }
 }

@@ -144,7 +144,7 @@ namespace Brireria.UI.Program.ViewModel
         {
             // True when any Word widget in the area has at least one fixed row; a widget with no
             // metadata counts as zero fixed rows.
-            return widgetContainerData.Contents.Widgets.Any(n => n.Type == MediaTypeEnum.OfficeWord.ToString() && (n.GetMetadata<OfficeData>()?.FixedRows ?? 0) > 0);
+            return widgetContainerData.Contents.Widgets.Any(n => n.Type == MediaTypeEnum.OfficeControl.ToString() && n.GetMetadata<OfficeData>()?.OfficeType == OfficeDataType.Word && (n.GetMetadata<OfficeData>()?.FixedRows ?? 0) > 0);
         }
 
         public void OnDeleteWidgetContainer()
@@ -241,7 +241,7 @@ namespace Brireria.UI.Program.ViewModel
         {
             try
             {
-                if (widgetData.Type == MediaTypeEnum.OfficeExcel.ToString())
+                if (widgetData.Type == MediaTypeEnum.OfficeControl.ToString() && widgetData.GetMetadata<OfficeData>()?.OfficeType == OfficeDataType.Excel)
                 {
                     if (widgetData?.OriginalDataSource != null)
                     {
@@ -523,7 +523,7 @@ namespace Brireria.UI.Program.ViewModel
 
             foreach (var mWidget in currentContainer.Contents.Widgets)
             {
-                if (mWidget.Type != MediaTypeEnum.OfficeWord.ToString())
+                if (mWidget.Type != MediaTypeEnum.OfficeControl.ToString() || mWidget.GetMetadata<OfficeData>()?.OfficeType != OfficeDataType.Word)
                 {
                     continue;
                 }
@@ -552,7 +552,7 @@ namespace Brireria.UI.Program.ViewModel
                 var excelData = mWidget.GetMetadata<OfficeData>();
                 // Split-Excel data is left alone; only other office data gets its pictures
                 // reloaded.
-                if (excelData != null && excelData.OfficeType != OfficeDataType.ExcelSplits)
+                if (excelData != null && excelData.OfficeType != OfficeDataType.Excel)
                 {
                     var mPropertyView = RightPropertyControlManager.Instance.GetOrCreatePropertyControl(mWidget, ProgramRealTimeCheck);
                     if (mPropertyView != null && mPropertyView.DataContext is WordPropertyControlViewModel excelPropertyContromViewModel)

@@ -374,7 +374,7 @@ namespace Brireria.UI.Program.ViewModel
             DialogWindow win = new DialogWindow(true);
             if (win.DataContext is DialogBoxViewModel viewmodel)
             {
-                viewmodel.SetDialogType(DialogType.ConfirmCancel, "");
+                viewmodel.SetDialogType(DialogType.Confirm, "");
                 viewmodel.Content = ResourceDictionaryManager.GetResource("PlayList_Edit_ClearTip", null);
                 viewmodel.ConfirmCallback = () =>
                 {

@@ -110,10 +110,9 @@ namespace Brireria.UI.Program.ViewModel
         /// <param name="obj"></param>
         private void OnPartialUpdateCommand(object? obj)
         {
-            // Partial updates need a logged-in device. A device that is not logged in or failed to
-            // log in triggers the login action instead of opening the dialog.
-            if (_deviceModel.Status == DeviceStatus.NotLogged
-                || DeviceModel.Status == DeviceStatus.LoginFailed)
+            // Partial updates need a logged-in device. A device that is online but not logged in
+            // triggers the login action instead of opening the dialog.
+            if (_deviceModel.Status == DeviceStatus.OnlineNotLogged)
             {
                 LoginAction?.Invoke();
                 return;
@@ -529,10 +528,10 @@ namespace Brireria.UI.Program.ViewModel
                 {
                     // A direction of "0" means right-move and preview direction 0. Any other
                     // string gives left-move and direction 1.
-                    ContainerSelected.Border.Effects.MoveType = direction == "0" ? MoveType.RightMove : MoveType.LeftMove;
+                    ContainerSelected.Border.Effects.MoveType = direction == "0" ? MoveType.CLOCK_WISE : MoveType.ANTI_CLOCK_WISE;
                     containerPreview?.SetWidgetBorderDirection(direction == "0" ? 0 : 1);
 
-                    SaveData(isDelete: true);
+                    SaveData(true);
                 }
             }
 
@@ -554,7 +553,7 @@ namespace Brireria.UI.Program.ViewModel
 
                 containerPreview?.SetWidgetBorderBackColor(value);
 
-                SaveData(isDelete: true);
+                SaveData(true);
             }
         }
 
@@ -573,7 +572,7 @@ namespace Brireria.UI.Program.ViewModel
 
                 containerPreview?.SetWidgetBorderGraColor(value);
 
-                SaveData(isDelete: true);
+                SaveData(true);
             }
         }
 
@@ -594,7 +593,7 @@ namespace Brireria.UI.Program.ViewModel
                 // and is previewed as 1.
                 containerPreview?.SetWidgetBorderWidth(value < 1 ? 1 : value);
 
-                SaveData(isDelete: true);
+                SaveData(true);
             }
         }
         /// <summary>
@@ -610,7 +609,7 @@ namespace Brireria.UI.Program.ViewModel
                 var value = Convert.ToInt32(scrollSpeed);
                 ContainerSelected.Border.Effects.Speed = value;
                 containerPreview.SetWidgetBorderScrollSpeed(value);
-                SaveData(isDelete: true);
+                SaveData(true);
             }
         }
         /// <summary>
@@ -634,7 +633,7 @@ namespace Brireria.UI.Program.ViewModel
 
                 containerPreview.SetWidgetBorderType(patternStylesSelected.Mvalue, patternStylesSelected.ImagePath);
                 containerPreview?.SetWidgetBorderWidth(width1);
-                SaveData(isDelete: true);
+                SaveData(true);
             }
         }
         /// <summary>
@@ -663,7 +662,7 @@ namespace Brireria.UI.Program.ViewModel
                     width < 1 ? 1 : width);
                 containerPreview?.SetWidgetBorderBackColor(FirstBColor);
                 containerPreview?.SetWidgetBorderGraColor(SecondBColor);
-                SaveData(isDelete: true);
+                SaveData(true);
             }
         }
         /// <summary>
@@ -689,7 +688,7 @@ namespace Brireria.UI.Program.ViewModel
                     ContainerSelected.Border.Width = 0;
                     ContainerSelected.Border.Style = 0;
                     ContainerSelected.Border.BackgroundColor = "#00000000";
-                    SaveData(isDelete: true);
+                    SaveData(true);
 
                     break;
                 case 1:
@@ -699,7 +698,7 @@ namespace Brireria.UI.Program.ViewModel
                     // colors. InitBorderStyles then overwrites them with the defaults.
                     BorderStylesSelected = BorderStyles.FirstOrDefault();
                     InitBorderStyles(containerPreview);
-                    SaveData(isDelete: true);
+                    SaveData(true);
 
                     break;
                 case 2:
@@ -714,7 +713,7 @@ namespace Brireria.UI.Program.ViewModel
                         ContainerSelected.Border.OriginalBorderSource = PatternStylesSelected.ImagePath;
                     }
                     InitPatternBorder(containerPreview);
-                    SaveData(isDelete: true);
+                    SaveData(true);
 
                     break;
             }
@@ -732,7 +731,7 @@ namespace Brireria.UI.Program.ViewModel
                 ContainerSelected.Border.BackgroundColor = "#FF0000";
                 ContainerSelected.Border.ForegroundColor = "#00FF00";
                 ContainerSelected.Border.Effects.Speed = 2;
-                ContainerSelected.Border.Effects.MoveType = MoveType.RightMove;
+                ContainerSelected.Border.Effects.MoveType = MoveType.CLOCK_WISE;
                 containerPreview?.SetWidgetBorderWidth(1);
                 containerPreview?.SetWidgetBorderBackColor("#FF0000");
                 containerPreview?.SetWidgetBorderGraColor("#00FF00");
@@ -760,7 +759,7 @@ namespace Brireria.UI.Program.ViewModel
             if (containerPreview != null)
             {
                 ContainerSelected.Border.Effects.Speed = 2;
-                ContainerSelected.Border.Effects.MoveType = MoveType.RightMove;
+                ContainerSelected.Border.Effects.MoveType = MoveType.CLOCK_WISE;
                 containerPreview?.SetWidgetBorderScrollSpeed(2);
                 containerPreview?.SetWidgetBorderDirection(0);
                 // This goes through the setter, so when the speed actually changes it is pushed to

@@ -633,7 +633,7 @@ namespace Brireria.UI.Program.ViewModel
         /// Parameter loads for a playlist and index go through a debouncer, so quick repeated
         /// requests cause fewer loads.
         /// </summary>
-        private readonly ActionDebouncer<(PlayListData playList, int index, Action completeAction, Action error)> _loadParamsDebouncer = new ActionDebouncer<(PlayListData, int, Action, Action)>();
+        private readonly ActionDebouncer<(PlayListData data, int index, Action action, Action sceneDataQtChanged)> _loadParamsDebouncer = new ActionDebouncer<(PlayListData, int, Action, Action)>(TimeSpan.Zero);
         private Action _sceneDataChanged;
         private Action _sceneDataQtChanged;
         private int _selectSceneIndex = 0;

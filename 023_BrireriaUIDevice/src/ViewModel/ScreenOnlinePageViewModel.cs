@@ -199,11 +199,11 @@ namespace Brireria.UI.Device.ViewModel
 
         private void OnUCTerminalManage(object obj)
         {
-            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ClickProgramTab, () =>
+            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ProgramProduction, () =>
             {
                 return TrackingPointBuilder.BuildDeviceTabClickProperties(
-                    DeviceTabClickOperationType.ClickProgramTab,
-                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.DeviceGroupPage : DevicePageName.DevicePage,
+                    DeviceTabClickOperationType.ProgramProduction,
+                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.Group : DevicePageName.Device,
                     _treeDeviceItemModel?.DeviceModel.Sn ?? "");
             });
             // Reloads the program model only when the device type changed since the last
@@ -252,11 +252,11 @@ namespace Brireria.UI.Device.ViewModel
 
         private void OnScheduleManage(object obj)
         {
-            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ClickScheduleTab, () =>
+            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.SchedulePlan, () =>
             {
                 return TrackingPointBuilder.BuildDeviceTabClickProperties(
-                    DeviceTabClickOperationType.ClickScheduleTab,
-                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.DeviceGroupPage : DevicePageName.DevicePage,
+                    DeviceTabClickOperationType.SchedulePlan,
+                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.Group : DevicePageName.Device,
                     _treeDeviceItemModel?.DeviceModel.Sn ?? "");
             });
             ProgramBtnCheck = false;
@@ -324,11 +324,11 @@ namespace Brireria.UI.Device.ViewModel
         public ICommand ProtocolDebuggingCommand => new DelegateCommand<object>(OnProtocolDebugging, arg => true);
         private void OnProtocolDebugging(object obj)
         {
-            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ClickProtocolDebugTab, () =>
+            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ProtocolDebug, () =>
             {
                 return TrackingPointBuilder.BuildDeviceTabClickProperties(
-                    DeviceTabClickOperationType.ClickProtocolDebugTab,
-                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.DeviceGroupPage : DevicePageName.DevicePage,
+                    DeviceTabClickOperationType.ProtocolDebug,
+                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.Group : DevicePageName.Device,
                     _treeDeviceItemModel?.DeviceModel.Sn ?? "");
             });
             SetProgramProtocolDebugging(_isChangedDeviceType);
@@ -381,11 +381,11 @@ namespace Brireria.UI.Device.ViewModel
 
         private void OnRealTimeDebugging(object obj)
         {
-            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ClickRealtimeDebugTab, () =>
+            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.RealtimeDebug, () =>
             {
                 return TrackingPointBuilder.BuildDeviceTabClickProperties(
-                    DeviceTabClickOperationType.ClickRealtimeDebugTab,
-                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.DeviceGroupPage : DevicePageName.DevicePage,
+                    DeviceTabClickOperationType.RealtimeDebug,
+                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.Group : DevicePageName.Device,
                     _treeDeviceItemModel?.DeviceModel.Sn ?? "");
             });
             ProgramBtnCheck = false;
@@ -445,11 +445,11 @@ namespace Brireria.UI.Device.ViewModel
 
         private void OnMonitoringManage(object obj)
         {
-            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.ClickMonitorTab, () =>
+            TrackingPointManager.Instance.TryTrackDeviceTabClick(DeviceTabClickOperationType.MonitorControl, () =>
             {
                 return TrackingPointBuilder.BuildDeviceTabClickProperties(
-                    DeviceTabClickOperationType.ClickMonitorTab,
-                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.DeviceGroupPage : DevicePageName.DevicePage,
+                    DeviceTabClickOperationType.MonitorControl,
+                    (_treeDeviceItemModel?.IsGroup == true) ? DevicePageName.Group : DevicePageName.Device,
                     _treeDeviceItemModel?.DeviceModel.Sn ?? "");
             });
             ProgramBtnCheck = false;

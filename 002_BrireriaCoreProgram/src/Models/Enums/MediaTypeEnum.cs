@@ -177,6 +177,12 @@ public enum MediaTypeEnum : byte
     DATABASE = 209,
 
     /// <summary>
+    /// 设备画面、设备视频画面（拖入编辑区时按类型定大小，放在左上角）
+    /// </summary>
+    DeviceView = 211,
+    DeviceVideoView = 212,
+
+    /// <summary>
     /// 字库
     /// </summary>
     FONT = 253,

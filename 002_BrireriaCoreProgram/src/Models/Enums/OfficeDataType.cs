@@ -8,4 +8,9 @@ public enum OfficeDataType : byte
     Word,
     Excel,
     Ppt,
+
+    /// <summary>
+    /// PDF文档
+    /// </summary>
+    Pdf,
 }

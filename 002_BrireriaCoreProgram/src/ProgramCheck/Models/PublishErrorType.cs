@@ -21,4 +21,27 @@ public enum PublishErrorType
     [Description("流媒体地址为空")] StreamMediaAddressIsEmpty = 7,
     [Description("RSS地址为空")] RssAddressIsEmpty = 8,
     [Description("Office解析失败")] OfficeAnalysisFailed = 9,
+    /// <summary>
+    /// 页面已存在（节目编辑发布检查列表使用）
+    /// </summary>
+    PageExist = 10,
+    /// <summary>
+    /// 页面循环已存在（节目编辑发布检查列表使用）
+    /// </summary>
+    PageLoopExist = 11,
+    /// <summary>
+    /// 窗口内容错误，及终端不支持的区域、箱体数、双屏、小部件、纯文本、页面、分屏、OSD、打印、分辨率（节目编辑发布检查使用）
+    /// </summary>
+    WidgetContainerContent = 12,
+    UnSupportArea = 13,
+    UnSupportBoxNum = 14,
+    UnSupportDoubleScreen = 15,
+    UnSupportWidget = 16,
+    UnSupportPureText = 17,
+    UnSupportPage = 18,
+    UnSupportFractationScreen = 19,
+    UnSupportScreenSplit = 20,
+    UnSupportOSD = 21,
+    UnSupportPrint = 22,
+    UnSupportResolution = 23,
 }

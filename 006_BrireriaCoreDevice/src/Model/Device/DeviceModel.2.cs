@@ -6,7 +6,11 @@ namespace brireria.Core.Device.Model.Device
     public enum DeviceType
     {
         CommonDevice = 0,
-        VirtualDevice = 9
+        VirtualDevice = 9,
+        JT,
+        Large_Size_Monitor,
+        DPOPlayer,
+        J5000_IP01
     }
 
 
@@ -47,7 +51,14 @@ namespace brireria.Core.Device.Model.Device
         /// <summary>
         /// 恢复出厂值
         /// </summary>
-        Reset = 5
+        Reset = 5,
+
+        ScreenSwitchResolution = 6,
+
+        /// <summary>
+        /// 配屏下发后结束加载
+        /// </summary>
+        StopLoading = 7
     }
 
     /// <summary>

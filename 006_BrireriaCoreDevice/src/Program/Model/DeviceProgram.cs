@@ -59,6 +59,14 @@ namespace Brireria.Core.Device.Program.Model
         /// <summary>
         /// partialUpdate goes beyond the three kinds the summary names.
         /// </summary>
-        partialUpdate
+        partialUpdate,
+        /// <summary>
+        /// 图片（断网图片等）列表
+        /// </summary>
+        Image,
+        /// <summary>
+        /// 教育屏截图节目
+        /// </summary>
+        EduScreenSnapshot
     }
 }

@@ -142,5 +142,9 @@ namespace Brireria.Core.Device.WebSocketChannel.Model
         /// 屏幕分辨率
         /// </summary>
         screenSize,
+        /// <summary>
+        /// 接收卡参数备份下发结果
+        /// </summary>
+        TPMessageTopicSetRCParamBackup,
     }
 }

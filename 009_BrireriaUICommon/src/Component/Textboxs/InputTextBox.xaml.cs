@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace Brireria.UI.Common.Component.Textboxs
 {
@@ -109,6 +110,80 @@ namespace Brireria.UI.Common.Component.Textboxs
             // Clears Text, not TextContent. The clear command is never set here, so it stays null
             // unless a binding or template supplies one.
             SetValue(TextProperty, "");
+        }
+
+        public static readonly DependencyProperty InputsProperty =
+            DependencyProperty.Register("Inputs", typeof(string), typeof(InputTextBox),
+                new FrameworkPropertyMetadata { DefaultValue = null, BindsTwoWayByDefault = true, PropertyChangedCallback = OnInputsChanged });
+        public static readonly DependencyProperty HintProperty =
+            DependencyProperty.Register("Hint", typeof(string), typeof(InputTextBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty HintColorProperty =
+            DependencyProperty.Register("HintColor", typeof(Brush), typeof(InputTextBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty DefaultTextColorProperty =
+            DependencyProperty.Register("DefaultTextColor", typeof(Brush), typeof(InputTextBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsSupportWhitespaceProperty =
+            DependencyProperty.Register("IsSupportWhitespace", typeof(bool), typeof(InputTextBox), new PropertyMetadata(true));
+
+        /// <summary>
+        ///     输入内容（与 Text 双向同步）
+        /// </summary>
+        public string Inputs
+        {
+            get => (string)GetValue(InputsProperty);
+            set => SetValue(InputsProperty, value);
+        }
+
+        /// <summary>
+        ///     提示文字
+        /// </summary>
+        public string Hint
+        {
+            get => (string)GetValue(HintProperty);
+            set => SetValue(HintProperty, value);
+        }
+
+        /// <summary>
+        ///     提示文字颜色
+        /// </summary>
+        public Brush HintColor
+        {
+            get => (Brush)GetValue(HintColorProperty);
+            set => SetValue(HintColorProperty, value);
+        }
+
+        /// <summary>
+        ///     默认文字颜色
+        /// </summary>
+        public Brush DefaultTextColor
+        {
+            get => (Brush)GetValue(DefaultTextColorProperty);
+            set => SetValue(DefaultTextColorProperty, value);
+        }
+
+        /// <summary>
+        ///     是否允许输入空格
+        /// </summary>
+        public bool IsSupportWhitespace
+        {
+            get => (bool)GetValue(IsSupportWhitespaceProperty);
+            set => SetValue(IsSupportWhitespaceProperty, value);
+        }
+
+        private static void OnInputsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is InputTextBox inputTextBox && inputTextBox.Text != (string)e.NewValue)
+            {
+                inputTextBox.Text = (string)e.NewValue;
+            }
+        }
+
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (Inputs != Text)
+            {
+                Inputs = Text;
+            }
         }
 
         public InputTextBox()

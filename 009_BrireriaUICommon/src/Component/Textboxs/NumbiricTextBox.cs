@@ -49,6 +49,47 @@ namespace Brireria.UI.Common.Component.Textboxs
             DataObject.AddPastingHandler(this, TextBoxPasting);
         }
 
+        public static readonly DependencyProperty IsCanTextMaxLengthProperty =
+            DependencyProperty.Register("IsCanTextMaxLength", typeof(bool), typeof(NumbiricTextBox), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsShowErrorTxtProperty =
+            DependencyProperty.Register("IsShowErrorTxt", typeof(bool), typeof(NumbiricTextBox), new PropertyMetadata(false));
+        public static readonly DependencyProperty WatermarkTextProperty =
+            DependencyProperty.Register("WatermarkText", typeof(string), typeof(NumbiricTextBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty ErrorTextProperty =
+            DependencyProperty.Register("ErrorText", typeof(string), typeof(NumbiricTextBox), new PropertyMetadata(null));
+        /// <summary>
+        /// 是否允许输入到最大长度
+        /// </summary>
+        public bool IsCanTextMaxLength
+        {
+            get => (bool)GetValue(IsCanTextMaxLengthProperty);
+            set => SetValue(IsCanTextMaxLengthProperty, value);
+        }
+        /// <summary>
+        /// 是否显示错误文字
+        /// </summary>
+        public bool IsShowErrorTxt
+        {
+            get => (bool)GetValue(IsShowErrorTxtProperty);
+            set => SetValue(IsShowErrorTxtProperty, value);
+        }
+        /// <summary>
+        /// 水印文字
+        /// </summary>
+        public string WatermarkText
+        {
+            get => (string)GetValue(WatermarkTextProperty);
+            set => SetValue(WatermarkTextProperty, value);
+        }
+        /// <summary>
+        /// 错误文字
+        /// </summary>
+        public string ErrorText
+        {
+            get => (string)GetValue(ErrorTextProperty);
+            set => SetValue(ErrorTextProperty, value);
+        }
+
         /// <summary>
         /// 能否输入数值错误
         /// </summary>

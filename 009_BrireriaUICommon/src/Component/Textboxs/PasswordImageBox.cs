@@ -132,6 +132,34 @@ namespace Brireria.UI.Common.Component.Textboxs
             }
         }
 
+        public static readonly DependencyProperty DefaultBackgroundProperty = DependencyProperty.Register("DefaultBackground", typeof(Brush), typeof(PasswordImageBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty UnderlineBackgroundProperty = DependencyProperty.Register("UnderlineBackground", typeof(Brush), typeof(PasswordImageBox), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsSupportWhitespaceProperty = DependencyProperty.Register("IsSupportWhitespace", typeof(bool), typeof(PasswordImageBox), new PropertyMetadata(true));
+        /// <summary>
+        /// 默认背景
+        /// </summary>
+        public Brush DefaultBackground
+        {
+            get { return (Brush)this.GetValue(DefaultBackgroundProperty); }
+            set { this.SetValue(DefaultBackgroundProperty, value); }
+        }
+        /// <summary>
+        /// 下划线背景
+        /// </summary>
+        public Brush UnderlineBackground
+        {
+            get { return (Brush)this.GetValue(UnderlineBackgroundProperty); }
+            set { this.SetValue(UnderlineBackgroundProperty, value); }
+        }
+        /// <summary>
+        /// 是否允许输入空格
+        /// </summary>
+        public bool IsSupportWhitespace
+        {
+            get { return (bool)this.GetValue(IsSupportWhitespaceProperty); }
+            set { this.SetValue(IsSupportWhitespaceProperty, value); }
+        }
+
         /// <summary>
         /// 密码
         /// </summary>

@@ -45,6 +45,50 @@ namespace Brireria.UI.Common.Component.Textboxs
             get { return this.GetValue(ClearSearchCommandProperty) as ICommand; }
             set { this.SetValue(ClearSearchCommandProperty, value); }
         }
+
+        public static readonly DependencyProperty IsCanTextMaxLengthProperty = DependencyProperty.Register("IsCanTextMaxLength"            , typeof(bool), typeof(WatermarkTextBox), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsShowErrorTxtProperty = DependencyProperty.Register("IsShowErrorTxt"                    , typeof(bool), typeof(WatermarkTextBox), new PropertyMetadata(false));
+        public static readonly DependencyProperty ErrorTextProperty = DependencyProperty.Register("ErrorText"                              , typeof(string), typeof(WatermarkTextBox), new PropertyMetadata(null));
+        // 是否允许输入到最大长度
+        public bool IsCanTextMaxLength
+        {
+            get { return this.GetValue(IsCanTextMaxLengthProperty) as bool? == true; }
+            set { this.SetValue(IsCanTextMaxLengthProperty, value); }
+        }
+        // 是否显示错误文字
+        public bool IsShowErrorTxt
+        {
+            get { return this.GetValue(IsShowErrorTxtProperty) as bool? == true; }
+            set { this.SetValue(IsShowErrorTxtProperty, value); }
+        }
+        // 错误文字
+        public string ErrorText
+        {
+            get { return this.GetValue(ErrorTextProperty) as string; }
+            set { this.SetValue(ErrorTextProperty, value); }
+        }
+
+        public static readonly DependencyProperty CanEditProperty = DependencyProperty.Register("CanEdit", typeof(bool), typeof(WatermarkTextBox), new PropertyMetadata(true));
+        public static readonly DependencyProperty IsReadOnlyCharProperty = DependencyProperty.Register("IsReadOnlyChar", typeof(bool), typeof(WatermarkTextBox), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsCmdEnterIntoEscapeProperty = DependencyProperty.Register("IsCmdEnterIntoEscape", typeof(bool), typeof(WatermarkTextBox), new PropertyMetadata(false));
+        // 是否可编辑；CanEdit、IsReadOnlyChar、IsCmdEnterIntoEscape 只保存取值，供样式使用
+        public bool CanEdit
+        {
+            get { return this.GetValue(CanEditProperty) as bool? == true; }
+            set { this.SetValue(CanEditProperty, value); }
+        }
+        // 是否只读字符
+        public bool IsReadOnlyChar
+        {
+            get { return this.GetValue(IsReadOnlyCharProperty) as bool? == true; }
+            set { this.SetValue(IsReadOnlyCharProperty, value); }
+        }
+        // 回车是否当作 Esc
+        public bool IsCmdEnterIntoEscape
+        {
+            get { return this.GetValue(IsCmdEnterIntoEscapeProperty) as bool? == true; }
+            set { this.SetValue(IsCmdEnterIntoEscapeProperty, value); }
+        }
         /// <summary>
         /// 清除搜索
         /// </summary>

@@ -6,6 +6,21 @@ namespace Brireria.Base.Utils.Helper;
 public static class ResourceDictionaryManager
 {
     /// <summary>
+    /// 电源控制文本资源键
+    /// </summary>
+    public const string PowerControlText = nameof(PowerControlText);
+
+    /// <summary>
+    /// 重启失败文本资源键
+    /// </summary>
+    public const string RestartFailed = nameof(RestartFailed);
+
+    /// <summary>
+    /// 黑屏文本资源键
+    /// </summary>
+    public const string BlackScreen = nameof(BlackScreen);
+
+    /// <summary>
     /// 获取字符串资源
     /// </summary>
     /// <param name="key">资源键名</param>

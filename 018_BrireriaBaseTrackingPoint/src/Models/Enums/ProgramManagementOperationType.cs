@@ -18,6 +18,10 @@ namespace Brireria.Base.TrackingPoint.Models.Enums
         PreviewProgram,
         ExportProgram,
         ReadProgram,
-        DeviceImportProgram
+        DeviceImportProgram,
+        /// <summary>
+        /// 保存节目
+        /// </summary>
+        SaveProgramData
     }
 }

@@ -10,6 +10,10 @@ namespace Brireria.Base.TrackingPoint.Models.Enums
         /// </summary>
         Tplayer,
         VirtualPlayer,
-        Android
+        Android,
+        /// <summary>
+        /// 上位机（本客户端）
+        /// </summary>
+        HostComputer
     }
 }

@@ -1,5 +1,4 @@
 using Brireria.UI.Common.Component.CheckMatter;
-using Brireria.UI.Common.Component.Model;
 using Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode;
 using System.Windows;
 using System.Windows.Controls;

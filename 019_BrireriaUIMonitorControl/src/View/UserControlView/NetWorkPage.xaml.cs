@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Navigation;
@@ -354,7 +355,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView
                 {
                     // Reloads the whole page info through the view model; errors are only logged,
                     // so a failed retry leaves the UI as it was.
-                    vm.OnGetInfo();
+                    vm.OnGetInfo(null);
                 }
             }
             catch (Exception ex)
@@ -375,7 +376,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView
                 NetWorkPageVM? vm = DataContext as NetWorkPageVM;
                 if (vm != null)
                 {
-                    vm.OnDHCPGet();
+                    vm.OnDHCPGet(null);
                 }
             }
             catch (Exception ex)

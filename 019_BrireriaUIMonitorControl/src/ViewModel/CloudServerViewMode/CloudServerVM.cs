@@ -439,7 +439,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                 cloudServerConfigService.Bind(calranoConfig, (statusCode, currentStage) =>
                 {
                     UpdateBindingStage((int)statusCode, currentStage);
-                    if (currentStage == ServerBindingState.Completed)
+                    if (currentStage == ServerBindingState.Bind)
                     {
                         IsCalranoGridEnabled = true;
                         if (statusCode == ServerBindingStatusCode.Success)
@@ -447,7 +447,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_BindSuccess"), ResultType.Success);
                             SetBindStatusSuccess();
                         }
-                        else if (statusCode == ServerBindingStatusCode.Saved)
+                        else if (statusCode == ServerBindingStatusCode.ServerError)
                         {
                             BindStatus = ResourceDictionaryManager.GetResource("CloudServer_Bind_Saved");
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_Bind_Saved_Tips"), ResultType.Success);
@@ -473,7 +473,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
             {
                 // -1 matches neither Success nor Saved, so the status text takes the error tip for
                 // Completed.
-                UpdateBindingStage(-1, ServerBindingState.Completed);
+                UpdateBindingStage(-1, ServerBindingState.Bind);
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_BindFail"), ResultType.Error);
                 IsShowLoadingPic = false;
                 NLogHelper.LogError("Bind error ", ex);
@@ -518,7 +518,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                 return;
             }
             _isSubscribed = true;
-            var actionTopic = MessageTopic.MasterBind;
+            var actionTopic = MessageTopic.bind_calrano_status_result;
             DeviceWebSocketService.Instance.Subscribe(actionTopic, false, (topic, sn, data) =>
             {
                 // The subscription is shared by all devices. Messages for another serial number or
@@ -562,11 +562,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                     return;
                 }
                 _currentStage = currentStage;
-                if (currentStage == ServerBindingState.Completed)
+                if (currentStage == ServerBindingState.Bind)
                 {
                     SetBindStatusSuccess();
                 }
-                else if (currentStage >= ServerBindingState.ServerVersion)
+                else if (currentStage >= ServerBindingState.CheckSupportTcard)
                 {
                     BindStatus = ResourceDictionaryManager.GetResource("CloudServer_Binding");
                 }
@@ -575,7 +575,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                     BindStatus = ResourceDictionaryManager.GetResource("CloudServer_Binging_Checking");
                 }
             }
-            else if (statusCode != (int)ServerBindingStatusCode.Saved)
+            else if (statusCode != (int)ServerBindingStatusCode.ServerError)
             {
                 if (_isCheckBindStep && _currentStage > currentStage)
                 {
@@ -597,19 +597,19 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
         {
             switch (currentStage)
             {
-                case ServerBindingState.Token:
+                case ServerBindingState.GetToken:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Fail_Token");
-                case ServerBindingState.BindPlayer:
+                case ServerBindingState.CheckPlayerName:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Fail_PlayerName");
-                case ServerBindingState.BindSn:
+                case ServerBindingState.GetSN:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Fail_SN");
-                case ServerBindingState.ServerVersion:
+                case ServerBindingState.CheckSupportTcard:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Fail_ServerVersionLower");
-                case ServerBindingState.ServerNodeError:
+                case ServerBindingState.GetWebSocketAddress:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Fail_Address");
-                case ServerBindingState.WebSocket:
+                case ServerBindingState.CreateWebSocket:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Fail_Websocket");
-                case ServerBindingState.Completed:
+                case ServerBindingState.Bind:
                     return ResourceDictionaryManager.GetResource("CloudServer_BindFail");
                 default:
                     return ResourceDictionaryManager.GetResource("CloudServer_Bind_Saved");
@@ -635,7 +635,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
         bool _isSubscribed;
         bool _isCheckBindStep = false;
         private bool inputHasErr;
-        private ServerBindingState _currentStage = ServerBindingState.Completed;
+        private ServerBindingState _currentStage = ServerBindingState.Bind;
 
         private void SetBindStatus(CalranoConfigModel info)
         {
@@ -693,7 +693,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
         {
             // A loaded state counts as finished. This is why Bind resets the stage before it
             // starts.
-            _currentStage = ServerBindingState.Completed;
+            _currentStage = ServerBindingState.Bind;
             if (info?.IsBind ?? false)
             {
                 return ResourceDictionaryManager.GetResource("CloudServer_BeBind");
@@ -856,7 +856,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                 {
                     NLogHelper.LogError("GetCloudNTPServerList error");
                 }
-            }, "https://download.calrano.com/calrano_api_host/host.json");
+            }, "https://download.calrano.com/calrano_api_host/host.json", null);
             // On first run, or if the file cannot be read, this can give null. The list then
             // starts empty until the download returns.
             var cloudNTPServerList = FileManager.ObjectFromFile<ServerAddressList>(bindServerFilePath);
@@ -951,7 +951,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
             {
                 if (!string.IsNullOrEmpty(newAddress))
                 {
-                    CustomServerEntity customServer = new CustomServerEntity(newAddress, DateTime.Now, null, NTPServiceType.CloudServer);
+                    CustomServerEntity customServer = new CustomServerEntity(newAddress, DateTime.Now, null, NTPServiceType.Service);
                     if (new TimeManagerService((SelectedTreeItemModel as TreeDeviceItemModel)?.DeviceModel).AddCustomServer(customServer))
                     {
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_AddSuccess"), ResultType.Success);

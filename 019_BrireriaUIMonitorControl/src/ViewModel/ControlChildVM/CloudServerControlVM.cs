@@ -54,7 +54,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         private bool _isSubscribed;
         private bool _isReading;
         private bool _isCheckBindStep = false;
-        private ServerBindingState _currentStage = ServerBindingState.ConnectToNetwork;
+        private ServerBindingState _currentStage = ServerBindingState.Init;
         private string _bindingStatus = string.Empty;
         #endregion
 
@@ -526,9 +526,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 // attempt is not mistaken for a duplicate of the Completed stage left by
                 // initialisation.
                 this._isCheckBindStep = true;
-                this._currentStage = ServerBindingState.ConnectToNetwork;
-                var deviceSN = this.afu.Sn;
-                new CloudServerConfigService(this.afu).Bind(calranoConfigModel, (ServerBindingStatusCode statusCode, ServerBindingState currentStage) =>
+                this._currentStage = ServerBindingState.Init;
+                var deviceSN = this._deviceMode.Sn;
+                new CloudServerConfigService(this._deviceMode).Bind(calranoConfigModel, (ServerBindingStatusCode statusCode, ServerBindingState currentStage) =>
                 {
                     // The serial number is captured before the call. If the tree selection changes
                     // while binding is running, late callbacks for the old device are ignored.
@@ -537,7 +537,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         return;
                     }
                     UpdateBindingStage((int)statusCode, currentStage, deviceSN);
-                    if (currentStage == ServerBindingState.Completed)
+                    if (currentStage == ServerBindingState.Bind)
                     {
                         this.IsCalranoGridEnabled = true;
                         if (statusCode == ServerBindingStatusCode.Success)
@@ -545,7 +545,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                             ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_BindSuccess"), ResultType.Success, 3);
                             SetBindStatusSuccess();
                         }
-                        else if (statusCode == ServerBindingStatusCode.Saved)
+                        else if (statusCode == ServerBindingStatusCode.ServerError)
                         {
                             BindStatus = ResourceDictionaryManager.GetResource("CloudServer_Bind_Saved");
                             this.IsShowCloudServerBindSavedTips = true;
@@ -575,7 +575,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 // -1 falls into the generic failure branch of UpdateBindingStage. With stage
                 // Completed, GetErrorTips gives the plain bind-fail text.
-                this.UpdateBindingStage(-1, ServerBindingState.Completed, afu.Sn);
+                this.UpdateBindingStage(-1, ServerBindingState.Bind, _deviceMode.Sn);
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_BindFail"), ResultType.Error, 3);
                 this.IsShowLoadingPic = false;
                 NLogHelper.LogError("Bind error ", ex);
@@ -606,10 +606,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // The handler is subscribed once per instance, guarded by _isSubscribed. It filters on
             // serial number and topic because the handler may see messages meant for other devices
             // or topics.
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.BIND_STATUS, false, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.bind_calrano_status_result, false, (topic, sn, data) =>
             {
                 //收到绑定处理状态
-                if (_deviceMode?.Sn != sn || topic != MessageTopic.BIND_STATUS.ToString())
+                if (_deviceMode?.Sn != sn || topic != MessageTopic.bind_calrano_status_result.ToString())
                 {
                     return;
                 }
@@ -656,11 +656,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     }
                 }
                 this._currentStage = currentStage;
-                if (currentStage == ServerBindingState.Completed)
+                if (currentStage == ServerBindingState.Bind)
                 {
                     SetBindStatusSuccess();
                 }
-                else if (currentStage >= ServerBindingState.ServerVersionCheck)
+                else if (currentStage >= ServerBindingState.CheckSupportTcard)
                 {
                     this._bindingStatus = "CloudServer_Binding";
                     this.BindStatus = Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource(this._bindingStatus);
@@ -708,31 +708,31 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         {
             switch (currentStage)
             {
-                case ServerBindingState.FetchToken:
+                case ServerBindingState.GetToken:
                     {
                         return "CloudServer_Bind_Fail_Token";
                     }
-                case ServerBindingState.BindingPlayArea:
+                case ServerBindingState.CheckPlayerName:
                     {
                         return "CloudServer_Bind_Fail_PlayerName";
                     }
-                case ServerBindingState.FetchSNAndPlayerNameInfo:
+                case ServerBindingState.GetSN:
                     {
                         return "CloudServer_Bind_Fail_SN";
                     }
-                case ServerBindingState.ServerVersionCheck:
+                case ServerBindingState.CheckSupportTcard:
                     {
                         return "CloudServer_Bind_Fail_ServerVersionLower";
                     }
-                case ServerBindingState.FetchServerAddress:
+                case ServerBindingState.GetWebSocketAddress:
                     {
                         return "CloudServer_Bind_Fail_Address";
                     }
-                case ServerBindingState.ConnectWebSocket:
+                case ServerBindingState.CreateWebSocket:
                     {
                         return "CloudServer_Bind_Fail_Websocket";
                     }
-                case ServerBindingState.Completed:
+                case ServerBindingState.Bind:
                     {
                         return "CloudServer_BindFail";
                     }
@@ -843,7 +843,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         {
             // Loading a stored state sets the stage to Completed. With _isCheckBindStep set, any
             // earlier-stage success pushed later is then ignored until Bind resets the stage.
-            this._currentStage = ServerBindingState.Completed;
+            this._currentStage = ServerBindingState.Bind;
             if (info?.IsBind ?? false)
             {
                 return "CloudServer_BeBind";
@@ -859,11 +859,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 
         private CalranoConfigModel GetBindInfo()
         {
-            if (this.afu == null)
+            if (this._deviceMode == null)
             {
                 return null;
             }
-            return new CloudServerConfigService(this.afu).GetBindStatus();
+            return new CloudServerConfigService(this._deviceMode).GetBindStatus();
         }
 
         /// <summary>
@@ -932,7 +932,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     NLogHelper.LogError("GetCloudNTPServerList error");
                 }
-            }, "https://download.calrano.com/calrano_api_host/host.json");
+            }, "https://download.calrano.com/calrano_api_host/host.json", null);
             ServerAddressList localCloudServerList = FileManager.ObjectFromFile<ServerAddressList>(bindServerFilePath);
 
             CloudServerList = GetServerListForCurrentLanguage(localCloudServerList)
@@ -944,7 +944,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         private void UpdateServerList()
         {
             // Custom nodes come after the built-in nodes. Only custom nodes can be deleted.
-            List<ServerAddress> customServers = new TimeManagerService(this.afu).GetServerListFromDB(false);
+            List<ServerAddress> customServers = new TimeManagerService(this._deviceMode).GetServerListFromDB(false);
             NtpServerList.Clear();
             NtpServerList.AddRange(CloudServerList);
             NtpServerList.AddRange(customServers);
@@ -993,7 +993,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 
         private void OnServesDeleted(object parameter)
         {
-            if (this.afu == null)
+            if (this._deviceMode == null)
             {
                 return;
             }
@@ -1001,7 +1001,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 if (item.Data is ServerAddress address)
                 {
-                    new TimeManagerService(this.afu).DeletedServers(address, (result) =>
+                    new TimeManagerService(this._deviceMode).DeletedServers(address, (result) =>
                     {
                         if (result)
                         {
@@ -1030,7 +1030,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 
         private void OnAddServerCommon(object obj)
         {
-            if (this.afu == null)
+            if (this._deviceMode == null)
             {
                 return;
             }
@@ -1041,8 +1041,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     // The list is rebuilt from the database after a successful add, and the new
                     // node is selected when its URL matches exactly.
-                    CustomServerEntity customServerEntity = new CustomServerEntity(newAddress, DateTime.Now, null, NTPServiceType.Ping);
-                    if (new TimeManagerService(this.afu).AddCustomServer(customServerEntity))
+                    CustomServerEntity customServerEntity = new CustomServerEntity(newAddress, DateTime.Now, null, NTPServiceType.Service);
+                    if (new TimeManagerService(this._deviceMode).AddCustomServer(customServerEntity))
                     {
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_AddSuccess"), ResultType.Success, 3);
                         customServer.Close();

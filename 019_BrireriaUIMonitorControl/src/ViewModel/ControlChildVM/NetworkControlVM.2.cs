@@ -98,7 +98,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     //提示对话框
                     ShowDialogWindow(
-                        DialogType.DoubleButton,
+                        DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         () =>
@@ -715,7 +715,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     //提示对话框
                     ShowDialogWindow(
-                        DialogType.DoubleButton,
+                        DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         async () =>

@@ -125,7 +125,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // drop that link. Without that connection the request is sent at once.
             if (IsSpecificConnection(1))
             {
-                ShowDialogWindow(DialogType.OKCancel, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
+                ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
                 {
                     NLogHelper.LogDebug("用户确认更改AP隔离状态");
                     NetWorkService.Instance.SetApWallStatu(new ApWallStatu() { state = IsApWallOpen }, OnSetAPWallStatuResult);
@@ -244,7 +244,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     // stops Apply before the AP info is sent.
                     var isSetApPower = false;
 
-                    ShowDialogWindow(DialogType.OK, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("APPowerSwitchWarningTips"),
+                    ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("APPowerSwitchWarningTips"),
                     () =>
                     {
                         isSetApPower = true;
@@ -306,7 +306,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 // only logs and sends nothing.
                 if (IsSpecificConnection(1))
                 {
-                    ShowDialogWindow(DialogType.OKCancel, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
+                    ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                               ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                     () =>
                     {

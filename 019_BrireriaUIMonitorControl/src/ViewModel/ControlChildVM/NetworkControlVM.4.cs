@@ -52,7 +52,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             {
                 return;
             }
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.GPS, true, (string topic, string sn, ReadOnlyMemory<byte> data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_gps_data, true, (string topic, string sn, ReadOnlyMemory<byte> data) =>
             {
                 // Messages for other devices arrive on the same topic and are dropped by serial
                 // number. Without a DeviceModel every message is dropped.
@@ -63,7 +63,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 };
                 // The topic is checked again because the handler receives the topic name as a
                 // string.
-                if (topic == MessageTopic.GPS.ToString())
+                if (topic == MessageTopic.monitor_gps_data.ToString())
                 {
                     string description = System.Text.Encoding.UTF8.GetString(data.ToArray());
                     NLogHelper.LogDebug($"收到消息:GPS message={description}");
@@ -307,7 +307,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 
                     // A network counts as connected only with internet access and Wi-Fi switched
                     // on. ConnectedAccessPoint entries are logged but stay in the ordinary list.
-                    if (newNetworkInfo.State == AccessPointState.ConnectedInternet && IsWifiOpen)
+                    if (newNetworkInfo.State == AccessPointState.Connected && IsWifiOpen)
                     {
                         IsWifiConnected = true;
                         NLogHelper.LogDebug($"WIFI:{X.SSID};WIFI状态:{X.State}");
@@ -318,7 +318,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     }
                     else
                     {
-                        if(newNetworkInfo.State == AccessPointState.ConnectedAccessPoint)
+                        if(newNetworkInfo.State == AccessPointState.Configured)
                         {
                             NLogHelper.LogDebug($"WIFI:{X.SSID};WIFI状态:{X.State}");
                         }
@@ -402,7 +402,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 // this runs.
                 if (IsSpecificConnection(2))
                 {
-                    ShowDialogWindow(DialogType.DualButton, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), async () =>
+                    ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), async () =>
                     {
                         await SetWifiEnabled();
                     },

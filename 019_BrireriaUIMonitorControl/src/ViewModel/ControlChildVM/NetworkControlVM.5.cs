@@ -33,12 +33,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
 
             // A connected network only switches the buttons to Disconnect; no call is made to the
             // device.
-            if (WifiConfigInfo.State == AccessPointState.CONNECTED)
+            if (WifiConfigInfo.State == AccessPointState.Connected)
             {
                 DisConnectVisibleValue = Visibility.Visible;
                 ConnectVisibleValue = Visibility.Collapsed;
             }
-            else if (WifiConfigInfo.State == AccessPointState.SAVED)
+            else if (WifiConfigInfo.State == AccessPointState.Configured)
             {
                 DisConnectVisibleValue = Visibility.Collapsed;
                 ConnectVisibleValue = Visibility.Visible;
@@ -78,7 +78,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         // buttons stay as set above.
                         if (IsSpecificConnection(2) is true)
                         {
-                            ShowDialogWindow(DialogType.BindingPassword, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
+                            ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
                                 {
                                     NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
@@ -124,7 +124,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         // switch warning is confirmed.
                         if (IsSpecificConnection(2) is true)
                         {
-                            ShowDialogWindow(DialogType.BindingPassword, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
+                            ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
                                 {
                                     WIFILogin();
@@ -160,12 +160,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 return;
             }
 
-            if (WifiConfigInfo.State == AccessPointState.CONNECTED)
+            if (WifiConfigInfo.State == AccessPointState.Connected)
             {
                 DisConnectVisibleValue = Visibility.Visible;
                 ConnectVisibleValue = Visibility.Collapsed;
             }
-            else if (WifiConfigInfo.State == AccessPointState.SAVED)
+            else if (WifiConfigInfo.State == AccessPointState.Configured)
             {
                 DisConnectVisibleValue = Visibility.Collapsed;
                 ConnectVisibleValue = Visibility.Visible;
@@ -198,7 +198,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     {
                         if (IsSpecificConnection(2) is true)
                         {
-                            ShowDialogWindow(DialogType.BindingPassword, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
+                            ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
                                 {
                                     NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】开始");
@@ -243,7 +243,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     {
                         if (IsSpecificConnection(2) is true)
                         {
-                            ShowDialogWindow(DialogType.BindingPassword, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
+                            ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
                                 {
                                     WIFILogin();
@@ -268,7 +268,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         {
             // The password dialog only opens for a selected network that is not already connected;
             // otherwise the call only logs.
-            if (WifiConfigInfo != null && WifiConfigInfo.State != AccessPointState.CONNECTED)
+            if (WifiConfigInfo != null && WifiConfigInfo.State != AccessPointState.Connected)
             {
                 // The name is captured before the dialog opens so the start/end actions find the
                 // row by name even if WifiConfigInfo changes or the list is rebuilt meanwhile.
@@ -374,14 +374,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 case 0://0-修改
                     // Changing the password is refused while the network is connected or
                     // connecting, so an active link is not interrupted from this menu.
-                    if (WifiConfigInfo.State == AccessPointState.CONNECTED
-                        || WifiConfigInfo.State == AccessPointState.CONNECTING)
+                    if (WifiConfigInfo.State == AccessPointState.Connected
+                        || WifiConfigInfo.State == AccessPointState.Connecting)
                     {
                         return;
                     }
                     // Unlike WIFILogin, this dialog sets no start/end actions, so the row's
                     // connecting indicator is not toggled during the attempt.
-                    ShowDialogWindow(DialogType.BindingPassword, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
+                    ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () =>
                         {
                             NLogHelper.LogDebug($"用户确认登录");

@@ -5,6 +5,7 @@ using Brireria.Bll.Device;
 using Brireria.Bll.Model.Device;
 using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
+using static Brireria.UI.Common.View.BatchOperationResultBox;
 using Brireria.UI.MonitorControl.ViewModel.Home;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System;
@@ -31,7 +32,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
                     // Disconnecting can drop the link this screen talks through, so this
                     // connection kind asks first. The first action runs on confirm, the second on
                     // cancel.
-                    ShowDialogWindow(DialogType.Alert, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () => {
+                    ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), () => {
                         for (int i = 0; i < WifiListConnect.Count; i++) {
                             // The name is copied into a local so each callback logs the network it
                             // was started for. The lambda would otherwise capture the shared loop
@@ -383,7 +384,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
                     // The binding has already applied the toggle. If that left nothing enabled,
                     // the clicked row is switched back on and a tip is shown.
                     if (!isHasEnTrue) {
-                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Tip, ResourceDictionaryManager.GetResource("ScreenCtl_DetectionNeedOne"), null, 3);
+                        BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Failed, ResourceDictionaryManager.GetResource("ScreenCtl_DetectionNeedOne"), null, 3);
                         NLogHelper.LogDebug("启用或关闭网络检测,最少一个地址启用");
                         // The row is looked up by UUID, not by reference, because the argument may
                         // not be the same instance held in the list.

@@ -206,7 +206,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         if (deviceModel.DeviceModel.IpBeans != null)
                         {
                             var currentIpBean = deviceModel.DeviceModel.IpBeans.Find(x => x.ip == DeviceModel.IpAddress);
-                            if (currentIpBean?.type == brireria.Core.Device.Model.Device.DeviceConnectType.Wired)
+                            if (currentIpBean?.type == brireria.Core.Device.Model.Device.DeviceConnectType.ETH0)
                             {
                                 NLogHelper.LogDebug("二次确认-有线-匹配成功");
                                 result = true;
@@ -251,7 +251,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         if (deviceModel.DeviceModel.IpBeans != null)
                         {
                             var currentIpBean = deviceModel.DeviceModel.IpBeans.Find(x => x.ip == DeviceModel.IpAddress);
-                            if (currentIpBean?.type == brireria.Core.Device.Model.Device.DeviceConnectType.Wifi)
+                            if (currentIpBean?.type == brireria.Core.Device.Model.Device.DeviceConnectType.WLAN)
                             {
                                 NLogHelper.LogDebug("二次确认-WIFI-匹配成功");
                                 result = true;

@@ -14,6 +14,7 @@ using Brireria.Core.Device.WebSocketChannel;
 using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Core.Device.WebSocketChannel.Model.Network;
 using Brireria.UI.MonitorControl.ViewModel.Home;
+using Brireria.UI.MonitorControl.ViewModel.Home.SettingItem;
 using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System;
 using System.Collections.ObjectModel;
@@ -282,9 +283,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         {
             // The subscription is registered under the NetworkSettingItemViewModel name, not this
             // class's name.
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.network, true, ((topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.device_net, true, ((topic, sn, data) =>
             {
-                if (topic == MessageTopic.network.ToString())
+                if (topic == MessageTopic.device_net.ToString())
                 {
                     var model = iJsonConvert.DeserializeObject<WSMessage<WSNetworkState>>(Encoding.UTF8.GetString(data.Span));
                     NLogHelper.LogDebug($"收到消息:{model}");

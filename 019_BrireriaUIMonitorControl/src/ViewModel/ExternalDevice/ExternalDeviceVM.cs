@@ -58,6 +58,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
 
         private const string Websocket_Tag_ExternalDevice = "ExternalDevice";
 
+        /// <summary>
+        /// The device whose peripherals are shown; null while no device is selected.
+        /// </summary>
+        private DeviceModel? TreeDeviceItemModel { get; set; }
+
         #region CommonProperty
 
         private string selectedName;
@@ -351,10 +356,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
                 // Only the true transition matters in practice, but this fires on both; the radio
                 // handler sets main and follow together.
                 case "IsMainDevChecked":
-                    RFManageInfo.Mode = RFModel.Main;
+                    RFManageInfo.Mode = RFModel.MASTER;
                     break;
                 case "IsFollowDevChecked":
-                    RFManageInfo.Mode = RFModel.Follow;
+                    RFManageInfo.Mode = RFModel.SLAVE;
                     break;
                 case "GroupId":
                     RFManageInfo.GroupID = GroupId;
@@ -966,7 +971,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
         private void SubscribeMFNSensorData()
         {
 
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.ExDeviceEventInfo, true, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_multifunction_card_sensor_data, true, (topic, sn, data) =>
             {
                 // Messages from terminals other than the selected one are ignored.
                 if (TreeDeviceItemModel?.Sn != sn)
@@ -975,7 +980,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
                     return;
                 }
 
-                if (topic == MessageTopic.ExDeviceEventInfo.ToString())
+                if (topic == MessageTopic.monitor_multifunction_card_sensor_data.ToString())
                 {
                     var json = Encoding.UTF8.GetString(data.ToArray());
                     NLogHelper.LogDebug($"收到消息:MFN message={json}");
@@ -1703,7 +1708,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
         /// </summary>
         private void SubscribeBoardSensorData()
         {
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.TerExDeviceEventInfo, false, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_board_sensor_data, false, (topic, sn, data) =>
             {
                 if (TreeDeviceItemModel?.Sn != sn)
                 {
@@ -1711,7 +1716,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
                     return;
                 }
 
-                if (topic == MessageTopic.TerExDeviceEventInfo.ToString())
+                if (topic == MessageTopic.monitor_board_sensor_data.ToString())
                 {
                     var json = Encoding.UTF8.GetString(data.ToArray());
                     NLogHelper.LogDebug($"收到消息:Sensor message={json}");
@@ -2092,8 +2097,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
                     NLogHelper.LogInfo(LogModuleType.ControlModule, $" 回读RF onGetRFSuccess：{iJsonConvert.SerializeObject(rfManageInfo, 1)}");
                     IsRFReading = false;
                     IsAutoChecked = rfManageInfo.Enable;
-                    IsMainDevChecked = rfManageInfo.Mode == RFModel.Main ? true : false;
-                    IsFollowDevChecked = rfManageInfo.Mode == RFModel.Follow ? true : false;
+                    IsMainDevChecked = rfManageInfo.Mode == RFModel.MASTER ? true : false;
+                    IsFollowDevChecked = rfManageInfo.Mode == RFModel.SLAVE ? true : false;
                     GroupId = rfManageInfo.GroupID;
                     RFManageInfo.Enable = rfManageInfo.Enable;
                     RFManageInfo.GroupID = rfManageInfo.GroupID;
@@ -2165,7 +2170,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
 
             var rfInfo = RFManageInfo;
 
-            rfInfo.Mode = IsMainDevChecked ? RFModel.Main : RFModel.Follow;
+            rfInfo.Mode = IsMainDevChecked ? RFModel.MASTER : RFModel.SLAVE;
             // The first receive type, Mvalue 0, sends retry count and interval as zero; the
             // read-back then shows them as 2 and 500.
             if (SelectedReceiveType.Mvalue == 0)
@@ -2203,8 +2208,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
         {
             // Removes the earlier subscription under the same tag first, so repeated applies or
             // reads do not stack handlers.
-            DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.RFTimeVerification, Websocket_Tag_ExternalDevice);
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.RFTimeVerification, true, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.serial_device_lora_status, Websocket_Tag_ExternalDevice);
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.serial_device_lora_status, true, (topic, sn, data) =>
             {
                 if (TreeDeviceItemModel?.Sn != sn)
                 {
@@ -2212,7 +2217,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
                     return;
                 }
 
-                if (topic == MessageTopic.RFTimeVerification.ToString())
+                if (topic == MessageTopic.serial_device_lora_status.ToString())
                 {
                     // 不可重入，先取消旧任务
                     _cts?.Cancel(); _cts?.Dispose(); _cts = new CancellationTokenSource();
@@ -2428,7 +2433,7 @@ private void OnOperateDelete(object obj)
 {
     if (obj is string filename)
     {
-        ShowDialogWindow(DialogType.Dialog_Operation, ResourceDictionaryManager.GetResource("ConfigFiles_Warning"), ResourceDictionaryManager.GetResource("Control_ProgramDeleteTips"),
+        ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ConfigFiles_Warning"), ResourceDictionaryManager.GetResource("Control_ProgramDeleteTips"),
         confirmCallback: () =>
         {
             delete(filename);

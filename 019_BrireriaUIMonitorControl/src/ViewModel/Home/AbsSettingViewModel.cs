@@ -20,6 +20,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
     {
         protected DeviceModel CurrnetDeviceModel;
 
+        /// <summary>
+        /// The device of the current tree selection, as the settings panels read it.
+        /// </summary>
+        protected DeviceModel DeviceModel => CurrnetDeviceModel;
+
         private TreeItemModel _lastSelectedModel;
         public virtual void OnTreeItemModelChanged(TreeItemModel model)
         {

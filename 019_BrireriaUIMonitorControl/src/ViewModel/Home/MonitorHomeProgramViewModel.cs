@@ -136,7 +136,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         /// <summary>
         /// 加载类型
         /// </summary>
-        private LoadType _loadType = LoadType.Hidden;
+        private LoadType _loadType = LoadType.Success;
 
         /// <summary>
         /// 加载类型
@@ -380,7 +380,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             if (deviceModel != null)
             {
                 _selectedDeviceSn = deviceModel.Sn;
-                CurrentDeviceModel = deviceModel;
+                CurrnetDeviceModel = deviceModel;
                 SelectDeviceModel = new TreeDeviceItemModel(deviceModel);
                 DeviceList.Add(SelectDeviceModel);
             }
@@ -475,7 +475,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 // 先显示未有设备文本
                 NoDataTips = ResourceDictionaryManager.GetResource("BatchPublish_PleaseSelectScreen");
                 HasMoreData = false;
-                LoadType = LoadType.Hidden;
+                LoadType = LoadType.Success;
                 RaisePropertyChanged(nameof(ProgramList));
                 _isLoading = false;
                 return;
@@ -484,7 +484,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             // 如果是非加载更多才显示loading
             if (!isLoadMore)
             {
-                LoadType = LoadType.Entire;
+                LoadType = LoadType.Loading;
                 ProgramList.Clear();
                 // This flag stays false until a full load finishes. Until then, play events for
                 // programs not in the list are logged rather than triggering a reload.
@@ -505,7 +505,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 HasMoreData = false;
                 // The backing field is set directly, and the change is raised by hand just below,
                 // so the view sees ProgramList before LoadType.
-                _loadType = LoadType.Hidden;
+                _loadType = LoadType.Success;
                 RaisePropertyChanged(nameof(ProgramList));
                 RaisePropertyChanged(nameof(LoadType));
                 _isLoading = false;
@@ -519,7 +519,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 // rows already shown.
                 if (!isLoadMore && playListInfo == null)
                 {
-                    LoadType = LoadType.Empty;
+                    LoadType = LoadType.Error;
                     _isLoading = false;
                     Brireria.Base.Log.NLogHelper.LogInfo("结束UpdateDeviceProgramList");
                     return;
@@ -543,17 +543,17 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                         Uuid = x?.id ?? "",
                         Identifier = x?.identifier ?? "",
                         Duration = (x?.programBaseInfo?.duration > 0) ? FormatSeconds.FormatSecondsConvert((x!.programBaseInfo!.duration) / 1000) == "00:00" ? "---" : FormatSeconds.FormatSecondsConvert((x!.programBaseInfo!.duration) / 1000) : "---",
-                        ProgramType = SelectDeviceModel?.DeviceModel?.IsJtDevice()==true?ProgramType.Image:ProgramType.Video,
+                        ProgramType = SelectDeviceModel?.DeviceModel?.IsJtDevice()==true?ProgramType.JtProgram:ProgramType.Common,
                         Name = x?.name ?? "",
                         StatusCode = x?.statusCode ?? 0,
-                        IsSchedule = x?.programType == DeviceProgramType.DayTimeSlicePlayer,
+                        IsSchedule = x?.programType == DeviceProgramType.schedule,
                         Thumbpath= x?.thumbnailUrl??""
                     });
                     ProgramList.AddRange(list);
                 }
 
                 RaisePropertyChanged(nameof(ProgramList));
-                LoadType = LoadType.Hidden;
+                LoadType = LoadType.Success;
                 if (!_isUpdateDeviceProgramListSuccess)
                 {
                     _isUpdateDeviceProgramListSuccess = true;

@@ -140,7 +140,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         /// <summary>
         /// 构造函数
         /// </summary>
-        public MonitorHomeSettingDetailsViewModel() : base(isUse: true)
+        public MonitorHomeSettingDetailsViewModel() : base(needLoad: true)
         {
             // Each key is registered once via TryAdd, so a repeated key keeps its first view type;
             // ScreenMode and MultiScreenPiecing share one view, as do PowerOnOffControl and

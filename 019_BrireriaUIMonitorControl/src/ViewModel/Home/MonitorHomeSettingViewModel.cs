@@ -43,7 +43,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         #endregion
 
 
-        public MonitorHomeSettingViewModel() : base(isUse: false)
+        public MonitorHomeSettingViewModel() : base(needLoad: false)
         {
             // Subscribed on construction and never removed in this class.
             MessageCenter.Instance.Subscribe("IsHighLevelLoginMessage", OnIsHighLevelLoginMessage);

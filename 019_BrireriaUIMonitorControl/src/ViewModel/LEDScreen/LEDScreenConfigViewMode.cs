@@ -1333,11 +1333,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             NLogHelper.LogInfo("monitor_led_ports_load_info UnSubscribe");
             // Unsubscribing first keeps repeated loads from registering a second handler for the
             // same topic.
-            DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.MonitorPortsLoadInfo);
+            DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.monitor_led_ports_load_info);
             NLogHelper.LogInfo("monitor_led_ports_load_info Subscribe");
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.MonitorPortsLoadInfo, true, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_led_ports_load_info, true, (topic, sn, data) =>
             {
-                if (topic == MessageTopic.MonitorPortsLoadInfo.ToString())
+                if (topic == MessageTopic.monitor_led_ports_load_info.ToString())
                 {
                     var message = iJsonConvert.DeserializeObject<WSMessage<PortsLoad>>(Encoding.UTF8.GetString(data.Span));
                     if (message == null)
@@ -1384,9 +1384,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 // cancels tcs and the timeout message is shown.
                 cts.CancelAfter(TimeSpan.FromSeconds(time));
 
-                DeviceWebSocketService.Instance.Subscribe(MessageTopic.ScreenDisplayConfigScreenResult, false, (topic, sn, data) =>
+                DeviceWebSocketService.Instance.Subscribe(MessageTopic.screen_display_configScreen_result, false, (topic, sn, data) =>
                 {
-                    if (topic == MessageTopic.ScreenDisplayConfigScreenResult.ToString())
+                    if (topic == MessageTopic.screen_display_configScreen_result.ToString())
                     {
                         var message = iJsonConvert.DeserializeObject<WSMessage<OverLoadInfo>>(Encoding.UTF8.GetString(data.Span));
                         if (message == null) return;
@@ -1425,7 +1425,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                                     result = false;
                                     break;
                                 case 5:
-                                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendSuccessTip")!, ResultType.Successed);
+                                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendSuccessTip")!, ResultType.Success);
                                     result = true;
                                     break;
                             }
@@ -1472,7 +1472,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 IsShowLoading = false;
                 // The unsubscribe is in finally so the one-shot handler is removed on success,
                 // timeout and error alike.
-                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.ScreenDisplayConfigScreenResult);
+                DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.screen_display_configScreen_result);
             }
         }
 
@@ -1696,7 +1696,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             // This device type reports success at once without sending anything.
             if (mainVM.Device?.DeviceType == DeviceType.J5000_IP01)
             {
-                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendSuccessTip")!, ResultType.Successed);
+                Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SendSuccessTip")!, ResultType.Success);
                 return;
             }
 
@@ -1712,7 +1712,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             mainVM.IsSend = true;
             // The payload is captured before the long-screen and resolution checks, so any dialogs
             // shown below do not change what gets sent.
-            var toSend = mainVM.MainViewMode.GetDatas(respectCabinet: true);
+            var toSend = mainVM.MainViewMode.GetDatas(isSend: true);
             mainVM.IsSupportCheckResolution = false;
             // A layout wider than _maxWidth (from ScreenLimit.MaxTotalWidth, else Device.MaxWidth,
             // else 4096) is treated as a long screen and must pass the overlength validation.
@@ -1970,7 +1970,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                     if (result != null && result.IsSuccess)
                     {
                         NLogHelper.LogInfo("SetZoomInfo set successful");
-                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetSuccessTip")!, ResultType.Successed);
+                        Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetSuccessTip")!, ResultType.Success);
                     }
                     else
                     {
@@ -2009,7 +2009,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 if (result != null && result.IsSuccess)
                 {
                     NLogHelper.LogInfo("SetHDMIConfig successful");
-                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetSuccessTip")!, ResultType.Successed);
+                    Common.View.ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetSuccessTip")!, ResultType.Success);
                 }
                 else
                 {

@@ -27,5 +27,10 @@ public enum CorrectTimeTypeEnum
     /// GPS对时
     /// </summary>
     [EnumOperationTag("GPS", "TimeManager_CorrectType_GPS")]
-    GPS
+    GPS,
+
+    /// <summary>
+    /// 其他对时方式（界面上按 NTP 显示）
+    /// </summary>
+    Other
 }

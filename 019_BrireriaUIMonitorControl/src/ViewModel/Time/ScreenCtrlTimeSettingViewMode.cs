@@ -685,7 +685,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         {
             IsGPSExsit = IsGPSSupport();
             if (!IsGPSExsit) return;
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.ReadMGS, true, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_gps_data, true, (topic, sn, data) =>
             {
                 // The subscription is shared across devices; messages for other serials are
                 // dropped.
@@ -694,7 +694,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                     NLogHelper.LogDebug("收到消息:GPS message，DeviceModel?.SN != sn");
                     return;
                 }
-                if (topic == MessageTopic.ReadMGS.ToString())
+                if (topic == MessageTopic.monitor_gps_data.ToString())
                 {
                     string dataStr = Encoding.UTF8.GetString(data.ToArray());
                     NLogHelper.LogDebug("收到消息:GPS message=" + dataStr);
@@ -921,7 +921,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         {
             LoadType = UI.Common.View.LoadType.Loading;
             var r = await init();
-            LoadType = r ? UI.Common.View.LoadType.Success : UI.Common.View.LoadType.Failed;
+            LoadType = r ? UI.Common.View.LoadType.Success : UI.Common.View.LoadType.Error;
         }
 
         /// <summary>
@@ -1473,7 +1473,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                 if (IsDisplayLora)
                 {
                     var lora = config.Lora;
-                    this.OpenLoraPrimaryTimeService = lora != null && lora.Enable && lora.Mode == ModeType.PrimaryDev;
+                    this.OpenLoraPrimaryTimeService = lora != null && lora.Enable && lora.Mode == ModeType.MASTER;
                 }
                 else
                 {
@@ -1513,7 +1513,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                 CorrectTimeType = CorrectTimeTypeEnum.Lora;
                 // A device that is the LoRa primary is not itself synced over LoRa, so the radio
                 // shows Manual, or NTP when NTP or GPS was already checked.
-                if (config.Lora.Mode == ModeType.PrimaryDev)
+                if (config.Lora.Mode == ModeType.MASTER)
                 {
                     if (!this.IsRadioNtpChecked && !this.IsRadioGPSChecked)
                     {
@@ -1959,7 +1959,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
             } else if (!this.TimeBaseDeviceOpen && IsSupportLora)
             {
                 var tcs = new TaskCompletionSource<bool>();
-                RFManageInfo.Mode = RFModel.SEC;
+                RFManageInfo.Mode = RFModel.SLAVE;
                 ExternalDeviceService.Instance.SetRFInfo(RFManageInfo, (success) =>
                 {
                     tcs.SetResult(true);
@@ -2005,7 +2005,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         {
             if (this.IsRadioLoraChecked)
             {
-                RFManageInfo.Mode = RFModel.SEC;
+                RFManageInfo.Mode = RFModel.SLAVE;
                 if (!LoraPGroupIDVertify())
                 {
                     return false;
@@ -2013,7 +2013,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
             }
             else if (this.OpenLoraPrimaryTimeService)
             {
-                RFManageInfo.Mode = RFModel.PRI;
+                RFManageInfo.Mode = RFModel.MASTER;
                 if (!LoraSGroupIDVertify())
                 {
                     return false;
@@ -2186,13 +2186,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                     return Task.FromResult(false);
                 // The follower and primary LoRa modes both need a valid group id, 1 to 64 letters
                 // or digits; an invalid id stops the apply before anything is sent.
-                config.Lora.Mode = ModeType.RedefineDev;
+                config.Lora.Mode = ModeType.SLAVE;
             }
             else if (OpenLoraPrimaryTimeService)
             {
                 if (!LoraSGroupIDVertify())
                     return Task.FromResult(false);
-                config.Lora.Mode = ModeType.PrimaryDev;
+                config.Lora.Mode = ModeType.MASTER;
             }
 
             config.Ntp = ntp;
@@ -2362,7 +2362,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         
             NLogHelper.LogDebug(LogModuleType.UI, $"ScreenCtrlTimeSettingViewMode OnTreeItemSelectChanged 开始加载");
             var r = await init();
-            LoadType = r ? UI.Common.View.LoadType.Success : UI.Common.View.LoadType.Failed;
+            LoadType = r ? UI.Common.View.LoadType.Success : UI.Common.View.LoadType.Error;
         }
 
         /// <summary>

@@ -161,10 +161,7 @@ public class AboutScreenViewModel : AbsSettingControlViewModel
             CurrentVersionInfo = versionResult.Data;
             // The fetched versions are also pushed to the device manager so other views can see
             // them.
-            DeviceManager.Instance.UpdateDeviceStatusInfo(CurrentDevice.Sn, new DeviceUpdateModel()
-            {
-                DeviceFirmwareVersionInfo = CurrentVersionInfo
-            });
+            DeviceManager.Instance.UpdateDeviceStatusInfo(CurrentDevice.Sn, new DeviceUpdateModel(firmwareVersionInfo: CurrentVersionInfo));
             return true;
         }
 
@@ -672,7 +669,7 @@ public class AboutScreenViewModel : AbsSettingControlViewModel
         SelectedTimeZoneName = "";
         CurrentTerminalTime = "";
         NLogHelper.LogInfo(LogModuleType.MonitorUI, "GetTerminalTime 异步获取终端时区和时间");
-        var service = new TimeManagerService(appHouse);
+        var service = new TimeManagerService(CurrentDevice);
         // Either callback completes the task; failure only logs and leaves the zone name and time
         // blank, as cleared above.
         service.GetZone(x =>
@@ -705,14 +702,14 @@ public class AboutScreenViewModel : AbsSettingControlViewModel
             var currentInterval = zone.GetZoneInterval(instant);
             // The offset string always has the form "UTC+HH:mm" or "UTC-HH:mm", which
             // AddZoneOffsetTime parses by fixed positions.
-            offset = "UTC" + currentInterval.WallOffset.ToString("+HH:mm");
+            offset = "UTC" + currentInterval.WallOffset.ToString("+HH:mm", null);
         }
         // A zone id missing from the list shows "---" as its name.
         var curr = this._originalTimeZoneList?.FirstOrDefault(item => item.TimeZoneID == obj.timeZone);
         SelectedTimeZoneName = curr?.Name ?? "---";
         // TimeOffsetValue is multiplied by 1000 so it is added in milliseconds, the same unit as
         // utcTimeMillis, before the string is cut to seconds.
-        var now = ConvertIntDateTime((obj.utcTimeMillis + obj.TimeOffsetValue * 1000).ToString());
+        DateTime? now = ConvertIntDateTime((obj.utcTimeMillis + obj.TimeOffsetValue * 1000).ToString());
         // ConvertIntDateTime yields UTC wall time from the 1970 epoch; the zone's current offset
         // is added here to get the device's local time.
         now = this.AddZoneOffsetTime(now, curr?.TimeZoneID, offset);

@@ -257,7 +257,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         private void SetAutoInfo(object obj)
         {
             BrightnessMode mode = new BrightnessMode();
-            mode.AdjustModel = CommonEnum.AdjustModel.Automatic;
+            mode.AdjustModel = CommonEnum.AdjustModel.AUTO;
             SetBrightnessModel(mode);
         }
 
@@ -273,13 +273,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     if (result.IsSuccess)
                         return;
-                    if (result.Code == (int)CodeEnum.msgLoraNoSync)
+                    if (result.Code == (int)ApiResultCode.LoraSyncError)
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Lora_SyncTip"), ResultType.Error);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Lora_SyncTip"), ResultType.Error);
                         return;
                     }
                 }
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Brightness_SetMode_Fail"), ResultType.Error);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Brightness_SetMode_Fail"), ResultType.Error);
             });
 
             if (model.AdjustModel == CommonEnum.AdjustModel.MANUALLY)
@@ -435,10 +435,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 // The msgLoraNoSync code rolls back with its own message instead of the generic
                 // one.
-                if (result.Code == (int)CodeEnum.msgLoraNoSync) 
+                if (result.Code == (int)ApiResultCode.LoraSyncError) 
                 {
                     BrightnessValue = _rollBACKbrightValue;
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Lora_SyncTip"), ResultType.Error);
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Lora_SyncTip"), ResultType.Error);
                     NLogHelper.LogError($"亮度设置失败 Lora_SyncTip: {nextBrightnessValue}");
                     return;
                 }
@@ -446,7 +446,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // A null reply or any other failure code rolls back and shows the generic failure
             // message.
             BrightnessValue = _rollBACKbrightValue;
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource<string>("Control_Brightness_Set_fail"), ResultType.Error);
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_Brightness_Set_fail"), ResultType.Error);
             NLogHelper.LogError($"亮度设置失败: {nextBrightnessValue}");
         }
     }

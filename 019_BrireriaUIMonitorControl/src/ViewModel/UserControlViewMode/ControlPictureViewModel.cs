@@ -123,7 +123,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         get => _brightnessModelStr;
         set
         {
-            NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 更新BrightnessModelStr：{_brightnessModelStr} => {value}");
+            NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 更新BrightnessModelStr：{_brightnessModelStr} => {value}");
             SetProperty(ref _brightnessModelStr, value);
             ManualBriEnable = value==CommonEnum.AdjustModel.MANUALLY.ToString();
         }
@@ -352,7 +352,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// </summary>
     public override async Task<bool> OnReadBack()
     {
-        NLogHelper.LogInfo(LogModuleType.Debug, $"OnReadBack {afu?.Sn}");
+        NLogHelper.LogInfo(LogModuleType.Debug, $"OnReadBack {CurrnetDeviceModel?.Sn}");
         
         return await AllReadBack(false);
     }
@@ -596,7 +596,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// </summary>
     public async Task<bool> AllReadBack(bool isUpdateLoadType = true)
     {
-        NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 回读全部声音与画面");
+        NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 回读全部声音与画面");
         
         // The input-source mode read has no loading state and is always part of the combined
         // result.
@@ -776,7 +776,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
                 _rollBACKbrightValue = nextBrightnessValue;
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 NLogHelper.LogDebug($"亮度设置成功: {nextBrightnessValue}");
-                var data = new KeyValuePair<string,int>(afu?.Sn, (int)nextBrightnessValue);
+                var data = new KeyValuePair<string,int>(CurrnetDeviceModel?.Sn, (int)nextBrightnessValue);
                 MessageCenter.Instance.Publish("DEVICE_BRIGHTNESS_CHANGED", new MessageEventArgs("DEVICE_BRIGHTNESS_CHANGED", data));
                 return;
             }else if(result.Code == 37)
@@ -807,7 +807,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         // A device whose config does not report colour temperature support, or has no config at
         // all, hides the section and counts as a successful read back, so it cannot fail the
         // combined result.
-        IsShowControlColorTemperatureView = afu?.SFConfig?.ConfigInfo.ColorTemperature??false;
+        IsShowControlColorTemperatureView = CurrnetDeviceModel?.SFConfig?.ConfigInfo.ColorTemperature??false;
 
         if (!IsShowControlColorTemperatureView)
         {
@@ -815,7 +815,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         }
         if(DeviceInfoVerify())
         {
-            if (afu?.SFConfig?.ConfigInfo.CscParameters?.ColorTemperature == true)
+            if (CurrnetDeviceModel?.SFConfig?.ConfigInfo.CscParameters?.ColorTemperature == true)
             {
                 SimpleVisibility(false);
             }
@@ -972,7 +972,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), ResultType.Success);
                 // Other views receive the kelvin value actually sent to the device, not the slider
                 // step.
-                var resData = new KeyValuePair<string,int>(afu?.Sn, data.Value);
+                var resData = new KeyValuePair<string,int>(CurrnetDeviceModel?.Sn, data.Value);
                 MessageCenter.Instance.Publish("DEVICE_COLORTEMPERATURE_CHANGED",new MessageEventArgs("DEVICE_COLORTEMPERATURE_CHANGED", resData));
             }
             else
@@ -1009,7 +1009,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         var tcs = new TaskCompletionSource<bool>();
         BrightnessService.Instance.GetModel(result =>
         {
-            NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 获取亮度模式;msg:{result?.Message}");
+            NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 获取亮度模式;msg:{result?.Message}");
             try
             {
                 if (result != null && result.IsSuccess)
@@ -1052,7 +1052,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
 
     private void UpdateBrightModel(bool isSuccess,BrightnessMode? mode = null)
     {
-        NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 更新亮度模式：{BrightnessModelStr}=>{mode?.AdjustModel} ;isSuccess:{isSuccess}");
+        NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 更新亮度模式：{BrightnessModelStr}=>{mode?.AdjustModel} ;isSuccess:{isSuccess}");
         
         if (isSuccess)
         {
@@ -1066,7 +1066,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         var tcs = new TaskCompletionSource<bool>();
         BrightnessService.Instance.GetScreenBrightness(result =>
         {
-            NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 获取亮度，msg:{result?.Message}");
+            NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 获取亮度，msg:{result?.Message}");
             try
             {
                 if (result != null && result.IsSuccess)
@@ -1113,7 +1113,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// </summary>
     private void UpdateBrightnessValue(bool isSuccess, float value = (float) 50)
     {
-        NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 更新亮度：{BrightnessValue} => {value} ;isSuccess:{isSuccess}");
+        NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 更新亮度：{BrightnessValue} => {value} ;isSuccess:{isSuccess}");
         
         if (isSuccess)
         {
@@ -1139,7 +1139,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     {
         BrightnessService.Instance.SetModel(model, result =>
         {
-            NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 设置亮度模式：{model?.AdjustModel} ;msg:{result?.Message}");
+            NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 设置亮度模式：{model?.AdjustModel} ;msg:{result?.Message}");
             
             if (result != null)
             {
@@ -1161,7 +1161,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         // has been applied.
         if (model.AdjustModel == CommonEnum.AdjustModel.MANUALLY)
         {
-            NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 设置亮度模式，手动模式主动获取亮度");
+            NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 设置亮度模式，手动模式主动获取亮度");
             await GetBrightValue();
         }
     }
@@ -1173,7 +1173,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// <param name="data"></param>
     private void UpdateColorTemperature(bool isSuccess, int data = 6500)
     {
-        NLogHelper.LogInfo(LogModuleType.UI, $"{afu?.Sn} 更新色温：{ColorTemperature} => {data} ;isSuccess:{isSuccess}");
+        NLogHelper.LogInfo(LogModuleType.UI, $"{CurrnetDeviceModel?.Sn} 更新色温：{ColorTemperature} => {data} ;isSuccess:{isSuccess}");
         
         if (isSuccess)
         {
@@ -1276,7 +1276,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     
     private bool DeviceInfoVerify()
     {
-        if (afu?.SFConfig !=null && afu.SFConfig.ConfigInfo!=null)
+        if (CurrnetDeviceModel?.SFConfig !=null && CurrnetDeviceModel.SFConfig.ConfigInfo!=null)
         {
             return true;
         }
@@ -1499,7 +1499,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         }
         else
         {
-            data.Status = CommonEnum.StatusModel.BLACK.ToString().ToUpper();
+            data.Status = CommonEnum.StatusModel.CLOSE.ToString().ToUpper();
         }
         ScreenStatusService.Instance.SetScreenState(data, result =>
         {
@@ -1634,8 +1634,8 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     {
         // If the device does not support volume, the read is skipped and counts as success, so it
         // does not fail AllReadBack.
-        IsSupportVolume = afu?.SFConfig?.ConfigInfo.Voice ?? false;
-        NLogHelper.LogDebug($"{afu?.Sn}是否支持音量:{IsSupportVolume}");
+        IsSupportVolume = CurrnetDeviceModel?.SFConfig?.ConfigInfo.Voice ?? false;
+        NLogHelper.LogDebug($"{CurrnetDeviceModel?.Sn}是否支持音量:{IsSupportVolume}");
         if (IsSupportVolume == false)
         {
             return true;
@@ -1710,7 +1710,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
                     // The backing fields are used directly, so AudioValueBack does not raise a
                     // property change here.
                     _audioValueBack = _audioValue;
-                    var data = new KeyValuePair<string, int>(afu?.Sn, (int)_audioValue);
+                    var data = new KeyValuePair<string, int>(CurrnetDeviceModel?.Sn, (int)_audioValue);
                     MessageCenter.Instance.Publish("DEVICE_AUDIO_CHANGED", new MessageEventArgs("DEVICE_AUDIO_CHANGED", data));
                     return;
                 }
@@ -1754,7 +1754,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     {
         if (message.Data is KeyValuePair<string, int> messageData)
         {
-            if (messageData.Key == afu?.Sn)
+            if (messageData.Key == CurrnetDeviceModel?.Sn)
             {
                 BrightnessValue = messageData.Value;
             }
@@ -1765,7 +1765,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     {
         if (message.Data is KeyValuePair<string, int> messageData)
         {
-            if (messageData.Key == afu?.Sn)
+            if (messageData.Key == CurrnetDeviceModel?.Sn)
             {
                 AudioValue = messageData.Value;
             }
@@ -1776,7 +1776,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     {
         if (message.Data is KeyValuePair<string, int> messageData)
         {
-            if (messageData.Key == afu?.Sn)
+            if (messageData.Key == CurrnetDeviceModel?.Sn)
             {
                 UpdateColorTemperature(true,messageData.Value);
             }
@@ -1791,9 +1791,9 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     public override void OnUnLoad()
     {
         base.OnUnLoad();
-        if (afu != null)
+        if (CurrnetDeviceModel != null)
         {
-            UnSubscribeSourceSwitch(afu.Sn);
+            UnSubscribeSourceSwitch(CurrnetDeviceModel.Sn);
         }
     }
     
@@ -1808,7 +1808,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// <param name="sn"></param>
     private void UnSubscribeSourceSwitch(string sn)
     {
-        BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(sn,MessageTopic.SourceSwitch,_currentGuid);
+        BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(sn,MessageTopic.source_switch_step,_currentGuid);
     }
 
     /// <summary>
@@ -1817,16 +1817,16 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
     /// <param name="sn"></param>
     private void SubscribeSourceSwitch(string sn)
     {
-        BatchDeviceWebSocketService.Instance.SubscribeForDevice(sn, MessageTopic.SourceSwitch, false,
+        BatchDeviceWebSocketService.Instance.SubscribeForDevice(sn, MessageTopic.source_switch_step, false,
             (topic,resultSn, result) =>
             {
                 // The handler checks both the topic and the serial number before it decodes the
                 // UTF-8 JSON payload.
-                if (topic== MessageTopic.SourceSwitch.ToString() && resultSn.Equals(sn))
+                if (topic== MessageTopic.source_switch_step.ToString() && resultSn.Equals(sn))
                 {
                     var dataStr = Encoding.UTF8.GetString(result.Span);
                     var data = iJsonConvert.DeserializeObject<WSMessage<WSSourceSwitchStep>>(dataStr)?.data;
-                    if (data != null && data.Step == SourceSwitchStep.Success)
+                    if (data != null && data.Step == SourceSwitchStep.AfterSwitch)
                     {
                         // A completed switch to an internal source is shown as normal (not black)
                         // locally. Nothing is sent to the device.
@@ -1854,7 +1854,7 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
         NLogHelper.LogDebug(LogModuleType.Debug, $"GetSwitchCustomVideoSourceMode start");
         // Devices without custom video source mode switching report non-adaptive and success, with
         // no request made.
-        if(afu?.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching != true)
+        if(CurrnetDeviceModel?.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching != true)
         {
             IsAdaptiveMode = false;
             return true;

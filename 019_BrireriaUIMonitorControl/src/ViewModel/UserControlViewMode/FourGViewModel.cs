@@ -46,7 +46,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         public FourGViewModel() : base(true)
         {
             // The status starts as Normal, and UpdateView treats Normal as showing no panels.
-            this._mobileNetworkStatusInfo = new MobileNetworkStatusInfo(MobileNetworkStatus.Normal);
+            this._mobileNetworkStatusInfo = new MobileNetworkStatusInfo(MobileNetworkStatus.ModuleAbnormality);
         }
 
         protected override void OnTreeItemSelectChanged(TreeItemModel? model)
@@ -652,7 +652,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         bool isDelete = true;
                         if (dialogWindow.DataContext is DialogBoxViewModel dialogBoxVM)
                         {
-                            dialogBoxVM.SetDialogType(DialogType.Two,
+                            dialogBoxVM.SetDialogType(DialogType.Notice,
                                 string.Format(ResourceDictionaryManager.GetResource("ApnInfo_DeleteApnTip")!,
                                     apnInfo.CarrierName));
                             dialogBoxVM.ConfirmCallback = () => { isDelete = true; };
@@ -767,25 +767,25 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 switch (res)
                 {
-                    case MobileNetworkStatus.EntitySimNormal:
-                    case MobileNetworkStatus.VirtualSimNormal:
+                    case MobileNetworkStatus.EntitySimSuccess:
+                    case MobileNetworkStatus.SoftSimSuccess:
                         ResultBox.Instance.ShowResult(
                             ResourceDictionaryManager.GetResource("MobileNetwork_FourG_Success")!,
                             ResultType.Success,
                             3);
                         break;
                     case MobileNetworkStatus.EntitySimFailed:
-                    case MobileNetworkStatus.VirtualSimFailed:
+                    case MobileNetworkStatus.SoftSimFailed:
                         ResultBox.Instance.ShowResult(
                             ResourceDictionaryManager.GetResource("MobileNetwork_FourG_Failed")!,
                             ResultType.Error,
                             3);
                         break;
                     case MobileNetworkStatus.EntitySimUnknown:
-                    case MobileNetworkStatus.VirtualSimUnknown:
+                    case MobileNetworkStatus.SoftSimUnknown:
                         ResultBox.Instance.ShowResult(
                             ResourceDictionaryManager.GetResource("MobileNetwork_FourG_Unknown")!,
-                            ResultType.Tips,
+                            ResultType.Warning,
                             3);
                         break;
                     default:
@@ -827,11 +827,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // neither, and a failed read never leaves an earlier device's data visible.
             IsShowModuleInfo = false;
             IsShowMobileNetworkInfo = false;
-            if (mobileNetworkStatus != MobileNetworkStatus.Normal && mobileNetworkStatus != MobileNetworkStatus.NotSupported)
+            if (mobileNetworkStatus != MobileNetworkStatus.ModuleAbnormality && mobileNetworkStatus != MobileNetworkStatus.ModuleNotInstalled)
             {
                 switch (mobileNetworkStatus)
                 {
-                    case MobileNetworkStatus.ReadAllInfoFailed:
+                    case MobileNetworkStatus.ReadFailed:
                         break;
                     case MobileNetworkStatus.SimCardNotRecognized:
                         // When the SIM is not recognized, only the module info is available. If
@@ -847,7 +847,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         }
                         else
                         {
-                            MobileNetworkStatusInfo = new MobileNetworkStatusInfo(MobileNetworkStatus.ReadAllInfoFailed);
+                            MobileNetworkStatusInfo = new MobileNetworkStatusInfo(MobileNetworkStatus.ReadFailed);
                         }
 
                         break;
@@ -860,7 +860,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         }
                         else
                         {
-                            MobileNetworkStatusInfo = new MobileNetworkStatusInfo(MobileNetworkStatus.ReadAllInfoFailed);
+                            MobileNetworkStatusInfo = new MobileNetworkStatusInfo(MobileNetworkStatus.ReadFailed);
                         }
 
                         break;

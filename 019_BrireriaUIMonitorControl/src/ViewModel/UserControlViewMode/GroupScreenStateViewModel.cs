@@ -46,7 +46,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
         public override Task<bool> OnReadBack()
         {
-            NLogHelper.LogInfo(LogModuleType.Common, "OnReadBack " + afu?.Sn);
+            NLogHelper.LogInfo(LogModuleType.Common, "OnReadBack " + CurrnetDeviceModel?.Sn);
             return Task.FromResult(true);
         }
 
@@ -135,7 +135,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     case AdjustModel.AUTO:
                         OnAutoBright();
                         break;
-                    case AdjustModel.timing:
+                    case AdjustModel.TIMES:
                         OnTimeBright();
                         break;
                 }
@@ -155,8 +155,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleBrightnessModel(DeviceModel deviceModel, BrightnessMode info)
         {
-            _ = await DeviceControlRepositories.Instance?.SetScreenStateMode(deviceModel, info);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetScreenStateMode(deviceModel, info);
+            return (deviceModel, code);
         }
 
         #endregion 亮度
@@ -178,7 +178,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     if (await OnSetTimeBright(screenStatusSolution))
                     {
-                        BrightnessModelStr = AdjustModel.timing.ToString();
+                        BrightnessModelStr = AdjustModel.TIMES.ToString();
                     }
                 }
                 else
@@ -197,8 +197,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleTimeBright(DeviceModel deviceModel, TimesBrightSolution info)
         {
-            _ = await DeviceControlRepositories.Instance?.SetTimesBrightSolution(deviceModel, info);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetTimesBrightSolution(deviceModel, info);
+            return (deviceModel, code);
         }
         #endregion 时间亮度
 
@@ -239,8 +239,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleAutoBright(DeviceModel deviceModel, (AutoBrightSolution autoBrightSolution, BrightnessAcquicent brightnessAcquicent) info)
         {
-            _ = await DeviceControlRepositories.Instance?.SetAutomaticSolution(deviceModel, info.autoBrightSolution);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetAutomaticSolution(deviceModel, info.autoBrightSolution);
+            return (deviceModel, code);
         }
 
         #endregion 自动亮度
@@ -273,8 +273,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleBrightness(DeviceModel deviceModel, BrightValue info)
         {
-            _ = await DeviceControlRepositories.Instance?.SetBrightValue(deviceModel, info);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetBrightValue(deviceModel, info);
+            return (deviceModel, code);
         }
         #endregion 手动亮度
 
@@ -329,8 +329,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 #if DEBUG
             NLogHelper.LogDebug($"设置色温值:{colorTemperatureData.Value}");
 #endif
-            _ = await DeviceControlRepositories.Instance?.SetColorTemperature(deviceModel, colorTemperatureData);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetColorTemperature(deviceModel, colorTemperatureData);
+            return (deviceModel, code);
         }
         private int ConvertUISimpleTemp(int data)
         {
@@ -367,12 +367,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             var statusData = new ScreenStatusData();
             if (NormalChecked == true)
             {
-                statusData.Status = StatusModel.open.ToString().ToUpper();
+                statusData.Status = StatusModel.OPEN.ToString().ToUpper();
 
             }
             else
             {
-                statusData.Status = StatusModel.close.ToString().ToUpper();
+                statusData.Status = StatusModel.CLOSE.ToString().ToUpper();
             }
             await OnSetScreenState(statusData);
 
@@ -385,8 +385,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleScreenState(DeviceModel deviceModel, ScreenStatusData statusData)
         {
-            _ = await DeviceControlRepositories.Instance?.SetScreenStatus(deviceModel, statusData);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetScreenStatus(deviceModel, statusData);
+            return (deviceModel, code);
         }
 
         #endregion 背光
@@ -426,8 +426,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleScreenStateMode(DeviceModel deviceModel, ScreenStatusMode mode)
         {
-            _ = await DeviceControlRepositories.Instance?.SetScreenStateMode(deviceModel, mode);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetScreenStateMode(deviceModel, mode);
+            return (deviceModel, code);
         }
         #endregion 驱动自动背光
 
@@ -467,8 +467,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
         private static async Task<(DeviceModel deviceModel, int errorCode)> OnSetSingleTimingScreenState(DeviceModel deviceModel, ScreenStatusSolution brightSolution)
         {
-            _ = await DeviceControlRepositories.Instance?.SetScreenStateSolution(deviceModel, brightSolution);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetScreenStateSolution(deviceModel, brightSolution);
+            return (deviceModel, code);
         }
 
         #endregion 自动背光设置
@@ -514,8 +514,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleVolume(DeviceModel deviceModel, int volumeNum)
         {
-            _ = await DeviceControlRepositories.Instance?.SetVolume(deviceModel, volumeNum);
-            return (deviceModel, -1);
+            var code = await DeviceControlRepositories.Instance.SetVolume(deviceModel, volumeNum);
+            return (deviceModel, code);
         }
         #endregion 音量
     }

@@ -320,7 +320,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     {
         if (parameter is ComboBoxMenuItem info)
         {
-            new TimeManagerService().DeletedServers(new ServerAddress
+            new TimeManagerService(null).DeletedServers(new ServerAddress
             {
                 Name = info.Name,
                 Url = info.Value
@@ -359,8 +359,8 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         {
             if (!string.IsNullOrEmpty(newAddress))
             {
-                var address = new CustomServerEntity(newAddress, DateTime.Now, null, NTPServiceType.AliyunNtp);
-                if (new TimeManagerService().AddCustomServer(address))
+                var address = new CustomServerEntity(newAddress, DateTime.Now, null, NTPServiceType.Service);
+                if (new TimeManagerService(null).AddCustomServer(address))
                 {
                     addServer.Close();
                     RefreshNTPServerList();
@@ -380,7 +380,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     private void OnRetryCommand(object obj)
     {
         LoadType = LoadType.Loading;
-        LoadType = init() ? LoadType.Success : LoadType.Failed;
+        LoadType = init() ? LoadType.Success : LoadType.Error;
     }
 
     public override void OnUnLoad()
@@ -534,7 +534,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     /// </summary>
     private void RefreshNTPServerList()
     {
-        var mTimeManagerService = new TimeManagerService();
+        var mTimeManagerService = new TimeManagerService(null);
         var localServerList = mTimeManagerService.GetServerListFromDB(true);
         var cloudServerList = mTimeManagerService.GetCloudServerAddr();
 
@@ -594,7 +594,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         Application.Current.Dispatcher.Invoke(() =>
         {
             TimeZoneList.Clear();
-            _originalTimeZoneList = TimeZoneTool.GetTimeZoneList(TimeZoneTool.DeviceTimeZoneType.Hardware, true);
+            _originalTimeZoneList = TimeZoneTool.GetTimeZoneList(TimeZoneTool.DeviceTimeZoneType.Android11, true);
             var languageCodeDictionary = new Dictionary<string, string>
             {
                 { "ZH", "ChineseName" },
@@ -729,7 +729,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         // pushed to devices in the other modes.
         if (SelectedTimeZone == null && !IsRadioLoraChecked)
         {
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("SelectTimeZoneTip"), ResultType.Warn);
+            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("SelectTimeZoneTip"), ResultType.Warning);
             return false;
         }
         if (IsRadioHandChecked)
@@ -829,7 +829,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
 
             // RFManageInfo is shared by all devices and by later apply calls, so the settings
             // written here carry over.
-            RFManageInfo.Mode = RFModel.Lora;
+            RFManageInfo.Mode = RFModel.SLAVE;
             RFManageInfo.Enable = true;
             RFManageInfo.GroupID = GroupID;
             //如果再次点击了确认按钮，要给一个默认选项
@@ -871,7 +871,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
                     FailureReason = ResourceDictionaryManager.GetResource("ScreenShotText_Offline")
                 });
                 break;
-            case DeviceStatus.LoggedOut:
+            case DeviceStatus.OnlineNotLogged:
                 Details.Add(new DeviceOperation
                 {
                     DeviceName = deviceModel.AliasName,
@@ -953,7 +953,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
                 var tcs = new TaskCompletionSource<bool>();
                 new TimeManagerService(device).GetRFInfo(manageInfo =>
                 {
-                    if (manageInfo.GroupID == GroupID && manageInfo.Mode == RFModel.Slave)
+                    if (manageInfo.GroupID == GroupID && manageInfo.Mode == RFModel.SLAVE)
                     {
                         tcs.SetResult(true);
                     }
@@ -980,7 +980,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
 
                         Instant instant = SystemClock.Instance.GetCurrentInstant();
                         ZoneInterval zoneCurrent = timeZone.GetZoneInterval(instant);
-                        string GMT = "UTC" + zoneCurrent.WallOffset.ToString("+HH:mm");
+                        string GMT = "UTC" + zoneCurrent.WallOffset.ToString("+HH:mm", null);
                         var result = ConvertIntDateTime(obj.utcTimeMillis.ToString());
                         DateTime? now;
                         now = AddZoneOffsetTime(result, GMT);
@@ -1298,7 +1298,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         var timeZone = DateTimeZoneProviders.Tzdb.GetZoneOrNull(SelectedTimeZone!.Id);
         Instant instant = SystemClock.Instance.GetCurrentInstant();
         ZoneInterval zoneInterval = timeZone.GetZoneInterval(instant);
-        return "UTC" + zoneInterval.WallOffset.ToString("+HH:mm");
+        return "UTC" + zoneInterval.WallOffset.ToString("+HH:mm", null);
     }
 
     public override string GetTitle()
@@ -1320,7 +1320,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         _deviceModels = deviceModelList;
         _deviceModel = deviceModelList.FirstOrDefault();
         LoadType = LoadType.Loading;
-        LoadType = init() ? LoadType.Success : LoadType.Failed;
+        LoadType = init() ? LoadType.Success : LoadType.Error;
     }
 
     public override async Task<bool> OnApply()
@@ -1336,7 +1336,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     {
         var detailsInfo = new ObservableCollection<DeviceOperation>(details);
         BatchOperationResultManager.Instance.ShowPopup(
-            BatchOperationResultBox.OperationStatus.PartFail,
+            BatchOperationResultBox.OperationStatus.Failed,
             title + ResourceDictionaryManager.GetResource("Control_SetFailedTip"),
             () =>
             {

@@ -48,7 +48,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
             // Devices at V1_0 are queried through the HDMI config; all other versions use the
             // video policy call, whose reply uses a lower-case conditions field.
-            if (InputSourceInfo.Version == SupportHDMIEnum.V1_0)
+            if (InputSourceInfo.Version == InputSourceVersion.V1)
             {
                 VideoSourceService.Instance.GetHDMIConfig(result =>
                 {

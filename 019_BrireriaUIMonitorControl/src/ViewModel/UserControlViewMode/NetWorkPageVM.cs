@@ -647,7 +647,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 // first. Cancelling sends nothing and leaves the edited fields as they are.
                 if (IsSpecificConnection(0))
                 {
-                    ShowDialogWindow(DialogType.WarnOperation,
+                    ShowDialogWindow(DialogType.Warning,
                     ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                     ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                     confirmCallback: () =>
@@ -1153,7 +1153,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 if (IsSpecificConnection(1))
                 {
-                    ShowDialogWindow(DialogType.WarnOperation,
+                    ShowDialogWindow(DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         confirmCallback: () =>
@@ -1225,7 +1225,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         {
             if (IsSpecificConnection(1))
             {
-                ShowDialogWindow(DialogType.WarnOperation,
+                ShowDialogWindow(DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         confirmCallback: () =>
@@ -1337,7 +1337,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 if (IsSpecificConnection(1))
                 {
-                    ShowDialogWindow(DialogType.WarnOperation,
+                    ShowDialogWindow(DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         confirmCallback: () =>
@@ -1554,7 +1554,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             IsGPSExsit = IsGPSSupport();
             if (!IsGPSExsit)
                 return;
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.GPS, true,
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_gps_data, true,
                 (topic, sn, data) =>
                                      {
                                          // Messages for devices other than the selected one are
@@ -1564,7 +1564,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                              NLogHelper.LogDebug("收到消息:GPS message，TreeDeviceItemModel?.SN != sn");
                                              return;
                                          }
-                                         if (topic == MessageTopic.GPS.ToString())
+                                         if (topic == MessageTopic.monitor_gps_data.ToString())
                                          {
                                              var json = Encoding.UTF8.GetString(data.ToArray());
                                              NLogHelper.LogDebug("收到消息:GPS message=" + json);
@@ -1825,7 +1825,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     }
                     else
                     {
-                        if (wifiModel.State == AccessPointState.ConnectedFailed)
+                        if (wifiModel.State == AccessPointState.Configured)
                         {
                             NLogHelper.LogDebug("WIFI:" + wifiInfo.SSID + ";WIFI状态:" + wifiInfo.State);
                         }
@@ -1913,7 +1913,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 if (IsSpecificConnection(2))
                 {
-                    ShowDialogWindow(DialogType.WarnOperation,
+                    ShowDialogWindow(DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         confirmCallback: () =>
@@ -2034,7 +2034,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 DisConnectVisibleValue = Visibility.Visible;
                 ConnectVisibleValue = Visibility.Collapsed;
             }
-            else if (WifiConfigInfo.State == AccessPointState.ConnectedFailed)
+            else if (WifiConfigInfo.State == AccessPointState.Configured)
             {
                 DisConnectVisibleValue = Visibility.Collapsed;
                 ConnectVisibleValue = Visibility.Visible;
@@ -2067,13 +2067,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     {
                         if (IsSpecificConnection(2))
                         {
-                            ShowDialogWindow(DialogType.WarnOperation,
+                            ShowDialogWindow(DialogType.Warning,
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                                 confirmCallback: () =>
                                 {
                                     NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
-                                    NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, password: "", isShared: false, security: WifiConfigInfo.Security,
+                                    NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, password: "", hiddenSSID: false, security: WifiConfigInfo.Security,
                                         (result) =>
                                         {
                                             if (result != null && result.IsSuccess)
@@ -2094,7 +2094,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         else
                         {
                             NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
-                            NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, password: "", isShared: false, security: WifiConfigInfo.Security,
+                            NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, password: "", hiddenSSID: false, security: WifiConfigInfo.Security,
                                 (result) =>
                                 {
                                     if (result != null && result.IsSuccess)
@@ -2112,7 +2112,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     {
                         if (IsSpecificConnection(2))
                         {
-                            ShowDialogWindow(DialogType.WarnOperation,
+                            ShowDialogWindow(DialogType.Warning,
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                                     confirmCallback: () =>
@@ -2152,7 +2152,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 DisConnectVisibleValue = Visibility.Visible;
                 ConnectVisibleValue = Visibility.Collapsed;
             }
-            else if (WifiConfigInfo.State == AccessPointState.ConnectedFailed)  //标识可以被连接
+            else if (WifiConfigInfo.State == AccessPointState.Configured)  //标识可以被连接
             {
                 //WPF当中连接连接可用网络
                 DisConnectVisibleValue = Visibility.Collapsed;
@@ -2160,7 +2160,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     if (WifiConfigInfo != null)
                     {
                         NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
-                        NetWorkService.Instance.TryConnect(WifiConfigInfo?.Name, password: "", isShared: false, WifiConfigInfo.Security,
+                        NetWorkService.Instance.TryConnect(WifiConfigInfo?.Name, password: "", hiddenSSID: false, WifiConfigInfo.Security,
                             (result) =>
                             {
                                 if (result != null && result.IsSuccess)
@@ -2184,13 +2184,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     {
                         if (IsSpecificConnection(2))
                         {
-                            ShowDialogWindow(DialogType.WarnOperation,
+                            ShowDialogWindow(DialogType.Warning,
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                                     confirmCallback: () =>
                                 {
                                     NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】开始");
-                                    NetWorkService.Instance.TryConnect(WifiConfigInfo?.Name, password: "", isShared: false, security: "",
+                                    NetWorkService.Instance.TryConnect(WifiConfigInfo?.Name, password: "", hiddenSSID: false, security: "",
                                         (result) =>
                                         {
                                             if (result != null && result.IsSuccess)
@@ -2212,7 +2212,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         else
                         {
                             NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
-                            NetWorkService.Instance.TryConnect(WifiConfigInfo?.Name, password: "", isShared: false, security: "",
+                            NetWorkService.Instance.TryConnect(WifiConfigInfo?.Name, password: "", hiddenSSID: false, security: "",
                                 (result) =>
                                 {
                                     if (result != null && result.IsSuccess)
@@ -2230,7 +2230,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     {
                         if (IsSpecificConnection(2))
                         {
-                            ShowDialogWindow(DialogType.WarnOperation,
+                            ShowDialogWindow(DialogType.Warning,
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                                 confirmCallback: () =>
@@ -2328,13 +2328,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 //添加开始
                 case 0:
                     // A network that is connected or still connecting cannot be joined again.
-                    if (WifiConfigInfo.State == AccessPointState.Connected || WifiConfigInfo.State == AccessPointState.OnGoing)
+                    if (WifiConfigInfo.State == AccessPointState.Connected || WifiConfigInfo.State == AccessPointState.Connecting)
                     {
                         return;
                     }
                     else
                     {
-                        ShowDialogWindow(DialogType.WarnOperation,
+                        ShowDialogWindow(DialogType.Warning,
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                                 ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                                 confirmCallback: () =>
@@ -2416,7 +2416,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 if (IsSpecificConnection(2))
                 {
-                    ShowDialogWindow(DialogType.WarnOperation,
+                    ShowDialogWindow(DialogType.Warning,
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"),
                         ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"),
                         confirmCallback: () =>
@@ -3092,7 +3092,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             // address the tool talks to. If no entry matches, the type check below
                             // is false.
                             var connectInfo = deviceModel.DeviceModel.IpBeans.Find((x) => { return x.ip == DeviceModel.IpAddress; });
-                            if (connectInfo?.type == DeviceConnectType.Ethernet)
+                            if (connectInfo?.type == DeviceConnectType.ETH0)
                             {
                                 result = true;
                             }
@@ -3111,7 +3111,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         if (deviceModel.DeviceModel.IpBeans != null)
                         {
                             var connectInfo = deviceModel.DeviceModel.IpBeans.Find((x) => { return x.ip == DeviceModel.IpAddress; });
-                            if (connectInfo?.type == DeviceConnectType.Hotspot)
+                            if (connectInfo?.type == DeviceConnectType.AP)
                             {
                                 result = true;
                             }
@@ -3131,7 +3131,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         if (deviceModel.DeviceModel.IpBeans != null)
                         {
                             var connectInfo = deviceModel.DeviceModel.IpBeans.Find((x) => { return x.ip == DeviceModel.IpAddress; });
-                            if (connectInfo?.type == DeviceConnectType.WIFI)
+                            if (connectInfo?.type == DeviceConnectType.WLAN)
                             {
                                 result = true;
                             }

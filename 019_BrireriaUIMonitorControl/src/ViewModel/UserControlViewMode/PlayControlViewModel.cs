@@ -1780,7 +1780,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 }
                             }
                         }, false);
-                    }, SolutionType.Full
+                    }, SolutionType.PRESET
                     );
             }, null);
         }
@@ -2904,10 +2904,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             FileList list = rst.Data;
                             if (list != null && list.customFileList != null && list.customFileList.Count > 0)
                             {
-                                if (list.customFileList.Any(x => x.fileType == (int)FileType.PICTURE))
+                                if (list.customFileList.Any(x => x.fileType == (int)CustomFileType.PICTURE))
                                 {
                                     Brireria.Base.Log.NLogHelper.LogDebug("断网图片删除，获取断网图片信息存在");
-                                    string tempPath = list.customFileList.First(x => x.fileType == (int)FileType.PICTURE).filePath;
+                                    string tempPath = list.customFileList.First(x => x.fileType == (int)CustomFileType.PICTURE).filePath;
                                     if (!string.IsNullOrEmpty(tempPath))
                                     {
                                         Brireria.Base.Log.NLogHelper.LogDebug("断网图片删除，获取断网图片路径成功【" + tempPath + "】");
@@ -3026,10 +3026,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             FileList list = rst.Data;
                             if (list != null && list.customFileList != null && list.customFileList.Count > 0)
                             {
-                                if (list.customFileList.Any(x => x.fileType == (int)FileType.PICTURE))
+                                if (list.customFileList.Any(x => x.fileType == (int)CustomFileType.PICTURE))
                                 {
                                     // Only the first PICTURE entry in the list is used.
-                                    string path = list.customFileList.First(x => x.fileType == (int)FileType.PICTURE).filePath;
+                                    string path = list.customFileList.First(x => x.fileType == (int)CustomFileType.PICTURE).filePath;
                                     Brireria.Base.Log.NLogHelper.LogDebug("断网图片回读，路径成功:" + path);
 
                                     if (!string.IsNullOrEmpty(path))
@@ -3104,10 +3104,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             FileList list = rst.Data;
                             if (list != null && list.customFileList != null && list.customFileList.Count > 0)
                             {
-                                if (list.customFileList.Any(x => x.fileType == (int)FileType.PICTURE))
+                                if (list.customFileList.Any(x => x.fileType == (int)CustomFileType.PICTURE))
                                 {
                                     Brireria.Base.Log.NLogHelper.LogDebug("断网图片下发，远端路径存在");
-                                    string remotePath = list.customFileList.First(x => x.fileType == (int)FileType.PICTURE).uploadPath;
+                                    string remotePath = list.customFileList.First(x => x.fileType == (int)CustomFileType.PICTURE).uploadPath;
                                     if (!string.IsNullOrEmpty(remotePath))
                                     {
                                         Brireria.Base.Log.NLogHelper.LogDebug("断网图片下发，远端路径成功：" + remotePath);

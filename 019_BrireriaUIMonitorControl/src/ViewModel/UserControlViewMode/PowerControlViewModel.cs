@@ -1,5 +1,6 @@
 using Base.MessageCenter;
 using Microsoft.Practices.Composite.Presentation.Commands;
+using brireria.Core.Device;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Base.Log;
@@ -148,7 +149,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             {
                 IsShowApplyBtn = false
             });
-            if (currentControlDevice == null)
+            if (CurrnetDeviceModel == null)
             {
                 NLogHelper.LogInfo(LogModuleType.MonitorControl, "deviceModel is null", "OnUpdateDeviceModel");
                 return;
@@ -178,7 +179,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         {
             // A page left in Fail shows Loading again even on a background readback, so the
             // failure view does not stay up during the new attempt.
-            if (isUpdateLoadType || _loadType == LoadType.Fail)
+            if (isUpdateLoadType || _loadType == LoadType.Error)
             {
                 LoadType = LoadType.Loading;
             }
@@ -203,7 +204,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // and show an error toast on failure.
             if (isUpdateLoadType)
             {
-                LoadType = readbackPowerResult ? LoadType.Success : LoadType.Fail;
+                LoadType = readbackPowerResult ? LoadType.Success : LoadType.Error;
             }
             else
             {
@@ -220,7 +221,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         {
             // Supported when the device config exists and its power manager has either function
             // flag set. A missing device or config gives false.
-            return currentControlDevice?.SFConfig is { } sfConfig
+            return CurrnetDeviceModel?.SFConfig is { } sfConfig
                    && sfConfig.ConfigInfo.PowerManager is var powerManager
                    && (powerManager.FunctionPowerManager || powerManager.FunctionPower);
         }
@@ -349,8 +350,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         /// </summary>
         private void SendRestart()
         {
-            var snTemp = currentControlDevice?.Sn;
-            var deviceType = currentControlDevice?.DeviceType;
+            var snTemp = CurrnetDeviceModel?.Sn;
+            var deviceType = CurrnetDeviceModel?.DeviceType;
             RebootService.Instance.Reboot(async (result) =>                                               //成功后需要断开连接存放到离线设备中去，修改成离线状态
             {
                 if (result != null && result.IsSuccess)
@@ -432,7 +433,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         { "DisplayTab", 0 }
                     };
 
-                    RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(MonitorHomeSettingNavigationRouterName.Main, param);
+                    RouterManager.Instance.MonitorHomeSettingRouter?.NavigateTo(MonitorHomeSettingNavigationRouterName.MonitorHomeSettingDetails, param);
                 }, arg => true);
             }
         }
@@ -449,7 +450,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             NLogHelper.LogDebug(LogModuleType.MonitorControl, "GetSwitchCustomVideoSourceMode start");
             // Devices without custom video source switching count as success with adaptive mode
             // off, so they never fail the readback.
-            bool isSupport = currentControlDevice?.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching ?? false;
+            bool isSupport = CurrnetDeviceModel?.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching ?? false;
             if (!isSupport)
             {
                 IsAdaptiveMode = false;

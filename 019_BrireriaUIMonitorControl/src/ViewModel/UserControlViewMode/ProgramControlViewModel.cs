@@ -92,7 +92,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
     {
         DiskLoadType = LoadType.Loading;
         bool isSuccess = await UpdateStorageInfo();
-        DiskLoadType = isSuccess ? LoadType.Success : LoadType.Failed;
+        DiskLoadType = isSuccess ? LoadType.Success : LoadType.Error;
     }, _ => true);
 
     /// <summary>
@@ -521,7 +521,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         }
         else
         {
-            DiskLoadType = LoadType.Failed;
+            DiskLoadType = LoadType.Error;
         }
 
         IsProgramListLoading = false;
@@ -971,7 +971,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
                             programDetaile.Duration = string.Empty;
                         }
                     }
-                    else if (item.programType == DeviceProgramType.PartialUpdate)
+                    else if (item.programType == DeviceProgramType.partialUpdate)
                     {
                         PlayListData programDetaile = new PlayListData();
                         programDetaile.Name = item.name ?? "";
@@ -1115,7 +1115,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             delegate
             {
                 SolutionListData solutionListData = new SolutionListData();
-                if (playListData.DeviceProgramType == DeviceProgramType.PartialUpdate)
+                if (playListData.DeviceProgramType == DeviceProgramType.partialUpdate)
                 {
                     try
                     {
@@ -1181,7 +1181,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         {
             if (item.IsSelected)
             {
-                if (item.DeviceProgramType == DeviceProgramType.PartialUpdate)
+                if (item.DeviceProgramType == DeviceProgramType.partialUpdate)
                 {
                     // Name must parse as an int here. There is no catch around this call, so a bad
                     // Name throws out of the command.
@@ -1367,7 +1367,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         // Paging is reset after the request is sent. The request itself carries no page, so it
         // loads the first page.
         page = 2; //设置为初始值
-        RefreshDeviceProgramType(DeviceProgramType.All);
+        RefreshDeviceProgramType(DeviceProgramType.all);
     }
 
     private ICommand _getProgramTypeDataCommand;
@@ -1385,10 +1385,10 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         }
         GetProgramCounts(SearchText);
 
-        requestParam.ProgramType = DeviceProgramType.Program;
+        requestParam.ProgramType = DeviceProgramType.program;
         GetDeviceProgram(GetDeviceProgramRequest.ToDictionary(requestParam));
         page = 2; //设置为初始值
-        RefreshDeviceProgramType(DeviceProgramType.Program);
+        RefreshDeviceProgramType(DeviceProgramType.program);
     }
 
     private ICommand _getScheduleTypeDataCommand;
@@ -1407,10 +1407,10 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         }
         GetProgramCounts(SearchText);
 
-        requestParam.ProgramType = DeviceProgramType.Schedule;
+        requestParam.ProgramType = DeviceProgramType.schedule;
         GetDeviceProgram(GetDeviceProgramRequest.ToDictionary(requestParam));
         page = 2; //设置为初始值
-        RefreshDeviceProgramType(DeviceProgramType.Schedule);
+        RefreshDeviceProgramType(DeviceProgramType.schedule);
     }
 
     private ICommand _getPartialUpdateTypeDataCommand;
@@ -1430,10 +1430,10 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
 
         GetProgramCounts(SearchText);
         
-        requestParam.ProgramType = DeviceProgramType.PartialUpdate;
+        requestParam.ProgramType = DeviceProgramType.partialUpdate;
         GetDeviceProgram(GetDeviceProgramRequest.ToDictionary(requestParam));
         page = 2; //设置为初始值
-        RefreshDeviceProgramType(DeviceProgramType.PartialUpdate);
+        RefreshDeviceProgramType(DeviceProgramType.partialUpdate);
     }
 
     /// <summary>
@@ -1442,11 +1442,11 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
     public DeviceProgramType GetCurrentType()
     {
         // Checks run in this order. If no flag is checked, the result is All.
-        return ProgramTypeIsChecked ? DeviceProgramType.Program
-            : AllTypeIsChecked ? DeviceProgramType.All
-            : ScheduleTypeIsChecked ? DeviceProgramType.Schedule
-            : PartialUpdateTypeIsChecked ? DeviceProgramType.PartialUpdate
-            : DeviceProgramType.All;
+        return ProgramTypeIsChecked ? DeviceProgramType.program
+            : AllTypeIsChecked ? DeviceProgramType.all
+            : ScheduleTypeIsChecked ? DeviceProgramType.schedule
+            : PartialUpdateTypeIsChecked ? DeviceProgramType.partialUpdate
+            : DeviceProgramType.all;
     }
 
     private void RefreshDeviceProgramType(DeviceProgramType deviceProgramType)
@@ -1462,16 +1462,16 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
     {
         switch (GetCurrentType())
         {
-            case DeviceProgramType.All:
+            case DeviceProgramType.all:
                 OnGetAllTypeData(null);
                 break;
-            case DeviceProgramType.Program:
+            case DeviceProgramType.program:
                 OnGetProgramTypeData(null);
                 break;
-            case DeviceProgramType.Schedule:
+            case DeviceProgramType.schedule:
                 OnGetScheduleTypeData(null);
                 break;
-            case DeviceProgramType.PartialUpdate:
+            case DeviceProgramType.partialUpdate:
                 OnGetPartialUpdateTypeData(null);
                 break;
         }

@@ -79,10 +79,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // The subscription is never removed in Dispose. The callback keeps running for as long
             // as the websocket service keeps it, and it writes into whatever list was received
             // last.
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.NetworkWifiStateTopic, true, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.wifi_connect_state_changed, true, (topic, sn, data) =>
             {
 
-                if (topic == MessageTopic.NetworkWifiStateTopic.ToString())
+                if (topic == MessageTopic.wifi_connect_state_changed.ToString())
                 {
                     WSMessage<WSNetworkWifiState> eventData = iJsonConvert.DeserializeObject<WSMessage<WSNetworkWifiState>>(Encoding.UTF8.GetString(data.Span));
 
@@ -101,34 +101,34 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             WifiConfigInfo item = CurrentWifiList?.Find(x => x.Name == WiFiAccount);
                             if (item != null)
                             {
-                                if (state.State == WifiConnectState.Connected)
+                                if (state.State == WifiConnectState.WIFI_CONNECT_STATE_SUCCESS)
                                 {
                                     item.State = AccessPointState.Connected;
                                     NLogHelper.LogInfo("WIFI连接成功:" + WiFiAccount);
                                     return;
                                 }
-                                if (state.State == WifiConnectState.ConnectFailed)
+                                if (state.State == WifiConnectState.WIFI_CONNECT_STATE_FAILED)
                                 {
                                     item.State = AccessPointState.OtherFailed;
                                     NLogHelper.LogInfo("WIFI连接失败:" + WiFiAccount);
                                     return;
                                 }
 
-                                if (state.State == WifiConnectState.DisconnectSuccess)
+                                if (state.State == WifiConnectState.WIFI_DISCONNECT_STATE_SUCCESS)
                                 {
-                                    item.State = AccessPointState.Unconnected;
+                                    item.State = AccessPointState.Disconnected;
                                     NLogHelper.LogInfo("WIFI断开成功:" + WiFiAccount);
                                     return;
                                 }
 
-                                if (state.State == WifiConnectState.DisconnectFailed)
+                                if (state.State == WifiConnectState.WIFI_DISCONNECT_STATE_FAILED)
                                 {
                                     item.State = AccessPointState.OtherFailed;
                                     NLogHelper.LogInfo("WIFI断开失败:" + WiFiAccount);
                                     return;
                                 }
 
-                                if (state.State == WifiConnectState.PasswordError)
+                                if (state.State == WifiConnectState.WIFI_CONNECT_PWD_ERROR)
                                 {
                                     item.State = AccessPointState.PasswordError;
                                     NLogHelper.LogInfo("WIFI连接失败密码错误:" + WiFiAccount);

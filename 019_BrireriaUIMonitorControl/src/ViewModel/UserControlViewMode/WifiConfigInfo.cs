@@ -138,28 +138,28 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             string msg = "";
             switch (state)
             {
-                case AccessPointState.Ready:
+                case AccessPointState.Idle:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_Idle");
                     break;
                 case AccessPointState.Configured:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_Configured");
                     break;
-                case AccessPointState.Association:
+                case AccessPointState.Connecting:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_Connecting");
                     break;
-                case AccessPointState.Authentication:
+                case AccessPointState.Authoring:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_Authoring");
                     break;
-                case AccessPointState.ObtainingIpaddr:
+                case AccessPointState.ObtainingIpAddress:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_ObtainingIpAddress");
                     break;
-                case AccessPointState.ObtainingIpaddrSuccess:
+                case AccessPointState.Connected:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_Connected");
                     break;
-                case AccessPointState.AuthenticationFailed:
+                case AccessPointState.PasswordError:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_PasswordError");
                     break;
-                case AccessPointState.OtherFailure:
+                case AccessPointState.OtherFailed:
                     msg += ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_OtherFailed");
                     break;
                 case AccessPointState.Disconnected:
@@ -208,7 +208,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         {
             // The two failure states use the "A" icon set; any other state, including
             // disconnected, uses the normal set.
-            if (state == AccessPointState.AuthenticationFailed || state == AccessPointState.OtherFailure)
+            if (state == AccessPointState.PasswordError || state == AccessPointState.OtherFailed)
             {
                 NLogHelper.LogDebug("显示异常情况图标：" + state.ToString() + " ；信号强度等级：" + signalLevel.ToString());
                 switch (signalLevel)
@@ -264,7 +264,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         {
             switch (state)
             {
-                case AccessPointState.ObtainingIpaddrSuccess:
+                case AccessPointState.Connected:
                     {
                         ConnectedVisibility = true;
                         ConnectingVisibility = false;
@@ -272,21 +272,21 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                         break;
                     }
                 // Authentication, Association and ObtainingIpaddr all count as connecting.
-                case AccessPointState.Authentication:
+                case AccessPointState.Authoring:
                     {
                         ConnectingVisibility = true;
                         ConnectedVisibility = false;
                         ConfiguredVisibility = false;
                         break;
                     }
-                case AccessPointState.Association:
+                case AccessPointState.Connecting:
                     {
                         ConnectingVisibility = true;
                         ConnectedVisibility = false;
                         ConfiguredVisibility = false;
                         break;
                     }
-                case AccessPointState.ObtainingIpaddr:
+                case AccessPointState.ObtainingIpAddress:
                     {
                         ConnectingVisibility = true;
                         ConnectedVisibility = false;

@@ -132,9 +132,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
             // Push reports from the device update the state of the matching entry in
             // CurrentWifiList, which CheckDeviceConnection polls.
-            DeviceWebSocketService.Instance.Subscribe(MessageTopic.NetworkWifiState, true, (topic, sn, data) =>
+            DeviceWebSocketService.Instance.Subscribe(MessageTopic.wifi_connect_state_changed, true, (topic, sn, data) =>
             {
-                if (topic == MessageTopic.NetworkWifiState.ToString())
+                if (topic == MessageTopic.wifi_connect_state_changed.ToString())
                 {
                     var wsMessage = iJsonConvert.DeserializeObject<WSMessage<WSNetworkWifiState>>(Encoding.UTF8.GetString(data.Span));
                     NLogHelper.LogInfo($"WebSocket-WIFI收到消息:{wsMessage}");
@@ -149,37 +149,37 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             if (find != null)
                             {
                                 //1 连接成功
-                                if (wifistate != null && wifistate.State == WifiConnectState.Connect)
+                                if (wifistate != null && wifistate.State == WifiConnectState.WIFI_CONNECT_STATE_SUCCESS)
                                 {
                                     find.State = AccessPointState.Connected;
                                     NLogHelper.LogInfo($"WebSocket-WIFI连接成功:{this.WifiAccountName}");
                                 }
                                 //2 连接失败
-                                else if (wifistate != null && wifistate.State == WifiConnectState.ConnectError)
+                                else if (wifistate != null && wifistate.State == WifiConnectState.WIFI_CONNECT_STATE_FAILED)
                                 {
                                     // A failed connect sets ConnectState, which
                                     // CheckDeviceConnection treats as a failure.
-                                    find.State = AccessPointState.ConnectState;
+                                    find.State = AccessPointState.OtherFailed;
                                     NLogHelper.LogInfo($"WebSocket-WIFI连接失败:{this.WifiAccountName}");
                                 }
                                 //3 断开成功
-                                else if (wifistate != null && wifistate.State == WifiConnectState.Disconnect)
+                                else if (wifistate != null && wifistate.State == WifiConnectState.WIFI_DISCONNECT_STATE_SUCCESS)
                                 {
-                                    find.State = AccessPointState.Signal;
+                                    find.State = AccessPointState.Disconnected;
                                     NLogHelper.LogInfo($"WebSocket-WIFI断开成功:{this.WifiAccountName}");
                                 }
                                 //4 断开失败
-                                else if (wifistate != null && wifistate.State == WifiConnectState.DisconnectError)
+                                else if (wifistate != null && wifistate.State == WifiConnectState.WIFI_DISCONNECT_STATE_FAILED)
                                 {
-                                    find.State = AccessPointState.ConnectState;
+                                    find.State = AccessPointState.OtherFailed;
                                     NLogHelper.LogInfo($"WebSocket-WIFI断开失败:{this.WifiAccountName}");
                                 }
                                 //5 连接失败（密码错误）
-                                else if (wifistate != null && wifistate.State == WifiConnectState.Authenticating)
+                                else if (wifistate != null && wifistate.State == WifiConnectState.WIFI_CONNECT_PWD_ERROR)
                                 {
                                     // Authenticating is taken as a wrong-password failure and
                                     // mapped to Failure, which also ends the wait.
-                                    find.State = AccessPointState.Failure;
+                                    find.State = AccessPointState.PasswordError;
                                     NLogHelper.LogInfo($"WebSocket-WIFI连接失败密码错误:{this.WifiAccountName}");
                                 }
                                 else
@@ -350,7 +350,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 stopwatch.Stop();
                                 return true;
                             }
-                            else if (find.State == AccessPointState.Failure || find.State == AccessPointState.ConnectState)
+                            else if (find.State == AccessPointState.PasswordError || find.State == AccessPointState.OtherFailed)
                             {
                                 ConfirmPasswordError = ResourceDictionaryManager.GetResource("ScreenCtl_SetErrorPwd");
                                 NLogHelper.LogError($"连接WIFI【{WifiAccountName}】【{find.State.ToString()}】");

@@ -66,7 +66,7 @@ public partial class DocumentWidgetListControl : FileDragUserControl
 
     public static readonly DependencyProperty ProgramTypeProperty =
         DependencyProperty.Register("ProgramType", typeof(ProgramType), typeof(DocumentWidgetListControl),
-            new PropertyMetadata(ProgramType.Video, OnProgramTypePropertyChanged));
+            new PropertyMetadata(ProgramType.Common, OnProgramTypePropertyChanged));
 
     private Point currentMousePosition;
     private Rectangle? selectionRect;

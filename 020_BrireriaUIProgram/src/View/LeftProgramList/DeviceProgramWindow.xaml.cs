@@ -68,7 +68,7 @@ namespace Brireria.UI.Program.View.LeftProgramList
             {
                 return;
             }
-            var textBox = sender as Common.Component.Textboxs.WatermarkTextBox;
+            var textBox = sender as Brireria.UI.Common.Component.Textboxs.WatermarkTextBox;
             if (textBox != null)
             {
                 var searchKey = textBox.Text;
@@ -162,7 +162,7 @@ namespace Brireria.UI.Program.View.LeftProgramList
         /// </summary>
         private void SearchLostFocus(object sender, TextChangedEventArgs e)
         {
-            var textBox = sender as Common.Component.Textboxs.WatermarkTextBox;
+            var textBox = sender as Brireria.UI.Common.Component.Textboxs.WatermarkTextBox;
             if (textBox != null)
             {
                 var searchKey = textBox.Text;

@@ -72,7 +72,7 @@ namespace Brireria.UI.Program.View.RightProperty
             if (revm.MediaInfo != null && revm.DisplayItems == null)
             {
                 revm.DisplayItems = null;
-                revm.DisplayItems = EnviromentDataViewModel.SetDefault(MediaTypeEnum.WeatherSled, revm.IsJt);
+                revm.DisplayItems = EnviromentDataViewModel.SetDefault(MediaTypeEnum.RT_MEDIA, revm.IsJt);
             }
         }
 

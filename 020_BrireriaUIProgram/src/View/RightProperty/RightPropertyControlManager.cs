@@ -107,7 +107,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new CommonGifPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.WeatherSled:
+                case MediaTypeEnum.RT_MEDIA:
                     control = new RealTimePropertyControl();
                     if (isJtProgram)
                         model = new RealTimeJtPropertyControlViewModel();
@@ -116,7 +116,7 @@ namespace Brireria.UI.Program.View.RightProperty
                     control.DataContext = model;
                     break;
 
-                case MediaTypeEnum.WeatherInfo:
+                case MediaTypeEnum.SIMPLE_WEATHER:
                     control = new WeatherPropertyControl();
                     if (isJtProgram)
                         model = new WeatherJtPropertyControlViewModel();
@@ -124,7 +124,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new WeatherPropertyControlViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.Text:
+                case MediaTypeEnum.ARCH_TEXT:
                     control = new TextPropertyControl();
                     if (isJtProgram)
                         model = new TextJtPropertyControlViewModel();
@@ -149,7 +149,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new TablePropertyControlViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.Document:
+                case MediaTypeEnum.OfficeControl:
                     control = GetOfficePropertyControl(officeSubType);
                     break;
                 case MediaTypeEnum.DATABASE:
@@ -194,7 +194,7 @@ namespace Brireria.UI.Program.View.RightProperty
                     model = new RssPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.CountdownMedia:
+                case MediaTypeEnum.COUNT_TIMER:
                     control = new CountdownPropertControl();
                     model = new CountdownPropertViewModel();
                     control.DataContext = model;
@@ -207,7 +207,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new StreamMediaPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.TimerMedia:
+                case MediaTypeEnum.COUNT_DOWNER:
                     control = new TimerMediaPropertControl();
                     if (isJtProgram)
                         model = new TimerMediaPropertJtViewModel();
@@ -258,7 +258,7 @@ namespace Brireria.UI.Program.View.RightProperty
             var mediaType = (MediaTypeEnum)Enum.Parse(typeof(MediaTypeEnum), widgetData.Type);
             string officeSubType = mediaType switch
             {
-                MediaTypeEnum.Document => widgetData.GetMetadata<OfficeData>()?.OfficeType.ToString(),
+                MediaTypeEnum.OfficeControl => widgetData.GetMetadata<OfficeData>()?.OfficeType.ToString(),
                 _ => ""
             };
             return (mediaType, officeSubType);

@@ -87,7 +87,7 @@ namespace Brireria.UI.Program.View.RightProperty
                 vm.DisplayItems = null;
                 // The default list is built for the Environment media type, and IsJt decides its
                 // content.
-                vm.DisplayItems = EnviromentDataViewModel.SetDefault(MediaTypeEnum.Environment, vm.IsJt);
+                vm.DisplayItems = EnviromentDataViewModel.SetDefault(MediaTypeEnum.RT_MEDIA, vm.IsJt);
             }
         }
     }

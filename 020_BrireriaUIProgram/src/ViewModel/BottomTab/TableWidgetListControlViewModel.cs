@@ -57,9 +57,9 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         {
             if (message.Data is not ObservableCollection<PageErrorData> errors)
                 return;
-            // Only analog publish errors trigger a reload, since those can come from the
+            // Only office analysis errors trigger a reload, since those can come from the
             // spreadsheet data listed here; any other error type leaves the list unchanged.
-            bool hasError = errors.Any(c => c.Errors.Any(c => c.PublishErrorType == PublishErrorType.Analog));
+            bool hasError = errors.Any(c => c.Errors.Any(c => c.PublishErrorType == PublishErrorType.OfficeAnalysisFailed));
             if (hasError)
             {
                 OnRefreshList();
@@ -119,7 +119,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
 
             WidgetMediaStore mediaStore = WidgetMediaStore.CreateByFile(filePath, true);
             mediaStore.FileExtendType = MediaStoreType.EXCEL;
-            mediaStore.MediaType = MediaTypeEnum.Excel;
+            mediaStore.MediaType = MediaTypeEnum.TABLE;
 
             WidgetMediaStore mediaStoreResult = MediaStoreManager.GetInstance().QueryMediaStore(mediaStore);
             if (mediaStoreResult != null)
@@ -152,7 +152,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         protected override void LoadFileInfoAsync(List<WidgetMediaStore> mediaStoreList, bool isImport = false)
         {
             base.LoadFileInfoAsync(mediaStoreList, isImport);
-            TaskAsyncHelper.ToUiDispatcher(act: () =>
+            TaskAsyncHelper.ToUiDispatcher(action: () =>
             {
                 var nowList = WidgetItems.ToList();
                 var importList = mediaStoreList.Where(x => nowList.All(y => y.ItemData?.GuidStr != x.GuidStr)).ToList();
@@ -162,7 +162,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 // A new collection is assigned instead of changing the old one, so that bindings
                 // pick it up through the property change.
                 WidgetItems = newList;
-            }, isAwait: false, dispatcherPriority: DispatcherPriority.Normal);
+            }, async: false, priority: DispatcherPriority.Normal);
         }
 
         public override void OnRefreshList()

@@ -110,9 +110,9 @@ public class TextWidgetListControlViewModel : AbsTabWidgetListControlViewModel
         // value.
         WidgetItems = [
             new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.SingleLineText, ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineText"), true, langKey: "Program_MediaType_SingleLineText")),
-            new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.MultipleText, ResourceDictionaryManager.GetResource("Program_MediaType_MultilineText"), true, langKey: "Program_MediaType_MultilineText")),
+            new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.ARCH_TEXT, ResourceDictionaryManager.GetResource("Program_MediaType_MultilineText"), true, langKey: "Program_MediaType_MultilineText")),
             new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.SingleLineColorfulText, ResourceDictionaryManager.GetResource("Program_MediaType_SingleLineColorfulText"),true, langKey: "Program_MediaType_SingleLineColorfulText")),
-            new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.MultipleColor, ResourceDictionaryManager.GetResource("Program_MediaType_MultilineColorfulText"),true, langKey: "Program_MediaType_MultilineColorfulText")),
+            new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.COLORFUL_TEXT, ResourceDictionaryManager.GetResource("Program_MediaType_MultilineColorfulText"),true, langKey: "Program_MediaType_MultilineColorfulText")),
             ];
         // Unsubscribing before subscribing keeps one handler even if the static event was already
         // hooked.
@@ -127,7 +127,7 @@ public class TextWidgetListControlViewModel : AbsTabWidgetListControlViewModel
         if (ProgramType == ProgramType.Common)
         {
             FilteredWidgetItems = [
-                new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.MultipleText, ResourceDictionaryManager.GetResource("Default_Tips"), true, langKey: "Default_Tips"))];
+                new DragWidgetItem<DragItemData>(WidgetTabType.Text, new DragItemData(MediaTypeEnum.ARCH_TEXT, ResourceDictionaryManager.GetResource("Default_Tips"), true, langKey: "Default_Tips"))];
             return;
         }
         if (WidgetItems == null) return;
@@ -139,7 +139,7 @@ public class TextWidgetListControlViewModel : AbsTabWidgetListControlViewModel
                 WidgetItems.Where(item =>
                 {
                     DragItemData itemData = item.ItemData;
-                    return itemData != null && (itemData.MediaType == MediaTypeEnum.SingleLineText || itemData.MediaType == MediaTypeEnum.MultipleText);
+                    return itemData != null && (itemData.MediaType == MediaTypeEnum.SingleLineText || itemData.MediaType == MediaTypeEnum.ARCH_TEXT);
                 })
             );
         }

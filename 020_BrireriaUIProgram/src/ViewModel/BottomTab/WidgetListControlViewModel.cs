@@ -90,65 +90,65 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
             // flags: non-JT, not super-wide, no HDMI IN.
             WidgetItems = new ObservableCollection<DragWidgetItem<DragItemData>>()
             {
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(MediaTypeEnum.PlayList_Excel,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(MediaTypeEnum.TABLE,
                     ResourceDictionaryManager.GetResource("PlayList_Excel", "表格"), true,
                     ResourceDictionaryManager.GetResource("PlayList_Excel", null), "PlayList_Excel")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget,
-                    new DragItemData(MediaTypeEnum.PlayList_Database,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other,
+                    new DragItemData(MediaTypeEnum.DATABASE,
                         ResourceDictionaryManager.GetResource("PlayList_DataBase", "数据库"), true,
                         ResourceDictionaryManager.GetResource("PlayList_DataBase", null),
                         "PlayList_DataBase")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget,
-                    new DragItemData(MediaTypeEnum.PlayList_Web,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other,
+                    new DragItemData(MediaTypeEnum.HTML,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_Html", "网页"), true,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_Html", null),
                         "PlayList_Edit_Html")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(
-                    MediaTypeEnum.PlayList_STREAM_VIDEO,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(
+                    MediaTypeEnum.STREAM_VIDEO,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO", "流媒体"), true,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO", null),
                     "PlayList_Edit_STREAM_VIDEO")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget,
-                    new DragItemData(MediaTypeEnum.PlayList_Edit_Weather,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other,
+                    new DragItemData(MediaTypeEnum.SIMPLE_WEATHER,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_weather", "天气"), true,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_weather", null),
                         "PlayList_Edit_weather")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(
-                    MediaTypeEnum.PlayList_Edit_AnalogClock,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(
+                    MediaTypeEnum.ANALOG_CLOCK,
                     ResourceDictionaryManager.GetResource("AnalogClock_Text", "AnalogClock_Text"), true,
                     ResourceDictionaryManager.GetResource("AnalogClock_Text", "AnalogClock_Text"),
                     "AnalogClock_Text")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(
-                    MediaTypeEnum.PlayList_Edit_DigitalClock,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(
+                    MediaTypeEnum.DIGITAL_CLOCK,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_DigitalClock", "数字时钟"), true,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_DigitalClock",
                         "PlayList_Edit_DigitalClock"), "PlayList_Edit_DigitalClock")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget,
-                    new DragItemData(MediaTypeEnum.PlayList_Edit_HDMIIN,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other,
+                    new DragItemData(MediaTypeEnum.HDMI,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_HDMIIN", "HDMI IN"), true,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_HDMIIN", null),
                         "PlayList_Edit_HDMIIN")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget,
-                    new DragItemData(MediaTypeEnum.PlayList_Edit_RT_MEDIA,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other,
+                    new DragItemData(MediaTypeEnum.RT_MEDIA,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_RT_MEDIA", "环境监测"), true,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_RT_MEDIA", null),
                         "PlayList_Edit_RT_MEDIA")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(
-                    MediaTypeEnum.PlayList_Timer_CountUp,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(
+                    MediaTypeEnum.TimerCountUp,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountUp", "正计时"), true,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountUp", null),
                     "PlayList_Edit_Timer_CountUp")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(
-                    MediaTypeEnum.PlayList_Timer_CountDown,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(
+                    MediaTypeEnum.TimerCountDown,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountDown", null), true,
                     ResourceDictionaryManager.GetResource("PlayList_Edit_Timer_CountDown", null),
                     "PlayList_Edit_Timer_CountDown")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget, new DragItemData(
-                    MediaTypeEnum.PlayList_Edit_Countdown,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other, new DragItemData(
+                    MediaTypeEnum.COUNT_DOWNER,
                     ResourceDictionaryManager.GetResource("Countdown_Text", null), true,
                     ResourceDictionaryManager.GetResource("Countdown_Text", null), "Countdown_Text")),
-                new DragWidgetItem<DragItemData>(WidgetTabType.PublicWidget,
-                    new DragItemData(MediaTypeEnum.PlayList_Edit_RSS,
+                new DragWidgetItem<DragItemData>(WidgetTabType.Other,
+                    new DragItemData(MediaTypeEnum.SIMPLE_RSS,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_RSS", null), true,
                         ResourceDictionaryManager.GetResource("PlayList_Edit_RSS", null), "PlayList_Edit_RSS")),
             };
@@ -172,14 +172,14 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 ? new List<DragWidgetItem<DragItemData>>(WidgetItems.Where(item =>
                 {
                     var data = item.ItemData;
-                    return data != null && data.MediaType != MediaTypeEnum.PlayList_Edit_HDMIIN &&
-                           data.MediaType != MediaTypeEnum.PlayList_Edit_RSS;
+                    return data != null && data.MediaType != MediaTypeEnum.HDMI &&
+                           data.MediaType != MediaTypeEnum.SIMPLE_RSS;
                 }))
                 : new List<DragWidgetItem<DragItemData>>(WidgetItems.Where(item =>
                 {
                     var data = item.ItemData;
-                    return data != null && data.MediaType != MediaTypeEnum.PlayList_Edit_Countdown &&
-                           data.MediaType != MediaTypeEnum.PlayList_Database;
+                    return data != null && data.MediaType != MediaTypeEnum.COUNT_DOWNER &&
+                           data.MediaType != MediaTypeEnum.DATABASE;
                 }));
 
             // 再根据是否为 SuperWide 过滤
@@ -188,9 +188,9 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 {
                     var data = item.ItemData;
                     return data != null &&
-                           (data.MediaType == MediaTypeEnum.PlayList_Edit_Weather ||
-                            data.MediaType == MediaTypeEnum.PlayList_Edit_AnalogClock ||
-                            data.MediaType == MediaTypeEnum.PlayList_Edit_DigitalClock);
+                           (data.MediaType == MediaTypeEnum.SIMPLE_WEATHER ||
+                            data.MediaType == MediaTypeEnum.ANALOG_CLOCK ||
+                            data.MediaType == MediaTypeEnum.DIGITAL_CLOCK);
                 }))
                 : new List<DragWidgetItem<DragItemData>>(filteredByProgramType);
 
@@ -201,7 +201,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 var tmp = new List<DragWidgetItem<DragItemData>>(filteredBySuperWide.Where(item =>
                 {
                     var data = item.ItemData;
-                    return data != null && data.MediaType != MediaTypeEnum.PlayList_Edit_HDMIIN;
+                    return data != null && data.MediaType != MediaTypeEnum.HDMI;
                 }));
                 FilteredWidgetItems = new ObservableCollection<DragWidgetItem<DragItemData>>(tmp);
             }

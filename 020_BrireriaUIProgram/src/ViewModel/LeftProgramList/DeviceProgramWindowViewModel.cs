@@ -254,7 +254,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             selectProgram.Uuid = System.Guid.NewGuid().ToString();
             selectProgram.DesktopCreatetime = System.DateTime.Now;
             selectProgram.ImportBySn = DeviceModel.Sn ?? "";
-            selectProgram.ImportTaskStatus = (int)ImportStatusCode.INPROGRESS;
+            selectProgram.ImportTaskStatus = (int)ProgramImportFromDeviceTaskStatus.Importing;
 
             selectProgram.Name = CheckProgramName(selectProgram);
 
@@ -275,13 +275,13 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         /// <param name="selectProgram"></param>
         private void ProgramInfo(PlayListData selectProgram)
         {
-            // The task starts as waiting for confirmation with no fail code.
+            // The task starts waiting with no fail code.
             ProgramImportFromDeviceTask newProgramImportFromDeviceTask = new ProgramImportFromDeviceTask(
                 DeviceModel.Sn,  //设备SN
                 selectProgram.Uuid,  //需要导入的本地节目Uuid
                 selectProgram, //设备节目的所有属性对象
                 selectProgram.ProgramId,  //设备节目的Id
-                ProgramImportFromDeviceTaskStatus.WaitingConfirm, //任务的操作状态
+                ProgramImportFromDeviceTaskStatus.Wait, //任务的操作状态
                 ProgramImportFromDeviceFailCode.None); //操作任务失败的原因
             ProgramImportFromDeviceTaskManager.Instance.AddTask(newProgramImportFromDeviceTask);
         }
@@ -297,10 +297,10 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             if (obj is PlayListData selectProgram)
             {
                 var isCreate = CreateNewProgram(selectProgram);
-                var terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Specified);
+                var terminalType = OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
                 var solutionSizeType = "指定终端";
                 TrackingPointManager.Instance.TryTrackProgramManagement(
-                    ProgramManagementOperationType.DeviceImport,
+                    ProgramManagementOperationType.DeviceImportProgram,
                     () => TrackingPointBuilder.BuildDeviceImportProgramProperties(
                         terminalType,
                         DeviceModel?.Sn ?? "",

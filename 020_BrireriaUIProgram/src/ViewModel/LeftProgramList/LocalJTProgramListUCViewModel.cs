@@ -143,7 +143,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                     if (jtData.JTProgramId == id)
                     {
                         programModel.JTProgramId = id;
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameSuccess"));
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameSuccess"), ResultType.Success);
                         NLogHelper.LogInfo("编辑JT节目ID更新关联关系1");
                         RelatedProgram(DeviceModel.Sn, programModel.Uuid);
                     }
@@ -156,7 +156,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                         if (NormalSingleton<PlayListService>.Instance.UpdatePlayList(jtData))
                         {
                             programModel.JTProgramId = id;
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameSuccess"));
+                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RenameSuccess"), ResultType.Success);
                             // The selected-program listener is told only when the edited program
                             // is the one currently selected.
                             if (SelectedProgram?.Uuid == uuid)
@@ -220,9 +220,9 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         
         public override void UpdataPorgramList()
         {
-            // Slots are only read back while the device is in the PlayList state. In any other
+            // Slots are only read back while the device is logged in. In any other
             // state, or with no device, all slot marks are cleared instead of being left stale.
-            if (this.DeviceModel == null || this.DeviceModel.Status != DeviceStatus.PlayList)
+            if (this.DeviceModel == null || this.DeviceModel.Status != DeviceStatus.OnlineLogged)
             {
                 ClearShowImage();
                 return;
@@ -300,7 +300,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         {
             // While logged out or offline, the login action runs instead of sending a removal to
             // the device.
-            if (this.DeviceModel.Status == DeviceStatus.Login || this.DeviceModel.Status == DeviceStatus.Offline)
+            if (this.DeviceModel.Status == DeviceStatus.OnlineNotLogged || this.DeviceModel.Status == DeviceStatus.Offline)
             {
                 LoginAction?.Invoke();
                 return;
@@ -313,7 +313,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                     // The slot mark is cleared only when the device confirms the removal, that is,
                     // the call succeeded and Data is true. On failure the mark stays as it was.
                     ChangeUI(index);
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_RemoveSuccess"));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_RemoveSuccess"), ResultType.Success);
                 }
                 else
                 {

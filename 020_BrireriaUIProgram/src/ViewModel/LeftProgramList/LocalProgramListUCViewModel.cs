@@ -152,6 +152,16 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         }
 
         public ProgramModel ScheduleProgramModel { get; set; }
+
+        /// <summary>
+        /// 列表是否处于筛选状态；添加节目前由界面退出筛选
+        /// </summary>
+        public bool IsFilteredMode { get; set; }
+
+        /// <summary>
+        /// 当前浏览的资源类型
+        /// </summary>
+        public ExplorerTypeEnum CurrentExplorerType { get; set; }
         
         /// <summary>
         /// The three filter flags act as one radio group. Setting one to true clears the other two,
@@ -298,7 +308,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
 
         private string GetTerminalType()
         {
-            return OperationTypeConverter.ToTerminalTypeString(TerminalType.PlayBox);
+            return OperationTypeConverter.ToTerminalTypeString(TerminalType.Tplayer);
         }
 
         /// <summary>
@@ -350,7 +360,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                         // data, even if the import reported failure.
                         if (result.planPlayListData != null)
                         {
-                            TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.Import, () =>
+                            TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.ImportProgram, () =>
                                 TrackingPointBuilder.BuildImportProgramProperties(
                                     GetTerminalType(),
                                     DeviceModel?.Sn ?? "",
@@ -380,7 +390,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                             {
                                 ResultBox.Instance.ShowResult(
                                     ResourceDictionaryManager.GetResource("SelfProgramUpgradeTooltip"),
-                                    ResultType.Info, 3);
+                                    ResultType.Warning, 3);
                             }
                             else
                             {
@@ -424,7 +434,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                 return;
             }
             // The second check reads DeviceModel, which returns the same field as _deviceModel.
-            if (_deviceModel.Status == DeviceStatus.ToBeBound || DeviceModel.Status == DeviceStatus.Offline)
+            if (_deviceModel.Status == DeviceStatus.OnlineNotLogged || DeviceModel.Status == DeviceStatus.Offline)
             {
                 LoginAction?.Invoke();
                 return;
@@ -599,7 +609,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         private List<ProgramModel> InitPlayLists()
         {
             NLogHelper.LogDebug("节目测试：GetPlayListFromDB 开始");
-            var playListDatas = GetPlayListFromDB(IsJT ? ProgramType.JtProgram : ProgramType.Public);
+            var playListDatas = GetPlayListFromDB(IsJT ? ProgramType.JtProgram : ProgramType.Common);
             NLogHelper.LogDebug("节目测试：GetPlayListFromDB 结束");
 
             NLogHelper.LogDebug("节目测试：ProgramModelsByDB 开始");
@@ -1169,7 +1179,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                 var dialogWindow = new DialogWindow(true);
                 if (dialogWindow.DataContext is DialogBoxViewModel dialog)
                 {
-                    dialog.SetDialogType(DialogType.DisplayTextOnly, "");
+                    dialog.SetDialogType(DialogType.UserDefined, "");
                     dialog.Content = string.Format(ResourceDictionaryManager.GetResource("Program_Export_CancelConfirmTip"), playlistData.Name);
                     dialog.ConfirmCallback = () =>
                     {
@@ -1210,7 +1220,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                     result =>
                     {
                         progressWindow.Close();
-                        TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.PublickProgramExport, () =>
+                        TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.ExportProgram, () =>
                             TrackingPointBuilder.BuildExportProgramProperties(
                                 GetTerminalType(),
                                 DeviceModel?.Sn ?? "",
@@ -1326,7 +1336,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                 var dialogWindow = new DialogWindow(true);
                 if (dialogWindow.DataContext is DialogBoxViewModel dialog)
                 {
-                    dialog.SetDialogType(DialogType.DisplayTextOnly, "");
+                    dialog.SetDialogType(DialogType.UserDefined, "");
                     dialog.Content = string.Format(ResourceDictionaryManager.GetResource("Program_Export_CancelConfirmTip"), playlistData.Name);
                     dialog.ConfirmCallback = () =>
                     {
@@ -1486,7 +1496,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             var dialogWindow = new DialogWindow(true);
             if (dialogWindow.DataContext is DialogBoxViewModel model)
             {
-                model.SetDialogType(DialogType.TwoConfirmationOptions, "");
+                model.SetDialogType(DialogType.Warning, "");
                 model.Content = string.Format(ResourceDictionaryManager.GetResource("Program_DeleteTip1") ?? "",
                     "\"" + name + "\"");
                 model.ContentTip = ResourceDictionaryManager.GetResource("Program_DeleteTip2");
@@ -1571,7 +1581,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             var dialogWindow = new DialogWindow(true);
             if (dialogWindow.DataContext is DialogBoxViewModel model)
             {
-                model.SetDialogType(DialogType.TwoConfirmationOptions, "");
+                model.SetDialogType(DialogType.Warning, "");
                 model.Content = name;
                 model.ContentTip = ResourceDictionaryManager.GetResource("Program_DeleteTip2");
                 model.TipsVisibility = Visibility.Visible;
@@ -1660,9 +1670,9 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             }
             PlayListData playListData = null;
             Guid uuid = default;
-            if (PlayListService.Instance.CreateDefaultPlayList(_deviceModel.Width, _deviceModel.Height, ref playListData, ref uuid, IsJT))
+            if (PlayListService.Instance.CreateDefaultPlayList(_deviceModel.Width, _deviceModel.Height, out playListData, out uuid, IsJT))
             {
-                playListData.GroupType = ProgramGroupEnum.StaffMeeting;
+                playListData.GroupType = ProgramGroupEnum.Current;
                 var model = new ProgramModel(playListData.Name,
                     playListData.DesktopUpdatetime,
                     (int)playListData.Width,
@@ -1701,7 +1711,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                 NLogHelper.LogDebug("添加节目更新关联关系");
                 string solutionSizeType = "指定终端";
 
-                TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.AddProgram, () => TrackingPointBuilder.BuildNewProgramProperties(
+                TrackingPointManager.Instance.TryTrackProgramManagement(ProgramManagementOperationType.NewProgram, () => TrackingPointBuilder.BuildNewProgramProperties(
                     GetTerminalType(),
                     DeviceModel?.Sn ?? "",
                     playListData.Name,
@@ -1826,10 +1836,10 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                 );
                 // 区分程序重启和失败两种状态
                 if (playListData.ImportTaskStatus == (int)ProgramImportFromDeviceTaskStatus.Importing ||
-                    playListData.ImportTaskStatus == (int)ProgramImportFromDeviceTaskStatus.Restart)
+                    playListData.ImportTaskStatus == (int)ProgramImportFromDeviceTaskStatus.Wait)
                 {
                     importTask.Status = ProgramImportFromDeviceTaskStatus.ImportFailed;
-                    importTask.FailCode = ProgramImportFromDeviceFailCode.ProgramRestart;
+                    importTask.FailCode = ProgramImportFromDeviceFailCode.TaskInterrupt;
                 }
 
                 // The rebuilt record is registered with the task manager, so a later FindTask for

@@ -79,11 +79,11 @@ namespace Brireria.UI.Program.ViewModel.PartialUpdate
                     // flag is true.
                     if (result != null && result.IsSuccess && result.Data == true)
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_PublishSuccess"), Common.Enum.ResultType.Success);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_PublishSuccess"), Brireria.UI.Common.Enum.ResultType.Success);
                     }
                     else
                     {
-                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_PublishFail"), Common.Enum.ResultType.Error);
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Debug_PublishFail"), Brireria.UI.Common.Enum.ResultType.Error);
                     }
                 });
             }
@@ -104,7 +104,7 @@ namespace Brireria.UI.Program.ViewModel.PartialUpdate
                     }
                 }
 
-                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ReadErrorState"), Common.Enum.ResultType.Error);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_ReadErrorState"), Brireria.UI.Common.Enum.ResultType.Error);
                 NLogHelper.LogDebug("回读失败：初始化读取局部更新失败");
             });
         }

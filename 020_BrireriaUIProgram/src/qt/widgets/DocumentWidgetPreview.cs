@@ -193,8 +193,8 @@ namespace Brireria.UI.Program.qt.widgets
 
         public void SetDisplayType(Core.Program.Models.Enums.SwitchingType switchingType)
         {
-            // Curtain maps to 2, Fade to 1, every other switching type to 0.
-            int type = switchingType == Core.Program.Models.Enums.SwitchingType.Curtain ? 2 : switchingType == Core.Program.Models.Enums.SwitchingType.Fade ? 1 : 0;
+            // Scroll maps to 2, page switch to 1, every other switching type to 0.
+            int type = switchingType == Core.Program.Models.Enums.SwitchingType.SCROLL ? 2 : switchingType == Core.Program.Models.Enums.SwitchingType.PAGE_SWITCH ? 1 : 0;
 
             NImageGroup_setDisplayType(WidgetId, type);
         }

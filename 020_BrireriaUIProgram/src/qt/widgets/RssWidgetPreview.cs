@@ -22,9 +22,7 @@ namespace Brireria.UI.Program.qt.widgets
         /// <returns></returns>
         protected override string GetWidgetPreviewType(WidgetData widgetData)
         {
-            // It reports itself as TimeText rather than as an RSS type, so its preview is built
-            // the way a TimeText item is.
-            return MediaTypeEnum.TimeText.ToString();
+            return MediaTypeEnum.SIMPLE_RSS.ToString();
         }
 
         protected override int GetWidgetType()

@@ -42,5 +42,21 @@ namespace brireria.Core.Device.Control.VideoSource.Model
         /// 是否自定义 1
         /// </summary>
         public int IsCustom { get; set; }
+        /// <summary>
+        /// true：立即生效；false：重启生效，设备回复实际将用的分辨率
+        /// </summary>
+        public bool ImmediatelySetUp { get; set; }
+        /// <summary>
+        /// 宽度 单位像素
+        /// </summary>
+        public int Width { get; set; }
+        /// <summary>
+        /// 高度 单位像素
+        /// </summary>
+        public int Height { get; set; }
+        /// <summary>
+        /// 帧率 单位HZ
+        /// </summary>
+        public int Rate { get; set; }
     }
 }

@@ -4,7 +4,25 @@ namespace brireria.Core.Device.Control.VideoSource.Model
     /// 非自定义参数
     /// </summary>
     public class ResulutionData
-    {   
+    {
+        public ResulutionData()
+        {
+        }
+
+        /// <summary>
+        /// 以分辨率字符串构造，如 "1920x1080p-60"
+        /// </summary>
+        public ResulutionData(string resolution)
+        {
+            Resolution = resolution;
+        }
+
+        /// <summary>
+        /// 分辨率字符串，与 ResolutionRatio.Resolution 同为 "value" 字段
+        /// </summary>
+        [Newtonsoft.Json.JsonProperty("value")]
+        public string Resolution { get; set; }
+
         /// <summary>
         /// 输出接口  取值见输出接口
         /// </summary>

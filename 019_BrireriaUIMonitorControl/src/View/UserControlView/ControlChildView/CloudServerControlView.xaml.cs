@@ -66,7 +66,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
                 DialogWindow dialogWindow = new DialogWindow(false);
                 if (dialogWindow.DataContext is DialogBoxViewModel dialogViewModel)
                 {
-                    dialogViewModel.SetDialogType(Common.Enum.DialogType.Content, string.Empty);
+                    dialogViewModel.SetDialogType(Common.Enum.DialogType.Notice, string.Empty);
                     dialogViewModel.Content = ResourceDictionaryManager.GetResource("Control_CloudServerPaste");
                     dialogViewModel.TipsVisibility = Visibility.Visible;
                     dialogViewModel.ConfirmCallback = () =>
@@ -159,7 +159,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
                         DialogWindow dialogWindow = new DialogWindow(true);
                         if (dialogWindow.DataContext is DialogBoxViewModel dialogViewModel)
                         {
-                            dialogViewModel.SetDialogType(Common.Enum.DialogType.Content, string.Empty);
+                            dialogViewModel.SetDialogType(Common.Enum.DialogType.Notice, string.Empty);
                             dialogViewModel.Content = ResourceDictionaryManager.GetResource("Control_CloudServerPaste");
                             dialogViewModel.TipsVisibility = Visibility.Visible;
                             dialogViewModel.ConfirmCallback = () =>

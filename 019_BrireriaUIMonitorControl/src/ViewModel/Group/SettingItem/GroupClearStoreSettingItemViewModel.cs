@@ -88,7 +88,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Group.SettingItem {
             // The list is reset before the dialog opens, not inside the confirm callback, so a
             // cancelled dialog leaves it empty.
             Details.Clear();
-            ShowDialogSelectTypeWindow(DialogType.Information, ResourceDictionaryManager.GetResource("Control_ClearTips", null), list,
+            ShowDialogSelectTypeWindow(DialogType.Notice, ResourceDictionaryManager.GetResource("Control_ClearTips", null), list,
                 async (dialogSelectedItem) => {
                     // The list is checked again because OnUpdateDeviceModelList can replace it
                     // while the dialog is open.

@@ -37,11 +37,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Group.SettingItem
             // The "UpgradeMethodType" key tells the target page to start in downgrade mode.
             Dictionary<string, object> pars = new Dictionary<string, object>()
             {
-                {"UpgradeMethodType",UpgradeMethodType.Downgrade},
+                {"UpgradeMethodType",UpgradeMethodType.LocalDegrade},
             };
             // If no main window router exists, the null-conditional call does nothing, so the
             // click is ignored.
-            RouterManager.Instance.MainWindowRouter?.NavigateTo(MainRouterName.FirmwareUpgradeView, pars);
+            RouterManager.Instance.MainWindowRouter?.NavigateTo(MainRouterName.UpgradeConfigPage, pars);
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using brireria.Core.Device.Model.Protocol;
 using Brireria.Core.Device.WebSocketChannel.Model;
 using Brireria.Core.Device.WebSocketChannel.Model.Device;
 using Brireria.UI.Common.Component;
+using Brireria.UI.Common.Enum;
 using Brireria.UI.Common.View;
 using Brireria.UI.Common.ViewModel;
 using System;
@@ -368,9 +369,9 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
     {
         // The subscription is added on every connected-device update. Each call here may register
         // another handler.
-        DeviceWebSocketService.Instance.Subscribe(MessageTopic.MonitorUdiskMount, true, (topic, sn, data) =>
+        DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_udisk_mount, true, (topic, sn, data) =>
         {
-            if (topic == MessageTopic.MonitorUdiskMount.ToString())
+            if (topic == MessageTopic.monitor_udisk_mount.ToString())
             {
                 // Skips exactly one mount message after a device change, then clears the flag.
                 if (isDeviceChangedStorage)
@@ -393,16 +394,16 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
                 GetStorageInfo();
             }
         });
-        DeviceWebSocketService.Instance.Subscribe(MessageTopic.MonitorUdiskRemount, true, (topic, sn, data) =>
+        DeviceWebSocketService.Instance.Subscribe(MessageTopic.monitor_udisk_remount, true, (topic, sn, data) =>
         {
-            if (topic == MessageTopic.MonitorUdiskRemount.ToString())
+            if (topic == MessageTopic.monitor_udisk_remount.ToString())
             {
                 var str = Encoding.UTF8.GetString(data.Span);
                 var result = iJsonConvert.DeserializeObject<WSMessage<WSUdiskRemount>>(str);
                 NLogHelper.LogDebug($"收到消息:{result}");
                 if (result?.data != null)
                 {
-                    NLogHelper.LogDebug($"收到消息monitor_udisk_remount:" + iJsonConvert.SerializeObject(result.data,true));
+                    NLogHelper.LogDebug($"收到消息monitor_udisk_remount:" + iJsonConvert.SerializeObject(result.data,1));
                 }
                 GetStorageInfo();
             }

@@ -125,13 +125,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
 
         public void InitDeviceSubscribes(DeviceModel deviceModel)
         {
-            BatchDeviceWebSocketService.Instance.SubscribeForDevice(deviceModel.Sn, MessageTopic.ui_state_error, true, (topic, sn, data) =>
+            BatchDeviceWebSocketService.Instance.SubscribeForDevice(deviceModel.Sn, MessageTopic.monitor_fpga_status, true, (topic, sn, data) =>
             {
-                if (topic == MessageTopic.ui_state_error.ToString())
+                if (topic == MessageTopic.monitor_fpga_status.ToString())
                 {
                     var message = Helper.iJsonConvert.DeserializeObject<WSMessage<WSFpgaState>>(Encoding.UTF8.GetString(data.Span));
                     NLogHelper.LogDebug($"收到消息:{message}");
-                    var tData = message.GetData();
+                    var tData = message.data;
                     if (tData != null)
                     {
                         NLogHelper.LogDebug($"收到消息:{tData}");
@@ -154,7 +154,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         NLogHelper.LogDebug($"收到消息:{str}");
                         var message = Helper.iJsonConvert.DeserializeObject<WSMessage<WSMemoryInfo>>(Encoding.UTF8.GetString(data.Span));
                         NLogHelper.LogDebug($"收到消息:{message}");
-                        var tData = message?.GetData();
+                        var tData = message?.data;
                         if (tData != null)
                         {
                             // Percentage in use, computed from the free share with integer math
@@ -239,10 +239,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                     }
                 }
             });
-            BatchDeviceWebSocketService.Instance.SubscribeForDevice(deviceModel.Sn, MessageTopic.device_out_port_net, true, (topic, sn, data) =>
+            BatchDeviceWebSocketService.Instance.SubscribeForDevice(deviceModel.Sn, MessageTopic.devive_out_port_net, true, (topic, sn, data) =>
             {
                 string str = null;
-                if (topic == MessageTopic.device_out_port_net.ToString())
+                if (topic == MessageTopic.devive_out_port_net.ToString())
                 {
                     var message = Helper.iJsonConvert.DeserializeObject<WSMessage<List<PortInfo>>>(Encoding.UTF8.GetString(data.Span));
                     NLogHelper.LogDebug($"收到消息:{message}");
@@ -291,9 +291,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                     }
                 }
             });
-            BatchDeviceWebSocketService.Instance.SubscribeForDevice(deviceModel.Sn, MessageTopic.device_fan_speed, true, (topic, sn, data) =>
+            BatchDeviceWebSocketService.Instance.SubscribeForDevice(deviceModel.Sn, MessageTopic.monitor_fan_speed, true, (topic, sn, data) =>
             {
-                if (topic == MessageTopic.device_fan_speed.ToString())
+                if (topic == MessageTopic.monitor_fan_speed.ToString())
                 {
                     var message = Helper.iJsonConvert.DeserializeObject<WSMessage<WSFanSpeed>>(Encoding.UTF8.GetString(data.Span));
                     NLogHelper.LogDebug($"收到消息:{message}");
@@ -596,17 +596,17 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                             {
                                 case 0:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo0");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.Input;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HDMI;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_HDMIIN");
                                     break;
                                 case 1:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo1");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DB_MEDIA;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_DataBase");
                                     break;
                                 case 2:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo2");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DB_MEDIA;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_DataBase");
                                     break;
                                 case 3:
@@ -626,27 +626,27 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                                     break;
                                 case 6:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo6");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.FirstPage;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
                                     break;
                                 case 7:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo7");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.FirstPage;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
                                     break;
                                 case 8:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo8");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.FirstPage;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
                                     break;
                                 case 9:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo9");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.Weather;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_WEATHER;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
                                     break;
                                 case 10:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo10");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.Weather;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_WEATHER;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
                                     break;
                                 case 11:
@@ -656,12 +656,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                                     break;
                                 case 12:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo12");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DB_MEDIA;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_DataBase");
                                     break;
                                 case 13:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo13");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DB_MEDIA;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_DataBase");
                                     break;
                                 case 14:
@@ -671,17 +671,17 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                                     break;
                                 case 15:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo15");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.FirstPage;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
                                     break;
                                 case 16:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo16");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.ASS;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_RSS;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
                                     break;
                                 case 17:
                                     mode.AbnormalDetailStr = Helper.ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo17");
-                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.ASS;
+                                    mode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_RSS;
                                     mode.AbnormalTypeStr = Helper.ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
                                     break;
                             }

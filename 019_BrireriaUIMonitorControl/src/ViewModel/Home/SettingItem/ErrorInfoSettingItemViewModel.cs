@@ -100,7 +100,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
 
             // Loading and subscribing happen only for a registered device; for any other status
             // the view is left reset and empty.
-            if (deviceModel.Status == DeviceStatus.Register)
+            if (deviceModel.Status == DeviceStatus.OnlineLogged)
             {
                 await InitProgram();
                 SupscribeMediaError();
@@ -115,11 +115,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         {
 
             DeviceWebSocketService.Instance.Subscribe(
-                MessageTopic.Monitor_play_event,
+                MessageTopic.play_event,
                 false,
                 async (string topic, string sn, ReadOnlyMemory<byte> data) =>
                 {
-                    if (topic == MessageTopic.Monitor_play_event.ToString())
+                    if (topic == MessageTopic.play_event.ToString())
                     {
                         var jsonStr = Encoding.UTF8.GetString(data.Span);
                         var message = iJsonConvert.DeserializeObject<WSMessage<WSPlayEvent>>(jsonStr);
@@ -149,8 +149,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                                 // so the new program can be found.
                                 if (Program == null)
                                 {
-                                    if (CurrentDeviceInfo != null && CurrentDeviceInfo.Status == DeviceStatus.Register)
-                                        await NormalSingleton<DeviceProgramManager>.Instance.UpdateDeviceProgramList(CurrentDeviceInfo, default);
+                                    if (CurrnetDeviceModel != null && CurrnetDeviceModel.Status == DeviceStatus.OnlineLogged)
+                                        await NormalSingleton<DeviceProgramManager>.Instance.UpdateDeviceProgramList(CurrnetDeviceModel, default);
                                     ClearErrorInfo();
                                     await InitProgram();
                                 }
@@ -185,15 +185,15 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         public void InitDeviceSubscribes()
         {
             DeviceWebSocketService.Instance.Subscribe(
-            MessageTopic.Monitor_fpga_on_sending_card,true,
+            MessageTopic.monitor_fpga_status,true,
              (string topic, string sn, ReadOnlyMemory<byte> data) =>
              {
-                 if (topic == MessageTopic.Monitor_fpga_on_sending_card.ToString())
+                 if (topic == MessageTopic.monitor_fpga_status.ToString())
                  {
                      var jsonStr = Encoding.UTF8.GetString(data.Span);
                      var message = iJsonConvert.DeserializeObject<WSMessage<WSFpgaState>>(jsonStr);
                      NLogHelper.LogDebug($"收到消息:{message}");
-                     WSFpgaState fpgaState = message.GetData();
+                     WSFpgaState fpgaState = message.data;
                      if (fpgaState != null)
                      {
                          NLogHelper.LogDebug($"收到消息:{fpgaState}");
@@ -207,10 +207,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             );
 
             DeviceWebSocketService.Instance.Subscribe(
-          MessageTopic.Monitor_memory_info, true,
+          MessageTopic.monitor_memory_info, true,
               (string topic, string sn, ReadOnlyMemory<byte> data) =>
            {
-               if (topic == MessageTopic.Monitor_memory_info.ToString())
+               if (topic == MessageTopic.monitor_memory_info.ToString())
                {
                    try
                    {
@@ -218,7 +218,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                        NLogHelper.LogDebug($"收到消息:{jsonString}");
                        var message = iJsonConvert.DeserializeObject<WSMessage<WSMemoryInfo>>(jsonString);
                        NLogHelper.LogDebug($"收到消息:{message?.ToString()}");
-                       WSMemoryInfo memoryInfo = message?.GetData();
+                       WSMemoryInfo memoryInfo = message?.data;
                        if (memoryInfo != null)
                        {
                            NLogHelper.LogDebug($"收到消息:{memoryInfo}");
@@ -247,10 +247,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
            }
       );
             DeviceWebSocketService.Instance.Subscribe(
-         MessageTopic.Monitor_cpu_temperature, true,
+         MessageTopic.monitor_cpu_temperature, true,
          (string topic, string sn, ReadOnlyMemory<byte> data) =>
          {
-             if (topic == MessageTopic.Monitor_cpu_temperature.ToString())
+             if (topic == MessageTopic.monitor_cpu_temperature.ToString())
              {
                  var jsonStr = Encoding.UTF8.GetString(data.Span);
                  var message = iJsonConvert.DeserializeObject<WSMessage<WsCpuTemperature>>(jsonStr);
@@ -279,10 +279,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
          }
          );
             DeviceWebSocketService.Instance.Subscribe(
-        MessageTopic.Monitor_board_temperature, true,
+        MessageTopic.monitor_board_temperature, true,
         (string topic, string sn, ReadOnlyMemory<byte> data) =>
         {
-            if (topic == MessageTopic.Monitor_board_temperature.ToString())
+            if (topic == MessageTopic.monitor_board_temperature.ToString())
             {
                 var jsonStr = Encoding.UTF8.GetString(data.ToArray());
                 var message = iJsonConvert.DeserializeObject<WSMessage<WsCpuTemperature>>(jsonStr);
@@ -311,11 +311,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
      );
 
             DeviceWebSocketService.Instance.Subscribe(
-        MessageTopic.Monitor_device_out_port_net, true,
+        MessageTopic.devive_out_port_net, true,
        (string topic, string sn, ReadOnlyMemory<byte> data) =>
    {
        string value = null;
-       if (topic == MessageTopic.Monitor_device_out_port_net.ToString())
+       if (topic == MessageTopic.devive_out_port_net.ToString())
        {
            var jsonStr = Encoding.UTF8.GetString(data.Span);
            var message = iJsonConvert.DeserializeObject<WSMessage<List<PortInfo>>>(jsonStr);
@@ -353,10 +353,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
    }
 );
             DeviceWebSocketService.Instance.Subscribe(
-              MessageTopic.Monitor_fan_speed, true,
+              MessageTopic.monitor_fan_speed, true,
               (string topic, string sn, ReadOnlyMemory<byte> data) =>
           {
-              if (topic == MessageTopic.Monitor_fan_speed.ToString())
+              if (topic == MessageTopic.monitor_fan_speed.ToString())
               {
                   var jsonStr = Encoding.UTF8.GetString(data.Span);
                   var message = iJsonConvert.DeserializeObject<WSMessage<WSFanSpeed>>(jsonStr);
@@ -391,7 +391,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         /// <returns></returns>
         public async Task<bool> InitProgram()
         {
-            if (CurrentDeviceInfo == null)
+            if (CurrnetDeviceModel == null)
                 return false;
 
             Programs = new ObservableCollection<ProgramMode>();
@@ -403,7 +403,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                 {
                     // A reply for another device, arriving after the selection changed, is ignored
                     // so it cannot overwrite the current program list.
-                    if (CurrentDeviceInfo != null && result.Sn != CurrentDeviceInfo.Sn)
+                    if (CurrnetDeviceModel != null && result.Sn != CurrnetDeviceModel.Sn)
                     {
                         tcs.TrySetResult(false);
                         return;
@@ -457,7 +457,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         tcs.SetResult(false);
                     }
                 },
-                CurrentDeviceInfo,
+                CurrnetDeviceModel,
                 null
             );
             return await tcs.Task;
@@ -469,10 +469,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         private void SupscribeMediaError()
         {
             DeviceWebSocketService.Instance.Subscribe(
-       MessageTopic.Monitor_media_error, true,
+       MessageTopic.media_error, true,
        (string topic, string sn, ReadOnlyMemory<byte> data) =>
 {
-    if (topic == MessageTopic.Monitor_media_error.ToString())
+    if (topic == MessageTopic.media_error.ToString())
     {
         var jsonStr = Encoding.UTF8.GetString(data.Span);
         var message = iJsonConvert.DeserializeObject<WSMessage<List<WSWidgetErrInfo>>>(jsonStr);
@@ -505,9 +505,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             ProgramMode programMode = Programs.FirstOrDefault(x => x.Id == tData.FirstOrDefault()?.ProgramId);
             ProgramAbnormalInfo programAbnormalInfo = new ProgramAbnormalInfo();
             programAbnormalInfo.ProgramName = programMode?.ProgramName;
-            if (CurrentDeviceInfo != null)
+            if (CurrnetDeviceModel != null)
             {
-                programAbnormalInfo.DeviceName = CurrentDeviceInfo.AliasName;
+                programAbnormalInfo.DeviceName = CurrnetDeviceModel.AliasName;
             }
 
             foreach (var wSWidgetErrInfo in tData)
@@ -525,22 +525,22 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                 switch (wSWidgetErrInfo.ErrorCode)
                 {
                     case 0:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo0"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DVI; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_HDMIIN");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo0"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HDMI; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_HDMIIN");
                         break;
                     case 1:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo1"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DataBase; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo1"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
                         break;
                     case 2:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo2"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DataBase; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo2"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
                         break;
                     case 3:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo3"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAMVIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo3"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAM_VIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
                         break;
                     case 4:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo4"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAMVIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo4"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAM_VIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
                         break;
                     case 5:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo5"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAMVIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo5"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAM_VIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
                         break;
                     case 6:
                         programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo6"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
@@ -552,31 +552,31 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo8"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
                         break;
                     case 9:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo9"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.WEATHER; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo9"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_WEATHER; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
                         break;
                     case 10:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo10"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.WEATHER; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo10"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_WEATHER; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_weather");
                         break;
                     case 11:
                         programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo11"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.RT_MEDIA; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_RT_MEDIA");
                         break;
                     case 12:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo12"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DataBase; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo12"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
                         break;
                     case 13:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo13"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DataBase; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo13"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.DATABASE; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_DataBase");
                         break;
                     case 14:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo14"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAMVIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo14"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.STREAM_VIDEO; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_STREAM_VIDEO");
                         break;
                     case 15:
                         programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo15"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.HTML; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_Html");
                         break;
                     case 16:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo16"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.RSS; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo16"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_RSS; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
                         break;
                     case 17:
-                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo17"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.RSS; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
+                        programAbnormalMode.AbnormalDetailStr = ResourceDictionaryManager.GetResource("Monitor_Widget_ErrorInfo17"); programAbnormalMode.MediaType = Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_RSS; programAbnormalMode.AbnormalTypeStr = ResourceDictionaryManager.GetResource("PlayList_Edit_RSS");
                         break;
                 }
             }
@@ -611,10 +611,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         {
             // Alarms that arrive before a device is selected, or after the view was reset, are
             // dropped rather than recorded without a device name.
-            if (CurrentMonitorDeviceInfo != null && CurrentDeviceInfo != null)
+            if (CurrentMonitorDeviceInfo != null && CurrnetDeviceModel != null)
             {
                 CurrentMonitorDeviceInfo.CurrentDateTime = DateTime.Now;
-                CurrentMonitorDeviceInfo.DeviceName = CurrentDeviceInfo.AliasName;
+                CurrentMonitorDeviceInfo.DeviceName = CurrnetDeviceModel.AliasName;
                 int index = 1;
                 if (CurrentMonitorDeviceInfo.MonitorInfos.Count > 0)
                 {

@@ -132,7 +132,7 @@ public class InputSourceSettingItemViewModel : AbsSettingItemViewModel
                 var messageData = messageModel?.data;
                 if (messageData != null)
                 {
-                    NLogHelper.LogInfo("InputSourceCard收到消息screen_source_change:" + messageData.SerializeObject(Newtonsoft.Json.Formatting.Indented));
+                    NLogHelper.LogInfo("InputSourceCard收到消息screen_source_change:" + iJsonConvert.SerializeObject(messageData, Newtonsoft.Json.Formatting.Indented));
                     // A status of 0 on a non-internal source is treated as disconnected.
                     IsOuterDisconnecte = !messageData.IsInternalSource && messageData.SourceStatus == 0;
                 }
@@ -151,7 +151,7 @@ public class InputSourceSettingItemViewModel : AbsSettingItemViewModel
 
                 if (tData != null)
                 {
-                    NLogHelper.LogInfo("InputSourceCard收到消息screen_source_state_change:" + tData.SerializeObject(Newtonsoft.Json.Formatting.Indented));
+                    NLogHelper.LogInfo("InputSourceCard收到消息screen_source_state_change:" + iJsonConvert.SerializeObject(tData, Newtonsoft.Json.Formatting.Indented));
                     // The flag is cleared first and stays false unless the reported name matches a
                     // known source that is external and checked.
                     IsOuterDisconnecte = false;

@@ -135,7 +135,7 @@ public class NetworkSettingItemViewModel : AbsSettingItemViewModel
                 var messageData = messageModel?.data;
                 if (messageData != null)
                 {
-                    NLogHelper.LogDebug("收到消息device_net:" + messageData.SerializeObject(Newtonsoft.Json.Formatting.Indented));
+                    NLogHelper.LogDebug("收到消息device_net:" + iJsonConvert.SerializeObject(messageData, Newtonsoft.Json.Formatting.Indented));
                     // Types 0, 1, 2 and 5 are handled; any other type leaves the icon and text as
                     // they were.
                     switch (messageData.NetworkType)
@@ -187,7 +187,7 @@ public class NetworkSettingItemViewModel : AbsSettingItemViewModel
                 var messageData = messageModel?.data;
                 if (messageData != null)
                 {
-                    NLogHelper.LogDebug("收到消息:" + messageData.SerializeObject(Newtonsoft.Json.Formatting.Indented));
+                    NLogHelper.LogDebug("收到消息:" + iJsonConvert.SerializeObject(messageData, Newtonsoft.Json.Formatting.Indented));
                     // Levels 0 to 2 share the lowest text, 3 and 4 the middle one, 5 the highest;
                     // -1 is an error, and other values leave the text unchanged.
                     switch (messageData.Value)

@@ -98,7 +98,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
 
         private async Task<bool> ReadBackAsync()
         {
-            if (deviceModel == null)
+            if (CurrnetDeviceModel == null)
             {
                 NLogHelper.LogInfo(LogModuleType.MonitorCollectionManager, $"deviceModel is null", nameof(ReadBackAsync));
                 return false;
@@ -131,7 +131,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             // toggle, so the label wording depends on how the status was last reached.
             currentStatusDescResourceStr = status ? ResourceDefine.Control_MFN_Grid_Btn_Open : ResourceDefine.Control_MFN_Grid_Btn_Close;
             CurrentStatusDesc = ResourceDictionaryManager.GetResource(currentStatusDescResourceStr);
-            if (deviceModel.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching != null && deviceModel.SFConfig.ConfigInfo.Resolution.CustomVideoSourceModeSwitching == true)
+            if (CurrnetDeviceModel.SFConfig?.ConfigInfo.Resolution.CustomVideoSourceModeSwitching != null && CurrnetDeviceModel.SFConfig.ConfigInfo.Resolution.CustomVideoSourceModeSwitching == true)
             {
                 ResultData<int> screenMode = await VideoSourceService.Instance.GetVideoSouthModeAsync();
                 // A video source mode of 2 makes the card a single-zone button; any other mode, or

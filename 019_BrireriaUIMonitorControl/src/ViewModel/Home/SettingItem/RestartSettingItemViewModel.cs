@@ -61,24 +61,24 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
 
         private void DeveiceRestart()
         {
-            if (deviceModel == null)
+            if (CurrnetDeviceModel == null)
             {
                 NLogHelper.LogInfo(LogModuleType.MonitorCollectionManager, $"deviceModel is null", nameof(DeveiceRestart));
                 return;
             }
             // The serial number and type are copied before the async reboot, so the callback uses
             // the device that was current when the click happened.
-            var snTemp = deviceModel.Sn;
-            var deviceType = deviceModel.DeviceType;
+            var snTemp = CurrnetDeviceModel.Sn;
+            var deviceType = CurrnetDeviceModel.DeviceType;
             // 发送重启命令
             RebootService.Instance.Reboot(async (ResultData<object> result) =>
             {
                 // A null result counts as a failure and shows the restart-failed message.
                 if (result != null && result != null && result.IsSuccess)
                 {
-                    // AppPlayer devices are neither marked offline nor announced as restarting
+                    // Large-size monitors are neither marked offline nor announced as restarting
                     // from here.
-                    if (deviceType != DeviceType.AppPlayer)
+                    if (deviceType != DeviceType.Large_Size_Monitor)
                     {
                         //发送成功后设备等待3秒重启
                         await Task.Delay(3000);
@@ -92,7 +92,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                 }
                 else
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDictionaryManager.RestartFailed));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDictionaryManager.RestartFailed), ResultType.Error);
                 }
             });
         }

@@ -42,7 +42,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         /// </summary>
         protected override void OnMoreClickAction(object obj)
         {
-            RouterManager.Instance.MonitorRouter?.NavigateTo(MonitorRouterName.SourceTypePage);
+            RouterManager.Instance.MonitorRouter?.NavigateTo(MonitorRouterName.ScreenLedConfig);
         }
 
         private const string TitleResourceName = ResourceDefine.Control_ScreenTopology;

@@ -16,6 +16,7 @@ using brireria.Core.Device.Model.Protocol;
 using Brireria.Base.Network.WebSocket;
 using Brireria.Core.Device.WebSocketChannel.Model.ScreenSource;
 using Brireria.Core.Device.WebSocketChannel.Model;
+using static Brireria.Core.Device.WebSocketChannel.WebSocketMessageRouter;
 using Brireria.Bll.Device.Monitor;
 
 namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
@@ -137,7 +138,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             {
                 if (result == null || !result.IsSuccess)
                 {
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_ScreenStateSetFailed));
+                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource(ResourceDefine.Control_ScreenStateSetFailed), ResultType.Error);
                 }
                 else
                 {
@@ -164,27 +165,27 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
         {
             base.OnUnLoad();
             // Without a device model there is no subscription to remove.
-            if (deviceModel != null)
+            if (CurrnetDeviceModel != null)
             {
-                UnSubscribeSourceSwitch(deviceModel.Sn);
+                UnSubscribeSourceSwitch(CurrnetDeviceModel.Sn);
             }
         }
 
         void UnSubscribeSourceSwitch(string sn)
         {
-            BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(sn, MessageTopic.ScreenStatus, _currentGuid);
+            BatchDeviceWebSocketService.Instance.UnSubscribeForDevice(sn, MessageTopic.source_switch_step, _currentGuid);
         }
 
         void SubscribeSourceSwitch(string sn)
         {
-            BatchDeviceWebSocketService.Instance.SubscribeForDevice(sn, MessageTopic.ScreenStatus, subAllKind: false, (MessageHandler)((topic, resultSn, result) =>
+            BatchDeviceWebSocketService.Instance.SubscribeForDevice(sn, MessageTopic.source_switch_step, isSticky: false, (MessageHandler)((topic, resultSn, result) =>
             {
                 // The topic and serial number are checked again, because the handler sees messages
                 // for the topic and only this card's device should change it.
-                if (topic == MessageTopic.ScreenStatus.ToString() && resultSn.Equals(sn))
+                if (topic == MessageTopic.source_switch_step.ToString() && resultSn.Equals(sn))
                 {
                     var data = iJsonConvert.DeserializeObject<WSMessage<WSSourceSwitchStep>>(Encoding.UTF8.GetString(result.Span))?.data;
-                    if (data != null && data.Step == SourceSwitchStep.SwitchResult)
+                    if (data != null && data.Step == SourceSwitchStep.AfterSwitch)
                     {
                         // A switch to an internal source brings back normal display. Only the
                         // label and cached status change here; currentStatusDescResourceStr stays

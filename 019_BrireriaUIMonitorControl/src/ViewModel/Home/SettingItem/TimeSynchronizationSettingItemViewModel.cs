@@ -50,7 +50,7 @@ public class TimeSynchronizationSettingItemViewModel : AbsSettingItemViewModel
         // The query is asynchronous, so the tile stays in its loading state until
         // OnGetCorrectInfoSuccess runs; on failure nothing is changed here and IsLoading stays
         // true.
-        var service = new TimeManagerService(_device);
+        var service = new TimeManagerService(DeviceModel);
         service.GetCorrectTimeInfo(OnGetCorrectInfoSuccess, OnGetFailed);
     }
 
@@ -103,7 +103,7 @@ public class TimeSynchronizationSettingItemViewModel : AbsSettingItemViewModel
                 _currentTimeSynchronizationModeToolTipTextKey = "Monitor_NtpS";
             }                
         }
-        else if(config.Lora is not null && config.Lora.Enable && config.Lora.Mode == ModeType.Slave && (_device?.SFConfig?.ConfigInfo?.RadioFrequencyManage?.IsSupportLoraInfo ?? false))
+        else if(config.Lora is not null && config.Lora.Enable && config.Lora.Mode == ModeType.SLAVE && (DeviceModel?.SFConfig?.ConfigInfo?.RadioFrequencyManage?.IsSupportLoraInfo ?? false))
         {
             _currentStatusDescKey = config.Lora.SyncStatus.Status == 1 ? "Time_Lora" : "Time_LoraError";
             CurrentStatusDesc = ResourceDictionaryManager.GetResource(_currentStatusDescKey);
@@ -135,12 +135,12 @@ public class TimeSynchronizationSettingItemViewModel : AbsSettingItemViewModel
 
         // The NTP service query is started even when GPS is enabled, so its reply can bring the
         // badge back after the GPS branch hid it.
-        var service = new TimeManagerService(_device);
+        var service = new TimeManagerService(DeviceModel);
         service.GetNTPServiceInfo(OnGetNtpServiceInfoSuccess, OnGetNtpServiceFailed);
 
         // A LoRa master sets the badge independently of the status text, so it can show alongside
         // NTP or GPS status.
-        if(config.Lora is not null && config.Lora.Enable && config.Lora.Mode == ModeType.Master && (_device?.SFConfig?.ConfigInfo?.RadioFrequencyManage?.IsSupportLoraInfo ?? false))
+        if(config.Lora is not null && config.Lora.Enable && config.Lora.Mode == ModeType.MASTER && (DeviceModel?.SFConfig?.ConfigInfo?.RadioFrequencyManage?.IsSupportLoraInfo ?? false))
         {
             IsDisplayTimeSynchronizationModeImage = true;
             LeftUpImagePath = ResourceDictionaryManager.GetResourceObj<ImageSource>("Toolkit.SingleImageButtonLoraPDrawingImage");

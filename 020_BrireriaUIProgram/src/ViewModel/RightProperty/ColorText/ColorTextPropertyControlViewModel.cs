@@ -1025,7 +1025,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                             return;
                         }
                         
-                        ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.ScrollAttributes.Effect.MoveType = (MoveType)Enum.Parse(typeof(MoveType), MoveTypeSelect?.Svalue ?? MoveType.INWARD.ToString());
+                        ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.ScrollAttributes.Effect.MoveType = (MoveType)Enum.Parse(typeof(MoveType), MoveTypeSelect?.Svalue ?? MoveType.MARQUEE_RIGHT.ToString());
                     break;
                 case "FontName":
                     if (!_isLoadInfo) {
@@ -1206,11 +1206,11 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
         }
 
         /// <summary>
-        /// Bold and italic map to one style value. Both give BoldItalic, and neither gives NotSet.
+        /// Bold and italic map to one style value. Both give BoldItalic, and neither gives NORMAL.
         /// </summary>
         private void SetFontStyle()
         {
-            CustomFontStyle fontStyle = CustomFontStyle.NotSet;
+            CustomFontStyle fontStyle = CustomFontStyle.NORMAL;
             if (BoldFS)
             {
                 fontStyle = CustomFontStyle.BOLD;
@@ -1584,7 +1584,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     ColorfulTextType =
                         modelList.FirstOrDefault(x => x.Svalue == "FADE_IN_FADE_OUT");
                     break;
-                case ColorfulTextEffectType.STATIC:
+                case ColorfulTextEffectType.GRADIENT_HORIZONTAL:
                     switch (colorList.Count())
                     {
                         case 2:
@@ -1651,7 +1651,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     }
                     break;
 
-                case ColorfulTextEffectType.SLIDING:
+                case ColorfulTextEffectType.GRADIENT_VERTICAL:
                     switch (colorList.Count())
                     {
                         case 2:
@@ -1717,7 +1717,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     }
                     break;
 
-                case ColorfulTextEffectType.SCROLLING:
+                case ColorfulTextEffectType.GRADIENT_OBLIQUE:
                     switch (colorList.Count())
                     {
                         case 2:

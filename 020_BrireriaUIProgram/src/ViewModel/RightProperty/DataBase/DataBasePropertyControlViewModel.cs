@@ -240,7 +240,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 DataBaseMediaInfoData.Content.DisplayStyle.Type = SwitchingType.SCROLL;
                 // Scrolling always uses right-to-left movement with per-pixel speed off;
                 // InitAnimation forces the same values on load.
-                DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = (MoveType)Enum.Parse(typeof(MoveType), MoveType.RightToLeft.ToString());
+                DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = (MoveType)Enum.Parse(typeof(MoveType), MoveType.MARQUEE_LEFT.ToString());
                 DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;
                 break;
             case nameof(SpeedStep):
@@ -453,7 +453,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
         if (DataBaseMediaInfoData.Content?.DisplayStyle?.ScrollAttributes?.Effect != null)
         {
             SpeedStep = DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.Speed;
-            DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = MoveType.RightToLeft;
+            DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = MoveType.MARQUEE_LEFT;
             DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;
         }
     }

@@ -258,7 +258,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         {
             var selectedRegular = SelectedDateRegular.Svalue;
             var slashOrRod = IsSlashChecked ? SLASH : ROD;
-            var dateRegularList = SelectedLanguage.Svalue == LanguageType.zh.ToString() ? MemberValue.GetZHDateStyle(slashOrRod) : MemberValue.GetDateStyle(slashOrRod);
+            var dateRegularList = SelectedLanguage.Svalue == LanguageType.ZH.ToString() ? MemberValue.GetZHDateStyle(slashOrRod) : MemberValue.GetDateStyle(slashOrRod);
             if (IsSlashChecked)
             {
                 // The stored Regular and the selected date style are converted the same way, so
@@ -295,7 +295,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         private MemberValue InitDateRegular(string dateRegularKey)
         {
             var slashOrRod = IsSlashChecked ? SLASH : ROD;
-            DateRegularList = SelectedLanguage.Svalue == LanguageType.zh.ToString() ? MemberValue.GetZHDateStyle(slashOrRod) : MemberValue.GetDateStyle(slashOrRod);
+            DateRegularList = SelectedLanguage.Svalue == LanguageType.ZH.ToString() ? MemberValue.GetZHDateStyle(slashOrRod) : MemberValue.GetDateStyle(slashOrRod);
             // The match uses Contains, so a key that is part of a longer style matches the first
             // such entry. An empty key matches the first entry.
             var dateRegular = DateRegularList.FirstOrDefault(x => x.Svalue.Contains(dateRegularKey));
@@ -916,7 +916,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         /// </summary>
         private void UpdateSuffixTemplates()
         {
-            if (SelectedLanguage.Svalue == LanguageType.zh.ToString())
+            if (SelectedLanguage.Svalue == LanguageType.ZH.ToString())
             {
                 DigitalClockInfo.SuffixTemplates = [ResourceDictionaryManager.GetResource("DigitalClock_Morning"),
                                                         ResourceDictionaryManager.GetResource("DigitalClock_Afternoon")];

@@ -316,7 +316,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring
                 if (fontFamily == null)
                 {
                     ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("FontAddFail"),
-                        ResultType.Info, 3);
+                        ResultType.Warning, 3);
                     return;
                 }
 

@@ -162,7 +162,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			SpeedStep = effect.Speed;
 			// Scrolling is always forced to loop by step speed, matching what the IsScroll handler
 			// writes.
-			effect.MoveType = MoveType.Loop;
+			effect.MoveType = MoveType.MARQUEE_UP;
 			effect.SpeedByPixelEnable = false;
 
 		}
@@ -254,7 +254,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 
 				TabMediaInfoData.Content.DisplayStyle.Type = SwitchingType.SCROLL;
 				
-				TabMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = Enum.Parse<MoveType>(Brireria.Core.Program.Models.Enums.MoveType.Loop.ToString()); 
+				TabMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.MoveType = Enum.Parse<MoveType>(Brireria.Core.Program.Models.Enums.MoveType.MARQUEE_UP.ToString()); 
 				TabMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;
 
 				break;
@@ -579,7 +579,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 		    !File.Exists(filePath))
 		{
 			ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaNoSupport"),
-				ResultType.错误, 3);
+				ResultType.Error, 3);
 			return;
 		}
 
@@ -635,7 +635,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			Application.Current.Dispatcher.Invoke(delegate
 			{
 				ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaNoSupport"),
-					ResultType.错误, 3);
+					ResultType.Error, 3);
 			});
 			return;
 		}
@@ -645,7 +645,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			Application.Current.Dispatcher.Invoke(delegate
 			{
 				ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaNoSupport"),
-					ResultType.错误, 3);
+					ResultType.Error, 3);
 			});
 			return;
 		}
@@ -667,7 +667,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			if (tableInfoData == null)
 			{
 				ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaOpenError"),
-					ResultType.错误, 3);
+					ResultType.Error, 3);
 				return;
 			}
 
@@ -693,7 +693,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 		{
 			NLogHelper.LogError("import table " + filePath + " error", ex);
 			ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_LoadCouldFailedTip"),
-				ResultType.错误, 3);
+				ResultType.Error, 3);
 		}
 	}
 

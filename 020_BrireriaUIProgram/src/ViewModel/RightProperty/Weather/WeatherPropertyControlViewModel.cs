@@ -5,11 +5,13 @@ using Newtonsoft.Json;
 using Brireria.Base.Log;
 using Brireria.Base.Network.Http;
 using Brireria.Base.Network.Http.Interface;
+using Brireria.Base.Uitls.Enums;
 using Brireria.Base.Uitls.Models;
 using Brireria.Core.Program.Helper;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel;
+using Brireria.Core.Program.Models.JsonModel.RichText;
 using Brireria.Core.Program.Models.JsonModel.WeatherMedia;
 using Brireria.Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia;
 using Brireria.UI.Common.Enum;
@@ -69,7 +71,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _selectedBrush, value, isNotify: true);
+                SetProperty(ref _selectedBrush, value);
             }
         }
 
@@ -96,7 +98,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _selectedFont, value, isNotify: true);
+                SetProperty(ref _selectedFont, value);
             }
         }
 
@@ -109,7 +111,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _terminalFontInfoList, value, isNotify: true);
+                SetProperty(ref _terminalFontInfoList, value);
             }
         }
 
@@ -122,7 +124,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _scrollTypeList, value, isNotify: true);
+                SetProperty(ref _scrollTypeList, value);
             }
         }
 
@@ -135,7 +137,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _selectedScrollType, value, isNotify: true);
+                SetProperty(ref _selectedScrollType, value);
             }
         }
         private string _cityName = "";
@@ -147,7 +149,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _cityName, value, isNotify: true);
+                SetProperty(ref _cityName, value);
             }
         }
 
@@ -160,7 +162,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _cityStringList, value, isNotify: true);
+                SetProperty(ref _cityStringList, value);
             }
         }
         private SelectedCityItem _selectedCityItem;
@@ -172,7 +174,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _selectedCityItem, value, isNotify: true);
+                SetProperty(ref _selectedCityItem, value);
             }
         }
         public string GroupName1 { get; set; } = Guid.NewGuid().ToString();
@@ -185,7 +187,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _isStatic, value, isNotify: true);
+                SetProperty(ref _isStatic, value);
             }
         }
         public string GroupName2 { get; set; } = Guid.NewGuid().ToString();
@@ -198,7 +200,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _isScroll, value, isNotify: true);
+                SetProperty(ref _isScroll, value);
             }
         }
         public string GroupName3 { get; set; } = Guid.NewGuid().ToString();
@@ -297,8 +299,8 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
                 // the preview as JSON.
                 case nameof(WeatherMediaInfo.RefreshPeriod):
                 case nameof(WeatherMediaInfo.CityNewCode):
-                case nameof(WeatherMediaInfo.CityName):
-                    Core.Program.Models.JsonModel.WeatherMedia.CityProperty city = new Core.Program.Models.JsonModel.WeatherMedia.CityProperty
+                case nameof(WeatherMediaInfo.AreaAttribute):
+                    CityProperty city = new CityProperty
                     {
                          CityNewCode = MediaInfo.CityNewCode,
                          AreaAttribute = MediaInfo.AreaAttribute
@@ -634,7 +636,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             GetCityStrListFromHrfeng();
             // A static effect has no entry in the scroll list, so a scroll type is chosen only for
             // moving effects.
-            if (MediaInfo.Effects.MoveType != MoveType.Static)
+            if (MediaInfo.Effects.MoveType != MoveType.NONE)
             {
                 SelectedScrollType = ScrollTypeList.FirstOrDefault(x => x.Svalue == MediaInfo.Effects.MoveType.ToString());
             }
@@ -665,7 +667,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
 
             // The two radio flags are always set opposite to each other, based on whether the move
             // type is Static.
-            IsStatic = (MediaInfo.Effects.MoveType == MoveType.Static);
+            IsStatic = (MediaInfo.Effects.MoveType == MoveType.NONE);
             IsScroll = !IsStatic;
 
             SetPreview();
@@ -774,7 +776,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
                     {
                         if (IsStatic)
                         {
-                            MediaInfo.Effects.MoveType = Core.Program.Models.Enums.MoveType.Static;
+                            MediaInfo.Effects.MoveType = Core.Program.Models.Enums.MoveType.NONE;
                             SetFont(preview);
                         }
                     }
@@ -841,7 +843,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _isShowInOneLine, value, isNotify: true);
+                SetProperty(ref _isShowInOneLine, value);
             }
         }
 
@@ -936,7 +938,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             // The dialog works on a copy of the list. Only a callback with flag 1 writes the
             // edited items back, as a new copied collection, and that assignment runs the
             // DisplayItems handler.
-            EnvironMentEdit environMentEdit = new EnvironMentEdit(MediaInfo == null ? null : iJsonConvert.CopyObject<ObservableCollection<EnvironmentDataItem>>(DisplayItems), Core.Program.Models.Enums.MediaTypeEnum.XYWeatherMedia, true, isJt: IsJt);
+            EnvironMentEdit environMentEdit = new EnvironMentEdit(MediaInfo == null ? null : iJsonConvert.CopyObject<ObservableCollection<EnvironmentDataItem>>(DisplayItems), Core.Program.Models.Enums.MediaTypeEnum.SIMPLE_WEATHER, true, isJtProgram: IsJt);
             if (environMentEdit.DataContext is EnviromentDataViewModel environMentEditVM)
             {
                 // 绑定Action 将Copy过的物体再改写到实体上
@@ -1017,7 +1019,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
                                 City = item.City == "" || item.City == null ? item.ParentCity : item.City,
                                 CityString = item.CityString,
                                 CityCode = item.CityCode,
-                                TypeSource = (int)WeatherSourceEnum.Hfeng
+                                TypeSource = (int)WeatherSourceEnum.hefeng
                             });
                         }
                     }
@@ -1088,7 +1090,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             }
             set
             {
-                SetProperty(ref _textFontDataContext, value, isNotify: true);
+                SetProperty(ref _textFontDataContext, value);
             }
         }
 

@@ -8,5 +8,13 @@ namespace Brireria.Base.Network.WebSocket
         public string topic { get; set; }
 
         public T data { get; set; }
+
+        /// <summary>
+        /// The payload, for readers that take it through a call.
+        /// </summary>
+        public T GetData()
+        {
+            return data;
+        }
     }
 }

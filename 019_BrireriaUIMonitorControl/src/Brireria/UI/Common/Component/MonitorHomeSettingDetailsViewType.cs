@@ -27,6 +27,10 @@ namespace Brireria.UI.Common.Component
         /// </summary>
         ExternalDevces=4,
         /// <summary>
+        /// 屏幕配置
+        /// </summary>
+        ScreenConfigContent=5,
+        /// <summary>
         /// 屏幕模式（平铺）
         /// 屏幕模式（转发）
         /// </summary>
@@ -54,6 +58,18 @@ namespace Brireria.UI.Common.Component
         /// <summary>
         /// 传感器
         /// </summary>
-        Sensor = 12
+        Sensor = 12,
+        /// <summary>
+        /// 重启
+        /// </summary>
+        RestartContent = 13,
+        /// <summary>
+        /// 屏幕状态
+        /// </summary>
+        ScreenStateContent = 14,
+        /// <summary>
+        /// 继电器供电设置
+        /// </summary>
+        RelayPowerSupplyContent = 15
     }
 }

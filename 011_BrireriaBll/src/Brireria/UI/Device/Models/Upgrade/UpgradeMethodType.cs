@@ -8,4 +8,5 @@ public enum UpgradeMethodType
     LocalUpgrade, //本地升级
     OnLine, //在线升级
     LocalDegrade,//本地降级
+    Stm32UpgradeMethod,//第三方控制器STM32升级
 }
