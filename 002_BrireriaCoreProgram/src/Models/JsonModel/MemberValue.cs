@@ -140,7 +140,7 @@ namespace Brireria.Core.Program.Models.JsonModel
             foreach (AnimationType type in System.Enum.GetValues(typeof(AnimationType)))
             {
                 string name = type.ToString();
-                string description = typeof(AnimationType).GetField(name)?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? name;
+                string description = GetDescription(type) ?? name;
                 list.Add(Create("AnimationType" + (list.Count + 1), description, (int)type, name));
             }
             return list;
@@ -210,7 +210,7 @@ namespace Brireria.Core.Program.Models.JsonModel
             var list = new ObservableCollection<MemberValue>();
             foreach (var type in new[] { ColorfulTextEffectType.GRADIENT_HORIZONTAL, ColorfulTextEffectType.GRADIENT_VERTICAL, ColorfulTextEffectType.GRADIENT_OBLIQUE, ColorfulTextEffectType.FADE_IN_FADE_OUT })
             {
-                string description = typeof(ColorfulTextEffectType).GetField(type.ToString())?.GetCustomAttribute<DescriptionAttribute>()?.Description;
+                string description = GetDescription(type);
                 int count = type == ColorfulTextEffectType.FADE_IN_FADE_OUT ? 1 : 5;
                 for (int i = 0; i < count; i++)
                 {
@@ -295,9 +295,15 @@ namespace Brireria.Core.Program.Models.JsonModel
         /// </summary>
         public static void UpdateColorBorderStyles(List<MemberValue> memberValues) => UpdateMember(memberValues);
 
+        /// <summary>
+        /// 枚举成员的 Description 特性，没有时为 null
+        /// </summary>
+        private static string GetDescription(System.Enum value) =>
+            value.GetType().GetField(value.ToString())?.GetCustomAttribute<DescriptionAttribute>()?.Description;
+
         private static MemberValue CreateMoveType(MoveType type)
         {
-            string description = typeof(MoveType).GetField(type.ToString())?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? type.ToString();
+            string description = GetDescription(type) ?? type.ToString();
             return Create("MoveType_" + type, description, (int)type, type.ToString());
         }
 
