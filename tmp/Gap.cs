@@ -1,1 +1,0 @@
-namespace Brireria.UI.Schedule.Models { public class ScheduleModel {} public class ScheduleThumb {} public class ScheduleDropHandler{} }
