@@ -77,6 +77,7 @@ namespace Brireria.UI.TaskCenter.ViewModel
                                             task.TaskStatus == CustomTaskStatus.WAITTING ||
                                             task.TaskStatus == CustomTaskStatus.PENDING ||
                                             task.TaskStatus == CustomTaskStatus.RUNNING ||
+                                            task.TaskStatus == CustomTaskStatus.Download ||
                                             task.TaskStatus == CustomTaskStatus.PAUSE);
             CompletedTasksView.Filter = item => item is TaskMetadata task && task.TaskStatus == CustomTaskStatus.SUCCESS;
             FailedTasksView.Filter = item => item is TaskMetadata task && task.TaskStatus == CustomTaskStatus.FAIL;

@@ -72,14 +72,16 @@ namespace Brireria.Core.TaskCenter
         StartConvertPublish = TransCodeWaiting,
         waiting = TransCodeWaiting,
         WAITTING = TransCodeWaiting,
+        // A publish transcoding its videos, and restarting from 0 before its upload: both still running.
+        video_transcoding = TransCodeWaiting,
+        Retrying = TransCodeWaiting,
 
-        video_transcoding = TransCoding,
         ConvertPublish = TransCoding,
 
         CompleteConvertPublish = TaskTransCodeCompleted,
-        Retrying = TaskTransCodeCompleted,
+        // A log download's download phase, after the terminal has packed the log (Running).
         Download = TaskTransCodeCompleted,
-        running = TaskTransCodeCompleted,
+        running = Download,
 
         Error = Failed,
         ErrorPublish = Failed,
