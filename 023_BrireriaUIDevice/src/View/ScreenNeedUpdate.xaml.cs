@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Brireria.UI.Common.Component;
+using Base.MessageCenter;
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.UI.Device.ViewModel;
 
@@ -15,13 +15,14 @@ public partial class ScreenNeedUpdate : LifecyclePage
 	}
 
 	/// <summary>
-	/// Routes back to the login page; the navigation is marshalled onto the UI thread.
+	/// Asks the main page to open the login dialog for the selected device; the message is
+	/// published on the UI thread.
 	/// </summary>
 	private void Button_Click(object sender, RoutedEventArgs e)
 	{
 		Application.Current.Dispatcher.Invoke(delegate
 		{
-			RouterManager.Instance.MainWindowRouter?.NavigateTo(MainRouterName.MainPage, null);
+			MessageCenter.Instance.Publish(this, new MessageEventArgs("ShowLoginWindow", null));
 		});
 	}
 }

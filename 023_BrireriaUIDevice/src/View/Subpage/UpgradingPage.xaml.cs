@@ -1,7 +1,10 @@
+using Base.MessageCenter;
 using Brireria.Base.FrameRouter.Attributes;
 using Brireria.Base.Network;
 using Brireria.Base.Utils.Helper;
 using Brireria.Bll;
+using Brireria.Bll.Device.Maintenance;
+using Brireria.Bll.Model.Device;
 using Brireria.Core.TaskCenter.Models;
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.UI.Device.View.Configuration;
@@ -21,12 +24,14 @@ namespace Brireria.UI.Device.View.Subpage
     public partial class UpgradingPage : LifecyclePage
     {
         /// <summary>
-        /// Code-behind only builds the page; behaviour comes from the XAML and the lifecycle base
-        /// class.
+        /// The page shows the upgrade row of the device selected in the tree; the last selection
+        /// is taken at once (sticky), later ones as they come.
         /// </summary>
         public UpgradingPage()
         {
             this.InitializeComponent();
+            MessageCenter.Instance.Subscribe("SelectDeviceTreeItem", (_, message) =>
+                DataContext = UpgradeService.Instance.UpgradeDeviceList.FirstOrDefault(x => x.DeviceModel.Sn == (message.Data as TreeItemModel)?.SN), true);
         }
     }
 }
