@@ -35,7 +35,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
         /// IsTransparent  属性 选中的背景颜色是否透明
         /// </summary>
         public static readonly DependencyProperty IsTransparentProperty =
-             DependencyProperty.Register("IsTransparent", typeof(bool), typeof(ForegroundSelectButton), new PropertyMetadata(null));
+             DependencyProperty.Register("IsTransparent", typeof(bool), typeof(ForegroundSelectButton), new PropertyMetadata(false));
 
         /// <summary>
         /// DownImagePath  属性 下图标
@@ -55,7 +55,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
         /// IsOpen  属性 弹出列表是否打开
         /// </summary>
         public static readonly DependencyProperty IsOpenProperty =
-           DependencyProperty.Register("IsOpen", typeof(bool), typeof(ForegroundSelectButton), new PropertyMetadata(null));
+           DependencyProperty.Register("IsOpen", typeof(bool), typeof(ForegroundSelectButton), new PropertyMetadata(false));
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -131,10 +131,6 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             }
         }
 
-        /// <summary>
-        /// IsTransparentProperty and IsOpenProperty are registered with a null default on a bool
-        /// property; the getters cast straight to bool.
-        /// </summary>
         public bool IsTransparent
         {
             get

@@ -50,7 +50,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             set { SetValue(IsSourceSelectedProperty, value); }
         }
 
-        public static readonly DependencyProperty IsSourceSelectedProperty = DependencyProperty.Register("IsSourceSelected", typeof(bool), typeof(InputSourceButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsSourceSelectedProperty = DependencyProperty.Register("IsSourceSelected", typeof(bool), typeof(InputSourceButton), new PropertyMetadata(false));
 
 
 

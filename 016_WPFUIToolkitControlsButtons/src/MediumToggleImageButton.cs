@@ -128,7 +128,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             set { SetValue(IsVisDurationTimeProperty, value); }
         }
 
-        public static readonly DependencyProperty IsVisDurationTimeProperty = DependencyProperty.Register("IsVisDurationTime", typeof(bool), typeof(MediumToggleImageButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsVisDurationTimeProperty = DependencyProperty.Register("IsVisDurationTime", typeof(bool), typeof(MediumToggleImageButton), new PropertyMetadata(false));
 
         public bool IsExist
         {

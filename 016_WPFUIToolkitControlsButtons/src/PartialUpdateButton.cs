@@ -29,7 +29,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             set { SetValue(IsShowImageProperty, value); }
         }
 
-        public static readonly DependencyProperty IsShowImageProperty = DependencyProperty.Register("IsShowImage", typeof(bool), typeof(PartialUpdateButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsShowImageProperty = DependencyProperty.Register("IsShowImage", typeof(bool), typeof(PartialUpdateButton), new PropertyMetadata(false));
 
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             set { SetValue(ResolutionHeightProperty, value); }
         }
 
-        public static readonly DependencyProperty ResolutionHeightProperty = DependencyProperty.Register("ResolutionHeight", typeof(double), typeof(ProgramToggleImageButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty ResolutionHeightProperty = DependencyProperty.Register("ResolutionHeight", typeof(double), typeof(ProgramToggleImageButton), new PropertyMetadata(0d));
 
 
         public Brush ResolutionForeground
@@ -76,7 +76,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             set { SetValue(DurationProperty, value); }
         }
 
-        public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(double), typeof(ProgramToggleImageButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(double), typeof(ProgramToggleImageButton), new PropertyMetadata(0d));
 
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             set { SetValue(IsNormalProperty, value); }
         }
 
-        public static readonly DependencyProperty IsNormalProperty = DependencyProperty.Register("IsNormal", typeof(bool), typeof(PublishImageButton), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsNormalProperty = DependencyProperty.Register("IsNormal", typeof(bool), typeof(PublishImageButton), new PropertyMetadata(false));
 
         /// <summary>
         /// Skipping base.OnClick suppresses the Click event and the bound Command, but not any

@@ -159,7 +159,7 @@ public class MediumToggleImageButton : ToggleButton
                 "IsVisDurationTime",
                 typeof(bool),
                 typeof(MediumToggleImageButton),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
 
     public bool IsVisDurationTime
     {

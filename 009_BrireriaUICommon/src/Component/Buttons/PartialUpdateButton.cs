@@ -20,7 +20,7 @@ public class PartialUpdateButton : RadioButton
     }
 
     public static readonly DependencyProperty IsShowImageProperty =
-        DependencyProperty.Register("IsShowImage", typeof(bool), typeof(PartialUpdateButton), new PropertyMetadata(null));
+        DependencyProperty.Register("IsShowImage", typeof(bool), typeof(PartialUpdateButton), new PropertyMetadata(false));
 
     public bool IsShowImage
     {

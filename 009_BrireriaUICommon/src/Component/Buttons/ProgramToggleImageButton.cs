@@ -63,7 +63,7 @@ public class ProgramToggleImageButton : ToggleButton
                 "ResolutionHeight",
                 typeof(double),
                 typeof(ProgramToggleImageButton),
-                new PropertyMetadata(null));
+                new PropertyMetadata(0d));
 
     public double ResolutionHeight
     {
@@ -93,7 +93,7 @@ public class ProgramToggleImageButton : ToggleButton
                 "Duration",
                 typeof(double),
                 typeof(ProgramToggleImageButton),
-                new PropertyMetadata(null));
+                new PropertyMetadata(0d));
 
     public double Duration
     {

@@ -31,8 +31,7 @@ namespace Brireria.UI.Common.Component.Textboxs
             PasswordProperty = DependencyProperty.Register("Password", typeof(string), typeof(PasswordImageBox), new PropertyMetadata(null));
             ImageIsVisibleProperty = DependencyProperty.Register("ImageIsVisible", typeof(ImageSource), typeof(PasswordImageBox), new PropertyMetadata(null));
             PwDisplayWayCommandProperty = DependencyProperty.Register("PwDisplayWayCommand", typeof(ICommand), typeof(PasswordImageBox), new PropertyMetadata(null));
-            // IsVisibleDisplay is typed as bool, but its metadata default is null.
-            IsVisibleDisplayProperty = DependencyProperty.Register("IsVisibleDisplay", typeof(bool), typeof(PasswordImageBox), new PropertyMetadata(null));
+            IsVisibleDisplayProperty = DependencyProperty.Register("IsVisibleDisplay", typeof(bool), typeof(PasswordImageBox), new PropertyMetadata(false));
             // FilterType defaults to 1.
             FilterTypeProperty = DependencyProperty.Register("FilterType", typeof(int), typeof(PasswordImageBox), new PropertyMetadata(1));
             WatermarkProperty = DependencyProperty.Register("Watermark", typeof(string), typeof(PasswordImageBox), new PropertyMetadata(null));

@@ -30,13 +30,9 @@ namespace Brireria.UI.Common.Component.ToolTips
             set => SetValue(DurationProperty, value);
         }
 
-        /// <summary>
-        /// The metadata default is null, so the bool getter would throw on the unboxing cast if
-        /// this property is read before it is ever set.
-        /// </summary>
         public static readonly DependencyProperty IsVisDurationTimeTipProperty =
             DependencyProperty.Register("IsVisDurationTimeTip", typeof(bool), typeof(MediumToolTip),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
 
         public bool IsVisDurationTimeTip
         {
@@ -64,13 +60,9 @@ namespace Brireria.UI.Common.Component.ToolTips
             set => SetValue(ResolutionProperty, value);
         }
 
-        /// <summary>
-        /// Same null default as IsVisDurationTimeTip, so reading IsExist before it is set would
-        /// throw on the cast.
-        /// </summary>
         public static readonly DependencyProperty IsExistProperty =
             DependencyProperty.Register("IsExist", typeof(bool), typeof(MediumToolTip),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
 
         public bool IsExist
         {
