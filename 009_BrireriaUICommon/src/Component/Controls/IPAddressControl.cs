@@ -50,6 +50,11 @@ public class IpAddressControl : Control
         RegexOptions.None, TimeSpan.FromSeconds(1));
 
 
+    static IpAddressControl()
+    {
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(IpAddressControl), new FrameworkPropertyMetadata(typeof(IpAddressControl)));
+    }
+
     public IpAddressControl()
     {
         KeyUp += IpAddressControlKeyUp;
@@ -83,6 +88,9 @@ public class IpAddressControl : Control
 
         IPPart4 = GetTemplateChild("IPPart4") as IPNumbericTextBox;
         if (IPPart4 != null) numbericTextBoxs.Add(IPPart4);
+
+        // Shows the IP set before the parts existed.
+        UpdateParts(this);
 
         foreach (var item in numbericTextBoxs)
         {

@@ -28,7 +28,10 @@ namespace Brireria.UI.Common.Component.Textboxs
         static PasswordImageBox()
         {
             // 定义依赖属性镜像
-            PasswordProperty = DependencyProperty.Register("Password", typeof(string), typeof(PasswordImageBox), new PropertyMetadata(null));
+            // Password and Text carry the same typed text: the template's PasswordBox writes Password,
+            // and TextChanged is raised with Password already set.
+            PasswordProperty = DependencyProperty.Register("Password", typeof(string), typeof(PasswordImageBox),
+                new PropertyMetadata(null, (d, e) => d.SetCurrentValue(TextProperty, e.NewValue ?? string.Empty)));
             ImageIsVisibleProperty = DependencyProperty.Register("ImageIsVisible", typeof(ImageSource), typeof(PasswordImageBox), new PropertyMetadata(null));
             PwDisplayWayCommandProperty = DependencyProperty.Register("PwDisplayWayCommand", typeof(ICommand), typeof(PasswordImageBox), new PropertyMetadata(null));
             IsVisibleDisplayProperty = DependencyProperty.Register("IsVisibleDisplay", typeof(bool), typeof(PasswordImageBox), new PropertyMetadata(false));
@@ -116,6 +119,11 @@ namespace Brireria.UI.Common.Component.Textboxs
         private void OnExecutedCopy(object sender, ExecutedRoutedEventArgs e)
         {
             e.Handled = true;
+        }
+        protected override void OnTextChanged(TextChangedEventArgs e)
+        {
+            SetCurrentValue(PasswordProperty, Text);
+            base.OnTextChanged(e);
         }
         #endregion
         /// <summary>
