@@ -17,6 +17,11 @@ namespace Brireria.UI.Common.View
             this.DataContext = new GeneralPromptBoxViewModel(null);
         }
 
+        private void WaterTextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            (DataContext as GeneralPromptBoxViewModel)?.TextBoxChangedCommand.Execute(null);
+        }
+
         private void BtnClose_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
