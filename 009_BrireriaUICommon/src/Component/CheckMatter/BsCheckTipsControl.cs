@@ -8,6 +8,11 @@ namespace Brireria.UI.Common.Component.CheckMatter
     /// </summary>
     public class BsCheckTipsControl : Control
     {
+        static BsCheckTipsControl()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(BsCheckTipsControl), new FrameworkPropertyMetadata(typeof(BsCheckTipsControl)));
+        }
+
         public static readonly DependencyProperty FormatProperty =
             DependencyProperty.Register("Format", typeof(string), typeof(BsCheckTipsControl), new PropertyMetadata(null));
         public static readonly DependencyProperty IsTipsShowProperty =

@@ -9,6 +9,11 @@ namespace Brireria.UI.Common.Component.Controls;
 /// </summary>
 public class ThreeButtonSelector : Control
 {
+    static ThreeButtonSelector()
+    {
+        DefaultStyleKeyProperty.OverrideMetadata(typeof(ThreeButtonSelector), new FrameworkPropertyMetadata(typeof(ThreeButtonSelector)));
+    }
+
     public static readonly DependencyProperty ValueProperty =
         DependencyProperty.Register("Value", typeof(int), typeof(ThreeButtonSelector),
             new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));

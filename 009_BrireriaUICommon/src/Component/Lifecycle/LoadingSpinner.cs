@@ -9,6 +9,11 @@ namespace Brireria.UI.Common.Component.Lifecycle
     /// </summary>
     public class LoadingSpinner : Control
     {
+        static LoadingSpinner()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(LoadingSpinner), new FrameworkPropertyMetadata(typeof(LoadingSpinner)));
+        }
+
         public static readonly DependencyProperty DiameterProperty =
             DependencyProperty.Register("Diameter", typeof(double), typeof(LoadingSpinner), new PropertyMetadata(40d));
         public static readonly DependencyProperty ThicknessProperty =

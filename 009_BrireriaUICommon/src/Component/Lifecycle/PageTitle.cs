@@ -9,6 +9,11 @@ namespace Brireria.UI.Common.Component.Lifecycle
     /// </summary>
     public class PageTitle : Control
     {
+        static PageTitle()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(PageTitle), new FrameworkPropertyMetadata(typeof(PageTitle)));
+        }
+
         public static readonly DependencyProperty TitleProperty =
             DependencyProperty.Register("Title", typeof(string), typeof(PageTitle), new PropertyMetadata(null));
         public static readonly DependencyProperty ImageSizeProperty =
