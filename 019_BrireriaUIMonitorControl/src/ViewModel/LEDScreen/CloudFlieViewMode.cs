@@ -359,9 +359,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 }
                 else
                 {
-                    // A folder counts as a leaf when every child is itself an UpdateFile folder,
-                    // so it can only be entered if it holds at least one other node.
-                    if (items[i].Childs.Find(c => c.NodeType != TreeNodeType.UpdateFile) != null)
+                    // A folder counts as a leaf when every child is a Directory node, which the
+                    // list skips, so it can be entered when it holds a file or a folder to show.
+                    if (items[i].Childs.Find(c => c.NodeType != TreeNodeType.Directory) != null)
                     {
                         model.IsLeafNode = false;
                     }
