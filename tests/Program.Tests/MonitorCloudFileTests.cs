@@ -1,6 +1,10 @@
 using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Brireria.Base.DB;
+using Brireria.Bll.Device;
+using brireria.Core.Device.DAL.DBModel;
+using Brireria.Core.Device.Model.Device;
 using Brireria.UI.MonitorControl.Converters;
 using Brireria.UI.MonitorControl.Models.ScanBoardModels;
 using Brireria.UI.MonitorControl.ViewModel.LEDScreen;
@@ -41,6 +45,34 @@ namespace Program.Tests
             Assert.Equal(("A", false, false), (rowA.FileName, rowA.IsFile, rowA.IsLeafNode));
             Assert.Equal(("B", false, false), (rowB.FileName, rowB.IsFile, rowB.IsLeafNode));
             Assert.Equal(("x.rcfgx", true, true), (rowX.FileName, rowX.IsFile, rowX.IsLeafNode));
+        }
+    }
+
+    /// <summary>
+    /// The custom NTP/cloud servers that the cloud-server and time pages add and delete
+    /// (AddCustomServer) live in the local database under XDG_DATA_HOME, so this runs in the
+    /// database collection.
+    /// </summary>
+    [Collection(nameof(BllTests))]
+    public class MonitorCustomServerTests
+    {
+        /// <summary>An added server is listed as user-defined, and deleting it removes it.</summary>
+        [Fact]
+        public void CustomServerIsAddedListedAndDeleted()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+            NvDbManager.Instance.Upgrade();
+            var service = new TimeManagerService(null);
+            var url = "ntp.custom.test";
+
+            Assert.True(service.AddCustomServer(new CustomServerEntity(url, DateTime.Now, null, NTPServiceType.Service)));
+            var listed = Assert.Single(service.GetServerListFromDB(), x => x.Url == url);
+            bool? deleted = null;
+            service.DeletedServers(listed, x => deleted = x);
+
+            Assert.Equal((url, true), (listed.Name, listed.IsUserDefined));
+            Assert.True(deleted);
+            Assert.DoesNotContain(service.GetServerListFromDB(), x => x.Url == url);
         }
     }
 }
