@@ -143,8 +143,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         public MonitorHomeSettingDetailsViewModel() : base(needLoad: true)
         {
             // Each key is registered once via TryAdd, so a repeated key keeps its first view type;
-            // ScreenMode and MultiScreenPiecing share one view, as do PowerOnOffControl and
-            // WarningControl.
+            // ScreenMode and MultiScreenPiecing and ScreenStateContent share one view, as do
+            // PowerOnOffControl, WarningControl, RelayPowerSupplyContent and RestartContent.
             AddControlViewKeyedScoped<InputSourceControlView>(MonitorHomeSettingDetailsViewType.InputSource);
             AddControlViewKeyedScoped<ExternalDeviceView>(MonitorHomeSettingDetailsViewType.ExternalDevces);
             AddControlViewKeyedScoped<AboutScreenPage>(MonitorHomeSettingDetailsViewType.AboutScreen);
@@ -155,6 +155,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             AddControlViewKeyedScoped<ProgramControlPage>(MonitorHomeSettingDetailsViewType.ProgramControl);
             AddControlViewKeyedScoped<PowerControlView>(MonitorHomeSettingDetailsViewType.PowerOnOffControl);
             AddControlViewKeyedScoped<PowerControlView>(MonitorHomeSettingDetailsViewType.WarningControl);
+            AddControlViewKeyedScoped<PowerControlView>(MonitorHomeSettingDetailsViewType.RelayPowerSupplyContent);
+            AddControlViewKeyedScoped<PowerControlView>(MonitorHomeSettingDetailsViewType.RestartContent);
+            AddControlViewKeyedScoped<ControlPictureView>(MonitorHomeSettingDetailsViewType.ScreenStateContent);
 
             AddControlViewKeyedScoped<CloudServerControlView>(MonitorHomeSettingDetailsViewType.CloudServer);
 

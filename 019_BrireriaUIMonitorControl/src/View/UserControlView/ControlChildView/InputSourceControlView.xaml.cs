@@ -14,5 +14,15 @@ namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The resolution dialogs (external sources, internal source, play window) open from the
+        /// view model with this view model as their DataContext.
+        /// </summary>
+        private void EdidConfig_Click(object sender, System.Windows.RoutedEventArgs e) => (DataContext as InputSourceControlVM)?.OnEdidConfigButtonClick();
+
+        private void InnerSourceConfig_Click(object sender, System.Windows.RoutedEventArgs e) => (DataContext as InputSourceControlVM)?.OnInnerSouceConfigButtonClick();
+
+        private void PlayWindowConfig_Click(object sender, System.Windows.RoutedEventArgs e) => (DataContext as InputSourceControlVM)?.OnPlayWindowConfigButtonClick();
     }
 }
