@@ -1,0 +1,45 @@
+using Brireria.Core.Device.Control.Power.Model;
+using brireria.Core.Device.Control;
+using brireria.Core.Device.Control.PlayControl.Model;
+using brireria.Core.Device.Control.ScreenStatus.Model;
+using brireria.Core.Device.Control.VideoSource.Model;
+using brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Protocol;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The settings cards and the picture page (019) send volume, black screen, relay power and the
+    /// source switch through repositories whose callback forms answer through the WPF dispatcher, so
+    /// their paths and models go through GatewayProtocol's blocking forms against DeviceTests'
+    /// listener on 127.0.0.1:16674.
+    /// </summary>
+    [Collection(nameof(DeviceTests))]
+    public class MonitorHomeControlTests
+    {
+        [Fact]
+        public async Task VolumeBlackScreenRelayAndSourceSwitchReachTheTerminal()
+        {
+            var requests = new List<(string Line, string Auth, string Body)>();
+            using var listener = DeviceTests.ServeGateway(requests, _ => "{\"code\":0}");
+            var device = new DeviceModel { Sn = "SN19H", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineLogged };
+
+            await Task.Run(() => GatewayProtocol.Instance.Post<Volume>(device, "/terminal/core/v1/volume", null, new Volume { Ratio = 35 }));
+            await Task.Run(() => GatewayProtocol.Instance.Post<ScreenStatusData>(device, GatewayRequestUrl.nvSetScreenPowerState, null, new ScreenStatusData { Status = "CLOSE" }));
+            await Task.Run(() => GatewayProtocol.Instance.Post<List<RelayPower>>(device, "/terminal/core/v1/relay/native/switchByType", null,
+                new List<RelayPower> { new RelayPower { Name = "Relay1", Status = 1 } }));
+            var switched = await Task.Run(() => GatewayProtocol.Instance.Post<CurrentSource>(device, GatewayRequestUrl.SwitchSource, null, new CurrentSource { VideoSourceType = 1 }));
+
+            Assert.Equal(35, (int)JObject.Parse(requests[0].Body)["ratio"]);
+            var state = JObject.Parse(requests[1].Body);
+            Assert.Equal(("SCREENPOWER", "CLOSE"), ((string)state["type"], (string)state["state"]));
+            var relay = JArray.Parse(requests[2].Body)[0];
+            Assert.Equal(("Relay1", 1), ((string)relay["type"], (int)relay["status"]));
+            Assert.Equal("POST /terminal/core/v1/video/source HTTP/1.1", requests[3].Line);
+            Assert.Equal(1, (int)JObject.Parse(requests[3].Body)["VideoSourceType"]);
+            Assert.True(switched.IsSuccess);
+        }
+    }
+}
