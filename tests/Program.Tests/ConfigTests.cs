@@ -7,28 +7,23 @@ namespace Program.Tests
     public class ConfigTests
     {
         /// <summary>
-        /// The start-up read of App.ReadConfigInfo: version and OEM files from the Config folder
-        /// beside the program, then applied to CommonAppConfig.
+        /// The start-up read of App.ReadConfigInfo: the version and OEM files that 005 Main ships in
+        /// its Config folder, applied to CommonAppConfig; and the shipped time-zone list.
         /// </summary>
         [Fact]
-        public void VersionAndOemFilesAreReadAndApplied()
+        public async Task ShippedVersionOemAndTimeZoneFilesAreReadAndApplied()
         {
-            File.WriteAllText(CommonFolderHelper.GetStartupPath("AboutConfig.ini", "Config"),
-                "{\"Version\":\"V4.2.1.0305\",\"VersionCode\":\"4020100305CTM7\"}");
-            File.WriteAllText(CommonFolderHelper.GetStartupPath("OEMConfig.ini", "Config"),
-                "{\"IsOEM\":false,\"IsCloseAPPStore\":true,\"DataFolderName\":\"EXOEM\"}");
-
             var version = FileManager.ObjectFromFile<SoftVersion>(CommonFolderHelper.GetStartupPath("AboutConfig.ini", "Config"));
             var oem = FileManager.ObjectFromFile<OEMInfo>(CommonFolderHelper.GetStartupPath("OEMConfig.ini", "Config"));
             var (oldName, oldCode, oldCtm) = (CommonAppConfig.VersionName, CommonAppConfig.VersionCode, CommonAppConfig.CtmCode);
             try
             {
                 CommonAppConfig.UpdateOEM(oem.IsOEM, oem.IsCloseAPPStore, oem.DataFolderName);
-                CommonAppConfig.UpdateVersion(version.VersionName, 4020100305, 7);
+                CommonAppConfig.UpdateVersion(version.VersionName, 4000000101, 0);
 
-                Assert.Equal("4020100305CTM7", version.VersionCode);
-                Assert.Equal("4.2.1", CommonAppConfig.GetLoginVersion());
-                Assert.True(CommonAppConfig.IsCloseAppStore);
+                Assert.Equal("4000000101", version.VersionCode);
+                Assert.Equal("4.0.0", CommonAppConfig.GetLoginVersion());
+                Assert.False(CommonAppConfig.IsOEM);
                 Assert.Equal("ViPlexExpress", CommonAppConfig.DefaultAppDataFolderName);
             }
             finally
@@ -36,6 +31,11 @@ namespace Program.Tests
                 CommonAppConfig.UpdateOEM(false, false, "EXOEM");
                 CommonAppConfig.UpdateVersion(oldName, oldCode, oldCtm);
             }
+
+            await UnifiedTimeZoneHelper.GetTimeZoneListAsync();
+            var zones = TimeZoneTool.GetTimeZoneList();
+            Assert.Contains(zones, z => z.TimeZoneID == "Asia/Shanghai" && z.UTCOffset == "UTC+08:00");
+            Assert.True(UnifiedTimeZoneHelper.GetTimeZoneOffsetSeconds(zones[0].TimeZoneID) < UnifiedTimeZoneHelper.GetTimeZoneOffsetSeconds(zones[^1].TimeZoneID));
         }
 
         [Fact]

@@ -13,10 +13,11 @@ namespace Brireria.Base.DB
     public class NvDbManager : NormalSingleton<NvDbManager>
     {
         /// <summary>
-        /// True when Upgrade found no database file and created it, i.e. the first start of this
-        /// version; data of an older version may then be migrated.
+        /// True when the database file did not exist when this manager was first used, before
+        /// anything opened (and so created) it, i.e. the first start of this version; data of an
+        /// older version may then be migrated.
         /// </summary>
-        public bool IsFirstInit { get; private set; }
+        public bool IsFirstInit { get; } = !File.Exists(CommonFolderHelper.DbPath);
 
         /// <summary>
         /// Creates the database file when it does not exist yet. Failures are logged.
@@ -25,7 +26,6 @@ namespace Brireria.Base.DB
         {
             try
             {
-                IsFirstInit = !File.Exists(CommonFolderHelper.DbPath);
                 using var connection = OpenConnection();
                 NLogHelper.LogInfo(LogModuleType.Database, $"数据库已就绪 {CommonFolderHelper.DbPath}, IsFirstInit={IsFirstInit}");
             }

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using Brireria.Base.Log;
 using Dapper;
 using Microsoft.Data.Sqlite;
@@ -53,7 +54,21 @@ namespace Brireria.Base.DB.DapperData
                     {
                         return null;
                     }
-                    return Connection.Query($"SELECT * FROM \"{tableName.Replace("\"", "\"\"")}\"");
+                    var rows = Connection.Query($"SELECT * FROM \"{tableName.Replace("\"", "\"\"")}\"").ToList();
+                    // The converters read DATETIME columns as DateTime, the type the old version's data
+                    // provider gave them.
+                    var dateColumns = Connection.Query<string>("SELECT name FROM pragma_table_info(@tableName) WHERE upper(type) IN ('DATETIME', 'DATE', 'TIMESTAMP')", new { tableName }).ToList();
+                    foreach (IDictionary<string, object> row in rows)
+                    {
+                        foreach (var column in dateColumns)
+                        {
+                            if (row[column] is string text && DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var value))
+                            {
+                                row[column] = value;
+                            }
+                        }
+                    }
+                    return rows;
                 }
                 catch (Exception e)
                 {
