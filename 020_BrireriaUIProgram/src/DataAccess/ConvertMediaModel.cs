@@ -114,6 +114,7 @@ namespace Brireria.UI.Program.DataAccess
             {
                 MediaStoreType.PICTURE => MediaTypeEnum.PICTURE,
                 MediaStoreType.VIDEO => MediaTypeEnum.VIDEO,
+                MediaStoreType.GIF => MediaTypeEnum.GIF,
                 MediaStoreType.Audio => MediaTypeEnum.AUDIO,
                 MediaStoreType.Pdf => MediaTypeEnum.OfficeControl,
                 MediaStoreType.WORD => MediaTypeEnum.OfficeControl,

@@ -44,10 +44,7 @@ namespace Brireria.UI.Program.ViewModel
             vm.OnPageDeletedAction = (uuid) => this.DeleteSceneData(uuid);
             vm.OnPageCopiedAction = (sourceUuid) => this.CopySceneData(sourceUuid);
             vm.UpdateDeviceRelatedProgramsAction = (sn, type) => this.UpdateCurrentDeviceRelatedPrograms(sn, type);
-            vm.OnPageOrderChangedAction = () =>
-            {
-                _sceneDataQtChanged?.Invoke();
-            };
+            vm.OnPageOrderChangedAction = () => SaveData(false);
             vm.OnPlayListModelUpdatedAction = (model) =>
             {
                 this.PlayListModel = model;

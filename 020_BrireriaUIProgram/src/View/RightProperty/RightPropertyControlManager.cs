@@ -194,7 +194,7 @@ namespace Brireria.UI.Program.View.RightProperty
                     model = new RssPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.COUNT_TIMER:
+                case MediaTypeEnum.COUNT_DOWNER:
                     control = new CountdownPropertControl();
                     model = new CountdownPropertViewModel();
                     control.DataContext = model;
@@ -207,7 +207,7 @@ namespace Brireria.UI.Program.View.RightProperty
                         model = new StreamMediaPropertyViewModel();
                     control.DataContext = model;
                     break;
-                case MediaTypeEnum.COUNT_DOWNER:
+                case MediaTypeEnum.COUNT_TIMER:
                     control = new TimerMediaPropertControl();
                     if (isJtProgram)
                         model = new TimerMediaPropertJtViewModel();

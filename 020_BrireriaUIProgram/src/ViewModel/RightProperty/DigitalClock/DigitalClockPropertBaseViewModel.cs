@@ -41,6 +41,19 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         private const string ZHDAY = "日";
         #endregion
 
+        /// <summary>
+        /// The lists are filled before a widget is loaded, because InitTimeZone and InitLanguage
+        /// search them and fall back to their first element.
+        /// </summary>
+        public DigitalClockPropertBaseViewModel()
+        {
+            _timeZoneList = MemberValue.GetTimeZone();
+            _languageList = new ObservableCollection<MemberValue>(Enum.GetValues<LanguageType>().Select(x => new MemberValue { Member = x.ToString(), Svalue = x.ToString() }));
+            _dateFontDataContext = new TextAttributesBaseViewModel { PropertyChangedAction = DateFontPropertyChangedAction };
+            CommonAppConfig.AppLanguageChanged -= LanguageChanged;
+            CommonAppConfig.AppLanguageChanged += LanguageChanged;
+        }
+
         #region Property
         private DigitalClockMedia.DigitalClock _digitalClock;
         /// <summary>
