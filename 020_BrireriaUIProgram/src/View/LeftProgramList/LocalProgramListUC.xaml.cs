@@ -147,6 +147,17 @@ namespace Brireria.UI.Program.View.LeftProgramList
 
 
 
+        /// <summary>
+        /// Hands the name box to the program's LostFocusCommand, which relocks it and saves the name.
+        /// </summary>
+        private void NameBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            if (sender is TextBox textBox && textBox.DataContext is ProgramModel programModel)
+            {
+                programModel.LostFocusCommand.Execute(textBox);
+            }
+        }
+
         private void MenuItem_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             

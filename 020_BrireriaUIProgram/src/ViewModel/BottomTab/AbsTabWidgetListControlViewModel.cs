@@ -285,9 +285,8 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 Title = GetSelectDialogTitle(),
             };
             var fileExtensions = GetCheckFileExtensions();
-            // Each extension is wrapped as "*.{x}", so the entries must not carry a leading dot,
-            // e.g. "mp4" gives "*.mp4".
-            var filtersExtendName = string.Join(";", fileExtensions.ConvertAll(x => $"*.{x}"));
+            // The entries carry their leading dot, so ".mp4" gives "*.mp4".
+            var filtersExtendName = string.Join(";", fileExtensions.ConvertAll(x => $"*{x}"));
             dialog.Filters.Add(new CommonFileDialogFilter("Files", filtersExtendName));
 
             if (dialog.ShowDialog() != CommonFileDialogResult.Ok)
