@@ -15,6 +15,8 @@ namespace Brireria.UI.Schedule.ViewModel
         {
             LoadEditPageAction = data => (ScheduleEditControl?.DataContext as ScheduleEditViewModel)?.LoadParams(data);
             RenameScheduleNameAction = (uuid, name) => (ScheduleEditControl?.DataContext as ScheduleEditViewModel)?.LoadScheduleName(uuid, name);
+            // A device chosen in the tree also gives the editor that device's program list.
+            _onTreeItemSelectChangedAction += () => (ScheduleEditControl?.DataContext as ScheduleEditViewModel)?.LoadPlaylist(DeviceModel);
         }
 
         /// <summary>
