@@ -13,6 +13,8 @@ public partial class SwitchingProtocol
         // The view model is read from the DataContext declared in the XAML, so this line must come
         // after InitializeComponent.
         currentViewModel = DataContext as SysLogSettingViewModel;
+        // The protocol model reads the device's current protocol once the window is shown.
+        Loaded += (_, _) => (DataContext as SwitchingProtocolViewModel)?.Loaded.Execute(this);
     }
 
     /// <summary>

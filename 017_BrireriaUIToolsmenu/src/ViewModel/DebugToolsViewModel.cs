@@ -405,6 +405,8 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     PrepareSshTabData();
                     break;
                 case DebugToolsTab.FileManager:
+                    // The file manager lists the folders itself; the tab only needs a logged-in device.
+                    ValidDevice = IsDeviceOnlineAndLoggedIn();
                     break;
             }
         }
