@@ -66,6 +66,17 @@ public class DeviceEventHub
     /// <summary>
     /// Sends the event to every client subscribed to the topic and keeps it for sticky subscribers.
     /// </summary>
+    /// <summary>
+    /// Cuts every connection, as a terminal that restarts does.
+    /// </summary>
+    public void DropAll()
+    {
+        foreach (Client client in _clients.Keys)
+        {
+            client.Socket.Abort();
+        }
+    }
+
     public void Publish(string topic, JsonNode data)
     {
         string text = new JsonObject { ["topic"] = topic, ["data"] = data?.DeepClone() }.ToJsonString();

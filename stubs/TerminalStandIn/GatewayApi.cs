@@ -21,6 +21,7 @@ public class GatewayApi
     private const int PASSWORD_FAIL = 24;
     private const int AUTHENTICATION_FAIL = 39;
     private const int STEP = 50;
+    private const int UPGRADE_SECONDS = 5;
 
     // Reachable without a token (GatewayProtocol.NotCheckLoginStatusPaths).
     private static readonly HashSet<string> OpenPaths =
@@ -41,6 +42,12 @@ public class GatewayApi
 
     public async Task HandleAsync(HttpContext ctx)
     {
+        // A rebooting terminal answers nothing.
+        if (_state.IsOffline)
+        {
+            ctx.Abort();
+            return;
+        }
         if (ctx.WebSockets.IsWebSocketRequest)
         {
             await _events.RunAsync(await ctx.WebSockets.AcceptWebSocketAsync(), ctx.RequestAborted);
@@ -52,6 +59,7 @@ public class GatewayApi
         {
             path = path.Replace("//", "/");
         }
+        _state.Log($"{ctx.Request.Method} {path}{ctx.Request.QueryString}");
         if (!path.StartsWith("/terminal/"))
         {
             ctx.Response.StatusCode = 404;
@@ -121,6 +129,24 @@ public class GatewayApi
             // Program/DeviceProgramRepository.cs reads the playing program with a PUT.
             case ("PUT", TerminalState.PlayingPath):
                 await Reply(ctx, SUCCESS, _state.Read(TerminalState.PlayingPath));
+                break;
+            // Program/DeviceProgramRepository.cs GetProgramDetailed, read by the import from a terminal.
+            case ("GET", "/terminal/core/v1/play/program/info-id"):
+                await ProgramInfoAsync(ctx, query["id"]);
+                break;
+            // Log/LogRepository.cs: the zip of the terminal's log is made at once, so a check finds it done.
+            case ("PUT", "/terminal/core/v1/log/running/zip/get"):
+            case ("PUT", "/terminal/core/v1/log/sys/running/zip/get"):
+                await Reply(ctx, SUCCESS, new JsonObject { ["generalUrl"] = "/", ["zipUrl"] = _state.ZipLog() });
+                break;
+            case ("PUT", "/terminal/core/v1/running/log/zip/check"):
+            case ("PUT", "/terminal/core/v1/sys/log/zip/check"):
+                await Reply(ctx, SUCCESS, new JsonObject { ["result"] = true, ["zipping"] = false, ["generalUrl"] = "/", ["zipUrl"] = _state.ZipLog() });
+                break;
+            // Control/Reboot/RebootRepository.cs
+            case ("POST", "/terminal/core/v1/execute/reboot"):
+                await Reply(ctx, SUCCESS, null);
+                Restart();
                 break;
             // Upgrade/Local/GatewayUpgradeRepository.cs, Upgrade/Online/GatewayOtaUpgradeRepository.cs
             case ("PUT", "/terminal/core/v1/upgrade/verify/feasibility"):
@@ -507,6 +533,68 @@ public class GatewayApi
         };
         _state.Edit(routes => routes[TerminalState.UpgradeStatusPath] = status.DeepClone());
         _events.Publish("upgrade_status", Visible(status));
+        // As a terminal does, it installs, then restarts with the new version whether or not the
+        // status is read meanwhile.
+        _ = Task.Run(async () =>
+        {
+            await Task.Delay(TimeSpan.FromSeconds(UPGRADE_SECONDS));
+            JsonObject done = _state.Edit(routes =>
+            {
+                JsonObject current = (JsonObject)routes[TerminalState.UpgradeStatusPath];
+                current!["stage"] = 3;
+                current["progress"] = 100;
+                TerminalState.ApplyVersion(routes, Str(current["_version"]));
+                return (JsonObject)current.DeepClone();
+            });
+            _events.Publish("upgrade_status", Visible(done));
+            Restart();
+        });
+    }
+
+    /// <summary>
+    /// Goes away for the reboot time: no search answer, requests cut, WebSocket clients dropped.
+    /// </summary>
+    private void Restart()
+    {
+        _state.Log("reboot");
+        _state.GoOffline();
+        _events.DropAll();
+    }
+
+    /// <summary>
+    /// ProgramInfoData (006 Program/Model/ProgramInfoData.cs) of a received program: the files of its
+    /// folder (program/&lt;identifier&gt;) by role, and the media folder's files.
+    /// </summary>
+    private async Task ProgramInfoAsync(HttpContext ctx, string id)
+    {
+        JsonObject program = (_state.Read(TerminalState.ProgramPagePath)?["programInfos"] as JsonArray ?? [])
+            .OfType<JsonObject>().FirstOrDefault(x => Str(x["id"]) == id);
+        string folder = "program/" + Str(program?["identifier"]);
+        string local = program == null ? null : _state.LocalPath(folder);
+        if (local == null || !Directory.Exists(local))
+        {
+            await Reply(ctx, FAIL, null, "no such program");
+            return;
+        }
+        JsonArray Files(string devicePath, string pattern) => new(Directory.Exists(_state.LocalPath(devicePath))
+            ? Directory.GetFiles(_state.LocalPath(devicePath), pattern).Order().Select(file => (JsonNode)new JsonObject
+            {
+                ["fileName"] = Path.GetFileName(file),
+                ["md5"] = TerminalState.Md5(file),
+                ["filePath"] = devicePath + "/" + Path.GetFileName(file),
+                ["path"] = devicePath,
+            }).ToArray() : []);
+        program["programPath"] = folder;
+        program["programFiles"] = new JsonObject
+        {
+            ["planlist"] = folder + "/planlist.json",
+            ["playRelations"] = Files(folder, "play_relation*.json"),
+            ["playSolutions"] = Files(folder, "play_solution*.json"),
+            ["playlists"] = Files(folder, "playlist*.json"),
+            ["scheduleConstraints"] = Files(folder, "schedule_constraint*.json"),
+        };
+        program["mediaPath"] = Files("media", "*");
+        await Reply(ctx, SUCCESS, program);
     }
 
     /// <summary>

@@ -76,10 +76,14 @@ public sealed class TerminalHost : IAsyncDisposable
 
     /// <summary>
     /// SearchResultDeviceModel (006 Model/Device/SearchResultDeviceModel.cs), field names as there,
-    /// "maxHeght" included. The alias and firmware come from the current state.
+    /// "maxHeght" included. The alias and firmware come from the current state; none while rebooting.
     /// </summary>
     private static string SearchReply(TerminalOptions options, TerminalState state)
     {
+        if (state.IsOffline)
+        {
+            return null;
+        }
         JsonNode version = state.Read(TerminalState.VersionPath);
         bool anyAddress = IPAddress.Parse(options.BindAddress).Equals(IPAddress.Any);
         return new JsonObject
@@ -90,8 +94,8 @@ public sealed class TerminalHost : IAsyncDisposable
             ["width"] = options.Width,
             ["height"] = options.Height,
             ["aliasName"] = version?["aliasName"]?.DeepClone(),
-            ["key"] = "",
-            ["ftpPort"] = 0,
+            ["key"] = options.Key,
+            ["ftpPort"] = options.FtpPort,
             ["tcpPort"] = 0,
             ["syssetFtpPort"] = 0,
             ["syssetTcpPort"] = 0,

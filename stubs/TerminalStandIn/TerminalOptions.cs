@@ -30,6 +30,17 @@ public class TerminalOptions
     public int Width { get; set; } = 1920;
     public int Height { get; set; } = 1080;
     public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "TerminalStandIn");
+    /// <summary>
+    /// FTP port the search reply names (the file manager connects to it on this address, user "admin",
+    /// password: the last 8 characters of the SN, "@", then Key); 0 when no FTP server is run for it.
+    /// </summary>
+    public int FtpPort { get; set; }
+    public string Key { get; set; } = "";
+    /// <summary>
+    /// How long a reboot (or the restart that ends an upgrade) keeps the terminal away: no search
+    /// answer, no gateway. The program takes a device as gone after 15 s without a search answer.
+    /// </summary>
+    public int RebootSeconds { get; set; } = 20;
 
     /// <summary>
     /// Unknown names are refused so a typo does not start a terminal with other settings than meant.
@@ -60,6 +71,9 @@ public class TerminalOptions
                 case "--width": options.Width = int.Parse(value); break;
                 case "--height": options.Height = int.Parse(value); break;
                 case "--data": options.DataFolder = Path.GetFullPath(value); break;
+                case "--ftp-port": options.FtpPort = int.Parse(value); break;
+                case "--key": options.Key = value; break;
+                case "--reboot-seconds": options.RebootSeconds = int.Parse(value); break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

@@ -1,4 +1,5 @@
 // Stand-in for the LED display terminal, not the real host: the state the stand-in keeps.
+using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 
@@ -23,6 +24,7 @@ public class TerminalState
     public const string OtaVersionPath = "/terminal/emergency/v1/upgrade/ota/version";
     public const string ProgramPagePath = "/terminal/core/v1/play/program/page";
     public const string PlayingPath = "/terminal/core/v1/play/program/playing/get";
+    public const string WifiListPath = "/terminal/core/v1/wifi/station/list";
 
     private readonly object _lock = new();
     private readonly TerminalOptions _options;
@@ -30,6 +32,7 @@ public class TerminalState
     private readonly JsonObject _routes;
     private readonly HashSet<string> _tokens = new();
     private string _password;
+    private DateTime _offlineUntil;
 
     public TerminalState(TerminalOptions options)
     {
@@ -56,6 +59,58 @@ public class TerminalState
     public string FilesRoot { get; }
 
     public string Sn => _options.Sn;
+
+    /// <summary>
+    /// Every request is logged here; this log is what the log download zips.
+    /// </summary>
+    public string LogPath => Path.Combine(_options.DataFolder, "terminal.log");
+
+    /// <summary>
+    /// True while a reboot keeps the terminal away (see TerminalOptions.RebootSeconds).
+    /// </summary>
+    public bool IsOffline
+    {
+        get
+        {
+            lock (_lock)
+            {
+                return DateTime.UtcNow < _offlineUntil;
+            }
+        }
+    }
+
+    public void GoOffline()
+    {
+        lock (_lock)
+        {
+            _offlineUntil = DateTime.UtcNow.AddSeconds(_options.RebootSeconds);
+        }
+    }
+
+    public void Log(string line)
+    {
+        lock (_lock)
+        {
+            File.AppendAllText(LogPath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss} {line}{Environment.NewLine}");
+        }
+    }
+
+    /// <summary>
+    /// Zips the log into files/logs and returns the zip's device path.
+    /// </summary>
+    public string ZipLog()
+    {
+        const string devicePath = "logs/terminal_log.zip";
+        string zip = LocalPath(devicePath);
+        Directory.CreateDirectory(Path.GetDirectoryName(zip)!);
+        lock (_lock)
+        {
+            File.Delete(zip);
+            using ZipArchive archive = ZipFile.Open(zip, ZipArchiveMode.Create);
+            archive.CreateEntryFromFile(LogPath, "terminal.log");
+        }
+        return devicePath;
+    }
 
     /// <summary>
     /// Returns a new token when user and password match, otherwise null.
@@ -253,6 +308,13 @@ public class TerminalState
             [OtaVersionPath] = OtaOffer(null),
             // Program/Model/DevicePlayListData.cs
             [ProgramPagePath] = new JsonObject { ["total"] = 0, ["programInfos"] = new JsonArray() },
+            // Control/NetWork/WifiBean.cs WifiDescriptionList; state 0 is AccessPointState.Idle
+            [WifiListPath] = new JsonObject
+            {
+                ["result"] = new JsonArray(
+                    new JsonObject { ["ssid"] = "StandIn-WiFi", ["bssid"] = "02:00:00:00:00:02", ["level"] = 3, ["security"] = "WPA2", ["state"] = 0 },
+                    new JsonObject { ["ssid"] = "StandIn-Guest", ["bssid"] = "02:00:00:00:00:03", ["level"] = 1, ["security"] = "NONE", ["state"] = 0 }),
+            },
         };
     }
 }

@@ -55,9 +55,10 @@ public sealed class UdpSearchResponder : IDisposable
             {
                 continue;
             }
-            if (IsSearch(received.Buffer))
+            string reply = IsSearch(received.Buffer) ? _reply() : null;
+            if (reply != null)
             {
-                byte[] packet = CreatePacket(Encoding.UTF8.GetBytes(_reply()));
+                byte[] packet = CreatePacket(Encoding.UTF8.GetBytes(reply));
                 await _udpClient.SendAsync(packet, received.RemoteEndPoint);
             }
         }
