@@ -1,5 +1,6 @@
 using Brireria.UI.Common.Component.Lifecycle;
 using Brireria.Base.Utils.Helper;
+using Brireria.UI.RealTimeDebug.ViewModel;
 
 namespace Brireria.UI.RealTimeDebug.View;
 
@@ -45,6 +46,20 @@ public partial class DebugPage : LifecyclePage
                 WriteLineNumbersControl.RenderTransform = translateTransform;
             }
         };
+    }
+
+    /// <summary>
+    /// A new read type reads at once ("0": an automatic read, which waits for a slot when the
+    /// type is partial update); a new publish type resets the number range.
+    /// </summary>
+    private void ReadComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+    {
+        (DataContext as DebugPageViewMode)?.ReadSelectionChangedCommand.Execute("0");
+    }
+
+    private void PublishComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+    {
+        (DataContext as DebugPageViewMode)?.PublishSelectionChangedCommand.Execute(null);
     }
 
     private void TextReadEditor_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
