@@ -197,8 +197,9 @@ namespace BaseComponent.Services.NetworkServices
                 }
                 FileUtil.fclose(localFileHandle);
                 // The handle is cleared after closing so the finally block does not close it a
-                // second time.
+                // second time, and the shared curl handle no longer points at the closed file.
                 localFileHandle = IntPtr.Zero;
+                CurlDll.curl_easy_setopt(_curl, CurlOption.WriteData, IntPtr.Zero);
                 FileInfo localFile = new FileInfo(localPath);
                 // The file on disk must match the total libcurl reported. For example, if 1048576
                 // bytes were announced but 1000000 were written, the partial file is deleted and
@@ -896,6 +897,8 @@ namespace BaseComponent.Services.NetworkServices
                 }
 
                 CurlDll.curl_easy_setopt(_curl, CurlOption.Quote, cmdList);
+                // Only the DELE is sent: no listing or download of the folder URL follows it.
+                CurlDll.curl_easy_setopt(_curl, CurlOption.NoBody, 1L);
                 CurlCode res = CurlDll.curl_easy_perform(_curl);
 
                 // 详细错误报告

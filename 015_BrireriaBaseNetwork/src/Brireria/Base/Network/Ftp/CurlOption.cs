@@ -19,6 +19,7 @@ namespace Brireria.Base.Network.Ftp
         Quote = 10028,
         Verbose = 41,
         NoProgress = 43,
+        NoBody = 44,
         Upload = 46,
         /// <summary>
         /// CURLOPT_DIRLISTONLY

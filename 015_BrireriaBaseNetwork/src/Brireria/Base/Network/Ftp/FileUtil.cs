@@ -39,8 +39,12 @@ namespace Brireria.Base.Network.Ftp
             return size == 0 ? 0 : read / size;
         }
 
+        /// <summary>
+        /// A zero handle (no file set) takes nothing.
+        /// </summary>
         public static int fwrite(IntPtr buffer, int size, int nmemb, IntPtr stream)
         {
+            if (stream == IntPtr.Zero) return 0;
             byte[] data = new byte[size * nmemb];
             Marshal.Copy(buffer, data, 0, data.Length);
             ((FileStream)GCHandle.FromIntPtr(stream).Target).Write(data, 0, data.Length);

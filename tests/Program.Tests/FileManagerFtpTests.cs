@@ -1,0 +1,110 @@
+using System.Net;
+using System.Net.Sockets;
+using BaseComponent.Services.NetworkServices;
+using Brireria.Base.Network.Ftp;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The debug tools' file manager: FtpManager over libcurl against a small FTP server on
+    /// 127.0.0.1 that serves a temporary folder as its root.
+    /// </summary>
+    public class FileManagerFtpTests
+    {
+        [Fact]
+        public void DownloadThenDeleteKeepsTheFileAndTheOtherEntries()
+        {
+            var root = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(root, "a.txt"), "hello");
+            File.WriteAllText(Path.Combine(root, "b.txt"), "other");
+            using var server = new FtpServer(root);
+            var ftp = new FtpManager("127.0.0.1", server.Port, "admin", "pw");
+            Assert.True(ftp.InitCurl());
+            ftp.ConnectCurl(2, 10);
+            var local = Path.Combine(Directory.CreateTempSubdirectory().FullName, "a.txt");
+
+            Assert.Equal(CurlCode.Ok, ftp.DownloadFileForCurl(local, "/a.txt", (_, _) => { }));
+            // DeleteFile's folder is the root, so a listing after DELE would go to the download's callback.
+            Assert.Equal(CurlCode.Ok, ftp.DeleteFile("/", "a.txt"));
+            ftp.CloseCurl();
+
+            Assert.Equal("hello", File.ReadAllText(local));
+            Assert.Equal(new[] { "b.txt" }, Directory.GetFiles(root).Select(Path.GetFileName));
+        }
+
+        /// <summary>
+        /// Passive-mode FTP with the commands libcurl sends for a download, a listing and a quoted DELE.
+        /// </summary>
+        private sealed class FtpServer : IDisposable
+        {
+            private readonly TcpListener _listener = new(IPAddress.Loopback, 0);
+            private readonly string _root;
+
+            public FtpServer(string root)
+            {
+                _root = root;
+                _listener.Start();
+                _ = Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        var client = await _listener.AcceptTcpClientAsync();
+                        _ = Task.Run(() => Serve(client));
+                    }
+                });
+            }
+
+            public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+            public void Dispose() => _listener.Stop();
+
+            private async Task Serve(TcpClient client)
+            {
+                using var _ = client;
+                using var reader = new StreamReader(client.GetStream());
+                using var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+                TcpListener? data = null;
+                await writer.WriteLineAsync("220 ready");
+                while (await reader.ReadLineAsync() is { } line)
+                {
+                    var command = line.Split(' ', 2)[0].ToUpperInvariant();
+                    var path = Path.Combine(_root, (line.Length > command.Length ? line[(command.Length + 1)..] : "").TrimStart('/'));
+                    switch (command)
+                    {
+                        case "USER": await writer.WriteLineAsync("331 password"); break;
+                        case "PASS": await writer.WriteLineAsync("230 logged in"); break;
+                        case "PWD": await writer.WriteLineAsync("257 \"/\""); break;
+                        case "CWD": await writer.WriteLineAsync(Directory.Exists(path) ? "250 ok" : "550 no such folder"); break;
+                        case "TYPE": await writer.WriteLineAsync("200 ok"); break;
+                        case "EPSV":
+                            data = new TcpListener(IPAddress.Loopback, 0);
+                            data.Start();
+                            await writer.WriteLineAsync($"229 passive (|||{((IPEndPoint)data.LocalEndpoint).Port}|)");
+                            break;
+                        case "SIZE": await writer.WriteLineAsync(File.Exists(path) ? $"213 {new FileInfo(path).Length}" : "550 no such file"); break;
+                        case "DELE":
+                            var found = File.Exists(path);
+                            File.Delete(path);
+                            await writer.WriteLineAsync(found ? "250 deleted" : "550 no such file");
+                            break;
+                        case "RETR":
+                        case "LIST":
+                            await writer.WriteLineAsync("150 sending");
+                            using (var connection = await data!.AcceptTcpClientAsync())
+                            {
+                                var bytes = command == "RETR" ? File.ReadAllBytes(path)
+                                    : System.Text.Encoding.UTF8.GetBytes(string.Concat(Directory.GetFiles(_root).Select(f => $"-rw-r--r--    1 0        0        {new FileInfo(f).Length,8} Dec 13 16:00 {Path.GetFileName(f)}\r\n")));
+                                await connection.GetStream().WriteAsync(bytes);
+                            }
+                            data.Stop();
+                            await writer.WriteLineAsync("226 done");
+                            break;
+                        case "QUIT": await writer.WriteLineAsync("221 bye"); return;
+                        default: await writer.WriteLineAsync("502 not implemented"); break;
+                    }
+                }
+            }
+        }
+    }
+}
