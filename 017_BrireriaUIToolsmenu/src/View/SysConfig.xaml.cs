@@ -14,6 +14,8 @@ namespace  Brireria.UI.Toolsmenu.View
             // This must follow InitializeComponent, because the DataContext is created by the XAML
             // and the checkbox handlers read currentViewModel.
             currentViewModel = DataContext as SysLogSettingViewModel;
+            // The settings are read back once the window is shown.
+            Loaded += (_, _) => currentViewModel?.Loaded.Execute(this);
         }
 
         /// <summary>
