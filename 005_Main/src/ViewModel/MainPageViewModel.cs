@@ -626,14 +626,14 @@ namespace Main.ViewModel
         public ICommand ShowFilterCommand => new DelegateCommand<object>(OnShowFilter);
         private void OnShowFilter(object obj)
         {
-            IsFilterVisible = false;
+            IsFilterVisible = true;
         }
 
         // 隐藏筛选框命令  
         public ICommand HideFilterCommand => new DelegateCommand<object>(OnHideFilter);
         private void OnHideFilter(object obj)
         {
-            IsFilterVisible = true;
+            IsFilterVisible = false;
         }
 
         /// <summary>
