@@ -1,5 +1,7 @@
 using Brireria.Core.Device.Control.Power.Model;
 using brireria.Core.Device.Control;
+using brireria.Core.Device.Control.Reboot.Model;
+using Brireria.UI.MonitorControl.DataConvert;
 using brireria.Core.Device.Control.PlayControl.Model;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using brireria.Core.Device.Control.VideoSource.Model;
@@ -40,6 +42,31 @@ namespace Program.Tests
             Assert.Equal("POST /terminal/core/v1/video/source HTTP/1.1", requests[3].Line);
             Assert.Equal(1, (int)JObject.Parse(requests[3].Body)["VideoSourceType"]);
             Assert.True(switched.IsSuccess);
+        }
+
+        /// <summary>
+        /// A weekly restart rule as the schedule dialogs write it (time, "?" day, weekdays 2 and 6)
+        /// reads back as the same time and weekdays, and goes out as a by-conditions reboot.
+        /// </summary>
+        [Fact]
+        public async Task WeeklyRestartScheduleRoundTripsAndReachesTheTerminal()
+        {
+            var cron = CronExpressionGenerat.GeneratCronExpression("08:30:00", "?", "*", "2,6", "*");
+            var weekdays = new bool[7];
+            Assert.True(CronExpressionGenerat.IsWeekCheck(cron, ref weekdays));
+            Assert.Equal(new[] { false, true, false, false, false, true, false }, weekdays);
+            Assert.Equal(new TimeSpan(8, 30, 0), CronExpressionGenerat.GetGetTimeSpan(cron));
+            Assert.False(CronExpressionGenerat.IsEveryDay(cron) || CronExpressionGenerat.IsOnce(cron));
+
+            var requests = new List<(string Line, string Auth, string Body)>();
+            using var listener = DeviceTests.ServeGateway(requests, _ => "{\"code\":0}");
+            var device = new DeviceModel { Sn = "SN19R", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineLogged };
+            var plan = new RebootData { ExecutionType = ExecutionTypeEnum.BY_CONDITIONS.ToString() };
+            plan.Conditions.Add(new brireria.Core.Device.Control.Reboot.Model.Condition { Cron = new List<string> { cron }, Enable = true });
+            await Task.Run(() => GatewayProtocol.Instance.Post<RebootData>(device, "/terminal/core/v1/execute/reboot", null, plan));
+
+            var sent = JObject.Parse(requests[0].Body);
+            Assert.Equal(("BY_CONDITIONS", "0 30 8 ? * 2,6 *"), ((string)sent["executionType"], (string)sent["conditions"][0]["cron"][0]));
         }
     }
 }
