@@ -18,6 +18,8 @@ namespace Brireria.UI.Program.View.LeftProgramList
             // The owner is the main window, so this dialog stays above it.
             this.Owner = Application.Current.MainWindow;
             DataContext = new ViewModel.LeftProgramList.DeviceProgramWindowViewModel(deviceModel);
+            // The terminal's programs are listed as soon as the window opens.
+            Loaded += (_, _) => (DataContext as ViewModel.LeftProgramList.DeviceProgramWindowViewModel)?.RefreshDeviceProgram.Execute(null);
         }
 
         private void BtnClose_Click(object sender, RoutedEventArgs e)

@@ -155,6 +155,8 @@ namespace Brireria.UI.Program.View.LeftProgramList
             if (sender is TextBox textBox && textBox.DataContext is ProgramModel programModel)
             {
                 programModel.LostFocusCommand.Execute(textBox);
+                // The box stays locked (not focusable, not hit-testable); it becomes editable again on the next rename.
+                textBox.ClearValue(TextBox.IsReadOnlyProperty);
             }
         }
 
