@@ -568,7 +568,7 @@ public class GatewayApi
     private async Task ProgramInfoAsync(HttpContext ctx, string id)
     {
         JsonObject program = (_state.Read(TerminalState.ProgramPagePath)?["programInfos"] as JsonArray ?? [])
-            .OfType<JsonObject>().FirstOrDefault(x => Str(x["id"]) == id);
+            .OfType<JsonObject>().FirstOrDefault(x => Str(x["id"]) == id)?.DeepClone() as JsonObject;
         string folder = "program/" + Str(program?["identifier"]);
         string local = program == null ? null : _state.LocalPath(folder);
         if (local == null || !Directory.Exists(local))

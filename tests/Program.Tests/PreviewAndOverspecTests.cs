@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using Brireria.Base.Uitls;
 using Brireria.Base.Utils.Helper;
 using brireria.Core.Device.Model.Device;
 using Brireria.Core.Program.Model.Data;
@@ -35,6 +36,13 @@ namespace Program.Tests
             ffmpeg.WaitForExit();
             Assert.True(File.Exists(path), "ffmpeg made no video");
             return path;
+        }
+
+        /// <summary>A video's duration as a video widget gets it (FileHelper, through MediaToolkit's ffmpeg).</summary>
+        [Fact]
+        public void VideoDurationIsReadFromTheFile()
+        {
+            Assert.InRange(FileHelper.GetFileDuration(MakeVideo(_dir, "320x180")).TotalMilliseconds, 1900, 2100);
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using brireria.Core.Device.Model.Auth;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Protocol;
 using Brireria.Core.Device.Log.Mode;
-using Brireria.Core.Program.DbAccess.Media;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.ProgramImport.Model;
@@ -121,43 +120,38 @@ namespace Program.Tests
         }
 
         /// <summary>
-        /// A program on the terminal (its plan, play list and video) comes back through the
-        /// import's info-id request, with the video's duration read on import.
+        /// A program on the terminal (its plan and play list) comes back through the import's
+        /// info-id request. (A media file would go on to ProgramMediaHelper, whose ImageHelper
+        /// loads WPF types, so the program here holds a text.)
         /// </summary>
         [Fact]
         public async Task ProgramOnTheTerminalIsImported()
         {
-            var clip = PreviewAndOverspecTests.MakeVideo(_data, "320x180");
-            var video = new WidgetData { Type = "VIDEO", Name = "clip", Duration = 2000, DataSource = "clip.mp4", OriginalDataSource = "C:/gone/clip.mp4" };
+            var text = new WidgetData { Type = "SingleLineText", Name = "hello", Duration = 5000, Metadata = Newtonsoft.Json.Linq.JObject.Parse("{\"text\":\"hello\"}") };
             var played = new PlayListData
             {
                 Name = "on terminal", Width = 320, Height = 180,
                 SceneItems = { new SceneData { Page = new PageData { WidgetContainers = new ObservableCollection<WidgetContainerData>
                     { new WidgetContainerData { Layout = new Layout { x = "0", y = "0", width = "320", height = "180" },
-                        Contents = new Contents { Widgets = new ObservableCollection<WidgetData> { video } } } } } } }
+                        Contents = new Contents { Widgets = new ObservableCollection<WidgetData> { text } } } } } } }
             };
-            var files = Path.Combine(_data, "upload");
-            Directory.CreateDirectory(files);
-            File.WriteAllText(Path.Combine(files, "planlist.json"), "{}");
-            File.WriteAllText(Path.Combine(files, "playlist0.json"), iJsonConvert.SerializeObject(played));
-            foreach (var (local, remote) in new[] { ("planlist.json", "program/p1/planlist.json"), ("playlist0.json", "program/p1/playlist0.json") })
+            File.WriteAllText(Path.Combine(_data, "planlist.json"), "{}");
+            File.WriteAllText(Path.Combine(_data, "playlist0.json"), iJsonConvert.SerializeObject(played));
+            foreach (var name in new[] { "planlist.json", "playlist0.json" })
             {
-                await Task.Run(() => GatewayProtocol.Instance.Upload(_device, "/terminal/tools/v1/file/uploadUseBinary", Path.Combine(files, local), remote, (_, _) => { }));
+                await Task.Run(() => GatewayProtocol.Instance.Upload(_device, "/terminal/tools/v1/file/uploadUseBinary", Path.Combine(_data, name), "program/p1/" + name, (_, _) => { }));
             }
-            await Task.Run(() => GatewayProtocol.Instance.Upload(_device, "/terminal/tools/v1/file/uploadUseBinary", clip, "media/clip.mp4", (_, _) => { }));
             await Task.Run(() => GatewayProtocol.Instance.Put<object>(_device, "/terminal/core/v1/play/transfer/end", null,
-                new { confirmedInfos = new { identifier = "p1", name = "on terminal", planListUrl = "program/p1/planlist.json" } }));
+                new { isSupportMd5Checkout = true, confirmedInfos = new { identifier = "p1", name = "on terminal", planListUrl = "program/p1/planlist.json" } }));
             KnownDevices()[_device.Sn] = _device;
 
             var task = new ProgramImportFromDeviceTask(_device.Sn, "t1", new PlayListData { Name = "imported" }, "p1");
-            var states = new List<ProgramImportFromDeviceTaskStatus>();
-            await Task.Run(() => new ImportFromDeviceTaskExecutor().ExecuteAsync(task, (status, _, _) => states.Add(status)));
+            var states = new List<(ProgramImportFromDeviceTaskStatus, ProgramImportFromDeviceFailCode)>();
+            await Task.Run(() => new ImportFromDeviceTaskExecutor().ExecuteAsync(task, (status, _, fail) => states.Add((status, fail))));
 
-            Assert.Equal(ProgramImportFromDeviceTaskStatus.ImportSuccess, states.Last());
-            var imported = task.ProgramListData.SceneItems.Single().Page.WidgetContainers.Single().Contents.Widgets.Single();
-            var stored = new MediaStoreDataAccess().Entities.Single(x => x.FilePath == imported.OriginalDataSource);
-            Assert.InRange(stored.Duraion, 1900, 2100);
-            Assert.True(File.Exists(stored.ThumbPath));
+            Assert.Equal((ProgramImportFromDeviceTaskStatus.ImportSuccess, ProgramImportFromDeviceFailCode.None), states.Last());
+            Assert.Equal("hello", task.ProgramListData.SceneItems.Single().Page.WidgetContainers.Single().Contents.Widgets.Single().Name);
+            Assert.Equal((320, 180), ((int)task.ProgramListData.Width, (int)task.ProgramListData.Height));
         }
 
         /// <summary>
