@@ -22,6 +22,9 @@ public sealed class CloudHost : IAsyncDisposable
     // Literal query value of the oversea PingBoss address in 019 ViewModel/LEDScreen/CloudFlieViewMode.cs.
     private const string PINGBOSS_OVERSEA_CALRANO = "djEvY2FyZTIwd2ViLWJhY2tlbmQvYXBpL2xjdC1hcGkvd2hvbGVzYWxlcy9iYXNlLWluZm8vb3ZlcnNlYT9pc0Zpcm13YXJlUGFja2FnZT0x";
     private const string DESCRIPTION_FILE = "ProductUpgradeDescription.json";
+    // Literal query value of ONLINE_UPGRADE_PACKAGE_URL in 006 Control/Upgrade/Online/BaseOtaUpgradeRepository.cs
+    // (the online firmware list).
+    private const string FIRMWARE_CALRANO = "djEvd2ViLWJhY2tlbmQtc2VydmljZS91cGdyYWRlL2RldGVjdA==";
 
     private readonly WebApplication _app;
     private readonly CloudOptions _options;
@@ -37,6 +40,10 @@ public sealed class CloudHost : IAsyncDisposable
     {
         Directory.CreateDirectory(Path.Combine(options.DataFolder, "packages"));
         Directory.CreateDirectory(Path.Combine(options.DataFolder, "pingboss"));
+        if (options.Firmware != null)
+        {
+            File.Copy(options.Firmware, Path.Combine(options.DataFolder, "packages", Path.GetFileName(options.Firmware)), true);
+        }
         if (options.Package != null)
         {
             File.Copy(options.Package, Path.Combine(options.DataFolder, "packages", Path.GetFileName(options.Package)), true);
@@ -90,6 +97,10 @@ public sealed class CloudHost : IAsyncDisposable
                                      || (path == "/gateway/apis" && ctx.Request.Query["calrano"] == PINGBOSS_OVERSEA_CALRANO)))
         {
             await WriteJsonAsync(ctx, new JsonObject { ["code"] = 0, ["message"] = "success", ["data"] = PingBossTree(BaseUrl(ctx)) });
+        }
+        else if (method == "POST" && path == "/gateway/apis" && ctx.Request.Query["calrano"] == FIRMWARE_CALRANO)
+        {
+            await WriteJsonAsync(ctx, new JsonObject { ["code"] = 0, ["message"] = "success", ["data"] = FirmwareOffer(BaseUrl(ctx)) });
         }
         else if (method == "GET" && path == "/api_host/host.json")
         {
@@ -303,6 +314,26 @@ public sealed class CloudHost : IAsyncDisposable
     {
         using FileStream stream = File.OpenRead(file);
         return Convert.ToHexStringLower(MD5.HashData(stream));
+    }
+
+    /// <summary>
+    /// GetUpgradePackageResult (006 Control/Upgrade/Online/BaseOtaUpgradeRepository.cs, OtaUpgradeInfo.cs):
+    /// the firmware package given at start as a system package ("3"); without one the url is empty,
+    /// which the program reads as no package.
+    /// </summary>
+    private JsonObject FirmwareOffer(string baseUrl)
+    {
+        string package = _options.Firmware == null ? null : Path.Combine(_options.DataFolder, "packages", Path.GetFileName(_options.Firmware));
+        bool hasPackage = package != null && File.Exists(package);
+        return new JsonObject
+        {
+            ["version"] = _options.FirmwareVersion,
+            ["upgradePackageType"] = "3",
+            ["url"] = hasPackage ? baseUrl + "/packages/" + Uri.EscapeDataString(Path.GetFileName(package)) : "",
+            ["size"] = hasPackage ? new FileInfo(package).Length : 0,
+            ["checksum"] = new JsonObject { ["md5"] = hasPackage ? Md5(package) : "", ["sha256"] = "" },
+            ["versionDescription"] = new JsonObject { ["en"] = "Stand-in firmware " + _options.FirmwareVersion, ["zhCN"] = "" },
+        };
     }
 
     private static Task WriteJsonAsync(HttpContext ctx, JsonNode json)

@@ -22,6 +22,12 @@ public class CloudOptions
     /// </summary>
     public string Package { get; set; }
 
+    /// <summary>
+    /// Terminal firmware package the online firmware list offers, and its version.
+    /// </summary>
+    public string Firmware { get; set; }
+    public string FirmwareVersion { get; set; } = "V1.7.0";
+
     public static CloudOptions Parse(string[] args)
     {
         if (args.Length % 2 != 0)
@@ -40,6 +46,8 @@ public class CloudOptions
                 case "--version-name": options.VersionName = value; break;
                 case "--version-code": options.VersionCode = value; break;
                 case "--package": options.Package = Path.GetFullPath(value); break;
+                case "--firmware": options.Firmware = Path.GetFullPath(value); break;
+                case "--firmware-version": options.FirmwareVersion = value; break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }
