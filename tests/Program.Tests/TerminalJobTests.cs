@@ -143,11 +143,18 @@ namespace Program.Tests
             }
             await Task.Run(() => GatewayProtocol.Instance.Put<object>(_device, "/terminal/core/v1/play/transfer/end", null,
                 new { isSupportMd5Checkout = true, confirmedInfos = new { identifier = "p1", name = "on terminal", planListUrl = "program/p1/planlist.json" } }));
-            KnownDevices()[_device.Sn] = _device;
-
             var task = new ProgramImportFromDeviceTask(_device.Sn, "t1", new PlayListData { Name = "imported" }, "p1");
             var states = new List<(ProgramImportFromDeviceTaskStatus, ProgramImportFromDeviceFailCode)>();
-            await Task.Run(() => new ImportFromDeviceTaskExecutor().ExecuteAsync(task, (status, _, fail) => states.Add((status, fail))));
+            KnownDevices()[_device.Sn] = _device;
+            try
+            {
+                await Task.Run(() => new ImportFromDeviceTaskExecutor().ExecuteAsync(task, (status, _, fail) => states.Add((status, fail))));
+            }
+            finally
+            {
+                // Its token would be used for every later terminal with this SN.
+                KnownDevices().TryRemove(_device.Sn, out _);
+            }
 
             Assert.Equal((ProgramImportFromDeviceTaskStatus.ImportSuccess, ProgramImportFromDeviceFailCode.None), states.Last());
             Assert.Equal("hello", task.ProgramListData.SceneItems.Single().Page.WidgetContainers.Single().Contents.Widgets.Single().Name);
