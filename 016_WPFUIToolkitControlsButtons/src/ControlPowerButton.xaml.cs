@@ -178,10 +178,6 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             CloseCommand?.Execute(DataContext);
         }
 
-        /// <summary>
-        /// Nothing in the XAML hooks this handler or the config handler to a Click event, so they
-        /// only run if wired elsewhere.
-        /// </summary>
         private void TimePolicyToggle_Click(object sender, RoutedEventArgs e)
         {
             TimePolicyCheckCommand?.Execute(DataContext);
