@@ -20,10 +20,10 @@ namespace Brireria.UI.Program.View.BottomTab
             DependencyProperty.Register("TabListStyle", typeof(Style), typeof(TabWidgetListControl), new PropertyMetadata(null));
 
         public static readonly DependencyProperty IsDropTargetProperty =
-               DependencyProperty.Register("IsDropTarget", typeof(bool), typeof(TabWidgetListControl), new PropertyMetadata(null));
+               DependencyProperty.Register("IsDropTarget", typeof(bool), typeof(TabWidgetListControl), new PropertyMetadata(false));
 
         public static readonly DependencyProperty IsDragSourceProperty =
-               DependencyProperty.Register("IsDragSource", typeof(bool), typeof(TabWidgetListControl), new PropertyMetadata(null));
+               DependencyProperty.Register("IsDragSource", typeof(bool), typeof(TabWidgetListControl), new PropertyMetadata(false));
 
         /// <summary>
         /// "new" hides the base class's DragHandler with a property registered on this type, so
