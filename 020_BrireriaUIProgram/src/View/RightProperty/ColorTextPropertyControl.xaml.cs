@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using Brireria.UI.Program.ViewModel.RightProperty.ColorText;
 
 namespace Brireria.UI.Program.View.RightProperty
 {
@@ -13,6 +15,16 @@ namespace Brireria.UI.Program.View.RightProperty
         public ColorTextPropertyControl()
         {
             InitializeComponent();
+        }
+
+        private void ColorRadio_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ColorTextPropertyControlViewModel)?.SwitchTextStyleColor();
+        }
+
+        private void PictureRadio_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ColorTextPropertyControlViewModel)?.SwitchTextStyleBackground();
         }
     }
 }

@@ -52,6 +52,12 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.AnalogClock
         private TextAttributesBaseViewModel _textFontDataContext;
         #endregion
 
+        public AnalogClockPropertCommonViewModel()
+        {
+            _dateFontDataContext = new TextAttributesBaseViewModel { PropertyChangedAction = DateFontPropertyChangedAction };
+            _textFontDataContext = new TextAttributesBaseViewModel { PropertyChangedAction = TextFontPropertyChangedAction };
+        }
+
         #region 加载数据
         
        //选中控件的属性改变时调用
