@@ -259,7 +259,7 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
     /// </summary>
     public ICommand EidtBtnCommand => new DelegateCommand<string>(OnEditBtnCommand);
     public ICommand DisplayTypeChange => new DelegateCommand<string>(OnDisplayChanged);
-    public ICommand AnimationSearchCommand => new DelegateCommand<string>(OnAnimationSearchCommand);
+    public ICommand AnimationSearchCommand => new DelegateCommand<object>(OnAnimationSearchCommand);
 
     /// <summary>
     /// Finds or makes the spreadsheet to edit, then opens the editor. Its callback deletes the old

@@ -700,6 +700,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         /// </summary>
         private void UpdateDateInfo()
         {
+            DateFontDataContext ??= new TextAttributesBaseViewModel { PropertyChangedAction = DateFontPropertyChangedAction };
             DateFontDataContext.TextPropertyInfo = DigitalClockInfo.TextAttributes;
         }
 

@@ -247,6 +247,11 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.TimerMedia
         #endregion
         #endregion
 
+        public TimerMediaPropertBaseViewModel()
+        {
+            _textFontDataContext = new TextAttributesBaseViewModel { PropertyChangedAction = TextFontPropertyChangedAction };
+        }
+
         #region 文本属性
         private TextAttributesBaseViewModel? _textFontDataContext;
         public TextAttributesBaseViewModel? TextFontDataContext
