@@ -713,7 +713,6 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         /// </summary>
         private void UpdateDateInfo()
         {
-            DateFontDataContext ??= new TextAttributesBaseViewModel { PropertyChangedAction = DateFontPropertyChangedAction };
             DateFontDataContext.TextPropertyInfo = DigitalClockInfo.TextAttributes;
         }
 
