@@ -283,6 +283,7 @@ public class TerminalState
                     ["REBOOT"] = true,
                     ["UPDATE"] = true,
                     ["UpgradeForOta"] = true,
+                    ["PlayManager"] = new JsonObject { ["IsSupport"] = true, ["ProgramListManager"] = true, ["ProgramImport"] = true },
                 },
             },
             // Model/Auth/ScreenUserInfo.cs
