@@ -1,4 +1,6 @@
 using Brireria.Base.Utils.Helper;
+using System.Reflection;
+using Brireria.Core.Program.Models.JsonModel;
 using Config;
 using Xunit;
 
@@ -36,6 +38,31 @@ namespace Program.Tests
             var zones = TimeZoneTool.GetTimeZoneList();
             Assert.Contains(zones, z => z.TimeZoneID == "Asia/Shanghai" && z.UTCOffset == "UTC+08:00");
             Assert.True(UnifiedTimeZoneHelper.GetTimeZoneOffsetSeconds(zones[0].TimeZoneID) < UnifiedTimeZoneHelper.GetTimeZoneOffsetSeconds(zones[^1].TimeZoneID));
+        }
+
+        /// <summary>
+        /// User help opens help\&lt;zh-cn|jp|en&gt;\UserManual.pdf under the start folder; 005 Main ships a PDF in each.
+        /// </summary>
+        [Theory]
+        [InlineData("zh-cn")]
+        [InlineData("jp")]
+        [InlineData("en")]
+        public void ShippedUserManualIsAPdf(string lang)
+        {
+            var bytes = File.ReadAllBytes(CommonFolderHelper.GetStartupPath("UserManual.pdf", Path.Combine("help", lang)));
+            Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(bytes, 0, 5));
+        }
+
+        /// <summary>
+        /// The analog clock images a publish lists from AnalogClock.BackgroundImgPath are shipped PNGs.
+        /// </summary>
+        [Fact]
+        public void ShippedAnalogClockImagesAreTheOnesPublishLists()
+        {
+            var list = (List<DesUnit>)typeof(Brireria.Core.Program.Publish.Publish)
+                .GetMethod("GetAnalogClockMediaList", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, null)!;
+            foreach (var unit in list)
+                Assert.Equal(0x89, File.ReadAllBytes(unit.Url.Replace('\\', Path.DirectorySeparatorChar))[0]);
         }
 
         [Fact]
