@@ -43,14 +43,14 @@ namespace Program.Tests
         /// <summary>
         /// User help opens help\&lt;zh-cn|jp|en&gt;\UserManual.pdf under the start folder; 005 Main ships a PDF in each.
         /// </summary>
-        [Theory]
-        [InlineData("zh-cn")]
-        [InlineData("jp")]
-        [InlineData("en")]
-        public void ShippedUserManualIsAPdf(string lang)
+        [Fact]
+        public void ShippedUserManualIsAPdf()
         {
-            var bytes = File.ReadAllBytes(CommonFolderHelper.GetStartupPath("UserManual.pdf", Path.Combine("help", lang)));
-            Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(bytes, 0, 5));
+            foreach (var lang in new[] { "zh-cn", "jp", "en" })
+            {
+                var bytes = File.ReadAllBytes(CommonFolderHelper.GetStartupPath("UserManual.pdf", Path.Combine("help", lang)));
+                Assert.Equal("%PDF-", System.Text.Encoding.ASCII.GetString(bytes, 0, 5));
+            }
         }
 
         /// <summary>
