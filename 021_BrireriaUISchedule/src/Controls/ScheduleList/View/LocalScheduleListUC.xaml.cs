@@ -1,5 +1,6 @@
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
+using Brireria.UI.Schedule.Models;
 using Brireria.UI.Schedule.ViewModel.LeftProgramList;
 
 namespace Brireria.UI.Schedule.Controls.ScheduleList.View;
@@ -25,6 +26,30 @@ public partial class LocalScheduleListUC : UserControl
         if (DataContext is LocalScheduleListUCViewModel tmpScheduleListUcViewModel)
         {
             tmpScheduleListUcViewModel.CheckIsMultiSelect();
+        }
+    }
+
+    /// <summary>
+    /// Hands the row's menu code (the item's Tag: 0 copy, 1 delete, 2 rename, 4 export, 5 USB-disk play) to the view model.
+    /// </summary>
+    private void RightMenuItem_Click(object sender, RoutedEventArgs e)
+    {
+        if (sender is MenuItem { DataContext: ScheduleModel scheduleModel } menuItem)
+        {
+            scheduleModel.RightButtonAction?.Invoke(scheduleModel.Uuid, int.Parse((string)menuItem.Tag), scheduleModel.Name);
+        }
+    }
+
+    /// <summary>
+    /// Leaves rename mode and hands the trimmed name to the view model to save.
+    /// </summary>
+    private void NameBox_LostFocus(object sender, RoutedEventArgs e)
+    {
+        if (sender is TextBox textBox && textBox.DataContext is ScheduleModel scheduleModel)
+        {
+            scheduleModel.IsEdit = false;
+            scheduleModel.Name = textBox.Text.Trim();
+            scheduleModel.RenameSaveAction?.Invoke(scheduleModel.Uuid, scheduleModel.Name);
         }
     }
 
