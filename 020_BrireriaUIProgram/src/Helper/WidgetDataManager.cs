@@ -94,6 +94,10 @@ namespace Brireria.UI.Program.Helper
                             }
                         }
                         break;
+                    case MediaTypeEnum.GIF:
+                        widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
+                        widgetData.IsLoadingInfo = false;
+                        break;
                     case MediaTypeEnum.AUDIO:
                         widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
                         widgetData.IsLoadingInfo = false;
@@ -160,9 +164,10 @@ namespace Brireria.UI.Program.Helper
                         copyData.Type = MediaTypeEnum.PICTURE.ToString();
                     }
                     else if ((copyData.Type == MediaTypeEnum.PICTURE.ToString()
+                              || copyData.Type == MediaTypeEnum.GIF.ToString()
                               || copyData.Type == MediaTypeEnum.AUDIO.ToString()))
                     {
-                        // Images and audio preview from the file on disk, not from the stored name
+                        // Images, GIFs and audio preview from the file on disk, not from the stored name
                         // that DataSource holds.
                         copyData.DataSource = copyData.OriginalDataSource;
                     }
