@@ -2,7 +2,8 @@
  * Stand-in for apppreviewcore, the native preview renderer of the program editor's canvas.
  * It draws nothing: it exports one small function per entry point that 020_BrireriaUIProgram/src/qt
  * declares, with the declared signatures. Create functions return a new handle (a pointer to a
- * NUL-terminated GUID text, as the C# side reads it as an ANSI string and parses it as a Guid);
+ * NUL-terminated random GUID text, as the C# side reads it as an ANSI string and parses it as a
+ * Guid, and takes a container's Uuid from it, so it differs from run to run);
  * names set on a widget are kept for the getter; callbacks are kept; an image grab writes a blank
  * PNG at the path it is given and reports the path to the page screenshot callback.
  * Built on Linux by 020's UI.Program.csproj (gcc) into apppreviewcore.dll.so, the first name that
@@ -12,6 +13,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <time.h>
 
 #ifdef _WIN32
 #define EXPORT __declspec(dllexport)
@@ -34,16 +36,33 @@ static handle *handles[MAX_HANDLES];
 static int handle_count;
 static atomic_flag lock = ATOMIC_FLAG_INIT;
 static char *running_path;
+static unsigned long long guid_state; /* seeded from the clock at the first handle */
 
 static void acquire(void) { while (atomic_flag_test_and_set(&lock)) { } }
 static void release(void) { atomic_flag_clear(&lock); }
+
+/* splitmix64: each call gives the next of a sequence that never repeats within 2^64 calls */
+static unsigned long long next_random(void)
+{
+    unsigned long long z = (guid_state += 0x9e3779b97f4a7c15ULL);
+    z = (z ^ (z >> 30)) * 0xbf58476d1ce4e5b9ULL;
+    z = (z ^ (z >> 27)) * 0x94d049bb133111ebULL;
+    return z ^ (z >> 31);
+}
 
 static handle *new_handle(int type, const handle *container)
 {
     handle *h = calloc(1, sizeof(handle));
     acquire();
     int n = handle_count < MAX_HANDLES ? handle_count++ : MAX_HANDLES - 1;
-    snprintf(h->id, sizeof h->id, "5a4d0000-0000-4000-8000-%012x", n + 1);
+    if (guid_state == 0) {
+        struct timespec now;
+        timespec_get(&now, TIME_UTC);
+        guid_state = (unsigned long long)now.tv_sec * 1000000000ULL + (unsigned long long)now.tv_nsec;
+    }
+    unsigned long long a = next_random(), b = next_random();
+    snprintf(h->id, sizeof h->id, "%08x-%04x-4%03x-%04x-%012llx", (unsigned)(a >> 32), (unsigned)(a >> 16) & 0xffffu,
+             (unsigned)a & 0xfffu, 0x8000u | ((unsigned)(b >> 48) & 0x3fffu), b & 0xffffffffffffULL);
     h->type = type;
     h->live = 1;
     h->container = container;
