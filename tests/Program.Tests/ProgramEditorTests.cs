@@ -1,7 +1,15 @@
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using BLL.Program;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
+using Brireria.Core.Program.Models.JsonModel;
 using Brireria.Core.Program.Models.JsonModel.Table;
+using Brireria.UI.Program.Helper;
+using Brireria.UI.Program.Models;
+using Brireria.UI.Program.ViewModel;
 using Xunit;
 
 namespace Program.Tests
@@ -39,6 +47,60 @@ namespace Program.Tests
             Assert.Equal(("#FF00FF00", "Dashed"), (content.Border.Color, content.Border.Style));
             Assert.Equal(2, content.MultiCells.Single().RowSpan);
             Assert.Equal(new[] { 30, 40 }, content.Rows.Select(r => r.Height));
+        }
+    }
+
+    /// <summary>
+    /// The editor's media list and picture panel, beneath their views: the widget the editor adds
+    /// and the save it makes are the store calls of PlayListEditViewModel.SaveData.
+    /// </summary>
+    [Collection(nameof(ProgramCoreTests))]
+    public class ProgramEditorMediaTests
+    {
+        private readonly string _dir = Directory.CreateTempSubdirectory().FullName;
+
+        public ProgramEditorMediaTests() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
+
+        private static PlayListData Saved(WidgetData widget)
+        {
+            var program = new PlayListData { Name = "media", Uuid = Guid.NewGuid().ToString(), Width = 400, Height = 200, SceneItems = { new SceneData { Uuid = Guid.NewGuid(), Duration = 10000, Page = new PageData { Name = "P1", WidgetContainers =
+                { new WidgetContainerData { Uuid = Guid.NewGuid(), Contents = new Contents { Widgets = new ObservableCollection<WidgetData> { widget } } } } } } } };
+            Assert.True(PlayListService.Instance.AddPlayList(program));
+            return program;
+        }
+
+        private static WidgetData SavedWidget(PlayListData program) =>
+            Assert.Single(PlayListService.Instance.GetPlayListDataByUuid(program.Uuid).SceneItems[0].Page.WidgetContainers[0].Contents.Widgets);
+
+        [Fact]
+        public void GifFromMediaListBecomesGifWidgetSavedWithItsSource()
+        {
+            var path = Path.Combine(_dir, "anim.gif");
+            File.WriteAllBytes(path, new byte[] { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 1, 0, 1, 0 });
+            var media = WidgetMediaStore.CreateByFile(path);
+            media.Md5 = FileManager.GetMD5WithFilePath(path);
+
+            var preview = WidgetDataManager.Instance.CreateWidgetData(new DragWidgetItem<WidgetMediaStore>(WidgetTabType.Media, media));
+
+            Assert.Equal(("GIF", path), (preview.Type, preview.DataSource));
+            var saved = SavedWidget(Saved(WidgetDataManager.Instance.GetWidgetData(preview.Uuid.ToString())));
+            Assert.Equal(("GIF", media.Md5 + ".gif", path), (saved.Type, saved.DataSource, saved.OriginalDataSource));
+        }
+
+        /// <summary>The panel's constructor reads WPF resources, so it is made bare; the command is the one the panel's OK button runs.</summary>
+        [Fact]
+        public void ImageEffectDurationChangedThroughThePanelIsSaved()
+        {
+            var picture = new WidgetData { Type = "PICTURE", Uuid = Guid.NewGuid(), Duration = 10000, InAnimation = new InAnimation { Type = 1, Duration = 1000 } };
+            var program = Saved(picture);
+            var panel = (WidgetPropertyBaseViewModel)RuntimeHelpers.GetUninitializedObject(typeof(WidgetDataManager).Assembly.GetType("Brireria.UI.Program.ViewModel.RightProperty.Image.CommonImagePropertyViewModel")!);
+            typeof(WidgetPropertyBaseViewModel).GetField("_selectWidget", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(panel, picture);
+            panel.ResisterSaveCallBack(() => PlayListService.Instance.UpdatePlayList(program));
+
+            picture.InAnimation.Duration = 2500;
+            panel.GetType().GetMethod("OnInAnimationDurationChange")!.Invoke(panel, new object[] { null! });
+
+            Assert.Equal(2500, SavedWidget(program).InAnimation.Duration);
         }
     }
 }
