@@ -15,6 +15,7 @@ public partial class RenameView : MaskWindow
 	{
 		InitializeComponent();
 		base.DataContext = new RenameViewModel(deviceModel);
+		Loaded += (_, _) => (DataContext as RenameViewModel)?.Loaded.Execute(this);
 		base.Owner = Application.Current.MainWindow;
 		base.Width = Application.Current.MainWindow.ActualWidth;
 		base.Height = Application.Current.MainWindow.ActualHeight;
