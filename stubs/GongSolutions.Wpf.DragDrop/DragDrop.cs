@@ -31,6 +31,9 @@ namespace GongSolutions.Wpf.DragDrop
         public static readonly DependencyProperty ShowAlwaysDropTargetAdornerProperty = DependencyProperty.RegisterAttached(
             "ShowAlwaysDropTargetAdorner", typeof(bool), typeof(DragDrop), new PropertyMetadata(false));
 
+        /// <summary>The drag source of elements that set no DragHandler.</summary>
+        public static IDragSource DefaultDragHandler { get; } = new DefaultDragHandler();
+
         private static Point _dragStartPosition;
         private static DragInfo _pendingDrag;
         private static DragInfo _currentDrag;
@@ -123,8 +126,8 @@ namespace GongSolutions.Wpf.DragDrop
             }
             _pendingDrag = null;
 
-            var handler = GetDragHandler(dragInfo.VisualSource);
-            if (handler == null || !handler.CanStartDrag(dragInfo))
+            var handler = GetDragHandler(dragInfo.VisualSource) ?? DefaultDragHandler;
+            if (!handler.CanStartDrag(dragInfo))
             {
                 return;
             }
