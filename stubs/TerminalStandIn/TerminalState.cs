@@ -287,7 +287,11 @@ public class TerminalState
                 },
             },
             // Model/Auth/ScreenUserInfo.cs
-            [ScreenNamePath] = new JsonObject { ["aliasName"] = o.AliasName, ["registerAddress"] = null },
+            [ScreenNamePath] = new JsonObject
+            {
+                ["aliasName"] = o.AliasName,
+                ["registerAddress"] = new JsonObject { ["country"] = "", ["province"] = "", ["city"] = "", ["county"] = "", ["address"] = "" },
+            },
             // Control/Brightness/Model/BrightValue.cs, BrightnessMode.cs, BrightnessNewMode.cs
             ["/terminal/core/v1/brightness"] = new JsonObject { ["ratio"] = 50 },
             ["/terminal/core/v1/brightness/mode"] = new JsonObject { ["type"] = "SCREEN_BRIGHTNESS", ["mode"] = "MANUALLY" },

@@ -6,6 +6,7 @@ using brireria.Core.Device;
 using brireria.Core.Device.DAL.DbAccess;
 using brireria.Core.Device.Model.Auth;
 using brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Protocol;
 using Xunit;
 
 namespace Program.Tests
@@ -66,6 +67,43 @@ namespace Program.Tests
             Assert.False(manager.CheckGroupNameExists(group));
             Assert.True(manager.CheckGroupNameExists(new DeviceGroupModel { Id = "other", Pid = "Root", Name = group.Name, GroupType = GroupType.CommonGroup }));
             Assert.False(manager.CheckGroupNameExists(new DeviceGroupModel { Id = "other", Pid = group.Id, Name = group.Name, GroupType = GroupType.CommonGroup }));
+        }
+    }
+
+    /// <summary>
+    /// DeviceListService.Rename reads the terminal's name and address and writes them back with the
+    /// new name, through the auth repository's callback forms, which post through WPF; so its steps
+    /// go here through GatewayProtocol's task forms on the same paths and models.
+    /// </summary>
+    [Collection(nameof(EndToEndTests))]
+    public class UIDeviceRenameTests
+    {
+        [Fact]
+        public async Task RenamedDeviceReadsBackItsNewName()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(EndToEndTests).TypeHandle);
+            var data = Directory.CreateTempSubdirectory().FullName;
+            var terminal = await TerminalStandIn.TerminalHost.StartAsync(new TerminalStandIn.TerminalOptions { DataFolder = data });
+            try
+            {
+                var device = new DeviceModel { Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineNotLogged };
+                var login = new LoginRequestData("STANDIN00000001", "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "e2e-client", "e2e");
+                device.Token = (await GatewayProtocol.Instance.PostTask<LoginResponseData>(device, "/terminal/core/v1/login", null, login)).Data.token;
+                device.Status = DeviceStatus.OnlineLogged;
+
+                var info = (await GatewayProtocol.Instance.GetTask<ScreenUserInfo>(device, "/terminal/core/v1/screen/name/address")).Data;
+                var address = new RegisterAddress { address = info.UserRegisterAddress.Address, city = info.UserRegisterAddress.City, country = info.UserRegisterAddress.Country,
+                    county = info.UserRegisterAddress.County, province = info.UserRegisterAddress.Province };
+                Assert.True((await GatewayProtocol.Instance.PutTask<object>(device, "/terminal/core/v1/version/userinfo/modify", null, new ScreenInfo("Hall-2", address))).IsSuccess);
+
+                var back = (await GatewayProtocol.Instance.GetTask<ScreenUserInfo>(device, "/terminal/core/v1/screen/name/address")).Data;
+                Assert.Equal(("Hall-2", info.UserRegisterAddress.Address), (back.AliasName, back.UserRegisterAddress.Address));
+            }
+            finally
+            {
+                await terminal.DisposeAsync();
+                Directory.Delete(data, true);
+            }
         }
     }
 }
