@@ -2,6 +2,7 @@
 using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -13,9 +14,11 @@ using Microsoft.Extensions.Logging;
 namespace CloudStandIn;
 
 /// <summary>
-/// One running stand-in cloud on http://BindAddress:Port. What it keeps lives in the data folder:
-/// release descriptions (&lt;channel&gt;/ProductUpgradeDescription.json), packages/, tracking.jsonl
-/// and the PingBoss file tree under pingboss/.
+/// One running stand-in cloud on http://BindAddress:Port, and with the same routes on
+/// https://BindAddress:HttpsPort when that is given. What it keeps lives in the data folder:
+/// release descriptions (&lt;channel&gt;/ProductUpgradeDescription.json), packages/, tracking.jsonl,
+/// the PingBoss file tree under pingboss/, the account's players in players.json and the HTTPS
+/// certificate (cloud.pfx, cloud.crt).
 /// </summary>
 public sealed class CloudHost : IAsyncDisposable
 {
@@ -29,6 +32,8 @@ public sealed class CloudHost : IAsyncDisposable
     private readonly WebApplication _app;
     private readonly CloudOptions _options;
     private readonly object _trackingLock = new();
+    private readonly object _playersLock = new();
+    private readonly HashSet<string> _tokens = new();
 
     private CloudHost(WebApplication app, CloudOptions options)
     {
@@ -54,6 +59,11 @@ public sealed class CloudHost : IAsyncDisposable
         {
             kestrel.Limits.MaxRequestBodySize = null;
             kestrel.Listen(IPAddress.Parse(options.BindAddress), options.Port);
+            if (options.HttpsPort != 0)
+            {
+                X509Certificate2 certificate = Certificate(options);
+                kestrel.Listen(IPAddress.Parse(options.BindAddress), options.HttpsPort, listen => listen.UseHttps(certificate));
+            }
         });
         WebApplication app = builder.Build();
         CloudHost host = new(app, options);
@@ -100,13 +110,18 @@ public sealed class CloudHost : IAsyncDisposable
         }
         else if (method == "POST" && path == "/gateway/apis" && ctx.Request.Query["calrano"] == FIRMWARE_CALRANO)
         {
-            await WriteJsonAsync(ctx, new JsonObject { ["code"] = 0, ["message"] = "success", ["data"] = FirmwareOffer(BaseUrl(ctx)) });
+            await WriteJsonAsync(ctx, FirmwareOffer(BaseUrl(ctx)));
+        }
+        else if (method == "POST" && path.StartsWith("/Rest/"))
+        {
+            await RestAsync(ctx, path);
         }
         else if (method == "GET" && path == "/api_host/host.json")
         {
             // NodeResultData<Data> (002 Protocol/NodeResultData.cs, Calrano.cs): 005 MainPageViewModel.GetNode
-            // sets CommonUrl.DomainUrl/ManagerUrl/OssUrl from it.
-            string host = ctx.Request.Host.Value;
+            // sets CommonUrl.DomainUrl/ManagerUrl/OssUrl from it. The domain is called as https://domain/...
+            // (006 BaseOtaUpgradeRepository, 022 ConfigFileHelper), so it names the HTTPS port when there is one.
+            string host = _options.HttpsPort == 0 ? ctx.Request.Host.Value : ctx.Request.Host.Host + ":" + _options.HttpsPort;
             await WriteJsonAsync(ctx, new JsonObject
             {
                 ["statusCode"] = 10000,
@@ -317,9 +332,9 @@ public sealed class CloudHost : IAsyncDisposable
     }
 
     /// <summary>
-    /// GetUpgradePackageResult (006 Control/Upgrade/Online/BaseOtaUpgradeRepository.cs, OtaUpgradeInfo.cs):
-    /// the firmware package given at start as a system package ("3"); without one the url is empty,
-    /// which the program reads as no package.
+    /// GetUpgradePackageResult (006 Control/Upgrade/Online/BaseOtaUpgradeRepository.cs, OtaUpgradeInfo.cs),
+    /// not wrapped, as GetOnlineUpgradePackage reads the body: the firmware package given at start as a
+    /// system package ("3"); without one the url is empty, which the program reads as no package.
     /// </summary>
     private JsonObject FirmwareOffer(string baseUrl)
     {
@@ -334,6 +349,98 @@ public sealed class CloudHost : IAsyncDisposable
             ["checksum"] = new JsonObject { ["md5"] = hasPackage ? Md5(package) : "", ["sha256"] = "" },
             ["versionDescription"] = new JsonObject { ["en"] = "Stand-in firmware " + _options.FirmwareVersion, ["zhCN"] = "" },
         };
+    }
+
+    /// <summary>
+    /// The player-management server that 006 Control/ServerConfig/ServerConfigRepository.cs calls on the
+    /// address the user enters: every reply carries a "status" list (10000 ok, 10001 wrong account,
+    /// 10202 unknown token, 10210 player name taken; IServerConfigRepository). A token is given for the
+    /// start account; the players are those kept in players.json, which also keeps the identifiers handed out.
+    /// </summary>
+    private async Task RestAsync(HttpContext ctx, string path)
+    {
+        using StreamReader reader = new(ctx.Request.Body);
+        string text = await reader.ReadToEndAsync();
+        JsonNode body = string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text);
+        string file = Path.Combine(_options.DataFolder, "players.json");
+        int status = 10000;
+        JsonObject data = null;
+        lock (_playersLock)
+        {
+            JsonObject kept = (File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)) as JsonObject : null) ?? new JsonObject();
+            JsonArray players = (JsonArray)(kept["players"] ??= new JsonArray());
+            bool known = _tokens.Contains(ctx.Request.Headers["token"].ToString());
+            switch (path)
+            {
+                // ServerCheckMode
+                case "/Rest/Host":
+                    break;
+                // GetPlayerInfo in, PlayerToken out
+                case "/Rest/Players" when (body?["username"]?.ToString() == _options.Account && body?["password"]?.ToString() == _options.AccountPassword):
+                    string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
+                    _tokens.Add(token);
+                    data = new JsonObject { ["token"] = token, ["playerList"] = players.DeepClone() };
+                    break;
+                case "/Rest/Players":
+                    status = 10001;
+                    break;
+                // playerName as a query value, StandardStatus out
+                case "/Rest/playerExist" when known:
+                    string name = ctx.Request.Query["playerName"];
+                    status = players.Any(x => x?["name"]?.ToString() == name) ? 10210 : 10000;
+                    break;
+                // {"number"} in, PlayerIdentifierData out: new identifiers, kept as handed out
+                case "/Rest/playerIdentifier" when known:
+                    JsonArray handedOut = (JsonArray)(kept["identifiers"] ??= new JsonArray());
+                    JsonArray identifiers = new();
+                    for (int i = 0; i < ((int?)body?["number"] ?? 1); i++)
+                    {
+                        string identifier = Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
+                        handedOut.Add(identifier);
+                        identifiers.Add(identifier);
+                    }
+                    File.WriteAllText(file, kept.ToJsonString());
+                    data = new JsonObject { ["identifierList"] = identifiers };
+                    break;
+                case "/Rest/playerExist":
+                case "/Rest/playerIdentifier":
+                    status = 10202;
+                    break;
+                default:
+                    status = 0;
+                    break;
+            }
+        }
+        if (status == 0)
+        {
+            ctx.Response.StatusCode = 404;
+            return;
+        }
+        await WriteJsonAsync(ctx, new JsonObject { ["status"] = new JsonArray(status), ["data"] = data });
+    }
+
+    /// <summary>
+    /// Self-signed, made the way the terminal stand-in makes its own, for BindAddress and localhost.
+    /// Kept in the data folder (cloud.pfx, and cloud.crt for the machine to trust, see README), so a
+    /// restart serves the same one.
+    /// </summary>
+    private static X509Certificate2 Certificate(CloudOptions options)
+    {
+        string pfx = Path.Combine(options.DataFolder, "cloud.pfx");
+        if (!File.Exists(pfx))
+        {
+            using RSA rsa = RSA.Create(2048);
+            CertificateRequest request = new("CN=CloudStandIn", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            SubjectAlternativeNameBuilder names = new();
+            names.AddIpAddress(IPAddress.Parse(options.BindAddress));
+            names.AddDnsName("localhost");
+            request.CertificateExtensions.Add(names.Build());
+            using X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            File.WriteAllBytes(pfx, certificate.Export(X509ContentType.Pfx));
+            File.WriteAllText(Path.Combine(options.DataFolder, "cloud.crt"), certificate.ExportCertificatePem());
+        }
+        // Loaded from PFX so the key is usable by SslStream on Windows too.
+        return X509CertificateLoader.LoadPkcs12FromFile(pfx, null);
     }
 
     private static Task WriteJsonAsync(HttpContext ctx, JsonNode json)

@@ -9,6 +9,11 @@ public class CloudOptions
 {
     public string BindAddress { get; set; } = "127.0.0.1";
     public int Port { get; set; } = 16680;
+    /// <summary>
+    /// Port of the same routes over HTTPS (self-signed certificate kept in the data folder); 0 serves none.
+    /// host.json names it when set.
+    /// </summary>
+    public int HttpsPort { get; set; }
     public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "CloudStandIn");
 
     /// <summary>
@@ -28,6 +33,12 @@ public class CloudOptions
     public string Firmware { get; set; }
     public string FirmwareVersion { get; set; } = "V1.7.0";
 
+    /// <summary>
+    /// The player-management account the /Rest routes give a token for.
+    /// </summary>
+    public string Account { get; set; } = "standin";
+    public string AccountPassword { get; set; } = "123456";
+
     public static CloudOptions Parse(string[] args)
     {
         if (args.Length % 2 != 0)
@@ -42,12 +53,15 @@ public class CloudOptions
             {
                 case "--bind": options.BindAddress = value; break;
                 case "--port": options.Port = int.Parse(value); break;
+                case "--https-port": options.HttpsPort = int.Parse(value); break;
                 case "--data": options.DataFolder = Path.GetFullPath(value); break;
                 case "--version-name": options.VersionName = value; break;
                 case "--version-code": options.VersionCode = value; break;
                 case "--package": options.Package = Path.GetFullPath(value); break;
                 case "--firmware": options.Firmware = Path.GetFullPath(value); break;
                 case "--firmware-version": options.FirmwareVersion = value; break;
+                case "--account": options.Account = value; break;
+                case "--account-password": options.AccountPassword = value; break;
                 default: throw new ArgumentException("unknown option " + args[i]);
             }
         }

@@ -4,5 +4,6 @@ using CloudStandIn;
 
 CloudOptions options = CloudOptions.Parse(args);
 await using CloudHost host = await CloudHost.StartAsync(options, logRequests: true);
-Console.WriteLine($"Cloud stand-in on http://{options.BindAddress}:{options.Port}, data {options.DataFolder}. Ctrl+C stops.");
+Console.WriteLine($"Cloud stand-in on http://{options.BindAddress}:{options.Port}" +
+                  (options.HttpsPort == 0 ? "" : $" and https://{options.BindAddress}:{options.HttpsPort}") + $", data {options.DataFolder}. Ctrl+C stops.");
 await host.WaitForShutdownAsync();
