@@ -134,6 +134,10 @@ public class GatewayApi
             case ("GET", "/terminal/core/v1/play/program/info-id"):
                 await ProgramInfoAsync(ctx, query["id"]);
                 break;
+            // Control/ServerConfig/ServerConfigRepository.cs BindServer; its GetBindStatus reads the kept binding.
+            case ("POST", "/terminal/core/v1/calrano/bind"):
+                await BindAsync(ctx, await ReadJsonAsync(ctx) as JsonObject);
+                break;
             // Log/LogRepository.cs: the zip of the terminal's log is made at once, so a check finds it done.
             case ("PUT", "/terminal/core/v1/log/running/zip/get"):
             case ("PUT", "/terminal/core/v1/log/sys/running/zip/get"):
@@ -595,6 +599,34 @@ public class GatewayApi
         };
         program["mediaPath"] = Files("media", "*");
         await Reply(ctx, SUCCESS, program);
+    }
+
+    /// <summary>
+    /// MessData in (Control/ServerConfig/Model/MessData.cs), its PlayerListData back with the players now
+    /// used. The binding is kept as the bound CalranoConfigModel that the GET of the same path answers.
+    /// </summary>
+    private async Task BindAsync(HttpContext ctx, JsonObject bind)
+    {
+        JsonArray players = bind?["data"]?["playerList"] as JsonArray;
+        if (players == null || players.Count == 0)
+        {
+            await Reply(ctx, FAIL, null, "no player to bind");
+            return;
+        }
+        foreach (JsonObject player in players.OfType<JsonObject>())
+        {
+            player["isUsed"] = true;
+        }
+        _state.Edit(routes => routes["/terminal/core/v1/calrano/bind"] = new JsonObject
+        {
+            ["isBind"] = true,
+            ["baseUrl"] = bind["baseUrl"]?.DeepClone(),
+            ["username"] = bind["username"]?.DeepClone(),
+            ["password"] = bind["password"]?.DeepClone(),
+            ["serverPlayerName"] = players[0]?["name"]?.DeepClone(),
+            ["data"] = bind["data"].DeepClone(),
+        });
+        await Reply(ctx, SUCCESS, bind["data"].DeepClone());
     }
 
     /// <summary>
