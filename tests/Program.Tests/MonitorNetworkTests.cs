@@ -1,4 +1,12 @@
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using brireria.Core.Device.Control.NetWork;
+using brireria.Core.Device.Model.Auth;
+using brireria.Core.Program.Protocol;
+using Brireria.Core.Device.Control.Upgrade.Online;
+using CloudStandIn;
+using TerminalStandIn;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Model.Protocol;
 using Brireria.Bll.Device;
@@ -85,6 +93,80 @@ namespace Program.Tests
             Assert.Equal("POST /terminal/core/v1/calrano/bind HTTP/1.1", requests[1].Line);
             Assert.Equal("u1", (string)JObject.Parse(requests[1].Body)["username"]);
             Assert.Null(refused.BaseUrl);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// The upgrade page's online list (UpgradeViewModel.GetNode, then GetOnlineUpgradePackage's request, whose
+        /// callback form answers through WPF): host.json names the HTTPS node, the list answers there with the
+        /// package, its certificate trusted as README says (here in this user's root store).
+        /// </summary>
+        [Fact]
+        public async Task OnlineFirmwareListOffersThePackageOverHttps()
+        {
+            var data = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(data, "fw.zip"), "fw");
+            int port = FreePort(), httpsPort = FreePort();
+            await using var cloud = await CloudHost.StartAsync(new CloudOptions { Port = port, HttpsPort = httpsPort, DataFolder = data, Firmware = Path.Combine(data, "fw.zip"), FirmwareVersion = "V1.8.0" });
+            using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            var certificate = X509CertificateLoader.LoadCertificateFromFile(Path.Combine(data, "cloud.crt"));
+            store.Add(certificate);
+            try
+            {
+                var node = (await Task.Run(() => HttpsProtocol.Instance.Get<NodeResultData<Data>>($"http://127.0.0.1:{port}/api_host/host.json"))).Data.Data.Calrano.Domain;
+                var url = string.Format((string)typeof(BaseOtaUpgradeRepository).GetField("ONLINE_UPGRADE_PACKAGE_URL", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), node);
+                var offer = await Task.Run(() => HttpsProtocol.Instance.Post<GetUpgradePackageResult>(url, null, null, new GetUpgradePackageRequest("T1", "p", "Android", "V1.6.0", "3", "SN19")));
+
+                Assert.Equal($"127.0.0.1:{httpsPort}", node);
+                Assert.Equal(("V1.8.0", true), (offer.Data.Version, offer.Data.IsSystemPackage));
+                Assert.Equal("fw", Encoding.UTF8.GetString(await Task.Run(() => HttpsProtocol.Instance.DownloadBytes(offer.Data.Url))));
+            }
+            finally
+            {
+                store.Remove(certificate);
+            }
+        }
+
+        /// <summary>
+        /// CloudServerConfigService.Bind's steps (its callbacks answer through WPF): token, name check and
+        /// identifier from the cloud stand-in on the address entered, the service's own StartBinding to the
+        /// terminal stand-in, and the page's bind status read back as bound.
+        /// </summary>
+        [Fact]
+        public async Task CloudBindRunsFromTheServerToTheTerminalAndReadsBackBound()
+        {
+            var data = Directory.CreateTempSubdirectory().FullName;
+            var url = $"http://127.0.0.1:{FreePort()}";
+            await using var cloud = await CloudHost.StartAsync(new CloudOptions { Port = new Uri(url).Port, DataFolder = data });
+            await using var terminal = await TerminalHost.StartAsync(new TerminalOptions { DataFolder = Path.Combine(data, "terminal") });
+            var login = new LoginRequestData("STANDIN00000001", "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "bind-client", "bind");
+            var device = new DeviceModel { Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineLogged };
+            device.Token = (await GatewayProtocol.Instance.PostTask<LoginResponseData>(device, "/terminal/core/v1/login", null, login)).Data.token;
+            var repository = new ServerConfigRepository(device);
+            var service = new CloudServerConfigService(device);
+
+            Assert.True(await Task.Run(() => repository.CheckServerEnable(url)));
+            Assert.Equal(10001, (await Task.Run(() => repository.GetPlayerToken(url, new GetPlayerInfo("standin", "wrong")))).Code);
+            var token = (await Task.Run(() => repository.GetPlayerToken(url, new GetPlayerInfo("standin", "123456")))).Data;
+            Assert.Equal(10000, (await Task.Run(() => repository.GetPlayerExist(url, "Hall A", token))).Data.Status[0]);
+            var identifiers = (await Task.Run(() => repository.GetPlayerIdentifierList(url, token))).Data.Data.IdentifierList;
+            var model = new CalranoConfigModel { BaseUrl = url, UserName = "standin", Password = "123456", ServerPlayerName = "Hall A" };
+            model.DataModel.Token = token;
+            var bound = (ResultData<MessData.PlayerListData>)await Task.Run(() => typeof(CloudServerConfigService)
+                .GetMethod("StartBinding", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, [model, identifiers]));
+            var status = await Task.Run(() => service.GetBindStatus());
+
+            Assert.Equal(identifiers[0] + "##Hall+A", Assert.Single(bound.Data.playerList).playerIdentifier);
+            Assert.Equal((true, url, "standin", "Hall A"), (status.IsBind, status.BaseUrl, status.UserName, status.ServerPlayerName));
         }
     }
 }
