@@ -99,6 +99,10 @@ namespace Brireria.Core.TaskCenter
             // CompleteAdding.
             foreach (var task in _taskQueue.GetConsumingEnumerable())
             {
+                // A task cancelled while queued is already Failed: it is skipped.
+                if (task.TaskStatus == CustomTaskStatus.Failed)
+                    continue;
+
                 // Each device serial number gets its own semaphore of size 1, so at most one task
                 // per device runs at once. Entries are never removed.
                 var deviceSemaphore =
@@ -109,6 +113,13 @@ namespace Brireria.Core.TaskCenter
                 // a full pool stay Pending, and because this single loop waits here, later tasks
                 // wait too, even for idle devices.
                 await _semaphore.WaitAsync(); // 等待并发控制信号量
+
+                // A task cancelled while it waited for a slot gives the slot back and is skipped.
+                if (task.TaskStatus == CustomTaskStatus.Failed)
+                {
+                    _semaphore.Release();
+                    continue;
+                }
                 
                 UpdateTaskStatusProgressToUI(task, CustomTaskStatus.Running, 0);
                 // 处理任务
@@ -126,6 +137,14 @@ namespace Brireria.Core.TaskCenter
                 // This is taken after the global slot, so a task waiting on a busy device still
                 // holds one of the global slots.
                 await deviceSemaphore.WaitAsync();
+
+                // A task cancelled while it waited for its device gives both back and is skipped.
+                if (task.TaskStatus == CustomTaskStatus.Failed)
+                {
+                    _semaphore.Release();
+                    deviceSemaphore.Release();
+                    return;
+                }
                 
                 task.IsExecuting = true;
                
@@ -388,7 +407,7 @@ namespace Brireria.Core.TaskCenter
             {
                 // A running task is stopped through its cancellation token, and its executor is
                 // expected to report the final status. A task that has not started is marked
-                // Failed right away, but it stays in the queue.
+                // Failed right away, and the queue skips it when its turn comes.
                 if (task.IsExecuting)
                 {
                     // 正在执行中

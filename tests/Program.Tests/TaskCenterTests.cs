@@ -96,5 +96,44 @@ namespace Program.Tests
             Assert.Equal(65, ITaskExecutor.CalculateOverallProgress(CustomTaskStatus.Running, 50, ranges));
             Assert.Equal(50, ITaskExecutor.CalculateOverallProgress(CustomTaskStatus.TransCoding, 50, ranges));
         }
+
+        /// <summary>
+        /// Queued before its loop starts: a publish cancelled while queued (Failed, as CancelTask
+        /// leaves it), then one behind it. Here the loop stops at the first task it sets Pending
+        /// (no WPF dispatcher), so it reaching the second shows the first was skipped.
+        /// </summary>
+        private sealed class TwoQueuedTasks : AbstractTaskManager
+        {
+            public readonly List<string> Executed = new();
+            public int Queued => _taskQueue.Count;
+
+            protected override void LoadTasksFromDatabase()
+            {
+                foreach (var status in new[] { CustomTaskStatus.Failed, CustomTaskStatus.Pending })
+                {
+                    var task = new TaskMetadata(NewTask(TaskType.Play, status));
+                    _allTasks.Add(task);
+                    _taskQueue.Add(task);
+                }
+            }
+
+            protected override Task ExecuteTaskAsync(TaskMetadata task, SemaphoreSlim deviceSemaphore)
+            {
+                lock (Executed) Executed.Add(task.TaskId);
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public void TaskCancelledWhileQueuedIsNeverExecutedAndStaysFailed()
+        {
+            var manager = new TwoQueuedTasks();
+            var cancelled = manager.GetAllTasks()[0];
+            for (int i = 0; i < 100 && manager.Queued > 0; i++) Thread.Sleep(50);
+
+            Assert.Equal(0, manager.Queued);
+            lock (manager.Executed) Assert.DoesNotContain(cancelled.TaskId, manager.Executed);
+            Assert.Equal(CustomTaskStatus.Failed, cancelled.TaskStatus);
+        }
     }
 }
