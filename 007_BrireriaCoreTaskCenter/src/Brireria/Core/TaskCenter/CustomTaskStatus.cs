@@ -72,9 +72,10 @@ namespace Brireria.Core.TaskCenter
         StartConvertPublish = TransCodeWaiting,
         waiting = TransCodeWaiting,
         WAITTING = TransCodeWaiting,
-        // A publish transcoding its videos, and restarting from 0 before its upload: both still running.
+        // A publish transcoding its videos: still running.
         video_transcoding = TransCodeWaiting,
-        Retrying = TransCodeWaiting,
+        // A publish restarting from 0 before its upload: running, with no transcoding label.
+        Retrying = Running,
 
         ConvertPublish = TransCoding,
 
