@@ -324,7 +324,8 @@ public class GatewayApi
 
     /// <summary>
     /// 015 NetHttpClient.Upload: PUT ?targetDir=..&amp;fileName=.. with the raw file as the body.
-    /// The reply's data is a GatewayFilePath {"path"}.
+    /// The reply's data is a GatewayFilePath {"path"}. The body goes to a ".part" file that takes
+    /// the final name only once whole, so a stopped upload is not taken for "already there".
     /// </summary>
     private async Task UploadAsync(HttpContext ctx, string targetDir, string fileName)
     {
@@ -336,10 +337,11 @@ public class GatewayApi
             return;
         }
         Directory.CreateDirectory(Path.GetDirectoryName(localPath)!);
-        await using (FileStream file = File.Create(localPath))
+        await using (FileStream file = File.Create(localPath + ".part"))
         {
             await ctx.Request.Body.CopyToAsync(file, ctx.RequestAborted);
         }
+        File.Move(localPath + ".part", localPath, true);
         await Reply(ctx, SUCCESS, new JsonObject { ["path"] = devicePath });
     }
 
