@@ -143,10 +143,28 @@ public class GatewayApi
             case ("PUT", "/terminal/core/v1/sys/log/zip/check"):
                 await Reply(ctx, SUCCESS, new JsonObject { ["result"] = true, ["zipping"] = false, ["generalUrl"] = "/", ["zipUrl"] = _state.ZipLog() });
                 break;
-            // Control/Reboot/RebootRepository.cs
+            // Control/Reboot/RebootRepository.cs: a BY_CONDITIONS body (SetRebootSolution) is the restart
+            // policy, read back from the policy path; any other restarts now.
             case ("POST", "/terminal/core/v1/execute/reboot"):
+                JsonNode reboot = await ReadJsonAsync(ctx);
+                bool isPolicy = Str(reboot?["executionType"]) == "BY_CONDITIONS";
+                if (isPolicy)
+                {
+                    _state.Edit(routes => routes[TerminalState.RebootPolicyPath] = reboot.DeepClone());
+                }
                 await Reply(ctx, SUCCESS, null);
-                Restart();
+                if (!isPolicy)
+                {
+                    Restart();
+                }
+                break;
+            // Control/VideoSource/VideoSourceRepository.cs GetALLVideoSourceInfo
+            case ("GET", TerminalState.VideoSourceListPath):
+                await Reply(ctx, SUCCESS, VideoSourceList());
+                break;
+            // Control/ScreenConfig/ScreenControlRepository.cs UploadFile (scan-board file): the same PUT as v1
+            case ("PUT", "/terminal/tools/v2/file/upload"):
+                await UploadAsync(ctx, query["targetDir"], query["fileName"]);
                 break;
             // Upgrade/Local/GatewayUpgradeRepository.cs, Upgrade/Online/GatewayOtaUpgradeRepository.cs
             case ("PUT", "/terminal/core/v1/upgrade/verify/feasibility"):
@@ -549,6 +567,22 @@ public class GatewayApi
             _events.Publish("upgrade_status", Visible(done));
             Restart();
         });
+    }
+
+    /// <summary>
+    /// AllVideoSourceInfo: the inputs, with the last switched source (CurrentSource), switch policy,
+    /// scaling and resolution adapt that were set.
+    /// </summary>
+    private JsonObject VideoSourceList()
+    {
+        JsonObject list = (JsonObject)_state.Read(TerminalState.VideoSourceListPath);
+        long southMode = Long(_state.Read("/terminal/core/v1/video/source/resolution/adapt"));
+        list!["currentSource"] = Long(_state.Read("/terminal/core/v1/video/source")?["VideoSourceType"]);
+        list["conditions"] = _state.Read("/terminal/core/v1/video/source/switch_policy");
+        list["videoZoom"] = Long(_state.Read("/terminal/core/v1/video/source/scalemodel"));
+        list["southMode"] = southMode;
+        list["currentSouthMode"] = southMode;
+        return list;
     }
 
     /// <summary>

@@ -25,6 +25,8 @@ public class TerminalState
     public const string ProgramPagePath = "/terminal/core/v1/play/program/page";
     public const string PlayingPath = "/terminal/core/v1/play/program/playing/get";
     public const string WifiListPath = "/terminal/core/v1/wifi/station/list";
+    public const string VideoSourceListPath = "/terminal/core/v1/video/source/list";
+    public const string RebootPolicyPath = "/terminal/core/v1/reboot/policy";
 
     private readonly object _lock = new();
     private readonly TerminalOptions _options;
@@ -241,6 +243,19 @@ public class TerminalState
         return new JsonObject { ["code"] = 0, ["data"] = offer, ["msg"] = offer == null ? "latest" : "new version" };
     }
 
+    private static JsonObject VideoInput(int number, string name, bool isInternal, TerminalOptions o) => new()
+    {
+        ["sourceNum"] = number,
+        ["name"] = name,
+        ["isInternalSource"] = isInternal,
+        ["linkStatus"] = true,
+        ["width"] = o.Width,
+        ["height"] = o.Height,
+        ["rate"] = 60,
+        ["parentId"] = -1,
+        ["supportResolutions"] = new JsonArray(new JsonObject { ["fps"] = new JsonArray(60), ["width"] = o.Width, ["height"] = o.Height }),
+    };
+
     private void Save()
     {
         JsonObject root = new() { ["password"] = _password, ["routes"] = _routes.DeepClone() };
@@ -301,6 +316,23 @@ public class TerminalState
             ["/terminal/core/v1/screen/power/display/control"] = new JsonObject { ["state"] = 1 },
             // Control/TimeManager/Model/TimeZoneInfoModels.cs TimeAndZone; utcTimeMillis is worked out on read
             [TimePath] = new JsonObject { ["timeZone"] = "UTC", ["gmt"] = "GMT+00:00", ["isTimeOffsetEnable"] = false },
+            // Control/VideoSource/Model/VideoSourceInfo.cs: the inputs; the rest of the list reply is
+            // what was set (GatewayApi.VideoSourceList)
+            [VideoSourceListPath] = new JsonObject
+            {
+                ["videoSourceList"] = new JsonArray(VideoInput(0, "Internal", true, o), VideoInput(1, "HDMI1", false, o)),
+            },
+            // Control/Reboot/Model/RebootData.cs: no restart policy until one is set
+            [RebootPolicyPath] = new JsonObject { ["conditions"] = new JsonArray() },
+            // Control/ExternalDevice/Model/Sensor.cs SensorList: the sensor on the board
+            ["/terminal/core/v1/sensor/config"] = new JsonObject
+            {
+                ["sensorInfos"] = new JsonArray(new JsonObject
+                {
+                    ["sensorId"] = 1, ["functionId"] = 1, ["vendor"] = 1, ["vendorAliasName"] = "StandIn", ["baudRate"] = 2,
+                    ["connected"] = true, ["previewUnit"] = 1, ["previewValue"] = "25.0",
+                }),
+            },
             // Model/Publish/FontData.cs
             [FontSupportPath] = new JsonObject { ["supportFonts"] = new JsonArray() },
             ["/terminal/core/v1/font/path"] = new JsonObject { ["fontPath"] = "fonts" },
