@@ -174,7 +174,7 @@ namespace Program.Tests
             return (await GatewayProtocol.Instance.PostTask<LoginResponseData>(Terminal(), "/terminal/core/v1/login", null, request)).Data.token;
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             listener.Start();

@@ -95,15 +95,6 @@ namespace Program.Tests
             Assert.Null(refused.BaseUrl);
         }
 
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// The upgrade page's online list (UpgradeViewModel.GetNode, then GetOnlineUpgradePackage's request, whose
         /// callback form answers through WPF): host.json names the HTTPS node, the list answers there with the
@@ -114,7 +105,7 @@ namespace Program.Tests
         {
             var data = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllText(Path.Combine(data, "fw.zip"), "fw");
-            int port = FreePort(), httpsPort = FreePort();
+            int port = EndToEndTests.FreePort(), httpsPort = EndToEndTests.FreePort();
             await using var cloud = await CloudHost.StartAsync(new CloudOptions { Port = port, HttpsPort = httpsPort, DataFolder = data, Firmware = Path.Combine(data, "fw.zip"), FirmwareVersion = "V1.8.0" });
             using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadWrite);
@@ -145,7 +136,7 @@ namespace Program.Tests
         public async Task CloudBindRunsFromTheServerToTheTerminalAndReadsBackBound()
         {
             var data = Directory.CreateTempSubdirectory().FullName;
-            var url = $"http://127.0.0.1:{FreePort()}";
+            var url = $"http://127.0.0.1:{EndToEndTests.FreePort()}";
             await using var cloud = await CloudHost.StartAsync(new CloudOptions { Port = new Uri(url).Port, DataFolder = data });
             await using var terminal = await TerminalHost.StartAsync(new TerminalOptions { DataFolder = Path.Combine(data, "terminal") });
             var login = new LoginRequestData("STANDIN00000001", "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "bind-client", "bind");

@@ -70,7 +70,7 @@ namespace Program.Tests
         [Fact]
         public async Task UpdateServerReplyIsReadAndItsVersionCodeCompared()
         {
-            var port = FreePort();
+            var port = EndToEndTests.FreePort();
             await using var cloud = await CloudHost.StartAsync(new CloudOptions { Port = port, DataFolder = Directory.CreateTempSubdirectory().FullName, VersionName = "V4.1.0", VersionCode = "4100000000" });
 
             var reply = await Task.Run(() => HttpsProtocol.Instance.Get<CheckUpdateResult>($"http://127.0.0.1:{port}/ViplexExpressV4.0/ProductUpgradeDescription.json?1"));
@@ -94,13 +94,5 @@ namespace Program.Tests
             return await reply.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
     }
 }
