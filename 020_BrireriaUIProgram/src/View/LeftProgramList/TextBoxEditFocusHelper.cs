@@ -1,12 +1,13 @@
 using Brireria.UI.Program.Models;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 
 namespace Brireria.UI.Program.View.LeftProgramList
 {
     /// <summary>
-    /// Attached property that, when IsEdit turns true on a TextBox, puts the cursor at the end of
-    /// its text.
+    /// Attached property that, when IsEdit turns true on a TextBox, gives it focus (a program's
+    /// box also gets the cursor at the end of its text).
     /// </summary>
     public static class TextBoxEditFocusHelper
     {
@@ -30,12 +31,16 @@ namespace Brireria.UI.Program.View.LeftProgramList
             // nothing.
             if (textBox != null && (bool)e.NewValue)
             {
-                // The cursor move goes through the bound ProgramModel, so a TextBox with another
-                // DataContext is left as is.
+                // The cursor move goes through the bound ProgramModel; a box with another row model
+                // (a schedule) takes focus once its own bindings have made it focusable.
                 if (textBox.DataContext is ProgramModel programModel)
                 {
                     // 先把光标移动到文本结尾
                     programModel.FocusEnd(textBox);
+                }
+                else
+                {
+                    textBox.Dispatcher.InvokeAsync(() => { textBox.Focus(); textBox.SelectAll(); }, DispatcherPriority.Input);
                 }
 
             }

@@ -584,6 +584,7 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
         /// <param name="name"></param>
         private void UDiskPlay(string uuid, string name)
         {
+            _uDiskPlayUuid = uuid;
             new UDiskPlayWindow()
             {
                 WindowTitle = ResourceDictionaryManager.GetResource("Program_UDiskPlay"),
@@ -591,6 +592,11 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 PlayPassword = GetPlayPassword(),
             }.ShowDialog();
         }
+
+        /// <summary>
+        /// Uuid of the right-clicked schedule that USB-disk play exports.
+        /// </summary>
+        private string _uDiskPlayUuid;
 
         private string GetPlayPassword()
         {
@@ -625,9 +631,8 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
 
                         uDiskPlayWindow.Close();
 
-                        // Exports SelectedSchedule, not the uuid from the context menu, so it
-                        // relies on the right-clicked row being the selected one.
-                        UDiskExportScheduleData(SelectedSchedule.Uuid, selectedPath, playMode, copyMode, password);
+                        // Exports the right-clicked row that UDiskPlay was handed, whichever row is selected.
+                        UDiskExportScheduleData(_uDiskPlayUuid, selectedPath, playMode, copyMode, password);
                     }
                 }, arg => true);
             }
