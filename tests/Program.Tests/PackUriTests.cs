@@ -41,6 +41,28 @@ namespace Program.Tests
             Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing.Distinct()));
         }
 
+        /// <summary>
+        /// Every brush or colour that the numbered parts take by key through GetResourceObj with no
+        /// fallback after it is held by both theme dictionaries.
+        /// </summary>
+        [Fact]
+        public void EveryBrushTheCodeTakesByKeyIsInBothThemes()
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Program.sln"))) root = root.Parent!;
+            var fetch = new Regex(@"GetResourceObj<(?:System\.Windows\.Media\.)?(?:SolidColorBrush|Brush|Color)>\(""(\w+)""(?:, null)?\)(?!\s*\?)");
+            var keys = root.GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_"))
+                .SelectMany(d => d.EnumerateFiles("*.cs", SearchOption.AllDirectories))
+                .SelectMany(f => fetch.Matches(File.ReadAllText(f.FullName)).Select(m => m.Groups[1].Value))
+                .ToHashSet();
+            Assert.Contains("DangerColor1", keys);
+            foreach (var theme in new[] { "Dark", "Light" })
+            {
+                var xaml = File.ReadAllText(Path.Combine(root.FullName, "UI.Resource", "Theme", theme + ".xaml"));
+                Assert.Empty(keys.Where(k => !xaml.Contains($"x:Key=\"{k}\"")).Select(k => $"{theme}: {k}"));
+            }
+        }
+
         private static HashSet<string> ReadKeys(string dll)
         {
             if (!File.Exists(dll)) return null;

@@ -241,6 +241,25 @@ namespace Brireria.UI.TaskCenter.ViewModel
         }
     }
 
+    /// <summary>
+    /// Shows the Cancel button on a task not yet completed or failed.
+    /// </summary>
+    public class TaskCancelVisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is CustomTaskStatus status && status != CustomTaskStatus.Completed && status != CustomTaskStatus.Failed)
+            {
+                return Visibility.Visible;
+            }
+            return Visibility.Collapsed;
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
     public class ProgressToGradientConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

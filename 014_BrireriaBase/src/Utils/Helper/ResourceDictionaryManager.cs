@@ -47,8 +47,8 @@ public static class ResourceDictionaryManager
     /// <returns>资源对象</returns>
     public static T? GetResourceObj<T>(this string key, T? defaultValue=default)
     {
-        // Contains checks only the application-level dictionary, so keys found only in merged
-        // dictionaries return defaultValue.
+        // Contains also searches the merged dictionaries (language, theme), so only a key that no
+        // dictionary holds returns defaultValue.
         if (string.IsNullOrEmpty(key) || !System.Windows.Application.Current.Resources.Contains(key))
             return defaultValue;
         try
