@@ -22,6 +22,8 @@ public class GatewayApi
     private const int AUTHENTICATION_FAIL = 39;
     private const int STEP = 50;
     private const int UPGRADE_SECONDS = 5;
+    // The program subscribes to the scan boards' answer only once the config post is accepted.
+    private const int SCAN_BOARD_SECONDS = 1;
 
     // Reachable without a token (GatewayProtocol.NotCheckLoginStatusPaths).
     private static readonly HashSet<string> OpenPaths =
@@ -169,6 +171,16 @@ public class GatewayApi
             // Control/ScreenConfig/ScreenControlRepository.cs UploadFile (scan-board file): the same PUT as v1
             case ("PUT", "/terminal/tools/v2/file/upload"):
                 await UploadAsync(ctx, query["targetDir"], query["fileName"]);
+                break;
+            // ScreenControlRepository.cs SetConfigFileInfo: kept as any post, then the scan boards' answer
+            case ("POST", "/terminal/core/v1/receiverCard/config"):
+                JsonNode scanBoardConfig = await ReadJsonAsync(ctx);
+                if (scanBoardConfig != null)
+                {
+                    _state.Edit(routes => Store(routes, path, scanBoardConfig));
+                }
+                await Reply(ctx, SUCCESS, null);
+                SendToScanBoards(scanBoardConfig);
                 break;
             // Upgrade/Local/GatewayUpgradeRepository.cs, Upgrade/Online/GatewayOtaUpgradeRepository.cs
             case ("PUT", "/terminal/core/v1/upgrade/verify/feasibility"):
@@ -572,6 +584,26 @@ public class GatewayApi
             });
             _events.Publish("upgrade_status", Visible(done));
             Restart();
+        });
+    }
+
+    /// <summary>
+    /// ScanBoardConfig in (Control/ScreenConfig/Model/ScanBoardConfig.cs): after the time the boards
+    /// take, TPMessageTopicSetRCParamBackup goes out with a ScaBoradFileSendResult, true when each
+    /// listed file was uploaded here with its MD5.
+    /// </summary>
+    private void SendToScanBoards(JsonNode config)
+    {
+        JsonArray files = config?["rcParamBackUpList"] as JsonArray ?? [];
+        bool sent = files.All(file =>
+        {
+            string local = _state.LocalPath(Str(file?["filePath"]));
+            return local != null && File.Exists(local) && TerminalState.Md5(local).Equals(Str(file["md5"]), StringComparison.OrdinalIgnoreCase);
+        });
+        _ = Task.Run(async () =>
+        {
+            await Task.Delay(TimeSpan.FromSeconds(SCAN_BOARD_SECONDS));
+            _events.Publish("TPMessageTopicSetRCParamBackup", new JsonObject { ["value"] = sent });
         });
     }
 

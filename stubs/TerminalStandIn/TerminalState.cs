@@ -337,6 +337,34 @@ public class TerminalState
                     ["connected"] = true, ["previewUnit"] = 1, ["previewValue"] = "25.0",
                 }),
             },
+            // Control/NetWork/model/MobileNetwork.cs, NetworkConfiguration.cs HardwareExisted: a working 4G
+            // module (EC20F), one SIM (simMode 2 is read as a physical SIM), one built-in APN in use,
+            // airplane mode off; mobileNetState 1 is connected
+            ["/terminal/core/v1/net/mobile/module/exist"] = new JsonObject { ["existed"] = true },
+            ["/terminal/core/v1/net/module/work/status"] = new JsonObject { ["enable"] = true },
+            ["/terminal/core/v1/softsim/info"] = new JsonObject
+            {
+                ["imei"] = "860000000000001", ["model"] = "EC20F", ["version"] = "stand-in", ["isSupportSoftSim"] = false,
+            },
+            ["/terminal/core/v1/device/key"] = new JsonObject { ["status"] = 0, ["deviceKey"] = "" },
+            ["/terminal/core/v1/net/mobile/info"] = new JsonObject
+            {
+                ["basicConfigs"] = new JsonObject { ["mobileData"] = true, ["dataRoaming"] = false, ["enable4G"] = true, ["level"] = 4 },
+                ["advanced"] = new JsonObject { ["networkType"] = "Auto", ["APN"] = new JsonObject { ["providerName"] = "StandIn" } },
+            },
+            ["/terminal/core/v1/monitor/apn/info"] = new JsonObject
+            {
+                ["APNs"] = new JsonArray(new JsonObject
+                {
+                    ["isNeedUpdate"] = false, ["id"] = "1", ["name"] = "StandIn", ["apn"] = "standin", ["proxy"] = "", ["port"] = "",
+                    ["user"] = "", ["password"] = "", ["server"] = "", ["mmsc"] = "", ["mmsproxy"] = "", ["mmsport"] = "",
+                    ["mcc"] = "001", ["mnc"] = "01", ["authtype"] = "-1", ["type"] = "default", ["protocol"] = "IPV4V6",
+                    ["roamingProtocol"] = "IP", ["isUserDefined"] = false, ["isUsed"] = true,
+                }),
+            },
+            ["/terminal/core/v1/airplane/mode"] = new JsonObject { ["enable"] = false },
+            ["/terminal/core/v1/softsim/mode"] = new JsonObject { ["simMode"] = 2 },
+            ["/terminal/core/v1/net/mobile/status"] = new JsonObject { ["mobileNetState"] = 1, ["netType"] = 4 },
             // Model/Publish/FontData.cs
             [FontSupportPath] = new JsonObject { ["supportFonts"] = new JsonArray() },
             ["/terminal/core/v1/font/path"] = new JsonObject { ["fontPath"] = "fonts" },

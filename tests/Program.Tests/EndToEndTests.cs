@@ -1,10 +1,14 @@
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Channels;
+using Brireria.Base.Network.WebSocket;
 using Brireria.Base.Utils.Helper;
 using brireria.Core.Device;
 using brireria.Core.Device.Control.Auth;
 using brireria.Core.Device.Control.Brightness.Model;
+using brireria.Core.Device.Control.NetWork;
 using brireria.Core.Device.Discovery;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Protocol;
@@ -13,7 +17,12 @@ using Brireria.Base.TrackingPoint.Config;
 using Brireria.Base.TrackingPoint.Helper;
 using Brireria.Base.TrackingPoint.Models.Enums;
 using Brireria.Base.TrackingPoint.Services;
+using Brireria.Bll.Device.Control;
+using Brireria.Core.Device.Control.NetWork.model;
+using Brireria.Core.Device.Control.ScreenConfig.Model;
 using Brireria.Core.Device.Model.Upgrade;
+using Brireria.Core.Device.WebSocketChannel;
+using Brireria.Core.Device.WebSocketChannel.Model;
 using CloudStandIn;
 using Config;
 using TerminalStandIn;
@@ -142,6 +151,58 @@ namespace Program.Tests
             var result = await GatewayProtocol.Instance.GetTask<OtaCheckVersionResult>(device, "/terminal/emergency/v1/upgrade/ota/version",
                 new Dictionary<string, string> { { "triggerSource", "19" }, { "userId", Environment.MachineName } });
             Assert.Equal("V1.7.0", result.Data.Data.Version);
+        }
+
+        /// <summary>
+        /// NetWorkService.GetFourGInfo's nine reads on a fresh terminal, with NetWorkRepository's paths and models
+        /// (its callback forms post through WPF): each gives what the chain goes on with, to a connected SIM and its APN.
+        /// </summary>
+        [Fact]
+        public async Task FourGCardReadsAFreshTerminal()
+        {
+            var device = Terminal(await Login("123456"));
+            async Task<T> Read<T>(string path) => (await GatewayProtocol.Instance.GetTask<T>(device, "/terminal/core/v1/" + path)).Data;
+
+            Assert.True((await Read<HardwareExisted>("net/mobile/module/exist")).IsExisted);
+            Assert.True((await Read<HardwareState>("net/module/work/status")).State);
+            Assert.Equal("EC20F", (await Read<ModuleInfo>("softsim/info")).ModuleType);
+            Assert.NotNull(await Read<DeviceKeyInfo>("device/key"));
+            Assert.True((await Read<MobileNetworkConfiguration>("net/mobile/info")).BasicConfiguration.MobleDataEnable);
+            var apn = Assert.Single((await Read<APNs>("monitor/apn/info")).ApnList);
+            Assert.Equal((true, false, "IPV4V6", "IP"), (apn.IsUsed, apn.IsUserDefined, apn.Protocol, apn.ApnroamingProtocol));
+            Assert.False((await Read<FlightMode>("airplane/mode")).FlightModeEnable);
+            Assert.True((await Read<SimSwitch>("softsim/mode")).IsEntitySim);
+            Assert.Equal(1, (await Read<MobileNetStatus>("net/mobile/status")).State);
+        }
+
+        /// <summary>
+        /// LoadFileViewModel's send (ScreenControlService and the WebSocket router post through WPF): the .rcfgx
+        /// uploaded to the service's folder, the backup list posted, and the answer subscribed as DeviceWebSocketService
+        /// does on a channel from DeviceWebSocketManager: true for the uploaded file's MD5, false for another.
+        /// </summary>
+        [Fact]
+        public async Task ScanBoardFileLoadIsAnsweredOverWebSocket()
+        {
+            var device = Terminal(await Login("123456"));
+            var local = Path.Combine(_data, "a.rcfgx");
+            File.WriteAllText(local, "cfg");
+            var up = await Task.Run(() => GatewayProtocol.Instance.Upload(device, "/terminal/tools/v2/file/upload", local, ScreenControlService.FILEPATHPRE + "a.rcfgx", (_, _) => { }));
+            var answers = Channel.CreateUnbounded<bool>();
+            await using var socket = DeviceWebSocketManager.CreateWebSocket(device);
+            socket.OnMessageReceived = (_, _, data) => answers.Writer.TryWrite(iJsonConvert.DeserializeObject<WSMessage<ScaBoradFileSendResult>>(Encoding.UTF8.GetString(data.Span)).GetData().Value);
+            Assert.True(await socket.AutoConnectAsync(1));
+
+            async Task<bool> Load(string md5)
+            {
+                var backup = new ScanBoardConfig();
+                backup.RcParamBackUpList.Add(new ConfigFileInfo { FilePath = up.Data.Path, MD5 = md5, PortIndex = 0xFF, ConnectedIndex = 0xFFFF });
+                Assert.True((await GatewayProtocol.Instance.PostTask<object>(device, "/terminal/core/v1/receiverCard/config", null, backup)).IsSuccess);
+                var topic = MessageTopic.subscriptions_topic.ToString();
+                await socket.SendMessageAsync(topic, new WSMessage<SubcriptionData> { topic = topic, data = new SubcriptionData([MessageTopic.TPMessageTopicSetRCParamBackup.ToString()], false) });
+                return await answers.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(10));
+            }
+            Assert.True(await Load(local.GetMD5WithFilePath()));
+            Assert.False(await Load("0"));
         }
 
         [Fact]
