@@ -174,13 +174,7 @@ public class GatewayApi
                 break;
             // ScreenControlRepository.cs SetConfigFileInfo: kept as any post, then the scan boards' answer
             case ("POST", "/terminal/core/v1/receiverCard/config"):
-                JsonNode scanBoardConfig = await ReadJsonAsync(ctx);
-                if (scanBoardConfig != null)
-                {
-                    _state.Edit(routes => Store(routes, path, scanBoardConfig));
-                }
-                await Reply(ctx, SUCCESS, null);
-                SendToScanBoards(scanBoardConfig);
+                SendToScanBoards(await StoreAsync(ctx, path));
                 break;
             // Upgrade/Local/GatewayUpgradeRepository.cs, Upgrade/Online/GatewayOtaUpgradeRepository.cs
             case ("PUT", "/terminal/core/v1/upgrade/verify/feasibility"):
@@ -206,12 +200,7 @@ public class GatewayApi
                 break;
             case ("POST", _):
             case ("PUT", _):
-                JsonNode body = await ReadJsonAsync(ctx);
-                if (body != null)
-                {
-                    _state.Edit(routes => Store(routes, path, body));
-                }
-                await Reply(ctx, SUCCESS, null);
+                await StoreAsync(ctx, path);
                 break;
             case ("DELETE", _):
                 _state.Edit(routes => routes.Remove(path));
@@ -221,6 +210,20 @@ public class GatewayApi
                 ctx.Response.StatusCode = 405;
                 break;
         }
+    }
+
+    /// <summary>
+    /// Keeps a posted or put body under its path, to be read back, and answers success; returns the body.
+    /// </summary>
+    private async Task<JsonNode> StoreAsync(HttpContext ctx, string path)
+    {
+        JsonNode body = await ReadJsonAsync(ctx);
+        if (body != null)
+        {
+            _state.Edit(routes => Store(routes, path, body));
+        }
+        await Reply(ctx, SUCCESS, null);
+        return body;
     }
 
     private async Task LoginAsync(HttpContext ctx)

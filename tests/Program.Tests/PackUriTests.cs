@@ -17,14 +17,9 @@ namespace Program.Tests
         public void EveryPackUriResolvesInItsAssembly()
         {
             var baseDir = AppContext.BaseDirectory;
-            var root = new DirectoryInfo(baseDir);
-            while (!File.Exists(Path.Combine(root.FullName, "Program.sln"))) root = root.Parent!;
-
             var keys = new Dictionary<string, HashSet<string>>();
             var missing = new List<string>();
-            var files = root.GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_"))
-                .SelectMany(d => d.EnumerateFiles("*.*", SearchOption.AllDirectories))
-                .Where(f => f.Extension is ".cs" or ".xaml" && !Regex.IsMatch(f.FullName, @"[\\/](obj|bin)[\\/]"));
+            var files = PartSources("*.*").Where(f => f.Extension is ".cs" or ".xaml");
             foreach (var file in files)
             foreach (Match m in PackUri.Matches(File.ReadAllText(file.FullName)))
             {
@@ -48,20 +43,31 @@ namespace Program.Tests
         [Fact]
         public void EveryBrushTheCodeTakesByKeyIsInBothThemes()
         {
-            var root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(root.FullName, "Program.sln"))) root = root.Parent!;
             var fetch = new Regex(@"GetResourceObj<(?:System\.Windows\.Media\.)?(?:SolidColorBrush|Brush|Color)>\(""(\w+)""(?:, null)?\)(?!\s*\?)");
-            var keys = root.GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_"))
-                .SelectMany(d => d.EnumerateFiles("*.cs", SearchOption.AllDirectories))
+            var keys = PartSources("*.cs")
                 .SelectMany(f => fetch.Matches(File.ReadAllText(f.FullName)).Select(m => m.Groups[1].Value))
                 .ToHashSet();
             Assert.Contains("DangerColor1", keys);
             foreach (var theme in new[] { "Dark", "Light" })
             {
-                var xaml = File.ReadAllText(Path.Combine(root.FullName, "UI.Resource", "Theme", theme + ".xaml"));
+                var xaml = File.ReadAllText(Path.Combine(Root().FullName, "UI.Resource", "Theme", theme + ".xaml"));
                 Assert.Empty(keys.Where(k => !xaml.Contains($"x:Key=\"{k}\"")).Select(k => $"{theme}: {k}"));
             }
         }
+
+        /// <summary>The repository root, where Program.sln is, above the tests' output folder.</summary>
+        private static DirectoryInfo Root()
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "Program.sln"))) root = root.Parent!;
+            return root;
+        }
+
+        /// <summary>The numbered parts' files that match the pattern, outside obj and bin.</summary>
+        private static IEnumerable<FileInfo> PartSources(string pattern) =>
+            Root().GetDirectories().Where(d => Regex.IsMatch(d.Name, @"^\d{3}_"))
+                .SelectMany(d => d.EnumerateFiles(pattern, SearchOption.AllDirectories))
+                .Where(f => !Regex.IsMatch(f.FullName, @"[\\/](obj|bin)[\\/]"));
 
         private static HashSet<string> ReadKeys(string dll)
         {
