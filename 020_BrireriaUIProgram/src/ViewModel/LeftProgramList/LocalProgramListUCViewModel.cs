@@ -1266,6 +1266,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
 
         private void UDiskPlay(string uuid, string name)
         {
+            _uDiskPlayUuid = uuid;
             var window = new UDiskPlayWindow()
             {
                 WindowTitle = ResourceDictionaryManager.GetResource("Program_UDiskPlay"),
@@ -1274,6 +1275,11 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             };
             window.ShowDialog();
         }
+
+        /// <summary>
+        /// Uuid of the right-clicked program that USB-disk play exports.
+        /// </summary>
+        private string _uDiskPlayUuid;
 
         private string GetPlayPassword()
         {
@@ -1286,8 +1292,8 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
         }
 
         /// <summary>
-        /// A new command object is created on each get. It exports SelectedProgram, not the
-        /// right-clicked uuid, and a device password is required.
+        /// A new command object is created on each get. It exports the right-clicked program that
+        /// UDiskPlay was handed, whichever row is selected, and a device password is required.
         /// </summary>
         public ICommand UDiskPlayConfirmCommand
         {
@@ -1307,7 +1313,7 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
                     }
 
                     window.Close();
-                    await UDiskExportPlayList(SelectedProgram.Uuid, selectedPath, playmode, copymode, password);
+                    await UDiskExportPlayList(_uDiskPlayUuid, selectedPath, playmode, copymode, password);
                 }
             }, arg => true);
         }
