@@ -95,9 +95,6 @@ namespace Brireria.UI.Program.Helper
                         }
                         break;
                     case MediaTypeEnum.GIF:
-                        widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
-                        widgetData.IsLoadingInfo = false;
-                        break;
                     case MediaTypeEnum.AUDIO:
                         widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
                         widgetData.IsLoadingInfo = false;
