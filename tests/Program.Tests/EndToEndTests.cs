@@ -71,7 +71,8 @@ namespace Program.Tests
             Directory.Delete(_data, true);
         }
 
-        private static DeviceModel Terminal(string token = null) => new DeviceModel
+        /// <summary>The terminal stand-in as the program knows it, logged in when given a token.</summary>
+        internal static DeviceModel Terminal(string token = null) => new DeviceModel
         {
             Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674,
             Status = token == null ? DeviceStatus.OnlineNotLogged : DeviceStatus.OnlineLogged, Token = token
@@ -229,10 +230,11 @@ namespace Program.Tests
             Assert.Contains("pjlpc_terminal_control", events);
         }
 
-        private async Task<string> Login(string password)
+        /// <summary>Logs in to the terminal stand-in as admin: its token, or null when refused.</summary>
+        internal static async Task<string> Login(string password)
         {
             var request = new LoginRequestData("STANDIN00000001", "admin", password, 9, new brireria.Core.Device.Model.Publish.Source(), "e2e-client", "e2e");
-            return (await GatewayProtocol.Instance.PostTask<LoginResponseData>(Terminal(), "/terminal/core/v1/login", null, request)).Data.token;
+            return (await GatewayProtocol.Instance.PostTask<LoginResponseData>(Terminal(), "/terminal/core/v1/login", null, request)).Data?.token;
         }
 
         internal static int FreePort()

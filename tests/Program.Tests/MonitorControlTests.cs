@@ -4,7 +4,6 @@ using brireria.Core.Device.Control.ColorTemperature.Model;
 using brireria.Core.Device.Control.Reboot.Model;
 using brireria.Core.Device.Control.VideoSource.Model;
 using brireria.Core.Device.Model.Device;
-using brireria.Core.Device.Model.Auth;
 using brireria.Core.Device.Protocol;
 using Brireria.Core.Device.Control.NetWork.model;
 using Brireria.UI.MonitorControl.DataConvert;
@@ -80,12 +79,9 @@ namespace Program.Tests
         [Fact]
         public async Task RestartPolicySetReadsBack()
         {
-            RuntimeHelpers.RunClassConstructor(typeof(DeviceTests).TypeHandle);
             var data = Directory.CreateTempSubdirectory().FullName;
             await using var terminal = await TerminalHost.StartAsync(new TerminalOptions { DataFolder = data });
-            var device = new DeviceModel { Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineNotLogged };
-            var login = new LoginRequestData(device.Sn, "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "mc-client", "mc");
-            (device.Token, device.Status) = ((await GatewayProtocol.Instance.PostTask<LoginResponseData>(device, "/terminal/core/v1/login", null, login)).Data.token, DeviceStatus.OnlineLogged);
+            var device = EndToEndTests.Terminal(await EndToEndTests.Login("123456"));
             var cron = CronExpressionGenerat.GeneratCronExpression("08:30:00", "?", "*", "2,6", "*");
             var plan = new RebootData { ExecutionType = ExecutionTypeEnum.BY_CONDITIONS.ToString() };
             plan.Conditions.Add(new brireria.Core.Device.Control.Reboot.Model.Condition { Cron = [cron], Enable = true, StartTime = "2025-01-01 00:00:00" });

@@ -2,7 +2,6 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using brireria.Core.Device.Control.NetWork;
-using brireria.Core.Device.Model.Auth;
 using brireria.Core.Program.Protocol;
 using Brireria.Core.Device.Control.Upgrade.Online;
 using CloudStandIn;
@@ -139,9 +138,7 @@ namespace Program.Tests
             var url = $"http://127.0.0.1:{EndToEndTests.FreePort()}";
             await using var cloud = await CloudHost.StartAsync(new CloudOptions { Port = new Uri(url).Port, DataFolder = data });
             await using var terminal = await TerminalHost.StartAsync(new TerminalOptions { DataFolder = Path.Combine(data, "terminal") });
-            var login = new LoginRequestData("STANDIN00000001", "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "bind-client", "bind");
-            var device = new DeviceModel { Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineLogged };
-            device.Token = (await GatewayProtocol.Instance.PostTask<LoginResponseData>(device, "/terminal/core/v1/login", null, login)).Data.token;
+            var device = EndToEndTests.Terminal(await EndToEndTests.Login("123456"));
             var repository = new ServerConfigRepository(device);
             var service = new CloudServerConfigService(device);
 

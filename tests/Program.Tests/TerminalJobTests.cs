@@ -40,9 +40,7 @@ namespace Program.Tests
         public async Task InitializeAsync()
         {
             _terminal = await TerminalHost.StartAsync(new TerminalOptions { DataFolder = _data, OtaVersion = "V1.7.0", RebootSeconds = 3 });
-            var request = new LoginRequestData("STANDIN00000001", "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "jobs-client", "jobs");
-            var token = (await GatewayProtocol.Instance.PostTask<LoginResponseData>(Terminal(null), "/terminal/core/v1/login", null, request)).Data.token;
-            _device = Terminal(token);
+            _device = EndToEndTests.Terminal(await EndToEndTests.Login("123456"));
         }
 
         public async Task DisposeAsync()
@@ -50,12 +48,6 @@ namespace Program.Tests
             await _terminal.DisposeAsync();
             Directory.Delete(_data, true);
         }
-
-        private static DeviceModel Terminal(string token) => new DeviceModel
-        {
-            Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674,
-            Status = token == null ? DeviceStatus.OnlineNotLogged : DeviceStatus.OnlineLogged, Token = token
-        };
 
         /// <summary>DownLoadLog's steps: ask for the zip, wait until it is made, fetch ZipUrl.</summary>
         [Fact]

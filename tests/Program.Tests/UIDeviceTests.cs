@@ -81,15 +81,11 @@ namespace Program.Tests
         [Fact]
         public async Task RenamedDeviceReadsBackItsNewName()
         {
-            RuntimeHelpers.RunClassConstructor(typeof(EndToEndTests).TypeHandle);
             var data = Directory.CreateTempSubdirectory().FullName;
             var terminal = await TerminalStandIn.TerminalHost.StartAsync(new TerminalStandIn.TerminalOptions { DataFolder = data });
             try
             {
-                var device = new DeviceModel { Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineNotLogged };
-                var login = new LoginRequestData("STANDIN00000001", "admin", "123456", 9, new brireria.Core.Device.Model.Publish.Source(), "e2e-client", "e2e");
-                device.Token = (await GatewayProtocol.Instance.PostTask<LoginResponseData>(device, "/terminal/core/v1/login", null, login)).Data.token;
-                device.Status = DeviceStatus.OnlineLogged;
+                var device = EndToEndTests.Terminal(await EndToEndTests.Login("123456"));
 
                 var info = (await GatewayProtocol.Instance.GetTask<ScreenUserInfo>(device, "/terminal/core/v1/screen/name/address")).Data;
                 var address = new RegisterAddress { address = info.UserRegisterAddress.Address, city = info.UserRegisterAddress.City, country = info.UserRegisterAddress.Country,

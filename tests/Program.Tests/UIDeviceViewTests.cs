@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using Brireria.Bll.Device.Maintenance;
 using Brireria.Bll.Model.Upgrade;
 using Brireria.UI.Device.Models.Upgrade;
@@ -65,21 +64,17 @@ namespace Program.Tests
         [Fact]
         public async Task PasswordChangeNeedsTheOldPasswordAndThenTheNewOneLogsIn()
         {
-            RuntimeHelpers.RunClassConstructor(typeof(EndToEndTests).TypeHandle);
             var data = Directory.CreateTempSubdirectory().FullName;
             var terminal = await TerminalHost.StartAsync(new TerminalOptions { DataFolder = data });
             try
             {
-                var device = new DeviceModel
-                {
-                    Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, user = "admin",
-                    Status = DeviceStatus.OnlineLogged, Token = await Login("123456")
-                };
+                var device = EndToEndTests.Terminal(await EndToEndTests.Login("123456"));
+                device.user = "admin";
 
                 Assert.False((await Change(device, "654321", "Abc12345!")).IsSuccess);
                 Assert.True((await Change(device, "123456", "Abc12345!")).IsSuccess);
-                Assert.Null(await Login("123456"));
-                Assert.NotNull(await Login("Abc12345!"));
+                Assert.Null(await EndToEndTests.Login("123456"));
+                Assert.NotNull(await EndToEndTests.Login("Abc12345!"));
             }
             finally
             {
@@ -90,12 +85,5 @@ namespace Program.Tests
 
         private static Task<brireria.Core.Device.Model.Protocol.ResultData<object>> Change(DeviceModel device, string oldPwd, string newPwd) =>
             GatewayProtocol.Instance.PutTask<object>(device, "/terminal/core/v1/login/account/modify", null, new ChangePwdReqData(device.user, oldPwd, newPwd));
-
-        private static async Task<string> Login(string password)
-        {
-            var device = new DeviceModel { Sn = "STANDIN00000001", IpAddress = "127.0.0.1", TerminalEntrancePortHttps = 16674, Status = DeviceStatus.OnlineNotLogged };
-            var request = new LoginRequestData("STANDIN00000001", "admin", password, 9, new brireria.Core.Device.Model.Publish.Source(), "e2e-client", "e2e");
-            return (await GatewayProtocol.Instance.PostTask<LoginResponseData>(device, "/terminal/core/v1/login", null, request)).Data?.token;
-        }
     }
 }
