@@ -229,7 +229,7 @@ public class NavigationRouter : IDisposable
     /// <param name="routeName">路由名称（支持字符串、枚举等任意类型）</param>
     /// <param name="isClearCache">当前页面不是该路由时是否重新设置主页</param>
     /// <exception cref="ArgumentException">路由名称未注册时抛出异常</exception>
-    public void SetHomeRoute(object routeName, bool isClearCache = false)
+    public async void SetHomeRoute(object routeName, bool isClearCache = false)
     {
         // Empty means no page yet or no back history; in either case the home route becomes the
         // only journal entry.
@@ -238,7 +238,7 @@ public class NavigationRouter : IDisposable
         if (isEmpty || isClear)
         {
             this.ClearFrame(false);
-            NavigateTo(routeName, null, null);
+            await NavigateTo(routeName, null, null);
             // After navigating, back entries are removed, at most 10, leaving home as the root of
             // the journal.
             WhileByMaxCount(() => _frame.CanGoBack,
