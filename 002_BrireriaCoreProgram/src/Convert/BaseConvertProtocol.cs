@@ -120,7 +120,7 @@ namespace Brireria.Core.Program.Convert
                 foreach (var item in playListDataLists)
                 {
                     // Each playlist's scenes add to the same media and audio lists. Audio group
-                    // numbering restarts at 1 for each playlist.
+                    // numbering continues across playlists.
                     Convert_SceneItems(item.SceneItems.ToList(), ref mediaList, ref audioDataList, item.Uuid, pageThumbnailList);
                 }
 
@@ -583,12 +583,18 @@ namespace Brireria.Core.Program.Convert
                         ZOrder = wcm.ZOrder,
                         AudioGroup = wcm.AudioGroup,
                         Border = wcm.Border,
-                        WCtype = wcm.WCtype
+                        WCtype = wcm.WCtype,
+                        PCType = wcm.PCType
                     };
                     // The returned value is the next free widget id, so numbering continues across
                     // containers.
                     WidgetIndex = ConvertContainerDataToNewContainer(playListData, wcm, WidgetIndex, item, widgetContainer, isExport);
                     tempWidgetContainerList.Add(widgetContainer);
+                }
+                item.Page.WidgetContainers.Clear();
+                foreach (var newContainer in tempWidgetContainerList)
+                {
+                    item.Page.WidgetContainers.Add(newContainer);
                 }
 
                 for (var j = 0; j < item.Page.Widgets.Count; j++)
@@ -622,7 +628,7 @@ namespace Brireria.Core.Program.Convert
                                     break;
                             }
 
-                            // The cloned metadata is replaced with the instance from the original
+                            // The cloned metadata is replaced with a copy of the metadata from the original
                             // playlist that has the same Uuid, before ConvertMetadata rewrites it.
                             foreach (var wm in playListData.SceneItems)
                             {
@@ -630,7 +636,7 @@ namespace Brireria.Core.Program.Convert
                                 {
                                     if (wiet.Uuid == widget.Uuid)
                                     {
-                                        widget.Metadata = wiet.Metadata;
+                                        widget.Metadata = CloneMetadata(wiet.Metadata);
                                     }
                                 }
                             }
@@ -718,6 +724,11 @@ namespace Brireria.Core.Program.Convert
                         {
                             addY = xArray[0].ToDouble();
                             x = $"0.{xArray[1]}".ToDouble();
+                        }
+                        else
+                        {
+                            addY = Math.Floor(x);
+                            x = x - addY;
                         }
                         widgetContainer.Layout.Setxyzwh(
                             $"{x * 100}%", $"{(widgetContainer.Layout.y.ToDouble() + addY * playListData.Height) / tempFM.RealHeight * 100}%",
@@ -851,7 +862,7 @@ namespace Brireria.Core.Program.Convert
             var defaultImagePath = CommonFolderHelper.GetStartupPath("PlaceholderPicture.png", "Images");
             var defaultImageMD5 = FileManager.GetMD5WithFilePath(defaultImagePath);
             var defaultImageMD5Name = defaultImageMD5 + ".png";
-            var nIndex = 0;
+            var nIndex = audioDataList.Count;
             foreach (var sceneData in SceneItems)
             {
                 Convert_AudioListData(sceneData, ref audioDataList, ref duList, ref nIndex
@@ -939,7 +950,7 @@ namespace Brireria.Core.Program.Convert
                 if (tempList.Count == 0)
                     return;
                 
-                // Groups are numbered from 1 for each call. Scenes with an empty audio list leave
+                // Groups are numbered on from those already in the list. Scenes with an empty audio list leave
                 // the counter unchanged.
                 nIndex++;
                 if (isLower)
@@ -1017,9 +1028,9 @@ namespace Brireria.Core.Program.Convert
                     DesUnit versionUnit = new DesUnit();
                     if (string.IsNullOrWhiteSpace(wm.DataSource))
                     {
-                        // A widget with a source path but no DataSource ends the whole method, so
-                        // the widgets after it are not listed.
-                        return;
+                        // A widget with a source path but no DataSource is not listed. The
+                        // widgets after it still are.
+                        continue;
                     }
 
                     versionUnit.FileName = wm.DataSource;
@@ -1371,6 +1382,7 @@ namespace Brireria.Core.Program.Convert
                     // Metadata that is not yet typed is parsed from its string form. Null metadata
                     // throws here.
                     colorText = iJsonConvert.DeserializeObject<TableInfo>(item.Metadata.ToString());
+                    item.Metadata = colorText;
                 }
                 else
                 {
@@ -1389,6 +1401,7 @@ namespace Brireria.Core.Program.Convert
                 if (item.Metadata is not RichTextInfo)
                 {
                     colorText = iJsonConvert.DeserializeObject<RichTextInfo>(item.Metadata.ToString());
+                    item.Metadata = colorText;
                 }
                 else
                 {
@@ -1402,6 +1415,12 @@ namespace Brireria.Core.Program.Convert
                 }
             }
 
+        }
+
+        private static object CloneMetadata(object metadata)
+        {
+            if (metadata == null) return null;
+            return iJsonConvert.DeserializeObject(iJsonConvert.SerializeObject(metadata), metadata.GetType());
         }
 
         private int ConvertContainerDataToNewContainer(PlayListData playListData, WidgetContainerData WCitem, int WidgetIndex, SceneData sceneItem,WidgetContainerData wcm,bool isExport = false)
