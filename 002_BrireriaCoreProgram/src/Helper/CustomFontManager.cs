@@ -709,6 +709,10 @@ public class CustomFontManager : INotifyPropertyChanged
         var registryFontsByFamilyName = new Dictionary<string, (string RegistryName, string FontPath)>(StringComparer.OrdinalIgnoreCase);
         foreach (var pair in registryFonts)
         {
+            if (ShouldSkipFont(pair.Key))
+            {
+                continue;
+            }
             var fontInfo = CreateTerminalFontInfo(pair.Key, pair.Value);
             if (fontInfo == null)
             {
