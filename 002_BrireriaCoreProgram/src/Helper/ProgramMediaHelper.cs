@@ -79,7 +79,7 @@ namespace Brireria.Core.Program.Helper
                 Name = desUnit.FileName,
                 MediaType = FileHelper.GetFileType(filePath).ToString(),
                 FilePath = filePath,
-                ThumbPath = tempThumbnail,
+                ThumbPath = File.Exists(thumbPath) ? thumbPath : tempThumbnail,
                 FileSize = FileManager.GetFileSizeByFilePath(filePath),
                 Duraion = durationToLong,
                 Width = width,
