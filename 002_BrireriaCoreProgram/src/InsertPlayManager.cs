@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Brireria.Core.Program
 {
-    public class InsertPlayManager : NormalSingleton<InsertPlay2ScheduleManager>
+    public class InsertPlayManager : NormalSingleton<InsertPlayManager>
     {
         readonly InsertPlayAccess _insertPlayAccess = new InsertPlayAccess();
 
