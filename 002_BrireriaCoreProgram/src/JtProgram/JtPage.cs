@@ -86,10 +86,9 @@ namespace Brireria.Core.Program.JtProgram
                     NLogHelper.LogInfo("JtProgram.CheckWidgetType is not");
                     return JtTranslatorCode.WidgetContainerError;
                 }
-                // An empty container returns Success at once. Later containers are never read and
-                // the Z sort below is skipped.
+                // An empty container is skipped; later containers are still read and sorted.
                 if (widgetContainer.Contents.Widgets.Count == 0){
-                    return JtTranslatorCode.Success;
+                    continue;
                 }
 
                 // Only the first widget of each container is translated; any others in it are
