@@ -98,7 +98,7 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
             }
 
             // Temperature settings come from the "$t" entry, and each missing entry leaves its
-            // property null, which prints as an empty value.
+            // property null, which prints as an empty value (a null temperature type prints as null).
             TemperatureUnit = environmentWidget.RegularContents.FirstOrDefault(item => item.Key == "$t")?.Unit;
             TemperatureType = environmentWidget.RegularContents.FirstOrDefault(item => item.Key == "$t")?.Type;
             TemperatureCompensation = environmentWidget.RegularContents.FirstOrDefault(item => item.Key == "$t")
@@ -118,9 +118,9 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
             Family = environmentWidget.TextInfo.Font.Family[0];
             Style = environmentWidget.TextInfo.Font.Style.ToString();
             IsUnderline = environmentWidget.TextInfo.Font.IsUnderline;
-            // Newlines become the two characters backslash and n so the template stays valid on
-            // one JSON line.
-            Regular = environmentWidget.Regular.Replace("\n", "\\n");
+            // Backslashes and quotes are escaped, and newlines become the two characters backslash
+            // and n so the template stays valid on one JSON line.
+            Regular = JsonEscape(environmentWidget.Regular)?.Replace("\n", "\\n");
             // Duration is divided by 100 with integer division, so 1050 becomes 10.
             MediaDuration = widgetData.Duration / 100;
             return JtTranslatorCode.Success;
@@ -128,10 +128,15 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
 
         public override string ToTrafficProtocol()
         {
-            // Values are inserted unescaped, so a quote or backslash in a template, font or unit
-            // would break the JSON; isUnderline is lowered to the JSON literal true or false.
+            // Quotes and backslashes in the template, font and units are escaped; isUnderline is
+            // lowered to the JSON literal true or false.
             return
-                $"environment1={{\"airPressureUnit\":\"{AirPressureUnit}\",\"duration\":{MediaDuration},\"height\":{H},\"regular\":\"{Regular}\",\"temperatureCompensation\":\"{TemperatureCompensation}\",\"temperatureScale\":{TemperatureScale},\"temperatureType\":{TemperatureType},\"temperatureUnit\":\"{TemperatureUnit}\",\"textAttributes\":{{\"font\":{{\"family\":[\"{Family}\"],\"isUnderline\":{IsUnderline.GetValueOrDefault().ToString().ToLower()},\"size\":{Size},\"style\":\"{Style}\"}},\"textColor\":\"{TextColor}\"}},\"width\":{W},\"windSpeedUnit\":\"{WindSpeedUnit}\",\"x\":{X},\"y\":{Y}}}\r\n";
+                $"environment1={{\"airPressureUnit\":\"{JsonEscape(AirPressureUnit)}\",\"duration\":{MediaDuration},\"height\":{H},\"regular\":\"{Regular}\",\"temperatureCompensation\":\"{TemperatureCompensation}\",\"temperatureScale\":{TemperatureScale},\"temperatureType\":{TemperatureType?.ToString() ?? "null"},\"temperatureUnit\":\"{JsonEscape(TemperatureUnit)}\",\"textAttributes\":{{\"font\":{{\"family\":[\"{JsonEscape(Family)}\"],\"isUnderline\":{IsUnderline.GetValueOrDefault().ToString().ToLower()},\"size\":{Size},\"style\":\"{Style}\"}},\"textColor\":\"{TextColor}\"}},\"width\":{W},\"windSpeedUnit\":\"{JsonEscape(WindSpeedUnit)}\",\"x\":{X},\"y\":{Y}}}\r\n";
+        }
+
+        private static string? JsonEscape(string? value)
+        {
+            return value?.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
     }
 }
