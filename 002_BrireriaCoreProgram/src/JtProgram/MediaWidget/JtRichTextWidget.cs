@@ -236,7 +236,8 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
                 {
                     foreach (var seg in line.Segs)
                     {
-                        TextContent += seg.Content;
+                        //Process special characters
+                        TextContent += EscapeSpecialCharacters(seg.Content);
                     }
                 }
                 TextContent += "\\n";
@@ -251,8 +252,6 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
                 TextContent = TextContent.Substring(0, TextContent.Length - 2);
             }
 
-            //Process special characters
-            TextContent = EscapeSpecialCharacters(TextContent);
             return JtTranslatorCode.Success;
         }
         
