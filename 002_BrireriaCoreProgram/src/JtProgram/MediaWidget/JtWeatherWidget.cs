@@ -53,9 +53,10 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
             AnimationName = weatherMediaInfo.Effects.MoveType.ToString();
             TemperatureUnit = weatherMediaInfo.TemperatureUnit.ToString();
             RefreshPeriod = weatherMediaInfo.RefreshPeriod;
-            // The format string's newlines are replaced with the two characters backslash and n,
-            // so they remain valid escapes inside the JSON string literal.
-            Regular = weatherMediaInfo.Regular.Replace("\n", """\n""");
+            // The format string is JSON-escaped (newlines, carriage returns, quotes, backslashes)
+            // so it remains valid inside the JSON string literal.
+            string escapedRegular = JsonConvert.ToString(weatherMediaInfo.Regular);
+            Regular = escapedRegular.Substring(1, escapedRegular.Length - 2);
             Family = weatherMediaInfo.TextInfo.Font.Family[0];
             IsUnderline = weatherMediaInfo.TextInfo.Font.IsUnderline;
             Size = weatherMediaInfo.TextInfo.Font.Size;
@@ -69,8 +70,8 @@ namespace Brireria.Core.Program.JtProgram.MediaWidget
         }
         public override string ToTrafficProtocol()
         {
-            // Doubled braces produce literal JSON braces. Values are inserted without JSON
-            // escaping, so a quote or backslash in the text would break the JSON. Nullable
+            // Doubled braces produce literal JSON braces. Values other than Regular are inserted
+            // without JSON escaping, so a quote or backslash in them would break the JSON. Nullable
             // booleans default to false and are lower-cased to match JSON syntax.
             return $"weather{Z}={{\"duration\":{MediaDuration},\"x\":{X},\"y\":{Y},\"width\":{W},\"height\":{H},\"metaDataWeather\":{{\"cityNewCode\":\"{CityNewCode}\"" +
             $",\"effects\":{{\"animation\":\"{AnimationName}\",\"headTailSpacing\":\"{HeadTailSpacing}\",\"isHeadTail\":{IsHeadTail.GetValueOrDefault().ToString().ToLower()},\"speed\":{Speed},\"speedByPixelEnable\":false}}" +
