@@ -49,6 +49,7 @@ namespace Brireria.Core.Program.Model.Data
                 this.ItemSourceId = model.ItemSourceId;
                 this.IsUserBkMusicDuration = model.IsUserBkMusicDuration;
                 this.Constraints = model.Constraints;
+                this.AudioGroup = model.AudioGroup;
                 // Reading model.Page never yields null, because the getter creates an empty
                 // PageData on first access; the source's page may be created here as a side
                 // effect.
