@@ -38,14 +38,14 @@ namespace Brireria.Core.Program.Model.Data
         public Action<ScheduleData> RelationChangeAction { get; set; }
 
         /// <summary>
-        /// The constructor writes the fields directly, so no events fire. _relationList gets no
-        /// CollectionChanged handler here; only the RelationList setter attaches one, so adds to
-        /// the initial list reach no handler.
+        /// The constructor writes the fields directly, so no property events fire. _relationList
+        /// gets its CollectionChanged handler here, as the RelationList setter would attach it.
         /// </summary>
         public ScheduleData()
         {
             _constraints = new ObservableCollection<ScheduleConstraintData>();
             _relationList = new ObservableCollection<Schedule2Playlist>();
+            _relationList.CollectionChanged += RelationList_CollectionChanged;
             _timeList = new List<string>();
             _uuid = Guid.NewGuid().ToString();
         }
