@@ -226,7 +226,7 @@ namespace Brireria.Core.Program.Models.JsonModel.AnalogClockMedia
         /// <summary>
         /// 星期几文本参数
         /// </summary>
-        [Newtonsoft.Json.JsonProperty("weekTemplates")]
+        [Newtonsoft.Json.JsonProperty("weekTemplates", ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace)]
         public ObservableCollection<string> WeekTemplates { get; set; }
 
         /// <summary>
