@@ -67,7 +67,7 @@ public class ColorfulTextEffectTypeInfo:ViewModelBase
         get => _effectType;
     }
 
-    [JsonProperty("colors")]
+    [JsonProperty("colors", ObjectCreationHandling = ObjectCreationHandling.Replace)]
     public List<string> ColorList
     {
         set => SetProperty(ref _colorList, value, true);
