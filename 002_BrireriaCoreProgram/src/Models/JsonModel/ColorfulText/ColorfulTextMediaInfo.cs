@@ -162,9 +162,8 @@ namespace Brireria.Core.Program.Models.JsonModel.ColorfulText
         /// <param name="e"></param>
         private void TextProperty_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Every listed name falls through to the one assignment, so a change to any of them
-            // copies ShadowDx into ShadowDy; for example, ShadowDx 4 gives ShadowDy 4. The
-            // ShadowDy change then reaches the default branch and does not repeat.
+            // Every listed name falls through: ShadowDy follows ShadowDx (one shadow offset), then
+            // the text is redrawn, which runs only when IsLoadingInfo is false.
             switch (e.PropertyName)
             {
                 case nameof(ColorfulTextProperty.LetterSpacing):
@@ -176,6 +175,10 @@ namespace Brireria.Core.Program.Models.JsonModel.ColorfulText
                 case nameof(ColorfulTextProperty.StrokeWidth):
                 case nameof(ColorfulTextProperty.ShadowDx):
                     (sender as ColorfulTextProperty).ShadowDy = (sender as ColorfulTextProperty).ShadowDx;
+                    if (this.IsLoadingInfo == false)
+                    {
+                        this.DrawBitmap();
+                    }
                     break;
                 default:
                     break;
