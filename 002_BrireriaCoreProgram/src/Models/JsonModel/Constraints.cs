@@ -68,8 +68,8 @@ namespace Brireria.Core.Program.Models.JsonModel
             {
                 // With two or more "+" signs, only the parts before the first and after the second
                 // are kept, joined by "Z+". For example, "a+b+c" becomes "aZ+c", and any parts
-                // past the third are dropped. A null value throws.
-                if (value.Split("+").Length > 2)
+                // past the third are dropped. A null value is stored as is.
+                if (value != null && value.Split("+").Length > 2)
                 {
                     _endTime = value.Split("+")[0] + "Z+" + value.Split("+")[2];
                 }
