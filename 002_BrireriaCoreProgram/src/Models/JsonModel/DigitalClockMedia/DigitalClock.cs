@@ -65,10 +65,10 @@ public class DigitalClock
     [JsonProperty("regular")]
     public string Regular { set; get; }
 
-    [JsonProperty("weekTemplates")]
+    [JsonProperty("weekTemplates", ObjectCreationHandling = ObjectCreationHandling.Replace)]
     public List<string> WeekTemplates { set; get; }
 
-    [JsonProperty("suffixTemplates")]
+    [JsonProperty("suffixTemplates", ObjectCreationHandling = ObjectCreationHandling.Replace)]
     public List<string> SuffixTemplates { set; get; }
 
     [JsonProperty("language")]
