@@ -227,8 +227,8 @@ public class OfficeData : AbsWidgetMetadata
                 { "enable", true },
                 { "inAnimation", inAnimation },
                 { "duration", officeData.OnePageDuration },
-                { "dataSource", imagePath.Replace(@"\\", "/") },
-                { "originalDataSource", imagePath.Replace(@"\\", "/") }
+                { "dataSource", imagePath.Replace(@"\", "/") },
+                { "originalDataSource", imagePath.Replace(@"\", "/") }
             };
             imgList.Add(imgRet);
         }
