@@ -30,7 +30,7 @@ namespace Brireria.Core.Program.Models.JsonModel.RichText
         {
             CustomFontManager.DefaultFontName
         };
-        [JsonProperty("family")]
+        [JsonProperty("family", ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public ObservableCollection<string> Family
         {
             get => _family;
