@@ -760,14 +760,18 @@ namespace Brireria.Core.Program.Overspec
                 finally
                 {
                     // 清理未使用的锁
-                    if (FileLocks.TryRemove(filePath, out var removedInfo))
+                    while (FileLocks.TryGetValue(filePath, out var removedInfo))
                     {
                        // 只有当没有其他线程正在使用时才真正清理
-                        if (removedInfo.refCount > 1)
+                        if (removedInfo.refCount <= 1)
                         {
-                          //如果还有其他线程在使用，重新加入字典
-                            FileLocks.AddOrUpdate(filePath, (removedInfo.fileLock, removedInfo.refCount - 1),
-                              (key, existingValue) => (existingValue.fileLock, existingValue.refCount + (removedInfo.refCount - 1)));
+                            if (((ICollection<KeyValuePair<string, (object fileLock, int refCount)>>)FileLocks).Remove(new KeyValuePair<string, (object fileLock, int refCount)>(filePath, removedInfo)))
+                                break;
+                        }
+                        else if (FileLocks.TryUpdate(filePath, (removedInfo.fileLock, removedInfo.refCount - 1), removedInfo))
+                        {
+                          //如果还有其他线程在使用，引用计数减一
+                            break;
                         }
                     }
                 }
