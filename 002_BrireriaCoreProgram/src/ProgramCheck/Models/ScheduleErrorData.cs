@@ -173,8 +173,9 @@ namespace Brireria.Core.Program.ProgramCheck.Models
                     return ResourceDictionaryManager.GetResource("PublishCheck_RssAddressIsEmpty");
                 case PublishErrorType.StreamMediaAddressIsEmpty:
                     return ResourceDictionaryManager.GetResource("PublishCheck_StreamMediaAddressIsEmpty");
-                case PublishErrorType.OverSpec:
                 case PublishErrorType.ScheduleProgramNotExist:
+                    return ResourceDictionaryManager.GetResource("PublishCheck_ScheduleProgramNotExist_StaticErrorTypeName");
+                case PublishErrorType.OverSpec:
                 case PublishErrorType.OfficeAnalysisFailed:
                     return ResourceDictionaryManager.GetResource("PublishCheck_OfficeAnalysisFailed_ErrorTypeDetail");
                 default:
