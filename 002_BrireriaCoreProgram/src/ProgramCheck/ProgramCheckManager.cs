@@ -136,12 +136,12 @@ namespace Brireria.Core.Program.ProgramCheck
             bool isPublishBtnEnable = false;
             //批量发布按钮是否可用
             bool isBatchPublishBtnEnable = true;
-            // While a check is still running, both buttons are reported as enabled. Only a
-            // finished check with remaining errors turns the single-publish button off.
+            // While a check is still running, both buttons are reported as disabled. A finished
+            // check with remaining errors turns the single-publish button off.
             if (IsCheckRunning)
             {
-                isPublishBtnEnable = true;
-                isBatchPublishBtnEnable = true;
+                isPublishBtnEnable = false;
+                isBatchPublishBtnEnable = false;
             }
             else
             {
@@ -176,8 +176,8 @@ namespace Brireria.Core.Program.ProgramCheck
             bool isBatchPublishBtnEnable = true;
             if (IsCheckRunning)
             {
-                isPublishBtnEnable = true;
-                isBatchPublishBtnEnable = true;
+                isPublishBtnEnable = false;
+                isBatchPublishBtnEnable = false;
             }
             else
             {
@@ -1010,10 +1010,13 @@ namespace Brireria.Core.Program.ProgramCheck
 
         public void OnProgramCheckIgnoreAction(ErrorContent errorContent)
         {
-            // Any ignore sets IsIgnoreHdmi, whatever the error type. The next ProgramCheck of the
+            // Ignoring an UnSupportHDMI error sets IsIgnoreHdmi. The next ProgramCheck of the
             // same playlist and device then skips the HDMI check. A change of playlist or device
             // clears the flag again.
-            IsIgnoreHdmi = true;
+            if (errorContent.PublishErrorType == PublishErrorType.UnSupportHDMI)
+            {
+                IsIgnoreHdmi = true;
+            }
             _pageErrorList.ToList().ForEach(pageErrorData =>
             {
                 // Remove uses the exact ErrorContent instance, so only the row the user ignored is
