@@ -91,7 +91,7 @@ namespace Brireria.Core.Program
                 return;
             }
 
-            if (item.IsUserBkMusicDuration == 1)
+            if (item.IsUserBkMusicDuration == 1 && item.Page != null)
             {
                 // With background-music timing chosen, the audio list duration replaces the
                 // widget-based value.
