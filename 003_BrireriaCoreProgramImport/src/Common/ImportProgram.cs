@@ -427,6 +427,8 @@ public static class ImportProgram
 
                     source.OriginalDataSource = mediaInfo.Url;
                 }
+                else if (!File.Exists(source.OriginalDataSource))
+                    source.OriginalDataSource = CommonFolderHelper.GetMediaPath(Path.GetFileName(source.DataSource));
                 else
                     NLogHelper.LogInfo(
                         $"文字点对点图片文件已存在，跳过下载 {source.OriginalDataSource}");
