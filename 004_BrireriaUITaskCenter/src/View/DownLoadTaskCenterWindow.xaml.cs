@@ -41,9 +41,8 @@ namespace Brireria.UI.TaskCenter.View
         /// </summary>
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
-            // Clicking close clears all download tasks through the view model; the CloseRequested
-            // event is not raised here.
-            ViewModel.DeleteAllTaskCommand.Execute(null);
+            // Clicking close raises the CloseRequested event so the host can close this view.
+            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
         #endregion
