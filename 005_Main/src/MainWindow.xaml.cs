@@ -354,7 +354,7 @@ namespace Main
         {
             if (e.ChangedButton == MouseButton.Left)
             {
-                DragResize(WindowResizeDirection.BottomRight);
+                DragResize(WindowResizeDirection.Left);
             }
         }
 
