@@ -76,7 +76,7 @@ public class SingleScreenRightSelector : Brireria.Base.Utils.Helper.WpfPageHelpe
             // page stays.
             if (currentItem.DeviceModel.Status == DeviceStatus.Offline)
             {
-                _pagePathByScreenState = PagePathScreenOnline;
+                _pagePathByScreenState = PagePathScreenOffline;
                 NLogHelper.LogDebug("右侧页面地址 , 设备已离线 >>" + _pagePathByScreenState);
 
                 // Runs after the assignment so that a device being upgraded gets the upgrading
