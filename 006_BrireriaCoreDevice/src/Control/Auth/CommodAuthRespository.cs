@@ -25,6 +25,8 @@ namespace brireria.Core.Device.Control.Auth
         /// </summary>
         private bool _isConnecting = false;
 
+        private readonly object _connectLock = new object();
+
         private TcpConnectErrorCode _tcpConnectErrorCode;
 
         private LoginType _loginType;
@@ -44,23 +46,29 @@ namespace brireria.Core.Device.Control.Auth
         /// </summary>
         public ConnectResult Connect(bool autoLogin, string password, string username = "admin", bool isRetry = false, int retryCount = 0)
         {
-            // Only one connect may run at a time; a second caller gets Connecting, and since that
-            // goes through OnConnectResult it also clears the flag the first attempt set.
-            if (_isConnecting)
+            // Only one connect may run at a time; a second caller gets Connecting, and the flag
+            // the first attempt set is left in place.
+            lock (_connectLock)
             {
-                return OnConnectResult(new Connecting());
+                if (_isConnecting)
+                {
+                    return new Connecting();
+                }
+                _isConnecting = true;
             }
-            _isConnecting = true;
             return ConnectTcp(autoLogin, password, username, LoginType.Screen);
         }
 
         public async Task<ConnectResult> ConnectAsync(bool autoLogin, string password, string username = "admin", bool isRetry = false, int retryCount = 0)
         {
-            if (_isConnecting)
+            lock (_connectLock)
             {
-                return OnConnectResult(new Connecting());
+                if (_isConnecting)
+                {
+                    return new Connecting();
+                }
+                _isConnecting = true;
             }
-            _isConnecting = true;
             try
             {
                 return await Task.Run(() => ConnectTcp(autoLogin, password, username, LoginType.Screen));
