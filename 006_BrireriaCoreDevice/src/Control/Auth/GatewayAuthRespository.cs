@@ -36,8 +36,8 @@ class GatewayAuthRespository : BaseRepository, IAuthRepository
 
     private ConnectResult OnConnectResult(ConnectResult connectResult)
     {
-        // Every exit path is meant to return through here so the in-progress flag is cleared. A
-        // return that skips it would make later calls get Connecting.
+        // Every exit path except the Connecting rejection is meant to return through here so the
+        // in-progress flag is cleared. A return that skips it would make later calls get Connecting.
         _isConnecting = false;
         return connectResult;
     }
@@ -52,7 +52,7 @@ class GatewayAuthRespository : BaseRepository, IAuthRepository
     {
         if (!isRetry && _isConnecting)
         {
-            return OnConnectResult(new Connecting());
+            return new Connecting();
         }
 
         _isConnecting = true;
@@ -128,7 +128,7 @@ class GatewayAuthRespository : BaseRepository, IAuthRepository
     {
         if (!isRetry && _isConnecting)
         {
-            return OnConnectResult(new Connecting());
+            return new Connecting();
         }
 
         // Only the outermost call owns the flag. The finally block clears it only when isRetry is
