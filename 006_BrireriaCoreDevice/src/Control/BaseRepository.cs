@@ -44,7 +44,7 @@ public class BaseRepository(DeviceModel deviceModel)
                 (outcome, delay, retryCount, context) =>
                 {
                     // 重试打印日志
-                    NLogHelper.LogInfo(LogModuleType.Publish, $"{DeviceModel.Sn} 第 {retryCount} 次重试，间隔 {delay.TotalSeconds}秒，错误：{outcome.Result.Message}");
+                    NLogHelper.LogInfo(LogModuleType.Publish, $"{DeviceModel.Sn} 第 {retryCount} 次重试，间隔 {delay.TotalSeconds}秒，错误：{outcome.Exception?.Message ?? outcome.Result?.Message}");
                 }).ExecuteAsync(async () =>
             {
                 // Turns the callback upload into a task, so Polly can see the result. If the

@@ -281,7 +281,7 @@ namespace brireria.Core.Device.Control.Publish
                     {
                         // 这里是同步回调，不能 await
                         NLogHelper.LogInfo(LogModuleType.Publish,
-                            $"{DeviceModel.Sn} 第 {retryCount} 次重试，间隔 {delay.TotalSeconds}秒，错误：{outcome.Result.Message}");
+                            $"{DeviceModel.Sn} 第 {retryCount} 次重试，间隔 {delay.TotalSeconds}秒，错误：{outcome.Exception?.Message ?? outcome.Result?.Message}");
                     })
                 .ExecuteAsync(async () =>
                 {
