@@ -277,7 +277,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 JTData? deviceRunData = result.Data;
                 // The query ID is 6, and the answer ID is 7. Byte 1 of the answer is the protocol
                 // value.
-                if (deviceRunData is not null && SuccessData(result, deviceRunData) && deviceRunData.TrafficData![0] == 7)
+                if (deviceRunData is not null && SuccessData(result, deviceRunData, 1) && deviceRunData.TrafficData![0] == 7)
                 {
                     NLogHelper.LogDebug("Success：" + BitConverter.ToString(result.Data.TrafficData));
                     ResultData<SwitchingProtocol?> dataInfo = new ResultData<SwitchingProtocol?>(result.Code, null, null, null, null)
@@ -468,7 +468,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                         OriginalMessage = result.OriginalMessage,
                         Data = new Encryption
                         {
-                            Encry = result.Data?.TrafficData?[1] ?? 0,
+                            Encry = result.Data?.TrafficData?.Length > 1 ? result.Data!.TrafficData![1] : (byte)0,
                         }
                     };
                     onResult?.Invoke(dataInfo);

@@ -80,7 +80,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
             {
                 var recevData = result.Data;
                 // 成功返回：0x7E 0x89 0x01 ... CHKSUM 0x7E  
-                if (recevData is not null && SuccessData(result, recevData) && recevData.TrafficData[0] == 0x89 && recevData.TrafficData[1] == SUCCESS_CODE)
+                if (recevData is not null && SuccessData(result, recevData, 1) && recevData.TrafficData[0] == 0x89 && recevData.TrafficData[1] == SUCCESS_CODE)
                 {
                     SetResultInvoke<bool>(result, onResult, true);
                 }
