@@ -1,17 +1,16 @@
 using System.Text.Json.Serialization;
-using Newtonsoft.Json.Converters;
 
 namespace brireria.Core.Device.Control.NetWork
 {
 	/// <summary>
 	/// WIFI连接状态码
 	/// </summary>
-	[JsonConverter(typeof(StringEnumConverter))]
+	[JsonConverter(typeof(JsonStringEnumConverter))]
 	public enum AccessPointState : byte
 	{
 		/// <summary>
-		/// Stored as a byte. The attribute is the System.Text.Json one, based on the using
-		/// directives, but it is given a Newtonsoft converter type.
+		/// Stored as a byte. The attribute is the System.Text.Json one, with its own string enum
+		/// converter; Newtonsoft reads and writes the numbers the device sends.
 		/// </summary>
 		Idle = 0,
 		Configured = 1,
