@@ -338,7 +338,7 @@ public class TerminalState
                 }),
             },
             // Control/NetWork/model/MobileNetwork.cs, NetworkConfiguration.cs HardwareExisted: a working 4G
-            // module (EC20F), one SIM (simMode 2 is read as a physical SIM), one built-in APN in use,
+            // module (EC20F), one physical SIM (simMode 1), one built-in APN in use,
             // airplane mode off; mobileNetState 1 is connected
             ["/terminal/core/v1/net/mobile/module/exist"] = new JsonObject { ["existed"] = true },
             ["/terminal/core/v1/net/module/work/status"] = new JsonObject { ["enable"] = true },
@@ -363,7 +363,7 @@ public class TerminalState
                 }),
             },
             ["/terminal/core/v1/airplane/mode"] = new JsonObject { ["enable"] = false },
-            ["/terminal/core/v1/softsim/mode"] = new JsonObject { ["simMode"] = 2 },
+            ["/terminal/core/v1/softsim/mode"] = new JsonObject { ["simMode"] = 1 },
             ["/terminal/core/v1/net/mobile/status"] = new JsonObject { ["mobileNetState"] = 1, ["netType"] = 4 },
             // Model/Publish/FontData.cs
             [FontSupportPath] = new JsonObject { ["supportFonts"] = new JsonArray() },

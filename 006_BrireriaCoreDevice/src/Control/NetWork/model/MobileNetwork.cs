@@ -505,7 +505,7 @@ namespace Brireria.Core.Device.Control.NetWork.model
         /// 2-软sim卡
         /// </summary>
         [JsonIgnore]
-        public bool IsEntitySim => SimMode == 2;
+        public bool IsEntitySim => SimMode == 1;
     }
 
     /// <summary>
