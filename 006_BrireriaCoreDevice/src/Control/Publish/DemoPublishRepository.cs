@@ -69,6 +69,7 @@ namespace brireria.Core.Device.Control.Publish
             _fileList = fileDetailInfos;
             _progressCallback = progressCallback;
             _requestCallback = requestCallback;
+            _programThumbnailPicPath = fileDetailInfos.Find(f => f.FileType == Model.Publish.Enum.FileType.ProgramThumbnailPic)?.FileInfo.Path ?? string.Empty;
             ProgramBaseInfo programBaseInfo =new ProgramBaseInfo();
             BaseSolutionDiscription baseSolutionDiscription = new BaseSolutionDiscription();
             // A PublishRequest without ProgramInfoData, or a JtPublishRequest without Context,
@@ -91,9 +92,7 @@ namespace brireria.Core.Device.Control.Publish
                     isSchedule = publishRequest.ProgramInfoData.isSchedule
                 };
 
-                // The thumbnail path is read here, before the file loop fills it, so a first
-                // publish records an empty thumbnail; later publishes reuse the path kept from an
-                // earlier one.
+                // The thumbnail path was taken from this publish's file list above.
                 DemoProgramDicHelper.AddProgramInfo(DeviceModel.Sn, new ProgramInfo() { 
                     identifier = publishRequest.ProgramInfoData.uuid,
                     name = _programName,
