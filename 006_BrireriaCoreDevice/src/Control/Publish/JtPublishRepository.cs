@@ -133,10 +133,14 @@ namespace brireria.Core.Device.Control.Publish
                 return;
             }
 
-            // The token is replaced only when a source is supplied.
+            // Without a source, the publish runs with no cancellation token.
             if (cancellationTokenSource!=null)
             {
                 _publishCt =  cancellationTokenSource.Token;
+            }
+            else
+            {
+                _publishCt = CancellationToken.None;
             }
          
             // 用GroupBy对List<FileDetailInfo>进行去重，根据Path属性
@@ -153,6 +157,9 @@ namespace brireria.Core.Device.Control.Publish
             _fontFilePaths.Clear();
             _curFileIndex = 0;
             _curFontFileIndex = 0;
+            _allFileSize = 0;
+            _transferred = 0;
+            _progress = 0;
             // Only Media and Font entries are kept. Any other FileType is neither transferred nor
             // counted in _allFileSize.
             foreach (var fileDetailInfo in fileDetailInfos)
@@ -276,6 +283,11 @@ namespace brireria.Core.Device.Control.Publish
                 (GatewayProtocolCallBack<string>)(
                     (ResultData<string> result) => {
                         if (result.IsSuccess)
+                        {
+                            _curFontFileIndex++;
+                            TransferNextFile();
+                        }
+                        else
                         {
                             _curFontFileIndex++;
                             TransferNextFile();
@@ -433,6 +445,7 @@ namespace brireria.Core.Device.Control.Publish
                 else
                 {
                     // Each step of the chain reports failure as code 4.
+                    _isPublishing = false;
                     _requestCallback?.Invoke(ResultData<string>.Error(4,
                         ResourceDictionaryManager.GetResource("Publish_Error")));
                 }
@@ -460,6 +473,7 @@ namespace brireria.Core.Device.Control.Publish
                 }
                 else
                 {
+                    _isPublishing = false;
                     _requestCallback?.Invoke(ResultData<string>.Error(4,
                         ResourceDictionaryManager.GetResource("Publish_Error")));
                 }
@@ -483,10 +497,12 @@ namespace brireria.Core.Device.Control.Publish
                 // the chain.
                 if (data != null && ValidateData(data, 0x1c, 1, 1))
                 {
+                    _isPublishing = false;
                     _requestCallback?.Invoke(ResultData<string>.Success());
                 }
                 else
                 {
+                    _isPublishing = false;
                     _requestCallback?.Invoke(ResultData<string>.Error(4,
                         ResourceDictionaryManager.GetResource("Publish_Error")));
                 }
@@ -507,6 +523,7 @@ namespace brireria.Core.Device.Control.Publish
                 JTData? data = result.Data;
                 if (data != null && ValidateData(data, 0x89, 1, 1))
                 {
+                    _isPublishing = false;
                     _requestCallback?.Invoke(ResultData<string>.Success());
                     // Listeners are notified of the updated programme id only after the device
                     // confirms the update with 0x89. The notification is posted at DataBind
@@ -515,6 +532,7 @@ namespace brireria.Core.Device.Control.Publish
                 }
                 else
                 {
+                    _isPublishing = false;
                     _requestCallback?.Invoke(ResultData<string>.Error(4,
                         ResourceDictionaryManager.GetResource("Publish_Error")));
                 }
