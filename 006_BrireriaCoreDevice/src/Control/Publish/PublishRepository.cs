@@ -163,10 +163,14 @@ namespace brireria.Core.Device.Control.Publish
             }
             NLogHelper.LogDebug(LogModuleType.Publish, DeviceModel.Sn + " 节目发布，开始发布");
 
-            // Without a token source, the token kept from an earlier publish stays in use.
+            // Without a token source, the publish runs without a cancellation token.
             if (cancellationTokenSource != null)
             {
                 _publishCt = cancellationTokenSource.Token;
+            }
+            else
+            {
+                _publishCt = CancellationToken.None;
             }
 
             // 按文件类型排序
@@ -185,6 +189,10 @@ namespace brireria.Core.Device.Control.Publish
             _progressCallback = progressCallback;
 
             _programThumbnailPicName = string.Empty;
+            _curFileIndex = 0;
+            _allFileSize = 0;
+            _transferred = 0;
+            _progress = 0;
 
             StartTransfer();
         }
@@ -774,11 +782,18 @@ namespace brireria.Core.Device.Control.Publish
                         Path.GetFileName(remotePath)
                     )
                 ]), true);
-            // The next file is taken only after the device confirms the font update.
+            // The next file is taken once the device answers the font update; a failed update is
+            // skipped rather than failing the publish.
             GatewayProtocol.Instance.PutAsync<string>((result) =>
             {
                 if (result.IsSuccess)
                 {
+                    _curFileIndex++;
+                    TransferNextFile();
+                }
+                else
+                {
+                    NLogHelper.LogError(DeviceModel.Sn + $" UpdateFont {result.Code} {result.OriginalData}");
                     _curFileIndex++;
                     TransferNextFile();
                 }
