@@ -39,9 +39,9 @@ namespace Brireria.Core.Device.Control.ServerConfig
         public ResultData<string> GetPlayerToken(string url, GetPlayerInfo info)
         {
             var data = HttpsProtocol.Instance.Post<PlayerToken>(url + "/Rest/Players", null, content: info);
-            // Status.FirstOrDefault() throws if the reply carries no status array at all.
+            // Status?.FirstOrDefault() gives null if the reply carries no status array at all.
             if (data != null && data.IsSuccess &&
-                data.Data != null && data.Data.Status.FirstOrDefault() == IServerConfigRepository.RequestOk &&
+                data.Data != null && data.Data.Status?.FirstOrDefault() == IServerConfigRepository.RequestOk &&
                 data.Data.DataModel != null)
             {
                 return ResultData<string>.Success(data.Data.DataModel.Token);
