@@ -270,9 +270,8 @@ public class CommandUpgradeRepository : BaseRepository, IUpgradeRepository
             curlHelper = null!;
             if (errorCode == 0)
             {
-                // A completed upload reports Success(false); callers must not read the value as
-                // the outcome.
-                onResult.Invoke(ResultData<bool>.Success(false));
+                // A completed upload reports Success(true).
+                onResult.Invoke(ResultData<bool>.Success(true));
             }
             else
             {

@@ -100,9 +100,9 @@ namespace Brireria.Core.Device.Control.Upgrade.Local
         {
             GatewayProtocol.Instance.UploadAsync(new GatewayProtocolCallBack<GatewayFilePath>(res =>
             {
-                // Success is reported as Success(false); callers should test IsSuccess, not Data.
+                // A completed upload reports Success(true).
                 if (res.IsSuccess)
-                    onResult.Invoke(ResultData<bool>.Success(false));
+                    onResult.Invoke(ResultData<bool>.Success(true));
                 else
                 {
                     // Logs serial number, file names, code and raw reply before reporting the
