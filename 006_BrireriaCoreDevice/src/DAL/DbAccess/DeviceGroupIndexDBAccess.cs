@@ -44,8 +44,8 @@ namespace Brireria.Core.Device.DAL.DbAccess
 
 		public bool UpdateList(List<DeviceGroupIndexEntity> deviceGroupIndexList)
 		{
-			// This inserts every row rather than updating it, the same as AddList.
-			return deviceGroupIndexList.TrueForAll(x => { return Add(x); });
+			// This updates every row and stops at the first update that fails.
+			return deviceGroupIndexList.TrueForAll(x => { return this.Update(x); });
 		}
 
 		public bool AddOrUpdate(DeviceGroupIndexEntity deviceGroupIndex) {
