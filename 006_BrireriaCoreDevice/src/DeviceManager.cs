@@ -876,8 +876,9 @@ namespace brireria.Core.Device {
                         
             // 如果该设备正在重启，且上线成功（OnlineLogged或OnlineNotLogged），则表示重启成功，移除重启状态
             if (isRestarting) {
-                if (deviceModel.Status == DeviceStatus.OnlineLogged || 
-                    deviceModel.Status == DeviceStatus.OnlineNotLogged) {
+                if (oldDeviceModel.Status == DeviceStatus.Offline &&
+                    (deviceModel.Status == DeviceStatus.OnlineLogged || 
+                    deviceModel.Status == DeviceStatus.OnlineNotLogged)) {
                     NLogHelper.LogInfo($"设备{deviceModel.Sn}重启完成并已上线，从重启列表中移除");
                     RemoveRestartingDevice(deviceModel.Sn);
                     UpdateDeviceAction(deviceModel.Sn, DeviceAction.None);
