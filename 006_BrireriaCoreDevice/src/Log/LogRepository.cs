@@ -100,7 +100,7 @@ namespace Brireria.Core.Device.Log
             GatewayProtocol.Instance.PutAsync<object>(result =>
             {
                 onResult?.Invoke(result);
-            }, DeviceModel, "/terminal/core//v1/sys/log/clear");
+            }, DeviceModel, "/terminal/core/v1/sys/log/clear");
         }
 
         /// <summary>
