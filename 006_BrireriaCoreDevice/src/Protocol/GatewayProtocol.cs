@@ -391,7 +391,7 @@ namespace brireria.Core.Device.Protocol
                 }
             }
 
-            if (string.IsNullOrEmpty(device.Token))
+            if (string.IsNullOrEmpty(token))
             {
                 return new();
             }
