@@ -109,8 +109,10 @@ public class WebSocketMessageRouter {
         }
 
         foreach (var key in keys) {
-            // A key removed after the snapshot was taken makes this indexer throw.
-            _handlers[key].Invoke(topic, sn, data);
+            // A key removed after the snapshot was taken is skipped.
+            if (_handlers.TryGetValue(key, out var handler)) {
+                handler.Invoke(topic, sn, data);
+            }
         }
 
     }
