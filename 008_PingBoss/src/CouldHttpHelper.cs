@@ -30,6 +30,7 @@ namespace PingBoss
                 // Only the "data" member is deserialized; the rest of the reply envelope is
                 // dropped here.
                 var data = JObject.Parse(str_json)["data"];
+                if (data == null) return default(T);
                 return JsonConvert.DeserializeObject<T>(data.ToString());
             }
             else
