@@ -387,7 +387,7 @@ namespace Brireria.UI.Device.ViewModel
             if (window != null)
             {
                 window.Close();
-                if (CancelCallback != null)
+                if (!HasCloseAction && CancelCallback != null)
                 {
                     HasCloseAction = true;
                     CancelCallback();

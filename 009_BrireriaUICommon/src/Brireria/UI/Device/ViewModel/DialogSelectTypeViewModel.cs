@@ -340,7 +340,7 @@ namespace Brireria.UI.Device.ViewModel
             if (obj != null)
             {
                 ((Window)obj).Close();
-                if (CancelCallback != null)
+                if (!HasCloseAction && CancelCallback != null)
                 {
                     HasCloseAction = true;
                     CancelCallback();
