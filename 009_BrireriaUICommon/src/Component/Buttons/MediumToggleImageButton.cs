@@ -190,7 +190,7 @@ public class MediumToggleImageButton : ToggleButton
         {
             if (e.NewValue is bool newIsExist)
             {
-                button.IsExist = newIsExist;
+                button.SetCurrentValue(IsExistProperty, newIsExist);
                 button.UpdateCurrentImagePath();
             }
         }
@@ -219,7 +219,7 @@ public class MediumToggleImageButton : ToggleButton
         {
             if (e.NewValue is bool newIsLoadcompleted)
             {
-                button.IsLoadcompleted = newIsLoadcompleted;
+                button.SetCurrentValue(IsLoadcompletedProperty, newIsLoadcompleted);
                 button.UpdateCurrentImagePath();
             }
         }
@@ -266,7 +266,7 @@ public class MediumToggleImageButton : ToggleButton
      DependencyProperty.Register(
          "MediumDeleteCommand",
          typeof(ICommand),
-         typeof(ImageToggleButton),
+         typeof(MediumToggleImageButton),
          new PropertyMetadata(null));
 
     /// <summary>
