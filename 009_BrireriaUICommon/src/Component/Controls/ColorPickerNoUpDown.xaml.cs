@@ -356,9 +356,12 @@ public partial class ColorPickerNoUpDown : UserControl
 
     private void ColorPickerNoUpDownButton_Click(object sender, RoutedEventArgs e)
     {
-        // IsOpen is bound two-way to the button's IsChecked, so the button state follows, and
-        // StaysOpen false closes it on outside clicks.
-        ColorPickerNoUpDownPopup.IsOpen = !ColorPickerNoUpDownPopup.IsOpen;
+        // IsOpen is bound two-way to the button's IsChecked, which the click has already toggled,
+        // so the popup follows the button state, and StaysOpen false closes it on outside clicks.
+        if (sender is System.Windows.Controls.Primitives.ToggleButton toggle)
+            ColorPickerNoUpDownPopup.IsOpen = toggle.IsChecked == true;
+        else
+            ColorPickerNoUpDownPopup.IsOpen = !ColorPickerNoUpDownPopup.IsOpen;
     }
 
     private void ColorCanvas_MouseMove(object sender, MouseEventArgs e)
