@@ -169,10 +169,13 @@ namespace Brireria.UI.Common.Component.Controls
                         {
                             if (item != null && item.ToString().Contains(Text))
                             {
-                                var newItem = Activator.CreateInstance(item.GetType());
+                                var newItem = item;
                                 foreach (PropertyInfo propertyInfo in properties)
                                 {
-                                    propertyInfo.SetValue(newItem, propertyInfo.GetValue(item));
+                                    if (propertyInfo.CanWrite)
+                                    {
+                                        propertyInfo.SetValue(newItem, propertyInfo.GetValue(item));
+                                    }
                                 }
                                 if (newItem != null)
                                 {
@@ -195,7 +198,7 @@ namespace Brireria.UI.Common.Component.Controls
                                     // for example "Ab" matches "cab" and "ABC".
                                     if (propVale.ToString().ToUpper().Contains(Text.ToUpper(), StringComparison.OrdinalIgnoreCase))
                                     {
-                                        var newItem = Activator.CreateInstance(item.GetType());
+                                        var newItem = item;
                                         foreach (PropertyInfo propertyInfo in properties)
                                         {
                                             if (propertyInfo.CanWrite)
@@ -271,7 +274,7 @@ namespace Brireria.UI.Common.Component.Controls
                         var itemObject = itemsSource[i];
                         if (selectData != null)
                         {
-                            if (string.Compare($"{FirstProp?.GetValue(itemObject)}", $"{FirstProp?.GetValue(selectData)}", true) == 0)
+                            if (string.Compare($"{(FirstProp != null ? FirstProp.GetValue(itemObject) : itemObject)}", $"{(FirstProp != null ? FirstProp.GetValue(selectData) : selectData)}", true) == 0)
                             {
                                 selectData = itemObject;
                                 flagChanged = true;
@@ -281,7 +284,7 @@ namespace Brireria.UI.Common.Component.Controls
                         }
                         else
                         {
-                            if (string.Compare($"{FirstProp?.GetValue(itemObject)}", curText, true) == 0)
+                            if (string.Compare($"{(FirstProp != null ? FirstProp.GetValue(itemObject) : itemObject)}", curText, true) == 0)
                             {
                                 selectData = itemObject;
                                 flagChanged = true;
@@ -296,17 +299,17 @@ namespace Brireria.UI.Common.Component.Controls
                 }
 
                 // Refills the bound list from the snapshot in order and reselects the item whose
-                // display value matches, case-insensitively; the loop returns on that match before
-                // the rest of the snapshot is added back.
+                // display value matches, case-insensitively; the rest of the snapshot is still added
+                // back after that match.
                 itemsSource.Clear();
                 for (int i = 0; i < DataSoruce.Count; i++)
                 {
                     var itemObject = DataSoruce[i];
                     itemsSource.Add(itemObject);
-                    if (selectData != null && string.Compare($"{FirstProp.GetValue(itemObject)}", $"{FirstProp.GetValue(selectData)}", true) == 0)
+                    if (selectData != null && string.Compare($"{(FirstProp != null ? FirstProp.GetValue(itemObject) : itemObject)}", $"{(FirstProp != null ? FirstProp.GetValue(selectData) : selectData)}", true) == 0)
                     {
                         SelectedItem = itemObject;
-                        return;
+                        selectData = null;
                     }
                 }
             }
@@ -349,7 +352,7 @@ namespace Brireria.UI.Common.Component.Controls
                 {
                     if (item != null && item.ToString().Contains(Text))
                     {
-                        var newItem = Activator.CreateInstance(item.GetType());
+                        var newItem = item;
                         foreach (PropertyInfo propertyInfo in properties)
                         {
                             if (propertyInfo.CanWrite)
@@ -374,10 +377,9 @@ namespace Brireria.UI.Common.Component.Controls
                     {
                         if (propVale.ToString().ToUpper().Contains(this.Text.ToUpper(), StringComparison.OrdinalIgnoreCase))
                         {
-                            // Matches are added as shallow copies made through the parameterless
-                            // constructor and writable properties; a type without such a
-                            // constructor throws here.
-                            var newItem = Activator.CreateInstance(item.GetType());
+                            // Matches are added as the snapshot's own items, so the bound list
+                            // keeps the view model's objects.
+                            var newItem = item;
                             foreach (PropertyInfo propertyInfo in properties)
                             {
                                 if (propertyInfo.CanWrite)
