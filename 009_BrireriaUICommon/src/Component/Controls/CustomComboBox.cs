@@ -86,7 +86,7 @@ namespace Brireria.UI.Common.Component.Controls
                 {
                     // Reassigns the value that is already current; this does not raise a second
                     // change.
-                    customComboBox.SelectedItem = selectedItem;
+                    customComboBox.SetCurrentValue(SelectedItemProperty, selectedItem);
                     customComboBox.OnSelectedChanged?.Invoke(selectedItem);
                 }
             }
