@@ -38,6 +38,13 @@ namespace Brireria.UI.Common.Component.Controls
         public CustomDatePicker()
         {
             GoToTodayCommand = new RelayCommand(GoToday_Click);
+            Unloaded += (s, e) => _textDescriptor?.RemoveValueChanged(this, OnTextPropertyChanged);
+            Loaded += (s, e) =>
+            {
+                // 重新加载时恢复订阅，先移除避免重复
+                _textDescriptor?.RemoveValueChanged(this, OnTextPropertyChanged);
+                _textDescriptor?.AddValueChanged(this, OnTextPropertyChanged);
+            };
         }
         public DatePickerTextBox? textBox;
         private Popup? popup;
