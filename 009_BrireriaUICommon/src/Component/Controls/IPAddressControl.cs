@@ -186,6 +186,7 @@ public class IpAddressControl : Control
                 ProcessLeadingZeros(currentNumbericTextBox);
 
                 if (oldText.Length < 3) return;
+                if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))) return;
 
                 if (index % numbericTextBoxs.Count == numbericTextBoxs.Count - 1) return;
 
