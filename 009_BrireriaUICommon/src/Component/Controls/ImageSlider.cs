@@ -295,12 +295,13 @@ public class ImageSlider : Slider
         if (_thumb == null)
             return;
 
-        // Within 0.01 of the minimum with a MinThumbImage set, the min image is shown; every other
-        // case shows DefaultLeftIcon.
+        // Within 0.01 of the minimum with a MinThumbImage set, the min image is shown; within 0.01
+        // of the maximum with a MaxThumbImage set, the max image is shown; every other case shows
+        // DefaultLeftIcon.
         if (Value <= Minimum + 0.01 && MinThumbImage != null)
             CurrentLeftIcon = MinThumbImage;
         else if (Value >= Maximum - 0.01 && MaxThumbImage != null)
-            CurrentLeftIcon = DefaultLeftIcon;
+            CurrentLeftIcon = MaxThumbImage;
         else
             CurrentLeftIcon = DefaultLeftIcon;
     }
