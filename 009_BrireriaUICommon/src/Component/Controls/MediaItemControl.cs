@@ -88,12 +88,19 @@ namespace Brireria.UI.Common.Component.Controls
         /// <returns></returns>
         private string GetResolution(string filePath)
         {
-            // Unlike GetThumbnail this has no try/catch, so a missing or corrupt image file throws
-            // out of the constructor.
+            // Like GetThumbnail this catches load failures, so a missing or corrupt image file
+            // yields an empty resolution text.
             if (IsImageFile(filePath))
             {
-                using System.Drawing.Bitmap bitmap = new(filePath);
-                return $"{bitmap.Width}x{bitmap.Height}";
+                try
+                {
+                    using System.Drawing.Bitmap bitmap = new(filePath);
+                    return $"{bitmap.Width}x{bitmap.Height}";
+                }
+                catch (Exception)
+                {
+                    return "";
+                }
             }
             else if (IsVideoFile(filePath))
             {
