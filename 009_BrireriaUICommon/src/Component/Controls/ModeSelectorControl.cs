@@ -196,6 +196,7 @@ namespace Brireria.UI.Common.Component.Controls
         {
             // This value and the one OnButtonChecked takes from the button Tag are both written on
             // a click, and the last writer wins.
+            if (KeepChecked(sender)) return;
             SelectedMode = "Stop";
             StopSelected?.Invoke(this, e); // 分发事件
         }
@@ -205,6 +206,7 @@ namespace Brireria.UI.Common.Component.Controls
         /// </summary>
         private void OnScrollButtonClick(object sender, RoutedEventArgs e)
         {
+            if (KeepChecked(sender)) return;
             SelectedMode = "Scroll";
             ScrollSelected?.Invoke(this, e);//分发事件
         }
@@ -214,6 +216,7 @@ namespace Brireria.UI.Common.Component.Controls
         /// </summary>
         private void OnPageTurnButtonClick(object sender, RoutedEventArgs e)
         {
+            if (KeepChecked(sender)) return;
             SelectedMode = "PageTurn";
             PageTurnSelected?.Invoke(this, e);
         }
@@ -236,6 +239,17 @@ namespace Brireria.UI.Common.Component.Controls
 
         }
 
+
+        // 点击已选中的按钮时保持其选中状态，返回 true 表示无需再分发事件
+        private static bool KeepChecked(object sender)
+        {
+            if (sender is ToggleButton button && button.IsChecked != true)
+            {
+                button.IsChecked = true;
+                return true;
+            }
+            return false;
+        }
 
         #endregion
     }
