@@ -69,9 +69,10 @@ namespace Brireria.UI.Common.Component.Controls
                         {
                             RoutedEvent = UIElement.MouseWheelEvent
                         };
-                        // Raising a fresh bubbling MouseWheel from this element lets the parent
-                        // ScrollViewer scroll.
-                        element.RaiseEvent(newEvent);
+                        // Raising a fresh bubbling MouseWheel from this element's visual parent lets
+                        // the parent ScrollViewer scroll.
+                        var target = VisualTreeHelper.GetParent(element) as UIElement ?? element;
+                        target.RaiseEvent(newEvent);
                     }
                 }
             }
