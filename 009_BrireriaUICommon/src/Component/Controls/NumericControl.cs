@@ -161,9 +161,8 @@ namespace Brireria.UI.Common.Component.Controls
             NumericControl self = (NumericControl)d;
             //强制转化MinValue属性，因为最大值变了，所以最小值可能不在范围里
             self.CoerceValue(MinValueProperty);
-            // Re-runs Value through its metadata, but ValueProperty registers no coerce callback,
-            // so this alone does not clamp Value.
-            self.CoerceValue(ValueProperty);
+            // ValueProperty registers no coerce callback, so Value is clamped to the new range here.
+            ClampValueToRange(self);
         }
 
         /// <summary>
@@ -198,7 +197,16 @@ namespace Brireria.UI.Common.Component.Controls
             //强制转化MaxValue属性，因为最小值变了，所以最大值可能不在范围里了
             self.CoerceValue(MaxValueProperty);
             //强制转化Value属性，因为最小值变了，所以当前的Value可能不在范围里了
-            self.CoerceValue(ValueProperty);
+            ClampValueToRange(self);
+        }
+
+        private static void ClampValueToRange(NumericControl self)
+        {
+            double clamped = CheckValue(self, self.Value);
+            if (!clamped.Equals(self.Value))
+            {
+                self.Value = clamped;
+            }
         }
 
         /// <summary>
