@@ -79,8 +79,8 @@ namespace Brireria.UI.Common.Component.Controls
         private static void MaxValueChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             NumericDoubleControl sc = (NumericDoubleControl)d;
-            // Changing one limit re-coerces the other limit and Value; no coerce callbacks are
-            // registered, so these calls only re-run default coercion.
+            // Changing one limit re-coerces the other limit and Value; only MinValue has a coerce
+            // callback, which holds it at or below MaxValue.
             sc.CoerceValue(MinValueProperty);
             sc.CoerceValue(ValueProperty);
         }
@@ -94,7 +94,14 @@ namespace Brireria.UI.Common.Component.Controls
         }
 
         public static readonly DependencyProperty MinValueProperty =
-            DependencyProperty.Register("MinValue", typeof(long), typeof(NumericDoubleControl), new FrameworkPropertyMetadata(0L, MinValueChangedCallback));
+            DependencyProperty.Register("MinValue", typeof(long), typeof(NumericDoubleControl), new FrameworkPropertyMetadata(0L, MinValueChangedCallback, coerceMinValueCallback));
+
+        private static object coerceMinValueCallback(DependencyObject d, object value)
+        {
+            NumericDoubleControl sc = (NumericDoubleControl)d;
+            long min = (long)value;
+            return min > sc.MaxValue ? sc.MaxValue : min;
+        }
 
         private static void MinValueChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -212,7 +219,7 @@ namespace Brireria.UI.Common.Component.Controls
             {
                 // With no PointCount, the decimals shown match the step: Increment 250 gives
                 // "0.25" and two places, Increment 2000 gives "2" and falls back to one place.
-                string[] s = (Increment / 1000.0F).ToString().Split('.');
+                string[] s = (Increment / 1000.0F).ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
                 if (s.Length > 1)
                 {
                     pc = s[s.Length - 1].Length;
@@ -244,7 +251,7 @@ namespace Brireria.UI.Common.Component.Controls
             // Parsing follows the current culture's decimal separator; unparsable text is left as
             // typed and Value is unchanged.
             if (double.TryParse(PART_TextBox.Text, out double res))
-                update_TextBox_Text((long)(res * 1000));
+                update_TextBox_Text((long)System.Math.Round(res * 1000));
         }
 
 
