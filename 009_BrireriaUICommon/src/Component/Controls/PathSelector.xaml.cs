@@ -77,8 +77,8 @@ namespace Brireria.UI.Common.Component.Controls
                 SelectedPath = dialog.FileName;
                 // DriveInfo accepts a full path and uses its root, so any folder on a removable
                 // drive is reduced to that drive's root, e.g. E:\data\x becomes E:\.
-                System.IO.DriveInfo driveInfo = new(SelectedPath);
-                if (driveInfo.DriveType == System.IO.DriveType.Removable)
+                System.IO.DriveInfo driveInfo = SelectedPath.StartsWith(@"\\") ? null : new System.IO.DriveInfo(SelectedPath);
+                if (driveInfo?.DriveType == System.IO.DriveType.Removable)
                 {
                     // The folder briefly holds the full path first, so bindings can see two
                     // updates.
