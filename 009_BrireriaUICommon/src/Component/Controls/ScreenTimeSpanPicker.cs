@@ -410,7 +410,7 @@ public class ScreenTimeSpanPicker:Control
             // minutes to 59, not the whole value.
             if (ScreenMaxTimeSpan>= ScreenMinTimeSpan && ScreenMaxTimeSpan!= TimeSpan.Zero && new TimeSpan(ScreenHour,ScreenMinute,ScreenSecond) > ScreenMaxTimeSpan)
             {
-                this.SetValue(ScreenHourProperty, ScreenMaxTimeSpan.Hours);
+                this.SetValue(ScreenHourProperty, (int)ScreenMaxTimeSpan.TotalHours);
             }
             SetTimeSpanValue();
         }
@@ -570,7 +570,7 @@ public class ScreenTimeSpanPicker:Control
     });
     /// <summary>
     /// Steps the part whose Focusable flag is set, reading its current text rather than the
-    /// property; non-numeric text makes Convert.ToInt32 throw.
+    /// property; non-numeric text falls back to the property value.
     /// </summary>
     public void OnUpDownTime(object obj)
     {
@@ -583,7 +583,7 @@ public class ScreenTimeSpanPicker:Control
             case "Up":
                 if (HourFocusable)
                 {
-                    int hour=Convert.ToInt32(hourTbx.Text.ToString());
+                    int hour=int.TryParse(hourTbx.Text, out var parsedHour) ? parsedHour : ScreenHour;
                     // Upper wrap is fixed at 596 here, independent of ScreenMaxHourValue; stepping
                     // beyond the limits is left to OnPropertyChanged's wrapping.
                     if (hour>=596)
@@ -601,7 +601,7 @@ public class ScreenTimeSpanPicker:Control
                 }
                 else if (MinFocusable)
                 {
-                    int min=Convert.ToInt32(minTbx.Text.ToString());
+                    int min=int.TryParse(minTbx.Text, out var parsedMin) ? parsedMin : ScreenMinute;
                     if (min>59)
                     {
                         SetValue(ScreenMinuteProperty,0);
@@ -617,7 +617,7 @@ public class ScreenTimeSpanPicker:Control
                 }
                 else if (SecFocusable)
                 {
-                    int sec=Convert.ToInt32(secTbx.Text.ToString());
+                    int sec=int.TryParse(secTbx.Text, out var parsedSec) ? parsedSec : ScreenSecond;
                     if (sec>59)
                     {
                         SetValue(ScreenSecondProperty,0);
@@ -635,7 +635,7 @@ public class ScreenTimeSpanPicker:Control
             case "Down":
                 if (HourFocusable)
                 {
-                    int hour=Convert.ToInt32(hourTbx.Text.ToString());
+                    int hour=int.TryParse(hourTbx.Text, out var parsedHour) ? parsedHour : ScreenHour;
                     if (hour>=596)
                     {
                         SetValue(ScreenHourProperty,0);
@@ -653,7 +653,7 @@ public class ScreenTimeSpanPicker:Control
                 }
                 else if (MinFocusable)
                 {
-                    int min=Convert.ToInt32(minTbx.Text.ToString());
+                    int min=int.TryParse(minTbx.Text, out var parsedMin) ? parsedMin : ScreenMinute;
                     if (min>59)
                     {
                         SetValue(ScreenMinuteProperty,0);
@@ -669,7 +669,7 @@ public class ScreenTimeSpanPicker:Control
                 }
                 else if (SecFocusable)
                 {
-                    int sec=Convert.ToInt32(secTbx.Text.ToString());
+                    int sec=int.TryParse(secTbx.Text, out var parsedSec) ? parsedSec : ScreenSecond;
                     if (sec>59)
                     {
                         SetValue(ScreenSecondProperty,0);
