@@ -305,9 +305,9 @@ namespace Brireria.UI.Common.Component.Controls
                 var terminalFontInfo = comboBox.SelectedItem as TerminalFontInfo;
                 var currentSelected = this.SelectedItem as TerminalFontInfo;
                 // The bound property is written only when the family really differs. If the
-                // current value is null, nothing is written at all. UpdateSource pushes the value
+                // current value is null, the choice is always written. UpdateSource pushes the value
                 // back explicitly, so the choice reaches the bound model.
-                if (currentSelected != null && currentSelected.FontFamilyName != terminalFontInfo.FontFamilyName)
+                if (currentSelected == null || currentSelected.FontFamilyName != terminalFontInfo.FontFamilyName)
                 {
                     // 直接更新 DependencyProperty
                     SetValue(SelectedItemProperty, terminalFontInfo);
