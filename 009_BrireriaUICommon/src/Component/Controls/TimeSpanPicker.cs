@@ -327,21 +327,21 @@ namespace Brireria.UI.Common.Component.Controls
             if (HourFocusable)
             {
                 // The box text is read directly, so typed text that has not yet been committed to
-                // Hour is what gets stepped. Text that is not a number throws here.
-                int hour = Convert.ToInt32(hourTbx.Text.ToString());
+                // Hour is what gets stepped. Text that is not a number steps the current Hour.
+                int hour = int.TryParse(hourTbx.Text, out hour) ? hour : Hour;
                 // MaxHourValue is used here as the step limit. The result is clamped again by
                 // ProcessHourValue when Hour changes.
                 Hour = ProcessValue(hour, MaxHourValue, 0, isUp);
             }
             else if (MinFocusable)
             {
-                int min = Convert.ToInt32(minTbx.Text.ToString());
+                int min = int.TryParse(minTbx.Text, out min) ? min : Minute;
 
                 Minute = ProcessValue(min, 59, 0, isUp);
             }
             else if (SecFocusable)
             {
-                int sec = Convert.ToInt32(secTbx.Text.ToString());
+                int sec = int.TryParse(secTbx.Text, out sec) ? sec : Second;
 
                 Second = ProcessValue(sec, 59, 0, isUp);
             }
@@ -465,7 +465,7 @@ namespace Brireria.UI.Common.Component.Controls
 
         /// <summary>
         /// This is the upper bound for Hour when the up/down buttons are used. The bound used for
-        /// clamping is also limited by MaxTimeSpan.Hours.
+        /// clamping is also limited by the whole hours of MaxTimeSpan.
         /// </summary>
         public static readonly DependencyProperty MaxHourValueProperty =
           DependencyProperty.Register("MaxHourValue", typeof(int), typeof(TimeSpanPicker), new PropertyMetadata(595, null));
@@ -510,9 +510,9 @@ namespace Brireria.UI.Common.Component.Controls
         /// <returns></returns>
         private int ProcessHourValue(int hour)
         {
-            // A zero MaxTimeSpan means no limit from it. TimeSpan.Hours excludes days, so a limit
-            // of 1 day 2 h caps hours at 2.
-            int max = (this.MaxTimeSpan != TimeSpan.Zero ? Math.Min(this.MaxTimeSpan.Hours, this.MaxHourValue) : this.MaxHourValue);
+            // A zero MaxTimeSpan means no limit from it. Days count as hours, so a limit
+            // of 1 day 2 h caps hours at 26.
+            int max = (this.MaxTimeSpan != TimeSpan.Zero ? Math.Min((int)this.MaxTimeSpan.TotalHours, this.MaxHourValue) : this.MaxHourValue);
             int min = (this.MinTimeSpan != TimeSpan.Zero ? Math.Max(this.MinTimeSpan.Hours, 0) : 0);
             // If the limits cross, min wins, so the range is never empty.
             max = Math.Max(max, min);
@@ -524,7 +524,7 @@ namespace Brireria.UI.Common.Component.Controls
             // falls back to the max hours.
             if (new TimeSpan(h, this.Minute, this.Second) > this.MaxTimeSpan)
             {
-                return this.MaxTimeSpan.Hours;
+                return (int)this.MaxTimeSpan.TotalHours;
             }
             else
             {
@@ -539,9 +539,9 @@ namespace Brireria.UI.Common.Component.Controls
         /// <returns></returns>
         private int ProcessMinuteValue(int minute)
         {
-            // Minutes are clamped to MaxTimeSpan.Minutes whatever the hour is. Example: with a max
-            // of 23:30:00, minute 45 becomes 30 even when the hour is 1.
-            int max = (this.MaxTimeSpan != TimeSpan.Zero ? Math.Min(this.MaxTimeSpan.Minutes, 59) : 59);
+            // Minutes are clamped to MaxTimeSpan.Minutes only for a limit under one hour; otherwise
+            // the whole-duration check below applies. Example: with a max of 23:30:00, minute 45 stays when the hour is 1.
+            int max = (this.MaxTimeSpan != TimeSpan.Zero && this.MaxTimeSpan.TotalHours < 1 ? Math.Min(this.MaxTimeSpan.Minutes, 59) : 59);
             int min = (this.MinTimeSpan != TimeSpan.Zero ? Math.Max(this.MinTimeSpan.Minutes, 0) : 0);
             max = Math.Max(max, min);
 
@@ -564,7 +564,7 @@ namespace Brireria.UI.Common.Component.Controls
         /// <returns></returns>
         private int ProcessSecondValue(int second)
         {
-            int max = (this.MaxTimeSpan != TimeSpan.Zero ? Math.Min(this.MaxTimeSpan.Seconds, 59) : 59);
+            int max = (this.MaxTimeSpan != TimeSpan.Zero && this.MaxTimeSpan.TotalMinutes < 1 ? Math.Min(this.MaxTimeSpan.Seconds, 59) : 59);
             int min = 0;
             // MinTimeSpan.Seconds applies only when hour and minute are both 0, so 0:00:00 is
             // raised to the minimum while 0:01:00 is allowed.
