@@ -41,6 +41,24 @@ namespace Brireria.UI.Common.Component.Controls
             var textDescriptor = System.ComponentModel.DependencyPropertyDescriptor
             .FromProperty(ComboBox.TextProperty, typeof(TopItemComboBox));
             textDescriptor.AddValueChanged(this, OnTextChanged);
+
+            Loaded += (s, e) => SetDescriptorHandlers(true);
+            Unloaded += (s, e) => SetDescriptorHandlers(false);
+        }
+
+        private void SetDescriptorHandlers(bool attach)
+        {
+            var tagDescriptor = System.ComponentModel.DependencyPropertyDescriptor
+            .FromProperty(TagProperty, typeof(TopItemComboBox));
+            var textDescriptor = System.ComponentModel.DependencyPropertyDescriptor
+            .FromProperty(ComboBox.TextProperty, typeof(TopItemComboBox));
+            tagDescriptor.RemoveValueChanged(this, OnTagChanged);
+            textDescriptor.RemoveValueChanged(this, OnTextChanged);
+            if (attach)
+            {
+                tagDescriptor.AddValueChanged(this, OnTagChanged);
+                textDescriptor.AddValueChanged(this, OnTextChanged);
+            }
         }
 
         public override void OnApplyTemplate()

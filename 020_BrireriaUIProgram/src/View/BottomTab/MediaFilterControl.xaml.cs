@@ -25,6 +25,13 @@ namespace Brireria.UI.Program.View.BottomTab
                 // change.
                 PopupIsOpenChanged(mediunpopup,null);
             };
+            Unloaded += (s, e) =>
+            {
+                if (mediunpopup != null)
+                {
+                    DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).RemoveValueChanged(mediunpopup, PopupIsOpenChanged);
+                }
+            };
         }
 
 
@@ -209,7 +216,9 @@ namespace Brireria.UI.Program.View.BottomTab
             if (mediunpopup != null)
             {
                 // AddValueChanged tracks every IsOpen change, including the popup closing itself
-                // when StaysOpen is false, so the icon always matches the popup state.
+                // when StaysOpen is false, so the icon always matches the popup state. Unloaded
+                // removes it again.
+                DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).RemoveValueChanged(mediunpopup, PopupIsOpenChanged);
                 DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).AddValueChanged(mediunpopup, PopupIsOpenChanged);
             }
         }  
