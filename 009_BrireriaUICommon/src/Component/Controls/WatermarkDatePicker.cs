@@ -149,6 +149,23 @@ namespace Brireria.UI.Common.Component.Controls
         {
             // 设置清空搜索命令
             this.SetValue(ClearSearchCommandProperty, new DelegateCommand<object>(OnClearSearchCommand, (p) => true));
+
+            // 加载时恢复监听，卸载时移除监听
+            this.Loaded += (s, e) =>
+            {
+                if (_textDescriptor != null)
+                {
+                    _textDescriptor.RemoveValueChanged(this, OnTextPropertyChanged);
+                    _textDescriptor.AddValueChanged(this, OnTextPropertyChanged);
+                }
+            };
+            this.Unloaded += (s, e) =>
+            {
+                if (_textDescriptor != null)
+                {
+                    _textDescriptor.RemoveValueChanged(this, OnTextPropertyChanged);
+                }
+            };
         }
 
         /// <summary>
