@@ -77,8 +77,8 @@ namespace Brireria.UI.Common.Component.Images
             ni.Source = ni.LoadingImageSource;
             if (ni.ImageUrlType == "Gateway")
             {
-                // Not awaited, so the loading picture shows until the download completes and a
-                // later URL change can be overwritten by an earlier, slower download.
+                // Not awaited, so the loading picture shows until the download completes; a
+                // download whose URL is no longer current does not set the picture.
                 LoadGatewayImageImpl(ni, url);
             }
             else if (ni.ImageUrlType == "Local")
@@ -96,6 +96,10 @@ namespace Brireria.UI.Common.Component.Images
             try
             {
                 byte[]? bytes = await GatewayProtocol.Instance.DownloadBytes(url);
+                if (ni.ImageUrl != url || ni.ImageUrlType != "Gateway")
+                {
+                    return;
+                }
                 if (bytes != null)
                 {
                     BitmapImage bitmapImage = new BitmapImage();
@@ -117,14 +121,21 @@ namespace Brireria.UI.Common.Component.Images
             }
             catch (Exception ex)
             {
-                ni.Source = ni.ErrorImageSource;
+                if (ni.ImageUrl == url && ni.ImageUrlType == "Gateway")
+                {
+                    ni.Source = ni.ErrorImageSource;
+                }
             }
         }
 
         private static void LoadHttpsImageImpl(NetworkImage ni, string url)
         {
-            // A relative or malformed URL throws here, and nothing in this method catches it.
-            Uri uri = new Uri(url);
+            // A relative or malformed URL shows the error picture.
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
+            {
+                ni.Source = ni.ErrorImageSource;
+                return;
+            }
             BitmapImage bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();
             // Default caching lets WPF download and decode asynchronously after Source is set.
