@@ -109,6 +109,10 @@ namespace Brireria.UI.Common.Component.Images
             try
             {
                 byte[]? bytes = await GatewayProtocol.Instance.DownloadBytes(url);
+                if (ni.ImageUrl != url || ni.ImageUrlType != "Gateway")
+                {
+                    return;
+                }
                 if (bytes != null)
                 {
                     BitmapImage bitmapImage = new BitmapImage();
@@ -132,6 +136,10 @@ namespace Brireria.UI.Common.Component.Images
             }
             catch (Exception ex)
             {
+                if (ni.ImageUrl != url || ni.ImageUrlType != "Gateway")
+                {
+                    return;
+                }
                 ni.Source = ni.ErrorImageSource;
                 ni.SetImageSize();
             }
