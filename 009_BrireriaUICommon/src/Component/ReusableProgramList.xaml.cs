@@ -469,6 +469,8 @@ namespace Brireria.UI.Common.Component
                     SetIsSelected(item, false);
                 }
             }
+
+            UpdateSelectedProperties();
         }
 
         // 辅助方法
@@ -489,10 +491,11 @@ namespace Brireria.UI.Common.Component
             {
                 if (current is T ancestor)
                     return ancestor;
-                // VisualTreeHelper.GetParent accepts only Visual or Visual3D. A click on a text
-                // run, which is content rather than a visual, ends the walk here with an
-                // exception.
-                current = VisualTreeHelper.GetParent(current);
+                // VisualTreeHelper.GetParent accepts only Visual or Visual3D. Content such as a
+                // text run is walked through its logical parent instead.
+                current = current is Visual || current is System.Windows.Media.Media3D.Visual3D
+                    ? VisualTreeHelper.GetParent(current)
+                    : LogicalTreeHelper.GetParent(current);
             }
             return null;
         }
@@ -667,8 +670,8 @@ namespace Brireria.UI.Common.Component
         /// </summary>
         public void SelectAll()
         {
-            // Does nothing until the manager has been created by a click or key press, because
-            // EnsureSelectionManagerInitialized is not called before this line.
+            // The manager is created first if no click or key press has created it yet.
+            EnsureSelectionManagerInitialized();
             _selectionManager?.SelectAll();
             UpdateSelectedProperties();
             IsMultiSelect = _selectionManager?.IsMultiSelect() ?? false;
