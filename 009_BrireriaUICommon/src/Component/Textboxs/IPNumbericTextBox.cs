@@ -82,6 +82,7 @@ namespace Brireria.UI.Common.Component.Textboxs
             var hasDigit = false;
             var isDecimal = false;
             double num = 1;
+            double sign = 1;
             double value = 0;
             double lastLegal = 0;
             double decimals = 0;
@@ -89,7 +90,7 @@ namespace Brireria.UI.Common.Component.Textboxs
             {
                 if (!hasDigit && token == '-')
                 {
-                    num = -1;
+                    sign = -1;
                     hasDigit = true;
                 }
 
@@ -98,16 +99,16 @@ namespace Brireria.UI.Common.Component.Textboxs
                     var newDigit = token - 48;
                     if (!isDecimal)
                     {
-                        // Before the first digit, num is 1, or -1 after a leading '-', so the
-                        // first digit carries the sign; after that num is 10. For "-5": value is
-                        // 0*-1+5, which is 5.
-                        value = value * num + newDigit;
+                        // Before the first digit, num is 1; after that num is 10. Each digit
+                        // carries the sign of a leading '-'. For "-5": value is 0*1+5*-1, which
+                        // is -5.
+                        value = value * num + newDigit * sign;
                         num = 10;
                     }
                     else
                     {
                         num /= 10;
-                        value += newDigit * num;
+                        value += newDigit * num * sign;
                     }
 
                     hasDigit = true;
@@ -123,7 +124,7 @@ namespace Brireria.UI.Common.Component.Textboxs
                     }
                     isDecimal = true;
                     hasDigit = true;
-                    num = 0.1;
+                    num = 1;
                     decimals += 1;
                 }
 
