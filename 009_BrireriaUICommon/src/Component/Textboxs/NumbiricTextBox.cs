@@ -279,6 +279,10 @@ namespace Brireria.UI.Common.Component.Textboxs
                 {
                     this.Text = "-" + this.Text.Substring(1).Replace("-", "");
                 }
+                else
+                {
+                    this.Text = this.Text.Replace("-", "");
+                }
                 this.SelectionStart = this.Text.Length;
                 return;
             }
