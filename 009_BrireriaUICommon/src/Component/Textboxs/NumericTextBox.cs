@@ -235,11 +235,15 @@ namespace Brireria.UI.Common.Component.Textboxs
             }
             if (!regex.IsTryMatch(Text))
             {
-                // Keeps only a leading minus, so "-1-2" becomes "-12". Text without a leading
-                // minus is left as is, and the caret moves to the end.
+                // Keeps only a leading minus, so "-1-2" becomes "-12". Any other minus is
+                // removed, and the caret moves to the end.
                 if (Text.First() == '-')
                 {
                     Text = "-" + Text.Substring(1).Replace("-", "");
+                }
+                else
+                {
+                    Text = Text.Replace("-", "");
                 }
 
                 SelectionStart = Text.Length;
