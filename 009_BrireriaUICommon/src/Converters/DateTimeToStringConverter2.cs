@@ -22,7 +22,7 @@ public class DateTimeToStringConverter2 : IValueConverter
             string day = ResourceDictionaryManager.GetResource("DigitalClock_Day", "日");
             string today = ResourceDictionaryManager.GetResource("Today", "今天");
             // 可以根据需要自定义字符串输出格式
-            return dateTime.ToString($"M{month}dd{day}({today})", culture);
+            return $"{dateTime.ToString("%M", culture)}{month}{dateTime.ToString("dd", culture)}{day}({today})";
         }
 
         return value;
