@@ -32,7 +32,8 @@ namespace Brireria.UI.Common.Converters
                     bitmap.EndInit();
                     // A frozen bitmap cannot be changed afterwards and can be used from threads
                     // other than the one that created it.
-                    bitmap.Freeze(); // 优化性能，使 BitmapImage 线程安全
+                    if (!bitmap.IsDownloading)
+                        bitmap.Freeze(); // 优化性能，使 BitmapImage 线程安全
                     return bitmap;
                 }
                 catch
