@@ -42,19 +42,19 @@ namespace Brireria.UI.Common.View
         public int ShowPopup(OperationStatus status, string message, Action detailAction = null, int timeout = 3)
         {
             // 创建控件实例
-            var popupContent = new BatchOperationResultBox(message, status, detailAction, timeout);
+            var popupContent = Application.Current.Dispatcher.Invoke(() => new BatchOperationResultBox(message, status, detailAction, timeout));
             // The id is incremented outside the dispatcher call, so concurrent callers can read
             // the same _currentId inside the lambda. Ids start at 1.
             _currentId++;
             // 创建 Popup 实例
-            var popup = new System.Windows.Controls.Primitives.Popup
+            var popup = Application.Current.Dispatcher.Invoke(() => new System.Windows.Controls.Primitives.Popup
             {
                 Child = popupContent,
                 PlacementTarget = Application.Current.MainWindow,
                 AllowsTransparency = true,
                 Placement = PlacementMode.Relative,
-                IsHitTestVisible = false,
-            };
+                IsHitTestVisible = true,
+            });
 
             Application.Current.Dispatcher.Invoke(() =>
             {
