@@ -12,13 +12,14 @@ namespace Brireria.UI.Common.View
     {
         protected override Size MeasureOverride(Size availableSize)
         {
-            // With children the panel claims all available space; an infinite available size would
-            // be returned as is.
+            // With children the panel claims all available space; an infinite dimension is reported
+            // as 0.
             if (InternalChildren.Count == 0)
             {
                 return new Size(0, 0); // 如果没有子元素，返回 0 的尺寸
             }
-            return availableSize; // 如果有子元素，返回可用尺寸
+            return new Size(double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
+                double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height); // 如果有子元素，返回可用尺寸
         }
 
 
