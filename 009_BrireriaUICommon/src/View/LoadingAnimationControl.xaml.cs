@@ -136,6 +136,14 @@ public partial class LoadingAnimationControl : UserControl
         };
 
         // 设置动画应用于LoadingBorder
+        if (LoadingBorder.RenderTransform is TranslateTransform oldTransform)
+        {
+            DependencyPropertyDescriptor
+                .FromProperty(TranslateTransform.XProperty, typeof(TranslateTransform))
+                .RemoveValueChanged(oldTransform, OnTranslateXChanged);
+            oldTransform.BeginAnimation(TranslateTransform.XProperty, null);
+        }
+
         var translateTransform = new TranslateTransform();
         // Every start installs a fresh transform, so a restart replaces the old animation instead
         // of stacking a second one.
