@@ -28,7 +28,18 @@ public partial class LoadingView : Grid
     {
         InitializeComponent();
         // 主题改变
-        CommonAppConfig.AppThemeTypeChanged += (s, e) => UpdateLoadingAnimation(LoadingAnimationSize);
+        Loaded += (_, _) =>
+        {
+            CommonAppConfig.AppThemeTypeChanged -= OnAppThemeTypeChanged;
+            CommonAppConfig.AppThemeTypeChanged += OnAppThemeTypeChanged;
+            UpdateLoadingAnimation(LoadingAnimationSize);
+        };
+        Unloaded += (_, _) => CommonAppConfig.AppThemeTypeChanged -= OnAppThemeTypeChanged;
+    }
+
+    private void OnAppThemeTypeChanged(object sender, AppThemeType e)
+    {
+        UpdateLoadingAnimation(LoadingAnimationSize);
     }
 
     public int LoadingAnimationSize

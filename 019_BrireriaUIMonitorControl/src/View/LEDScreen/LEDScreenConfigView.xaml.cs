@@ -32,10 +32,18 @@ namespace Brireria.UI.MonitorControl.View.LEDScreen
             // 初始化重复计时器
             _repeatTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
             _repeatTimer.Tick += RepeatTimer_Tick;
-            CommonAppConfig.AppThemeTypeChanged += (s, e) =>
+            Loaded += (s, e) =>
             {
+                CommonAppConfig.AppThemeTypeChanged -= OnAppThemeTypeChanged;
+                CommonAppConfig.AppThemeTypeChanged += OnAppThemeTypeChanged;
                 PortItemsControl?.Items?.Refresh();
             };
+            Unloaded += (s, e) => CommonAppConfig.AppThemeTypeChanged -= OnAppThemeTypeChanged;
+        }
+
+        private void OnAppThemeTypeChanged(object sender, AppThemeType e)
+        {
+            PortItemsControl?.Items?.Refresh();
         }
 
         // 初始化延迟计时器

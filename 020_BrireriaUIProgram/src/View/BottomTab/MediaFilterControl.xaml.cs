@@ -18,20 +18,22 @@ namespace Brireria.UI.Program.View.BottomTab
         public MediaFilterControl()
         {
             InitializeComponent();
-            Config.CommonAppConfig.AppThemeTypeChanged += (s, e) =>
-            {
-                // Passing null args still works because the popup is the sender; this re-picks the
-                // resolution icon so the theme's image resource is fetched again after a theme
-                // change.
-                PopupIsOpenChanged(mediunpopup,null);
-            };
             Unloaded += (s, e) =>
             {
+                Config.CommonAppConfig.AppThemeTypeChanged -= OnAppThemeTypeChanged;
                 if (mediunpopup != null)
                 {
                     DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).RemoveValueChanged(mediunpopup, PopupIsOpenChanged);
                 }
             };
+        }
+
+        private void OnAppThemeTypeChanged(object sender, Config.AppThemeType e)
+        {
+            // Passing null args still works because the popup is the sender; this re-picks the
+            // resolution icon so the theme's image resource is fetched again after a theme
+            // change.
+            PopupIsOpenChanged(mediunpopup,null);
         }
 
 
@@ -213,6 +215,8 @@ namespace Brireria.UI.Program.View.BottomTab
 
         private void MediaFilterControl_OnLoaded(object sender, RoutedEventArgs e)
         {
+            Config.CommonAppConfig.AppThemeTypeChanged -= OnAppThemeTypeChanged;
+            Config.CommonAppConfig.AppThemeTypeChanged += OnAppThemeTypeChanged;
             if (mediunpopup != null)
             {
                 // AddValueChanged tracks every IsOpen change, including the popup closing itself
@@ -220,6 +224,7 @@ namespace Brireria.UI.Program.View.BottomTab
                 // removes it again.
                 DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).RemoveValueChanged(mediunpopup, PopupIsOpenChanged);
                 DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).AddValueChanged(mediunpopup, PopupIsOpenChanged);
+                PopupIsOpenChanged(mediunpopup, null);
             }
         }  
             void PopupIsOpenChanged(object sender, EventArgs e)
