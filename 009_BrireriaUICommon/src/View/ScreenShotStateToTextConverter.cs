@@ -9,10 +9,11 @@ namespace Brireria.UI.Common.View
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Returns the same result as the image converter, state.ConvertToImage(), not text.
+            // Returns the state's text resource, ScreenShotText_<state>; a state without one gives
+            // empty text.
             if (value != null && System.Enum.TryParse<ScreenShotState>(value.ToString(), out var state))
             {
-                return state.ConvertToImage();
+                return Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenShotText_" + state, string.Empty);
             }
             return null;
         }
