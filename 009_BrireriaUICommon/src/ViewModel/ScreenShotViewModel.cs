@@ -88,6 +88,7 @@ namespace Brireria.UI.Common.ViewModel
         {
             base.OnUnLoad();
             NLogHelper.LogInfo(LogModuleType.UiControl,$"{GetHashCode()} OnUnLoad");
+            IsOnLoaded = false;
             // Restarts the shared capture loop when leaving the screen, before the tiles'
             // subscriptions are dropped.
             BatchGetScreenShotService.Instance.RestartProcessingLoop();
@@ -244,6 +245,7 @@ namespace Brireria.UI.Common.ViewModel
             // The enlarged window shows a screenshot that is about to be replaced, so it is closed
             // before the collection is rebuilt.
             CloseScreenShotWindow();
+            UnSubscribes(ScreenShots.Select(x => x.Sn).ToList());
             ScreenShots.Clear();
             if (models != null)
             {
@@ -268,7 +270,7 @@ namespace Brireria.UI.Common.ViewModel
                 await ConnectWebSocket(deviceModelScreenShotInfos);
 
                 // The async call can resume after OnUnLoad. This check keeps an unloaded screen
-                // from subscribing again, but only after a load has happened at least once.
+                // from subscribing again.
                 if (IsOnLoaded)
                 {
                     // Unsubscribes first so paging or refreshing never leaves two handlers under
