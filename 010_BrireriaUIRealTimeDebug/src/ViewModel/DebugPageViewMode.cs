@@ -730,9 +730,9 @@ namespace Brireria.UI.RealTimeDebug.ViewModel
                         IsShowReadError = true;
                         if (!_isLoading)
                         {
-                            // No failure box or log entry for an offline device. Only the error
-                            // flag is set.
-                            if (DeviceModel.Status != DeviceStatus.Offline)
+                            // No failure box or log entry for an offline or unselected device. Only
+                            // the error flag is set.
+                            if (DeviceModel != null && DeviceModel.Status != DeviceStatus.Offline)
                             {
                                 ResultBox.Instance.ShowResult($"{ResourceDictionaryManager.GetResource("Debug_ReadFail")}", ResultType.Error);
 
