@@ -20,15 +20,18 @@ namespace BLL.Program
     public class DeviceProgramManager : Brireria.Base.Utils.Models.NormalSingleton<DeviceProgramManager>
     {
         /// <summary>
-        /// While true, a request is already in flight and new callers for a missing key are queued
-        /// in _results instead of starting another request.
+        /// While true, at least one request is in flight; callers for a key already being requested
+        /// are queued in _pendingResults instead of starting another request.
         /// </summary>
         private bool _isRequest; //接收数据的时候不允许再请求网络数据
         /// <summary>
-        /// Shared across all devices and keys: one in-flight request answers every queued callback,
-        /// even one that asked for a different device or parameter set.
+        /// Not used by GetDeviceProgramList; waiting callbacks are kept per cache key in
+        /// _pendingResults.
         /// </summary>
         private List<Action<ResultData<DevicePlayListData>>> _results = new List<Action<ResultData<DevicePlayListData>>>(); //接收数据列表
+
+        private Dictionary<string, List<Action<ResultData<DevicePlayListData>>>> _pendingResults =
+            new Dictionary<string, List<Action<ResultData<DevicePlayListData>>>>();
 
         #region 节目列表数据
 
@@ -46,7 +49,7 @@ namespace BLL.Program
             new Dictionary<string, DeviceProgramService>();
 
         /// <summary>
-        /// Serves from cache when possible, otherwise joins or starts a single shared request. A
+        /// Serves from cache when possible, otherwise joins or starts the request for that key. A
         /// cache entry of the wrong type returns without invoking onResult.
         /// </summary>
         public void GetDeviceProgramList(Action<ResultData<DevicePlayListData>> onResult, DeviceModel deviceModel,
@@ -83,14 +86,15 @@ namespace BLL.Program
             {
                 NLogHelper.LogInfo("Sn=" + deviceModel.Sn + " GetDeviceProgramList 未缓存命中 获取新数据");
 
-                if (_isRequest)
+                if (_pendingResults.TryGetValue(dataKey, out var pending))
                 {
-                    _results.Add(onResult);
+                    pending.Add(onResult);
                 }
                 else
                 {
                     _isRequest = true;
-                    _results.Add(onResult);
+                    var results = new List<Action<ResultData<DevicePlayListData>>> { onResult };
+                    _pendingResults[dataKey] = results;
                     deviceProgramService?.GetDeviceProgramList(result =>
                     {
                         if (result.IsSuccess)
@@ -106,18 +110,17 @@ namespace BLL.Program
                             }
                         }
 
-                        // Iterates a snapshot so removing each callback does not modify the list
-                        // being enumerated; every waiting caller gets the same result, success or
-                        // failure.
-                        foreach (var r in _results.ToList())
+                        // The key is released before the callbacks run, so a callback may request
+                        // again; if the service never calls back, later callers for this key wait
+                        // indefinitely.
+                        _pendingResults.Remove(dataKey);
+                        _isRequest = _pendingResults.Count > 0;
+
+                        // Every caller waiting on this key gets the same result, success or failure.
+                        foreach (var r in results)
                         {
                             r(result);
-                            _results.Remove(r);
                         }
-
-                        // Cleared only after all callbacks ran; if the service never calls back,
-                        // _isRequest stays true and later callers wait indefinitely.
-                        _isRequest = false;
                     }, paramInfo);
                 }
             }
