@@ -56,11 +56,15 @@ namespace Brireria.Bll.Device
             if (!shouldLogin)
             {
                 // Waiting or LoggingIn means a login is already queued. The callback is not
-                // invoked here, and it is not attached to that login either.
+                // invoked here; it is attached to that login instead.
                 if (status!=DeviceAutoLoginStatus.Waiting&&status!=DeviceAutoLoginStatus.LoggingIn)
                 {
                     // 如果不满足条件且不是正常的排队状态，回调返回失败
                     loginCallback?.Invoke(false);
+                }
+                else
+                {
+                    CanAddToQueue(res.Sn, loginCallback, actionTag);
                 }
                 return;
             }
