@@ -686,7 +686,7 @@ namespace Brireria.Bll.Device
             try
             {
                 task.Repository.GetScreenShotV2(task.RequestData, _cts.Token)
-                .ContinueWith(result => task.Callback(result.Result));
+                .ContinueWith(result => task.Callback(result.Status == TaskStatus.RanToCompletion ? result.Result : null));
             }
             catch (Exception ex)
             {
