@@ -401,12 +401,12 @@ public abstract class AbsUpgradeExecuter
 
             var result = CheckOtaUpgradeState(otaUpgradeState, upgradeCallback, isLocalUpgrade, isOnlineTrigger);
             // UpdateType is parsed from the device string by enum name. If it is absent or does
-            // not parse, the result is default, which is null for the nullable tuple element.
+            // not parse, the result is null.
             return (result,
                 otaUpgradeState.UpdateType is not null &&
                 Enum.TryParse<UpdateType>(otaUpgradeState.UpdateType, out var updateType)
-                    ? updateType
-                    : default);
+                    ? (UpdateType?)updateType
+                    : null);
         }
 
         NLogHelper.LogInfo(LogModuleType.Device,
