@@ -103,6 +103,7 @@ namespace Brireria.Bll.Device.Maintenance
                             // 超时了，失败返回一次
                             NLogHelper.LogWarn(LogModuleType.UpgradeScript, _deviceModel.Sn + $" WebSocket消息响应超时，未在{TIMEOUT_MINUTES}分钟内收到任何回调");
                             upgradeCallback.Invoke(UpgradeState.UpgradeFailed);
+                            StopProgressListeners();
                             return;
                         }
 
@@ -160,9 +161,21 @@ namespace Brireria.Bll.Device.Maintenance
                         if (upgradeState.IsUpgradeComplete())
                         {
                             _subscribeTimeoutCts?.Cancel();
+                            StopProgressListeners();
                         }
                     }, isLocalUpgrade, isOnlineTrigger);
                 }), "");
+        }
+
+        private EventHandler<MessageEventArgs>? _onDeviceStatusChanged;
+
+        private void StopProgressListeners()
+        {
+            UnRegisterUpgradeProgressEvent();
+            if (_onDeviceStatusChanged != null)
+            {
+                MessageCenter.Instance.Unsubscribe("DeviceStatusChanged", _onDeviceStatusChanged);
+            }
         }
 
         private void UnRegisterUpgradeProgressEvent()
@@ -201,6 +214,7 @@ namespace Brireria.Bll.Device.Maintenance
                 }
             };
             MessageCenter.Instance.Subscribe("DeviceStatusChanged", onDeviceStatusChanged);
+            _onDeviceStatusChanged = onDeviceStatusChanged;
         }
         private async Task OnDeviceModelChangedAsync(DeviceModel device, Action resultAction)
         {
