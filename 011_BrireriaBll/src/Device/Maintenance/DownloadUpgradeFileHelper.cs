@@ -102,8 +102,8 @@ namespace Brireria.Bll.Device.Maintenance
         private void DownloadSuccess(string localPath, DownloadRequest downloadRequest, string localPathTemp)
         {
             var fileMd5 = FileManager.GetMD5WithFilePath(localPathTemp, false);
-            // On a checksum mismatch or a failed rename only a log is written and no completion
-            // event is raised.
+            // On a checksum mismatch or a failed rename a log is written, the temporary file is
+            // deleted and a failure event is raised.
             if (downloadRequest.MD5 == fileMd5)
             {
                 // 重命名路径
@@ -114,11 +114,15 @@ namespace Brireria.Bll.Device.Maintenance
                 else
                 {
                     NLogHelper.LogInfo(LogModuleType.UpgradeScript, "重命名文件失败:" + localPathTemp);
+                    FileHelper.DeleteFile(localPathTemp);
+                    OnDownloadComplete?.Invoke(localPath, DownloadType.Failed);
                 }
             }
             else
             {
                 NLogHelper.LogInfo(LogModuleType.UpgradeScript, "文件MD5不一致:" + localPathTemp);
+                FileHelper.DeleteFile(localPathTemp);
+                OnDownloadComplete?.Invoke(localPath, DownloadType.Failed);
             }
         }
     }
