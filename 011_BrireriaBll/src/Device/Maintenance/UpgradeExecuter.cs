@@ -62,8 +62,8 @@ namespace Brireria.Bll.Device.Maintenance
             UpgradeCallback upgradeCallback, bool isSystemPackage, string version, bool isLocalUpgrade = false,
             bool isOnlineTrigger = false)
         {
-            // Fire-and-forget; any exception after the retries are used up is only logged, and
-            // upgradeCallback is not called for it.
+            // Fire-and-forget; any exception after the retries are used up is logged and
+            // reported to upgradeCallback as a failed upgrade.
             _ = Task.Run(async () =>
            {
                try
@@ -130,6 +130,7 @@ namespace Brireria.Bll.Device.Maintenance
                catch (Exception exception)
                {
                    NLogHelper.LogError(LogModuleType.RemoteControl, $"GetOTAUpgradeState 异常: {exception.Message}",exception);
+                   upgradeCallback(UpgradeState.UpgradeFailed, null);
                }
            });
         }
