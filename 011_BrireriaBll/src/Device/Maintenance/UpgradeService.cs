@@ -223,6 +223,7 @@ namespace Brireria.Bll.Device.Maintenance
             else
             {
                 NLogHelper.LogInfo(LogModuleType.UpgradeService, $"{upgradeDevice.DeviceModel.Sn} SingleOnlineUpgrade error: {upgradeDevice}");
+                UpdateView(upgradeDevice, UpgradeState.UpgradeFailed);
             }
         }
 
