@@ -188,6 +188,10 @@ namespace Brireria.Bll.Device.Monitor
             // manager's entry for this SN.
             webSocket = DeviceWebSocketManager.CreateWebSocket(deviceModel);
             _websocketManager.AddWebSocket(deviceModel.Sn, webSocket);
+            // A fresh client starts with no subscriptions on the device, so the registered topics
+            // are sent again once it reports Connected.
+            webSocket.IsTryReConnect = true;
+            webSocket.ConnectionStatusChanged = OnWebSocketConnectStatusChanged;
             // 添加状态检查
             if (webSocket.State != System.Net.WebSockets.WebSocketState.Open &&
                 webSocket.State != System.Net.WebSockets.WebSocketState.Connecting)
@@ -205,9 +209,8 @@ namespace Brireria.Bll.Device.Monitor
                 // message.
                 _messageRouter.DispatchMessage(sn, topic, data);
             };
-            // The callbacks are attached after the connect call, so whatever the connect call
-            // raises itself is not seen by these handlers.
-            webSocket.ConnectionStatusChanged = OnWebSocketConnectStatusChanged;
+            // The message callback is attached after the connect call, so whatever the connect
+            // call raises itself is not seen by this handler.
         }
 
         private void OnWebSocketConnectStatusChanged(BrireriaWebSocketClient webSocket, string status)

@@ -96,9 +96,16 @@ namespace Brireria.Bll.Device.Monitor
                 _websocketManager.AddWebSocket(_deviceModel.Sn, webSocketClient);
             }
 
+            // After the client reports Connected following a reconnect, every topic held by the
+            // router is subscribed again, then the reconnect flag is cleared so this happens once
+            // per reconnect.
+            webSocketClient.ConnectionStatusChanged = OnWebSocketConnectStatusChanged;
             // Avoids starting a second connect on a client that is already open or mid-handshake.
             if (webSocketClient.State != WebSocketState.Open && webSocketClient.State != WebSocketState.Connecting)
             {
+                // A fresh client starts with no subscriptions on the device, so the registered
+                // topics are sent again once it reports Connected.
+                webSocketClient.IsTryReConnect = true;
                 await webSocketClient.AutoConnectAsync(3);
             }
 
@@ -112,11 +119,6 @@ namespace Brireria.Bll.Device.Monitor
                     _messageRouter.DispatchMessage(sn, topic, data);
                 }
             };
-
-            // After the client reports Connected following a reconnect, every topic held by the
-            // router is subscribed again, then the reconnect flag is cleared so this happens once
-            // per reconnect.
-            webSocketClient.ConnectionStatusChanged = OnWebSocketConnectStatusChanged;
         }
 
         private void OnWebSocketConnectStatusChanged(BrireriaWebSocketClient webSocket, string status)
