@@ -508,9 +508,8 @@ namespace Brireria.Bll.Device
                 return;
             }
 
-            // The full APN list, including any stored credentials, is written to the log before
-            // sending.
-            NLogHelper.LogInfo(LogModuleType.FourG_DeviceConfig_Connection, DeviceModel?.Sn + " SetAPNInfo: " + iJsonConvert.SerializeObject(mobileNetworkConfigInfo.ApnInfos));
+            // Only the number of APN entries is written to the log before sending.
+            NLogHelper.LogInfo(LogModuleType.FourG_DeviceConfig_Connection, DeviceModel?.Sn + " SetAPNInfo: count " + mobileNetworkConfigInfo.ApnInfos.Count);
             // Sends the whole list, copied into a new list; this replaces the device's APN set
             // rather than adding to it.
             _netWorkRepository.SetAPNInfo(new Core.Device.Control.NetWork.model.APNs
