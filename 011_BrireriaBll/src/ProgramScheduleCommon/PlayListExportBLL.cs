@@ -213,9 +213,12 @@ namespace Brireria.Bll.ProgramScheduleCommon
 
         private static void ExportCommandFile(PlayListData palylistData, string identifier, string commandFilePath, string thumbName)
         {
-            // A new model is built here, so the command file written by an export lists only this
-            // one program.
-            USBProgramJsonModel jsonModel = new USBProgramJsonModel();
+            // The existing command file is loaded when present, so earlier programs and users are kept.
+            USBProgramJsonModel jsonModel = File.Exists(commandFilePath) ? GetJsonFileData(commandFilePath) : null;
+            if (jsonModel == null || jsonModel.ProgramInfos == null)
+            {
+                jsonModel = new USBProgramJsonModel();
+            }
             var programInfo = jsonModel.ProgramInfos.FirstOrDefault(x => x.Name == palylistData.Name);
             if (programInfo != null)
             {
@@ -238,7 +241,8 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 ThumbnailName = thumbName,
                 Version = "1.0"
             };
-            jsonModel.ProgramInfos.Add(programInfo);
+            // Put first, so SetUDiskPlayCommandFile picks this program to play, not an earlier one.
+            jsonModel.ProgramInfos.Insert(0, programInfo);
             SaveJsonFile(jsonModel, commandFilePath);
         }
 
