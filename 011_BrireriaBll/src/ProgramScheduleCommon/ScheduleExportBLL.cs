@@ -213,11 +213,11 @@ namespace Brireria.Bll.ProgramScheduleCommon
           string identifier,
           string commandFilePath)
         {
-            USBProgramJsonModel programJsonModel = new USBProgramJsonModel();
+            USBProgramJsonModel? existingModel = File.Exists(commandFilePath) ? ScheduleExportBLL.GetJsonFileData(commandFilePath) : null;
+            USBProgramJsonModel programJsonModel = existingModel != null && existingModel.ProgramInfos != null ? existingModel : new USBProgramJsonModel();
             string str = "ScheduleThumb.png";
-            // The model is new and empty, so this lookup never finds a match. The written command
-            // file always holds only this schedule, replacing any earlier content at
-            // commandFilePath.
+            // The model starts from any existing command file at commandFilePath, so an earlier
+            // entry with the same name is replaced while other schedules' entries are kept.
             ProgramInfo programInfo1 = programJsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.Name == scheduleData.Name));
             if (programInfo1 != null)
                 programJsonModel.ProgramInfos.Remove(programInfo1);
@@ -236,7 +236,8 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 ThumbnailName = str,
                 Version = "2.0"
             };
-            programJsonModel.ProgramInfos.Add(programInfo2);
+            // Put first, so SetUDiskPlayCommandFile picks this schedule to play, not an earlier one.
+            programJsonModel.ProgramInfos.Insert(0, programInfo2);
             ScheduleExportBLL.SaveJsonFile(programJsonModel, commandFilePath, true);
         }
 
