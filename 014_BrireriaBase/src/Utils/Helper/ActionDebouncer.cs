@@ -35,6 +35,7 @@ public sealed class ActionDebouncer<P> : IDisposable
     private P _pendingActionParam;
     private P _lastParam;
     private Action<P, Action> _executeAction;
+    private int _executeVersion;
     private bool _disposed;
 
     public void Debounce(Action<P, Action> action, P p = default, bool isCheckParametersEquals = true)
@@ -76,6 +77,7 @@ public sealed class ActionDebouncer<P> : IDisposable
         if (_executeAction != null || _pendingAction == null) return;
 
         _lastExecuteTime = DateTime.UtcNow;
+        int version = ++_executeVersion;
         //取出内容，清空下一次请求等待请求即可
         _executeAction = _pendingAction;
         P p = _pendingActionParam;
@@ -94,7 +96,7 @@ public sealed class ActionDebouncer<P> : IDisposable
                 NLogHelper.LogError($"TaskDebouncer ExecuteAction", ex);
             }
 
-            _executeAction = null;
+            if (version == _executeVersion) _executeAction = null;
 
             if (_pendingAction != null)
             {
