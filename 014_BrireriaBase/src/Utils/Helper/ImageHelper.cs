@@ -5,6 +5,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -386,7 +387,7 @@ public static class ImageHelper
                 byte w = br.ReadByte();   // 图标宽度 (0表示256)
                 byte h = br.ReadByte();   // 图标高度 (0表示256)
                 // Skips the other 14 bytes of the 16-byte entry after the two size bytes.
-                br.ReadBytes(12);          // 跳过剩余字段
+                br.ReadBytes(14);          // 跳过剩余字段
 
                 int currentWidth = (w == 0) ? 256 : w;
                 int currentHeight = (h == 0) ? 256 : h;
@@ -527,12 +528,6 @@ public static class ImageHelper
     /// <param name="filePath"></param>
     public static void SaveImageToFile1(BitmapSource image, string filePath)
     {
-        var encoder = GetBitmapEncoder(filePath);
-        encoder.Frames.Add(BitmapFrame.Create(image));
-        using (var stream = new FileStream(filePath, FileMode.Create))
-        {
-            encoder.Save(stream);
-        }
         var imgWidth = (int)image.Width;
         var imgHeight = (int)image.Height;
         using (var bitmap = new Bitmap(imgWidth, imgHeight))
@@ -543,6 +538,12 @@ public static class ImageHelper
                 g.FillRectangle(System.Drawing.Brushes.White, 0, 0, imgWidth, imgHeight);
             }
             bitmap.Save(filePath);
+        }
+        var encoder = GetBitmapEncoder(filePath);
+        encoder.Frames.Add(BitmapFrame.Create(image));
+        using (var stream = new FileStream(filePath, FileMode.Create))
+        {
+            encoder.Save(stream);
         }
     }
 
@@ -699,12 +700,12 @@ public static class ImageHelper
                 var sourceRect = new Int32Rect(x, y, outWidth, outHeight);
 
                 // 从截取的范围复制出图片
-                int stride = bmp.Format.BitsPerPixel * sourceRect.Width / 8;
+                int stride = (bmp.Format.BitsPerPixel * sourceRect.Width + 7) / 8;
                 byte[] data = new byte[sourceRect.Height * stride];
                 bmp.CopyPixels(sourceRect, data, stride, 0);
 
                 // 将数据转换为位图ImageSource
-                return BitmapSource.Create(outWidth, outHeight, 0, 0, PixelFormats.Bgr32, null, data, stride);
+                return BitmapSource.Create(outWidth, outHeight, 0, 0, bmp.Format, bmp.Palette, data, stride);
 
             }
             catch (Exception)
@@ -783,12 +784,20 @@ public static class ImageHelper
     {
         try
         {
-            // GetHbitmap creates a GDI handle that is not released here. Any failure returns null.
-            return Imaging.CreateBitmapSourceFromHBitmap(
-                          bmp.GetHbitmap(),
-                          IntPtr.Zero,
-                          Int32Rect.Empty,
-                          BitmapSizeOptions.FromEmptyOptions());
+            // GetHbitmap creates a GDI handle that is released after the copy. Any failure returns null.
+            var hBitmap = bmp.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(
+                              hBitmap,
+                              IntPtr.Zero,
+                              Int32Rect.Empty,
+                              BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
 
         }
         catch
@@ -798,6 +807,10 @@ public static class ImageHelper
 
 
     }
+
+    [DllImport("gdi32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    private static extern bool DeleteObject(IntPtr hObject);
 
     /// <summary>
     /// 
