@@ -140,7 +140,7 @@ namespace Brireria.Base.Utils.Helper.Office.Excel
                 if (excelWorkbook != null)
                 {
                     object missing = Missing.Value;
-                    excelWorkbook.Close(missing, missing, missing);
+                    excelWorkbook.Close(false, missing, missing);
                     Marshal.ReleaseComObject(excelWorkbook);
                 }
 
@@ -174,8 +174,8 @@ namespace Brireria.Base.Utils.Helper.Office.Excel
 
                 // 获取UsedRange的实际范围用于日志
                 Range rawUsedRange = worksheet.UsedRange;
-                int totalRows = rawUsedRange.Rows.Count;
-                int totalCols = rawUsedRange.Columns.Count;
+                int totalRows = rawUsedRange.Row + rawUsedRange.Rows.Count - 1;
+                int totalCols = rawUsedRange.Column + rawUsedRange.Columns.Count - 1;
 
                 // 计算实际搜索范围
                 int searchRows = Math.Min(maxSearchRows, totalRows);
