@@ -58,11 +58,12 @@ public class ExcelHelperByWps : IOfficeHelper
             return (null,OfficeHelperResultCode.OfflineAndWpsNotInstalled);
         }
 
-        dynamic? excelApp = Activator.CreateInstance(excelType);
+        dynamic? excelApp = null;
         dynamic? workbook = null;
         dynamic? newWorksheet = null;
         try
         {
+            excelApp = Activator.CreateInstance(excelType);
             if (excelApp == null)
             {
                 NLogHelper.LogDebug("excelApp为null");
