@@ -61,6 +61,8 @@ namespace Brireria.Base.Utils.Helper.Office
 
 			var thread = new Thread(() =>
 			{
+				try
+				{
 				var iData = Clipboard.GetDataObject();
 				if (iData != null &&
 					iData.GetDataPresent(DataFormats.MetafilePict))
@@ -86,6 +88,12 @@ namespace Brireria.Base.Utils.Helper.Office
 						Clipboard.Clear();
 						result = true;
 					}
+				}
+				}
+				catch (Exception ex)
+				{
+					result = false;
+					NLogHelper.LogError("GetImageByClipboard 生成错误", ex);
 				}
 			});
 			thread.SetApartmentState(ApartmentState.STA);
@@ -366,7 +374,7 @@ namespace Brireria.Base.Utils.Helper.Office
 				// Example: three 612×792 pages at width 1224 give pageheight 1584, actualHeight
 				// 4752 and actualWidth 300 × 1224 / 612 = 600.
 				var actualWidth = (int)(dpi * width / seatWidth);
-				var actualHeight = (int)(totalHeight * width / seatWidth);
+				var actualHeight = (int)(seatHeight * width / seatWidth) * pdfDocument.PageCount;
 				var pageheight = (int)(seatHeight * width / seatWidth);
 				NLogHelper.LogInfo($"GetImagesByPdf-Width:{width},Height:{actualHeight},pageWidth:{seatWidth},pdfHeight:{totalHeight}");
                 if (width < 0 || actualHeight < 0)
@@ -388,7 +396,7 @@ namespace Brireria.Base.Utils.Helper.Office
 						for (int i = 0; i < pageCount; i++)
 						{
 							// 渲染页面，确保既符合目标尺寸，又保持文档比例
-							var img = pdfDocument.Render(i, width, pageheight, actualWidth, actualWidth, true);
+							using var img = pdfDocument.Render(i, width, pageheight, actualWidth, actualWidth, true);
 
 							graph.DrawImage(img, 0, i * pageheight, width, Math.Min(pageheight, actualHeight - i * pageheight));
 						}
