@@ -68,11 +68,12 @@ namespace Brireria.Base.Utils.Helper.Office.PPT
                 NLogHelper.LogDebug("type为null");
                 return (null, OfficeHelperResultCode.OfflineAndWpsNotInstalled);
             }
-            dynamic pptApp = Activator.CreateInstance(type);
+            dynamic pptApp = null;
             dynamic presentation = null;
 
             try
             {
+                pptApp = Activator.CreateInstance(type);
                 if (pptApp == null)
                 {
                     NLogHelper.LogDebug("pptApp为null");

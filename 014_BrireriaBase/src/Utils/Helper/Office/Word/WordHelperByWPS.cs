@@ -81,12 +81,11 @@ namespace Brireria.Base.Utils.Helper.Office.Word
                 NLogHelper.LogDebug("type为null");
                 return (null, OfficeHelperResultCode.OfflineAndWpsNotInstalled);
             }
-            // CreateInstance can still throw here, before the try block. In that case
-            // ReleaseDocument is not reached.
-            dynamic wordApp = Activator.CreateInstance(shell);
+            dynamic wordApp = null;
             dynamic document = null;
             try
             {
+                wordApp = Activator.CreateInstance(shell);
                 if (wordApp == null)
                 {
                     NLogHelper.LogDebug("wordApp为null");
