@@ -42,7 +42,6 @@ namespace Brireria.Base.Utils.Helper.Office.Word
                     try
                     {
                         wordApplicationClass = new Microsoft.Office.Interop.Word.ApplicationClass { Visible = false };
-                        document = new Microsoft.Office.Interop.Word.DocumentClass();
                         InitDocument(ref document, wordApplicationClass, ref wordConversionParameters,
                             relativeSourceFilePath);
                         
@@ -135,9 +134,8 @@ namespace Brireria.Base.Utils.Helper.Office.Word
                 document.Content.CopyAsPicture();
                 // Images are named by their zero-based page index in the output folder.
                 string tempFilePath = System.IO.Path.Combine(outputPath!, $"{i}.jpg");
-                // When the clipboard yields no image, nothing is deleted and the same page is
-                // copied again on the next pass, so this loop only ends once a capture succeeds on
-                // the last page.
+                // When the clipboard yields no image, the conversion stops with an exception, so
+                // the loop never copies the same page again without end.
                 if (IOfficeHelper.GetImageByClipboard(tempFilePath))
                 {
                     ImageHelper.ResizeImage(System.IO.Path.Combine(outputPath!, "temp.jpg"), tempFilePath);
@@ -168,6 +166,10 @@ namespace Brireria.Base.Utils.Helper.Office.Word
                     object rangeStart = curRange.Start;
                     object rangeEnd = nextRange.Start;
                     document.Range(ref rangeStart, ref rangeEnd).Delete(ref missing, ref missing);
+                }
+                else
+                {
+                    throw new InvalidOperationException($"Clipboard capture failed for page {i}.");
                 }
             }
         }
