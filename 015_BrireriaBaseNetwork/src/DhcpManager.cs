@@ -68,8 +68,8 @@ namespace Brireria.Base.Network
         }
 
         /// <summary>
-        /// Despite the name, this tries every non-loopback IPv4 address of the adapter, and each
-        /// successful start replaces the field with the latest server.
+        /// Despite the name, this tries the non-loopback IPv4 addresses of the adapter in turn and
+        /// stops at the first successful start.
         /// </summary>
         private void GetFirstIPv4Address(NetworkInterface ni)
         {
@@ -109,6 +109,7 @@ namespace Brireria.Base.Network
                                 // it null and the next tick retries.
                                 this._dhcpServerManager = newDhcpServerManager;
                                 NLogHelper.LogInfo($"dhcp start end {ip.Address}");
+                                return;
                             }
                             catch(Exception e)
                             {
