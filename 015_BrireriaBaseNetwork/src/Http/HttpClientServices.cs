@@ -9,7 +9,9 @@ namespace Brireria.Base.Network.Http
 
 		public ServiceCollection ServiceCollection => _serviceCollection;
 
-		public IHttpClientFactory HttpClientFactory => _serviceCollection.BuildServiceProvider().GetRequiredService<IHttpClientFactory>();
+		private IHttpClientFactory _httpClientFactory;
+
+		public IHttpClientFactory HttpClientFactory => _httpClientFactory ?? (_httpClientFactory = _serviceCollection.BuildServiceProvider().GetRequiredService<IHttpClientFactory>());
 
 		public HttpClientServices()
 		{
