@@ -300,7 +300,8 @@ namespace Brireria.Base.Network.Http
             try
             {
                 // Both the overall timeout and the caller's token govern sending and opening the
-                // body. The copy loop below uses its own per-chunk tokens instead of cts.
+                // body. The copy loop links its own per-chunk tokens with the caller's token
+                // only, so the overall timeout does not cut a long download short.
                 using (var response = await _httpClient.SendAsync(httpRequestMessage, HttpCompletionOption.ResponseHeadersRead, cts.Token))
                 {
                     NLogHelper.LogDebug($"Http_Download 响应：{response.ToString()}");
@@ -331,9 +332,9 @@ namespace Brireria.Base.Network.Http
                                     int byteRead;
                                     // Here a single read may take up to 30 s and a single write up
                                     // to 5 s.
-                                    while ((byteRead = await contentStream.ReadAsync(buffer, 0, buffer.Length, CreateCancellationTokenSource(TimeSpan.FromSeconds(30.0)).Token)) > 0)
+                                    while ((byteRead = await contentStream.ReadAsync(buffer, 0, buffer.Length, CancellationTokenSource.CreateLinkedTokenSource(cancellationToken.GetValueOrDefault(), CreateCancellationTokenSource(TimeSpan.FromSeconds(30.0)).Token).Token)) > 0)
                                     {
-                                        await fileStream.WriteAsync(buffer, 0, byteRead, CreateCancellationTokenSource(TimeSpan.FromSeconds(5.0)).Token);
+                                        await fileStream.WriteAsync(buffer, 0, byteRead, CancellationTokenSource.CreateLinkedTokenSource(cancellationToken.GetValueOrDefault(), CreateCancellationTokenSource(TimeSpan.FromSeconds(5.0)).Token).Token);
                                         receivedBytes += byteRead;
                                         progressAction(receivedBytes, totleBytes);
                                     }
