@@ -14,7 +14,7 @@ namespace Brireria.Base.Network.JtSdk
                 return JtSdkResult.Error;
             }
 
-            var ptr = JtSdkDll.GetDeviceVersion(Encoding.UTF8.GetBytes(ipStr), port);
+            var ptr = JtSdkDll.GetDeviceVersion(Encoding.UTF8.GetBytes(ipStr + "\0"), port);
             deviceVersion = Marshal.PtrToStringUTF8(ptr);
             if (string.IsNullOrWhiteSpace(deviceVersion))
             {
@@ -31,7 +31,7 @@ namespace Brireria.Base.Network.JtSdk
 				return JtSdkResult.Error;
 			}
 
-            var ptr = JtSdkDll.SendPlayList(Encoding.UTF8.GetBytes(ipStr), port, id, Encoding.UTF8.GetBytes(context));
+            var ptr = JtSdkDll.SendPlayList(Encoding.UTF8.GetBytes(ipStr + "\0"), port, id, Encoding.UTF8.GetBytes(context + "\0"));
             var result = Marshal.PtrToStringUTF8(ptr);
 
             if (string.IsNullOrWhiteSpace(result) || result == "failed")
