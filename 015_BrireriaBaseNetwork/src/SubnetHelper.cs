@@ -280,6 +280,8 @@ namespace Brireria.Base.Network
                 _cachedNetworkInterfaces = GetNetworkInterfaceInfo();
                 NLogHelper.LogInfo($"SubnetHelper开始监听网络变化，当前网卡数量: {_cachedNetworkInterfaces.Count}");
 
+                _actionDebouncer ??= new ActionDebouncer<object>(TimeSpan.FromMilliseconds(500));
+
                 // 注册网络变化事件
                 NetworkChange.NetworkAddressChanged += OnNetworkAddressChanged;
                 _isMonitoring = true;
@@ -308,8 +310,7 @@ namespace Brireria.Base.Network
 
                 // 释放防抖动处理器
                 _actionDebouncer?.Dispose();
-                // After stopping, the debouncer is gone, so StartMonitoring again subscribes but
-                // debounced checks never run.
+                // After stopping, the debouncer is gone; StartMonitoring creates a new one.
                 _actionDebouncer = null;
 
                 _isMonitoring = false;
