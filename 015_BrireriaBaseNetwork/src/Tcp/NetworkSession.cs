@@ -270,9 +270,9 @@ namespace Brireria.Base.Network.Tcp
                 byte type = NetworkResponse.ParseType(param);
                 byte action = NetworkResponse.ParseAction(param);
                 Int16 argument = NetworkResponse.ParseArgument(param);
-                // Only the argument from param is kept, in PostedInfo.Arg. Type and action stay at
-                // their default of zero in this path.
-                var response = new PostedInfo(what, argument, buffer, count);
+                // The argument goes to PostedInfo.Arg, and type and action are kept for web-style
+                // subscribers.
+                var response = new PostedInfo(what, argument, action, type, buffer, count);
 
                 if (post.BindedPost.IsResultInMain)
                 {
@@ -426,6 +426,16 @@ namespace Brireria.Base.Network.Tcp
         }
 
 
+
+        internal PostedInfo(short what, int arg, byte action, byte type, byte[] buffer, int dataLength)
+        {
+            What = what;
+            Arg = arg;
+            Action = action;
+            Type = type;
+            Data = buffer;
+            DataLength = dataLength;
+        }
 
         public PostedInfo(short what, byte action, byte type, byte[] buffer, int dataLength)
         {
@@ -1007,6 +1017,7 @@ namespace Brireria.Base.Network.Tcp
                     // the request by sequence. A reply with no entry is only logged.
                     _snRequestDictionary.Add(sn, new RequestWrapper(request, request.Timeout));
                     request.Sequence = sn;
+                    request.Request.Queue = this;
                     // performRequest only queues the send on a task, so holding this lock here
                     // does not wait on network I/O.
                     _network.performRequest(request);
