@@ -232,7 +232,7 @@ namespace Brireria.Base.Network.Tcp
 
 		private void AddSessionWrapper(string sn, SessionWrapper wrapper)
 		{
-			lock (locker)
+			lock (plock)
 			{
 				if (wrapper != null && GetSessionWrapper(sn) == null)
 				{
