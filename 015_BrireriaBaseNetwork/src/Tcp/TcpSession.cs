@@ -117,17 +117,20 @@ namespace Brireria.Base.Network.Tcp
 						{
 							lock (SendLocker)
 							{
-								_sslStream?.Write(buffer, offset, count);
-								_sslStream?.Flush();
+								if (_sslStream != null)
+								{
+									_sslStream.Write(buffer, offset, count);
+									_sslStream.Flush();
+									result = count;
+								}
 							}
 						}
 						else
 						{
                             _tcpClient.GetStream().Write(buffer, offset, count);
-							
+							result = count;
 						}
 					}
-					result = count;
 				}
 				catch (Exception ex)
 				{
@@ -184,7 +187,7 @@ namespace Brireria.Base.Network.Tcp
 								NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, $"_tcpClient:{_tcpClient.Connected}");
 								break;
 							}
-							if (_tcpClient.Available <= 0)
+							if (!_isPrivate && _tcpClient.Available <= 0)
 							{
 								Thread.Sleep(500);
 								continue;
@@ -269,7 +272,7 @@ namespace Brireria.Base.Network.Tcp
 										{
 											NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "UDSProtocol::rcvProc() _dataLen bugs:" + _dataLen);
 											Close();
-											break;
+											return num;
 										}
 										_wrOffset = 0;
 										_needSize = _dataLen;
@@ -285,6 +288,8 @@ namespace Brireria.Base.Network.Tcp
 								else
 								{
 									NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, $"recvProc header check failed:{num6};{num7};{_tcpClient.ToString()}");
+									_needSize = 24;
+									_wrOffset = 0;
 								}
 							}
 							break;
