@@ -99,9 +99,9 @@ namespace Brireria.Base.Network.Udp
         /// <param name="port"></param>
         public int Restart(int port)
         {
-            // Restarting on the same port is a no-op, so an existing listener and its thread are
-            // left running.
-            if (_listenPort != port)
+            // Restarting on the same port while a listener exists is a no-op, so the listener and
+            // its thread are left running.
+            if (_listenPort != port || _sessionWrapper == null)
             {
                 Close();
                 Start(port);
