@@ -101,19 +101,22 @@ namespace WPF.UI.Toolkit.Controls.Buttons
         public bool IsLoading
         {
             get { return (bool)GetValue(IsLoadingProperty); }
-            // Disabling happens only in this CLR setter. A binding or style writes the dependency
-            // property through SetValue directly, so it changes IsLoading without touching
-            // IsEnabled.
+            // Disabling happens in the property-changed callback, so a binding or style that
+            // writes the dependency property directly also updates IsEnabled.
             set
             {
                 SetValue(IsLoadingProperty, value);
-                // While loading, the button is disabled, and clearing the flag re-enables it. Any
-                // separate IsEnabled value set earlier is overwritten either way.
-                IsEnabled = !value;
             }
         }
         
-        public static readonly DependencyProperty IsLoadingProperty = DependencyProperty.Register("IsLoading", typeof(bool), typeof(ImageToggleButton), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsLoadingProperty = DependencyProperty.Register("IsLoading", typeof(bool), typeof(ImageToggleButton), new PropertyMetadata(false, OnIsLoadingChanged));
+
+        private static void OnIsLoadingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            // While loading, the button is disabled, and clearing the flag re-enables it. Any
+            // separate IsEnabled value set earlier is overwritten either way.
+            ((ImageToggleButton)d).IsEnabled = !(bool)e.NewValue;
+        }
 
         /// <summary>
         /// Image the template can show while IsLoading is true. Null means no loading image.
