@@ -149,7 +149,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
                 {
                     // Writing back the value that just arrived raises no second change callback,
                     // because WPF only notifies on actual changes.
-                    obj.IsExist = value;
+                    obj.SetCurrentValue(IsExistProperty, value);
                     obj.UpdateCurrentImagePath();
                 }
             }
@@ -173,7 +173,7 @@ namespace WPF.UI.Toolkit.Controls.Buttons
             {
                 if (e.NewValue is bool value)
                 {
-                    obj.IsLoadcompleted = value;
+                    obj.SetCurrentValue(IsLoadcompletedProperty, value);
                     obj.UpdateCurrentImagePath();
                 }
             }
