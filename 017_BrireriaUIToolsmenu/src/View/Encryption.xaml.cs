@@ -23,8 +23,7 @@ namespace Brireria.UI.Toolsmenu.View
             // DataContext is read straight after InitializeComponent, so it is null unless the
             // XAML sets one; the field may be null.
             currentViewModel = this.DataContext as SysLogSettingViewModel;
-            // OK stays disabled until a text change passes validation; changing only a level does
-            // not re-run validation.
+            // OK stays disabled until a text or level change passes validation.
             ConfirmButton.IsEnabled = false;
         }
         #region common
@@ -53,6 +52,10 @@ namespace Brireria.UI.Toolsmenu.View
 
         private void Level_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (IsLoaded)
+            {
+                validateSetBtn();
+            }
         }
         private void PasswordImageBoxPWD2_TextChanged(object sender, TextChangedEventArgs e)
         {
