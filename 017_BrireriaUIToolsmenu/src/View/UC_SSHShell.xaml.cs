@@ -106,7 +106,7 @@ public partial class UC_SSHShell
             try
             {
                 // The root is disabled while the connection is being made. If an exception is
-                // thrown, it stays disabled because the catch block does not re-enable it.
+                // thrown, the catch block re-enables it.
                 root.IsEnabled = false;
                 var connectionSettings = new ConnectionSettings();
                 connectionSettings.ServerAddress = deviceModel.IpAddress;
@@ -127,6 +127,7 @@ public partial class UC_SSHShell
             catch (Exception ex)
             {
                 NLogHelper.LogError("SSHShell_Loaded"+ ex.Message);
+                root.IsEnabled = true;
             }
         }
         else
