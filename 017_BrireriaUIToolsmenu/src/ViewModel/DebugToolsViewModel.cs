@@ -632,13 +632,15 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     return;
                 }
                 bool Complated = false;
+                bool Failed = false;
+                var logDevice = this.CurrentDeviceModel;
                 TaskAsyncHelper.RunAsync(() =>
                 {
                     // Polls the device every 2 seconds until it reports the zip ready. Complated
-                    // is written from inside the check callback, so the loop only ends once a
-                    // successful reply carries Result = true. A failed reply just waits for the
-                    // next round.
-                    while (!Complated)
+                    // is written from inside the check callback, so the loop ends once a
+                    // successful reply carries Result = true, a reply fails, or the device is no
+                    // longer online.
+                    while (!Complated && !Failed && logDevice is { Status: DeviceStatus.OnlineLogged })
                     {
                         LogService.Instance.CheckRunningLogZip((r) =>
                         {
@@ -658,9 +660,17 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                             else
                             {
                                 NLogHelper.LogDebug("软件日志压缩状态：失败" + r.Message);
+                                Failed = true;
                             }
                         });
                         System.Threading.Thread.Sleep(2000);
+                    }
+                    if (!Complated)
+                    {
+                        NLogHelper.LogDebug("软件日志压缩未完成，停止下载");
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
+                        IsDownLoadingSoftLog = false;
+                        return;
                     }
 
                     // Jumps to exactly 40 wherever the random steps stopped. tempValue keeps the
@@ -942,9 +952,11 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     return;
                 }
                 bool Complated = false;
+                bool Failed = false;
+                var logDevice = this.CurrentDeviceModel;
                 TaskAsyncHelper.RunAsync(() =>
                 {
-                    while (!Complated)
+                    while (!Complated && !Failed && logDevice is { Status: DeviceStatus.OnlineLogged })
                     {
                         LogService.Instance.CheckSysLogZip((r) =>
                         {
@@ -963,9 +975,17 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                             else
                             {
                                 NLogHelper.LogDebug("系统日志压缩状态：失败" + r.Message);
+                                Failed = true;
                             }
                         });
                         System.Threading.Thread.Sleep(2000);
+                    }
+                    if (!Complated)
+                    {
+                        NLogHelper.LogDebug("系统日志压缩未完成，停止下载");
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Device_RightItemLogLoadFail"), ResultType.Warning);
+                        IsDownLoadingSysLog = false;
+                        return;
                     }
 
                     this.DownLoadingSysPercent = 40;
