@@ -188,7 +188,14 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                                     this.terminal.CycleChange();
                                 }
                             });
-                            DataAvailable(this, new DataAvailableEventArgs(0));
+                            try
+                            {
+                                DataAvailable(this, new DataAvailableEventArgs(0));
+                            }
+                            catch (Exception ex)
+                            {
+                                NLogHelper.LogDebug(ex.ToString());
+                            }
                             done = true;
                         }
                         this.terminal.EndChange();
