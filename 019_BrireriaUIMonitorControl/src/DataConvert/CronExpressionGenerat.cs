@@ -142,8 +142,8 @@ namespace Brireria.UI.MonitorControl.DataConvert
             weekdays = new bool[7];
             List<string> corns = new List<string>();
             IsCronValid(cron, ref corns);
-            // "*" sets all seven days. A range "a-b" is read as single digits at positions 0 and
-            // 2, so only one-digit ranges like "2-6" work.
+            // "*" sets all seven days. A range "a-b" is read as numbers or day names on either
+            // side of the dash, like "2-6" or "MON-FRI".
             if (corns != null && corns[5] != "?")
             {
                 if (corns[5] == "*")
@@ -155,10 +155,18 @@ namespace Brireria.UI.MonitorControl.DataConvert
                 }
                 if (corns[5].Contains('-'))
                 {
-                    char head = corns[5][0];
-                    char tail = corns[5][2];
-                    int t = int.Parse(head.ToString());
-                    int m = int.Parse(tail.ToString());
+                    string head = corns[5].Split('-')[0];
+                    string tail = corns[5].Split('-')[1];
+                    int t;
+                    int m;
+                    if (!int.TryParse(head, out t))
+                    {
+                        t = WeekConvertInt(head);
+                    }
+                    if (!int.TryParse(tail, out m))
+                    {
+                        m = WeekConvertInt(tail);
+                    }
                     for (int i = t - 1; i < m; i++)
                     {
                         weekdays[i] = true;
@@ -255,10 +263,13 @@ namespace Brireria.UI.MonitorControl.DataConvert
             }
             catch (Exception ex)
             {//该种情况是存储的方式是按照 SUN TUE MON 存储的 而非1,2 所以写该异常处理判断
-                // This loop stops one short of the end, so the last listed name is not marked
-                // here.
-                for (int i = 0; i < length - 1; i++)
+                // Ranges are marked by the caller, so entries holding a dash are skipped here.
+                for (int i = 0; i < length; i++)
                 {
+                    if (tempWeekday[i].Contains('-'))
+                    {
+                        continue;
+                    }
                     weekdays[WeekConvertInt(tempWeekday[i]) - 1] = true;
                 }
                 NLogHelper.LogError("GetSelectDayOfWeek", ex);
