@@ -572,9 +572,9 @@ namespace Brireria.UI.MonitorControl.DataConvert
         /// <returns></returns>
         public static bool IsBoardPower(OnePowerMode onePowerMode)
         {
-            // All three indexes must equal the on-board values. A mode with only its port and link
-            // at -1 still counts as an external supply.
-            return ((onePowerMode.ConnectIndex == (int)E_PowerConnect.BoardPower) && (onePowerMode.PortIndex == (int)E_PowerPort.BoardPower) && (onePowerMode.PowerIndex == (int)E_PowerPort.BoardPower));
+            // The port and link indexes must equal the on-board values; the power index is not
+            // considered.
+            return ((onePowerMode.ConnectIndex == (int)E_PowerConnect.BoardPower) && (onePowerMode.PortIndex == (int)E_PowerPort.BoardPower));
         }
 
     }
