@@ -64,14 +64,14 @@ namespace Brireria.UI.MonitorControl.DataConvert
                 if (data.Conditions[i].EndTime == null)
                 {
                     bjInfo.IsPermanent = true;
-                    // A null end is shown as permanent. The full sentinel string, including the
-                    // time, is kept here, unlike the date-only EndDate of a bounded rule.
-                    bjInfo.EndDate = "4016-06-06 23:59:59";
+                    // A null end is shown as permanent and given the localized forever-valid
+                    // text, which UIToScreen maps back to the far-future marker.
+                    bjInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                 }
                 else if (data.Conditions[i].EndTime.Contains("4016"))
                 {
                     bjInfo.IsPermanent = true;
-                    bjInfo.EndDate = "4016-06-06 23:59:59";
+                    bjInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                 }
                 else
                 {
@@ -136,12 +136,12 @@ namespace Brireria.UI.MonitorControl.DataConvert
                         if (data.conditions[i].EndTime == null)
                         {
                             bjInfo.IsPermanent = true;
-                            bjInfo.EndDate = "4016-06-06 23:59:59";
+                            bjInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                         }
                         else if (data.conditions[i].EndTime.Contains("4016"))
                         {
                             bjInfo.IsPermanent = true;
-                            bjInfo.EndDate = "4016-06-06 23:59:59";
+                            bjInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                         }
                         else
                         {

@@ -55,15 +55,15 @@ namespace Brireria.UI.MonitorControl.DataConvert
 
                         if (data.Conditions[i].EndTime == null)
                         {
-                            // A missing end time is treated as permanent and given the same
-                            // far-future marker that UIToScreen writes for permanent plans.
+                            // A missing end time is treated as permanent and given the localized
+                            // "forever valid" text that UIToScreen maps to the far-future marker.
                             blackScreenInfo.IsPermanent = true;
-                            blackScreenInfo.EndDate = "4016-06-06 23:59:59";
+                            blackScreenInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                         }
                         else if (data.Conditions[i].EndTime.Contains("4016"))
                         {
                             blackScreenInfo.IsPermanent = true;
-                            blackScreenInfo.EndDate = "4016-06-06 23:59:59";
+                            blackScreenInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                         }
                         else
                         {

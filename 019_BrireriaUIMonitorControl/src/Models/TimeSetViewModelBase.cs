@@ -46,7 +46,7 @@ namespace Brireria.UI.MonitorControl.Models
         /// <summary>
         /// Stored as EndDate for permanent rules so they still carry a parseable end date.
         /// </summary>
-        protected const string MaxDateTimeStr = "4016-06-06 23:59:59";
+        protected const string MaxDateTimeStr = "4016-06-06";
 
         private bool _isCheckedAll;
         public bool IsCheckedAll
