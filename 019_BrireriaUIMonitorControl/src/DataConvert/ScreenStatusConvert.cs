@@ -64,14 +64,14 @@ namespace Brireria.UI.MonitorControl.DataConvert
                         if (screenSolution.Conditions[i].EndTime == null)
                         {
                             // A missing end time is treated as permanent, using the same
-                            // far-future marker written by UIToScreen.
+                            // localized forever text that UIToScreen recognises.
                             blackScreenInfo.IsPermanent = true;
-                            blackScreenInfo.EndDate = "4016-06-06 23:59:59";
+                            blackScreenInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                         }
                         else if (screenSolution.Conditions[i].EndTime.Contains("4016"))
                         {
                             blackScreenInfo.IsPermanent = true;
-                            blackScreenInfo.EndDate = "4016-06-06 23:59:59";
+                            blackScreenInfo.EndDate = ResourceDictionaryManager.GetResource("Control_ForeverValid");
                         }
                         else
                         {
