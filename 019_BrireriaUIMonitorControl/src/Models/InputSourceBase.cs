@@ -1528,12 +1528,19 @@ namespace Brireria.UI.MonitorControl.Models
         /// </param>
         public void SetCustomizeBase(bool immediatelySetUp = false)
         {
+            if (!int.TryParse(_frameRateStr?.Replace("Hz", ""), out int rate))
+            {
+                NLogHelper.LogInfo($"SetCustomize set failed rate {_frameRateStr}");
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
+                ApplyBtnEnable = true;
+                return;
+            }
             RecCustomResolution resolution = new()
             {
                 ImmediatelySetUp = immediatelySetUp,
                 Width = CustomerWidth,
                 Height = CustomerHeight,
-                Rate = int.Parse(_frameRateStr.Replace("Hz", "")),
+                Rate = rate,
             };
             VideoSourceService.Instance.SetRecCustomResolution(resolution, result =>
             {
@@ -2256,8 +2263,15 @@ namespace Brireria.UI.MonitorControl.Models
                 resolution.EDIDWidth = width;
                 resolution.EDIDHeight = height;
             }
-            // Parses the selected rate text; a non-numeric value such as "---" throws here.
-            resolution.FieldRate = int.Parse(FrameRateStr.Replace("Hz", ""));
+            // Parses the selected rate text; a non-numeric value such as "---" is rejected here.
+            if (!int.TryParse(FrameRateStr?.Replace("Hz", ""), out int fieldRate))
+            {
+                NLogHelper.LogInfo($"SetHDMIResolutionInfo set failed rate {FrameRateStr}");
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Control_SetFailedTip"), ResultType.Error);
+                ApplyBtnEnable = true;
+                return;
+            }
+            resolution.FieldRate = fieldRate;
             resolution.sourceIndex = _selectSourceModel.Index;
             // Kept because the selected model can change while the request is awaited.
             InputSourceModel tempSourceModel = _selectSourceModel;
@@ -2292,6 +2306,10 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 GetInputSourceMode(false);
 
+                ApplyBtnEnable = true;
+            }
+            else
+            {
                 ApplyBtnEnable = true;
             }
         }
