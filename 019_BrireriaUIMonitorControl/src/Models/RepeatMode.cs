@@ -81,12 +81,12 @@ namespace Brireria.UI.MonitorControl.Models
                 }
                 else
                 {
-                    // A start later than the end is rolled back to the previous start in the field
-                    // only. The notification above has already announced the rejected value, so a
-                    // bound control may show it until the next refresh.
+                    // A start later than the end is rolled back to the previous start, and the
+                    // restored value is announced again so bound controls show it.
                     if (_effectiveEndDateTime != null && _effectiveStartDateTime > _effectiveEndDateTime)
                     {
                         _effectiveStartDateTime = _originalStartDateTime;
+                        this.RaisePropertyChanged(nameof(EffectiveStartDateTime));
                     }
                     else if (EffectiveEndDateTime != null && EffectiveEndDateTime < EffectiveStartDateTime)
                     {
