@@ -351,6 +351,8 @@ namespace Brireria.UI.MonitorControl.Models
             // Guards against the callback writing half-copied values back into the selected item
             // while the editor is being filled.
             isUpdataing = true;
+            try
+            {
 
             RepeatUCViewMode.RepeatModeInfo.Week1 = DataSelectedItem.WeekSelect.IsCheckedMon;
             RepeatUCViewMode.RepeatModeInfo.Week2 = DataSelectedItem.WeekSelect.IsCheckedTue;
@@ -395,7 +397,11 @@ namespace Brireria.UI.MonitorControl.Models
                     RepeatUCViewMode.RepeatModeInfo.EffectiveEndDateTime = Convert.ToDateTime(DataSelectedItem.EndDate);
                 }
             }
-            isUpdataing = false;
+            }
+            finally
+            {
+                isUpdataing = false;
+            }
         }
 
         private void RepeatUCViewMode_CallbackAction(RepeatMode info)
