@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -122,10 +123,10 @@ namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
                 }
             }
 
-            // This is a substring match on "WxH", so "1920x108" also matches an entry such as
-            // "1920x1080". The first hit becomes the selection and skips recalculation.
-            var inResolution = vm.InputSourceInfo.InResolutionsList.FirstOrDefault(x => x.Contains(
-                $"{vm.InputSourceInfo.CustomerWidth}x{vm.InputSourceInfo.CustomerHeight}"));
+            // This matches "WxH" as a whole size within an entry, so "1920x108" does not match an
+            // entry such as "1920x1080". The first hit becomes the selection and skips recalculation.
+            var inResolution = vm.InputSourceInfo.InResolutionsList.FirstOrDefault(x => Regex.IsMatch(x,
+                $@"(?<!\d){vm.InputSourceInfo.CustomerWidth}x{vm.InputSourceInfo.CustomerHeight}(?!\d)"));
             if (inResolution != null)
             {
                 vm.InputSourceInfo.SelectResolution = inResolution;
