@@ -40,8 +40,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView
             InitializeComponent();
 
             // The page may be built before its DataContext is assigned; in that case this stays
-            // null and SearchTextBox_TextChanged will throw, while the other handlers read
-            // DataContext afresh.
+            // null, so the handlers read DataContext afresh.
             if (this.DataContext is NetWorkPageVM)
             {
                 _viewModel = this.DataContext as NetWorkPageVM;
@@ -260,7 +259,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView
             if (sender is TextBox textBox)
             {
                 string filterText = textBox.Text;
-                _viewModel.SetWIFIFilter(filterText);
+                (this.DataContext as NetWorkPageVM)?.SetWIFIFilter(filterText);
             }
         }
         /// <summary>
