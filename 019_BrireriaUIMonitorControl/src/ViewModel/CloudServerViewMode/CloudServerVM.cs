@@ -644,7 +644,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
             UserName = info?.UserName ?? "";
             UserPassword = info?.Password ?? "";
             BindStatus = GetBindStatusString(info);
-            SeverConfigInfo = info;
+            SeverConfigInfo = info ?? new CalranoConfigModel();
             // The inputs stay editable only while the device is not bound. A null info counts as
             // not bound.
             IsCalranoGridEnabled = !(info?.IsBind ?? false);
