@@ -413,6 +413,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.CloudServerViewMode
                 if (SelectedServer == null || string.IsNullOrEmpty(SelectedServer.Value))
                 {
                     ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_ServerNodeEmpty"), ResultType.Error);
+                    IsShowLoadingPic = false;
                     return;
                 }
 

@@ -511,6 +511,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 if (SelectedServer == null || string.IsNullOrEmpty(SelectedServer.Value))
                 {
                     ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("CloudServer_ServerNodeEmpty"), ResultType.Error, 3);
+                    this.IsShowLoadingPic = false;
                     return;
                 }
                 CalranoConfigModel calranoConfigModel = new CalranoConfigModel();
@@ -775,7 +776,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             this.UserPassword = info?.Password ?? "";
             this._bindingStatus = GetBindStatusString(info);
             this.BindStatus = Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource(this._bindingStatus);
-            this.SeverConfigInfo = info;
+            this.SeverConfigInfo = info ?? new CalranoConfigModel();
             // A bound device keeps the form locked. CheckCanBind returns early while the form is
             // locked, so CanBind stays false.
             this.IsCalranoGridEnabled = !(info?.IsBind ?? false);
