@@ -439,14 +439,15 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         /// 数据校验
         /// 屏幕亮度不为空  环境亮度不为空
         /// </summary>
-        /// <returns>存在空值时返回 true</returns>
+        /// <returns>存在空值或非数值时返回 true</returns>
         private bool Vaildation()
         {
             bool b = false; ;
+            float parsedValue;
 
             for (int i = 0; i < EnvironBrightInfo.BrightnessMappingInfoList?.Count; i++)
             {
-                if (string.IsNullOrEmpty(EnvironBrightInfo.BrightnessMappingInfoList[i].AmbientBrightness) || string.IsNullOrEmpty(EnvironBrightInfo.BrightnessMappingInfoList[i].ScreenBrightness))
+                if (!float.TryParse(EnvironBrightInfo.BrightnessMappingInfoList[i].AmbientBrightness, out parsedValue) || !float.TryParse(EnvironBrightInfo.BrightnessMappingInfoList[i].ScreenBrightness, out parsedValue))
                 {
                     b = true;
                     break;

@@ -176,16 +176,17 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         }
 
         /// <summary>
-        /// True means some row has an empty ambient or screen value; an empty or null table gives
-        /// false.
+        /// True means some row has an empty or non-numeric ambient or screen value; an empty or null
+        /// table gives false.
         /// </summary>
         private bool Vaildation()
         {
             bool isVaildation = false;
+            float parsedValue;
             for (int i = 0; i < EnvironBrightInfo.BrightnessMappingInfoList?.Count; i++)
             {
-                if (string.IsNullOrEmpty(EnvironBrightInfo.BrightnessMappingInfoList[i].AmbientBrightness)
-                    ||string.IsNullOrEmpty(EnvironBrightInfo.BrightnessMappingInfoList[i].ScreenBrightness))
+                if (!float.TryParse(EnvironBrightInfo.BrightnessMappingInfoList[i].AmbientBrightness, out parsedValue)
+                    ||!float.TryParse(EnvironBrightInfo.BrightnessMappingInfoList[i].ScreenBrightness, out parsedValue))
                 {
                     isVaildation = true;
                     break;
