@@ -328,9 +328,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 // Subscribers get the complete sorted list with no name filter applied. The sender
                 // is null because the event is static.
                 WifiListChanged?.Invoke(null, orderedWifiListInfo);
-                // When no connected network is found, WifiListConnect keeps its previous
-                // collection rather than being emptied, and the empty flag below is computed from
-                // that collection.
+                // When no connected network is found, WifiListConnect is replaced with the empty
+                // collection, and the empty flag below is computed from that collection.
                 if (newWifiList.Count > 0)
                 {
                     if (string.IsNullOrEmpty(this.WIFIFilter))
@@ -344,9 +343,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                         WifiListConnect = new ObservableCollection<UserControlViewMode.WifiConfigInfo>(newWifiList.Where(x => x.Name.ToLower().Contains(this.WIFIFilter.ToLower())));
                     }
                 }
+                else
+                {
+                    WifiListConnect = newWifiList;
+                }
                 IsWifiListConnectEmpty = WifiListConnect == null || !(WifiListConnect.Count > 0);
                 NLogHelper.LogDebug($"WIFI已连接是否为空>>>:" + IsWifiListConnectEmpty);
-                // As with the connected list, an empty result leaves the earlier WifiList in
+                // Unlike the connected list, an empty result leaves the earlier WifiList in
                 // place.
                 if (newList.Count > 0)
                 {
