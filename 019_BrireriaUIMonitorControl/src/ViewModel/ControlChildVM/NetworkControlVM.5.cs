@@ -48,16 +48,16 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                     // Saved networks connect at once with no password and no warning. The callback
                     // reads WifiConfigInfo when it runs, not when the call started, so the logged
                     // name is whatever is selected at that moment.
-                    NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, WifiConfigInfo.Name, false, String.Empty, result =>
+                    NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, String.Empty, false, WifiConfigInfo.Security, result =>
                     {
                         if (result != null && result.IsSuccess)
                         {
-                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】成功");
+                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】成功");
                             return;
                         }
                         else
                         {
-                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】失败");
+                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】失败");
                         }
                     });
                 }
@@ -86,12 +86,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                                     {
                                         if (result != null && result.IsSuccess)
                                         {
-                                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】成功");
+                                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】成功");
                                             return;
                                         }
                                         else
                                         {
-                                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】失败");
+                                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】失败");
                                         }
                                     });
                                 }, () =>
@@ -108,12 +108,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                             {
                                 if (result != null && result.IsSuccess)
                                 {
-                                    NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】成功");
+                                    NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】成功");
                                     return;
                                 }
                                 else
                                 {
-                                    NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】失败");
+                                    NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】失败");
                                 }
                             });
                         }
@@ -173,7 +173,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 {
                     NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
                     // In this path the saved network's Security string is passed through. The
-                    // selection-change path passes the name in the second argument instead.
+                    // selection-change path passes the same arguments.
                     NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, String.Empty, false, WifiConfigInfo.Security, result =>
                     {
                         if (result != null && result.IsSuccess)
@@ -214,7 +214,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                                         }
                                         else
                                         {
-                                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】失败");
+                                            NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】失败");
                                         }
                                     });
                                 }, () =>
@@ -234,7 +234,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                                 }
                                 else
                                 {
-                                    NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】失败");
+                                    NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo?.Name}】失败");
                                 }
                             });
                         }
