@@ -128,6 +128,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
         private TreeItemModel _deviceModel;
 
         public bool IsTimerrunning = false;
+        private volatile int _timerGeneration;
     
         public override string GetTitle()
         {
@@ -319,11 +320,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 return;
             }
             IsTimerrunning = true;
+            var generation = ++_timerGeneration;
             TaskAsyncHelper.Run<bool>(() =>
             {
                 // The loop runs on a background task until OnUnLoad, or selecting a non-device
-                // item, clears IsTimerrunning.
-                while (IsTimerrunning)
+                // item, clears IsTimerrunning, or a newer loop is started.
+                while (IsTimerrunning && generation == _timerGeneration)
                 {
                     var now = DateTime.Now;
                     ResultData<WifiDescriptionList> result = NetWorkService.Instance.GetWifiListSync();

@@ -66,6 +66,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         #region 属性定义
         private TreeItemModel _deviceModel;
         public bool IsTimerrunning;
+        private volatile int _timerGeneration;
         private bool _isParamEnabled;
         private string _ip;
         private string _subnetMask;
@@ -219,13 +220,15 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         private void OnTimeGetWifiList()
         { 
             // Only one polling loop runs at a time. The loop ends at its next check after
-            // IsTimerrunning is cleared by a group selection or by unloading.
+            // IsTimerrunning is cleared by a group selection or by unloading, or a newer loop is
+            // started.
             if (IsTimerrunning)
                 return;
             IsTimerrunning = true;
+            var generation = ++_timerGeneration;
           TaskAsyncHelper.Run<bool>(() =>
           {
-              while(IsTimerrunning)
+              while(IsTimerrunning && generation == _timerGeneration)
               {
                   // 记录循环开始的时间
                   DateTime lastTime = DateTime.Now;
