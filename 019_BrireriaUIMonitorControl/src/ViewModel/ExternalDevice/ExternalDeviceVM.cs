@@ -2457,15 +2457,29 @@ public void OnLoadTextBox(object obj)
     {
         IsTextBoxLoading = true;
         ConfigFilesLoadType = LoadType.Loading;
-        // Exceptions inside the background work are not caught by this try; the callback also
-        // throws when the list is null.
+        // Exceptions inside the background work are caught there and reported as a null list,
+        // which the callback shows as a load error.
         TaskAsyncHelper.Run<List<String>>(() =>
         {
-            var from = $"ftp://{IpAddress}:{FtpPort}/{romatePath}".Replace("\\", "/");
-            var list = curlHelper?.GetFtpFileList(from);
-            return list;
+            try
+            {
+                var from = $"ftp://{IpAddress}:{FtpPort}/{romatePath}".Replace("\\", "/");
+                var list = curlHelper?.GetFtpFileList(from);
+                return list;
+            }
+            catch (Exception ex)
+            {
+                NLogHelper.LogError("OnLoadTextBox load 485 list error ", ex);
+                return null;
+            }
         }, list =>
         {
+            if (list == null)
+            {
+                ConfigFilesLoadType = LoadType.Error;
+                IsTextBoxLoading = false;
+                return;
+            }
             ConfigFilesList = list.Select(x => new ConfigFileItem { FileName = x }).ToList();
             ConfigFilesLoadType = LoadType.Success;
             IsTextBoxLoading = false;
