@@ -203,15 +203,24 @@ public class GroupMonitorHomeSettingDetailsViewModel : UiDeviceSelectedViewModel
     private async void OnReadBackAction(object obj)
     {
         // The async void handler sets the loading flag around the awaited call. A popup appears
-        // only on success, and an exception from OnReadBack would leave IsReadLoading true.
+        // only on success, and an exception from OnReadBack is caught and IsReadLoading is reset.
         IsReadLoading = true;
-        if (CurrentView?.DataContext is AbsSettingControlViewModel vm && await vm.OnReadBack())
+        try
         {
-            // The localized message is a format string that takes the current page title as its
-            // argument.
-            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ReadBackSuccess"), Title), null, 3);
+            if (CurrentView?.DataContext is AbsSettingControlViewModel vm && await vm.OnReadBack())
+            {
+                // The localized message is a format string that takes the current page title as its
+                // argument.
+                BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ReadBackSuccess"), Title), null, 3);
+            }
         }
-        IsReadLoading = false;
+        catch (Exception)
+        {
+        }
+        finally
+        {
+            IsReadLoading = false;
+        }
     }
 
     public ICommand ApplyCommand
@@ -222,11 +231,20 @@ public class GroupMonitorHomeSettingDetailsViewModel : UiDeviceSelectedViewModel
     private async void OnApplyAction(object obj)
     {
         IsApplyLoading = true;
-        if (CurrentView?.DataContext is AbsSettingControlViewModel vm && await vm.OnApply())
+        try
         {
-            BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ApplySuccess"), Title), null, 3);
+            if (CurrentView?.DataContext is AbsSettingControlViewModel vm && await vm.OnApply())
+            {
+                BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ApplySuccess"), Title), null, 3);
+            }
         }
-        IsApplyLoading = false;
+        catch (Exception)
+        {
+        }
+        finally
+        {
+            IsApplyLoading = false;
+        }
     }
 
     /// <summary>

@@ -110,31 +110,49 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
 
 
         /// <summary>
-        /// Async void command handler: an exception from OnReadBack is not caught here and leaves
-        /// IsReadLoading set.
+        /// Async void command handler: an exception from OnReadBack is caught here and
+        /// IsReadLoading is reset.
         /// </summary>
         private async void OnReadBackAction(object obj)
         {
             IsReadLoading = true;
-            var settingBaseVM = CurrentView?.DataContext as AbsSettingControlViewModel;
-            // The pop-up shows only on a true result; a null view model or a false result clears
-            // the loading flag silently.
-            if (settingBaseVM != null && await settingBaseVM.OnReadBack())
+            try
             {
-                BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ReadBackSuccess"), Title));
+                var settingBaseVM = CurrentView?.DataContext as AbsSettingControlViewModel;
+                // The pop-up shows only on a true result; a null view model or a false result clears
+                // the loading flag silently.
+                if (settingBaseVM != null && await settingBaseVM.OnReadBack())
+                {
+                    BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ReadBackSuccess"), Title));
+                }
             }
-            IsReadLoading = false;
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                IsReadLoading = false;
+            }
         }
 
         private async void OnApplyAction(object obj)
         {
             IsApplyLoading = true;
-            var settingBaseVM = CurrentView?.DataContext as AbsSettingControlViewModel;
-            if (settingBaseVM != null && await settingBaseVM.OnApply())
+            try
             {
-                BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ApplySuccess"), Title));
+                var settingBaseVM = CurrentView?.DataContext as AbsSettingControlViewModel;
+                if (settingBaseVM != null && await settingBaseVM.OnApply())
+                {
+                    BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Success, string.Format(ResourceDictionaryManager.GetResource("Common_ApplySuccess"), Title));
+                }
             }
-            IsApplyLoading = false;
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                IsApplyLoading = false;
+            }
         }
         #endregion
         /// <summary>
