@@ -156,6 +156,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                     {
                         SubscribeNestedChildren(treeGroupItemModel);
                     }
+                    if (_lastSelectedModel is TreeGroupItemModel selectedGroup)
+                    {
+                        UpdateChildrenDevices(selectedGroup);
+                    }
                 }
             }
         }
