@@ -153,6 +153,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         private bool _isLoading;
 
         /// <summary>
+        /// 加载版本号
+        /// </summary>
+        private int _loadVersion;
+
+        /// <summary>
         /// 节目列表
         /// </summary>
         private ObservableCollection<PlayListData> _programList = new ObservableCollection<PlayListData>();
@@ -400,6 +405,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         {
             base.OnUpdateTreeDeviceModelList(treeDeviceModelList);
             IsSelectedGroup = true;
+            string previousSn = _selectedDeviceSn;
             SelectDeviceModel = null;
             DeviceList.Clear();
             if (treeDeviceModelList != null)
@@ -411,9 +417,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             RaisePropertyChanged(nameof(DeviceList));
             // This keeps the screen that was chosen before, if it is still in the group. Otherwise
             // the first screen is taken.
-            if (!string.IsNullOrEmpty(_selectedDeviceSn))
+            if (!string.IsNullOrEmpty(previousSn))
             {
-                SelectDeviceModel = DeviceList.FirstOrDefault(x => x.SN == _selectedDeviceSn);
+                SelectDeviceModel = DeviceList.FirstOrDefault(x => x.SN == previousSn);
             }
             else
             {
@@ -459,14 +465,16 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
         private async Task UpdateDeviceProgramList(TreeDeviceItemModel? treeDeviceModel, bool isLoadMore)
         {
             Brireria.Base.Log.NLogHelper.LogInfo("开始UpdateDeviceProgramList");
-            // This guard drops any request that arrives while another is loading, rather than
-            // queuing it. Every return below must clear _isLoading, or the list would never load
-            // again.
-            if (_isLoading)
+            // This guard drops a load-more request that arrives while another load is running,
+            // rather than queuing it. A full load always starts, and the results of older loads
+            // are then discarded. Every return below, except that of a superseded load, must
+            // clear _isLoading, or the list would never load again.
+            if (_isLoading && isLoadMore)
             {
                 return;
             }
 
+            int loadVersion = isLoadMore ? _loadVersion : ++_loadVersion;
             _isLoading = true;
 
             // 节点设备为null时，不请求数据
@@ -515,6 +523,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             {
                 NoDataTips = ResourceDictionaryManager.GetResource("Program_NoneText");
                 DevicePlayListData? playListInfo = await LoadDeviceProgram(treeDeviceModel, isLoadMore);
+                if (loadVersion != _loadVersion)
+                {
+                    return;
+                }
                 // Only a failed first load shows the empty state. A failed load-more keeps the
                 // rows already shown.
                 if (!isLoadMore && playListInfo == null)
@@ -589,6 +601,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
             // The keyword is read when the request is built. A search typed while a request is in
             // flight applies only to the next request.
             _getDeviceProgramRequest.CompleteKeyword = SearchText;
+            int loadVersion = _loadVersion;
             NormalSingleton<DeviceProgramService>.Instance.GetDeviceProgramList(result =>
             {
                 if (result.IsSuccess && result.Data?.programInfos != null)
@@ -597,7 +610,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home
                 }
                 else
                 {
-                    if (isLoadMore)
+                    if (isLoadMore && loadVersion == _loadVersion)
                     {
                         // A failed load-more steps Page back, so the next scroll asks for the same
                         // page again rather than skipping it. A failed first load leaves Page at
