@@ -300,9 +300,8 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
                 foreach (var item in result.Data.StorageInfos)
                 {
                     TotalDiskCapacity += (double)item.DiskTotalSize;
-                    // Summed from the available size, so the "used" figure and Percent are built
-                    // from free space.
-                    UsedDiskCapacity += item.DiskAvailableSize;
+                    // Summed as total size minus available size for each storage item.
+                    UsedDiskCapacity += (double)item.DiskTotalSize - item.DiskAvailableSize;
                 }
             }
         });
@@ -388,7 +387,7 @@ public class AboutScreenSettingItemViewModel : AbsSettingItemViewModel
                     // Adds the mounted disk to the running totals, then re-queries storage. The
                     // re-query replaces these sums once it replies.
                     TotalDiskCapacity += result.data.TotalSize;
-                    UsedDiskCapacity += result.data.FreeSize;
+                    UsedDiskCapacity += result.data.TotalSize - result.data.FreeSize;
                 }
 
                 GetStorageInfo();
