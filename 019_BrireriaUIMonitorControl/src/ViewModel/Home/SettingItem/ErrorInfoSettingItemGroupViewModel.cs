@@ -687,8 +687,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                             }
                         }
                         // The top two abnormal entries, and the flag for more, come from all
-                        // devices together in list order. They are only ever set here, never
-                        // cleared; ClearErrorInfo is the method that resets them.
+                        // devices together in list order. They are reset here before being
+                        // rebuilt from the current list.
+                        BaseViewModel.SecondAbnormal = null;
+                        BaseViewModel.IsShowThirdAbnormal = false;
                         var abList = BaseViewModel.ProgramAbnormalInfos.SelectMany(x => x.ProgramAbnormalModes).ToList();
                         if (abList.Count >= 1)
                         {
@@ -795,11 +797,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
                         BaseViewModel.MonitorDeviceInfos.Remove(monitorDeviceInfo);
                     }
 
-                    // The summary is cleared only when no device has any alarm left.
-                    if (!BaseViewModel.MonitorDeviceInfos.SelectMany(x => x.MonitorInfos).Any())
-                    {
-                        BaseViewModel.FirstMonitorInfo = null;
-                    }
+                    // The summary moves to a remaining alarm, and is cleared when no device has any alarm left.
+                    BaseViewModel.FirstMonitorInfo = BaseViewModel.MonitorDeviceInfos.SelectMany(x => x.MonitorInfos).FirstOrDefault();
                 }
             }
         }
