@@ -143,7 +143,7 @@ public class InputSourceSettingItemViewModel : AbsSettingItemViewModel
         }, "InputSourceCard");
         DeviceWebSocketService.Instance.Subscribe(Core.Device.WebSocketChannel.Model.MessageTopic.screen_source_state_change, false, (topic, sn, data) =>
         {
-            if (topic == Core.Device.WebSocketChannel.Model.MessageTopic.screen_source_state_change.ToString())
+            if (topic == Core.Device.WebSocketChannel.Model.MessageTopic.screen_source_state_change.ToString() && sn.Equals(this.DeviceModel.Sn))
             {
                 var messageModel = Encoding.UTF8.GetString(data.Span).DeserializeObject<Base.Network.WebSocket.WSMessage<Core.Device.WebSocketChannel.Model.ScreenSource.WSScreenSourceStateChange>>();
                 NLogHelper.LogInfo($"InputSourceCard收到消息:{messageModel}");
