@@ -51,7 +51,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             {
                 viewModel.SetDialogType(DialogType.Warning);
                 // The warning text follows the state before the click: when _isStop is true the
-                // confirm will start the supplies, otherwise it will stop them.
+                // confirm will stop the supplies, otherwise it will start them.
                 viewModel.Content = ResourceDictionaryManager.GetResource(_isStop ? ResourceDefine.Control_RelayPowerSupplyStopWarning : ResourceDefine.Control_RelayPowerSupplyStatrWarning);
                 viewModel.ContentTip = ResourceDictionaryManager.GetResource(_isStop ? ResourceDefine.Control_RelayPowerSupplyStopWarningTip : ResourceDefine.Control_RelayPowerSupplyStatrWarningTip);
                 viewModel.TipsVisibility = Visibility.Visible;
@@ -127,6 +127,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Home.SettingItem
             // The status is read only after both power types are loaded, so it covers all supplies
             // that are configured.
             var status = _powerCommonViewModel.GetPowersStatus();
+            _isStop = status;
             // This card uses the Open/Close keys here but the ClickStop/ClickStart keys after a
             // toggle, so the label wording depends on how the status was last reached.
             currentStatusDescResourceStr = status ? ResourceDefine.Control_MFN_Grid_Btn_Open : ResourceDefine.Control_MFN_Grid_Btn_Close;
