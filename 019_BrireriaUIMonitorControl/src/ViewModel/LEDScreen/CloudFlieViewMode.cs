@@ -456,7 +456,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
             // subtree is searched.
             if (PathSegments.Count == 1)
             {
-                for (int i = 0; i < _rcfgxTreeNodes.Count; i++)
+                for (int i = 0; i < _rcfgxTreeNodes?.Count; i++)
                 {
                     SearchTreeNode(_searchTreeNodes, _rcfgxTreeNodes[i], searchText);
                 }
@@ -499,7 +499,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 var childs = source.Childs;
                 List<RcfgxTreeNodeV2> Filters = new List<RcfgxTreeNodeV2>();
                 parentName = parentName + "/" + source.Name;
-                for (int i = 0; i < childs.Count; i++)
+                for (int i = 0; i < childs?.Count; i++)
                 {
                     RcfgxTreeNodeV2 item = childs[i];
                     if (SearchTreeNode(searchTreeNodes, item, key, parentName))
