@@ -536,7 +536,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 Init();
                 if (Device.Status == DeviceStatus.OnlineLogged)
                 {
-                    MainViewMode.IsSupportFreeTrack = !Device.SFConfig.ConfigInfo.ScreenConfig.IsSupportFreeTrack;
+                    MainViewMode.IsSupportFreeTrack = Device.SFConfig.ConfigInfo.ScreenConfig.IsSupportFreeTrack;
                 }
             }
             else
@@ -1240,6 +1240,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 PortUIMode item = new PortUIMode
                 {
                     MasterPortInt = portInfoList.Count,
+                    MasterLinkEnable = portInfoList[portInfoList.Count - 1].PortLink,
                     PortLoadPercent = portInfoList[portInfoList.Count - 1].PortLoadPercent,
                     IsMasterSelected = portInfoList[portInfoList.Count - 1].IsSelected
                 };
@@ -1522,9 +1523,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                         }
                         else
                         {
-                            // An empty port list keeps the default count and returns early, so the
-                            // loading flags below are not reset on this path.
+                            // An empty port list keeps the default count and returns early, after
+                            // resetting the loading flags.
                             PortCount = defaultPortCount;
+                            IsGettingPorts = false;
+                            IsShowLoading = IsGettingScreenConfig;
                             return;
                         }
                         RefreshPortStatus(ports);
@@ -1621,8 +1624,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                     if (result.Data == null || result.Data.ScreenAttributes == null || result.Data.ScreenAttributes.Count == 0)
                     {
                         NLogHelper.LogInfo("读取配屏信息成功,但result.Data为空!!!");
-                        // This early return also skips the loading reset, so the indicator may
-                        // stay on until the port read finishes.
+                        // This early return resets the loading state before leaving.
+                        IsShowLoading = IsGettingPorts;
+                        IsGettingScreenConfig = false;
                         return;
                     }
                     NLogHelper.LogInfo("读取配屏信息：" + JsonConvert.SerializeObject(result.Data.ScreenAttributes[0]));
