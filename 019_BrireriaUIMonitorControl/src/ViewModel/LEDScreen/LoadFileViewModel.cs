@@ -330,9 +330,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                     // parameter error.
                     if (portIndexArray[i] != "*")
                     {
-                        // A port value must lie in 0..256 and a board value in 0..65536, both
+                        // A port value must lie in 1..256 and a board value in 1..65536, both
                         // inclusive.
-                        if (int.Parse(portIndexArray[i]) < 0 || int.Parse(portIndexArray[i]) > 256)
+                        if (int.Parse(portIndexArray[i]) < 1 || int.Parse(portIndexArray[i]) > 256)
                         {
                             return false;
                         }
@@ -342,7 +342,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 {
                     if (scanBoardIndexArray[i] != "*")
                     {
-                        if (int.Parse(scanBoardIndexArray[i]) < 0 || int.Parse(scanBoardIndexArray[i]) > 65536)
+                        if (int.Parse(scanBoardIndexArray[i]) < 1 || int.Parse(scanBoardIndexArray[i]) > 65536)
                         {
                             return false;
                         }
