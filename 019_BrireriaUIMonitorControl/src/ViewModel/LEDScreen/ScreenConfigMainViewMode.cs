@@ -468,7 +468,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 StackLeft?.Children.Clear();
                 StackTop?.Children.Clear();
                 CurCanvas?.Children.Clear();
-                // Row is set before Col. Each setter clamps against the other's current value.
+                // Col is first reduced to 1 so that Row is not clamped against the old column
+                // count. Each setter clamps against the other's current value.
+                Col = 1;
                 Row = row;
                 Col = col;
                 CanvasHeight = GridWidthHeight * Row;
@@ -1641,7 +1643,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.LEDScreen
                 // Marking a cabinet blank closes the gap in its port's chain. Later cabinets shift
                 // down by one. Example: blanking index 2 of indexes 0 to 4 renumbers 3 and 4 to 2
                 // and 3.
-                foreach (var item in Cabniets.ToList().FindAll(r => r.PortIndex == SelectedPortIndex && r.ConnectIndex > curConnectIndex).OrderBy(r => r.ConnectIndex).ToList())
+                foreach (var item in Cabniets.ToList().FindAll(r => curConnectIndex >= 0 && r.PortIndex == SelectedPortIndex && r.ConnectIndex > curConnectIndex).OrderBy(r => r.ConnectIndex).ToList())
                 {
                     var temp = curConnectIndex++;
                     item.ConnectIndex = temp;
