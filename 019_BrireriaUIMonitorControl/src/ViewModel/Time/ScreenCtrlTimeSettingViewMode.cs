@@ -1463,9 +1463,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
                         deviceNTPService = item;
                     }
                 }
-                // NtpServerList[0] throws if the list is still empty, for example when there is no
-                // local or cloud server and no configured server.
-                this.SelectedNTPServer = NtpServerList.FirstOrDefault(x => x.Value == config.Ntp.Server) ?? NtpServerList[0];
+                // Falls back to the first server, or null if the list is still empty, for example
+                // when there is no local or cloud server and no configured server.
+                this.SelectedNTPServer = NtpServerList.FirstOrDefault(x => x.Value == config.Ntp.Server) ?? NtpServerList.FirstOrDefault();
                 _readResult.IsReadConfigComplete = true;
                 UpdateCorrectType(config);
                 // The primary LoRa switch only reflects the device when the LoRa controls are
