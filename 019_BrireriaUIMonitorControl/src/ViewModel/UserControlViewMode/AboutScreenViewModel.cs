@@ -274,8 +274,8 @@ public class AboutScreenViewModel : AbsSettingControlViewModel
                 if (local is not null)
                 {
                     TotalDiskCapacity = local.DiskTotalSize;
-                    // DiskAvailableSize is stored as the used capacity and feeds the percentage.
-                    UsedDiskCapacity = local.DiskAvailableSize;
+                    // Total minus DiskAvailableSize is stored as the used capacity and feeds the percentage.
+                    UsedDiskCapacity = local.DiskTotalSize - local.DiskAvailableSize;
                 }
 
                 // Only an entry that is both EXTERNAL and marked as extend counts as an inserted
@@ -286,7 +286,7 @@ public class AboutScreenViewModel : AbsSettingControlViewModel
                 {
                     IsExtendDisk = true;
                     ExtendTotalDiskCapacity = external.DiskTotalSize;
-                    ExtendUsedDiskCapacity = external.DiskAvailableSize;
+                    ExtendUsedDiskCapacity = external.DiskTotalSize - external.DiskAvailableSize;
                 }
                 else
                 {
