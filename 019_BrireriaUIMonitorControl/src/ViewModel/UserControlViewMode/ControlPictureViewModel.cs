@@ -852,10 +852,13 @@ public class ControlPictureViewModel: AbsSettingControlViewModel
                     if (data != null)
                     {
                         // The device range replaces the range set by SimpleVisibility just before
-                        // it. In simple mode the slider therefore no longer spans 0 to 2, while
-                        // the stored value is still a step.
-                        MinColorTemperature = data.MinValue;
-                        MaxColorTemperature = data.MaxValue;
+                        // it only in full mode. In simple mode the slider keeps spanning 0 to 2,
+                        // because the stored value is a step.
+                        if (_simpControlVisible != System.Windows.Visibility.Visible)
+                        {
+                            MinColorTemperature = data.MinValue;
+                            MaxColorTemperature = data.MaxValue;
+                        }
 
                         // The current value is read only after the range has been applied. A
                         // faulted read, or the reader's own 30-second timeout, completes this task
