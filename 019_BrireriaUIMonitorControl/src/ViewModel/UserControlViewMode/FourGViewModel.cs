@@ -580,6 +580,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             ResourceDictionaryManager.GetResource("MobileNetwork_ApnEditSuccess")!,
                             ResultType.Success,
                             3);
+                        ComboBoxMenuItem editedItem =
+                            ApnInfoComboBoxList.FirstOrDefault(x => oldApnInfo == x.Data);
+                        if (editedItem != null)
+                        {
+                            editedItem.Name = oldApnInfo.CarrierName;
+                        }
                     }
                     else
                     {
