@@ -431,7 +431,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     }
 
     /// <summary>
-    /// Applies the synchronized-playback setting to all devices in parallel. Devices without the
+    /// Applies the synchronized-playback setting to all devices one at a time. Devices without the
     /// capability are listed as unsupported and never contacted.
     /// </summary>
     private async Task SetSyncPlay()
@@ -441,7 +441,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         var baseSyncPlay = ResourceDictionaryManager.GetResource("PlayControl_BaseSyncPlay");
 
         List<Task> tasks = new List<Task>();
-        var lockObject = new object();
+        object lockObject = Details;
 
         foreach (var deviceModel in _deviceModels)
         {
@@ -460,8 +460,8 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
 
             var task = Task.Run(async () =>
             {
-                // PlayControlService is a singleton whose device is repointed by each parallel
-                // task, so which device a call targets depends on timing.
+                // PlayControlService is a singleton whose device is repointed for each device,
+                // so each task is awaited before the next device is handled.
                 PlayControlService.Instance.SetDeviceModel(deviceModel);
                 var tcs = new TaskCompletionSource<bool>();
 
@@ -506,6 +506,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
                 await tcs.Task;
             });
 
+            await task;
             tasks.Add(task);
         }
 
@@ -684,6 +685,11 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         {
             var theDateTime = Convert.ToDateTime(TerminalTime);
             theDateTime = theDateTime.AddSeconds(1);
+            if (theDateTime.TimeOfDay == TimeSpan.Zero)
+            {
+                CurrentTerminalTime = DateTime.ParseExact(CurrentTerminalTime, "yyyy-MM-dd", CultureInfo.InvariantCulture)
+                    .AddDays(1).ToString("yyyy-MM-dd");
+            }
             TerminalTime = theDateTime.ToString("HH:mm:ss");
 
             theDateTime = Convert.ToDateTime(LoraTerminalTime);
@@ -862,6 +868,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     //获取并判断设备的状态，如是否在线、是否登录
     private bool GetDeviceStatus(DeviceModel deviceModel)
     {
+        lock (Details)
         switch (deviceModel.Status)
         {
             case DeviceStatus.Offline:
@@ -1003,7 +1010,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
     {
         Details.Clear();
         List<Task> tasks = new List<Task>();
-        var lockObject = new object();
+        object lockObject = Details;
         var baseSyncPlay = ResourceDictionaryManager.GetResource("Time_NTP");
         var syncFailedTitle = ResourceDictionaryManager.GetResource("NtpSettingFailedTitle");
         if (IsRadioGPSChecked)
@@ -1023,7 +1030,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
             if (!GetDeviceStatus(deviceModel))
                 continue;
             // Devices run concurrently and all write to Details. Paths inside the helpers that
-            // write through ParseResultCodeToDetails do not take the lock.
+            // write through ParseResultCodeToDetails take the same lock.
             var task = ProcessDeviceTimeSettingAsync(deviceModel, lockObject);
             tasks.Add(task);
         }
@@ -1353,10 +1360,11 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
 
     /// <summary>
     /// Maps a device result code to a localized reason. Unknown codes fall back to a generic
-    /// failure text. This is not locked and may be called from concurrent callbacks.
+    /// failure text. This locks Details and may be called from concurrent callbacks.
     /// </summary>
     void ParseResultCodeToDetails(int resultCode, DeviceModel device)
     {
+        lock (Details)
         if (resultCode == (int)ApiResultCode.ResponseTimeout)
         {
             Details.Add(new DeviceOperation()
