@@ -156,8 +156,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
 
         /// <summary>
-        /// Blocks the calling thread and polls once per second until State is 0 (completed). It
-        /// gives up after 3 consecutive failed status calls; any reply with data resets that count.
+        /// Blocks the calling thread and polls once per second until State is 0 (completed), 2 (suspended)
+        /// or 3 (cancelled). It gives up after 3 consecutive failed status calls or replies without data;
+        /// any reply with data resets that count.
         /// </summary>
         public void CheckState()
         {
@@ -179,13 +180,16 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 }
                 if (checkModel.Data != null)
                 {
-                    // A reply whose Data is null counts neither as a failure nor as a success, so
-                    // this loop never ends while the device keeps answering with a non-completed
-                    // state or with null data.
+                    // A reply whose Data is null counts as a failed call, and a suspended or
+                    // cancelled state ends this loop.
                     checkCount = 1; // 重置计数器
 
                     //状态（0：已完成 1：检测中 2：已挂起 3：已取消
                     isState = checkModel.Data.State == 0;
+                    if (checkModel.Data.State == 2 || checkModel.Data.State == 3)
+                    {
+                        break;
+                    }
                     // 如果状态为已完成，更新HasHistory
                     if (isState)
                     {
@@ -194,6 +198,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             HasHistory = true;
                         });
                     }
+                }
+                else
+                {
+                    checkCount++;
                 }
             }
 
@@ -230,14 +238,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             if (res.Code != 0 || res.Data == null)
                             {
                                 NLogHelper.LogInfo("调用自检报告信息接口失败！GetCheckInfoCore()，Message=" + res.Message);
+                                return;
                             }
                             else
                             {
                                 // 更新Info赋值为PdfPath
                                 Info = res.Data.PdfPath;
                             }
-                            // When the lookup fails, Info keeps its earlier value, possibly from
-                            // GetHistory, and the download is still attempted with it.
+                            // When the lookup fails, Info keeps its earlier value and no download is attempted.
                             string outPutPath = System.IO.Path.Combine(selectedPath, Path.GetFileName(Info));
                             SelfCheckService.Instance.DownloadReport(outPutPath, Info, a =>
                             {
