@@ -303,8 +303,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 Ip != EthernetConfigBack.IpAddress ||
                                 SubnetMask != EthernetConfigBack.SubnetMask ||
                                 Gateway != EthernetConfigBack.DefaultGateway ||
-                                Dns != EthernetConfigBack.Dns.First() ||
-                                DnsT != EthernetConfigBack.Dns.Last()
+                                Dns != (EthernetConfigBack.Dns.FirstOrDefault() ?? "") ||
+                                DnsT != (EthernetConfigBack.Dns.LastOrDefault() ?? "")
                             )
                             {
                                 IsOnLineBtnEnabled = true;
@@ -1022,7 +1022,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     });
                 }
 
-                IsApPowerDisplay = (bool)NetWorkService.Instance.DeviceModel?.SFConfig?.ConfigInfo.Network.ApPower;    //AP功率
+                IsApPowerDisplay = NetWorkService.Instance.DeviceModel?.SFConfig?.ConfigInfo.Network.ApPower == true;    //AP功率
                 // The count is raised before each request is sent, so a quick callback cannot
                 // bring it to zero while other requests are still unsent.
                 IncrementLoadingCount();
@@ -1859,6 +1859,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     }
 
                 }
+                else
+                {
+                    WifiListConnect = wifiListsConnect;
+                }
                 // The empty flags are derived from the bound collections after filtering, so a
                 // filter matching nothing shows the empty state.
                 IsWifiListConnectEmpty = WifiListConnect == null || !(WifiListConnect.Count > 0);
@@ -2044,7 +2048,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     if (WifiConfigInfo != null)
                     {
                         NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
-                        NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, WifiConfigInfo.Name, false, "",
+                        NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, password: "", hiddenSSID: false, security: WifiConfigInfo.Security,
                             (result) =>
                             {
                                 if (result != null && result.IsSuccess)
