@@ -2,6 +2,7 @@ using Brireria.Core.Device.Control.Power.Model;
 using brireria.Core.Device.Control;
 using brireria.Core.Device.Control.Reboot.Model;
 using Brireria.UI.MonitorControl.DataConvert;
+using Brireria.UI.MonitorControl.Models;
 using brireria.Core.Device.Control.PlayControl.Model;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using brireria.Core.Device.Control.VideoSource.Model;
@@ -67,6 +68,30 @@ namespace Program.Tests
 
             var sent = JObject.Parse(requests[0].Body);
             Assert.Equal(("BY_CONDITIONS", "0 30 8 ? * 2,6 *"), ((string)sent["executionType"], (string)sent["conditions"][0]["cron"][0]));
+        }
+
+        /// <summary>
+        /// Weekdays stored as day names, as a list or as a range, read back as the same days.
+        /// </summary>
+        [Fact]
+        public void WeekdaysStoredAsDayNamesReadBack()
+        {
+            var weekdays = new bool[7];
+            Assert.True(CronExpressionGenerat.IsWeekCheck("0 30 8 ? * MON,WED *", ref weekdays));
+            Assert.Equal(new[] { false, true, false, true, false, false, false }, weekdays);
+            Assert.True(CronExpressionGenerat.IsWeekCheck("0 30 8 ? * MON-FRI *", ref weekdays));
+            Assert.Equal(new[] { false, true, true, true, true, true, false }, weekdays);
+        }
+
+        /// <summary>
+        /// The relay entry of the power buttons (port and link -1, with the relay's own power index)
+        /// is the on-board supply, which the card conditions leave out; a card route is not.
+        /// </summary>
+        [Fact]
+        public void RelayPowerEntryCountsAsBoardPower()
+        {
+            Assert.True(PowerConvert.IsBoardPower(new OnePowerMode { ConnectIndex = -1, PortIndex = -1, PowerIndex = 0 }));
+            Assert.False(PowerConvert.IsBoardPower(new OnePowerMode { ConnectIndex = 0, PortIndex = 1, PowerIndex = 0 }));
         }
     }
 }
