@@ -6,6 +6,7 @@ using Brireria.Core.Program.Convert;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.Core.Program.Models.JsonModel;
+using Brireria.Core.Program.Models.JsonModel.Table;
 using Brireria.Core.Program.ProgramCheck;
 using Brireria.Core.Program.ProgramCheck.Models;
 using Brireria.Core.ProgramImport.Common;
@@ -69,6 +70,35 @@ namespace Program.Tests
             Assert.Equal(new[] { "SingleLineText", "PICTURE", "DIGITAL_CLOCK" }, containers.Select(c => (string)c["contents"]["widgets"][0]["type"]));
             Assert.Equal(new[] { "0%", "25%", "50%" }, containers.Select(c => (string)c["layout"]["x"]));
             Assert.Equal("Asia/Shanghai", (string)containers[2]["contents"]["widgets"][0]["metadata"]["zone"]);
+        }
+
+        [Fact]
+        public void ConversionStoresRebuiltContainersAndLeavesTheProgramUnchanged()
+        {
+            var program = NewProgram(null);
+            var table = new TableInfo();
+            table.Content.DisplayStyle.PageSwitchAttributes.RemainDuration = 5000;
+            program.SceneItems[0].Page.Widgets.Add(new WidgetData { Name = "t", Type = MediaTypeEnum.TABLE.ToString(), Metadata = table, Duration = 10000, Layout = new Layout { x = "300", y = "0", width = "100", height = "50" } });
+            var convert = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal);
+            var device = new DeviceModel { Sn = "SN1", MaxWidth = 1920 };
+
+            convert.ConvertPlaylist(program, device);
+            var containers = convert.ConvertPlaylist(program, device).SceneItems[0].Page.WidgetContainers;
+
+            Assert.Equal(new[] { 100000, 100001, 100002, 100003 }, containers.Select(c => c.Id));
+            Assert.All(containers, c => Assert.Equal("ORDER", c.PickPolicy));
+            Assert.Equal(5000, table.Content.DisplayStyle.PageSwitchAttributes.RemainDuration);
+            Assert.Equal(5, containers[3].Contents.Widgets[0].GetMetadata<TableInfo>().Content.DisplayStyle.PageSwitchAttributes.RemainDuration);
+        }
+
+        [Fact]
+        public void PublishListsTheFilesAfterAWidgetWithoutDataSource()
+        {
+            var media = new List<DesUnit>();
+
+            BaseConvertProtocol.Convert_Widgets([new WidgetData { Type = "VIDEO", OriginalDataSource = "/x/a.mp4" }, new WidgetData { Type = "VIDEO", OriginalDataSource = "/x/b.mp4", DataSource = "b.mp4" }], ref media);
+
+            Assert.Equal("b.mp4", Assert.Single(media).FileName);
         }
 
         [Fact]
