@@ -113,6 +113,26 @@ namespace Program.Tests
             Assert.True((await GatewayProtocol.Instance.GetTask<BrightValue>(Terminal(token), "/terminal/core/v1/brightness")).IsSuccess);
         }
 
+        /// <summary>
+        /// A logged-in device model holding no token of its own is sent with the token of the same
+        /// terminal in DeviceManager's list, as GatewayProtocol looks it up there.
+        /// </summary>
+        [Fact]
+        public async Task TokenOfTheListedTerminalIsSentForAModelWithoutOne()
+        {
+            var devices = (ConcurrentDictionary<string, DeviceModel>)typeof(DeviceManager)
+                .GetField("_deviceModelDic", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(DeviceManager.Instance);
+            devices[Terminal().Sn] = Terminal(await Login("123456"));
+            try
+            {
+                Assert.True((await GatewayProtocol.Instance.GetTask<BrightValue>(Terminal(""), "/terminal/core/v1/brightness")).IsSuccess);
+            }
+            finally
+            {
+                devices.TryRemove(Terminal().Sn, out _);
+            }
+        }
+
         /// <summary>The brightness repository's calls post through WPF; these are its path and model.</summary>
         [Fact]
         public async Task BrightnessIsSetAndReadBack()
