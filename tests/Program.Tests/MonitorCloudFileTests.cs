@@ -46,6 +46,21 @@ namespace Program.Tests
             Assert.Equal(("B", false, false), (rowB.FileName, rowB.IsFile, rowB.IsLeafNode));
             Assert.Equal(("x.rcfgx", true, true), (rowX.FileName, rowX.IsFile, rowX.IsLeafNode));
         }
+
+        /// <summary>A search that meets a folder without a child list passes over it and still finds the file beside it.</summary>
+        [Fact]
+        public void SearchPassesOverAFolderWithoutChildren()
+        {
+            var root = new Brireria.UI.MonitorControl.Models.ScreenConfig.RcfgxTreeNodeV2 { Name = "A", NodeType = Brireria.UI.MonitorControl.Models.ScreenConfig.TreeNodeType.UpdateFile, Childs = new() };
+            root.Childs.Add(new() { Name = "Empty", NodeType = Brireria.UI.MonitorControl.Models.ScreenConfig.TreeNodeType.UpdateFile });
+            root.Childs.Add(new() { Name = "x.rcfgx", NodeType = Brireria.UI.MonitorControl.Models.ScreenConfig.TreeNodeType.RcfgxFile });
+            var vm = (CloudFlieViewMode)RuntimeHelpers.GetUninitializedObject(typeof(CloudFlieViewMode));
+            var found = new List<Brireria.UI.MonitorControl.Models.ScreenConfig.RcfgxTreeNodeV2>();
+
+            typeof(CloudFlieViewMode).GetMethod("SearchTreeNode", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(vm, new object[] { found, root, "x", "" });
+
+            Assert.Equal("/A/x.rcfgx", Assert.Single(found).FilePathNmae);
+        }
     }
 
     /// <summary>
