@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Brireria.Base.Network.WebSocket;
 using Brireria.Base.Utils.Helper;
@@ -42,6 +44,34 @@ namespace Program.Tests
             Assert.Equal(1700000000000, (long)JObject.Parse(requests[1].Body)["utcTimeMillis"]);
             var sync = JObject.Parse(requests[2].Body);
             Assert.Equal(("NET_TIMING", true, "ntp.local"), ((string)sync["type"], (bool)sync["ntp"]["enable"], (string)sync["ntp"]["server"]));
+        }
+
+        /// <summary>The group time page's running clock passes midnight into the next day, so the manual time it sends keeps the date.</summary>
+        [Fact]
+        public void ManualClockPassesMidnightIntoTheNextDay()
+        {
+            var vm = (Brireria.UI.MonitorControl.ViewModel.UserControlViewMode.GroupTimeSynchronizationViewModel)RuntimeHelpers.GetUninitializedObject(typeof(Brireria.UI.MonitorControl.ViewModel.UserControlViewMode.GroupTimeSynchronizationViewModel));
+            (vm.CurrentTerminalTime, vm.TerminalTime) = ("2025-01-31", "23:59:59");
+
+            vm.GetType().GetMethod("OnChangeComputerTime", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(vm, new object[] { null, EventArgs.Empty });
+
+            Assert.Equal(("2025-02-01", "00:00:00"), (vm.CurrentTerminalTime, vm.TerminalTime));
+            Assert.Equal(new DateTime(2025, 2, 1), vm.SelectTime);
+        }
+
+        /// <summary>Scan-board positions are typed from 1 (sent less one), so a port or board of 0 is refused and 1 and * are taken.</summary>
+        [Fact]
+        public void ScanBoardPositionZeroIsRefused()
+        {
+            var vm = (Brireria.UI.MonitorControl.ViewModel.LEDScreen.LoadFileViewModel)RuntimeHelpers.GetUninitializedObject(typeof(Brireria.UI.MonitorControl.ViewModel.LEDScreen.LoadFileViewModel));
+            var check = vm.GetType().GetMethod("EditValidateString", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            bool Valid(string port, string board)
+            {
+                vm.SBPosition = new Brireria.UI.MonitorControl.Models.ScanBoardModels.ScanBoardPosition { PortIndexStr = port, ScanBoardIndexStr = board };
+                return (bool)check.Invoke(vm, null)!;
+            }
+
+            Assert.Equal((false, false, true, true), (Valid("0", "1"), Valid("1", "2/0"), Valid("1", "1"), Valid("*", "3/65536")));
         }
 
         /// <summary>A local .rcfgx is uploaded, its gateway path sent as the receiver-card backup, and the device's answer read.</summary>
