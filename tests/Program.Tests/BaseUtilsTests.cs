@@ -28,6 +28,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DebouncerKeepsOneActionAtATimeWhenAClearedActionFinishesLate()
+        {
+            var debouncer = new ActionDebouncer<int>(TimeSpan.Zero);
+            var started = new List<int>();
+            Action finishFirst = null;
+            debouncer.Debounce((p, done) => { started.Add(p); finishFirst = done; }, 1);
+            debouncer.Clear();
+            debouncer.Debounce((p, done) => started.Add(p), 2);
+            finishFirst();
+            debouncer.Debounce((p, done) => started.Add(p), 3);
+            Assert.Equal(new[] { 1, 2 }, started);
+        }
+
+        [Fact]
         public void TimeZoneRulesFollowTzdb()
         {
             Assert.True(TimeZoneTool.IsDaylightSavingTime(new DateTime(2024, 7, 1, 12, 0, 0), "America/New_York"));
