@@ -6,7 +6,9 @@ using brireria.Core.Device;
 using brireria.Core.Device.DAL.DbAccess;
 using brireria.Core.Device.Model.Auth;
 using brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Model.Protocol;
 using brireria.Core.Device.Protocol;
+using Brireria.Core.Device.Model.Upgrade;
 using Xunit;
 
 namespace Program.Tests
@@ -46,6 +48,25 @@ namespace Program.Tests
         public async Task DeviceBelowTransitionalVersionCannotTakeNewerPackage()
         {
             Assert.Equal(CheckIsCanUpgradeResult.VersionLower, await Check(T1("TAURUSV020200"), "TAURUSV020400", "T1"));
+        }
+
+        private sealed class OtaStateProbe(DeviceModel device) : UpgradeExecuter(device)
+        {
+            public UpdateType? Direction(string updateType) => CheckOtaUpgradeState(
+                ResultData<OtaUpgradeState?>.Success(new OtaUpgradeState { Status = 0, Stage = 2, UpdateType = updateType }), (_, _) => { }).updateType;
+        }
+
+        /// <summary>
+        /// A running OTA reported without a known update type leaves the direction open, so a
+        /// resumed upgrade or downgrade goes on polling (AbsUpgradeExecuter.CheckIsGetOTAUpgradeState).
+        /// </summary>
+        [Fact]
+        public void OtaStateWithoutUpdateTypeLeavesTheDirectionOpen()
+        {
+            var probe = new OtaStateProbe(T1("TAURUSV020300"));
+            Assert.Null(probe.Direction(null));
+            Assert.Null(probe.Direction("unknown"));
+            Assert.Equal(UpdateType.DEMOTE, probe.Direction("DEMOTE"));
         }
 
         /// <summary>
