@@ -7,6 +7,8 @@ using BaseComponent.Services.NetworkServices;
 using Brireria.Base.Network;
 using Brireria.Base.Network.Http;
 using Brireria.Base.Network.Http.Interface;
+using Brireria.Base.Network.Tcp;
+using Brireria.Base.Uitls;
 using Brireria.Base.Network.WebSocket;
 using Xunit;
 
@@ -161,6 +163,27 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public async Task CancelledDownloadStopsWhileBodyStalls()
+        {
+            string url = Serve(async c =>
+            {
+                c.Response.ContentLength64 = 1_000_000;
+                await c.Response.OutputStream.WriteAsync(new byte[10_240]);
+                await c.Response.OutputStream.FlushAsync();
+                await Task.Delay(15_000);
+            }, out var listener);
+            using (listener)
+            {
+                string local = Path.Combine(Directory.CreateTempSubdirectory().FullName, "big.zip");
+                using var cancel = new CancellationTokenSource(TimeSpan.FromMilliseconds(500));
+                var result = await Client().Download<object>(url, null, local, "", (_, _) => { }, TimeSpan.FromSeconds(60), cancel.Token)
+                    .WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.NotEqual(200, result.Code);
+                Assert.False(File.Exists(local));
+            }
+        }
+
         private static string ServeWebSocket(Func<System.Net.WebSockets.WebSocket, Task> session, out HttpListener listener)
         {
             string url = Serve(async c => await session((await c.AcceptWebSocketAsync(null)).WebSocket), out listener);
@@ -288,6 +311,75 @@ namespace Program.Tests
         public async Task UdpReplyThatDoesNotParseIsDropped()
         {
             await Assert.ThrowsAsync<TimeoutException>(() => Search("GARBAGE"));
+        }
+
+        private class Receiver : TcpSession
+        {
+            public readonly TaskCompletionSource<short> Packet = new();
+            public readonly TaskCompletionSource Disconnected = new();
+            public Receiver() : base(false) { }
+            protected override void OnPacketReceived(int sequence, short type, short what, int arg, byte[] buffer, int offset, int count) => Packet.TrySetResult(what);
+            protected override void OnDisconnected() => Disconnected.TrySetResult();
+        }
+
+        private static byte[] Header(short what, int dataLength, bool goodSum)
+        {
+            var header = new byte[24];
+            BitConverter.GetBytes(1313822273).CopyTo(header, 0);
+            BitConverter.GetBytes((short)21072).CopyTo(header, 8);
+            BitConverter.GetBytes(what).CopyTo(header, 10);
+            BitConverter.GetBytes(dataLength).CopyTo(header, 16);
+            BitConverter.GetBytes((short)(MiscHelper.CheckSum(header, 0, 22) + (goodSum ? 0 : 1))).CopyTo(header, 22);
+            return header;
+        }
+
+        /// <summary>
+        /// Connects a receiving session to a local peer that sends the bytes.
+        /// </summary>
+        private static async Task<Receiver> Receive(byte[] bytes)
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            try
+            {
+                var receiver = new Receiver();
+                receiver.ConnectTo("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port);
+                receiver.StartReceiving();
+                var peer = await server.AcceptTcpClientAsync();
+                await peer.GetStream().WriteAsync(bytes);
+                return receiver;
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task BadHeaderOrOversizeLengthDoesNotHangReceiving()
+        {
+            var afterBadSum = await Receive([.. Header(1, 0, false), .. Header(7, 0, true)]);
+            Assert.Equal(7, await afterBadSum.Packet.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            afterBadSum.Close();
+            var oversize = await Receive([.. Header(2, 20_000_000, true), .. Header(7, 0, true)]);
+            await oversize.Disconnected.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.False(oversize.Packet.Task.IsCompleted);
+        }
+
+        private class NoNetwork : INetwork
+        {
+            public void performRequest(IRequest jRequest) { }
+        }
+
+        [Fact]
+        public async Task TimedOutRequestLeavesTheQueue()
+        {
+            var queue = new RequestQueue(new NoNetwork());
+            var request = new Request((short)1, 0, 0, (short)0, null, 0, null, null) { Timeout = 100 };
+            Assert.Same(request, queue.Add(request));
+            Assert.Same(request, queue.GetRequestBy(request.Sequence));
+            await Task.Delay(1000);
+            Assert.Null(queue.GetRequestBy(request.Sequence));
         }
 
         [Fact]
