@@ -66,6 +66,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         #region 属性定义
         private TreeItemModel _deviceModel;
         public bool IsTimerrunning;
+        private volatile int _timerGeneration;
         private bool _isParamEnabled;
         private string _ip;
         private string _subnetMask;
@@ -219,13 +220,15 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         private void OnTimeGetWifiList()
         { 
             // Only one polling loop runs at a time. The loop ends at its next check after
-            // IsTimerrunning is cleared by a group selection or by unloading.
+            // IsTimerrunning is cleared by a group selection or by unloading, or a newer loop is
+            // started.
             if (IsTimerrunning)
                 return;
             IsTimerrunning = true;
+            var generation = ++_timerGeneration;
           TaskAsyncHelper.Run<bool>(() =>
           {
-              while(IsTimerrunning)
+              while(IsTimerrunning && generation == _timerGeneration)
               {
                   // 记录循环开始的时间
                   DateTime lastTime = DateTime.Now;
@@ -300,8 +303,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 Ip != EthernetConfigBack.IpAddress ||
                                 SubnetMask != EthernetConfigBack.SubnetMask ||
                                 Gateway != EthernetConfigBack.DefaultGateway ||
-                                Dns != EthernetConfigBack.Dns.First() ||
-                                DnsT != EthernetConfigBack.Dns.Last()
+                                Dns != (EthernetConfigBack.Dns.FirstOrDefault() ?? "") ||
+                                DnsT != (EthernetConfigBack.Dns.LastOrDefault() ?? "")
                             )
                             {
                                 IsOnLineBtnEnabled = true;
@@ -1019,7 +1022,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     });
                 }
 
-                IsApPowerDisplay = (bool)NetWorkService.Instance.DeviceModel?.SFConfig?.ConfigInfo.Network.ApPower;    //AP功率
+                IsApPowerDisplay = NetWorkService.Instance.DeviceModel?.SFConfig?.ConfigInfo.Network.ApPower == true;    //AP功率
                 // The count is raised before each request is sent, so a quick callback cannot
                 // bring it to zero while other requests are still unsent.
                 IncrementLoadingCount();
@@ -1856,6 +1859,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     }
 
                 }
+                else
+                {
+                    WifiListConnect = wifiListsConnect;
+                }
                 // The empty flags are derived from the bound collections after filtering, so a
                 // filter matching nothing shows the empty state.
                 IsWifiListConnectEmpty = WifiListConnect == null || !(WifiListConnect.Count > 0);
@@ -2041,7 +2048,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     if (WifiConfigInfo != null)
                     {
                         NLogHelper.LogDebug($"连接WIFI【{WifiConfigInfo.Name}】开始");
-                        NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, WifiConfigInfo.Name, false, "",
+                        NetWorkService.Instance.TryConnect(WifiConfigInfo.Name, password: "", hiddenSSID: false, security: WifiConfigInfo.Security,
                             (result) =>
                             {
                                 if (result != null && result.IsSuccess)
