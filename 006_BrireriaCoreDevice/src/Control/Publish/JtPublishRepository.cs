@@ -282,16 +282,10 @@ namespace brireria.Core.Device.Control.Publish
             GatewayProtocol.Instance.PutAsync<string>(
                 (GatewayProtocolCallBack<string>)(
                     (ResultData<string> result) => {
-                        if (result.IsSuccess)
-                        {
-                            _curFontFileIndex++;
-                            TransferNextFile();
-                        }
-                        else
-                        {
-                            _curFontFileIndex++;
-                            TransferNextFile();
-                        }
+                        // The next file is taken once the device answers, whether or not the
+                        // font update succeeded.
+                        _curFontFileIndex++;
+                        TransferNextFile();
                     }),
                     DeviceModel,
                     "/terminal/core/v1/update/font", null, fontUpdateModel);
