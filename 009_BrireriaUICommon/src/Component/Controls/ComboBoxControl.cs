@@ -158,8 +158,7 @@ namespace Brireria.UI.Common.Component.Controls
                 {
                     var newItems = new ObservableCollection<object>();
                     var tempPropName = DisplayMemberPath;
-                    var properties = DataSoruce[0].GetType().GetProperties();
-                    // Both property lookups use the first snapshot item's type, so every item is
+                    // The property lookup uses the first snapshot item's type, so every item is
                     // assumed to share that type.
                     var targetProp = DataSoruce[0].GetType().GetProperty(tempPropName);
 
@@ -169,18 +168,7 @@ namespace Brireria.UI.Common.Component.Controls
                         {
                             if (item != null && item.ToString().Contains(Text))
                             {
-                                var newItem = item;
-                                foreach (PropertyInfo propertyInfo in properties)
-                                {
-                                    if (propertyInfo.CanWrite)
-                                    {
-                                        propertyInfo.SetValue(newItem, propertyInfo.GetValue(item));
-                                    }
-                                }
-                                if (newItem != null)
-                                {
-                                    newItems.Add(newItem);
-                                }
+                                newItems.Add(item);
                             }
 
                         }
@@ -198,18 +186,7 @@ namespace Brireria.UI.Common.Component.Controls
                                     // for example "Ab" matches "cab" and "ABC".
                                     if (propVale.ToString().ToUpper().Contains(Text.ToUpper(), StringComparison.OrdinalIgnoreCase))
                                     {
-                                        var newItem = item;
-                                        foreach (PropertyInfo propertyInfo in properties)
-                                        {
-                                            if (propertyInfo.CanWrite)
-                                            {
-                                                propertyInfo.SetValue(newItem, propertyInfo.GetValue(item));
-                                            }
-                                        }
-                                        if (newItem != null)
-                                        {
-                                            newItems.Add(newItem);
-                                        }
+                                        newItems.Add(item);
                                     }
                                 }
                             }
@@ -341,7 +318,6 @@ namespace Brireria.UI.Common.Component.Controls
             {
                 return;
             }
-            var properties = DataSoruce[0].GetType().GetProperties();
             var targetProp = DataSoruce[0].GetType().GetProperty(tempPropName);
 
             // Without DisplayMemberPath the filter uses each item's ToString with a case-sensitive
@@ -352,18 +328,7 @@ namespace Brireria.UI.Common.Component.Controls
                 {
                     if (item != null && item.ToString().Contains(Text))
                     {
-                        var newItem = item;
-                        foreach (PropertyInfo propertyInfo in properties)
-                        {
-                            if (propertyInfo.CanWrite)
-                            {
-                                propertyInfo.SetValue(newItem, propertyInfo.GetValue(item));
-                            }
-                        }
-                        if (newItem != null)
-                        {
-                            newItems.Add(newItem);
-                        }
+                        newItems.Add(item);
                     }
 
                 }
@@ -379,18 +344,7 @@ namespace Brireria.UI.Common.Component.Controls
                         {
                             // Matches are added as the snapshot's own items, so the bound list
                             // keeps the view model's objects.
-                            var newItem = item;
-                            foreach (PropertyInfo propertyInfo in properties)
-                            {
-                                if (propertyInfo.CanWrite)
-                                {
-                                    propertyInfo.SetValue(newItem, propertyInfo.GetValue(item));
-                                }
-                            }
-                            if (newItem != null)
-                            {
-                                newItems.Add(newItem);
-                            }
+                            newItems.Add(item);
                         }
                     }
                 }
