@@ -9,11 +9,11 @@ namespace Brireria.UI.Common.View
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Returns the state's text resource, ScreenShotText_<state>; a state without one gives
-            // empty text.
+            // Returns the state's fixed text, as the tile's tooltip shows it; a state without one
+            // gives empty text.
             if (value != null && System.Enum.TryParse<ScreenShotState>(value.ToString(), out var state))
             {
-                return Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenShotText_" + state, string.Empty);
+                return state.ConvertToText() ?? string.Empty;
             }
             return null;
         }

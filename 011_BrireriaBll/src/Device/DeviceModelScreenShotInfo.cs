@@ -166,17 +166,9 @@ namespace Brireria.Bll.Device
         public void SetScreenShotState(ScreenShotState screenShotState, byte[] source = null, string outsideSourceName = "")
         {
             ScreenShotState = screenShotState;
-            var res = screenShotState switch
-            {
-                ScreenShotState.Offline => ResourceDictionaryManager.GetResource("ScreenShotText_Offline"),
-                ScreenShotState.LogOut => ResourceDictionaryManager.GetResource("ScreenShotText_LogOut"),
-                ScreenShotState.VersionLow => ResourceDictionaryManager.GetResource("ScreenShotText_VersionLow"),
-                ScreenShotState.OutsideSource => outsideSourceName,
-                ScreenShotState.NoProgramPlay => ResourceDictionaryManager.GetResource("ScreenShotText_NoProgramPlay"),
-                ScreenShotState.None => string.Empty,
-                _ => string.Empty
-            };
-            ScreenShotToolTip = res;
+            ScreenShotToolTip = screenShotState == ScreenShotState.OutsideSource
+                ? outsideSourceName
+                : screenShotState.ConvertToText() ?? string.Empty;
             
             // Only screenshot states that carry bytes update the image. Every other case clears
             // ScreenShotTime and keeps the previous Image.
@@ -193,15 +185,7 @@ namespace Brireria.Bll.Device
         {
             // The tooltip is re-read for fixed-text states only. An OutsideSource name or empty
             // text is kept as it is, because it does not come from resources.
-            var resUpdate = ScreenShotState switch
-            {
-                ScreenShotState.Offline => ResourceDictionaryManager.GetResource("ScreenShotText_Offline"),
-                ScreenShotState.LogOut => ResourceDictionaryManager.GetResource("ScreenShotText_LogOut"),
-                ScreenShotState.VersionLow => ResourceDictionaryManager.GetResource("ScreenShotText_VersionLow"),
-                ScreenShotState.NoProgramPlay => ResourceDictionaryManager.GetResource("ScreenShotText_NoProgramPlay"),
-                _ => ScreenShotToolTip,
-            };
-            ScreenShotToolTip = resUpdate;
+            ScreenShotToolTip = ScreenShotState.ConvertToText() ?? ScreenShotToolTip;
         }
         /// <summary>
         /// 设置图片

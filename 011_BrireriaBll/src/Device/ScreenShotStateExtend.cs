@@ -29,6 +29,22 @@ namespace Brireria.Bll.Device
 
 
         /// <summary>
+        /// The fixed text of a state (Offline, LogOut, VersionLow, NoProgramPlay); null for any
+        /// other state, whose text does not come from resources.
+        /// </summary>
+        public static string ConvertToText(this ScreenShotState screenShotState)
+        {
+            return screenShotState switch
+            {
+                ScreenShotState.Offline => Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenShotText_Offline"),
+                ScreenShotState.LogOut => Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenShotText_LogOut"),
+                ScreenShotState.VersionLow => Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenShotText_VersionLow"),
+                ScreenShotState.NoProgramPlay => Base.Utils.Helper.ResourceDictionaryManager.GetResource("ScreenShotText_NoProgramPlay"),
+                _ => null,
+            };
+        }
+
+        /// <summary>
         /// 是否显示屏显
         /// </summary>
         /// <param name="screenShotState"></param>
