@@ -20,16 +20,9 @@ namespace BLL.Program
     public class DeviceProgramManager : Brireria.Base.Utils.Models.NormalSingleton<DeviceProgramManager>
     {
         /// <summary>
-        /// While true, at least one request is in flight; callers for a key already being requested
-        /// are queued in _pendingResults instead of starting another request.
+        /// The callbacks waiting for each cache key's request in flight; callers for a key already
+        /// being requested are queued here instead of starting another request.
         /// </summary>
-        private bool _isRequest; //接收数据的时候不允许再请求网络数据
-        /// <summary>
-        /// Not used by GetDeviceProgramList; waiting callbacks are kept per cache key in
-        /// _pendingResults.
-        /// </summary>
-        private List<Action<ResultData<DevicePlayListData>>> _results = new List<Action<ResultData<DevicePlayListData>>>(); //接收数据列表
-
         private Dictionary<string, List<Action<ResultData<DevicePlayListData>>>> _pendingResults =
             new Dictionary<string, List<Action<ResultData<DevicePlayListData>>>>();
 
@@ -92,7 +85,6 @@ namespace BLL.Program
                 }
                 else
                 {
-                    _isRequest = true;
                     var results = new List<Action<ResultData<DevicePlayListData>>> { onResult };
                     _pendingResults[dataKey] = results;
                     deviceProgramService?.GetDeviceProgramList(result =>
@@ -114,7 +106,6 @@ namespace BLL.Program
                         // again; if the service never calls back, later callers for this key wait
                         // indefinitely.
                         _pendingResults.Remove(dataKey);
-                        _isRequest = _pendingResults.Count > 0;
 
                         // Every caller waiting on this key gets the same result, success or failure.
                         foreach (var r in results)
@@ -127,7 +118,7 @@ namespace BLL.Program
         }
 
         /// <summary>
-        /// Forces a fresh request and overwrites the cache on success, bypassing the _isRequest
+        /// Forces a fresh request and overwrites the cache on success, bypassing the _pendingResults
         /// queue; queued callers of GetDeviceProgramList are not notified.
         /// </summary>
         public async Task UpdateDeviceProgramList(DeviceModel deviceModel, Dictionary<string, string> paramInfo = null)
