@@ -528,23 +528,8 @@ public static class ImageHelper
     /// <param name="filePath"></param>
     public static void SaveImageToFile1(BitmapSource image, string filePath)
     {
-        var imgWidth = (int)image.Width;
-        var imgHeight = (int)image.Height;
-        using (var bitmap = new Bitmap(imgWidth, imgHeight))
-        {
-            using (var g = Graphics.FromImage(bitmap))
-            {
-                g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
-                g.FillRectangle(System.Drawing.Brushes.White, 0, 0, imgWidth, imgHeight);
-            }
-            bitmap.Save(filePath);
-        }
-        var encoder = GetBitmapEncoder(filePath);
-        encoder.Frames.Add(BitmapFrame.Create(image));
-        using (var stream = new FileStream(filePath, FileMode.Create))
-        {
-            encoder.Save(stream);
-        }
+        // The image's own encoding is what ends up in the file.
+        SaveImageToFile(image, filePath);
     }
 
     /// <summary>
