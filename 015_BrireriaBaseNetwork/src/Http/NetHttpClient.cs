@@ -331,10 +331,25 @@ namespace Brireria.Base.Network.Http
                                 {
                                     int byteRead;
                                     // Here a single read may take up to 30 s and a single write up
-                                    // to 5 s.
-                                    while ((byteRead = await contentStream.ReadAsync(buffer, 0, buffer.Length, CancellationTokenSource.CreateLinkedTokenSource(cancellationToken.GetValueOrDefault(), CreateCancellationTokenSource(TimeSpan.FromSeconds(30.0)).Token).Token)) > 0)
+                                    // to 5 s. Each chunk's token is linked to the caller's and
+                                    // disposed after the chunk, so no registration piles up on it.
+                                    var callerToken = cancellationToken.GetValueOrDefault();
+                                    while (true)
                                     {
-                                        await fileStream.WriteAsync(buffer, 0, byteRead, CancellationTokenSource.CreateLinkedTokenSource(cancellationToken.GetValueOrDefault(), CreateCancellationTokenSource(TimeSpan.FromSeconds(5.0)).Token).Token);
+                                        using (var readCts = CancellationTokenSource.CreateLinkedTokenSource(callerToken))
+                                        {
+                                            readCts.CancelAfter(TimeSpan.FromSeconds(30.0));
+                                            byteRead = await contentStream.ReadAsync(buffer, 0, buffer.Length, readCts.Token);
+                                        }
+                                        if (byteRead <= 0)
+                                        {
+                                            break;
+                                        }
+                                        using (var writeCts = CancellationTokenSource.CreateLinkedTokenSource(callerToken))
+                                        {
+                                            writeCts.CancelAfter(TimeSpan.FromSeconds(5.0));
+                                            await fileStream.WriteAsync(buffer, 0, byteRead, writeCts.Token);
+                                        }
                                         receivedBytes += byteRead;
                                         progressAction(receivedBytes, totleBytes);
                                     }
