@@ -1399,7 +1399,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 {
                     Brireria.Base.Log.NLogHelper.LogDebug("获取开机LOGO接口成功:图片路径：" + result?.Data?.ImagePath);
 
-                    StartingUpLogoBack = StartingUpLogo = result.Data;
+                    StartingUpLogo = result.Data;
+                    StartingUpLogoBack = Newtonsoft.Json.JsonConvert.DeserializeObject<StartingUpLogoManageInfo>(Newtonsoft.Json.JsonConvert.SerializeObject(result.Data));
 
                     // Only .jpg or .png names are downloaded from the device. Any other name falls
                     // back to the local default Logo.png.
@@ -1457,7 +1458,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 else
                 {
                     Brireria.Base.Log.NLogHelper.LogDebug("获取开机LOGO接口失败:");
-                    StartingUpLogoBack = StartingUpLogo = new StartingUpLogoManageInfo();
+                    StartingUpLogo = new StartingUpLogoManageInfo();
+                    StartingUpLogoBack = new StartingUpLogoManageInfo();
                     IsBaseError = true;
                     if (result?.Code == -1004)
                     {
@@ -1502,7 +1504,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 IsBaseBtnRotating = false;
                                 if (info != null && info.IsSuccess)
                                 {
-                                    StartingUpLogoBack = StartingUpLogo;
+                                    StartingUpLogoBack = Newtonsoft.Json.JsonConvert.DeserializeObject<StartingUpLogoManageInfo>(Newtonsoft.Json.JsonConvert.SerializeObject(StartingUpLogo));
                                     Brireria.Base.Log.NLogHelper.LogDebug("设置开机LOGO成功:");
                                     ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), Brireria.UI.Common.Enum.ResultType.Success);
                                 }
@@ -1807,7 +1809,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             IsBaseBtnRotating = false;
                             if (info != null && info.IsSuccess)
                             {
-                                PresetImageLogoBack = PresetImageLogo;
+                                PresetImageLogoBack = Newtonsoft.Json.JsonConvert.DeserializeObject<PresetImage>(Newtonsoft.Json.JsonConvert.SerializeObject(PresetImageLogo));
                                 Brireria.Base.Log.NLogHelper.LogDebug("设置预置图片成功:");
                                 ResultBox.Instance.ShowResult(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Debug_SetSuccessTip"), Brireria.UI.Common.Enum.ResultType.Success);
                             }
@@ -1844,7 +1846,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                 if (result != null && result.IsSuccess)
                 {
                     Brireria.Base.Log.NLogHelper.LogDebug("获取预置图片接口成功:图片路径：" + result?.Data?.ImagePath);
-                    PresetImageLogoBack = PresetImageLogo = result.Data;
+                    PresetImageLogo = result.Data;
+                    PresetImageLogoBack = Newtonsoft.Json.JsonConvert.DeserializeObject<PresetImage>(Newtonsoft.Json.JsonConvert.SerializeObject(result.Data));
                     // "/mnt" is removed from the device path before it is made rooted and
                     // requested.
                     PresetImageLogo.ImagePath = PresetImageLogo.ImagePath.Replace("/mnt", "");
@@ -3195,7 +3198,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                 // An image wider than 1920 or taller than 1080 is rejected. An image that fails to
                 // load is rejected as well.
-                if (image.Width > 1920 || image.Height > 1080)
+                if (image.PixelWidth > 1920 || image.PixelHeight > 1080)
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                    {
