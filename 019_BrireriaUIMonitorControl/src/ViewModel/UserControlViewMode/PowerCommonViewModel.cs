@@ -525,11 +525,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         {
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
-            // Sends one FunPowerDataForSet per ConnectIndex. PortIndex comes from the first entry
-            // in each group, so every entry sharing a ConnectIndex is taken to share the port too.
-            // For example, entries with ConnectIndex 0, 0 and 1 produce two set records.
+            // Sends one FunPowerDataForSet per pair of PortIndex and ConnectIndex, so cards on
+            // different ports are never merged into one record.
+            // For example, entries with ConnectIndex 0, 0 and 1 on one port produce two set records.
             var result = mode.PowerModeList
-                    .GroupBy(item => item.ConnectIndex)
+                    .GroupBy(item => new { item.ConnectIndex, item.PortIndex })
                     .Select(group => group.ToList())
                     .ToList();
             var result1 = new List<FunPowerDataForSet>();
