@@ -200,9 +200,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             }
 
             _isLoading = false;
-            // Interactive loads report through LoadType. Background readbacks leave LoadType alone
-            // and show an error toast on failure.
-            if (isUpdateLoadType)
+            // Interactive loads, and any readback that finds the page showing Loading, report
+            // through LoadType. Other background readbacks leave LoadType alone and show an error
+            // toast on failure.
+            if (isUpdateLoadType || _loadType == LoadType.Loading)
             {
                 LoadType = readbackPowerResult ? LoadType.Success : LoadType.Error;
             }
