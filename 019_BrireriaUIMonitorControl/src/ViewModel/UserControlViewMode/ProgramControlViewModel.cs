@@ -116,6 +116,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             // through the injected command instead.
             if (SelectedTabIndex == 0)
             {
+                _programListNeedsReload = false;
                 CurrentDevice = deviceModel;
                 AllTypeCountVisibility = true;
                 // Monitoring-control devices start on the Program filter with Schedule hidden and
@@ -157,6 +158,13 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             }
             else
             {
+                if (CurrentDevice != deviceModel)
+                {
+                    CurrentDevice = deviceModel;
+                    DeviceProgramService.Instance.SetDeviceModel(deviceModel);
+                    _programListNeedsReload = true;
+                }
+
                 PlayControlService.Instance.SetDeviceModel(deviceModel);
                 PartialUpdateService.Instance.SetDeviceModel(deviceModel);
                 if (_playControlLoadDataCommand != null && _playControlLoadDataCommand.CanExecute(null))
@@ -170,6 +178,8 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             NLogHelper.LogDebug("选中分组不支持播放功能");
         }
     }
+
+    private bool _programListNeedsReload;
 
     public ProgramControlViewModel()
     {
@@ -1052,6 +1062,11 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
     {
         IsShowOverlay = true;
         GetDeviceProgramRequest requestParam = new();
+        requestParam.ProgramType = GetCurrentType();
+        if (!string.IsNullOrEmpty(SearchText))
+        {
+            requestParam.CompleteKeyword = SearchText;
+        }
         GetDeviceProgram(GetDeviceProgramRequest.ToDictionary(requestParam));
     }
 
@@ -1578,6 +1593,10 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             if (value == 0)
             {
                 onUpdateParentHandle?.Invoke(new MonitorHomeSettingUpdateInfo() { IsShowApplyBtn = false });
+                if (_programListNeedsReload && CurrentDevice != null)
+                {
+                    OnUpdateDeviceModel(CurrentDevice);
+                }
                 return;
             }
 
