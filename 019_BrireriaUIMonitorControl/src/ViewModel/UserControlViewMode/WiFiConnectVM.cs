@@ -400,15 +400,15 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
 
             string security;
-            // When the entry's display text is "无" the device is sent "NONE". In every other case
-            // the localized display text itself is sent as the security value.
-            if (this.EncryptionType.Member == "无")
+            // When the entry is the "None" entry (Mvalue 0) the device is sent "NONE". Otherwise it
+            // is the WPA2-PSK entry, sent as the protocol value "WPA2".
+            if (this.EncryptionType.Mvalue == 0)
             {
                 security = "NONE";
             }
             else
             {
-                security = this.EncryptionType.Member;
+                security = "WPA2";
             }
 
             IsSending = true;
