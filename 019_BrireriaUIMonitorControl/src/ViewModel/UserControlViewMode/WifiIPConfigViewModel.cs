@@ -168,14 +168,14 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // Without a device serial number, apply does nothing.
             if (string.IsNullOrEmpty(_sn))
                 return;
-            if (!IsValidNetParam(_ip))
+            if (!IsDHCPChecked && !IsValidNetParam(_ip))
             {
                 // The resource is looked up, but the result is not shown or stored, so an invalid
                 // address only stops the apply without any message.
                 ResourceDictionaryManager.GetResource("ScreenCtl_NetConfig_IllegalIP");
                 return;
             }
-            if (!IsValidNetParam(_subnetMask))
+            if (!IsDHCPChecked && !IsValidNetParam(_subnetMask))
             {
                 ResourceDictionaryManager.GetResource("ScreenCtl_NetConfig_IllegalMask");
                 return;
@@ -184,8 +184,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             WifiIPConfigInfo config = new WifiIPConfigInfo();
             config.ssid = Ssid;
             config.security = Security;
-            // The value passed is the DHCP checkbox state, with no inversion.
-            config.isStaticIp = IsDHCPChecked;
+            // The value passed is the inverse of the DHCP checkbox state.
+            config.isStaticIp = !IsDHCPChecked;
             config.ip = Ip;
             config.mask = SubnetMask;
             config.gateWay = Gateway;
@@ -248,8 +248,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         /// <returns></returns>
         private bool IsValidGatewayDns(string str)
         {
-            // Only the exact empty string passes. Null goes on to IsValidNetParam, where Split
-            // throws.
+            // Only the exact empty string passes. Null goes on to IsValidNetParam, which rejects
+            // it.
             if (str == string.Empty)//没有输入，Dns那么也可以直接通过
                 return true;
             return IsValidNetParam(str);
@@ -257,7 +257,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
         private bool IsValidNetParam(string str)
         {
-            string[] split = str.Split('.');           
+            string[] split = (str ?? string.Empty).Split('.');           
             IPAddress ip;
             if (IPAddress.TryParse(str, out ip))//解析IP
             {
