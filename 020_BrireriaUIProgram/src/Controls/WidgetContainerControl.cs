@@ -14,6 +14,10 @@ namespace Brireria.UI.Program.Controls
     {
         public WidgetContainerControl()
         {
+            SetValue(BorderListProperty, new ObservableCollection<StackPanel>());
+            SetValue(BorderRightListProperty, new ObservableCollection<StackPanel>());
+            SetValue(BorderBottomListProperty, new ObservableCollection<StackPanel>());
+            SetValue(BorderTopListProperty, new ObservableCollection<StackPanel>());
         }
 
         /// <summary>
@@ -219,17 +223,16 @@ namespace Brireria.UI.Program.Controls
                 return;
             }
 
-            // An explicit Width or Height wins. ActualWidth/ActualHeight is used only when the
-            // explicit value is exactly 0. An unset size is NaN, not 0, so NaN reaches the counts
-            // below.
+            // An explicit Width or Height wins. ActualWidth/ActualHeight is used when the
+            // explicit value is 0 or unset (NaN).
             double w = wcc.Width;
             double h = wcc.Height;
 
-            if (w == 0)
+            if (w == 0 || double.IsNaN(w))
             {
                 w = wcc.ActualWidth;
             }
-            if (h == 0)
+            if (h == 0 || double.IsNaN(h))
             {
                 h = wcc.ActualHeight;
             }
@@ -412,14 +415,14 @@ namespace Brireria.UI.Program.Controls
         }
 
         /// <summary>
-        /// Builds one shape Border. The brush is parsed first for every type, so a null or invalid
-        /// forColor fails here even on the image path.
+        /// Builds one shape Border. The brush is parsed first for every type, so an invalid
+        /// forColor fails here even on the image path; a null forColor gives no brush.
         /// </summary>
         private static Border InitBorder(int key, string forColor, string imgPath = null, int direction = 0)
         {
             Border bor = new Border();
             BrushConverter converter = new BrushConverter();
-            Brush brush = (Brush)converter.ConvertFromString(forColor);
+            Brush brush = forColor == null ? null : (Brush)converter.ConvertFromString(forColor);
 
             switch (key)
             {
