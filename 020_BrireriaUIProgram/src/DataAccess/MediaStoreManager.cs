@@ -44,13 +44,16 @@ namespace Brireria.UI.Program.DataAccess
         }
         
         /// <summary>
-        /// Returns true unless an exception is thrown. The bool from MediaStoreDB is not checked.
+        /// Returns true only when MediaStoreDB reports success and no exception is thrown.
         /// </summary>
         public bool UpdateMediaStore(Models.WidgetMediaStore widgetMediaStore)
         {
             try
             {
-                _mediaStoreDB.ModifyMediaStore(widgetMediaStore);
+                if (!_mediaStoreDB.ModifyMediaStore(widgetMediaStore))
+                {
+                    return false;
+                }
             }
             catch (System.Exception ex)
             {
@@ -61,13 +64,16 @@ namespace Brireria.UI.Program.DataAccess
         }
         
         /// <summary>
-        /// Returns true unless an exception is thrown. The bool from MediaStoreDB is not checked.
+        /// Returns true only when MediaStoreDB reports success and no exception is thrown.
         /// </summary>
         public bool RemoveMediaStore(Models.WidgetMediaStore widgetMediaStore)
         {
             try
             {
-                _mediaStoreDB.DeleteMediaStore(widgetMediaStore);
+                if (!_mediaStoreDB.DeleteMediaStore(widgetMediaStore))
+                {
+                    return false;
+                }
             }
             catch (System.Exception ex)
             {
