@@ -29,10 +29,28 @@ namespace Brireria.UI.Program.Helper
             // Assumes the position resolves; FindPosition returns -1 indices when it is past the
             // end, which would fail the indexing below.
             var (pIndex, lIndex, sIndex, localPos) = FindPosition(doc, cursorPosition);
-            var seg = doc.Paragraphs[pIndex].Lines[lIndex].Segs[sIndex];
+            var line = doc.Paragraphs[pIndex].Lines[lIndex];
+            var seg = line.Segs[sIndex];
 
-            // 在光标位置插入文本
-            seg.Content = localPos < 0 ? seg.Content + text : seg.Content.Insert(localPos, text);
+            if (seg.AttributeKey == styleKey)
+            {
+                // 在光标位置插入文本
+                seg.Content = localPos < 0 ? seg.Content + text : seg.Content.Insert(localPos, text);
+                return;
+            }
+
+            string suffix = seg.Content.Substring(localPos);
+            seg.Content = seg.Content.Substring(0, localPos);
+            line.Segs.Insert(sIndex + 1, new Seg { AttributeKey = styleKey, Content = text });
+            if (!string.IsNullOrEmpty(suffix))
+            {
+                line.Segs.Insert(sIndex + 2, new Seg { AttributeKey = seg.AttributeKey, Content = suffix });
+            }
+            if (seg.Content.Length == 0)
+            {
+                line.Segs.RemoveAt(sIndex);
+            }
+            MergeAdjacentSegments(line, styleKey);
         }
 
         // 选中文本替换处理
@@ -56,15 +74,38 @@ namespace Brireria.UI.Program.Helper
 
             // 分割原始段落
             string prefix = seg.Content.Substring(0, startPos);
-            // Suffix is taken from the same segment, so this relies on the selection ending inside
-            // the starting segment.
-            string suffix = seg.Content.Substring(startPos + length);
+            // Suffix is taken from the segment where the selection ends.
+            var lines = doc.Paragraphs[startP].Lines;
+            var endSeg = lines[endL].Segs[endS];
+            string suffix = endSeg.Content.Substring(endPos);
 
             // 创建新段落元素
             var newSeg = new Seg { AttributeKey = styleKey, Content = newText };
 
             // 重建段落结构
-            line.Segs.RemoveAt(startS);
+            if (endL == startL)
+            {
+                for (int i = endS; i >= startS; i--)
+                {
+                    line.Segs.RemoveAt(i);
+                }
+            }
+            else
+            {
+                var endLine = lines[endL];
+                for (int i = line.Segs.Count - 1; i >= startS; i--)
+                {
+                    line.Segs.RemoveAt(i);
+                }
+                for (int i = endS + 1; i < endLine.Segs.Count; i++)
+                {
+                    line.Segs.Add(endLine.Segs[i]);
+                }
+                for (int l = endL; l > startL; l--)
+                {
+                    lines.RemoveAt(l);
+                }
+            }
             // 插入前缀（如果存在）
             if (!string.IsNullOrEmpty(prefix))
             {
@@ -85,7 +126,7 @@ namespace Brireria.UI.Program.Helper
                 // inserted.
                 line.Segs.Insert(startS + (string.IsNullOrEmpty(prefix) ? 1 : 2), new Seg
                 {
-                    AttributeKey = seg.AttributeKey,
+                    AttributeKey = endSeg.AttributeKey,
                     Content = suffix
                 });
             }
