@@ -135,7 +135,10 @@ namespace Brireria.UI.Program.Helper
                 // A run whose attribute has no text colour is shown in red.
                 run.Foreground = new SolidColorBrush(Colors.Red);
             }
-            run.FontFamily = new FontFamily(new Uri(CustomFontManager.Instance.GetFontPathV2(taxtInfo.TextInfo.Font.Family[0]) ?? ""), "./#" + taxtInfo.TextInfo.Font.Family[0]);
+            var fontPath = CustomFontManager.Instance.GetFontPathV2(taxtInfo.TextInfo.Font.Family[0]);
+            run.FontFamily = fontPath != null
+                ? new FontFamily(new Uri(fontPath), "./#" + taxtInfo.TextInfo.Font.Family[0])
+                : new FontFamily(taxtInfo.TextInfo.Font.Family[0]);
             run.FontSize = taxtInfo.TextInfo.Font.Size;
 
             if (taxtInfo.TextInfo.Font.IsUnderline)
@@ -168,8 +171,8 @@ namespace Brireria.UI.Program.Helper
 
         /// <summary>
         /// Rebuilds the model's paragraphs and attributes from FlowDocument XAML. Nothing changes
-        /// if the model has no RichText or the text is blank. A parse error is logged, but anything
-        /// cleared before it stays cleared.
+        /// if the model has no RichText or the text is blank. A parse error is logged, and the
+        /// previous paragraphs and attributes are put back.
         /// </summary>
         public void ConvertToRichTextInfo(string flowDocumentText, RichTextInfo richTextInfo, bool isSingleLine = false)
         {
@@ -177,6 +180,8 @@ namespace Brireria.UI.Program.Helper
             {
                 using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(flowDocumentText)))
                 {
+                    var oldParagraphs = richTextInfo.Content?.Paragraphs?.ToList();
+                    var oldAttributes = richTextInfo.Content?.TextAttributes?.ToList();
                     try
                     {
                         //WPF XAML 加载
@@ -261,6 +266,22 @@ namespace Brireria.UI.Program.Helper
                     catch (Exception ex)
                     {
                         NLogHelper.LogError("ConvertToRichTextInfo error ", ex);
+                        if (oldParagraphs != null)
+                        {
+                            richTextInfo.Content.Paragraphs.Clear();
+                            foreach (var op in oldParagraphs)
+                            {
+                                richTextInfo.Content.Paragraphs.Add(op);
+                            }
+                        }
+                        if (oldAttributes != null)
+                        {
+                            richTextInfo.Content.TextAttributes.Clear();
+                            foreach (var oa in oldAttributes)
+                            {
+                                richTextInfo.Content.TextAttributes.Add(oa);
+                            }
+                        }
                     }
                 }
             }
