@@ -162,13 +162,16 @@ namespace Brireria.UI.Program.Helper
                 return 0;
             }
             var curWorkSheet = tableControl.CurrentWorksheet;
-            // MaxContentRow is a zero-based index; one is added only when column 0 of that row
-            // holds a cell, so a last row whose content starts in a later column is not counted.
-            // For MaxContentRow 4 with a cell at (4,0), the count is 5.
+            // MaxContentRow is a zero-based index; one is added only when any column of that row
+            // holds a cell. For MaxContentRow 4 with a cell at (4,0), the count is 5.
             int cnt = curWorkSheet.MaxContentRow;
-            if (curWorkSheet.GetCell(curWorkSheet.MaxContentRow, 0) != null)
+            for (int c = 0; c <= curWorkSheet.MaxContentCol; c++)
             {
-                cnt += 1;
+                if (curWorkSheet.GetCell(curWorkSheet.MaxContentRow, c) != null)
+                {
+                    cnt += 1;
+                    break;
+                }
             }
             return cnt;
         }
@@ -180,12 +183,16 @@ namespace Brireria.UI.Program.Helper
                 return 0;
             }
             var curWorkSheet = tableControl.CurrentWorksheet;
-            // Same rule as GetRowCount applied to columns: the last column is counted only if row
-            // 0 has a cell in it.
+            // Same rule as GetRowCount applied to columns: the last column is counted when any
+            // row has a cell in it.
             int cnt = curWorkSheet.MaxContentCol;
-            if (curWorkSheet.GetCell(0, curWorkSheet.MaxContentCol) != null)
+            for (int r = 0; r <= curWorkSheet.MaxContentRow; r++)
             {
-                cnt += 1;
+                if (curWorkSheet.GetCell(r, curWorkSheet.MaxContentCol) != null)
+                {
+                    cnt += 1;
+                    break;
+                }
             }
             return cnt;
         }
