@@ -161,9 +161,8 @@ public class PageInfo : ViewModelBase
                     return;
                 }
 
-                // The page is identified by the program's currently selected page, not by this
-                // instance's Uuid, along with the old name.
-                if (BLL.Program.PlayListService.Instance.UpdatePageName(program.Uuid, program.SelectedPage?.Uuid, Name,
+                // The page is identified by this instance's Uuid, along with the old name.
+                if (BLL.Program.PlayListService.Instance.UpdatePageName(program.Uuid, Uuid, Name,
                         renameStr))
                 {
                     Name = renameStr;
