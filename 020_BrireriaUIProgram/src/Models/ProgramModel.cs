@@ -514,9 +514,9 @@ public class ProgramModel : ViewModelBase
 
     private void LoadedCommandAction(TextBox textBox)
     {
-        // Returns only when there is no box and the item is not selected. FocusEnd guards null
+        // Returns when there is no box or the item is not selected. FocusEnd guards null
         // itself.
-        if (textBox == null && !IsSelected)
+        if (textBox == null || !IsSelected)
         {
             return;
         }
