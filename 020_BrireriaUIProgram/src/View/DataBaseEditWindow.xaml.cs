@@ -83,6 +83,7 @@ namespace Brireria.UI.Program.View {
         private bool _isUpdatingProperty = false;
         private ICommand _editComboBoxInputFocusedCommand;
         private string _cellBorderWidth;
+        private bool _saveFailed;
 
         /// <summary>
         /// 字体列表
@@ -556,16 +557,20 @@ namespace Brireria.UI.Program.View {
         /// </summary>
         private void ApplyButton_Click(object sender, RoutedEventArgs e) {
             save();
+            if (_saveFailed) {
+                return;
+            }
             this.Close();
         }
 
         /// <summary>
-        /// Copies the connection fields into _dbInfo and writes the sheet to its file. Any
-        /// exception is only logged. The callback still runs afterwards, and gets _dbInfo with
-        /// whatever fields were assigned before the failure.
+        /// Copies the connection fields into _dbInfo and writes the sheet to its file. On an
+        /// exception it is logged, the user is told, _saveFailed is set and the callback does not
+        /// run.
         /// </summary>
         private void save() {
             NLogHelper.LogDebug($"保存数据库---{this.CurrentWorksheet.RowCount}*{this.CurrentWorksheet.ColumnCount}");
+            _saveFailed = false;
             try {
                 // Throws, and is caught below, when no database type is selected.
                 _dbInfo.Type = DataBaseType.SelectedItem.ToString();
@@ -580,6 +585,9 @@ namespace Brireria.UI.Program.View {
                 GridControl.Save(FilePath);
             } catch (Exception exception) {
                 NLogHelper.LogError(LogModuleType.UI, "数据库保存失败", exception);
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_SaveFailed"), ResultType.Error, 3);
+                _saveFailed = true;
+                return;
             }
 
             _tableSavedAction?.Invoke(FilePath, _dbInfo);
