@@ -784,8 +784,8 @@ namespace Brireria.UI.Program.View {
                 new PropertyMetadata(new SolidColorBrush(DefaultBorderColor), onSelectedBorderColorBrushChanged));
 
         /// <summary>
-        /// Unlike the other colour callbacks, this one skips the _isUpdatingProperty gate and
-        /// always redraws the borders. That includes the assignment made while the file is loading.
+        /// Like the other colour callbacks, this one does not redraw the borders while
+        /// _isUpdatingProperty is set, e.g. for the assignment made while the file is loading.
         /// </summary>
         private static void onSelectedBorderColorBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             NLogHelper.LogDebug("文字边框颜色确认");
@@ -799,6 +799,9 @@ namespace Brireria.UI.Program.View {
 
             // Assigns the value the property already holds, so the callback does not fire again.
             window.SelectedBorderColorBrush = borderColor;
+            if (window._isUpdatingProperty) {
+                return;
+            }
             window.SetUpBorders();
         }
 

@@ -239,6 +239,10 @@ namespace Brireria.UI.Program.View
             // Assigning the value the property already holds causes no new change callback, so
             // this line only repeats the current value.
             control.SelectedBorderColorBrush = textColor;
+            if (control._isUpdatingProperty)
+            {
+                return;
+            }
             control.SetUpBorders();
         }
 
@@ -407,8 +411,8 @@ namespace Brireria.UI.Program.View
             {
                 return;
             }
-            // The end column is Cols - 1, so a sheet with 10 columns sets columns 0 through 9.
-            GridControl.DoAction(new SetColumnsWidthAction(SelectionRange.Col, SelectionRange.Cols - 1, (ushort)ColumnWidth));
+            // The second argument is a column count, so a sheet with 10 columns sets columns 0 through 9.
+            GridControl.DoAction(new SetColumnsWidthAction(SelectionRange.Col, SelectionRange.Cols, (ushort)ColumnWidth));
         }
 
         private static void OnRowHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -422,8 +426,7 @@ namespace Brireria.UI.Program.View
             {
                 return;
             }
-            // The second argument here is a row count, while the column action above takes an end
-            // index.
+            // The second argument here is a row count, as in the column action above.
             control.GridControl.DoAction(new SetRowsHeightAction(control.SelectionRange.Row,
                 control.SelectionRange.Rows, (ushort)control.RowHeight));
         }
@@ -755,9 +758,17 @@ namespace Brireria.UI.Program.View
 
         private void ApplyButton_Click(object sender, RoutedEventArgs e)
         {
-            // Save failures are logged and swallowed, so the window still closes, and the saved
-            // callback still runs, even when writing failed.
-            save();
+            // Save failures are logged and shown, the window stays open, and the saved callback
+            // does not run.
+            try
+            {
+                save();
+            }
+            catch (Exception)
+            {
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_SaveFailed"), ResultType.Error);
+                return;
+            }
             Close();
         }
 
@@ -781,8 +792,9 @@ namespace Brireria.UI.Program.View
             catch (Exception ex)
             {
                 NLogHelper.LogError(LogModuleType.App, "数据库保存失败", ex);
+                throw;
             }
-            // The callback runs whether or not saving succeeded, and receives the same _dbInfo
+            // The callback runs only when saving succeeded, and receives the same _dbInfo
             // instance that was edited in place.
             _tableSavedAction?.Invoke(FilePath, _dbInfo);
         }
