@@ -20,9 +20,14 @@ namespace Brireria.UI.Program.View.RightProperty.Common
         public InAnimationPicker()
         {
             InitializeComponent();
-            // Subscribes to a static app-wide event with no matching unsubscribe here, so the
-            // event keeps this control reachable for as long as the config lives.
-            Config.CommonAppConfig.AppLanguageChanged += LangChanged;
+            // Subscribes to a static app-wide event while loaded and unsubscribes when unloaded,
+            // so the event does not keep a discarded control reachable.
+            Loaded += (s, e) =>
+            {
+                Config.CommonAppConfig.AppLanguageChanged -= LangChanged;
+                Config.CommonAppConfig.AppLanguageChanged += LangChanged;
+            };
+            Unloaded += (s, e) => Config.CommonAppConfig.AppLanguageChanged -= LangChanged;
         }
         /// <summary>
         /// 语言发生了改变
