@@ -700,7 +700,15 @@ namespace Brireria.UI.Program.View
         }
         private void ApplyButton_Click(object sender, RoutedEventArgs e)
         {
-            Save();
+            try
+            {
+                Save();
+            }
+            catch (Exception)
+            {
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_SaveFailed"), Brireria.UI.Common.Enum.ResultType.Error);
+                return;
+            }
             Close();
         }
         /// <summary>
@@ -714,7 +722,7 @@ namespace Brireria.UI.Program.View
                 NLogHelper.LogInfo(LogModuleType.Program, "表格保存失败 _filePath == null");
                 return;
             }
-            // A save error is only logged, and the saved-file callback still runs afterwards.
+            // A save error is logged and passed on to the caller, and the saved-file callback does not run.
             try
             {
                 GridControl.Save(_filePath);
@@ -722,6 +730,7 @@ namespace Brireria.UI.Program.View
             catch (Exception ex)
             {
                 NLogHelper.LogError(LogModuleType.Program, "表格保存失败", ex);
+                throw;
             }
             _tableSavedAction?.Invoke(_filePath);
         }
