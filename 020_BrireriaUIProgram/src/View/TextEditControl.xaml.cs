@@ -1120,8 +1120,8 @@ namespace Brireria.UI.Program.View
                 else
                 {
                     _isSettingFontSizeFromCode = true;
-                    _selectedFontSize = _textPropertyBaseViewModel.FontSize;
                     CustomFontSize = _textPropertyBaseViewModel.FontSize.ToString();
+                    _selectedFontSize = _textPropertyBaseViewModel.FontSize;
                     ApplyFontSizeToSelection(_textPropertyBaseViewModel.FontSize, false);
                     _isSettingFontSizeFromCode = false;
                 }
@@ -1353,8 +1353,8 @@ namespace Brireria.UI.Program.View
             }
             font = new TerminalFontInfo
             {
-                FontFamilyName = fontFamily.ToString(),
-                FontDisplayName = fontFamily.ToString(),
+                FontFamilyName = fontFamily.ToString().Replace("./#", ""),
+                FontDisplayName = fontFamily.ToString().Replace("./#", ""),
                 FontPath = path,
                 IsCanDelete = true,
                 FontFamily = fontFamily
@@ -1670,10 +1670,10 @@ namespace Brireria.UI.Program.View
                 //实例化一个字库对象
                 TerminalFontInfo font = new TerminalFontInfo
                 {
-                    FontFamilyName = name.ToString(),
-                    FontDisplayName = name.ToString(),
+                    FontFamilyName = name.Name,
+                    FontDisplayName = name.Name,
                     FontPath = path,
-                    FontFamily = new FontFamily(new Uri(path ?? ""), $"./#{name}")
+                    FontFamily = new FontFamily(new Uri(path ?? ""), $"./#{name.Name}")
                 };
                 //主动赋值字库
                 FontList.Add(font);
@@ -1938,7 +1938,8 @@ namespace Brireria.UI.Program.View
             for (int i = 0; i < textParts.Count; i++)
             {
                 // 7.1 创建Run并应用继承格式（Run是最小样式单元，精准继承）
-                Run newRun = new Run(textParts[i])
+                Inline refInline = lastInsertPos.Parent as Inline;
+                Run newRun = new Run(textParts[i], refInline != null ? lastInsertPos : null)
                 {
                     FontFamily = currentStyle.FontFamily,       // 继承字体
                     FontSize = currentStyle.FontSize,           // 继承字号
@@ -1950,15 +1951,10 @@ namespace Brireria.UI.Program.View
                 };
 
                 // 7.2 插入Run到当前段落（保留原有段落格式）
-                // 优先判断光标是否在Inline级（存在父Inline），有则插入其后
-                Inline refInline = lastInsertPos.Parent as Inline;
-                // The pasted run goes after the inline that holds the insertion point; with no
+                // 优先判断光标是否在Inline级（存在父Inline），有则已在光标处插入
+                // The pasted run is placed at the insertion point when an inline holds it; with no
                 // such inline it goes at the paragraph's end.
-                if (refInline != null)
-                {
-                    currentParagraph.Inlines.InsertAfter(refInline, newRun);
-                }
-                else
+                if (refInline == null)
                 {
                     currentParagraph.Inlines.Add(newRun); // 段落内首次插入
                 }

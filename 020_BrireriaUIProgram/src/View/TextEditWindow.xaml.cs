@@ -1099,8 +1099,8 @@ public partial class TextEditWindow : Window
         }
         item = new TerminalFontInfo
         {
-            FontFamilyName = fontFamily.ToString(),
-            FontDisplayName = fontFamily.ToString(),
+            FontFamilyName = fontFamily.ToString().Replace("./#", ""),
+            FontDisplayName = fontFamily.ToString().Replace("./#", ""),
             FontPath = fontPath,
             IsCanDelete = true,
             FontFamily = fontFamily

@@ -615,7 +615,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     FontPath = path,
                     IsLocalAdd = true,
                     IsCanDelete = true,
-                    FontFamily = new System.Windows.Media.FontFamily(new Uri(path), $"./#{font.ToString()}")
+                    FontFamily = new System.Windows.Media.FontFamily(new Uri(path), $"./#{font.Name}")
                 };
                 FontList.Add(terminalFont);
                 CustomFontManager.Instance.AddFont(terminalFont.FontFamilyName, terminalFont.FontPath);
