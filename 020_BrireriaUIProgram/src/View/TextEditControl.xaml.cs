@@ -354,8 +354,12 @@ namespace Brireria.UI.Program.View
                     double num;
                     if (double.TryParse(newValue, out num))
                     {
-                        // Sizes above 512 are capped here. There is no lower bound on this path;
-                        // the 8 minimum is enforced only when the box loses focus.
+                        // Sizes above 512 are capped here. Zero or negative sizes are ignored;
+                        // the 8 minimum is enforced when the box loses focus.
+                        if (num <= 0)
+                        {
+                            return;
+                        }
                         if (num > 512)
                         {
                             control.CustomFontSize = 512.ToString();
@@ -934,8 +938,9 @@ namespace Brireria.UI.Program.View
         /// </summary>
         private void SetVerticalAlignment(RichTextInfo richTextInfo)
         {
-            // Model paragraphs all get the same vertical alignment. A null list is skipped.
-            if (richTextInfo.Content.Paragraphs != null)
+            // Model paragraphs all get the same vertical alignment. A null list is skipped, and
+            // an alignment that was never set keeps the stored values.
+            if (VerticalAliment != null && richTextInfo.Content.Paragraphs != null)
             {
                 foreach (var paragraph in richTextInfo.Content.Paragraphs)
                 {

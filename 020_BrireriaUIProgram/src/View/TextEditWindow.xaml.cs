@@ -224,7 +224,7 @@ public partial class TextEditWindow : Window
     /// <summary>
     /// Handles size text typed into or bound from the combo box. Anything above 512 is clamped to
     /// 512 in both the property and the visible box, then the stored size is applied to the
-    /// selection. There is no lower bound on this path.
+    /// selection. Zero or negative sizes are ignored on this path.
     /// </summary>
     private static void OnFontSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
@@ -232,6 +232,10 @@ public partial class TextEditWindow : Window
             return;
         if (e.NewValue is string value)
         {
+            if (double.TryParse(value, out var typedSize) && typedSize <= 0)
+            {
+                return;
+            }
             if (double.TryParse(value, out var parsedValue) && parsedValue > 512)
             {
                 ctrl.CustomFontSize = 512.ToString();
@@ -833,12 +837,12 @@ public partial class TextEditWindow : Window
     }
     
     /// <summary>
-    /// Copies the window's VerticalAliment string ("TOP", "CENTER" or "BOTTOM", or null if never
-    /// set) onto every paragraph of the model.
+    /// Copies the window's VerticalAliment string ("TOP", "CENTER" or "BOTTOM") onto every
+    /// paragraph of the model. If it was never set, the stored values are kept.
     /// </summary>
     private void SetVerticalAlignment(RichTextInfo richTextInfo)
     {
-        if (richTextInfo.Content.Paragraphs != null)
+        if (VerticalAliment != null && richTextInfo.Content.Paragraphs != null)
         {
             foreach (var paragraph in richTextInfo.Content.Paragraphs)
             {
