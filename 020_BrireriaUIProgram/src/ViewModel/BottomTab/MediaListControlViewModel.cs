@@ -789,7 +789,12 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         private void LanguageChanged(object sender, LanguageType e)
         {
             // 需要替换的字符串优先使用从资源文件获取
+            var oldAllSearchText = _allSearchText;
             _allSearchText = ResourceDictionaryManager.GetResource("Search_All");
+            foreach (var item in MenuItemHeaders.Where(h => h.Content == oldAllSearchText))
+            {
+                item.Content = _allSearchText;
+            }
             OnRefreshList();
         }
         #endregion
@@ -803,6 +808,11 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
             // 重置控件状态
             SearchText = string.Empty;
             MediumSearchAllChecked = true;
+            MediumSearchPictureChecked = false;
+            MediumSearchVideoChecked = false;
+            MediumSearchGifChecked = false;
+            MediumTypeBtnChecked = false;
+            IsClickRes = false;
             foreach (var item in MenuItemHeaders)
             {
                 item.IsChecked = true;
@@ -962,8 +972,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
 
         protected override void UpdateMediaStoreInfo(WidgetMediaStore mediaStoreSource, WidgetMediaStore newInfo)
         {
-            // The resolution list is taken from the stored list before this item's new size is
-            // copied in.
+            // For the early return, the resolution list is taken from the stored list as it is.
             var allResolutions = GetAllResolutions(GetMediaStoreList());
             if (mediaStoreSource == null || newInfo == null)
             {
@@ -982,7 +991,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
             // runs.
             base.UpdateMediaStoreInfo(mediaStoreSource, newInfo);
 
-            UpdateFilterResolutionList(allResolutions);
+            UpdateFilterResolutionList(GetAllResolutions(GetMediaStoreList()));
         }
 
         public override void OnRefreshList()
