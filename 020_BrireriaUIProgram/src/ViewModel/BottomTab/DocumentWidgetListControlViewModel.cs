@@ -478,7 +478,7 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
     {
         return new List<string>
         {
-            ".doc", ".docx", ".xlsx", ".ppt", ".pptx"
+            ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx"
         };
     }
 

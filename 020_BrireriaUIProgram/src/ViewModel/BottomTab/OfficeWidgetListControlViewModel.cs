@@ -274,7 +274,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         /// </summary>
         protected override List<string> GetCheckFileExtensions()
         {
-            return [".doc", ".docx", ".xlsx", ".ppt", ".pptx"];
+            return [".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx"];
         }
         protected override void LoadFileInfoAsync(List<WidgetMediaStore> mediaStoreList, bool isImport = false)
         {
