@@ -226,7 +226,20 @@ namespace Brireria.UI.Program.ViewModel
 
         private void Reset(object obj)
         {
+            if (Items != null)
+            {
+                foreach (EnvironmentDataItem item in Items)
+                {
+                    item.PropertyChanged -= Item_PropertyChanged;
+                }
+            }
             Items = SetDefault(MediaType, _isJtProgram);
+            foreach (EnvironmentDataItem item in Items)
+            {
+                item.PropertyChanged -= Item_PropertyChanged;
+                item.PropertyChanged += Item_PropertyChanged;
+            }
+            UpdateAllSelectedState();
         }
 
         private ICommand _confirmCommand;
