@@ -20,11 +20,11 @@ namespace Brireria.UI.Program.ViewModel.LeftProgramList
             // model.
             if(jsJT)
             {
-                // The action is copied at construction, while the setter is still unset, so
-                // assigning SelectJtProgramIdChangeAction afterwards never reaches the child list.
+                // The child list forwards to the current SelectJtProgramIdChangeAction, so an
+                // action assigned after construction still reaches the child list.
                 LocalProgramListUCDataContext = new LocalJTProgramListUCViewModel()
                 {
-                    SelectJtProgramIdChangeAction = SelectJtProgramIdChangeAction
+                    SelectJtProgramIdChangeAction = id => SelectJtProgramIdChangeAction?.Invoke(id)
                 };
             }
             else
