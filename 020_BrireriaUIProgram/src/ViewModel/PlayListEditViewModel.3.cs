@@ -302,7 +302,7 @@ namespace Brireria.UI.Program.ViewModel
             { return; }
             // Returns quietly when the page is null, has no container list or has an empty one, as
             // there is nothing to save as a template.
-            if (data?.Page.WidgetContainers == null)
+            if (data?.Page?.WidgetContainers == null)
             {
                 return;
             }
