@@ -392,8 +392,8 @@ namespace Brireria.UI.Program.ViewModel
 
         }
         /// <summary>
-        /// Text filtering narrows the list now on screen, so each letter filters the result of the
-        /// last one; empty text rebuilds the list from scratch.
+        /// Text filtering starts again from the searched and sorted list on each call, so each
+        /// text is matched against the whole list; empty text rebuilds the list from scratch.
         /// </summary>
         public void MediumTextSearch(string text)
         {
@@ -402,7 +402,7 @@ namespace Brireria.UI.Program.ViewModel
                 FileItems = SearchAndSortFileItems();
                 return;
             }
-            FileItems = new ObservableCollection<WidgetMediaStore>(FileItems.ToList().Where(n => n.FileName.Contains(text, StringComparison.CurrentCultureIgnoreCase)));
+            FileItems = new ObservableCollection<WidgetMediaStore>(SearchAndSortFileItems().Where(n => n.FileName.Contains(text, StringComparison.CurrentCultureIgnoreCase)));
         }
 
 
