@@ -36,6 +36,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.AnalogClock
             // 初始化时初始化时区列表
             _timeZoneList = MemberValue.GetTimeZone();
             _selectedTimeZone = InitTimeZone();
+            recordSelectedTimeZoneId = _selectedTimeZone.Svalue;
             // Removing the handler before adding it keeps a single subscription on this instance,
             // so a language change reloads the list once.
             CommonAppConfig.AppLanguageChanged -= LanguageChanged;
