@@ -459,6 +459,8 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
             ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.ScrollAttributes.
                 Effect.PropertyChanged -= ScrollAttributes_PropertyChanged;
             SelectWidget.PropertyChanged -= WidgetModel_PropertyChanged;
+            _isLoadInfo = true;
+            staticVertical = "";
 
             // Auto-size state and font size are read before the font and effect setup so that
             // FontSize already matches the stored value.
@@ -709,8 +711,8 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
             object sender, PropertyChangedEventArgs e)
         {
             GetWidgetPreview();
-            // This handler calls the preview without a null check, unlike most others.
-            _colorTextWidgetPreview.SetYOffset(((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Offset.YOffset);
+            // Like the other handlers, this one skips the preview when none is found.
+            _colorTextWidgetPreview?.SetYOffset(((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Offset.YOffset);
             SaveWidgetData();
         }
 
@@ -741,10 +743,10 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                 case "BackgroundColor":
                     // Only BackgroundColor and Duration reach the preview from widget changes, but
                     // every widget change is saved.
-                    _colorTextWidgetPreview.SetBackgroundColor(SelectWidget.BackgroundColor);
+                    _colorTextWidgetPreview?.SetBackgroundColor(SelectWidget.BackgroundColor);
                     break;
                 case "Duration":
-                    _colorTextWidgetPreview.SetWidgetDuration(SelectWidget.Duration);
+                    _colorTextWidgetPreview?.SetWidgetDuration(SelectWidget.Duration);
                     break;
             }
 
@@ -846,10 +848,17 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     case 0:
                         IsDisplayStyleScroll = false;
                         IsDisplayStyleStatic = true;
-                        ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Offset.YOffset = staticOffset;
+                        if (!string.IsNullOrEmpty(staticVertical))
+                        {
+                            ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Offset.YOffset = staticOffset;
+                        }
                         ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Type = "STATIC";
-                        ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.ParagraphAttributes.VerticalAlignment = staticVertical;
-                        ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Offset.YOffset = staticVerticalOffset;
+                        if (!string.IsNullOrEmpty(staticVertical))
+                        {
+                            ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.ParagraphAttributes.VerticalAlignment = staticVertical;
+                            ((ColorfulTextMediaInfo)SelectWidget.Metadata)!.ContentInfo.Offset.YOffset = staticVerticalOffset;
+                            staticVertical = "";
+                        }
                         break;
                     // Scrolling forces centred vertical alignment and a zero offset. The static
                     // values are kept first so that switching back can restore them.
@@ -1005,7 +1014,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
 
         /// <summary>
         /// Maps UI properties to the metadata and then saves. Branches guarded by _isLoadInfo only
-        /// refresh the UI during the first load. The cases that return early skip the save.
+        /// refresh the UI during a load. The cases that return early skip the save.
         /// </summary>
         private void ColorfulTextViewModel_PropertyChanged(object sender,
             PropertyChangedEventArgs e)
@@ -1091,7 +1100,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     if (!_isLoadInfo) {
                         // Shadow and stroke are mutually exclusive. Whichever one is enabled
                         // decides which colour TextEffectForColor shows.
-                        SuspensionVisible = TextEffectType.Member == "Suspension"
+                        SuspensionVisible = TextEffectType.Svalue == "Suspension"
                             ? Visibility.Visible
                             : Visibility.Hidden;
                         StrokeVisible = SuspensionVisible == Visibility.Hidden
@@ -1784,7 +1793,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.ColorText
                     break;
             }
 
-            // Runs with _isLoadInfo still as loaded, so on the first load it only sets slot
+            // Runs with _isLoadInfo still as loaded, so on every load it only sets slot
             // visibility.
             FlushUIAndSetColorList();
         }
