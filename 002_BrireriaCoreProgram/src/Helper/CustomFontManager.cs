@@ -201,16 +201,24 @@ public class CustomFontManager : INotifyPropertyChanged
     
     
     /// <summary>
-    /// Returns the first family in the file, or null when the path is empty or the file does not
-    /// exist.
+    /// Returns the first family in the file, or null when the path is empty, the file does not
+    /// exist or no font can be loaded from it.
     /// </summary>
     public static System.Drawing.FontFamily? AddFontToSystem(string fontFilePath)
     {
         if (!string.IsNullOrEmpty(fontFilePath) && File.Exists(fontFilePath))
         {
-            var privateFontCollection = new PrivateFontCollection();
-            privateFontCollection.AddFontFile(fontFilePath);
-            return privateFontCollection.Families[0];
+            try
+            {
+                var privateFontCollection = new PrivateFontCollection();
+                privateFontCollection.AddFontFile(fontFilePath);
+                return privateFontCollection.Families[0];
+            }
+            catch (Exception ex)
+            {
+                NLogHelper.LogError("AddFontToSystem fail " + fontFilePath, ex);
+                return null;
+            }
         }
         return null;
     }

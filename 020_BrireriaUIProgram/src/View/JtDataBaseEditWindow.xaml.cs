@@ -817,7 +817,16 @@ namespace Brireria.UI.Program.View
             if (result == true)
             {
                 var localPath = dialog.FileName;
-                var fontFamily = LoadFont(localPath);
+                FontFamily fontFamily;
+                try
+                {
+                    fontFamily = LoadFont(localPath);
+                }
+                catch (Exception ex)
+                {
+                    NLogHelper.LogError(LogModuleType.Program, "字体加载失败", ex);
+                    return;
+                }
                 var font = new TerminalFontInfo()
                 {
                     FontDisplayName = fontFamily.ToString(),

@@ -226,7 +226,16 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Common
                     if (result == true)
                     {
                         var path = openFileDialog.FileName;
-                        var fontFamily = LoadFont(path);
+                        FontFamily fontFamily;
+                        try
+                        {
+                            fontFamily = LoadFont(path);
+                        }
+                        catch (Exception ex)
+                        {
+                            NLogHelper.LogError("LoadFont fail " + path, ex);
+                            return;
+                        }
                         TerminalFontInfo newFontInfo = new ()
                         {
                             FontFamilyName = fontFamily.ToString(),
