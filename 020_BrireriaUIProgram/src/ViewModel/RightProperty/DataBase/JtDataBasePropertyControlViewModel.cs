@@ -39,7 +39,7 @@ public class JtDataBasePropertyControlViewModel : DataBasePropertyControlViewMod
         // Base runs first so DataBaseMediaInfoData is loaded before these two fields are read from
         // it.
         base.OnSetWidgetData(value);
-        PageHeight = DataBaseMediaInfoData?.Content.DisplayStyle.PageSwitchAttributes.PageHeight ??0;
+        PageHeight = DataBaseMediaInfoData?.Content?.DisplayStyle?.PageSwitchAttributes?.PageHeight ??0;
         ScrollRemainDuration = DataBaseMediaInfoData?.Content?.DisplayStyle?.ScrollAttributes?.TabEffects?.RemainDuration ?? 0;
     }
 
