@@ -1009,12 +1009,13 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.DigitalClock
         /// <returns></returns>
         private string GetTimeRegular(string timeRegular)
         {
-            // The order matters. With hours unchecked, both "$HH" and any "$H" are removed.
+            // The order matters. With hours unchecked, the "$HH", "$hh", "$H" and "$h" tokens are
+            // removed.
             // Otherwise every 'h' or 'H' is swapped, which turns "$hh" into "$HH" and back, and
             // would also change any other 'h' or 'H' in the pattern.
             if (!IsHourChecked)
             {
-                timeRegular = timeRegular.Replace(HOUR, "").Replace("$H", "");
+                timeRegular = timeRegular.Replace(HOUR, "").Replace("$H", "").Replace(TWHOUR, "").Replace("$h", "");
             }
             else if (Is24HChecked)
             {
