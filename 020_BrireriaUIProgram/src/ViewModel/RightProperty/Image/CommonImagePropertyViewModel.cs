@@ -184,9 +184,8 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Image
             if (SelectWidget != null) widget = PreviewManager.Instance.GetWidgetPreview(SelectWidget.Uuid.ToString());
             if (widget is PictureWidgetPreview previewWidget)
             {
-                // Here SelectWidget is known to be non-null, but InAnimation is assumed to be
-                // non-null as well.
-                previewWidget.SetWidgetEffectDuration(SelectWidget == null ? 0 : SelectWidget.InAnimation.Duration);
+                // Here SelectWidget is known to be non-null; a missing InAnimation gives 0.
+                previewWidget.SetWidgetEffectDuration(SelectWidget?.InAnimation?.Duration ?? 0);
             }
             SaveWidgetData();
         }
@@ -235,16 +234,16 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Image
         {
             if (mediaTypeEnum == MediaTypeEnum.PICTURE)
             {
-                if (item != null)
+                if (item?.InAnimation != null)
                 {
-                    // The target item must already have an InAnimation object.
-                    item.InAnimation.Type = SelectWidget == null ? 0 : SelectWidget.InAnimation.Type;
-                    item.InAnimation.Duration = SelectWidget == null ? 0 : SelectWidget.InAnimation.Duration;
+                    // Only target items that already have an InAnimation object are updated.
+                    item.InAnimation.Type = SelectWidget?.InAnimation?.Type ?? 0;
+                    item.InAnimation.Duration = SelectWidget?.InAnimation?.Duration ?? 0;
                 }
                 if (previewWidget is PictureWidgetPreview picPlayer)
                 {
                     picPlayer.SetWidgetEffectType(SelectWidget?.InAnimation?.Type ?? 0);
-                    picPlayer.SetWidgetEffectDuration(SelectWidget?.InAnimation.Duration ?? 0);
+                    picPlayer.SetWidgetEffectDuration(SelectWidget?.InAnimation?.Duration ?? 0);
                 }
             }
         }
@@ -261,7 +260,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Image
                 foreach (MemberValue item in AnimationTypeList)
                 {
                     // There is no break, so if several entries match, the last one wins.
-                    if (item.Mvalue == Convert.ToInt32(value.InAnimation.Type))
+                    if (value.InAnimation != null && item.Mvalue == Convert.ToInt32(value.InAnimation.Type))
                     {
                         SelectedAnimationType = item;
                         AnimationName = item.Member;
