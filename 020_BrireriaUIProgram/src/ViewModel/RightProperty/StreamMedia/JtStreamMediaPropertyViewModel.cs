@@ -46,11 +46,14 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.StreamMedia
                     iJsonConvert
                         .DeserializeObject<Core.Program.Models.JsonModel.SteamMediaData>(
                             SelectWidget.Metadata.ToString());
-                if (saveData != null)
+                if (saveData == null)
                 {
-                    SteamMediaData = saveData;
-                    SelectWidget.Metadata = saveData;
+                    Url = "";
+                    return;
                 }
+
+                SteamMediaData = saveData;
+                SelectWidget.Metadata = saveData;
             }
 
             // Removing before adding keeps exactly one subscription when the same widget is
