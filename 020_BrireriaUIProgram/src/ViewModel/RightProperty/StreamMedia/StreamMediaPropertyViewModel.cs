@@ -47,17 +47,20 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.StreamMedia
                 var saveData =
                     iJsonConvert
                         .DeserializeObject<SteamMediaData>(SelectWidget.Metadata.ToString());
+                SteamMediaData = saveData;
                 if (saveData != null)
                 {
-                    SteamMediaData = saveData;
                     SelectWidget.Metadata = saveData;
                 }
             }
 
-            // If metadata was neither SteamMediaData nor parsable, SteamMediaData keeps its
-            // previous value and this can throw on null.
-            SteamMediaData.ModelData.PropertyChanged -= ModelPropertyChanged;
-            SteamMediaData.ModelData.PropertyChanged += ModelPropertyChanged;
+            // If metadata was neither SteamMediaData nor parsable, SteamMediaData is null and no
+            // handler is attached.
+            if (SteamMediaData != null)
+            {
+                SteamMediaData.ModelData.PropertyChanged -= ModelPropertyChanged;
+                SteamMediaData.ModelData.PropertyChanged += ModelPropertyChanged;
+            }
 
             var widgetMetadata = SelectWidget?.Metadata as SteamMediaData;
             Url = widgetMetadata != null ? widgetMetadata.ModelData.Url : "";
