@@ -21,6 +21,7 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Video
         }
         protected override void OnSetWidgetData(WidgetData value)
         {
+            base.OnSetWidgetData(value);
             if (value == null)
                 return;
             // Unsubscribing first keeps a reselected widget from getting a second handler and
