@@ -156,10 +156,10 @@ namespace Brireria.UI.Program.qt
                 containerJsonObj.Add("zOrder", containerData.ZOrder);
             }
 
-            // Layout is dereferenced without a null check here, even though the lines above
+            // A missing Layout is treated as a NaN screen size here, as the lines above
             // tolerate a null Layout.
-            var screenWidth = containerData.Layout.screenWidth;
-            var screenHeight = containerData.Layout.screenHeight;
+            var screenWidth = containerData.Layout?.screenWidth ?? double.NaN;
+            var screenHeight = containerData.Layout?.screenHeight ?? double.NaN;
             if (double.IsNaN(screenWidth))
             {
                 screenWidth = 100;
