@@ -59,14 +59,14 @@ public class PreviewManager
       return null;
     }
 
-    // Another thread may remove the entry after the lookup above; the preview found earlier is
-    // returned in either case.
+    // Another thread may remove the entry after the lookup above; only the caller whose removal
+    // succeeds gets the preview back.
     var success = _containerPreviewDic.TryRemove(uuid, out var removedPreview);
     if (!success)
     {
       NLogHelper.LogInfo(LogModuleType.ProgramService,
         "Failed to remove widget preview from dictionary for UUID: " + uuid);
-      return widgetPreview;
+      return null;
     }
 
     return widgetPreview;
@@ -111,10 +111,13 @@ public class PreviewManager
 
     var success = _widgetPreviewDic.TryRemove(uuid, out var removedPreview);
     if (!success)
+    {
       NLogHelper.LogInfo(LogModuleType.ProgramService,
         "UUID " + uuid + " not found in dictionary, skip removal.");
-    else
-      NLogHelper.LogInfo(LogModuleType.ProgramService,
+      return null;
+    }
+
+    NLogHelper.LogInfo(LogModuleType.ProgramService,
         $"RemoveWidgetPreview uuid:{uuid}, pid:{Marshal.PtrToStringAnsi(widgetPreview.GetId())} successful " ); 
 
     return widgetPreview;
