@@ -117,9 +117,8 @@ namespace Brireria.UI.Program.qt.widgets
                 return false;
             }
 
-            // This is the only string setter that goes through JSON serialization; the others pass
-            // the raw string.
-            return ConvertJsonAndExecute<String, int>(WidgetId, name, NWeather_setName) == 0;
+            // Like the other string setters, the name is passed as the raw string.
+            return ConvertStringAndExecute<int>(WidgetId, name, NWeather_setName) == 0;
         }
 
         public bool SetCity(String city)
