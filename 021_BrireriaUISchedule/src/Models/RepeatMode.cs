@@ -185,8 +185,9 @@ namespace Brireria.UI.Schedule.Models
                     if (_endDate != null && _startDate > _endDate)
                     {
                         // The rollback writes the field after SetProperty has already notified, so
-                        // a bound view can keep showing the rejected date.
+                        // the change is notified again for a bound view.
                         _startDate = _originalStartDateTime;
+                        RaisePropertyChanged(nameof(StartDate));
                     }
                     else if (EndDate < StartDate)
                     {
