@@ -786,19 +786,22 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
         /// <param name="items"></param>
         private void DeleteNoCheck(List<ScheduleModel> items)
         {
+            bool allDeleted = true;
             foreach (var item in items)
             {
                 if (!NormalSingleton<ScheduleListService>.Instance.DeleteScheduleData(item.Uuid))
                 {
                     ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Error);
+                    allDeleted = false;
+                    continue;
                 }
-                NormalSingleton<ScheduleListService>.Instance.DeleteScheduleData(item.Uuid);
                 // The filtered lists are rebuilt for each item, before the model is removed from
                 // the full list.
                 FilterSchedules();
                 PostDeletionProcessingOfSchedules(item.Uuid);
             }
-            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Success);
+            if (allDeleted)
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Success);
         }
 
         /// <summary>
@@ -888,11 +891,16 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                 viewModel.TipsVisibility = Visibility.Visible;
                 viewModel.ConfirmCallback = () =>
                 {
+                    bool allDeleted = true;
                     foreach (var uuid in scheduleUuids)
                     {
                         if (NormalSingleton<ScheduleListService>.Instance.DeleteScheduleData(uuid))
                         {
                             PostDeletionProcessingOfSchedules(uuid);
+                        }
+                        else
+                        {
+                            allDeleted = false;
                         }
                     }
                     FilterSchedules();
@@ -901,7 +909,10 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
                     RefreshInterfaceDisplay(SelectedSchedule == null || !_allScheduleModel.Exists(x => x.Uuid == SelectedSchedule?.Uuid));
                     IsShowSearchNoneText = ScheduleLists?.Count(x => Visibility.Visible == x.Visibility) == 0;
 
-                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Success);
+                    if (allDeleted)
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteSuccess"), ResultType.Success);
+                    else
+                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Common_DeleteFailed"), ResultType.Error);
                 };
                 dialogWindow.ShowDialog();
             }
@@ -930,9 +941,9 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
         /// </summary>
         private void PostDeletionProcessingOfSchedules(string uuid)
         {
-            // First throws if the uuid is not in the current list, for example a row removed from
-            // the view by a rename that no longer matches the search.
-            ScheduleLists?.Remove(ScheduleLists.First(x => x.Uuid == uuid));
+            // Nothing is removed from the view if the uuid is not in the current list, for example
+            // a row removed from the view by a rename that no longer matches the search.
+            ScheduleLists?.Remove(ScheduleLists.FirstOrDefault(x => x.Uuid == uuid));
             _allScheduleModel.RemoveAll(x => x.Uuid == uuid);
             // Picks a new selection only when the deleted schedule was the selected one or nothing
             // was selected.
