@@ -544,9 +544,9 @@ namespace Brireria.UI.Schedule.ViewModel
             }
 
 
-            // The selection is replaced only when it is already null; a selected entry that was
-            // just removed stays selected.
-            if (SelectedSchedule2Playlist == null)
+            // The selection is replaced when it is null or when the selected entry was just
+            // removed.
+            if (SelectedSchedule2Playlist == null || ScheduleModel?.RelationList.Contains(SelectedSchedule2Playlist) != true)
             {
                 SelectedSchedule2Playlist = ScheduleModel?.RelationList.FirstOrDefault();
             }
