@@ -30,7 +30,7 @@ namespace Brireria.UI.Device.View
         {
             base.OnRenderSizeChanged(sizeInfo);
             // The tree takes the control height less a fixed 94. For example, 600 gives 506.
-            deviceTree.Height = ActualHeight - 94;
+            deviceTree.Height = Math.Max(0, ActualHeight - 94);
             NLogHelper.LogDebug("分组树重绘控件高度:" + ActualHeight);
         }
 
