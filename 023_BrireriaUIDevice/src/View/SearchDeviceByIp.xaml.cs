@@ -133,9 +133,9 @@ namespace Brireria.UI.Device.View
         {
             if (IPScope.IsChecked.GetValueOrDefault())
             {
-                // Unlike the start handler, this checks that the end box is not empty instead of
-                // the start box, so specifyIP.IP may be empty here.
-                if (specifyIP != null && endIP != null && !string.IsNullOrEmpty(endIP.IP))
+                // Unlike the start handler, this also checks that the end box is not empty,
+                // besides the start box.
+                if (specifyIP != null && endIP != null && !string.IsNullOrEmpty(specifyIP.IP) && !string.IsNullOrEmpty(endIP.IP))
                 {
                     if (!string.IsNullOrEmpty(endIP.IP))
                     {
