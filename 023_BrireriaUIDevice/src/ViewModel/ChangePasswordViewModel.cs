@@ -332,16 +332,19 @@ namespace Brireria.UI.Device.ViewModel
             {
                 var res = ValidateProperty(columnName);
 
-                // This only considers the column just validated plus non-empty fields. An error
-                // still showing on another field does not block the button here, unlike
-                // ValidateColumnAndSetBtn.
-                IsConfirm = string.IsNullOrEmpty(res) &&
-                            !string.IsNullOrEmpty(OldPassword) &&
-                            !string.IsNullOrEmpty(NewPassword) &&
-                            !string.IsNullOrEmpty(ConfirmPassword);
                 // The indexer has side effects: it rewrites the error text, the tags and ErrorInfo
                 // on every read by the binding.
                 SetErrorProperty(columnName, res);
+
+                // The button is enabled only when all three fields are non-empty and none of them
+                // carries an error tag, as in ValidateColumnAndSetBtn.
+                IsConfirm = string.IsNullOrEmpty(res) &&
+                            !string.IsNullOrEmpty(OldPassword) &&
+                            string.IsNullOrEmpty(OldPasswordErrorTag) &&
+                            !string.IsNullOrEmpty(NewPassword) &&
+                            string.IsNullOrEmpty(NewPasswordErrorTag) &&
+                            !string.IsNullOrEmpty(ConfirmPassword) &&
+                            string.IsNullOrEmpty(ConfirmPasswordErrorTag);
                 return res;
             }
         }
