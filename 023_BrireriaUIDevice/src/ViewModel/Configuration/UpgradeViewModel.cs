@@ -263,6 +263,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
                 NLogHelper.LogInfo(LogModuleType.GUI, $"切换升级方式，是否有正在升级的设备：{hasUpgradeRecords}，关闭窗口时是否有升级的设备：{hasUpgradingDevicesWhenClosed}");
                 if (hasUpgradeRecords && hasUpgradingDevicesWhenClosed)
                 {
+                    _upgradeMethodType = upgradeMethodType;
                     PkgVersionInfoModel = _upgradeService.PkgVersionInfoModel;
                     UpgradePackageFileName = _upgradeService.UpgradePackageFileName;
                     // The restored rows are the same objects the service holds, so the upgrade
