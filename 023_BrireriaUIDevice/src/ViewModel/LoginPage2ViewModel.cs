@@ -353,7 +353,7 @@ namespace Brireria.UI.Device.ViewModel
         /// </summary>
         private void ShowOrUpdateLoginWindow(TreeDeviceItemModel currentdeviceModel)
         {
-            if (_win != null)
+            if (_win != null && _win.IsLoaded)
             {
                 _win.UpdateDeviceName(currentdeviceModel.Name);
                 return;
