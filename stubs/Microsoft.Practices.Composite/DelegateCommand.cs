@@ -29,6 +29,12 @@ namespace Microsoft.Practices.Composite.Presentation.Commands
             remove { CommandManager.RequerySuggested -= value; }
         }
 
+        /// <summary>Asks WPF to requery whether the commands can run.</summary>
+        public void RaiseCanExecuteChanged()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
         public bool CanExecute(T parameter)
         {
             return _canExecuteMethod == null || _canExecuteMethod(parameter);

@@ -75,11 +75,12 @@ namespace Brireria.UI.Device.ViewModel
 
             set
             {
-                // Raising ConfirmCmd lets the binding query the command again, because its
-                // CanExecute reads IsConfirm.
+                // Raising CanExecuteChanged on ConfirmCmd lets the button query the command again,
+                // because its CanExecute reads IsConfirm.
                 SetProperty(ref _isConfirm, value);
                 NotifyPropertyChanged("IsConfirm");
                 NotifyPropertyChanged("ConfirmCmd");
+                (ConfirmCmd as DelegateCommand<object>)?.RaiseCanExecuteChanged();
             }
         }
 
