@@ -711,6 +711,11 @@ namespace Brireria.UI.Device.ViewModel
                         }
                     }
                 }
+                else
+                {
+                    // Not logged in yet: the offline page stays, so the baseline stays offline too.
+                    _lastDeviceStatus = DeviceStatus.Offline;
+                }
             }
             else if (device.Status == DeviceStatus.Offline)
             {
