@@ -1,8 +1,13 @@
+using System.Collections.ObjectModel;
+using System.Reflection;
+using Brireria.Bll.Device.Control;
+using Brireria.Core.Device.Control.Power;
 using Brireria.Core.Device.Control.Power.Model;
 using brireria.Core.Device.Control;
 using brireria.Core.Device.Control.Reboot.Model;
 using Brireria.UI.MonitorControl.DataConvert;
 using Brireria.UI.MonitorControl.Models;
+using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using brireria.Core.Device.Control.PlayControl.Model;
 using brireria.Core.Device.Control.ScreenStatus.Model;
 using brireria.Core.Device.Control.VideoSource.Model;
@@ -92,6 +97,47 @@ namespace Program.Tests
         {
             Assert.True(PowerConvert.IsBoardPower(new OnePowerMode { ConnectIndex = -1, PortIndex = -1, PowerIndex = 0 }));
             Assert.False(PowerConvert.IsBoardPower(new OnePowerMode { ConnectIndex = 0, PortIndex = 1, PowerIndex = 0 }));
+        }
+
+        /// <summary>
+        /// A power button whose routes lie on cards on two ports with the same link index hands
+        /// PowerCommonViewModel.SetFunPowerInfo's repository one switch record per card (the
+        /// repository's own post answers through WPF, so a recorder stands in for it).
+        /// </summary>
+        [Fact]
+        public void FunctionPowerSwitchSendsOneRecordPerCard()
+        {
+            var field = typeof(PowerService).GetField("_powerRepository", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            var saved = field.GetValue(PowerService.Instance);
+            var repository = DispatchProxy.Create<IPowerRepository, CallRecorder>();
+            field.SetValue(PowerService.Instance, repository);
+            try
+            {
+                var button = new PowerButtonModel("Screen", new ObservableCollection<bool> { true, true });
+                button.PowerModeList.Add(new OnePowerMode { PortIndex = 0, ConnectIndex = 0, PowerIndex = 1, Type = "Screen" });
+                button.PowerModeList.Add(new OnePowerMode { PortIndex = 1, ConnectIndex = 0, PowerIndex = 2, Type = "Screen" });
+
+                _ = new PowerCommonViewModel().SetFunPowerInfo(button, 1);
+
+                var sent = (List<FunPowerDataForSet>)((CallRecorder)(object)repository).Calls.Single(c => c.Name == "SetFunpowerInfo").Args[0];
+                Assert.Equal(new[] { (0, 1), (1, 2) }, sent.Select(r => (r.PortIndex, Assert.Single(r.Conditions).PowerIndex)));
+            }
+            finally
+            {
+                field.SetValue(PowerService.Instance, saved);
+            }
+        }
+    }
+
+    /// <summary>Records the calls made on a repository interface; void members only.</summary>
+    public class CallRecorder : DispatchProxy
+    {
+        public List<(string Name, object[] Args)> Calls { get; } = new();
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        {
+            Calls.Add((targetMethod.Name, args));
+            return null;
         }
     }
 }

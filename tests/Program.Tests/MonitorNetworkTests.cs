@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using brireria.Core.Device.Control.NetWork;
@@ -13,6 +14,8 @@ using brireria.Core.Device.Protocol;
 using Brireria.Core.Device.Control.NetWork.model;
 using Brireria.Core.Device.Control.ServerConfig;
 using Brireria.Core.Device.Control.ServerConfig.Model;
+using Brireria.Core.Program.Models.JsonModel;
+using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -52,6 +55,39 @@ namespace Program.Tests
             Assert.Equal("GET /terminal/core/v1/wifi/station/list HTTP/1.1", requests[3].Line);
             var wifi = Assert.Single(list.Data.WifiList);
             Assert.Equal(("home", 3, AccessPointState.Connected), (wifi.SSID, wifi.Level, wifi.State));
+        }
+
+        /// <summary>
+        /// The join dialog's Confirm (WiFiConnectVM.OnConfirm; the constructor reads WPF resources, so
+        /// it is skipped) hands TryConnect the protocol security value, not the entry's display text
+        /// (the repository's own post answers through WPF, so a recorder stands in for it).
+        /// </summary>
+        [Fact]
+        public void WifiJoinDialogSendsTheProtocolSecurityValue()
+        {
+            var field = typeof(NetWorkService).GetField("_netWorkRepository", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            var saved = field.GetValue(NetWorkService.Instance);
+            var repository = DispatchProxy.Create<INetWorkRepository, CallRecorder>();
+            field.SetValue(NetWorkService.Instance, repository);
+            try
+            {
+                var vm = (WiFiConnectVM)RuntimeHelpers.GetUninitializedObject(typeof(WiFiConnectVM));
+                GC.SuppressFinalize(vm);
+                var confirm = typeof(WiFiConnectVM).GetMethod("OnConfirm", BindingFlags.NonPublic | BindingFlags.Instance)!;
+                (vm.WiFiAccount, vm.WiFiPassword) = ("home", "pw123456");
+
+                vm.EncryptionType = new MemberValue { Member = "WPA2-PSKMode", Mvalue = 2 };
+                confirm.Invoke(vm, [null]);
+                vm.EncryptionType = new MemberValue { Member = "None", Mvalue = 0 };
+                confirm.Invoke(vm, [null]);
+
+                var calls = ((CallRecorder)(object)repository).Calls.Where(c => c.Name == "TryConnect").ToList();
+                Assert.Equal(new[] { "WPA2", "NONE" }, calls.Select(c => (string)c.Args[3]));
+            }
+            finally
+            {
+                field.SetValue(NetWorkService.Instance, saved);
+            }
         }
 
         /// <summary>The 4G tab's device key and mobile state; a refused read carries the terminal's code.</summary>
