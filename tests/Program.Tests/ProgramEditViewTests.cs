@@ -3,6 +3,7 @@ using System.Reflection;
 using BLL.Program;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
+using Brireria.UI.Program.DataAccess;
 using Brireria.UI.Program.Models;
 using Brireria.UI.Program.ViewModel.BottomTab;
 using Xunit;
@@ -30,6 +31,20 @@ namespace Program.Tests
             var media = WidgetMediaStore.CreateByFile(path);
 
             Assert.Equal(MediaTypeEnum.GIF, media.MediaType);
+        }
+
+        [Fact]
+        public void MediaUpdateIsReportedFailedOnceItsRecordIsRemoved()
+        {
+            var path = Path.Combine(_dir, "anim.gif");
+            File.WriteAllBytes(path, new byte[] { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61 });
+            var media = WidgetMediaStore.CreateByFile(path);
+            var store = MediaStoreManager.GetInstance();
+            Assert.True(store.AddMediaStore(media));
+            Assert.True(store.UpdateMediaStore(media));
+            Assert.True(store.RemoveMediaStore(media));
+
+            Assert.False(store.UpdateMediaStore(media));
         }
 
         [Fact]
