@@ -1,4 +1,7 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Brireria.Core.Program.Models.JsonModel.TimerMedia;
+using Brireria.UI.Program.ViewModel.RightProperty.DigitalClock;
 using Xunit;
 
 namespace Program.Tests
@@ -17,6 +20,18 @@ namespace Program.Tests
 
             Assert.Equal(expected, TimerMedia.GetTargetDateTime(date, "08:30:00"));
             Assert.Equal(0, TimerMedia.GetTargetDateTime(date, "8:30"));
+        }
+
+        /// <summary>The digital clock panel holds WPF types, so it is made bare; with the hour unchecked, a 12-hour time style loses its hour.</summary>
+        [Fact]
+        public void DigitalClockPanelWithoutHourDropsTwelveHourToken()
+        {
+            var panel = (DigitalClockPropertBaseViewModel)RuntimeHelpers.GetUninitializedObject(typeof(DigitalClockPropertJtViewModel));
+            (panel.IsHourChecked, panel.IsMinuteChecked, panel.IsSecondChecked) = (false, true, true);
+
+            var time = typeof(DigitalClockPropertBaseViewModel).GetMethod("GetTimeRegular", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(panel, new object[] { "$hh:$mm:$ss" });
+
+            Assert.Equal("$mm:$ss", time);
         }
     }
 }
