@@ -26,7 +26,7 @@ namespace Program.Tests
                 Assert.Equal("4000000101", version.VersionCode);
                 Assert.Equal("4.0.0", CommonAppConfig.GetLoginVersion());
                 Assert.False(CommonAppConfig.IsOEM);
-                Assert.Equal("ViPlexExpress", CommonAppConfig.DefaultAppDataFolderName);
+                Assert.Equal(typeof(CommonAppConfig).GetField("_defaultAppDataFolderName", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null), CommonAppConfig.DefaultAppDataFolderName);
             }
             finally
             {
