@@ -817,14 +817,9 @@ namespace Brireria.UI.Program.View
             if (result == true)
             {
                 var localPath = dialog.FileName;
-                FontFamily fontFamily;
-                try
+                var fontFamily = LoadFont(localPath);
+                if (fontFamily == null)
                 {
-                    fontFamily = LoadFont(localPath);
-                }
-                catch (Exception ex)
-                {
-                    NLogHelper.LogError(LogModuleType.Program, "字体加载失败", ex);
                     return;
                 }
                 var font = new TerminalFontInfo()
@@ -847,12 +842,10 @@ namespace Brireria.UI.Program.View
 
         private FontFamily LoadFont(string fontFilePath)
         {
-            var _privateFontColleteration = new PrivateFontCollection();
-            _privateFontColleteration.AddFontFile(fontFilePath);
-            // Only the first family in the .ttf is used. The WPF FontFamily is built from its name
-            // only, not from the file path.
-            var fontFamily = new FontFamily(_privateFontColleteration.Families[0].Name);
-            return fontFamily;
+            // Only the first family in the .ttf is used, and null comes back when none can be
+            // loaded. The WPF FontFamily is built from its name only, not from the file path.
+            var family = CustomFontManager.AddFontToSystem(fontFilePath);
+            return family == null ? null : new FontFamily(family.Name);
         }
 
         private ICommand _editComboBoxInputFocusedCommand;

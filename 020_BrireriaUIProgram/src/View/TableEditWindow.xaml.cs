@@ -610,6 +610,10 @@ namespace Brireria.UI.Program.View
             {
                 var fontPath = dialog.FileName;
                 var fontFamily = LoadFont(fontPath);
+                if (fontFamily == null)
+                {
+                    return;
+                }
                 var newFont = new TerminalFontInfo { FontFamilyName = fontFamily.ToString(), FontDisplayName = fontFamily.ToString(), FontPath = fontPath, FontFamily = fontFamily };
                 // The font is added to the shared list in CustomFontManager, to its registry and
                 // to the preview renderer, so that it can be found under the same name everywhere.
@@ -621,12 +625,10 @@ namespace Brireria.UI.Program.View
         }
         private FontFamily LoadFont(string fontFilePath)
         {
-            var pfc = new PrivateFontCollection();
-            pfc.AddFontFile(fontFilePath);
-            // Only the first family in the font file is used. A file with no family makes
-            // Families[0] throw.
-            var fontFamily = new FontFamily(pfc.Families[0].Name);
-            return fontFamily;
+            // Only the first family in the font file is used, and null comes back when none can be
+            // loaded from it.
+            var family = CustomFontManager.AddFontToSystem(fontFilePath);
+            return family == null ? null : new FontFamily(family.Name);
         }
         #endregion
         #region 逻辑

@@ -226,14 +226,9 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Common
                     if (result == true)
                     {
                         var path = openFileDialog.FileName;
-                        FontFamily fontFamily;
-                        try
+                        var fontFamily = LoadFont(path);
+                        if (fontFamily == null)
                         {
-                            fontFamily = LoadFont(path);
-                        }
-                        catch (Exception ex)
-                        {
-                            NLogHelper.LogError("LoadFont fail " + path, ex);
                             return;
                         }
                         TerminalFontInfo newFontInfo = new ()
@@ -260,14 +255,12 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Common
         }
 
         /// <summary>
-        /// Returns the first family in the file. A file with no families makes Families[0] throw.
+        /// Returns the first family in the file, or null when no font can be loaded from it.
         /// </summary>
         private static FontFamily LoadFont(string fontFilePath)
         {
-            var privateFontCollection = new PrivateFontCollection();
-            privateFontCollection.AddFontFile(fontFilePath);
-
-            return new FontFamily(privateFontCollection.Families[0].Name);
+            var family = CustomFontManager.AddFontToSystem(fontFilePath);
+            return family == null ? null : new FontFamily(family.Name);
         }
 
         /// <summary>
