@@ -232,11 +232,12 @@ public partial class TextEditWindow : Window
             return;
         if (e.NewValue is string value)
         {
-            if (double.TryParse(value, out var typedSize) && typedSize <= 0)
+            if (double.TryParse(value, out var parsedValue) && parsedValue <= 0)
             {
                 return;
             }
-            if (double.TryParse(value, out var parsedValue) && parsedValue > 512)
+            // parsedValue is 0 when the text is not a number.
+            if (parsedValue > 512)
             {
                 ctrl.CustomFontSize = 512.ToString();
                 ctrl.CbxFontSize.Text = 512.ToString();
