@@ -972,11 +972,9 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
 
         protected override void UpdateMediaStoreInfo(WidgetMediaStore mediaStoreSource, WidgetMediaStore newInfo)
         {
-            // For the early return, the resolution list is taken from the stored list as it is.
-            var allResolutions = GetAllResolutions(GetMediaStoreList());
             if (mediaStoreSource == null || newInfo == null)
             {
-                UpdateFilterResolutionList(allResolutions);
+                UpdateFilterResolutionList(GetAllResolutions(GetMediaStoreList()));
                 return;
             }
             mediaStoreSource.Width = newInfo.Width;
