@@ -334,14 +334,13 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private int ConvertUISimpleTemp(int data)
         {
-            int ssssss = data switch
+            return data switch
             {
                 0 => 4700,
                 1 => 6500,
                 2 => 9300,
                 _ => 6500
             };
-            return ssssss;
         }
 
         #endregion 色温
