@@ -161,8 +161,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
             // dispatcher and only then clears IsReading, which runs AfterInitAction.
             TaskAsyncHelper.Run(() =>
             {
-                CalranoConfigModel info = GetBindInfo();
-                return info;
+                return GetBindInfo();
             }, (Action<CalranoConfigModel>)(info =>
             {
                 this.SetBindStatus(info);
