@@ -2464,8 +2464,7 @@ public void OnLoadTextBox(object obj)
             try
             {
                 var from = $"ftp://{IpAddress}:{FtpPort}/{romatePath}".Replace("\\", "/");
-                var list = curlHelper?.GetFtpFileList(from);
-                return list;
+                return curlHelper?.GetFtpFileList(from);
             }
             catch (Exception ex)
             {
