@@ -2289,8 +2289,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
             // Counts ticks from the 1970 epoch with no Kind conversion, so the result is Unix
             // milliseconds only because `now` is already shifted to UTC above.
             TimeSpan nTimes = new TimeSpan(now.Ticks - new DateTime(1970, 1, 1, 0, 0, 0).Ticks);
-            long milliseconds = (long)nTimes.TotalMilliseconds;
-            return milliseconds;
+            return (long)nTimes.TotalMilliseconds;
         }
 
         private Task<bool> SetTimeZone()
@@ -2344,14 +2343,12 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
 
         public override async Task<bool> OnReadBack()
         {
-            var success = await init();
-            return success;
+            return await init();
         }
 
         public override async Task<bool> OnApply()
         {
-            var success = await ApplyTimeInfo();
-            return success;
+            return await ApplyTimeInfo();
         }
 
         protected override async void OnUpdateDeviceModel(DeviceModel deviceModel)
