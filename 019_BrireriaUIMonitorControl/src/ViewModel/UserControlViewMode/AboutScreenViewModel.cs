@@ -148,9 +148,7 @@ public class AboutScreenViewModel : AbsSettingControlViewModel
         var memoryTask = this.GetMemoryInfo();
         var cardInfoTask = this.GetReceiveCardInfo(deviceModel);
 
-        var allTask = Task.WhenAll(timeZoneTask,storageTask, memoryTask, cardInfoTask,versionTask);
-
-        return allTask;
+        return Task.WhenAll(timeZoneTask,storageTask, memoryTask, cardInfoTask,versionTask);
     }
 
     async Task<bool> GetVersionInfo()
