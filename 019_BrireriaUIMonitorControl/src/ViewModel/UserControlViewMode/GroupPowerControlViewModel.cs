@@ -92,9 +92,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             RebootData rebootData = new();
             // BatchOperation runs Restart against each device and shows the progress tip labelled
             // with the restart title.
-            bool res = await BatchOperation(Restart, rebootData, lableName, tip);
-
-            return res;
+            return await BatchOperation(Restart, rebootData, lableName, tip);
         }
 
         /// <summary>
@@ -127,9 +125,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             string tip = Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Control_SetRestartDetail");
             string lableName = Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Control_Restart");
 
-            bool res = await BatchOperation(RestartTime, rebootData, lableName, tip);
-
-            return res;
+            return await BatchOperation(RestartTime, rebootData, lableName, tip);
         }
     }
 }
