@@ -671,8 +671,7 @@ public class GroupTimeSynchronizationViewModel : AbsSettingControlViewModel
         stamp = stamp.Substring(0, stamp.Length - 3);
         var time = CustomConvert.ToDouble(stamp);
         var timeMin = new DateTime(1970, 1, 1);
-        var result = timeMin.AddSeconds(time);
-        return result;
+        return timeMin.AddSeconds(time);
     }
 
     /// <summary>
