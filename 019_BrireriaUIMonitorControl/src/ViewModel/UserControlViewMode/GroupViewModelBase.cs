@@ -178,8 +178,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
             // 显示loading
             string body = title + ResourceDictionaryManager.GetResource("Control_SettingLoading");
 
-            int key = BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Loading, body, null, 3);
-            return key;
+            return BatchOperationResultManager.Instance.ShowPopup(BatchOperationResultBox.OperationStatus.Loading, body, null, 3);
         }
 
         private void HideLoadingTips(int key)
