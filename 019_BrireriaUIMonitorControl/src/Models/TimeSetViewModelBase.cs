@@ -135,7 +135,7 @@ namespace Brireria.UI.MonitorControl.Models
         {
             // 跳转至重复界面
             _repeatUCView = new BrightTimeSetAddView();
-            RepeatUCViewMode = (BrightTimeSetAddVM)((BrightTimeSetAddView)_repeatUCView).DataContext;
+            RepeatUCViewMode = (BrightTimeSetAddVM)_repeatUCView.DataContext;
 
             if (RepeatUCViewMode != null && RepeatUCViewMode.RepeatModeInfo != null)
             {
