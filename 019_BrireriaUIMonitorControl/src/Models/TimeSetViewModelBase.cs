@@ -377,7 +377,7 @@ namespace Brireria.UI.MonitorControl.Models
             RepeatUCViewMode.RepeatModeInfo.RepeatTypeIndex = (int)DataSelectedItem.RepeatType;
             // Repeat type 0 is a one-off rule, so the editor gets the start date as both start and
             // end.
-            if ((int)DataSelectedItem.RepeatType == 0)
+            if (DataSelectedItem.RepeatType == RepeatEnum.NoRepeat)
             {
                 // Convert.ToDateTime throws if StartDate is null-free but unparseable; a null
                 // string gives DateTime.MinValue.
@@ -431,7 +431,7 @@ namespace Brireria.UI.MonitorControl.Models
                     }
                 }
                 DataSelectedItem.RepeatType = (RepeatEnum)info.RepeatTypeIndex;
-                if ((int)DataSelectedItem.RepeatType == 0)
+                if (DataSelectedItem.RepeatType == RepeatEnum.NoRepeat)
                 {
                     DataSelectedItem.StartDate = info.EffectiveStartDateTime.ToString(DateTimeFormat);
                     DataSelectedItem.EndDate = info.EffectiveStartDateTime.ToString(DateTimeFormat);
