@@ -375,7 +375,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             // recompute sees both new values.
             UsedDiskCapacity = Math.Round(TotalDiskCapacity - AvailableDiskCapacity, 2);
             StringDiskCapacity =
-                string.Format((string) ResourceDictionaryManager.GetResource("StringDiskCapacity"),
+                string.Format(ResourceDictionaryManager.GetResource("StringDiskCapacity"),
                     $"{AvailableDiskCapacity:F2}", $"{TotalDiskCapacity:F2}");
             RaisePropertyChanged();
         }
@@ -392,7 +392,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             _totalDiskCapacity = value;
             UsedDiskCapacity = Math.Round(TotalDiskCapacity - AvailableDiskCapacity, 2);
             StringDiskCapacity =
-                string.Format((string) ResourceDictionaryManager.GetResource("StringDiskCapacity"),
+                string.Format(ResourceDictionaryManager.GetResource("StringDiskCapacity"),
                     $"{AvailableDiskCapacity:F2}", $"{TotalDiskCapacity:F2}");
             RaisePropertyChanged();
         }
@@ -1125,8 +1125,8 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         }
 
         ShowDialogWindow(DialogType.Cancel,
-            (string) ResourceDictionaryManager.GetResource("Control_ProgramDeleteWarning"),
-            (string) ResourceDictionaryManager.GetResource("Control_ProgramDeleteTips"),
+            ResourceDictionaryManager.GetResource("Control_ProgramDeleteWarning"),
+            ResourceDictionaryManager.GetResource("Control_ProgramDeleteTips"),
             delegate
             {
                 SolutionListData solutionListData = new SolutionListData();
@@ -1220,8 +1220,8 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
         }
 
         ShowDialogWindow(DialogType.Cancel,
-            (string) ResourceDictionaryManager.GetResource("Control_ProgramDeleteWarning"),
-            (string) ResourceDictionaryManager.GetResource("Control_ProgramDeleteTips"),
+            ResourceDictionaryManager.GetResource("Control_ProgramDeleteWarning"),
+            ResourceDictionaryManager.GetResource("Control_ProgramDeleteTips"),
             delegate
             {
                 DeviceProgramService.Instance.Delete(solutionListData, delegate(ResultData<object> result)
@@ -1264,12 +1264,12 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             dialogSelectTypes.Add(new DialogSelectTypeViewModel.DialogSelectedItem()
             {
                 Index = 0,
-                Content = ResourceDictionaryManager.GetResource("Control_ClearPartialUpdateTips") as string
+                Content = ResourceDictionaryManager.GetResource("Control_ClearPartialUpdateTips")
             });
             dialogSelectTypes.Add(new DialogSelectTypeViewModel.DialogSelectedItem()
             {
                 Index = 1,
-                Content = ResourceDictionaryManager.GetResource("Control_ClearAllPartialUpdateTips") as string
+                Content = ResourceDictionaryManager.GetResource("Control_ClearAllPartialUpdateTips")
             });
         }
         else
@@ -1277,17 +1277,17 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             dialogSelectTypes.Add(new DialogSelectTypeViewModel.DialogSelectedItem()
             {
                 Index = 0,
-                Content = ResourceDictionaryManager.GetResource("Control_ClearProgramTips") as string
+                Content = ResourceDictionaryManager.GetResource("Control_ClearProgramTips")
             });
             dialogSelectTypes.Add(new DialogSelectTypeViewModel.DialogSelectedItem()
             {
                 Index = 1,
-                Content = ResourceDictionaryManager.GetResource("Control_ClearAllProgramTips") as string
+                Content = ResourceDictionaryManager.GetResource("Control_ClearAllProgramTips")
             });
         }
 
         ShowDialogSelectTypeWindow(DialogType.Warning,
-            (string) ResourceDictionaryManager.GetResource("Control_ClearTips"),
+            ResourceDictionaryManager.GetResource("Control_ClearTips"),
             dialogSelectTypes, dialogSelectedItem =>
             {
                 // Index 0 deletes everything except what is playing. Index 1 deletes all media.
@@ -1519,12 +1519,12 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
             // An empty content or tip falls back to the common warning text.
             if (string.IsNullOrEmpty(content))
             {
-                content = (string) ResourceDictionaryManager.GetResource("ScreenCtl_CommonWarning");
+                content = ResourceDictionaryManager.GetResource("ScreenCtl_CommonWarning");
             }
 
             if (string.IsNullOrEmpty(contentTip))
             {
-                contentTip = (string) ResourceDictionaryManager.GetResource("ScreenCtl_CommonWarningmsg");
+                contentTip = ResourceDictionaryManager.GetResource("ScreenCtl_CommonWarningmsg");
             }
 
             viewModel.Content = content;
@@ -1538,7 +1538,7 @@ public class ProgramControlViewModel : AbsSettingControlViewModel
 
     public override string GetTitle()
     {
-        return (string) ResourceDictionaryManager.GetResource("Control_PlayManagement");
+        return ResourceDictionaryManager.GetResource("Control_PlayManagement");
     }
 
     /// <summary>
