@@ -91,7 +91,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
                     if (string.IsNullOrEmpty(Address) || !Regex.IsMatch(Address, @"^(https?:\/\/)?(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)(:\d{1,5})?$|^(https?:\/\/)?(?=.{1,256}$)(?:[a-zA-Z0-9-]+\.)+[a-zA-Z]{2,}(:\d{1,5})?$", RegexOptions.None, TimeSpan.FromSeconds(3)))
                     {
                         IsConfirm = false;
-                        return ResourceDictionaryManager.GetResource("Time_AddressErrTip") as string;
+                        return ResourceDictionaryManager.GetResource("Time_AddressErrTip");
                     }
                 }
 
@@ -99,7 +99,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
                 if (AddressList.Contains(Address))
                 {
                     IsConfirm = false;
-                    return ResourceDictionaryManager.GetResource("Time_AddressErrTip1") as string;
+                    return ResourceDictionaryManager.GetResource("Time_AddressErrTip1");
                 }
 
                 IsConfirm = true;
