@@ -987,7 +987,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ExternalDevice
                     var readBack = iJsonConvert.DeserializeObject<WSMessage<List<MFNSensorList>>>(json);
                     if (readBack?.data is not null)
                     {
-                        var sensorData = readBack.data as List<MFNSensorList>;
+                        var sensorData = readBack.data;
                         if (sensorData != null)
                         {
                             UpdateMFNSensorData(sensorData);
