@@ -63,7 +63,7 @@ namespace Brireria.UI.MonitorControl.ViewModel
                     // Updates arriving while the device is not online are dropped.
                     if (deviceModel != null && deviceModel.Status == brireria.Core.Device.Model.Device.DeviceStatus.OnlineLogged)
                     {
-                        var model = deviceModel as TreeDeviceItemModel;
+                        var model = deviceModel;
                         // Messages from other devices or other topics are ignored; only the
                         // selected device's screenSize updates are stored.
                         if (model.DeviceModel.Sn != sn || topic != MessageTopic.screenSize.ToString())
