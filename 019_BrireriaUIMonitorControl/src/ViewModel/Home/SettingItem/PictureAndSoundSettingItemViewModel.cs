@@ -107,7 +107,7 @@ public class PictureAndSoundSettingItemViewModel : AbsSettingItemViewModel
             // this card's device is applied.
             if (kv.Key == DeviceModel?.Sn)
             {
-                CurrentStatusDesc = string.Format(ResourceDictionaryManager.GetResource("Bright_Text"), (int)kv.Value);
+                CurrentStatusDesc = string.Format(ResourceDictionaryManager.GetResource("Bright_Text"), kv.Value);
                 currentStatusDescResourceStr = "Bright_Text";
                 ratio = kv.Value;
             }
