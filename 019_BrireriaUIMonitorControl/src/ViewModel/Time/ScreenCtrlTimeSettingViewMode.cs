@@ -1694,10 +1694,10 @@ namespace Brireria.UI.MonitorControl.ViewModel.Time
         /// <summary>
         /// 获取终端时区和时间失败
         /// </summary>
-        /// <param name="arg2"></param>
-        private void OnGetTerminalTimeFailed(int arg2)
+        /// <param name="resultCode"></param>
+        private void OnGetTerminalTimeFailed(int resultCode)
         {
-            ParseResultCodeToDetails(arg2);
+            ParseResultCodeToDetails(resultCode);
             _readResult.IsReadTimeComplete = true;
             _readResult.IsReadSuccess = false;
             this._readResult.ErrorInfo = string.Empty;
