@@ -37,7 +37,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
                     }
                 }
                 temp.PowerName = one[0].Type;
-                temp.PowerType = 0;
+                temp.PowerType = (int)E_PowerType.Relay;
 
                 CornAnalysis(one[0].Cron[0], temp);
 
@@ -85,7 +85,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
                     }
                 }
                 temp.PowerName = two[0].Type;
-                temp.PowerType = 1;
+                temp.PowerType = (int)E_PowerType.Fun;
 
                 CornAnalysis(two[0].Cron[0], temp);
 
@@ -126,7 +126,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
             List<ConditionForRelay> list = new List<ConditionForRelay>();
             foreach (var item in PowerTimingPolicyList)
             {
-                if (item.PowerType == 0)
+                if (item.PowerType == (int)E_PowerType.Relay)
                 {
                     GetConditionForRelay(item, out ConditionForRelay open, out ConditionForRelay close);
 
