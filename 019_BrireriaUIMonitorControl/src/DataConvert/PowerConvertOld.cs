@@ -437,7 +437,7 @@ namespace Brireria.UI.MonitorControl.DataConvert
         #region 板卡
         public static bool IsBoardPower(OnePowerMode onePowerMode)
         {
-            return onePowerMode.ConnectIndex == -1 && onePowerMode.PortIndex == -1;
+            return onePowerMode.ConnectIndex == (int)E_PowerConnect.BoardPower && onePowerMode.PortIndex == (int)E_PowerPort.BoardPower;
         }
         #endregion
     }
