@@ -100,7 +100,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
         private async Task OpenCommandSync(PowerButtonModel obj)
         {
-            if (obj.DeviceType == 0)
+            if (obj.DeviceType == (int)E_PowerType.Relay)
             {
                 bool isSuccess_Relay = await SetRelayPowerInfo(obj, 1);
                 // Status 0 turns function-card routes on, which is the reverse of the relay's 1
@@ -154,7 +154,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
         private async Task CloseCommandSync(PowerButtonModel obj)
         {
-            if (obj.DeviceType == 0)
+            if (obj.DeviceType == (int)E_PowerType.Relay)
             {
                 bool isSuccess_Relay = await SetRelayPowerInfo(obj, 0);
                 // Status 1 turns function-card routes off, the mirror of opening. The relay gets 0
@@ -361,7 +361,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     ObservableCollection<bool> collection = new ObservableCollection<bool>();
                     collection.Add(result.Data.Status == 1);
                     PowerButtonModel powerButtonModel = new PowerButtonModel(result.Data.Name, collection);
-                    powerButtonModel.DeviceType = 0;
+                    powerButtonModel.DeviceType = (int)E_PowerType.Relay;
                     // ConnectIndex and PortIndex -1 mark this entry as the relay itself, not a
                     // card route.
                     powerButtonModel.PowerModeList.Add(new OnePowerMode()
@@ -496,7 +496,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                                 else
                                 {
                                     PowerButtonModel powerButtonModel1 = new PowerButtonModel(item[0].Type, collection);
-                                    powerButtonModel1.DeviceType = 1;
+                                    powerButtonModel1.DeviceType = (int)E_PowerType.Fun;
                                     powerButtonModel1.PowerModeList.AddRange(item);
                                     PowerButtonModels.Add(powerButtonModel1);
                                 }
@@ -504,7 +504,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             else
                             {
                                 PowerButtonModel powerButtonModel = new PowerButtonModel(item[0].Type, collection);
-                                powerButtonModel.DeviceType = 1;
+                                powerButtonModel.DeviceType = (int)E_PowerType.Fun;
                                 powerButtonModel.PowerModeList.AddRange(item);
                                 PowerButtonModels.Add(powerButtonModel);
                             }
@@ -596,7 +596,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         public async Task<bool> SetPowerStatus(PowerButtonModel item, bool isOpen)
         {
          
-            if (item.DeviceType == 0)
+            if (item.DeviceType == (int)E_PowerType.Relay)
             {
                 //继电器控制（屏体电源）
                 bool isSuccess_Relay = await SetRelayPowerInfo(item, isOpen?1:0);
