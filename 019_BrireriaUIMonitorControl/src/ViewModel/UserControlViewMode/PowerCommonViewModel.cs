@@ -366,8 +366,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     // card route.
                     powerButtonModel.PowerModeList.Add(new OnePowerMode()
                     {
-                        ConnectIndex = -1,
-                        PortIndex = -1,
+                        ConnectIndex = (int)E_PowerConnect.BoardPower,
+                        PortIndex = (int)E_PowerPort.BoardPower,
                         PowerIndex = result.Data.PowerIndex
                     });
                     PowerButtonModels.Add(powerButtonModel);
