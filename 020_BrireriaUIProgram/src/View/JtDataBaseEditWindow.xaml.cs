@@ -860,11 +860,11 @@ namespace Brireria.UI.Program.View
                 var eventHappend = (bool)obj;
                 if (!eventHappend)
                 {
-                    if (int.TryParse(this.TableCellFontSize, out int k))
+                    if (int.TryParse(this.TableCellFontSize, out int fontSize))
                     {
                         // When the size box loses focus, a typed size is clamped to 8–512. For
                         // example, 3 becomes 8 and 900 becomes 512.
-                        this.TableCellFontSize = Math.Min(512, Math.Max(8, k)).ToString();
+                        this.TableCellFontSize = Math.Min(512, Math.Max(8, fontSize)).ToString();
                     }
                 }
             }

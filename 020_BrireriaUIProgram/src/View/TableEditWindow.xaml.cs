@@ -592,10 +592,10 @@ namespace Brireria.UI.Program.View
                 return;
             }
             //失去焦点
-            if (!isGotFocus && int.TryParse(TableCellFontSize, out var num))
+            if (!isGotFocus && int.TryParse(TableCellFontSize, out var fontSize))
             {
                 // On losing focus, the size is clamped to 8..512: 4 becomes 8 and 600 becomes 512.
-                TableCellFontSize = Math.Min(512, Math.Max(8, num)).ToString();
+                TableCellFontSize = Math.Min(512, Math.Max(8, fontSize)).ToString();
             }
         }
 
