@@ -179,8 +179,7 @@ namespace Brireria.UI.Program.qt
             containerJsonObj.Add("emptyContent",
                 Base.Utils.Helper.ResourceDictionaryManager.GetResource("NoMediaContent_Tip2"));
             containerJsonObj.Add("emptyPixelSize", (int)emptyPixelSize);
-            string layoutJsonString = ModelToJson(containerJsonObj);
-            return layoutJsonString;
+            return ModelToJson(containerJsonObj);
         }
 
         /// <summary>
