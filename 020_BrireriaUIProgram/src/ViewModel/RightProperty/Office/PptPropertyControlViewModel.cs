@@ -75,11 +75,11 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Office
                 return OfficeData.ImagePaths;
             }
 
-            var z = OfficeData.ImagePaths.GetRange(0, CurrentPageIndex - 1).ToList();
+            var frontPartList = OfficeData.ImagePaths.GetRange(0, CurrentPageIndex - 1).ToList();
 
-            var z1 = OfficeData.ImagePaths.GetRange(CurrentPageIndex - 1, count - CurrentPageIndex + 1).ToList();
-            z1.AddRange(z);
-            return z1;
+            var lastPartList = OfficeData.ImagePaths.GetRange(CurrentPageIndex - 1, count - CurrentPageIndex + 1).ToList();
+            lastPartList.AddRange(frontPartList);
+            return lastPartList;
         }
 
         public int CurrentPageIndex
