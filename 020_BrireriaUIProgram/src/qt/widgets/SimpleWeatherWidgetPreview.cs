@@ -214,9 +214,9 @@ namespace Brireria.UI.Program.qt.widgets
             ef.Speed = GetSpeedByPix(ef.SpeedByPixelEnable, (int)ef.Speed);
 
             // The converted effect and the one-line flag are sent together as one JSON object.
-            var ee = new EffectProperty() { Effects = ef, IsShowInOneLine = weatherMedia.IsShowInOneLine };
+            var effectProperty = new EffectProperty() { Effects = ef, IsShowInOneLine = weatherMedia.IsShowInOneLine };
 
-            return ConvertJsonAndExecute<EffectProperty, int>(WidgetId, ee, NWeather_setDisplayStyle) == 0;
+            return ConvertJsonAndExecute<EffectProperty, int>(WidgetId, effectProperty, NWeather_setDisplayStyle) == 0;
         }
 
         public bool SetFontStyle(String fontStyle)
