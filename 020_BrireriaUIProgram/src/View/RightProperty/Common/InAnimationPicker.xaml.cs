@@ -42,22 +42,22 @@ namespace Brireria.UI.Program.View.RightProperty.Common
                 // Both collections are copied into plain lists so the update helpers work on a
                 // snapshot rather than the bound ObservableCollection. SetCount sizes each list so
                 // the span can be filled by index, e.g. 12 items give a span of length 12.
-                var copy1 = InAnimationList;
-                var temp1 = new List<MemberValue>(copy1.Count);
-                CollectionsMarshal.SetCount(temp1, copy1.Count);
-                var span1 = CollectionsMarshal.AsSpan(temp1);
+                var inAnimations = InAnimationList;
+                var inAnimationSnapshot = new List<MemberValue>(inAnimations.Count);
+                CollectionsMarshal.SetCount(inAnimationSnapshot, inAnimations.Count);
+                var inAnimationSpan = CollectionsMarshal.AsSpan(inAnimationSnapshot);
                 int i = 0;
-                foreach (var item in copy1)
-                    span1[i++] = item;
-                MemberValue.UpdateMember(temp1); // 批量回填
-                var copy2 = GroupAnimationType;
-                var temp2 = new List<GroupData>(copy2.Count);
-                CollectionsMarshal.SetCount(temp2, copy2.Count);
-                var span2 = CollectionsMarshal.AsSpan(temp2);
+                foreach (var item in inAnimations)
+                    inAnimationSpan[i++] = item;
+                MemberValue.UpdateMember(inAnimationSnapshot); // 批量回填
+                var groupAnimations = GroupAnimationType;
+                var groupSnapshot = new List<GroupData>(groupAnimations.Count);
+                CollectionsMarshal.SetCount(groupSnapshot, groupAnimations.Count);
+                var groupSpan = CollectionsMarshal.AsSpan(groupSnapshot);
                 i = 0;
-                foreach (var item in copy2)
-                    span2[i++] = item;
-                GroupData.UpdateKey(temp2); // 批量回填
+                foreach (var item in groupAnimations)
+                    groupSpan[i++] = item;
+                GroupData.UpdateKey(groupSnapshot); // 批量回填
             }
             catch (Exception ex)
             {
