@@ -44,12 +44,12 @@ namespace Brireria.UI.Program.qt
 
         public static bool RemoveWidgetById(string widgetId, string containerId = "")
         {
-            var iptr1 = Marshal.StringToHGlobalAnsi(widgetId);
-            var iptr2 = string.IsNullOrWhiteSpace(containerId) ? IntPtr.Zero : Marshal.StringToHGlobalAnsi(containerId);
+            var widgetIdPtr = Marshal.StringToHGlobalAnsi(widgetId);
+            var containerIdPtr = string.IsNullOrWhiteSpace(containerId) ? IntPtr.Zero : Marshal.StringToHGlobalAnsi(containerId);
             // A non-blank containerId deletes the widget from that container; otherwise it is
             // deleted globally. Success is a native return of 0. The ANSI buffers allocated above
             // are not freed here.
-            return (iptr2 == IntPtr.Zero ? deleteWidget(iptr1) : deleteWidgetFromContainer(iptr2, iptr1)) == 0;
+            return (containerIdPtr == IntPtr.Zero ? deleteWidget(widgetIdPtr) : deleteWidgetFromContainer(containerIdPtr, widgetIdPtr)) == 0;
         }
         protected WidgetPreviewBase(nint containerId, WidgetData widgetData, bool isCreate = true)
         {
