@@ -244,8 +244,8 @@ namespace Brireria.UI.Program.View.BottomTab
         //清除选中项
         private void InitFileItemChecked()
         {
-            var context2 = this.DataContext as MediaListControlViewModel;
-            context2?.InitFileItemChecked();
+            var viewModel = this.DataContext as MediaListControlViewModel;
+            viewModel?.InitFileItemChecked();
         }
 
         /// <summary>
