@@ -659,7 +659,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
         }
 
         private readonly ActionDebouncer<(List<WidgetMediaStore> widgetMediaStores, bool isFilter)> _updateWidgetListDebouncer = new ActionDebouncer<(List<WidgetMediaStore> widgetMediaStores, bool isFilter)>(TimeSpan.FromSeconds(2));
-        private void UpdateWidgetList(List<WidgetMediaStore> mediaList, bool isFilter2)
+        private void UpdateWidgetList(List<WidgetMediaStore> mediaList, bool isFilter)
         {
             // Updates are debounced for two seconds, so a burst of imports rebuilds the list once.
             // Setting MediaItems also runs InitializeMediaView, which puts the filter back on the
@@ -691,7 +691,7 @@ namespace Brireria.UI.Program.ViewModel.BottomTab
                 }
 
                 resultAction();
-            }, new(mediaList, isFilter2), false);
+            }, new(mediaList, isFilter), false);
         }
 
         private void SortAndRefresh()
