@@ -704,21 +704,21 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.EnvironmentalMonitoring
                     // Bold and italic are folded into one style value shared by the label, value,
                     // unit and fixed text. For example, bold plus italic gives
                     // FONT_STYLE_BOLD_ITALIC.
-                    CustomFontStyle customFontStyle1 = SetStyle();
-                    MediaInfo.TextInfo.Font.Style = customFontStyle1;
-                    MediaInfo.ValueTextInfo.Font.Style = customFontStyle1;
-                    MediaInfo.UnitTextInfo.Font.Style = customFontStyle1;
-                    MediaInfo.FixedTextInfo.TextInfo.Font.Style = customFontStyle1;
+                    CustomFontStyle customFontStyle = SetStyle();
+                    MediaInfo.TextInfo.Font.Style = customFontStyle;
+                    MediaInfo.ValueTextInfo.Font.Style = customFontStyle;
+                    MediaInfo.UnitTextInfo.Font.Style = customFontStyle;
+                    MediaInfo.FixedTextInfo.TextInfo.Font.Style = customFontStyle;
                     previewWidget?.SetBold(MediaInfo.IsBoldChecked);
                     break;
                 }
                 case "IsItalicChecked":
                 {
-                    CustomFontStyle customFontStyle1 = SetStyle();
-                    MediaInfo.TextInfo.Font.Style = customFontStyle1;
-                    MediaInfo.ValueTextInfo.Font.Style = customFontStyle1;
-                    MediaInfo.UnitTextInfo.Font.Style = customFontStyle1;
-                    MediaInfo.FixedTextInfo.TextInfo.Font.Style = customFontStyle1;
+                    CustomFontStyle customFontStyle = SetStyle();
+                    MediaInfo.TextInfo.Font.Style = customFontStyle;
+                    MediaInfo.ValueTextInfo.Font.Style = customFontStyle;
+                    MediaInfo.UnitTextInfo.Font.Style = customFontStyle;
+                    MediaInfo.FixedTextInfo.TextInfo.Font.Style = customFontStyle;
                     previewWidget?.SetItalic(MediaInfo.IsItalicChecked);
                     break;
                 }
