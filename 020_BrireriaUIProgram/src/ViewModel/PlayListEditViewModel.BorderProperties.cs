@@ -624,15 +624,15 @@ namespace Brireria.UI.Program.ViewModel
             {
                 // For a pattern border, the border width is taken from the pixel height of the
                 // pattern image, which replaces any width chosen earlier.
-                var width1 = FileManager.GetImage(patternStylesSelected.ImagePath).PixelHeight;
+                var borderWidth = FileManager.GetImage(patternStylesSelected.ImagePath).PixelHeight;
                 ContainerSelected.Border.OriginalBorderSource = patternStylesSelected.ImagePath;
-                ContainerSelected.Border.Width = width1;
+                ContainerSelected.Border.Width = borderWidth;
                 ContainerSelected.Border.Style = patternStylesSelected.Mvalue;
                 ContainerSelected.Border.BorderSource = patternStylesSelected.ImagePath;
 
 
                 containerPreview.SetWidgetBorderType(patternStylesSelected.Mvalue, patternStylesSelected.ImagePath);
-                containerPreview?.SetWidgetBorderWidth(width1);
+                containerPreview?.SetWidgetBorderWidth(borderWidth);
                 SaveData(true);
             }
         }
