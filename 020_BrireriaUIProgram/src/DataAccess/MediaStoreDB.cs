@@ -50,9 +50,7 @@ namespace Brireria.UI.Program.DataAccess
             // 将MediaStoreType枚举列表转换为List<string>
             List<string> typeStrList = types.Select(r => r.ToString()).ToList();
 
-            List<Models.WidgetMediaStore> widgetMediaStoreEntities = (dataAccess.Select(x => typeStrList.Contains(x.MediaType))?.ToList() ?? new List<MediaStoreEntity>()).Select(r=> ConvertMediaModel.ToMediaStoreModel(r)).ToList();
-
-            return widgetMediaStoreEntities;
+            return (dataAccess.Select(x => typeStrList.Contains(x.MediaType))?.ToList() ?? new List<MediaStoreEntity>()).Select(r=> ConvertMediaModel.ToMediaStoreModel(r)).ToList();
         }
         
         /// <summary>
