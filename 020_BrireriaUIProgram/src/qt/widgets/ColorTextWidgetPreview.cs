@@ -279,7 +279,7 @@ namespace Brireria.UI.Program.qt.widgets
         /// </summary>
         protected override int GetWidgetType()
         {
-            return 2;
+            return (int)WidgetTypeEnum.ColorText;
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Brireria.UI.Program.qt.widgets
         /// </summary>
         protected override int GetWidgetType()
         {
-            return 21;
+            return (int)Core.Program.Models.Enums.WidgetTypeEnum.Countdown;
         }
 
         /// <summary>

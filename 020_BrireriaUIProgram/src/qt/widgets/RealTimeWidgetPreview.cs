@@ -245,7 +245,7 @@ namespace Brireria.UI.Program.qt.widgets
         /// </summary>
         protected override int GetWidgetType()
         {
-            return 8;
+            return (int)Core.Program.Models.Enums.WidgetTypeEnum.RealTime;
         }
     }
 }

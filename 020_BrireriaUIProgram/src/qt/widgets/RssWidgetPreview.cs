@@ -27,7 +27,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override int GetWidgetType()
         {
-            return 7;
+            return (int)WidgetTypeEnum.Rss;
         }
 
         protected override string GetDefaultContent(WidgetData widgetData)

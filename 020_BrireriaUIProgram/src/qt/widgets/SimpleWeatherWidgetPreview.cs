@@ -106,7 +106,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override int GetWidgetType()
         {
-            return 18;
+            return (int)WidgetTypeEnum.Weather;
         }
 
         public bool SetName(String name)

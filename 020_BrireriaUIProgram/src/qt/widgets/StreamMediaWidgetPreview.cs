@@ -40,7 +40,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override int GetWidgetType()
         {
-            return 9;
+            return (int)WidgetTypeEnum.StreamMedia;
         }
 
         protected override string GetDefaultContent(WidgetData widgetData)

@@ -59,7 +59,7 @@ namespace Brireria.UI.Program.qt.widgets
 
         protected override int GetWidgetType()
         {
-            return 10;
+            return (int)WidgetTypeEnum.Table;
         }
 
         public void SetSource(TableInfo tableInfo)

@@ -2,8 +2,7 @@ namespace Brireria.Core.Program.Models.Enums;
 
 /// <summary>
 /// Widget kinds of the native preview engine (createWidget type), and the plain border shapes of a
-/// widget container. The numbers the neighbour previews pass as literals are: colourful text 2,
-/// RSS 7, real time 8, stream media 9, table 10, weather 18, countdown 21.
+/// widget container.
 /// </summary>
 public enum WidgetTypeEnum
 {
