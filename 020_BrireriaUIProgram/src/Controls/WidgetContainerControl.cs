@@ -275,7 +275,7 @@ namespace Brireria.UI.Program.Controls
                         Border bt = InitBorder(wcc.BorderType, wcc.BorderForColor, wcc.BorderSource, (int)Direction.Top);
                         // Type 5 puts a single bar of half the width on the top edge, then leaves
                         // the loop.
-                        if (wcc.BorderType == 5)
+                        if (wcc.BorderType == (int)WidgetTypeEnum.LeftRightRect)
                         {
                             bt.Height = wcc.BorderWidth;
                             bt.Width = w / 2;
@@ -304,7 +304,7 @@ namespace Brireria.UI.Program.Controls
                         Border bt = InitBorder(wcc.BorderType, wcc.BorderForColor, wcc.BorderSource, (int)Direction.Bottom);
                         // On the bottom edge the half-width bar is right-aligned, opposite to the
                         // top bar.
-                        if (wcc.BorderType == 5)
+                        if (wcc.BorderType == (int)WidgetTypeEnum.LeftRightRect)
                         {
                             bt.Height = wcc.BorderWidth;
                             bt.Width = w / 2;
@@ -341,7 +341,7 @@ namespace Brireria.UI.Program.Controls
                         //左边的覆盖块
                         Border bl = InitBorder(wcc.BorderType, wcc.BorderForColor, wcc.BorderSource, (int)Direction.Left);
                         // The left edge gets a half-height bar aligned to the bottom.
-                        if (wcc.BorderType == 5)
+                        if (wcc.BorderType == (int)WidgetTypeEnum.LeftRightRect)
                         {
                             bl.Height = h / 2;
                             bl.Width = wcc.BorderWidth;
@@ -381,7 +381,7 @@ namespace Brireria.UI.Program.Controls
                         Border br = InitBorder(wcc.BorderType, wcc.BorderForColor, wcc.BorderSource, (int)Direction.Right);
                         // The right half-height bar keeps the default alignment, mirroring the
                         // left bar.
-                        if (wcc.BorderType == 5)
+                        if (wcc.BorderType == (int)WidgetTypeEnum.LeftRightRect)
                         {
                             br.Height = h / 2;
                             br.Width = wcc.BorderWidth;
