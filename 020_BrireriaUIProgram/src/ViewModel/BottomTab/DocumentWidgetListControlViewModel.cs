@@ -564,7 +564,7 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
         {
             // Multiplying by -1 reverses the comparison for descending order; equal values compare
             // as 0 either way.
-            var x = (SortType)SortModel.SortType == SortType.Asc ? 1 : -1;
+            var x = SortModel.SortType == SortType.Asc ? 1 : -1;
             if ("Size" == SortModel.SortKey)
             {
                 return x * a.FileSize.CompareTo(b.FileSize);
