@@ -564,14 +564,14 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
         {
             // Multiplying by -1 reverses the comparison for descending order; equal values compare
             // as 0 either way.
-            var x = SortModel.SortType == SortType.Asc ? 1 : -1;
+            var direction = SortModel.SortType == SortType.Asc ? 1 : -1;
             if ("Size" == SortModel.SortKey)
             {
-                return x * a.FileSize.CompareTo(b.FileSize);
+                return direction * a.FileSize.CompareTo(b.FileSize);
             }
             else
             {
-                return x * a.ImportTime.CompareTo(b.ImportTime);
+                return direction * a.ImportTime.CompareTo(b.ImportTime);
             }
         });
         
