@@ -63,7 +63,7 @@ namespace Brireria.UI.Program.qt.widgets
             // caller's widget data.
             var copyDataBaseInfos = Base.Utils.Helper.iJsonConvert.CopyObject<DataBaseInfos>(dataBaseInfos);
 
-            ((TableContent)copyDataBaseInfos.Content).DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(((TableContent)copyDataBaseInfos.Content).DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, ((TableContent)copyDataBaseInfos.Content).DisplayStyle.ScrollAttributes.Effect.Speed);
+            copyDataBaseInfos.Content.DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(copyDataBaseInfos.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, copyDataBaseInfos.Content.DisplayStyle.ScrollAttributes.Effect.Speed);
             // The query definition is dropped before the metadata reaches the preview engine.
             copyDataBaseInfos.Content.QueryDB = null;
 
@@ -83,8 +83,8 @@ namespace Brireria.UI.Program.qt.widgets
                 // The copy gets the speed converted and the pixel flag cleared, so the engine
                 // receives a speed it must not convert again.
                 var newDbInfo = Base.Utils.Helper.iJsonConvert.CopyObject<DataBaseInfos>(dbInfos);
-                ((TableContent)newDbInfo.Content).DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(((TableContent)newDbInfo.Content).DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, ((TableContent)newDbInfo.Content).DisplayStyle.ScrollAttributes.Effect.Speed);
-                ((TableContent)newDbInfo.Content).DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;
+                newDbInfo.Content.DisplayStyle.ScrollAttributes.Effect.Speed = GetSpeedByPix(newDbInfo.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable, newDbInfo.Content.DisplayStyle.ScrollAttributes.Effect.Speed);
+                newDbInfo.Content.DisplayStyle.ScrollAttributes.Effect.SpeedByPixelEnable = false;
 
                 ConvertJsonAndExecute<DataBaseInfos, int>(WidgetId, newDbInfo, NTable_setSource);
             }
