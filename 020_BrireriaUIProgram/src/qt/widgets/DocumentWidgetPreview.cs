@@ -161,7 +161,7 @@ namespace Brireria.UI.Program.qt.widgets
 
             // Typed or parsed office data is sent as its preview dictionary rather than as raw
             // metadata.
-            return (Dictionary<string, object>)((AbsWidgetMetadata)data).ToPreviewObject();
+            return data.ToPreviewObject();
         }
 
 
