@@ -560,7 +560,7 @@ namespace Brireria.UI.Program.Controls
 
         public object ShowUC
         {
-            get { return (object)GetValue(ShowUCProperty); }
+            get { return GetValue(ShowUCProperty); }
             set { SetValue(ShowUCProperty, value); }
         }
         public static readonly DependencyProperty ShowUCProperty = DependencyProperty.Register("ShowUC", typeof(object), typeof(WidgetContainerControl), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(valueChangedCallback)));
