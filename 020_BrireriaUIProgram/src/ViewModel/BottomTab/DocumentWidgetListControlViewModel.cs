@@ -394,7 +394,7 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
         DocumentView.SortDescriptions.Clear();
 
         // Sorting is by FileSize when the key is "Size"; any other key sorts by ImportTime.
-        var sortDirection = (SortType)SortModel.SortType == SortType.Asc ? ListSortDirection.Ascending : ListSortDirection.Descending;
+        var sortDirection = SortModel.SortType == SortType.Asc ? ListSortDirection.Ascending : ListSortDirection.Descending;
 
         if ("Size" == SortModel.SortKey)
         {
