@@ -210,7 +210,7 @@ namespace Brireria.UI.Program.ViewModel
                 this.SaveData(true);
                 // The Z order is pushed to the preview after saving, so the preview stacks the
                 // same way as ZOrder.
-                PreviewManager.Instance.GetContainerPreview(ContainerSelected.Uuid.ToString())?.SetWidgetZ((int)ContainerSelected.ZOrder);
+                PreviewManager.Instance.GetContainerPreview(ContainerSelected.Uuid.ToString())?.SetWidgetZ(ContainerSelected.ZOrder);
                 // 检查节目实时状态
                 this.ProgramRealTimeCheck();
                 // 更新清空按钮可用状态
