@@ -92,7 +92,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 		}
 
 		MaxAnimation = value.Duration;
-		((ViewModelBase)value).PropertyChanged -= SelectWidgetPropertyChanged;
+		value.PropertyChanged -= SelectWidgetPropertyChanged;
 		this.PropertyChanged -= ModelPropertyChanged;
 		WidgetOrderName = string.Format(ResourceDictionaryManager.GetResource("Program_Table"), value.ZOrder);
 
@@ -106,7 +106,7 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 		initTabMediaInfo();
 		initAnimation();
 		SetPreview();
-		((ViewModelBase)value).PropertyChanged += SelectWidgetPropertyChanged;
+		value.PropertyChanged += SelectWidgetPropertyChanged;
 		this.PropertyChanged += ModelPropertyChanged;
 	}
 
