@@ -190,7 +190,7 @@ namespace Brireria.UI.Program.Helper
                         copyData.DataSource = copyData.OriginalDataSource;
                         // When no OfficeData could be obtained, the preview gets an empty metadata
                         // dictionary rather than null.
-                        var metaData = (Dictionary<string, object>)officeData?.ToPreviewObject() ?? new Dictionary<string, object>();
+                        var metaData = officeData?.ToPreviewObject() ?? new Dictionary<string, object>();
                         metaData.Remove("pictureList");
                         copyData.Metadata = metaData;
                     }
