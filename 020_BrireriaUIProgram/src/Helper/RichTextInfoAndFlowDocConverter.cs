@@ -205,9 +205,9 @@ namespace Brireria.UI.Program.Helper
                                 // All list items are merged into one stored paragraph, one line
                                 // per inner WPF paragraph. The horizontal alignment taken from the
                                 // last item wins.
-                                foreach (System.Windows.Documents.ListItem item1 in flowList.ListItems)
+                                foreach (System.Windows.Documents.ListItem listItem in flowList.ListItems)
                                 {
-                                    foreach (var bitem in item1.Blocks)
+                                    foreach (var bitem in listItem.Blocks)
                                     {
                                         var flowParagraph = bitem as System.Windows.Documents.Paragraph;
                                         if (flowParagraph != null)
@@ -361,12 +361,12 @@ namespace Brireria.UI.Program.Helper
                 {
                     // Inside a Span, each Run overwrites the content and attribute, so only the
                     // last Run's text and formatting are kept.
-                    foreach (var item2 in ((System.Windows.Documents.Span)inlineItem).Inlines)
+                    foreach (var spanInline in ((System.Windows.Documents.Span)inlineItem).Inlines)
                     {
-                        if (item2 as System.Windows.Documents.Run != null)
+                        if (spanInline as System.Windows.Documents.Run != null)
                         {
-                            sg.Content = (item2 as System.Windows.Documents.Run).Text;
-                            TodoInline((System.Windows.Documents.Run)item2, ref taxtInfo);
+                            sg.Content = (spanInline as System.Windows.Documents.Run).Text;
+                            TodoInline((System.Windows.Documents.Run)spanInline, ref taxtInfo);
                         }
                     }
                 }
