@@ -357,8 +357,8 @@ namespace Brireria.UI.Program.ViewModel
                 return;
             }
             //计算水平居右
-            var hCenter = (int)(playListModel.Width - containerWidth);
-            SetSelectWidgetContainerLayout(hCenter, -1, -1, -1);
+            var hRight = (int)(playListModel.Width - containerWidth);
+            SetSelectWidgetContainerLayout(hRight, -1, -1, -1);
 
         }
 
