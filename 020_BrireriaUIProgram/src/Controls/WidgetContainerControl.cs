@@ -269,7 +269,7 @@ namespace Brireria.UI.Program.Controls
             {
                 default:
 
-                    for (int LefttopItem = 0; LefttopItem < TopBottomNeedCount; LefttopItem++)
+                    for (int TopItem = 0; TopItem < TopBottomNeedCount; TopItem++)
                     {
                         //上边的覆盖块
                         Border bt = InitBorder(wcc.BorderType, wcc.BorderForColor, wcc.BorderSource, (int)Direction.Top);
@@ -298,7 +298,7 @@ namespace Brireria.UI.Program.Controls
                         StackPanelTop.Children.Add(bt);
                     }
 
-                    for (int TopBottomItem = 0; TopBottomItem < TopBottomNeedCount; TopBottomItem++)
+                    for (int BottomItem = 0; BottomItem < TopBottomNeedCount; BottomItem++)
                     {
                         //下边的覆盖块
                         Border bt = InitBorder(wcc.BorderType, wcc.BorderForColor, wcc.BorderSource, (int)Direction.Bottom);
