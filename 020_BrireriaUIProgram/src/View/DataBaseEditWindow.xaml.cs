@@ -651,9 +651,9 @@ namespace Brireria.UI.Program.View {
         /// number is left alone.
         /// </summary>
         private void OnEditComboBoxInputFocusedCommand(object obj) {
-            if (obj is bool bObj) {
-                if (!bObj && int.TryParse(TableCellFontSize, out var fontCount)) {
-                    TableCellFontSize = Math.Min(512, Math.Max(8, fontCount)).ToString();
+            if (obj is bool isGotFocus) {
+                if (!isGotFocus && int.TryParse(TableCellFontSize, out var fontSize)) {
+                    TableCellFontSize = Math.Min(512, Math.Max(8, fontSize)).ToString();
                 }
             }
         }
