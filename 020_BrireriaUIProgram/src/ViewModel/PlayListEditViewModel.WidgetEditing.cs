@@ -756,7 +756,7 @@ namespace Brireria.UI.Program.ViewModel
 
             // This flag marks a container created by this drop. Single-line font sizing is applied
             // only when widgets are added to a container that already existed.
-            var n = false;
+            var isNewContainer = false;
             var parentUuid = result.ParentUuid;
             var currentContainer =
                 _selectedSceneListItem.Page.WidgetContainers.FirstOrDefault(c => parentUuid == c.Uuid.ToString());
@@ -788,7 +788,7 @@ namespace Brireria.UI.Program.ViewModel
                 // The preview is built before the container is added to the page data.
                 container = AddWidgetContainerPreview(currentContainer, false, false);
                 _selectedSceneListItem.Page.WidgetContainers.Add(currentContainer);
-                n = true;
+                isNewContainer = true;
             }
 
             WidgetData widgetData = null;
@@ -814,7 +814,7 @@ namespace Brireria.UI.Program.ViewModel
                 {
                     this.AddWidgetPreview(container.GetId(), widgetData, false);
                     currentContainer.Contents.Widgets.Add(widgetData);
-                    if (!n)
+                    if (!isNewContainer)
                     {
                         UpdateSingleLineWidgetFontSize(widgetData, currentContainer);
                     }
