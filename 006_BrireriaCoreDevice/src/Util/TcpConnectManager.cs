@@ -49,57 +49,57 @@ namespace Brireria.Core.Device.Util
             TcpManager.Instance.MainBusinessSessionManager.DidError = OnConnectError;
         }
 
-        void OnSysConnectError(string arg1, ConnectionInfo info, DetailDescription description)
+        void OnSysConnectError(string sn, ConnectionInfo info, DetailDescription description)
         {
-            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{arg1} setting：tcp连接失败");
+            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{sn} setting：tcp连接失败");
             // The event is raised before the analytics call, so subscribers are told even if
             // tracking fails.
-            CompleteEvent?.Invoke(arg1, TcpConnectErrorCode.Failed, LoginType.Setting);
+            CompleteEvent?.Invoke(sn, TcpConnectErrorCode.Failed, LoginType.Setting);
 
             // 发送埋点：连接终端失败
             string reason = description?.Message ?? "TCP连接失败";
-            SendConnectTerminalTrackingPoint(arg1, false, reason);
+            SendConnectTerminalTrackingPoint(sn, false, reason);
         }
 
-        void OnSysDisconnected(string arg1, ConnectionInfo info)
+        void OnSysDisconnected(string sn, ConnectionInfo info)
         {
-            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{arg1} setting：tcp断开连接");
+            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{sn} setting：tcp断开连接");
             // Disconnects are reported to subscribers but send no tracking point.
-            CompleteEvent?.Invoke(arg1, TcpConnectErrorCode.Disconnect,LoginType.Setting);
+            CompleteEvent?.Invoke(sn, TcpConnectErrorCode.Disconnect,LoginType.Setting);
         }
 
-        void OnSysConnected(string arg1, ConnectionInfo info)
+        void OnSysConnected(string sn, ConnectionInfo info)
         {
-            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{arg1} setting：tcp连接成功");
-            CompleteEvent?.Invoke(arg1, TcpConnectErrorCode.Success, LoginType.Setting);
+            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{sn} setting：tcp连接成功");
+            CompleteEvent?.Invoke(sn, TcpConnectErrorCode.Success, LoginType.Setting);
 
             // 发送埋点：连接终端成功
-            SendConnectTerminalTrackingPoint(arg1, true, string.Empty);
+            SendConnectTerminalTrackingPoint(sn, true, string.Empty);
         }
 
-        void OnConnectError(string arg1, ConnectionInfo info, DetailDescription description)
+        void OnConnectError(string sn, ConnectionInfo info, DetailDescription description)
         {
-            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{arg1} Screen：tcp连接失败");
-            CompleteEvent?.Invoke(arg1, TcpConnectErrorCode.Failed, LoginType.Screen);
+            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{sn} Screen：tcp连接失败");
+            CompleteEvent?.Invoke(sn, TcpConnectErrorCode.Failed, LoginType.Screen);
 
             // 发送埋点：连接终端失败
             string reason = description?.Message ?? "TCP连接失败";
-            SendConnectTerminalTrackingPoint(arg1, false, reason);
+            SendConnectTerminalTrackingPoint(sn, false, reason);
         }
 
-        void OnDisconnected(string arg1, ConnectionInfo info)
+        void OnDisconnected(string sn, ConnectionInfo info)
         {
-            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{arg1} Screen：tcp断开连接");
-            CompleteEvent?.Invoke(arg1, TcpConnectErrorCode.Disconnect, LoginType.Screen);
+            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{sn} Screen：tcp断开连接");
+            CompleteEvent?.Invoke(sn, TcpConnectErrorCode.Disconnect, LoginType.Screen);
         }
 
-        void OnConnected(string arg1, ConnectionInfo info)
+        void OnConnected(string sn, ConnectionInfo info)
         {
-            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{arg1} Screen：tcp连接成功");
-            CompleteEvent?.Invoke(arg1, TcpConnectErrorCode.Success,LoginType.Screen);
+            NLogHelper.LogInfo(LogModuleType.DEVICE, $"{sn} Screen：tcp连接成功");
+            CompleteEvent?.Invoke(sn, TcpConnectErrorCode.Success,LoginType.Screen);
 
             // 发送埋点：连接终端成功
-            SendConnectTerminalTrackingPoint(arg1, true, string.Empty);
+            SendConnectTerminalTrackingPoint(sn, true, string.Empty);
         }
 
         /// <summary>
