@@ -32,8 +32,8 @@ namespace Brireria.Core.Device.DownLoadLog
                         // Step progress is rescaled into the status range before it is cast to
                         // int, so the bar never moves backwards when preparing hands over to
                         // running.
-                        var progress2 = CalculateOverallProgress(taskStatus, progress, _progressRanges);
-                        onUpdateStatusProgress?.Invoke((taskStatus, (int)progress2, ""));
+                        var overallProgress = CalculateOverallProgress(taskStatus, progress, _progressRanges);
+                        onUpdateStatusProgress?.Invoke((taskStatus, (int)overallProgress, ""));
                     },
                     resultData =>
                     {
