@@ -460,7 +460,7 @@ public static class ImportProgram
 
         if (pictureList.PictureListSource != null)
         {
-            var zOrder2 = 0;
+            var pictureIndex = 0;
             foreach (var pItem in pictureList.PictureListSource)
             {
                 // Pictures are cached under Word/<play list uuid>, so groups from different play
@@ -494,7 +494,7 @@ public static class ImportProgram
                 widgetDataCopy.Uuid = Guid.NewGuid();
                 // Copies are named with the group name plus a running index starting at 0, e.g.
                 // Slides0, Slides1.
-                widgetDataCopy.Name = $"{widgetData.Name}{zOrder2++}";
+                widgetDataCopy.Name = $"{widgetData.Name}{pictureIndex++}";
                 widgetDataCopy.Type = MediaTypeEnum.PICTURE.ToString();
                 widgetDataCopy.DataSource = pItem.DataSource;
                 widgetDataCopy.OriginalDataSource = pItem.OriginalDataSource;
