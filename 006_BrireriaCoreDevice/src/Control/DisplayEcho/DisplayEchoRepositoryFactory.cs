@@ -16,8 +16,7 @@ internal class DisplayEchoRepositoryFactory
             // port get no mirroring repository.
             if (deviceModel.TerminalEntrancePortHttps == 16674)
             {
-                IDisplayEchoRepository repository = new DisplayEchoRepository(deviceModel);
-                return repository;
+                return new DisplayEchoRepository(deviceModel);
             }
         }
         return null;
