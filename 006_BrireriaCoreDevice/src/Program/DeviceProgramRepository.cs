@@ -53,8 +53,7 @@ internal class DeviceProgramRepository(DeviceModel deviceModel) : BaseRepository
             { "id", programId }
         };
         // Blocking call; a null result is passed straight back to the caller.
-        var result = GatewayProtocol.Instance.Get<ProgramInfoData>(DeviceModel, "/terminal/core/v1/play/program/info-id", paramInfo);
-        return result;
+        return GatewayProtocol.Instance.Get<ProgramInfoData>(DeviceModel, "/terminal/core/v1/play/program/info-id", paramInfo);
     }
     /// <summary>
     /// 远端json文件获取
@@ -108,8 +107,7 @@ internal class DeviceProgramRepository(DeviceModel deviceModel) : BaseRepository
     public ResultData<GatewayFilePath>? DownloadFile(string remotePath, string localPath, HttpProgressCallback? httpProgressCallback = null)
     {
         // Falls back to the no-op callback when the caller passes none.
-        var res = GatewayProtocol.Instance.Download(DeviceModel, $"/terminal/tools/v1/file/download", localPath, remotePath, httpProgressCallback??defaultHttpProgressCallback);
-        return res;
+        return GatewayProtocol.Instance.Download(DeviceModel, $"/terminal/tools/v1/file/download", localPath, remotePath, httpProgressCallback??defaultHttpProgressCallback);
     }
     /// <summary>
     /// 上报本地文件信息主站，删除脏数据
