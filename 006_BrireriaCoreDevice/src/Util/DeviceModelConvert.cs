@@ -171,8 +171,7 @@ namespace brireria.Core.Device.Util
                 {
                     // A table width of 0 is treated as unset, so the caller never gets 0 back; a
                     // negative parsed value is returned as is.
-                    var res = maxWidth == 0 ? 4096 : maxWidth;
-                    return res;
+                    return maxWidth == 0 ? 4096 : maxWidth;
                 }
                 return 4096;
             }
