@@ -11,22 +11,22 @@ namespace Base.TimingCalculations
         /// <summary>
         /// Searched for at the first call to any import, so a missing DLL surfaces only then.
         /// </summary>
-        private const string Libcurl = "libTimingCalculations.dll";
+        private const string TimingCalculationsDll = "libTimingCalculations.dll";
 
         /// <summary>
         /// Strings marshal as ANSI char* by default under DllImport, which matches the native side
         /// only if it expects narrow C strings.
         /// </summary>
-        [DllImport(Libcurl, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport(TimingCalculationsDll, CallingConvention = CallingConvention.Cdecl)]
         public static extern int GetMaxVFreq(int width, int height, int max_pix_clock, int max_pix_num, string calculate_type);
 
-        [DllImport(Libcurl, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport(TimingCalculationsDll, CallingConvention = CallingConvention.Cdecl)]
         public static extern int GetMaxHPixs(int height, int refresh_rate, int max_pix_clock, int max_pix_num, string calculate_type);
 
-        [DllImport(Libcurl, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport(TimingCalculationsDll, CallingConvention = CallingConvention.Cdecl)]
         public static extern int GetMaxVPixs(int width, int refresh_rate, int max_pix_clock, int max_pix_num, string calculate_type);
 
-        [DllImport(Libcurl, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport(TimingCalculationsDll, CallingConvention = CallingConvention.Cdecl)]
         public static extern double GetPixClock(int width, int height, int refresh_rate, string calculate_type);
     }
 }
