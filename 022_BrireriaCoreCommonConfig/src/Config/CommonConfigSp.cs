@@ -86,9 +86,9 @@ public class CommonConfigSp : SharePreference
 
     #region 升级路径配置
 
-    public void UpdateUpgradePath(string sysLogPath)
+    public void UpdateUpgradePath(string upgradePath)
     {
-        SetValue("UpgradePath", sysLogPath);
+        SetValue("UpgradePath", upgradePath);
     }
 
     public string GetUpgradePath()
