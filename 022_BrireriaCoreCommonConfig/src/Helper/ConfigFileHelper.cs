@@ -109,7 +109,7 @@ public class ConfigFileHelper
         var path = CommonFolderHelper.GetConfigPath(configVersionItem.Type + ".cfg", ConfigFileFolderName);
         // The local check uses StringHelper.IsVersionGreater(local, remote). Only when that
         // returns false is the file downloaded again.
-        var localConfigData = GetSavedConfigFilePath(configVersionItem.Type);
+        var localConfigData = GetSavedConfigData(configVersionItem.Type);
         //如果文件存在并且版本号一致则不下载
         if (localConfigData != null && !string.IsNullOrEmpty(localConfigData.ConfigJson) &&
             StringHelper.IsVersionGreater(localConfigData.Version, configVersionItem.Version))
@@ -139,7 +139,7 @@ public class ConfigFileHelper
                 Version = configVersionItem.Version,
                 ConfigJson = configJson
             });
-            // Written base64-encoded. GetSavedConfigFilePath reads it back with the matching
+            // Written base64-encoded. GetSavedConfigData reads it back with the matching
             // base64 reader.
             FileManager.WriteToFileWithBase64(path, configSerializerDataJson);
         }
@@ -158,7 +158,7 @@ public class ConfigFileHelper
     /// </summary>
     public static T? GetConfigJson<T>(ConfigFileType type) where T : class
     {
-        var localConfigData = GetSavedConfigFilePath(type);
+        var localConfigData = GetSavedConfigData(type);
         _defaultConfigVersionDic.TryGetValue(type, out var defaultConfigVersionItem);
         //如果默认配置为空并且文件也为空则不用处理返回空
         if (string.IsNullOrEmpty(defaultConfigVersionItem?.ConfigPath) &&
@@ -205,7 +205,7 @@ public class ConfigFileHelper
     /// Returns the cached wrapper for a type, or null when the type is null. The same .cfg path is
     /// used by DownloadAndSaveConfigJson.
     /// </summary>
-    private static ConfigDataBodySerializerData? GetSavedConfigFilePath(ConfigFileType? type)
+    private static ConfigDataBodySerializerData? GetSavedConfigData(ConfigFileType? type)
     {
         if (type == null)
             return null;
