@@ -4,6 +4,7 @@ using Brireria.Base.Network.Http.Interface;
 using Brireria.Base.Utils.Helper;
 using brireria.Core.Device;
 using brireria.Core.Device.Model.Device;
+using brireria.Core.Device.Protocol;
 using Brireria.Core.Device.Program;
 using Brireria.Core.Device.Program.Model;
 using Brireria.Core.Program.Helper;
@@ -353,7 +354,7 @@ public class ImportFromDeviceTaskExecutor
                         // Code -1005 is reported as a local write failure; every other failure of
                         // a non-thumbnail file counts as a network failure and ends the download
                         // at once.
-                        return (res.Code == -1005 ? DownloadFileResultEnum.Fail_WriteError : DownloadFileResultEnum.Fail_Network);
+                        return (res.Code == GatewayProtocol.FILW_WRITE_ERROR ? DownloadFileResultEnum.Fail_WriteError : DownloadFileResultEnum.Fail_Network);
                     }
                 }
                
