@@ -337,7 +337,7 @@ namespace brireria.Core.Device.Control.Publish
             }
             else
             {
-                if (result.Code == -1004)
+                if (result.Code == GatewayProtocol.GATEWAY_TIMEOUT)
                 {
                     OnRequestCallback((int)PublishStatus.StartResultException, ResourceDictionaryManager.GetResource("Publish_TimeOut"));
                     PublishLanHelper.Instance.AddData("Publish_TimeOut");
@@ -651,7 +651,7 @@ namespace brireria.Core.Device.Control.Publish
                 }
                 else
                 {
-                    if (gatewayProtocolResultData.Code == -1004)
+                    if (gatewayProtocolResultData.Code == GatewayProtocol.GATEWAY_TIMEOUT)
                     {
                         OnRequestCallback((int)PublishStatus.EndResultException, ResourceDictionaryManager.GetResource("Publish_TimeOut"));
                         PublishLanHelper.Instance.AddData("Publish_TimeOut");
@@ -878,7 +878,7 @@ namespace brireria.Core.Device.Control.Publish
             {
                 // A -1004 result caused by cancelling has already been reported as Cancel by
                 // CheckIsCancel, so no second error is raised.
-                if (resultData.Code == -1004 && CheckIsCancel())
+                if (resultData.Code == GatewayProtocol.GATEWAY_TIMEOUT && CheckIsCancel())
                 {
                     return;
                 }
