@@ -27,7 +27,7 @@ namespace Brireria.Core.Device.Control.ServerConfig
         /// </summary>
         public ResultData<string> GetPlayerToken(string url, GetPlayerInfo info)
         {
-            return ResultData<string>.Error(-1002, " request error");
+            return ResultData<string>.Error(ResultDataCode.ERROR_REQUEST, " request error");
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace Brireria.Core.Device.Control.ServerConfig
             }
             else if (data?.Code == 513)
             {
-                return ResultData<string>.Error(-1004, " timeout");
+                return ResultData<string>.Error(ResultDataCode.ERROR_TIMEOUT, " timeout");
             }
             else if (data?.IsSuccess == true)
             {
@@ -61,7 +61,7 @@ namespace Brireria.Core.Device.Control.ServerConfig
                 }
             }
             // Covers HTTP failures, null replies and any other status code.
-            return ResultData<string>.Error(-1002, " request error");
+            return ResultData<string>.Error(ResultDataCode.ERROR_REQUEST, " request error");
         }
 
         public HttpResponseData<StandardStatus> GetPlayerExist(string url, string payerName, string token)
