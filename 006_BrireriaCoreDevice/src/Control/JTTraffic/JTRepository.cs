@@ -126,7 +126,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                     NLogHelper.LogDebug("Get TextBoxInfo Error：" + result.Message);
                     // Every failed reply is reported with code -1002, whatever code the transport
                     // gave.
-                    ResultData<TextBoxInfo?> dataInfo = new ResultData<TextBoxInfo?>(-1002, null, null, null, null)
+                    ResultData<TextBoxInfo?> dataInfo = new ResultData<TextBoxInfo?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -171,7 +171,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Set TextBoxInfo Error：" + result.Message);
-                    ResultData<TextBoxInfo?> dataInfo = new ResultData<TextBoxInfo?>(-1002, null, null, null, null)
+                    ResultData<TextBoxInfo?> dataInfo = new ResultData<TextBoxInfo?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -208,7 +208,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("GetVirtualConnection Error：" + result.Message);
-                    ResultData<VirtualConnection?> dataInfo = new ResultData<VirtualConnection?>(-1002, null, null, null, null)
+                    ResultData<VirtualConnection?> dataInfo = new ResultData<VirtualConnection?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -252,7 +252,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Error：" + result.Message);
-                    ResultData<VirtualConnection?> dataInfo = new ResultData<VirtualConnection?>(-1002, null, null, null, null)
+                    ResultData<VirtualConnection?> dataInfo = new ResultData<VirtualConnection?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -294,7 +294,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Error：" + result.Message);
-                    ResultData<SwitchingProtocol?> dataInfo = new ResultData<SwitchingProtocol?>(-1002, null, null, null, null)
+                    ResultData<SwitchingProtocol?> dataInfo = new ResultData<SwitchingProtocol?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -331,7 +331,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Error：" + result.Message);
-                    ResultData<SwitchingProtocol?> dataInfo = new ResultData<SwitchingProtocol?>(-1002, null, null, null, null)
+                    ResultData<SwitchingProtocol?> dataInfo = new ResultData<SwitchingProtocol?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -380,7 +380,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Error：" + result.Message);
-                    ResultData<Encryption?> dataInfo = new ResultData<Encryption?>(-1002, null, null, null, null)
+                    ResultData<Encryption?> dataInfo = new ResultData<Encryption?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -462,7 +462,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                     NLogHelper.LogDebug("Error：" + result.Message);
                     // On failure the reply's second byte, if any, is returned as Encry, so the
                     // caller can see the status the device sent. A missing reply gives 0.
-                    ResultData<Encryption?> dataInfo = new ResultData<Encryption?>(-1002, null, null, null, null)
+                    ResultData<Encryption?> dataInfo = new ResultData<Encryption?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -505,7 +505,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Error：" + result.Message);
-                    ResultData<PublicSdk?> dataInfo = new ResultData<PublicSdk?>(-1002, null, null, null, null)
+                    ResultData<PublicSdk?> dataInfo = new ResultData<PublicSdk?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
@@ -564,7 +564,7 @@ namespace Brireria.Core.Device.Control.JTTraffic
                 else
                 {
                     NLogHelper.LogDebug("Error：" + result.Message);
-                    ResultData<PublicSdk?> dataInfo = new ResultData<PublicSdk?>(-1002, null, null, null, null)
+                    ResultData<PublicSdk?> dataInfo = new ResultData<PublicSdk?>(ResultDataCode.ERROR_REQUEST, null, null, null, null)
                     {
                         Sn = result.Sn,
                         OriginalMessage = result.OriginalMessage,
