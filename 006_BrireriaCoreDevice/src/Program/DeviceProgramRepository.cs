@@ -71,7 +71,7 @@ internal class DeviceProgramRepository(DeviceModel deviceModel) : BaseRepository
         // A null body maps to error code -1002 and nothing is written locally.
         if (getFiles == null)
         {
-            return ResultData<T>.Error(-1002);
+            return ResultData<T>.Error(ResultDataCode.ERROR_REQUEST);
         }
 
         // The payload is assumed to be UTF-8 text.
