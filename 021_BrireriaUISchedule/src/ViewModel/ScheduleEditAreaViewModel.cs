@@ -1767,13 +1767,13 @@ namespace Brireria.UI.Schedule.ViewModel
 
             Point position1 = uc1.TranslatePoint(new Point(0, 0), parent);
             Point position2 = uc2.TranslatePoint(new Point(0, 0), parent);
-            decimal left1 = (decimal)uc1.ActualWidth;
-            decimal left2 = (decimal)uc2.ActualWidth;
+            decimal width1 = (decimal)uc1.ActualWidth;
+            decimal width2 = (decimal)uc2.ActualWidth;
 
             decimal start1 = (decimal)position1.X;
-            decimal end1 = start1 + left1;
+            decimal end1 = start1 + width1;
             decimal start2 = (decimal)position2.X;
-            decimal end2 = start2 + left2;
+            decimal end2 = start2 + width2;
             var delt = 0.1m;
             // A tolerance of 0.1 pixel counts slots that only touch edges as overlapping. Decimal
             // keeps the comparison exact after the double conversion.
