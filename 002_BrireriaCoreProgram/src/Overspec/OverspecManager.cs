@@ -81,7 +81,7 @@ namespace Brireria.Core.Program.Overspec
 
             //构建超规格JSON请求参数中的表头字段
             programData.programUuid = playListData.Uuid;
-            programData.ProgramName = (string)playListData.Name;
+            programData.ProgramName = playListData.Name;
             // The rule engine treats programId 1 as a program to check. Other values are not meant
             // to lead to transcoding.
             programData.programId = 1;//1 表示有对应的节目，后继可能有其他状态，假如节目模块返回0 也是不应该转码的
