@@ -55,7 +55,7 @@ namespace Brireria.Core.Program.Models.JsonModel
         {
             set
             {
-                SetProperty(ref speed, (float)value);
+                SetProperty(ref speed, value);
             }
             get
             {
