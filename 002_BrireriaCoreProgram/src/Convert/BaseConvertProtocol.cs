@@ -824,14 +824,13 @@ namespace Brireria.Core.Program.Convert
 
                                 if (metadata != null)
                                 {
-                                    var item1 = metadata;
-                                    var pageSwitch = item1?.Content?.DisplayStyle?.PageSwitchAttributes;
+                                    var pageSwitch = metadata?.Content?.DisplayStyle?.PageSwitchAttributes;
                                     // Table page durations above 900 are treated as milliseconds
                                     // and rounded to seconds. For example, 1500 becomes 2. Values
                                     // of 900 or less are left as seconds.
                                     if (pageSwitch != null && pageSwitch.RemainDuration > 900)
                                     {
-                                        item1.Content.DisplayStyle.PageSwitchAttributes.RemainDuration = (int)Math.Round((double)item1.Content.DisplayStyle.PageSwitchAttributes.RemainDuration / 1000);
+                                        metadata.Content.DisplayStyle.PageSwitchAttributes.RemainDuration = (int)Math.Round((double)metadata.Content.DisplayStyle.PageSwitchAttributes.RemainDuration / 1000);
                                     }
                                 }
                             }
@@ -840,11 +839,10 @@ namespace Brireria.Core.Program.Convert
                                 var metadata = widgetMeadata.GetMetadata<TableInfo>();
                                 if (metadata != null)
                                 {
-                                    var item1 = metadata;
-                                    var pageSwitch = item1?.Content?.DisplayStyle?.PageSwitchAttributes;
+                                    var pageSwitch = metadata?.Content?.DisplayStyle?.PageSwitchAttributes;
                                     if (pageSwitch != null && pageSwitch.RemainDuration > 900)
                                     {
-                                        item1.Content.DisplayStyle.PageSwitchAttributes.RemainDuration = (int)Math.Round((double)item1.Content.DisplayStyle.PageSwitchAttributes.RemainDuration / 1000);
+                                        metadata.Content.DisplayStyle.PageSwitchAttributes.RemainDuration = (int)Math.Round((double)metadata.Content.DisplayStyle.PageSwitchAttributes.RemainDuration / 1000);
                                     }
                                 }
                             }
