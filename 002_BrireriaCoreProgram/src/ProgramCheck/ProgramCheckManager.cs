@@ -544,17 +544,17 @@ namespace Brireria.Core.Program.ProgramCheck
             {
                 return true;
             }
-            bool flag = false;
+            bool hasBlankPage = false;
             for (int i = 0; i < playListModel.SceneItems.Count; i++)
             {
                 SceneData scene = playListModel.SceneItems[i];
                 if (scene.Page.IsExistsBlankPage)
                 {
-                    flag = true;
+                    hasBlankPage = true;
                     break;
                 }
             }
-            return flag;
+            return hasBlankPage;
         }
 
         #region 检查超规格发布 
