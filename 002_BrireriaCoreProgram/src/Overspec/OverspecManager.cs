@@ -586,7 +586,7 @@ namespace Brireria.Core.Program.Overspec
             OverSpecCode overSpecCode = OverSpecCode.Success;
 
             #region 进度条使用
-            int num = 0;
+            int progressPoints = 0;
             double schedule = 0;
             int counts = 0;
             #endregion
@@ -603,8 +603,8 @@ namespace Brireria.Core.Program.Overspec
                     widget.OriginalDataSource = CommonFolderHelper.GetVideoConvertPath(widget.TemporiginalDataSource, false);
                     widget.DataSource = widget.TemporiginalDataSource;
 
-                    num = counts * 100;
-                    schedule = Math.Round((double)num / (double)(videoFileList.Count * 100), 1) * 100;
+                    progressPoints = counts * 100;
+                    schedule = Math.Round((double)progressPoints / (double)(videoFileList.Count * 100), 1) * 100;
                     progressCallback?.Invoke(CustomTaskStatus.video_transcoding, schedule);
                     continue;
                 }
@@ -615,7 +615,7 @@ namespace Brireria.Core.Program.Overspec
                 // transcoding writes to the same temp path.
                 FileHelper.TryDeleteFile(widget.specMediaTranscodingReJson.OutputFilePath);
 
-                overSpecCode = TranscodingExp(jsonString, num, schedule, counts, videoFileList, progressCallback,cancelToken);
+                overSpecCode = TranscodingExp(jsonString, progressPoints, schedule, counts, videoFileList, progressCallback,cancelToken);
 
                 if (overSpecCode == OverSpecCode.Success)
                 {
@@ -646,7 +646,7 @@ namespace Brireria.Core.Program.Overspec
         /// 在此方法中转码视频文件，并携带JSON
         /// </summary>
         /// <returns></returns>
-        private OverSpecCode TranscodingExp(string mediaInfoStr, int num, double schedule, int counts, List<WidgetData> videoFileListTemp,
+        private OverSpecCode TranscodingExp(string mediaInfoStr, int progressPoints, double schedule, int counts, List<WidgetData> videoFileListTemp,
                                              ProgressCallback? progressCallback, CancellationTokenSource cancelToken)
         {
             int Flag = 0;
@@ -661,10 +661,10 @@ namespace Brireria.Core.Program.Overspec
                     {
                         // Progress is cumulative over the batch. Each finished file counts as 100
                         // and the current file adds the reported percent. Example: the 3rd of 4
-                        // files at 40 gives num = 240, then 240/400 = 0.6, rounded to one decimal,
+                        // files at 40 gives progressPoints = 240, then 240/400 = 0.6, rounded to one decimal,
                         // times 100, so 60.
-                        num = ((counts == 1) ? resInt : (counts - 1) * 100 + resInt);
-                        schedule = Math.Round((double)num / (double)(videoFileListTemp.Count * 100), 1) * 100;
+                        progressPoints = ((counts == 1) ? resInt : (counts - 1) * 100 + resInt);
+                        schedule = Math.Round((double)progressPoints / (double)(videoFileListTemp.Count * 100), 1) * 100;
                         progressCallback?.Invoke(CustomTaskStatus.video_transcoding, schedule);
 
                         // Only the exact string "100" ends the wait. Any other parsable value is
