@@ -826,8 +826,7 @@ namespace Brireria.Core.Program.Models.JsonModel.WeatherMedia.RealTimeMedia
         private int CalcFontHeight(int fontSize)
         {
             System.Drawing.Font font = new System.Drawing.Font(this.FontFamily.Source, fontSize);
-            int h = font.Height;
-            return h;
+            return font.Height;
         }
         private Visibility _positionVisibility = Visibility.Collapsed;
         private Visibility _altitudeVisibility = Visibility.Collapsed;
