@@ -872,8 +872,7 @@ namespace Brireria.UI.Schedule.ViewModel
             int remainder = (Math.Abs(value) % data);
             // This truncates toward zero to a multiple of the step while keeping the sign. For
             // example, (-37, 15) gives -30 and (37, 15) gives 30.
-            var result = value / Math.Abs(value) * (Math.Abs(value) - remainder);
-            return result;
+            return value / Math.Abs(value) * (Math.Abs(value) - remainder);
         }
 
         /// <summary>
