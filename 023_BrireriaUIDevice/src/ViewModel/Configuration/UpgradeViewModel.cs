@@ -1000,8 +1000,7 @@ namespace Brireria.UI.Device.ViewModel.Configuration
         /// <param name="pkgVersionInfoModel">升级包版本信息模型。</param>
         private static async Task<CheckIsCanUpgradeResult> ExecuterCheckIsCanDegrade(DeviceModel item, PkgVersionInfoModel pkgVersionInfoModel)
         {
-            var result = await new DegradeExecuter(item, null).CheckIsCanDegrade(pkgVersionInfoModel.Content, pkgVersionInfoModel.CommonSupportProducts);
-            return result;
+            return await new DegradeExecuter(item, null).CheckIsCanDegrade(pkgVersionInfoModel.Content, pkgVersionInfoModel.CommonSupportProducts);
         }
 
         /// <summary>
