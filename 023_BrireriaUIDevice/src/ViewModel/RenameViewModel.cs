@@ -206,7 +206,7 @@ namespace Brireria.UI.Device.ViewModel
                 }
                 else
                 {
-                    if (result?.Code == 72)
+                    if (result?.Code == brireria.Core.Device.Protocol.GatewayProtocol.NameSetFail)
                     {
                         ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("PureSymbolsNotAllowed")!, ResultType.Error);
                     }
