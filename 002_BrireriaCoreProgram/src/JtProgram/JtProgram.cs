@@ -44,13 +44,13 @@ namespace Brireria.Core.Program.JtProgram
                 // The counter advances even for skipped pages, so section numbers can have gaps.
                 // For example, [item1] may be followed by [item3].
                 count++;
-                string page11 = page.ToTrafficProtocol();
-                if (!string.IsNullOrWhiteSpace(page11))
+                string pageProtocol = page.ToTrafficProtocol();
+                if (!string.IsNullOrWhiteSpace(pageProtocol))
                 {
                     // Page.Duration is the scene duration divided by 100. The trailing six values
                     // are fixed for every page.
                     stringBuilder.Append($"[item{count}]\r\nparam={page.Duration},1,1,1,0,5,1\r\n");
-                    stringBuilder.Append(page11);
+                    stringBuilder.Append(pageProtocol);
                 }
             }
 
