@@ -174,7 +174,7 @@ namespace Brireria.Core.Program.Publish
 
         public static string PublishPlaylist(PlayListData playListModel, DeviceModel deviceModel, PriviewFonts priviewFonts, bool isPreview)
         {
-            PlayListData playListModel1 = playListModel;
+            PlayListData playListToConvert = playListModel;
             // Preview works on a copy so the caller's playlist is left unchanged. Every scene gets
             // one constraint spanning from 1970 to a far-future date with a cron firing daily on
             // all seven weekdays, so each scene is playable whenever the preview runs, whatever
@@ -183,12 +183,12 @@ namespace Brireria.Core.Program.Publish
             {
                 // An empty string here means the copy could not be made; callers get the same
                 // value when the planlist cannot be built.
-                playListModel1 = playListModel.CopyObject<PlayListData>();
-                if (playListModel1 == null)
+                playListToConvert = playListModel.CopyObject<PlayListData>();
+                if (playListToConvert == null)
                 {
                     return string.Empty;
                 }
-                foreach (var sceneData in playListModel1.SceneItems)
+                foreach (var sceneData in playListToConvert.SceneItems)
                 {
                     sceneData.Constraints = new List<Constraints>()
                     {
@@ -206,18 +206,18 @@ namespace Brireria.Core.Program.Publish
                 // Size and super-wide flag are copied back from the source explicitly before
                 // preview conversion, so they match the original even if the copy did not carry
                 // them.
-                playListModel1.IsSuperWideScreen = playListModel.IsSuperWideScreen;
-                playListModel1.Height = playListModel.Height;
-                playListModel1.Width = playListModel.Width;
-                Preview.PreviewCovert(playListModel1);
+                playListToConvert.IsSuperWideScreen = playListModel.IsSuperWideScreen;
+                playListToConvert.Height = playListModel.Height;
+                playListToConvert.Width = playListModel.Width;
+                Preview.PreviewCovert(playListToConvert);
             }
             // The super-wide flag is always set from the device's ability, overriding the value
             // set for preview just above.
-            playListModel1.IsSuperWideScreen = PlayListManager.Instance.IsSupportSuperWideScreen(deviceModel);
+            playListToConvert.IsSuperWideScreen = PlayListManager.Instance.IsSupportSuperWideScreen(deviceModel);
             List<DesUnit> mediaList = new List<DesUnit>();
             ConvertToJsonFile convertToJsonFile = new ConvertToJsonFile();
 
-            Planlist PlanlistData = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).ToJson(playListModel1, deviceModel, ref mediaList);
+            Planlist PlanlistData = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).ToJson(playListToConvert, deviceModel, ref mediaList);
             if (PlanlistData == null)
             {
                 NLogHelper.LogError(LogModuleType.ProgramManager, "planlistData == null");
