@@ -174,7 +174,7 @@ namespace Brireria.UI.Schedule.View
                 Grid.SetRowSpan(thtainBorder, SmallestUnit);
                 g_c.Children.Add(thtainBorder);
 
-                Line line15 = new Line()
+                Line halfHourLine = new Line()
                 {
                     X1 = 0,
                     X2 = g_c.ActualWidth,
@@ -185,11 +185,11 @@ namespace Brireria.UI.Schedule.View
                     StrokeDashArray = new DoubleCollection { 8, 4 },
                     Width = Double.NaN
                 };
-                Grid.SetColumn(line15, 1);
+                Grid.SetColumn(halfHourLine, 1);
                 // The dashed line marks the half hour, SmallestUnit / 2 rows into each hour.
-                Grid.SetRow(line15, i * SmallestUnit + SmallestUnit / 2);
-                Grid.SetColumnSpan(line15, 7);
-                g_c.Children.Add(line15);
+                Grid.SetRow(halfHourLine, i * SmallestUnit + SmallestUnit / 2);
+                Grid.SetColumnSpan(halfHourLine, 7);
+                g_c.Children.Add(halfHourLine);
             }
 
             //竖线
