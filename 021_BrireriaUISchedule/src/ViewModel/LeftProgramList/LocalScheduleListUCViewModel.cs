@@ -1498,16 +1498,16 @@ namespace Brireria.UI.Schedule.ViewModel.LeftProgramList
             // duration from the source model.
             if (NormalSingleton<ScheduleListService>.Instance.CopyScheduleData(ref scheduleData))
             {
-                var scheduleData2 = NormalSingleton<ScheduleListService>.Instance.GetScheduleDataByUuid(scheduleData.Uuid);
-                if (scheduleData2 != null)
+                var copiedScheduleData = NormalSingleton<ScheduleListService>.Instance.GetScheduleDataByUuid(scheduleData.Uuid);
+                if (copiedScheduleData != null)
                 {
-                    var scheduleModel = new ScheduleModel(scheduleData2.Uuid,
-                        scheduleData2.Name, playlist.Width, playlist.Height,
-                        scheduleData2.DesktopCreateTime, scheduleData2.DesktopUpdateTime)
+                    var scheduleModel = new ScheduleModel(copiedScheduleData.Uuid,
+                        copiedScheduleData.Name, playlist.Width, playlist.Height,
+                        copiedScheduleData.DesktopCreateTime, copiedScheduleData.DesktopUpdateTime)
                     {
                         IsOther = playlist.IsOther,
                         TotalDuration = playlist.TotalDuration,
-                        DesktopUpdateTime = scheduleData2.DesktopUpdateTime,
+                        DesktopUpdateTime = copiedScheduleData.DesktopUpdateTime,
                         RightButtonAction = RightButton,
                         RenameSaveAction = RenameScheduleName
                     };
