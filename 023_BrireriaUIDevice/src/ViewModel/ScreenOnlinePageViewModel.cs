@@ -585,10 +585,10 @@ namespace Brireria.UI.Device.ViewModel
                 {
                     UpdateDeviceRestartStatus();
                     PagePath = MONITORINGPAGE_VIEW_PATH;
-                    var uiElement1 = _wpfPageHelper.GetPage(MONITORINGPAGE_VIEW_PATH);
-                    if (uiElement1 != null)
+                    var monitoringElement = _wpfPageHelper.GetPage(MONITORINGPAGE_VIEW_PATH);
+                    if (monitoringElement != null)
                     {
-                        UpdatePage(uiElement1);
+                        UpdatePage(monitoringElement);
                     }
                 }
                 else if (RealTimeDebuggingCheck)
