@@ -30,13 +30,13 @@ namespace Brireria.Core.Program.JtProgram
         /// </summary>
         public static float GetScrollSpeedByPix(int effectSpeed)
         {
-            int _effectSpeed = Math.Min(10, effectSpeed);
-            if (_effectSpeed <= 1)
+            int cappedSpeed = Math.Min(10, effectSpeed);
+            if (cappedSpeed <= 1)
                 return 0.33f;
-            else if (_effectSpeed == 2)
+            else if (cappedSpeed == 2)
                 return 0.5f;
             else
-                return _effectSpeed - 2f;
+                return cappedSpeed - 2f;
         }
     }
 }
