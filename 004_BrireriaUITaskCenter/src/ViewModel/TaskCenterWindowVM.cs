@@ -132,18 +132,18 @@ namespace Brireria.UI.TaskCenter.ViewModel
         {
             if (message.Data is TableItemIndex index)
             {
-                if (index == 0)
+                if (index == TableItemIndex.All)
                 {
                     // When asked to show All, the panel opens on Running instead whenever any job
                     // is pending, starting, running or cancelling, and falls back to All only when
                     // that filtered view is empty.
                     if (RunningTasksView?.Cast<TaskMetadata>().Count() > 0)
                     {
-                        CurrentTab = 1;
+                        CurrentTab = (int)TableItemIndex.Running;
                     }
                     else
                     {
-                        CurrentTab = 0;
+                        CurrentTab = (int)TableItemIndex.All;
                     }
                 }
                 else
@@ -276,7 +276,7 @@ namespace Brireria.UI.TaskCenter.ViewModel
         {
             // Cancel-all acts only from All or Running and always cancels the whole running view,
             // not the full list.
-            if (CurrentTab == 1 || CurrentTab == 0)
+            if (CurrentTab == (int)TableItemIndex.Running || CurrentTab == (int)TableItemIndex.All)
             {
                 CancelAllCompleteFromView(RunningTasksView);
             }
@@ -298,7 +298,7 @@ namespace Brireria.UI.TaskCenter.ViewModel
         private void OnRetryAllTask(object obj)
         {
             // Retry-all acts only from All or Failed, and always retries just the failed jobs.
-            if (CurrentTab == 2 || CurrentTab == 0)
+            if (CurrentTab == (int)TableItemIndex.Failed || CurrentTab == (int)TableItemIndex.All)
             {
                 RetryAllCompleteFromView(FailedTasksView);
             }
@@ -321,15 +321,15 @@ namespace Brireria.UI.TaskCenter.ViewModel
         /// </summary>
         private void OnDeleteAllTask(object obj)
         {
-            if (CurrentTab == 2)
+            if (CurrentTab == (int)TableItemIndex.Failed)
             {
                 ClearAllCompleteFromView(FailedTasksView);
             }
-            else if (CurrentTab == 3)
+            else if (CurrentTab == (int)TableItemIndex.Completed)
             {
                 ClearAllCompleteFromView(CompletedTasksView);
             }
-            else if (CurrentTab == 0)
+            else if (CurrentTab == (int)TableItemIndex.All)
             {
                 ClearAllCompleteFromView(AllTasksView);
             }
