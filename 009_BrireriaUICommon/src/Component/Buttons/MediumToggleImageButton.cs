@@ -120,8 +120,8 @@ public class MediumToggleImageButton : ToggleButton
     {
         get
         {
-            var cnnPt = (string)GetValue(DurationProperty);
-            return string.IsNullOrEmpty(cnnPt) ? "--:--" : cnnPt;
+            var duration = (string)GetValue(DurationProperty);
+            return string.IsNullOrEmpty(duration) ? "--:--" : duration;
         }
         set => SetValue(DurationProperty, value);
     }
