@@ -249,11 +249,11 @@ public partial class ColorPickerNoUpDown : UserControl
         var value = 1 - Math.Clamp(position.Y / ColorCanvas.ActualHeight,
             0, 1);
         // 根据坐标系变换后的百分比计算RGB颜色
-        var ccc = HsvToRgb(HueSlider.Value, saturation, value);
+        var rgb = HsvToRgb(HueSlider.Value, saturation, value);
         SelectedColor =
-            Color.FromArgb((byte)(Alpha * 255), ccc.R,
-                ccc.G,
-                ccc.B);
+            Color.FromArgb((byte)(Alpha * 255), rgb.R,
+                rgb.G,
+                rgb.B);
 
         UpdateColorPointer();
     }
