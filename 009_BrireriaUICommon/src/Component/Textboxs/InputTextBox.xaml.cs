@@ -93,10 +93,10 @@ namespace Brireria.UI.Common.Component.Textboxs
         {
             if (d is InputTextBox inputTextbox)
             {
-                var cnt = e.NewValue;
-                if (cnt is bool)
+                var newValue = e.NewValue;
+                if (newValue is bool)
                 {
-                    inputTextbox.IsShowError = (bool) cnt;
+                    inputTextbox.IsShowError = (bool) newValue;
                 }
             }
         }
