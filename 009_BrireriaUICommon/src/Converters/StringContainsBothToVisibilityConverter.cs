@@ -29,13 +29,13 @@ namespace Brireria.UI.Common.Converters
 
             try
             {
-                string str1 = values[0]?.ToString(); // QueryText
-                string str2 = values[1]?.ToString(); // UserList
+                string firstText = values[0]?.ToString(); // QueryText
+                string secondText = values[1]?.ToString(); // UserList
 
                 // A null or blank first string counts as not containing the parameter, so an empty
                 // query still lets the result be Visible.
-                bool firstNotContains = string.IsNullOrWhiteSpace(str1) || !str1.Contains(param, StringComparison.OrdinalIgnoreCase);
-                bool secondContains = !string.IsNullOrWhiteSpace(str2) && str2.Contains(param, StringComparison.OrdinalIgnoreCase);
+                bool firstNotContains = string.IsNullOrWhiteSpace(firstText) || !firstText.Contains(param, StringComparison.OrdinalIgnoreCase);
+                bool secondContains = !string.IsNullOrWhiteSpace(secondText) && secondText.Contains(param, StringComparison.OrdinalIgnoreCase);
 
                 return firstNotContains && secondContains ? Visibility.Visible : Visibility.Collapsed;
             }
