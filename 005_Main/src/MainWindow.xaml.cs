@@ -487,9 +487,9 @@ namespace Main
         /// <param name="e"></param>
         private void UIElement_OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (this.DataContext is MainWindowViewModel viewModel3)
+            if (this.DataContext is MainWindowViewModel viewModel)
             {
-                viewModel3.OnHelpAction();
+                viewModel.OnHelpAction();
             }
         }
 
