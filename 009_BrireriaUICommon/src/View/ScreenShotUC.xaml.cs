@@ -49,10 +49,10 @@ namespace Brireria.UI.Common.View
                     {
                         myImageSlider.DefaultLeftIcon = imageSource;
                     }
-                    var imageSource1 = ResourceDictionaryManager.GetResourceObj<ImageSource>("MinVolumeIconDrawingImage");
-                    if (imageSource1 != null)
+                    var minThumbImage = ResourceDictionaryManager.GetResourceObj<ImageSource>("MinVolumeIconDrawingImage");
+                    if (minThumbImage != null)
                     {
-                        myImageSlider.MinThumbImage = imageSource1;
+                        myImageSlider.MinThumbImage = minThumbImage;
                     }
                     textBlock_ScreenShot.Text = ResourceDictionaryManager.GetResource("ScreenShotText_Volume");
                     toolTipPopup.PlacementTarget = button;
@@ -91,10 +91,10 @@ namespace Brireria.UI.Common.View
                     {
                         myImageSlider.DefaultLeftIcon = imageSource;
                     }
-                    var imageSource1 = ResourceDictionaryManager.GetResourceObj<ImageSource>("MinBrightnessIconDrawingImage");
-                    if (imageSource1 != null)
+                    var minThumbImage = ResourceDictionaryManager.GetResourceObj<ImageSource>("MinBrightnessIconDrawingImage");
+                    if (minThumbImage != null)
                     {
-                        myImageSlider.MinThumbImage = imageSource1;
+                        myImageSlider.MinThumbImage = minThumbImage;
                     }
                     textBlock_ScreenShot.Text = ResourceDictionaryManager.GetResource("Control_Light");
                     toolTipPopup.PlacementTarget = button;
