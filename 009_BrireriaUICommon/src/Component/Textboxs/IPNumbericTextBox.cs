@@ -234,13 +234,13 @@ namespace Brireria.UI.Common.Component.Textboxs
             var isDouble = double.TryParse(Text, out value);
             if (isDouble)
             {
-                var flg = SelectionStart;
+                var caretIndex = SelectionStart;
                 // Typed text outside the range is rolled back to the last legal text, and the
                 // caret is put back where it was.
                 if (value > MaxValue || value < MinValue)
                 {
                     Text = lastLegalText;
-                    SelectionStart = flg;
+                    SelectionStart = caretIndex;
                     return;
                 }
 
