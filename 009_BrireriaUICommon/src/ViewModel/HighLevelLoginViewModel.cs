@@ -134,7 +134,7 @@ namespace Brireria.UI.Common.ViewModel
                     // The flag is set before the message is published, so subscribers read the
                     // updated value.
                     CommonAppConfig.IsHighLevelLogin = true;
-                    global::Base.MessageCenter.MessageCenter.Instance.Publish("IsHighLevelLoginMessage", new MessageEventArgs("IsHighLevelLoginMessage", (object)true), DispatcherPriority.DataBind);
+                    global::Base.MessageCenter.MessageCenter.Instance.Publish("IsHighLevelLoginMessage", new MessageEventArgs("IsHighLevelLoginMessage", true), DispatcherPriority.DataBind);
                     // Setting DialogResult closes the dialog; it only works if the view was opened
                     // with ShowDialog.
                     this.view.DialogResult = true;
