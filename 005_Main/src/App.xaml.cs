@@ -127,15 +127,15 @@ namespace Main
                         softVersion = FileManager.ObjectFromFile<SoftVersion>(szIniPath);
                         // If ObjectFromFile returns null, the next access throws. The catch below
                         // then leaves softVersion null, and the version branch is skipped.
-                        string zeroPrefix = ExtractLeadingNumberString(softVersion.VersionCode);
+                        string leadingDigits = ExtractLeadingNumberString(softVersion.VersionCode);
                         // A code with fewer than 9 leading digits is only logged, and parsing
                         // still goes ahead.
-                        if (string.IsNullOrEmpty(softVersion.VersionCode) || zeroPrefix.Length < 9)
+                        if (string.IsNullOrEmpty(softVersion.VersionCode) || leadingDigits.Length < 9)
                         {
                             NLogHelper.LogError("App Version Code is error "+ softVersion.VersionCode);
                         }
                         // If parsing fails, VersionCodeInt keeps whatever value the file gave it.
-                        if (long.TryParse(zeroPrefix, out long number))
+                        if (long.TryParse(leadingDigits, out long number))
                         {
                             softVersion.VersionCodeInt = number;
                         }
