@@ -275,14 +275,14 @@ namespace Brireria.UI.TaskCenter.ViewModel
                 };
 
                 // 获取动态资源颜色
-                var cm = ResourceDictionaryManager.GetResourceObj<SolidColorBrush>("ThemeColor6");
-                if(cm == null)
+                var baseBrush = ResourceDictionaryManager.GetResourceObj<SolidColorBrush>("ThemeColor6");
+                if(baseBrush == null)
                 {
                     // Falls back to light gray so the bar still draws when the theme resource is
                     // absent.
-                    cm = new SolidColorBrush(Colors.LightGray);
+                    baseBrush = new SolidColorBrush(Colors.LightGray);
                 }
-                var baseColor = cm.Color;
+                var baseColor = baseBrush.Color;
                 // Example: a progress of 37 gives a stop at 0.37, so the left 37% of the width is
                 // filled.
                 double progressStop = progress / 100.0;
