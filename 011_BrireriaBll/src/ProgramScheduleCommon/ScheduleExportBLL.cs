@@ -179,13 +179,13 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 // on the callback firing synchronously inside CopyFileToDesPath.
                 ResultStatus fileResult = ImportExportShared.CopyFileToDesPath(url, destFile, (Action<double>)(fileCopyProgress =>
                 {
-                    double num1 = fileCopyProgress / 100.0;
+                    double fileFraction = fileCopyProgress / 100.0;
                     double progressBase = progressPerFile;
-                    double num2 = num1 * progressBase;
+                    double currentFileProgress = fileFraction * progressBase;
                     // Overall percent = files already done plus the fraction of the current one.
                     // Example: 4 files gives 25 per file, so the third file (countIndex 2) at 40%
                     // reports 2*25 + 0.4*25 = 60.
-                    int progress = (int)((double)countIndex * progressPerFile + num2);
+                    int progress = (int)((double)countIndex * progressPerFile + currentFileProgress);
                     Action<ProgressStatus, int, string>? updateProgress2 = updateProgress;
                     if (updateProgress2 == null)
                         return;
