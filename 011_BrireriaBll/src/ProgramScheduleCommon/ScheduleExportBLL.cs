@@ -254,27 +254,27 @@ namespace Brireria.Bll.ProgramScheduleCommon
             USBProgramJsonModel jsonFileData = ScheduleExportBLL.GetJsonFileData(commandFilePath);
             if (jsonFileData == null)
                 return false;
-            bool flag3;
-            bool flag4;
+            bool isImport;
+            bool isOverride;
             // Without play mode, both import and override are cleared. In play mode, import is
             // forced on and override follows copymode.
             if (!playmode)
             {
-                flag3 = false;
-                flag4 = false;
+                isImport = false;
+                isOverride = false;
             }
             else
             {
-                flag3 = true;
-                flag4 = copymode;
+                isImport = true;
+                isOverride = copymode;
             }
             // Every entry is marked IsPlay, but SaveJsonFile with isDefault then reduces this to
             // the first entry's Identifier. In practice only that program is set to play.
             foreach (ProgramInfo programInfo in jsonFileData.ProgramInfos)
             {
                 programInfo.IsPlay = true;
-                programInfo.IsImport = flag3;
-                programInfo.IsOverride = flag4;
+                programInfo.IsImport = isImport;
+                programInfo.IsOverride = isOverride;
             }
             // A null password adds no credentials. An empty string still adds an "admin" entry.
             // Each call appends, so repeated calls add duplicate entries.
