@@ -215,17 +215,17 @@ namespace Brireria.Bll.ProgramScheduleCommon
         {
             USBProgramJsonModel? existingModel = File.Exists(commandFilePath) ? ScheduleExportBLL.GetJsonFileData(commandFilePath) : null;
             USBProgramJsonModel programJsonModel = existingModel != null && existingModel.ProgramInfos != null ? existingModel : new USBProgramJsonModel();
-            string str = "ScheduleThumb.png";
+            string thumbnailName = "ScheduleThumb.png";
             // The model starts from any existing command file at commandFilePath, so an earlier
             // entry with the same name is replaced while other schedules' entries are kept.
-            ProgramInfo programInfo1 = programJsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.Name == scheduleData.Name));
-            if (programInfo1 != null)
-                programJsonModel.ProgramInfos.Remove(programInfo1);
+            ProgramInfo existingProgramInfo = programJsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.Name == scheduleData.Name));
+            if (existingProgramInfo != null)
+                programJsonModel.ProgramInfos.Remove(existingProgramInfo);
             // When no hash is available, the schedule's Uuid is used so the entry still carries an
             // identifier.
             if (string.IsNullOrWhiteSpace(identifier))
                 identifier = scheduleData.Uuid.ToString();
-            ProgramInfo programInfo2 = new ProgramInfo()
+            ProgramInfo newProgramInfo = new ProgramInfo()
             {
                 Name = scheduleData.Name,
                 Identifier = identifier,
@@ -233,11 +233,11 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 IsImport = true,
                 Size = scheduleData.FileSize,
                 Url = scheduleData.Name,
-                ThumbnailName = str,
+                ThumbnailName = thumbnailName,
                 Version = "2.0"
             };
             // Put first, so SetUDiskPlayCommandFile picks this schedule to play, not an earlier one.
-            programJsonModel.ProgramInfos.Insert(0, programInfo2);
+            programJsonModel.ProgramInfos.Insert(0, newProgramInfo);
             ScheduleExportBLL.SaveJsonFile(programJsonModel, commandFilePath, true);
         }
 
