@@ -124,8 +124,8 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 NLogHelper.LogError("CreateScheduleJsonFile planlistData == null", (Exception)null, nameof(CreateScheduleJsonFile));
                 return false;
             }
-            string path2 = convertToJsonFile.ExportConvertProtocolToFile(planlist, folderPath);
-            jsonFileMd5 = FileManager.GetMD5WithFilePath(path2, false);
+            string planlistFilePath = convertToJsonFile.ExportConvertProtocolToFile(planlist, folderPath);
+            jsonFileMd5 = FileManager.GetMD5WithFilePath(planlistFilePath, false);
             return true;
         }
 
