@@ -304,20 +304,20 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 ProgramInfo programInfo = jsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.IsPlay));
                 if (programInfo != null)
                 {
-                    foreach (ProgramInfo programInfo1 in jsonModel.ProgramInfos)
+                    foreach (ProgramInfo entry in jsonModel.ProgramInfos)
                     {
-                        programInfo1.IsPlay = false;
-                        if (programInfo1.Identifier == programInfo.Identifier)
-                            programInfo1.IsPlay = true;
+                        entry.IsPlay = false;
+                        if (entry.Identifier == programInfo.Identifier)
+                            entry.IsPlay = true;
                     }
                 }
                 else
                     jsonModel.ProgramInfos[0].IsPlay = true;
             }
-            string s = string.Empty;
+            string json = string.Empty;
             try
             {
-                s = iJsonConvert.SerializeObject((object)jsonModel, Formatting.Indented);
+                json = iJsonConvert.SerializeObject((object)jsonModel, Formatting.Indented);
             }
             catch (Exception ex)
             {
@@ -326,8 +326,8 @@ namespace Brireria.Bll.ProgramScheduleCommon
             // The command file is stored as Base64 of the UTF-8 JSON. Readers must go through
             // ObjectFromFileByBase64. If serialization throws, the empty string is encoded and
             // written anyway.
-            string str = Convert.ToBase64String(Encoding.UTF8.GetBytes(s));
-            return FileManager.WriteToFile(commandFilePath, str);
+            string base64Json = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
+            return FileManager.WriteToFile(commandFilePath, base64Json);
         }
 
         private static bool IsExsitProgram(string name, string commandFilePath)
