@@ -43,8 +43,7 @@ namespace PingBoss
 
         public bool DownLoadResponse(string desFilePath, string url)
         {
-            var result = _httpClientbase.DownLoadFile(desFilePath, url);
-            return result;
+            return _httpClientbase.DownLoadFile(desFilePath, url);
         }
     }
 }
