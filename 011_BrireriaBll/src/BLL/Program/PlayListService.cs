@@ -101,8 +101,7 @@ public class PlayListService : Brireria.Base.Utils.Models.NormalSingleton<PlayLi
         lock (_lock)
         {
             // 保存节目信息到数据库
-            bool updateResult = PlayListManager.Instance.ModifyPlayList(data);
-            return updateResult;
+            return PlayListManager.Instance.ModifyPlayList(data);
         }
     }
 
@@ -526,8 +525,7 @@ public class PlayListService : Brireria.Base.Utils.Models.NormalSingleton<PlayLi
             }
 
             //更新节目的数据
-            bool result = UpdatePlayList(playListData);
-            return result;
+            return UpdatePlayList(playListData);
         }
         else
         {
