@@ -193,7 +193,7 @@ namespace Brireria.Bll.Device.Maintenance
                 // 升级是否超时
                 long timeOutProgress = 0;
                 // One tick per second, capped at 1200 ticks, which is about 20 minutes.
-                while (_isUploading && timeOutProgress < 1200)
+                while (_isUploading && timeOutProgress < UPGRADE_TIMEOUT)
                 {
                     ReportUpProgress(upgradeCallback, ref currentProgress, totalProgress, isOnlineTrigger);
                     timeOutProgress++;
@@ -203,7 +203,7 @@ namespace Brireria.Bll.Device.Maintenance
                 NLogHelper.LogInfo(LogModuleType.RemoteControl, $"{_deviceModel.Sn} 升级超时检测结果 timeOutProgress {timeOutProgress} _isUploading {_isUploading}");
 
                 // 超时1200s 还没有结果，还认为失败
-                if (timeOutProgress == 1200)
+                if (timeOutProgress == UPGRADE_TIMEOUT)
                 {
                     upgradeCallback(UpgradeState.UpgradeFailed, null);
                 }
