@@ -358,15 +358,15 @@ namespace Brireria.Bll.Device
         /// </summary>
         private void CheckMobileNetStatus(Core.Device.Control.NetWork.model.MobileNetStatus mobileNetStatus, bool isEntitySim, ref Model.FourG.MobileNetworkStatus mobileNetworkStatus)
         {
-            if (mobileNetStatus.State == 1)
+            if (mobileNetStatus.State == MOBILENETSTATUS_NORMAL)
             {
                 mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.EntitySimSuccess : Model.FourG.MobileNetworkStatus.SoftSimSuccess;
             }
-            else if (mobileNetStatus.State == 2)
+            else if (mobileNetStatus.State == MOBILENETSTATUS_ABNORMAL)
             {
                 mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.EntitySimUnknown : Model.FourG.MobileNetworkStatus.SoftSimUnknown;
             }
-            else if (mobileNetStatus.State == 0)
+            else if (mobileNetStatus.State == MOBILENETSTATUS_UNKNOWN)
             {
                 mobileNetworkStatus = isEntitySim ? Model.FourG.MobileNetworkStatus.EntitySimFailed : Model.FourG.MobileNetworkStatus.SoftSimFailed;
             }
