@@ -47,8 +47,8 @@ namespace Brireria.Bll.ProgramScheduleCommon
             if (isPlay)
             {
                 BaseConvertProtocol baseConvertProtocol = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal);
-                foreach (PlayListData playListDataList in playListDataLists)
-                    baseConvertProtocol.PointToPointConverter(playListDataList, deviceModel);
+                foreach (PlayListData playListData in playListDataLists)
+                    baseConvertProtocol.PointToPointConverter(playListData, deviceModel);
             }
             List<DesUnit> desUnitList = new List<DesUnit>();
             string jsonFileMd5 = string.Empty;
