@@ -177,7 +177,7 @@ namespace Brireria.Base.Network.Tcp
 				byte[] recvBuffer = new byte[_recvBufferSize];
 				_recvThread = new Thread(delegate ()
 				{
-					int num2;
+					int bytesRead;
 					while (true)
 					{
 						try
@@ -192,22 +192,22 @@ namespace Brireria.Base.Network.Tcp
 								Thread.Sleep(500);
 								continue;
 							}
-							num2 = 0;
+							bytesRead = 0;
 							if (_isPrivate)
 							{
-								num2 = ((_sslStream == null) ? (-1) : _sslStream.Read(recvBuffer, 0, _recvBufferSize));
+								bytesRead = ((_sslStream == null) ? (-1) : _sslStream.Read(recvBuffer, 0, _recvBufferSize));
 								
 							}
 							else
 							{
-								num2 = _tcpClient.GetStream().Read(recvBuffer, 0, _recvBufferSize);
+								bytesRead = _tcpClient.GetStream().Read(recvBuffer, 0, _recvBufferSize);
 							}
-							if (num2 > 0)
+							if (bytesRead > 0)
 							{
-								OnReceived(recvBuffer, 0, num2);
+								OnReceived(recvBuffer, 0, bytesRead);
 								continue;
 							}
-							if (num2 == 0)
+							if (bytesRead == 0)
 							{
 								NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "the session elegently quit.");
 								break;
@@ -215,9 +215,9 @@ namespace Brireria.Base.Network.Tcp
 							NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "the session crudely quit.");
 							break;
 						}
-						catch (Exception ex2)
+						catch (Exception ex)
 						{
-							NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "TcpSession Exception:" + ex2.Message + ";" + ex2.StackTrace);
+							NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "TcpSession Exception:" + ex.Message + ";" + ex.StackTrace);
 							break;
 						}
 					}
