@@ -234,32 +234,32 @@ namespace Brireria.Base.Network.Tcp
 
 		private int recvProc(byte[] buffer, int offset, int count)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = count;
+			int consumed = 0;
+			int remaining = 0;
+			int copyLength = 0;
+			int totalCount = count;
 			try
 			{
 				while (count > 0)
 				{
-					num2 = num4 - num;
-					num3 = ((_needSize <= num2) ? _needSize : num2);
+					remaining = totalCount - consumed;
+					copyLength = ((_needSize <= remaining) ? _needSize : remaining);
 					if (_recvBuffer != null)
 					{
-						Array.Copy(buffer, offset + num, _recvBuffer, _wrOffset, num3);
+						Array.Copy(buffer, offset + consumed, _recvBuffer, _wrOffset, copyLength);
 					}
-					int num5 = ((count > _needSize) ? _needSize : count);
-					num += num5;
-					_wrOffset += num5;
+					int chunkLength = ((count > _needSize) ? _needSize : count);
+					consumed += chunkLength;
+					_wrOffset += chunkLength;
 					switch (_recvState)
 					{
 						case RecvState.RecvHeader:
-							_needSize -= num5;
+							_needSize -= chunkLength;
 							if (_needSize == 0 && _recvBuffer != null)
 							{
-								short num6 = MiscHelper.CheckSum(_recvBuffer, 0, 22);
-								short num7 = BitConverter.ToInt16(_recvBuffer, 22);
-								if (num6 == num7)
+								short computedCheckSum = MiscHelper.CheckSum(_recvBuffer, 0, 22);
+								short receivedCheckSum = BitConverter.ToInt16(_recvBuffer, 22);
+								if (computedCheckSum == receivedCheckSum)
 								{
 									_sequence = BitConverter.ToInt32(_recvBuffer, 4);
 									_type = BitConverter.ToInt16(_recvBuffer, 8);
@@ -272,7 +272,7 @@ namespace Brireria.Base.Network.Tcp
 										{
 											NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "UDSProtocol::rcvProc() _dataLen bugs:" + _dataLen);
 											Close();
-											return num;
+											return consumed;
 										}
 										_wrOffset = 0;
 										_needSize = _dataLen;
@@ -287,14 +287,14 @@ namespace Brireria.Base.Network.Tcp
 								}
 								else
 								{
-									NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, $"recvProc header check failed:{num6};{num7};{_tcpClient.ToString()}");
+									NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, $"recvProc header check failed:{computedCheckSum};{receivedCheckSum};{_tcpClient.ToString()}");
 									_needSize = 24;
 									_wrOffset = 0;
 								}
 							}
 							break;
 						case RecvState.RecvData:
-							_needSize -= num5;
+							_needSize -= chunkLength;
 							if (_needSize != 0)
 							{
 								break;
@@ -309,14 +309,14 @@ namespace Brireria.Base.Network.Tcp
 							NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "UDSProtocol::rcvProc() default case shouldn't happened.\n");
 							break;
 					}
-					count -= num5;
+					count -= chunkLength;
 				}
 			}
 			catch (Exception ex)
 			{
 				NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, $"recvProc Exception:{ex.Message};{ex.StackTrace};");
 			}
-			return num;
+			return consumed;
 		}
 
 		public void Close()
