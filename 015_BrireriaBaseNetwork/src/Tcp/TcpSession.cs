@@ -143,25 +143,25 @@ namespace Brireria.Base.Network.Tcp
 
 		public int SendPacket(int sequence, short what, short param1, int param2, byte[] buffer, int offset, int count)
 		{
-			byte[] array;
+			byte[] packet;
 			if (count > 0)
 			{
-				array = new byte[count + 24];
-				Array.Copy(buffer, offset, array, 24, count);
+				packet = new byte[count + 24];
+				Array.Copy(buffer, offset, packet, 24, count);
 			}
 			else
 			{
-				array = new byte[24];
+				packet = new byte[24];
 			}
-			XBitConverter.IntToBytes(array, 0, 1313822273);
-			XBitConverter.IntToBytes(array, 4, sequence);
-			XBitConverter.ShortToBytes(array, 8, what);
-			XBitConverter.ShortToBytes(array, 10, param1);
-			XBitConverter.IntToBytes(array, 12, param2);
-			XBitConverter.IntToBytes(array, 16, count);
-			short value = MiscHelper.CheckSum(array, 0, 22);
-			XBitConverter.ShortToBytes(array, 22, value);
-			return send(array, 0, count + 24);
+			XBitConverter.IntToBytes(packet, 0, 1313822273);
+			XBitConverter.IntToBytes(packet, 4, sequence);
+			XBitConverter.ShortToBytes(packet, 8, what);
+			XBitConverter.ShortToBytes(packet, 10, param1);
+			XBitConverter.IntToBytes(packet, 12, param2);
+			XBitConverter.IntToBytes(packet, 16, count);
+			short value = MiscHelper.CheckSum(packet, 0, 22);
+			XBitConverter.ShortToBytes(packet, 22, value);
+			return send(packet, 0, count + 24);
 		}
 
 		protected virtual void OnPacketReceived(int sequence, short type, short what, int arg, byte[] buffer, int offset, int count)
