@@ -29,7 +29,7 @@ namespace Brireria.Base.Network.Tcp
 
 		private int _wrOffset;
 
-		private int _needSize = 24;
+		private int _needSize = MiscHelper.PACKET_HEADER_SIZE;
 
 		private int _sequence;
 
@@ -146,14 +146,14 @@ namespace Brireria.Base.Network.Tcp
 			byte[] packet;
 			if (count > 0)
 			{
-				packet = new byte[count + 24];
-				Array.Copy(buffer, offset, packet, 24, count);
+				packet = new byte[count + MiscHelper.PACKET_HEADER_SIZE];
+				Array.Copy(buffer, offset, packet, MiscHelper.PACKET_DATA_OFFSET, count);
 			}
 			else
 			{
-				packet = new byte[24];
+				packet = new byte[MiscHelper.PACKET_HEADER_SIZE];
 			}
-			XBitConverter.IntToBytes(packet, 0, 1313822273);
+			XBitConverter.IntToBytes(packet, 0, MiscHelper.PACKET_FLAG);
 			XBitConverter.IntToBytes(packet, 4, sequence);
 			XBitConverter.ShortToBytes(packet, 8, what);
 			XBitConverter.ShortToBytes(packet, 10, param1);
@@ -161,7 +161,7 @@ namespace Brireria.Base.Network.Tcp
 			XBitConverter.IntToBytes(packet, 16, count);
 			short value = MiscHelper.CheckSum(packet, 0, 22);
 			XBitConverter.ShortToBytes(packet, 22, value);
-			return send(packet, 0, count + 24);
+			return send(packet, 0, count + MiscHelper.PACKET_HEADER_SIZE);
 		}
 
 		protected virtual void OnPacketReceived(int sequence, short type, short what, int arg, byte[] buffer, int offset, int count)
@@ -172,7 +172,7 @@ namespace Brireria.Base.Network.Tcp
 		{
 			if (_isConnected)
 			{
-				_recvHeadBuffer = new byte[24];
+				_recvHeadBuffer = new byte[MiscHelper.PACKET_HEADER_SIZE];
 				_recvBuffer = _recvHeadBuffer;
 				byte[] recvBuffer = new byte[_recvBufferSize];
 				_recvThread = new Thread(delegate ()
@@ -268,7 +268,7 @@ namespace Brireria.Base.Network.Tcp
 									_dataLen = BitConverter.ToInt32(_recvBuffer, 16);
 									if (_dataLen > 0)
 									{
-										if (_dataLen > 10485760)
+										if (_dataLen > MiscHelper.PACKET_DATA_MAX_SIZE)
 										{
 											NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, "UDSProtocol::rcvProc() _dataLen bugs:" + _dataLen);
 											Close();
@@ -280,7 +280,7 @@ namespace Brireria.Base.Network.Tcp
 										_recvBuffer = new byte[_dataLen];
 										break;
 									}
-									_needSize = 24;
+									_needSize = MiscHelper.PACKET_HEADER_SIZE;
 									_wrOffset = 0;
 									_recvBuffer = _recvHeadBuffer;
 									OnPacketReceived(_sequence, _type, _what, _arg, null, 0, 0);
@@ -288,7 +288,7 @@ namespace Brireria.Base.Network.Tcp
 								else
 								{
 									NLogHelper.LogInfo(LogModuleType.TRANSFERFILE, $"recvProc header check failed:{computedCheckSum};{receivedCheckSum};{_tcpClient.ToString()}");
-									_needSize = 24;
+									_needSize = MiscHelper.PACKET_HEADER_SIZE;
 									_wrOffset = 0;
 								}
 							}
@@ -301,7 +301,7 @@ namespace Brireria.Base.Network.Tcp
 							}
 							OnPacketReceived(_sequence, _type, _what, _arg, _recvBuffer, 0, _dataLen);
 							_recvBuffer = _recvHeadBuffer;
-							_needSize = 24;
+							_needSize = MiscHelper.PACKET_HEADER_SIZE;
 							_wrOffset = 0;
 							_recvState = RecvState.RecvHeader;
 							break;
