@@ -54,36 +54,36 @@ namespace Brireria.Base.Network.Tcp
 
 		public StringRequest(short what, byte action, byte type, short arg, string text, StringRequestResult onSuccess, StringRequestResult onError)
 		{
-			byte[] array = null;
+			byte[] data = null;
 			int length = 0;
 			if (!string.IsNullOrEmpty(text))
 			{
-				array = Encoding.UTF8.GetBytes(text);
-				if (array != null)
+				data = Encoding.UTF8.GetBytes(text);
+				if (data != null)
 				{
-					length = array.Length;
+					length = data.Length;
 				}
 			}
 			_successResult = onSuccess;
 			_errorResult = onError;
-			_request = new Request(what, action, type, arg, array, length, onSuccessResult, onErrorResult);
+			_request = new Request(what, action, type, arg, data, length, onSuccessResult, onErrorResult);
 		}
 
 		public StringRequest(int destination, short ptype, short what, byte type, byte action, string text, StringRequestResult onSuccess, StringRequestResult onError)
 		{
-			byte[] array = null;
+			byte[] data = null;
 			int length = 0;
 			if (!string.IsNullOrEmpty(text))
 			{
-				array = Encoding.UTF8.GetBytes(text);
-				if (array != null)
+				data = Encoding.UTF8.GetBytes(text);
+				if (data != null)
 				{
-					length = array.Length;
+					length = data.Length;
 				}
 			}
 			_successResult = onSuccess;
 			_errorResult = onError;
-			_request = new Request(destination, what, action, type, array, length, onSuccessResult, onErrorResult);
+			_request = new Request(destination, what, action, type, data, length, onSuccessResult, onErrorResult);
 		}
 
 		private void onSuccessResult(NetworkResponse response)
