@@ -111,16 +111,16 @@ namespace Brireria.Base.Network.Tcp
 		{
 			mLocalHostResult = localHostResult;
 			ConnectionInfo connectionInfo = new ConnectionInfo("localhost", 16613);
-			string text = "root";
-			SessionWrapper sessionWrapper = GetSessionWrapper(text);
+			string sn = "root";
+			SessionWrapper sessionWrapper = GetSessionWrapper(sn);
 			if (sessionWrapper == null)
 			{
 				try
 				{
-					NetworkSession networkSession = new NetworkSession(text, DidSessionConnected, DidSessionError, null, autoReceivingData: true, isPrivate: false);
-					AddSessionWrapper(text, new SessionWrapper(networkSession, connectionInfo));
-					NLogHelper.LogDebug("new session" + text, nameof(ConnectLocalAsync));
-					networkSession.Tag = new ConnectionWrapper(text, connectionInfo);
+					NetworkSession networkSession = new NetworkSession(sn, DidSessionConnected, DidSessionError, null, autoReceivingData: true, isPrivate: false);
+					AddSessionWrapper(sn, new SessionWrapper(networkSession, connectionInfo));
+					NLogHelper.LogDebug("new session" + sn, nameof(ConnectLocalAsync));
+					networkSession.Tag = new ConnectionWrapper(sn, connectionInfo);
 					networkSession.AsyncConnnectTo(connectionInfo.IpAddress, connectionInfo.Port);
 					return;
 				}
@@ -130,8 +130,8 @@ namespace Brireria.Base.Network.Tcp
 					return;
 				}
 			}
-			ConnectionWrapper obj = sessionWrapper.Session.Tag as ConnectionWrapper;
-			mDidConnected?.Invoke(obj?.Sn, obj?.ConnectionInfo);
+			ConnectionWrapper connectionWrapper = sessionWrapper.Session.Tag as ConnectionWrapper;
+			mDidConnected?.Invoke(connectionWrapper?.Sn, connectionWrapper?.ConnectionInfo);
 			mLocalHostResult?.Invoke(obj: true);
 		}
 
