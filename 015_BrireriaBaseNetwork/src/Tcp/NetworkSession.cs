@@ -111,23 +111,23 @@ namespace Brireria.Base.Network.Tcp
                 }
                 catch (System.Net.Sockets.SocketException ex)
                 {
-                    detailDescription = new DetailDescription((String)ex.ToString(), DetailDescription.DD_ESOCKET);
+                    detailDescription = new DetailDescription(ex.ToString(), DetailDescription.DD_ESOCKET);
                 }
                 catch (AlreadyDoneException ex)
                 {
-                    detailDescription = new DetailDescription((String)ex.ToString(), DetailDescription.DD_EALREADY_CONNECTED);
+                    detailDescription = new DetailDescription(ex.ToString(), DetailDescription.DD_EALREADY_CONNECTED);
                 }
                 catch (ObjectDisposedException ex)
                 {
-                    detailDescription = new DetailDescription((String)ex.ToString(), DetailDescription.DD_ECONNECTION);
+                    detailDescription = new DetailDescription(ex.ToString(), DetailDescription.DD_ECONNECTION);
                 }
                 catch (AuthenticationException ex)
                 {
-                    detailDescription = new DetailDescription((string)ex.ToString(), DetailDescription.DD_EAUTHENTICATION);
+                    detailDescription = new DetailDescription(ex.ToString(), DetailDescription.DD_EAUTHENTICATION);
                 }
                 catch (Exception ex)
                 {
-                    detailDescription = new DetailDescription((string)ex.ToString(), DetailDescription.DD_EAUTHENTICATION);
+                    detailDescription = new DetailDescription(ex.ToString(), DetailDescription.DD_EAUTHENTICATION);
                 }
                 // The check runs twice on purpose of separate logs: the first always logs a
                 // failure; the second releases heartbeat resources and reports only when an error
