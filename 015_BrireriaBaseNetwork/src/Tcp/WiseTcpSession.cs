@@ -17,13 +17,13 @@ namespace Brireria.Base.Network.Tcp
 		{
 			switch (type)
 			{
-			case 20559:
+			case WHAT_POST:
 				OnPost(sequence, what, arg, buffer, offset, count);
 				break;
-			case 21072:
+			case WHAT_REPONSE:
 				OnResponse(sequence, what, arg, buffer, offset, count);
 				break;
-			case 21073:
+			case WHAT_REQUEST:
 				OnRequest(sequence, what, arg, buffer, offset, count);
 				break;
 			}
@@ -43,32 +43,32 @@ namespace Brireria.Base.Network.Tcp
 
 		public int Request(int sequence, short what, int arg1)
 		{
-			return SendPacket(sequence, 21073, what, arg1, null, 0, 0);
+			return SendPacket(sequence, WHAT_REQUEST, what, arg1, null, 0, 0);
 		}
 
 		public int Request(int sequence, short what, int arg1, byte[] buffer, int offset, int count)
 		{
-			return SendPacket(sequence, 21073, what, arg1, buffer, offset, count);
+			return SendPacket(sequence, WHAT_REQUEST, what, arg1, buffer, offset, count);
 		}
 
 		public int Post(int sequence, short what, int arg1)
 		{
-			return SendPacket(sequence, 20559, what, arg1, null, 0, 0);
+			return SendPacket(sequence, WHAT_POST, what, arg1, null, 0, 0);
 		}
 
 		public int Post(int sequence, short what, int arg1, byte[] buffer, int offset, int count)
 		{
-			return SendPacket(sequence, 20559, what, arg1, buffer, offset, count);
+			return SendPacket(sequence, WHAT_POST, what, arg1, buffer, offset, count);
 		}
 
 		public int Response(int sequence, short what, int arg1)
 		{
-			return SendPacket(sequence, 21072, what, arg1, null, 0, 0);
+			return SendPacket(sequence, WHAT_REPONSE, what, arg1, null, 0, 0);
 		}
 
 		public int Response(int sequence, short what, int arg1, byte[] buffer, int offset, int count)
 		{
-			return SendPacket(sequence, 21072, what, arg1, buffer, offset, count);
+			return SendPacket(sequence, WHAT_REPONSE, what, arg1, buffer, offset, count);
 		}
 	}
 
