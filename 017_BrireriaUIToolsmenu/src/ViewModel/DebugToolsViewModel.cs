@@ -1163,8 +1163,8 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                     using (var tempZipStream = File.OpenRead(tempZipPath))
                     using (var archive = new ZipArchive(tempZipStream, ZipArchiveMode.Read))
                     {
-                        int processedEntries = archive.Entries.Count;
-                        int index2 = 0;
+                        int totalEntries = archive.Entries.Count;
+                        int copiedEntries = 0;
                         // 计数器
                         foreach (var entry in archive.Entries)
                         {
@@ -1174,11 +1174,11 @@ namespace Brireria.UI.Toolsmenu.ViewModel
                                 entryStream.CopyTo(destinationStream);
                             }
                             await Task.Delay(5);
-                            index2++;
+                            copiedEntries++;
                             // The second pass fills 40–100. For example, with 8 entries, 2 copied
                             // gives (int)(0.25 * 0.60 * 100) + 40 = 55. The last entry lands
                             // exactly on 100.
-                            DownLoadingViplexExpressPercent = (int)(((double)index2 / processedEntries) * 0.60 * 100)+40;
+                            DownLoadingViplexExpressPercent = (int)(((double)copiedEntries / totalEntries) * 0.60 * 100)+40;
                             NLogHelper.LogDebug($"下载上位机日志，压缩文件，进度: {DownLoadingViplexExpressPercent}%");
                         }
                     }
