@@ -41,11 +41,11 @@ namespace Brireria.Base.Network.Udp
                                                      select o;
                 foreach (NetworkInterface item in wlan)
                 {
-                    foreach (UnicastIPAddressInformation item2 in from o in item.GetIPProperties().UnicastAddresses
+                    foreach (UnicastIPAddressInformation address in from o in item.GetIPProperties().UnicastAddresses
                                                         where o.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(o.Address)
                                                         select o)
                     {
-                        networkTypeAndIp.Add(NetworkType.Wifi, item2);
+                        networkTypeAndIp.Add(NetworkType.Wifi, address);
                     }
                 }
             }
@@ -70,7 +70,7 @@ namespace Brireria.Base.Network.Udp
         /// </remarks>
         public static string GetLiveBroadcastAddress(string ip, string subnet)
         {
-            StringBuilder sb2 = new StringBuilder();
+            StringBuilder octetBits = new StringBuilder();
             StringBuilder sb = new StringBuilder();
             string[] ips = ip.Split('.');
             string[] subnets = subnet.Split('.');
@@ -81,15 +81,15 @@ namespace Brireria.Base.Network.Udp
                 for (int j = 0; j < 8; j++)
                 {
                     int live = int.Parse(ips[i][j].ToString()) & int.Parse(subnets[i][j].ToString());
-                    sb2.Append((subnets[i][j] == '0') ? 1 : live);
+                    octetBits.Append((subnets[i][j] == '0') ? 1 : live);
                 }
-                sb.Append(Convert.ToInt32(sb2.ToString(), 2));
+                sb.Append(Convert.ToInt32(octetBits.ToString(), 2));
                 // The separator and buffer reset happen only for the first three octets, so input
                 // with more than four parts runs the bits of later octets together.
                 if (i < 3)
                 {
                     sb.Append('.');
-                    sb2.Clear();
+                    octetBits.Clear();
                 }
             }
             return sb.ToString();
