@@ -16,11 +16,11 @@ public static class WaitForFlag
 	/// </summary>
 	public static bool WaitForSomeFlag(params int[] flags)
 	{
-		var num = 0;
-		while (num < AsynchronousWaitingTimes)
+		var waitCount = 0;
+		while (waitCount < AsynchronousWaitingTimes)
 		{
 			Thread.Sleep(AsynchronousWaitingStep);
-			num++;
+			waitCount++;
 			var af = false;
 			foreach (var f in flags)
 			{
@@ -39,11 +39,11 @@ public static class WaitForFlag
 
 	public static bool WaitForSomeFlagNoDoEvents(int key,ref int flag ,int asynchronousWaitingStep=100,int asynchronousWaitingTimes=100)
 	{
-		var num = 0;
-		while (num < asynchronousWaitingTimes)
+		var waitCount = 0;
+		while (waitCount < asynchronousWaitingTimes)
 		{
 			Thread.Sleep(asynchronousWaitingStep);
-			num++;
+			waitCount++;
 			// ref lets each check read the caller's current value. A flag that has moved past key
 			// ends the wait early with false.
 			if (flag == key)
@@ -60,11 +60,11 @@ public static class WaitForFlag
 
 	public static bool WaitForSomeFlag(int key, ref int flag, int asynchronousWaitingStep=100, int asynchronousWaitingTimes=100)
 	{
-		var num = 0;
-		while (num < asynchronousWaitingTimes)
+		var waitCount = 0;
+		while (waitCount < asynchronousWaitingTimes)
 		{
 			Thread.Sleep(asynchronousWaitingStep);
-			num++;
+			waitCount++;
 			if (flag == key)
 			{
 				return true;
@@ -79,11 +79,11 @@ public static class WaitForFlag
 
 	public static bool WaitForSomeFlag(ref int key, ref int flag, int asynchronousWaitingStep=100, int asynchronousWaitingTimes=100)
 	{
-		var num = 0;
-		while (num < asynchronousWaitingTimes)
+		var waitCount = 0;
+		while (waitCount < asynchronousWaitingTimes)
 		{
 			Thread.Sleep(asynchronousWaitingStep);
-			num++;
+			waitCount++;
 			if (flag == key)
 			{
 				return true;
@@ -98,11 +98,11 @@ public static class WaitForFlag
 
 	public static bool WaitForSomeFlag(int key, ref int flag)
 	{
-		var num = 0;
-		while (num < AsynchronousWaitingTimes)
+		var waitCount = 0;
+		while (waitCount < AsynchronousWaitingTimes)
 		{
 			Thread.Sleep(AsynchronousWaitingStep);
-			num++;
+			waitCount++;
 			if (flag == key)
 			{
 				return true;
@@ -125,11 +125,11 @@ public static class WaitForFlag
 
 	public static bool WaitForSomeFlag(ref List<int> flags)
 	{
-		var num = 0;
-		while (num < AsynchronousWaitingTimes)
+		var waitCount = 0;
+		while (waitCount < AsynchronousWaitingTimes)
 		{
 			Thread.Sleep(AsynchronousWaitingStep);
-			num++;
+			waitCount++;
 			var af = false;
 			foreach (var f in flags)
 			{
