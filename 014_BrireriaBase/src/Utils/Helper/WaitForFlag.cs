@@ -21,15 +21,15 @@ public static class WaitForFlag
 		{
 			Thread.Sleep(AsynchronousWaitingStep);
 			waitCount++;
-			var af = false;
+			var anyNotSet = false;
 			foreach (var f in flags)
 			{
 				if (f != 1)
 				{
-					af = true;
+					anyNotSet = true;
 				}
 			}
-			if (!af)
+			if (!anyNotSet)
 			{
 				return true;
 			}
@@ -130,15 +130,15 @@ public static class WaitForFlag
 		{
 			Thread.Sleep(AsynchronousWaitingStep);
 			waitCount++;
-			var af = false;
+			var anyNotSet = false;
 			foreach (var f in flags)
 			{
 				if (f != 1)
 				{
-					af = true;
+					anyNotSet = true;
 				}
 			}
-			if (!af)
+			if (!anyNotSet)
 			{
 				return true;
 			}
