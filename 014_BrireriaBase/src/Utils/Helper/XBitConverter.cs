@@ -68,8 +68,7 @@ public static class XBitConverter
         {
             var str = JsonConvert.SerializeObject(jsonObject);
             var utf8Bytes = Encoding.UTF8.GetBytes(str);
-            var utf8Str = Encoding.UTF8.GetString(utf8Bytes);
-            return utf8Str;
+            return Encoding.UTF8.GetString(utf8Bytes);
         }
         catch (Exception)
         {
@@ -90,8 +89,7 @@ public static class XBitConverter
             byte[] bytes = Encoding.UTF8.GetBytes(json);
             string utf8Str = Encoding.UTF8.GetString(bytes);
 
-            var result = JsonConvert.DeserializeObject<T>(utf8Str);
-            return result;
+            return JsonConvert.DeserializeObject<T>(utf8Str);
         }
         catch (Exception)
         {
