@@ -103,21 +103,21 @@ public static class XBitConverter
         {
             return null;
         }
-        var array = new sbyte[count];
+        var signedBytes = new sbyte[count];
         for (var i = 0; i < count; i++)
         {
             var b = buffer[i + offset];
             // Same as an unchecked cast, so 200 becomes -56.
             if (b > 127)
             {
-                array[i] = (sbyte)(b - 256);
+                signedBytes[i] = (sbyte)(b - 256);
             }
             else
             {
-                array[i] = (sbyte)b;
+                signedBytes[i] = (sbyte)b;
             }
         }
-        return array;
+        return signedBytes;
     }
 
     public static int JointArgument(short param, byte type, byte action)
