@@ -44,8 +44,7 @@ namespace Brireria.Base.Utils.Helper
                     return default(T);
                 }
                 InitSettings();
-                var t = JsonConvert.DeserializeObject<T>(json, jsetting);
-                return t;
+                return JsonConvert.DeserializeObject<T>(json, jsetting);
             }
             catch (System.Exception ex)
             {
@@ -61,8 +60,7 @@ namespace Brireria.Base.Utils.Helper
             {
                 // A deep copy through JSON round-tripping: null members are dropped and only
                 // serializable state survives.
-                var t = (DeserializeObject<T>(SerializeObject(originalT)));
-                return t;
+                return DeserializeObject<T>(SerializeObject(originalT));
             }
             catch (System.Exception ex)
             {
