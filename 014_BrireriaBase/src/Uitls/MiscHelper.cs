@@ -148,8 +148,7 @@ namespace Brireria.Base.Uitls
         /// </summary>
         public static int JointArgument(byte action, byte type, short param)
         {
-            var command = (action & 0xFF) | ((type & 0xFF) << 8) | ((param & 0xFFFF) << PACKET_DATA_LEN_OFFSET);
-            return command;
+            return (action & 0xFF) | ((type & 0xFF) << 8) | ((param & 0xFFFF) << PACKET_DATA_LEN_OFFSET);
         }
     }
 }
