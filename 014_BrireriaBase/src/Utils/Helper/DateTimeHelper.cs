@@ -89,8 +89,7 @@ namespace Brireria.Base.Utils.Helper
             TimeSpan timeOfDay = TimeSpan.FromSeconds(TotalSecondsOfDay);
             // Keeps the date of dateTime and replaces its time, so 3661 seconds gives 01:01:01 on
             // that date.
-            DateTime fullDateTime = dateTime.Date + timeOfDay;
-            return fullDateTime;
+            return dateTime.Date + timeOfDay;
         }
 
     }
