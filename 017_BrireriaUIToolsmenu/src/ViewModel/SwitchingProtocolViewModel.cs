@@ -184,12 +184,12 @@ public class SwitchingProtocolViewModel : UiDeviceSelectedViewModel
     /// </summary>
     private bool IsSupport(DeviceModel screenProtoModel)
     {
-        bool flag = false;
+        bool isSupported = false;
         if (screenProtoModel.SFConfig == null || null == screenProtoModel.SFConfig.ConfigInfo.ZipRunningLog)
-            flag = false;
+            isSupported = false;
         else if (screenProtoModel.SFConfig.ConfigInfo.ZipRunningLog.sysLog != null)
-            flag = screenProtoModel.SFConfig.ConfigInfo.ZipRunningLog.sysLog;
-        return flag;
+            isSupported = screenProtoModel.SFConfig.ConfigInfo.ZipRunningLog.sysLog;
+        return isSupported;
     }
 
     #region 命令绑定
