@@ -483,7 +483,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                                 else
                                 {
                                     msg = ResourceDictionaryManager.GetResource("Download_NetworkError");
-                                    if (code == 18)
+                                    if (code == (int)CurlCode.PartialFile)
                                     {
                                         msg = ResourceDictionaryManager.GetResource("Download_LocalWriteError");
                                     }
