@@ -27,7 +27,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
     public partial class NetworkControlVM : AbsSettingControlViewModel {
         public void OnMenuItemConnectedCommand(object arg) {
             if (WifiListConnect != null && WifiListConnect.Count > 0) {
-                if (IsSpecificConnection(2)) {
+                if (IsSpecificConnection((int)ConnectionCategory.WifiSettings)) {
 
                     // Disconnecting can drop the link this screen talks through, so this
                     // connection kind asks first. The first action runs on confirm, the second on

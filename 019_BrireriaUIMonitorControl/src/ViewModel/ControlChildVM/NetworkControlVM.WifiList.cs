@@ -403,7 +403,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM
                 // The dialog appears only when IsSpecificConnection(2) holds; otherwise the switch
                 // is applied at once. Either way IsWifiOpen already holds the requested state when
                 // this runs.
-                if (IsSpecificConnection(2))
+                if (IsSpecificConnection((int)ConnectionCategory.WifiSettings))
                 {
                     ShowDialogWindow(DialogType.Warning, ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarning"), ResourceDictionaryManager.GetResource("ScreenCtl_WIFIChangeWarningmsg"), async () =>
                     {
