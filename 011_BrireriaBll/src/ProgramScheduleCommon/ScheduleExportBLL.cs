@@ -37,9 +37,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             if (!NormalSingleton<ScheduleListService>.Instance.GetPlaylistByScheduleModel(scheduleModel, deviceModel, out playListDataLists) || playListDataLists == null)
             {
                 NLogHelper.LogError("GetPlaylistByScheduleModel empty", (Exception)null, nameof(ExportSchedule));
-                Action<ProgressStatus, int, string>? action = updateProgress;
-                if (action != null)
-                    action(ProgressStatus.Failed, 0, ResourceDictionaryManager.GetResource("Program_Import_Failed_ProgramFolderNotExist"));
+                updateProgress?.Invoke(ProgressStatus.Failed, 0, ResourceDictionaryManager.GetResource("Program_Import_Failed_ProgramFolderNotExist"));
                 return false;
             }
             // Play exports run point-to-point conversion on every playlist before the protocol
@@ -57,14 +55,10 @@ namespace Brireria.Bll.ProgramScheduleCommon
             if (!CreateScheduleJsonFile(scheduleModel, isPlay, deviceModel, playListDataLists, exportRootPath, ref desUnitList, ref jsonFileMd5))
             {
                 NLogHelper.LogError("ExportPlayList CreatePlaylistJsonFile failed", (Exception)null, nameof(ExportSchedule));
-                Action<ProgressStatus, int, string>? action = updateProgress;
-                if (action != null)
-                    action(ProgressStatus.Failed, 0, ResourceDictionaryManager.GetResource("Program_Export_Failed"));
+                updateProgress?.Invoke(ProgressStatus.Failed, 0, ResourceDictionaryManager.GetResource("Program_Export_Failed"));
                 return false;
             }
-            Action<ProgressStatus, int, string>? updateProgress1 = updateProgress;
-            if (updateProgress1 != null)
-                updateProgress1(ProgressStatus.ProtocolProcessing, 100, "");
+            updateProgress?.Invoke(ProgressStatus.ProtocolProcessing, 100, "");
             ExportErrorCode errorCode = ExportErrorCode.Success;
             // errorCode stays Success on missing or invalid source files and generic copy
             // failures. It is set only for lack of space or cancellation, which selects the
@@ -73,20 +67,14 @@ namespace Brireria.Bll.ProgramScheduleCommon
             {
                 NLogHelper.LogError("ExportPlayList CopyMediaFile failed", (Exception)null, nameof(ExportSchedule));
                 string exportErrorString = GetExportErrorString(errorCode);
-                Action<ProgressStatus, int, string>? action = updateProgress;
-                if (action != null)
-                    action(ProgressStatus.Failed, 0, exportErrorString);
+                updateProgress?.Invoke(ProgressStatus.Failed, 0, exportErrorString);
                 return false;
             }
-            Action<ProgressStatus, int, string>? updateProgress2 = updateProgress;
-            if (updateProgress2 != null)
-                updateProgress2(ProgressStatus.MediaCopy, 100, "");
+            updateProgress?.Invoke(ProgressStatus.MediaCopy, 100, "");
             // The command file is written last, so it only appears after the protocol file and all
             // media are in place. Its write result is not checked.
             ExportCommandFile(scheduleModel, jsonFileMd5, commandFilePath);
-            Action<ProgressStatus, int, string>? updateProgress3 = updateProgress;
-            if (updateProgress3 != null)
-                updateProgress3(ProgressStatus.Finish, 100, "");
+            updateProgress?.Invoke(ProgressStatus.Finish, 100, "");
             return true;
         }
 
@@ -139,9 +127,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             // An empty or null media list counts as a finished copy phase and reports 100.
             if (mediaList == null || mediaList.Count == 0)
             {
-                Action<ProgressStatus, int, string>? updateProgress1 = updateProgress;
-                if (updateProgress1 != null)
-                    updateProgress1(ProgressStatus.MediaCopy, 100, "");
+                updateProgress?.Invoke(ProgressStatus.MediaCopy, 100, "");
                 return true;
             }
             string destFolder = Path.Combine(exportRootPath, "media");
@@ -177,7 +163,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 // The lambda reads countIndex, which is declared outside the loop, so it sees the
                 // loop's current value only while this call is running. The progress math depends
                 // on the callback firing synchronously inside CopyFileToDesPath.
-                ResultStatus fileResult = ImportExportShared.CopyFileToDesPath(url, destFile, (Action<double>)(fileCopyProgress =>
+                ResultStatus fileResult = ImportExportShared.CopyFileToDesPath(url, destFile, fileCopyProgress =>
                 {
                     double fileFraction = fileCopyProgress / 100.0;
                     double progressBase = progressPerFile;
@@ -186,11 +172,8 @@ namespace Brireria.Bll.ProgramScheduleCommon
                     // Example: 4 files gives 25 per file, so the third file (countIndex 2) at 40%
                     // reports 2*25 + 0.4*25 = 60.
                     int progress = (int)((double)countIndex * progressPerFile + currentFileProgress);
-                    Action<ProgressStatus, int, string>? updateProgress2 = updateProgress;
-                    if (updateProgress2 == null)
-                        return;
-                    updateProgress2(ProgressStatus.MediaCopy, progress, "");
-                }), cancellationToken);
+                    updateProgress?.Invoke(ProgressStatus.MediaCopy, progress, "");
+                }, cancellationToken);
                 if (fileResult == ResultStatus.Failed)
                 {
                     NLogHelper.LogError("CopyFileToDesPath failed", (Exception)null, nameof(CopyMediaFile));
@@ -218,7 +201,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             string thumbnailName = "ScheduleThumb.png";
             // The model starts from any existing command file at commandFilePath, so an earlier
             // entry with the same name is replaced while other schedules' entries are kept.
-            ProgramInfo existingProgramInfo = programJsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.Name == scheduleData.Name));
+            ProgramInfo existingProgramInfo = programJsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>(x => x.Name == scheduleData.Name);
             if (existingProgramInfo != null)
                 programJsonModel.ProgramInfos.Remove(existingProgramInfo);
             // When no hash is available, the schedule's Uuid is used so the entry still carries an
@@ -301,7 +284,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 // With isDefault, exactly one entry keeps IsPlay: every entry whose Identifier
                 // matches the first IsPlay entry's Identifier, or the first entry when none is
                 // set. ProgramInfos must be non-empty here, otherwise indexing [0] throws.
-                ProgramInfo programInfo = jsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.IsPlay));
+                ProgramInfo programInfo = jsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>(x => x.IsPlay);
                 if (programInfo != null)
                 {
                     foreach (ProgramInfo entry in jsonModel.ProgramInfos)
@@ -337,7 +320,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             USBProgramJsonModel jsonModel = FileManager.ObjectFromFileByBase64<USBProgramJsonModel>(commandFilePath);
             if (jsonModel == null || jsonModel.ProgramInfos == null)
                 return false;
-            return jsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>((Func<ProgramInfo, bool>)(x => x.Name == name)) != null;
+            return jsonModel.ProgramInfos.FirstOrDefault<ProgramInfo>(x => x.Name == name) != null;
         }
 
         private static USBProgramJsonModel GetJsonFileData(string commandFilePath)
