@@ -33,11 +33,9 @@ namespace brireria.Core.Device.Control.NetWork {
                 NLogHelper.LogError("设备模型不能为空！");
                 return;
             }
-            // The cast to ResultData<T> passes a null result through as null and throws if the
-            // result is a different ResultData type. A null onResult is allowed; the request is
-            // still sent.
+            // A null onResult is allowed; the request is still sent.
             GatewayProtocol.Instance.GetAsync<T>((result) => {
-                onResult?.Invoke((ResultData<T>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, requestUrl);
         }
 
@@ -61,7 +59,7 @@ namespace brireria.Core.Device.Control.NetWork {
                 return;
             }
             GatewayProtocol.Instance.PostAsync<T>((result) => {
-                onResult?.Invoke((ResultData<T>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, requestUrl, null, content);
         }
 
@@ -71,7 +69,7 @@ namespace brireria.Core.Device.Control.NetWork {
         /// </summary>
         public void GetNetworkConfiguration(Action<ResultData<EthernetListData>> onResult) {
             GatewayProtocol.Instance.GetAsync<EthernetListData>((result) => {
-                onResult?.Invoke((ResultData<EthernetListData>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/net/ethernet/info");
         }
         /// <summary>
@@ -94,7 +92,7 @@ namespace brireria.Core.Device.Control.NetWork {
         /// </summary>
         public void ModifyWifiApAccount(WifiApDescription account, Action<ResultData<object>> onResult) {
             GatewayProtocol.Instance.PutAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/ap/ap/account", null, account);
         }
         public void GetApPowerInfo(Action<ResultData<ApPowerInfo>> onResult) {
@@ -126,110 +124,110 @@ namespace brireria.Core.Device.Control.NetWork {
         }
         public void GetHardwareExisted(Action<ResultData<HardwareExisted>> onResult) {
             GatewayProtocol.Instance.GetAsync<HardwareExisted>((result) => {
-                onResult?.Invoke((ResultData<HardwareExisted>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/net/mobile/module/exist");
         }
         public void GetCongfiguation(Action<ResultData<MobileNetworkConfiguration>> onResult) {
             GatewayProtocol.Instance.GetAsync<MobileNetworkConfiguration>((result) => {
-                onResult?.Invoke((ResultData<MobileNetworkConfiguration>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/net/mobile/info");
         }
         public void SetCongfiguation(MobileNetworkConfiguration configuration, Action<ResultData<object>> onResult) {
             GatewayProtocol.Instance.PostAsync<object>((result) => { 
-                onResult?.Invoke((ResultData<object>)result); 
+                onResult?.Invoke(result); 
             }, this.DeviceModel, "/terminal/core/v1/net/mobile/info", null, configuration);
         }
         public void GetAPNInfo(Action<ResultData<APNs>> onResult) {
             GatewayProtocol.Instance.GetAsync<APNs>((result) => {
-                onResult?.Invoke((ResultData<APNs>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/monitor/apn/info");
         }
         public void SetAPNInfo(APNs apns, Action<ResultData<object>> onResult) {
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/monitor/apn/info", null, apns);
         }
         public void GetFligthMode(Action<ResultData<FlightMode>> onResult) {
             GatewayProtocol.Instance.GetAsync<FlightMode>((result) => {
-                onResult?.Invoke((ResultData<FlightMode>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/airplane/mode");
         }
         public void SetFligthMode(FlightMode flightMode, Action<ResultData<object>> onResult) {
-            GatewayProtocol.Instance.PostAsync<object>(result => onResult?.Invoke((ResultData<object>)result), this.DeviceModel, "/terminal/core/v1/airplane/mode", null, flightMode);
+            GatewayProtocol.Instance.PostAsync<object>(result => onResult?.Invoke(result), this.DeviceModel, "/terminal/core/v1/airplane/mode", null, flightMode);
         }
         /// <summary>
         /// PUT with no body. The request carries only the path.
         /// </summary>
         public void RestartHardware(Action<ResultData<object>> onResult) {
-            GatewayProtocol.Instance.PutAsync<object>(result => onResult?.Invoke((ResultData<object>)result), this.DeviceModel, "/terminal/core/v1/module/power/reboot");
+            GatewayProtocol.Instance.PutAsync<object>(result => onResult?.Invoke(result), this.DeviceModel, "/terminal/core/v1/module/power/reboot");
         }
         public void GetLogPath(Action<ResultData<string>> onResult) {
 
         }
         public void GetHardwareState(Action<ResultData<HardwareState>> onResult) {
             GatewayProtocol.Instance.GetAsync<HardwareState>((result) => {
-                onResult?.Invoke((ResultData<HardwareState>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/net/module/work/status");
         }
         public void GetMobileNetStatus(Action<ResultData<MobileNetStatus>> onResult) {
             GatewayProtocol.Instance.GetAsync<MobileNetStatus>((result) => {
-                onResult?.Invoke((ResultData<MobileNetStatus>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/net/mobile/status");
         }
         public void GetGpsLocationConfig(Action<ResultData<GPSLocationInfo>> onResult) {
             GatewayProtocol.Instance.GetAsync<GPSLocationInfo>((result) => {
-                onResult?.Invoke((ResultData<GPSLocationInfo>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/gps/location");
         }
         public void SetGpsLocationConfig(RequestData requestData, Action<ResultData<object>> onResult) {
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/gps/location", null, requestData);
         }
         public void GetMobileNetInfo(Action<ResultData<ModuleInfo>> onResult) {
             GatewayProtocol.Instance.GetAsync<ModuleInfo>((result) => {
-                onResult?.Invoke((ResultData<ModuleInfo>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/softsim/info");
         }
         public void GetSoftSimModeInfo(Action<ResultData<SimSwitch>> onResult) {
             GatewayProtocol.Instance.GetAsync<SimSwitch>((result) => {
-                onResult?.Invoke((ResultData<SimSwitch>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/softsim/mode");
         }
         public void SetSoftSimModeInfo(SimSwitch simSwitch, Action<ResultData<object>> onResult) {
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/softsim/mode", null, simSwitch);
         }
         public void GetDeviceKeyInfo(Action<ResultData<DeviceKeyInfo>> onResult) {
             GatewayProtocol.Instance.GetAsync<DeviceKeyInfo>(result => {
-                onResult?.Invoke((ResultData<DeviceKeyInfo>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/device/key");
         }
         public void SetDeviceKeyInfo(DeviceKeyInfo deviceKeyInfo, Action<ResultData<object>> onResult) {
-            GatewayProtocol.Instance.PostAsync<object>(result => onResult?.Invoke((ResultData<object>)result), this.DeviceModel, "/terminal/core/v1/device/key", null, deviceKeyInfo);
+            GatewayProtocol.Instance.PostAsync<object>(result => onResult?.Invoke(result), this.DeviceModel, "/terminal/core/v1/device/key", null, deviceKeyInfo);
         }
         public void GetGPSInfo(Action<ResultData<WSGpsInfo>> onResult) {
-            GatewayProtocol.Instance.GetAsync<WSGpsInfo>(result => onResult?.Invoke((ResultData<WSGpsInfo>)result), this.DeviceModel, "/terminal/core/v1/gps/data");
+            GatewayProtocol.Instance.GetAsync<WSGpsInfo>(result => onResult?.Invoke(result), this.DeviceModel, "/terminal/core/v1/gps/data");
         }
         public void TryConnect(string ssid, string password, bool hiddenSSID, string security, Action<ResultData<object>> onResult, object obj = null) {
             // The four arguments are packed into one body object in the order ssid, password,
             // hiddenSSID, security.
             ConnWifiData connWifiData = new ConnWifiData(ssid, password, hiddenSSID, security);
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/station/connect", null, connWifiData);
         }
         public void Disconnect(string ssid, Action<ResultData<object>> onResult, object obj = null) {
             WifissidData wifissidData = new WifissidData(ssid);
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/station/disconnect", null, wifissidData);
         }
         public void Forget(string ssid, Action<ResultData<object>> onResult, object obj = null) {
             WifissidData wifissidData = new WifissidData(ssid);
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/station/forget/password", null, wifissidData);
         }
         public void GetWifiIPConfig(Action<ResultData<WifiIPConfigInfo>> onResult) {
@@ -240,25 +238,25 @@ namespace brireria.Core.Device.Control.NetWork {
         }
         public void GetWifiEnabled(Action<ResultData<WifiState>> onResult, object obj = null) {
             GatewayProtocol.Instance.GetAsync<WifiState>((result) => {
-                onResult?.Invoke((ResultData<WifiState>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/station/state");
         }
         public void SetWifiEnabled(bool enable, Action<ResultData<object>> onResult, object obj = null) {
             // The gateway receives the flag as an integer: true becomes 1 and false becomes 0.
             WifiStateData wifiStateData = new WifiStateData(enable ? 1 : 0 );
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/station/state", null, wifiStateData);
         }
 
         public void SetWifiApState(WiFiAPStationState wiFiApStationState, Action<ResultData<object>> onResult, object obj = null) {
             GatewayProtocol.Instance.PostAsync<object>((result) => {
-                onResult?.Invoke((ResultData<object>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/ap/switch/state", null, wiFiApStationState);
         }
         public void GetWifiList(Action<ResultData<WifiDescriptionList>> onResult, object obj = null) {
             GatewayProtocol.Instance.GetAsync<WifiDescriptionList>((result) => {
-                onResult?.Invoke((ResultData<WifiDescriptionList>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/wifi/station/list");
         }
         /// <summary>
@@ -272,7 +270,7 @@ namespace brireria.Core.Device.Control.NetWork {
         /// 获取网络侧固件版本信息
         /// </summary>
         public void GetFirmwareVersion(Action<ResultData<FirmwareVersionInfo>> onResult, object obj = null) {
-            GatewayProtocol.Instance.GetAsync<FirmwareVersionInfo>(result => onResult?.Invoke((ResultData<FirmwareVersionInfo>)result), this.DeviceModel, "/terminal/core/v1/version");
+            GatewayProtocol.Instance.GetAsync<FirmwareVersionInfo>(result => onResult?.Invoke(result), this.DeviceModel, "/terminal/core/v1/version");
         }
 
         /// <summary>
@@ -285,12 +283,12 @@ namespace brireria.Core.Device.Control.NetWork {
             packageNamesRequest.Names = packageNames;
             // The query is a PUT with the names in the body, not a GET. The reply is one
             // SoftwareVersionInfo per entry, wrapped in a list.
-            GatewayProtocol.Instance.PutAsync<List<SoftwareVersionInfo>>(result => onResult?.Invoke((ResultData<List<SoftwareVersionInfo>>)result), this.DeviceModel, "/terminal/core/v1/version/install/packages/get", null, packageNamesRequest);
+            GatewayProtocol.Instance.PutAsync<List<SoftwareVersionInfo>>(result => onResult?.Invoke(result), this.DeviceModel, "/terminal/core/v1/version/install/packages/get", null, packageNamesRequest);
         }
 
         public void GetNetDetectionInfo(Action<ResultData<NetworkDetection>> onResult) {
             GatewayProtocol.Instance.GetAsync<NetworkDetection>((result) => {
-                onResult?.Invoke((ResultData<NetworkDetection>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/ping/address/config");
         }
 
@@ -298,7 +296,7 @@ namespace brireria.Core.Device.Control.NetWork {
             // Unlike most setters here, the reply is decoded as NetworkDetection rather than
             // object.
             GatewayProtocol.Instance.PostAsync<NetworkDetection>((result) => {
-                onResult?.Invoke((ResultData<NetworkDetection>)result);
+                onResult?.Invoke(result);
             }, this.DeviceModel, "/terminal/core/v1/ping/address/config", null, networkDetection);
         }
     }
