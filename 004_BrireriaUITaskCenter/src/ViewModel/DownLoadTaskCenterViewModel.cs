@@ -298,10 +298,10 @@ namespace Brireria.UI.TaskCenter.ViewModel
 
             // The confirmation text is a resource format string with the task name as placeholder
             // {0}.
-            string contentMain = string.Format(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TaskCenter_CancelConfirmTip") as string, task.TaskName);
+            string contentMain = string.Format(Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("TaskCenter_CancelConfirmTip"), task.TaskName);
             // A single cancel only runs from the dialog's confirm callback; dismissing the dialog
             // leaves the task untouched.
-            ShowCallBackDialog(DialogType.Notice, contentMain, "", Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Confirm") as string, () =>
+            ShowCallBackDialog(DialogType.Notice, contentMain, "", Brireria.Base.Utils.Helper.ResourceDictionaryManager.GetResource("Confirm"), () =>
             {
                 DownloadTaskManager.GetInstance().CancelTask(task);
             });

@@ -201,13 +201,13 @@ namespace Brireria.Core.Program.Models.JsonModel.AnalogClockMedia
             // resource gives a null entry.
             this.WeekTemplates = new ObservableCollection<string>()
             {
-                ResourceDictionaryManager.GetResource("Sunday") as string,
-                ResourceDictionaryManager.GetResource("Monday") as string,
-                ResourceDictionaryManager.GetResource("Tuesday") as string,
-                ResourceDictionaryManager.GetResource("Wednesday") as string,
-                ResourceDictionaryManager.GetResource("Thursday") as string,
-                ResourceDictionaryManager.GetResource("Friday") as string,
-                ResourceDictionaryManager.GetResource("Saturday") as string,
+                ResourceDictionaryManager.GetResource("Sunday"),
+                ResourceDictionaryManager.GetResource("Monday"),
+                ResourceDictionaryManager.GetResource("Tuesday"),
+                ResourceDictionaryManager.GetResource("Wednesday"),
+                ResourceDictionaryManager.GetResource("Thursday"),
+                ResourceDictionaryManager.GetResource("Friday"),
+                ResourceDictionaryManager.GetResource("Saturday"),
             };
         }
 

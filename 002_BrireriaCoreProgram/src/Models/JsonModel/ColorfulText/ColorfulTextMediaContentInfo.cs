@@ -15,7 +15,7 @@ namespace Brireria.Core.Program.Models.JsonModel.ColorfulText
         /// <summary>
         /// 字幕内容节目内容
         /// </summary>
-        private string _content = ResourceDictionaryManager.GetResource("UC_CTextDefault") as string;
+        private string _content = ResourceDictionaryManager.GetResource("UC_CTextDefault");
 
         /// <summary>
         /// 媒体类型有动态（滚动）和静（不滚动）态
