@@ -36,7 +36,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             List<PlayListData> playListDataLists;
             if (!NormalSingleton<ScheduleListService>.Instance.GetPlaylistByScheduleModel(scheduleModel, deviceModel, out playListDataLists) || playListDataLists == null)
             {
-                NLogHelper.LogError("GetPlaylistByScheduleModel empty", (Exception)null, nameof(ExportSchedule));
+                NLogHelper.LogError("GetPlaylistByScheduleModel empty", null, nameof(ExportSchedule));
                 updateProgress?.Invoke(ProgressStatus.Failed, 0, ResourceDictionaryManager.GetResource("Program_Import_Failed_ProgramFolderNotExist"));
                 return false;
             }
@@ -54,7 +54,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             // before anything is copied.
             if (!CreateScheduleJsonFile(scheduleModel, isPlay, deviceModel, playListDataLists, exportRootPath, ref desUnitList, ref jsonFileMd5))
             {
-                NLogHelper.LogError("ExportPlayList CreatePlaylistJsonFile failed", (Exception)null, nameof(ExportSchedule));
+                NLogHelper.LogError("ExportPlayList CreatePlaylistJsonFile failed", null, nameof(ExportSchedule));
                 updateProgress?.Invoke(ProgressStatus.Failed, 0, ResourceDictionaryManager.GetResource("Program_Export_Failed"));
                 return false;
             }
@@ -65,7 +65,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             // message shown.
             if (!CopyMediaFile(exportRootPath, desUnitList, ref errorCode, updateProgress, cancellationToken))
             {
-                NLogHelper.LogError("ExportPlayList CopyMediaFile failed", (Exception)null, nameof(ExportSchedule));
+                NLogHelper.LogError("ExportPlayList CopyMediaFile failed", null, nameof(ExportSchedule));
                 string exportErrorString = GetExportErrorString(errorCode);
                 updateProgress?.Invoke(ProgressStatus.Failed, 0, exportErrorString);
                 return false;
@@ -109,7 +109,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             Planlist planlist = ConvertProtocolFactory.CreateProtocolConvert(ProtocolType.Normal).ToJson(scheduleModel, deviceModel, playListDataLists, ref mediaList, (InterruptData)null, (List<brireria.Core.Device.Model.Publish.FileInfo>)null, isPlay);
             if (planlist == null)
             {
-                NLogHelper.LogError("CreateScheduleJsonFile planlistData == null", (Exception)null, nameof(CreateScheduleJsonFile));
+                NLogHelper.LogError("CreateScheduleJsonFile planlistData == null", null, nameof(CreateScheduleJsonFile));
                 return false;
             }
             string planlistFilePath = convertToJsonFile.ExportConvertProtocolToFile(planlist, folderPath);
@@ -141,7 +141,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 DesUnit desUnit = mediaList[countIndex];
                 if (!File.Exists(desUnit.Url))
                 {
-                    NLogHelper.LogError("desUnit.Url not exist Url=" + desUnit.Url, (Exception)null, nameof(CopyMediaFile));
+                    NLogHelper.LogError("desUnit.Url not exist Url=" + desUnit.Url, null, nameof(CopyMediaFile));
                     return false;
                 }
                 string url = desUnit.Url;
@@ -149,14 +149,14 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 long sourceFileLength;
                 if (!ImportExportShared.CheckSourceFileValid(url, out sourceFileLength))
                 {
-                    NLogHelper.LogError("CheckSourceFileValid failed，sourceFile=" + url, (Exception)null, nameof(CopyMediaFile));
+                    NLogHelper.LogError("CheckSourceFileValid failed，sourceFile=" + url, null, nameof(CopyMediaFile));
                     return false;
                 }
                 // Space is checked per file just before its copy, not for the whole batch. Earlier
                 // files stay on the drive when a later one fails.
                 if (!CheckTargetSpaceEnough(destFile, sourceFileLength))
                 {
-                    NLogHelper.LogError("CheckTargetSpaceEnough failed，destFile=" + destFile, (Exception)null, nameof(CopyMediaFile));
+                    NLogHelper.LogError("CheckTargetSpaceEnough failed，destFile=" + destFile, null, nameof(CopyMediaFile));
                     errorCode = ExportErrorCode.SpaceNotEnough;
                     return false;
                 }
@@ -176,7 +176,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
                 }, cancellationToken);
                 if (fileResult == ResultStatus.Failed)
                 {
-                    NLogHelper.LogError("CopyFileToDesPath failed", (Exception)null, nameof(CopyMediaFile));
+                    NLogHelper.LogError("CopyFileToDesPath failed", null, nameof(CopyMediaFile));
                     return false;
                 }
                 // Cancellation is reported separately from failure, so the caller can show the
@@ -300,7 +300,7 @@ namespace Brireria.Bll.ProgramScheduleCommon
             string json = string.Empty;
             try
             {
-                json = iJsonConvert.SerializeObject((object)jsonModel, Formatting.Indented);
+                json = iJsonConvert.SerializeObject(jsonModel, Formatting.Indented);
             }
             catch (Exception ex)
             {
