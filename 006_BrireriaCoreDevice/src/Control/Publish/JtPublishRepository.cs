@@ -245,7 +245,7 @@ namespace brireria.Core.Device.Control.Publish
             var remotePath = $"{_uploadFontPath}/{Path.GetFileName(FileDetailInfo.FileInfo.Path)}";
 
             // 传输字体文件
-            GatewayProtocol.Instance.UploadAsync((GatewayProtocolCallBack<GatewayFilePath>)(
+            GatewayProtocol.Instance.UploadAsync(
                 (ResultData<GatewayFilePath> data) => {
                     // A successful font upload must be registered before the next file starts. The
                     // index is advanced in UpdateFontInfo's callback instead.
@@ -260,10 +260,10 @@ namespace brireria.Core.Device.Control.Publish
                         _curFontFileIndex++;
                         TransferNextFile();
                     }
-                }), this.DeviceModel, "/terminal/tools/v1/file/uploadUseBinary", FileDetailInfo.FileInfo.Path, remotePath, (HttpProgressCallback)((transerfered, total) => {
+                }, this.DeviceModel, "/terminal/tools/v1/file/uploadUseBinary", FileDetailInfo.FileInfo.Path, remotePath, (transerfered, total) => {
                     this.CalculateProgress(transerfered - transferredTemp);
                     transferredTemp = transerfered;
-                }), new TimeSpan?(), new CancellationToken?(_publishCt));
+                }, new TimeSpan?(), new CancellationToken?(_publishCt));
         }
 
         /// <summary>
@@ -280,13 +280,12 @@ namespace brireria.Core.Device.Control.Publish
             }, true);
 
             GatewayProtocol.Instance.PutAsync<string>(
-                (GatewayProtocolCallBack<string>)(
                     (ResultData<string> result) => {
                         // The next file is taken once the device answers, whether or not the
                         // font update succeeded.
                         _curFontFileIndex++;
                         TransferNextFile();
-                    }),
+                    },
                     DeviceModel,
                     "/terminal/core/v1/update/font", null, fontUpdateModel);
         }
