@@ -20,6 +20,7 @@ namespace Brireria.Core.Device.Control.Upgrade.Online
 		private const int PORT = 16673;
 		private const string OTA_CHECK_VERSION_URL = "/terminal/extend/v1/api/system/ota/detectVersion";
 		private const string OTA_GET_UPGRAGE_STATE = "/terminal/extend/v1/api/system/ota/checkUpgradeStatus";
+		private const string OTA_SEND_UPGRADE = "/terminal/extend/v1/api/system/ota/upgradeForOta";
 
 		public ApiServiceOtaUpgradeRepository(DeviceModel deviceModel) : base(deviceModel)
         {
@@ -96,9 +97,8 @@ namespace Brireria.Core.Device.Control.Upgrade.Online
 
 			SendOtaUpgradeRequest sendOtaUpgradeRequest = new SendOtaUpgradeRequest(pageUrl);
 			string param = iJsonConvert.SerializeObject(sendOtaUpgradeRequest);
-			// This uses the check-upgrade-status path, not a separate send endpoint. The request
-			// JSON goes in the "param" query value.
-			string url = $"https://{DeviceModel.IpAddress}:{PORT}/{OTA_GET_UPGRAGE_STATE}";
+			// The request JSON goes in the "param" query value.
+			string url = $"https://{DeviceModel.IpAddress}:{PORT}/{OTA_SEND_UPGRADE}";
 
 			NetHttpClient netHttpClient = new NetHttpClient(new HttpClient());
 
