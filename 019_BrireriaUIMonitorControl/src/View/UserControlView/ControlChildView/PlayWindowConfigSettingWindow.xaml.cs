@@ -55,7 +55,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
         {
             if (this.DataContext is InputSourceControlVM inputSourceControlVM)
             {
-                inputSourceControlVM.InputSourceInfo.CustomerHeight = CheckEvenNumber(inputSourceControlVM.InputSourceInfo.CustomerHeight);
+                inputSourceControlVM.InputSourceInfo.CustomerWidth = CheckEvenNumber(inputSourceControlVM.InputSourceInfo.CustomerWidth);
             }
         }
 
@@ -63,7 +63,7 @@ namespace Brireria.UI.MonitorControl.View.UserControlView.ControlChildView
         {
             if (this.DataContext is InputSourceControlVM inputSourceControlVM)
             {
-                inputSourceControlVM.InputSourceInfo.CustomerWidth = CheckEvenNumber(inputSourceControlVM.InputSourceInfo.CustomerWidth);
+                inputSourceControlVM.InputSourceInfo.CustomerHeight = CheckEvenNumber(inputSourceControlVM.InputSourceInfo.CustomerHeight);
             }
         }
 
