@@ -42,8 +42,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
                             // One request goes out per connected network, and none waits for
                             // another. With two networks connected, two popups can appear.
                             NetWorkService.Instance.Disconnect(WifiListConnect[i].Name, (result) => {
-                                BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Success, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
                                 if (result != null && result.IsSuccess) {
+                                    BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Success, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
                                     NLogHelper.LogDebug($"断开WIFI【{wifiName}】成功", nameof(OnMenuItemConnectedCommand));
                                     return;
                                 }
@@ -61,8 +61,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.ControlChildVM {
                         string wifiName = WifiListConnect[i].Name;
                         NLogHelper.LogDebug($"断开WIFI【{wifiName}】开始", nameof(OnMenuItemConnectedCommand));
                         NetWorkService.Instance.Disconnect(WifiListConnect[i].Name, (result) => {
-                            BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Success, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
                             if (result != null && result.IsSuccess) {
+                                BatchOperationResultManager.Instance.ShowPopup(OperationStatus.Success, ResourceDictionaryManager.GetResource("ScreenCtl_WIFI") + ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectSuccess"), null, 3);
                                 NLogHelper.LogDebug($"断开WIFI【{wifiName}】成功", nameof(OnMenuItemConnectedCommand));
                                 return;
                             }

@@ -2438,9 +2438,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                                 NetWorkService.Instance.Disconnect(WifiListConnect[i].Name, (result) =>
                                 {
-                                    ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectWIFI"), ResultType.Success, 3);
                                     if (result != null && result.IsSuccess)
                                     {
+                                        ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectWIFI"), ResultType.Success, 3);
                                         NLogHelper.LogDebug($"断开WIFI【{wifiName}】成功");
                                     }
                                     else
@@ -2469,9 +2469,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
                         NetWorkService.Instance.Disconnect(WifiListConnect[i].Name, (result) =>
                         {
-                            ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectWIFI"), ResultType.Success, 3);
                             if (result != null && result.IsSuccess)
                             {
+                                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("ScreenCtl_DisconnectWIFI"), ResultType.Success, 3);
                                 NLogHelper.LogDebug($"断开WIFI【{wifiName}】成功");
                             }
                             else
