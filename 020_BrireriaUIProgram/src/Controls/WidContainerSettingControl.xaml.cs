@@ -395,7 +395,7 @@ namespace Brireria.UI.Program.Controls
         {
             if (_vm?.SelectedSceneListItem != null && _vm.SelectedSceneListItem.Page != null && _vm.SelectedSceneListItem.Page.Border != null)
             {
-                _vm.SelectedSceneListItem.Page.Border.AudioListData.playPolicy = "RANDOM";
+                _vm.SelectedSceneListItem.Page.Border.AudioListData.playPolicy = "ORDER";
                 _vm.SaveData(true);
             }
         }
@@ -404,7 +404,7 @@ namespace Brireria.UI.Program.Controls
         {
             if (_vm?.SelectedSceneListItem != null && _vm.SelectedSceneListItem.Page != null && _vm.SelectedSceneListItem.Page.Border != null)
             {
-                _vm.SelectedSceneListItem.Page.Border.AudioListData.playPolicy = "ORDER";
+                _vm.SelectedSceneListItem.Page.Border.AudioListData.playPolicy = "RANDOM";
                 _vm.SaveData(true);
             }
         }
