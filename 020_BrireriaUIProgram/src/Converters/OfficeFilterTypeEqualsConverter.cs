@@ -39,8 +39,9 @@ namespace Brireria.UI.Program.Converters
                 return Enum.TryParse(param, out OfficeFilterType parsed) ? parsed : OfficeFilterType.All;
             }
 
-            // An unchecked state also yields All.
-            return OfficeFilterType.All;
+            // An unchecked button leaves the source alone, so it cannot overwrite the option that
+            // was just checked.
+            return Binding.DoNothing;
         }
     }
 }
