@@ -186,13 +186,6 @@ public class LRUCacheStrategy : IPageCacheStrategy
     {
         var page = node.Value.Page;
 
-        // Dispose is called before the leave callbacks, so OnNavigatedAway may run on an already
-        // disposed page.
-        if (page is IDisposable disposable)
-        {
-            disposable.Dispose();
-        }
-
         if (page is IRouterPageLifecycle lifecycle)
         {
             lifecycle.OnNavigatedAway();
@@ -203,6 +196,12 @@ public class LRUCacheStrategy : IPageCacheStrategy
             targetContent.DataContext is IRouterViewModelLifecycle viewModelLifecycle)
         {
             viewModelLifecycle.OnNavigatedAway();
+        }
+
+        // Dispose comes after the leave callbacks, so OnNavigatedAway still runs on a live page.
+        if (page is IDisposable disposable)
+        {
+            disposable.Dispose();
         }
     }
 
