@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Globalization;
 using brireria.Core.Device.Model.Device;
 using Brireria.Base.Utils.Helper;
 using Brireria.Core.Program;
@@ -152,6 +153,23 @@ namespace Program.Tests
             var widget = container.Contents.Widgets.Single();
             Assert.Equal((10000L, unit.Url), ((long)widget.Duration, widget.OriginalDataSource));
             Assert.Equal("10000", playList.Duration);
+        }
+
+        [Fact]
+        public void ImportReadsFractionalPercentInCommaCulture()
+        {
+            var saved = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var layout = new Layout();
+                layout.SetxyzwhPercent(400, 100, "12.5%", "0%", "12,5%", "50%");
+                Assert.Equal(("50", "50"), (layout.x, layout.width));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
     }
 }

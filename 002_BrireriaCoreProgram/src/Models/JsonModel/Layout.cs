@@ -369,10 +369,10 @@ namespace Brireria.Core.Program.Models.JsonModel
             w = w.Replace("%", "");
             h = h.Replace("%", "");
 
-            int xint = (int)(double.Parse(x) * width / 100);
-            int yint = (int)(double.Parse(y) * height / 100);
-            int wint = (int)(double.Parse(w) * width / 100);
-            int hint = (int)(double.Parse(h) * height / 100);
+            int xint = (int)(double.Parse(x, CultureInfo.InvariantCulture) * width / 100);
+            int yint = (int)(double.Parse(y, CultureInfo.InvariantCulture) * height / 100);
+            int wint = (int)(double.Parse(w, CultureInfo.InvariantCulture) * width / 100);
+            int hint = (int)(double.Parse(h, CultureInfo.InvariantCulture) * height / 100);
 
             // x and y are set before width and height, so the width and height clamps use the new
             // position.
