@@ -41,6 +41,10 @@ namespace Program.Tests
                 service.RecordClosingState();
                 Assert.True(service.HasUpgradingDevicesWhenClosed);
 
+                row.UpgradeState = UpgradeState.Started;
+                Assert.True(service.IsDeviceUpgrading("UPGRADING-1"));
+                Assert.False(UpgradeState.Started.IsUpgradeComplete());
+
                 row.UpgradeState = UpgradeState.UpgradeSuccessed;
                 Assert.False(service.IsDeviceUpgrading("UPGRADING-1"));
                 service.RecordClosingState();

@@ -25,9 +25,9 @@ public static class UpgradeStateExtend
     public static bool IsUpgrading(this UpgradeState state)
     {
         // TransferCompleted still counts as upgrading because the device has the file but has not
-        // finished applying it.
+        // finished applying it; Started, the start of the file upload, counts as upgrading too.
         return state == UpgradeState.Waiting || state == UpgradeState.DownLoading ||
-               state == UpgradeState.DeviceDownloading
+               state == UpgradeState.DeviceDownloading || state == UpgradeState.Started
                || state == UpgradeState.Transferring || state == UpgradeState.Upgrading ||
                state == UpgradeState.OtaUpgrading || state == UpgradeState.Restarting ||
                state == UpgradeState.TransferCompleted;
@@ -39,8 +39,6 @@ public static class UpgradeStateExtend
     /// <param name="state">更新状态</param>
     public static bool IsUpgradeComplete(this UpgradeState state)
     {
-        // Started is grouped with success and failures, so it ends the upgrade here; moving it
-        // would change when callers stop tracking progress.
         switch (state)
         {
             case UpgradeState.UpgradeSuccessed:
@@ -52,9 +50,6 @@ public static class UpgradeStateExtend
             case UpgradeState.DeviceDownloadFailed:
             case UpgradeState.GetOTAUpgradeStateFailed:
             case UpgradeState.UnknownFailed:
-            // Started is reported as finished, not in progress, even though its name suggests
-            // otherwise.
-            case UpgradeState.Started:
             case UpgradeState.FailUpgrading:
                 return true;
             default:
