@@ -19,6 +19,12 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BrazilianPortugueseCodeGivesPortuguese()
+        {
+            Assert.Equal("PT", LanguageHelper.GetLanguageConversion("pt-br"));
+        }
+
+        [Fact]
         public void VersionCompareIsNumericAndAcceptsEqual()
         {
             Assert.True("1.10.0".IsVersionGreater("1.6.0"));

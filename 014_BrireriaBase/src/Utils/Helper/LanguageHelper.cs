@@ -18,10 +18,10 @@ public static class LanguageHelper
                 return "EN";
             case "ja-jp":
                 return "JP";
-            // The key "pt-br" maps to "ES", and "kr-kr" maps to "KR". These pairs do not
+            // The key "pt-br" maps to "PT", and "kr-kr" maps to "KR". These pairs do not
             // round-trip with the LanguageType overload below.
             case "pt-br":
-                return "ES";
+                return "PT";
             case "fr-fr":
                 return "FR";
             case "kr-kr":
