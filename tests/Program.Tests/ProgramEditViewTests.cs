@@ -1,6 +1,9 @@
 using System.Collections.ObjectModel;
 using System.Reflection;
 using BLL.Program;
+using Brireria.Base.DB.DAL.DBModels;
+using Brireria.Base.Utils.Models.Enum;
+using Brireria.Core.Program.DbAccess.Media;
 using Brireria.Core.Program.Model.Data;
 using Brireria.Core.Program.Models.Enums;
 using Brireria.UI.Program.DataAccess;
@@ -45,6 +48,20 @@ namespace Program.Tests
             Assert.True(store.RemoveMediaStore(media));
 
             Assert.False(store.UpdateMediaStore(media));
+        }
+
+        /// <summary>A stored duration too long for a TimeSpan fails to convert; the other records still load.</summary>
+        [Fact]
+        public void MediaListLoadsPastARecordThatFailsToConvert()
+        {
+            var records = new MediaStoreDataAccess();
+            var good = new MediaStoreEntity { Uuid = Guid.NewGuid().ToString(), Name = "a.mp3", MediaType = "Audio", FilePath = "", ThumbPath = "", Duraion = 1000 };
+            records.Insert(good);
+            records.Insert(new MediaStoreEntity { Uuid = Guid.NewGuid().ToString(), Name = "b.mp3", MediaType = "Audio", FilePath = "", ThumbPath = "", Duraion = long.MaxValue });
+
+            var list = MediaStoreManager.GetInstance().GetAllWidgetMediaStores(new List<MediaStoreType> { MediaStoreType.Audio });
+
+            Assert.Contains(list, m => m.GuidStr == good.Uuid);
         }
 
         [Fact]

@@ -108,7 +108,7 @@ namespace Brireria.UI.Program.DataAccess
         
         /// <summary>
         /// Never returns null. Gives an empty collection when the query returns null or nothing
-        /// matches.
+        /// matches. Records that failed to convert (null elements) are left out.
         /// </summary>
         public ObservableCollection<Models.WidgetMediaStore> GetAllWidgetMediaStores(List<MediaStoreType> mediaStoreTypes)
         {
@@ -118,6 +118,11 @@ namespace Brireria.UI.Program.DataAccess
             {
                 foreach (Models.WidgetMediaStore widgetMediaStore in widgetMediaStoreEntities)
                 {
+                    if (widgetMediaStore == null)
+                    {
+                        continue;
+                    }
+
                     // Each item's file presence is rechecked so the list reflects the disk at load
                     // time.
                     widgetMediaStore.IsExist = FileHelper.IsExistFile(widgetMediaStore.FilePath);
