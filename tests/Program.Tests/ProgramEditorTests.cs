@@ -87,6 +87,18 @@ namespace Program.Tests
             Assert.Equal(("GIF", media.Md5 + ".gif", path), (saved.Type, saved.DataSource, saved.OriginalDataSource));
         }
 
+        [Fact]
+        public void PictureFromMediaListIsStoredAsLoaded()
+        {
+            var path = Path.Combine(_dir, "pic.png");
+            File.WriteAllBytes(path, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var media = WidgetMediaStore.CreateByFile(path);
+
+            var preview = WidgetDataManager.Instance.CreateWidgetData(new DragWidgetItem<WidgetMediaStore>(WidgetTabType.Media, media));
+
+            Assert.False(WidgetDataManager.Instance.GetWidgetData(preview.Uuid.ToString()).IsLoadingInfo);
+        }
+
         /// <summary>The panel's constructor reads WPF resources, so it is made bare; the command is the one the panel's OK button runs.</summary>
         [Fact]
         public void ImageEffectDurationChangedThroughThePanelIsSaved()

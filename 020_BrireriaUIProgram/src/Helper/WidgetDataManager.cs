@@ -70,7 +70,6 @@ namespace Brireria.UI.Program.Helper
                             break;
                         }
                         widgetData.IsLoadingInfo = false;
-                        widgetData = WidgetDataOperationHelper.GetInstance().InitWidgetDataByFilePath(item);
                         break;
                     case MediaTypeEnum.VIDEO:
                         {
