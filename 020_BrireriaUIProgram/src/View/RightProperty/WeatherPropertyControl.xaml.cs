@@ -1,5 +1,6 @@
 using Brireria.Core.Program.Models;
 using Brireria.Core.Program.Models.Enums;
+using Brireria.Core.Program.Models.JsonModel;
 using Brireria.UI.Common;
 using Brireria.UI.Common.Component.Controls;
 using Brireria.UI.Program.ViewModel;
@@ -85,9 +86,9 @@ namespace Brireria.UI.Program.View.RightProperty
             if (vm.MediaInfo is not null && vm.DisplayItems is null)
             {
                 vm.DisplayItems = null;
-                // The default list is built for the Environment media type, and IsJt decides its
+                // The default list is built for the weather media type, and IsJt decides its
                 // content.
-                vm.DisplayItems = EnviromentDataViewModel.SetDefault(MediaTypeEnum.RT_MEDIA, vm.IsJt);
+                vm.DisplayItems = WeatherRTdataItems.SetWeatherDefault(vm.IsJt);
             }
         }
     }
