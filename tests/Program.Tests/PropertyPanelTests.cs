@@ -1,6 +1,11 @@
+using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Brireria.Core.Program.Models.Enums;
+using Brireria.Core.Program.Models.JsonModel;
+using Brireria.Core.Program.Models.JsonModel.DataBase;
 using Brireria.Core.Program.Models.JsonModel.TimerMedia;
+using Brireria.UI.Program.ViewModel.RightProperty.DataBase;
 using Brireria.UI.Program.ViewModel.RightProperty.DigitalClock;
 using Xunit;
 
@@ -32,6 +37,23 @@ namespace Program.Tests
             var time = typeof(DigitalClockPropertBaseViewModel).GetMethod("GetTimeRegular", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(panel, new object[] { "$hh:$mm:$ss" });
 
             Assert.Equal("$mm:$ss", time);
+        }
+
+        /// <summary>The database panel's constructor reads WPF resources, so it is made bare in the state the constructor leaves (static on); a scrolling widget is loaded as OnSetWidgetData loads it, then static is chosen.</summary>
+        [Fact]
+        public void DataBasePanelStoresStaticChosenAfterLoadingScrollWidget()
+        {
+            var info = new DataBaseInfos();
+            info.Content.DisplayStyle.Type = SwitchingType.SCROLL;
+            var panel = (DataBasePropertyControlViewModel)RuntimeHelpers.GetUninitializedObject(typeof(DataBasePropertyControlViewModel));
+            (panel.AnimationTypeList, panel.IsPageStatic, panel.DataBaseMediaInfoData) = (new ObservableCollection<MemberValue>(), true, info);
+            typeof(DataBasePropertyControlViewModel).GetMethod("InitAnimation", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(panel, null);
+            var changed = typeof(DataBasePropertyControlViewModel).GetMethod("ModelPropertyChanged", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            panel.PropertyChanged += (s, e) => changed.Invoke(panel, new[] { s, e });
+
+            panel.DisplayTypeChange.Execute("Page_Static");
+
+            Assert.Equal(SwitchingType.STATIC, info.Content.DisplayStyle.Type);
         }
     }
 }

@@ -417,8 +417,8 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
     #endregion
 
     /// <summary>
-    /// Fills in null display-style parts so later writes to them do not fail, then sets the one
-    /// mode flag that matches the stored type, with static as the default.
+    /// Fills in null display-style parts so later writes to them do not fail, then clears the
+    /// three mode flags and sets the one that matches the stored type, with static as the default.
     /// </summary>
     private void InitAnimation()
     {
@@ -427,6 +427,9 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
         DataBaseMediaInfoData.Content.DisplayStyle.PageSwitchAttributes ??= new PageSwitchAttributes();
         DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes ??= new ScrollAttributes();
         DataBaseMediaInfoData.Content.DisplayStyle.ScrollAttributes.Effect ??= new ScrollEffect();
+        IsPageSwitch = false;
+        IsScroll = false;
+        IsPageStatic = false;
         if (DataBaseMediaInfoData.Content.DisplayStyle.Type == SwitchingType.PAGE_SWITCH)
         {
             IsPageSwitch = true;

@@ -130,7 +130,11 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 		scrollAttributes.Effect ??= new ScrollEffect();
 		
 
-		// Any type other than PageSwitch or Scroll, Unknown included, is shown as static.
+		// Any type other than PageSwitch or Scroll, Unknown included, is shown as static. The
+		// flags are cleared first, so only the one set below stays true.
+		IsPageSwitch = false;
+		IsScroll = false;
+		IsPageStatic = false;
 		if (TabMediaInfoData.Content.DisplayStyle.Type == SwitchingType.PAGE_SWITCH)
 		{
 			IsPageSwitch = true;
