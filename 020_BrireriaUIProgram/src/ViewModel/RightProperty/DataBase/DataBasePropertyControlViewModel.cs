@@ -263,7 +263,8 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
 
     /// <summary>
     /// Finds or makes the spreadsheet to edit, then opens the editor. Its callback deletes the old
-    /// source file when the editor returns another path, and reloads the widget from the returned
+    /// source file when the editor returns another path and the old file is the program's own (in
+    /// its config folder, never a source from outside), and reloads the widget from the returned
     /// file.
     /// </summary>
     public void OnEditBtnCommand(object obj)
@@ -319,7 +320,8 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 (filePath,dbInfo) =>
                 {
                     //原文件数据移除
-                    if (filePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource))
+                    if (filePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource)
+                        && SelectWidget.OriginalDataSource.StartsWith(Config.CommonFolderHelper.ConfigFolder, StringComparison.OrdinalIgnoreCase))
                     {
                         FileHelper.TryDeleteFile(SelectWidget.OriginalDataSource);
                     }
@@ -337,7 +339,8 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 (filePath,dbInfo) =>
                 {
                     //原文件数据移除
-                    if (filePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource))
+                    if (filePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource)
+                        && SelectWidget.OriginalDataSource.StartsWith(Config.CommonFolderHelper.ConfigFolder, StringComparison.OrdinalIgnoreCase))
                     {
                         FileHelper.TryDeleteFile(SelectWidget.OriginalDataSource);
                     }

@@ -592,8 +592,10 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			Convert.ToInt32(SelectWidgetContainer.Layout.height), filePath, delegate(string editedFilePath)
 			{
 				// When the editor saves to another path, the old source file is deleted before the
-				// widget is reloaded from the new one.
-				if (editedFilePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource))
+				// widget is reloaded from the new one, but only when it is the program's own file in
+				// the table media folder; a source from outside is never touched.
+				if (editedFilePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource)
+				    && SelectWidget.OriginalDataSource.StartsWith(CommonFolderHelper.TableMediaFolder, StringComparison.OrdinalIgnoreCase))
 				{
 					FileHelper.TryDeleteFile(SelectWidget.OriginalDataSource);
 				}
