@@ -534,32 +534,8 @@ public class DocumentWidgetListControlViewModel : AbsTabWidgetListControlViewMod
 
     private void UpdateWidgetList(List<WidgetMediaStore> mediaStoreList)
     {
-        // The list is filtered here before the items are built, and the view filter applies the
-        // same rules again.
-        if (!string.IsNullOrWhiteSpace(FilterText))
-        {
-            mediaStoreList = mediaStoreList.Where(x => x.FileName.Contains(FilterText)).ToList();
-        }
-
-        MediaStoreType? fileExtendType = null;
-        switch (FilterType)
-        {
-            case OfficeFilterType.Word:
-                fileExtendType = MediaStoreType.WORD;
-                break;
-            case OfficeFilterType.Ppt:
-                fileExtendType = MediaStoreType.PPT;
-                break;
-            case OfficeFilterType.Excel:
-                fileExtendType = MediaStoreType.EXCEL;
-                break;
-        }
-
-        if (fileExtendType != null)
-        {
-            mediaStoreList = mediaStoreList.Where(x => x.FileExtendType == fileExtendType).ToList();
-        }
-
+        // The collection keeps every stored file; the text and type filters act only through the
+        // view (FilterDocumentItem), so clearing or widening them shows the hidden files again.
         mediaStoreList.Sort((a, b) =>
         {
             // Multiplying by -1 reverses the comparison for descending order; equal values compare
