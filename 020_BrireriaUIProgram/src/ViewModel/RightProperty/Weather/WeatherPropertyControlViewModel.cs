@@ -612,11 +612,12 @@ namespace Brireria.UI.Program.ViewModel.RightProperty.Weather
             else
             {
                 // Metadata that is not yet a typed object is parsed from its string form, and the
-                // typed result replaces it, so later loads take the direct path.
+                // typed result replaces it, so later loads take the direct path. A failed parse
+                // leaves MediaInfo null, so the previous widget's data is not kept.
                 var temp = iJsonConvert.DeserializeObject<WeatherMediaInfo>(SelectWidget.Metadata.ToString());
+                MediaInfo = temp;
                 if (temp != null)
                 {
-                    MediaInfo = temp;
                     SelectWidget.Metadata = temp;
                 }
             }
