@@ -289,21 +289,23 @@ namespace Brireria.UI.Program.Helper
 
         /// <summary>
         /// Splits a line on '\n' into one paragraph per text row. Each segment is copied once per
-        /// piece, so its attribute key is kept. Example: segments "ab\ncd" and "e" give row 0 =
-        /// ["ab", "e"] and row 1 = ["cd"].
+        /// piece, so its attribute key is kept, and a segment starts on the row where the one
+        /// before it ended. Example: segments "ab\ncd" and "e" give row 0 = ["ab"] and row 1 =
+        /// ["cd", "e"].
         /// </summary>
         private static void ConvertLineBreaks(FlowDocument doc, Core.Program.Models.JsonModel.RichText.Line line, RichTextInfo richTextInfo, Block pitem)
         {
             var lineSegsSplitArray = new Dictionary<int, List<Seg>>();//0:存放第1行的Seg对象，1存放第2行的Seg对象
+            var row = 0;
             foreach (var seg in line.Segs)
             {
                 var contentArray = seg.Content.Split('\n');
                 for (int i = 0; i < contentArray.Length; i++)
                 {
-                    if (!lineSegsSplitArray.TryGetValue(i, out var newLineSeg))
+                    if (!lineSegsSplitArray.TryGetValue(row + i, out var newLineSeg))
                     {
                         newLineSeg = new List<Seg>();
-                        lineSegsSplitArray[i] = newLineSeg;
+                        lineSegsSplitArray[row + i] = newLineSeg;
                     }
 
                     var copySeg = seg.Copy();
@@ -311,6 +313,7 @@ namespace Brireria.UI.Program.Helper
                     copySeg.Content = contentArray[i].TrimEnd('\r');
                     newLineSeg.Add(copySeg);
                 }
+                row += contentArray.Length - 1;
             }
 
             // Keys are sorted so the rows come out top to bottom, whatever order the dictionary
