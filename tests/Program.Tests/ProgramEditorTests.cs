@@ -99,6 +99,14 @@ namespace Program.Tests
             Assert.False(WidgetDataManager.Instance.GetWidgetData(preview.Uuid.ToString()).IsLoadingInfo);
         }
 
+        [Fact]
+        public void PictureThatCannotBeParsedGivesNoWidget()
+        {
+            var media = new WidgetMediaStore(MediaTypeEnum.PICTURE, "pic.png") { FilePath = null! };
+
+            Assert.Null(WidgetDataManager.Instance.CreateWidgetData(new DragWidgetItem<WidgetMediaStore>(WidgetTabType.Media, media)));
+        }
+
         /// <summary>The panel's constructor reads WPF resources, so it is made bare; the command is the one the panel's OK button runs.</summary>
         [Fact]
         public void ImageEffectDurationChangedThroughThePanelIsSaved()

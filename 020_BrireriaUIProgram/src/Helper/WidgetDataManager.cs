@@ -44,7 +44,8 @@ namespace Brireria.UI.Program.Helper
 
         /// <summary>
         /// Builds a record from a dragged media file, stores it and returns a preview copy. Returns
-        /// null for a null item, a null ItemData or a record that could not be stored.
+        /// null for a null item, a null ItemData, a picture that could not be parsed or a record
+        /// that could not be stored.
         /// </summary>
         public WidgetData CreateWidgetData(DragWidgetItem<WidgetMediaStore> dragWidgetItem)
         {
@@ -67,6 +68,7 @@ namespace Brireria.UI.Program.Helper
                         }
                         catch (Exception)
                         {
+                            widgetData = null;
                             break;
                         }
                         widgetData.IsLoadingInfo = false;
