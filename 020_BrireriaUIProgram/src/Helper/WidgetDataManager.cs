@@ -499,11 +499,11 @@ namespace Brireria.UI.Program.Helper
                     copyData.Layout = null;
                     // A database widget is previewed as a data table, and its query is removed
                     // from the preview. The copy is made before the query is cleared, so only the
-                    // stored metadata object is changed here.
+                    // preview's metadata is changed here and the stored record keeps its query.
                     if (copyData.Type == MediaTypeEnum.DATABASE.ToString())
                     {
                         copyData.Type = MediaTypeEnum.TABLE.ToString();
-                        var metaData = widgetData.GetMetadata<DataBaseInfos>();
+                        var metaData = copyData.GetMetadata<DataBaseInfos>();
                         if (metaData != null)
                         {
                             metaData.Content.QueryDB = null;
