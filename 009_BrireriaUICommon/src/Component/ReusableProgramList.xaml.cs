@@ -98,27 +98,27 @@ namespace Brireria.UI.Common.Component
                 typeof(ReusableProgramList),
                 new PropertyMetadata(null, OnSelectedItemChanged));
         /// <summary>
-        /// A null new value is ignored, so setting SelectedItem to null never clears the IsSelected
-        /// flags or SelectedItems.
+        /// A new value replaces the selection, and a null value clears the IsSelected flags and
+        /// SelectedItems.
         /// </summary>
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is ReusableProgramList control)
             {
                 control.EnsureSelectionManagerInitialized();
+                control._selectionManager?.ClearSelection();
 
                 // 同步到 IsSelected 属性
                 if (e.NewValue != null)
                 {
-                    // Marks the item selected but does not clear others. Any previously selected
-                    // items stay selected unless the caller clears them first.
+                    // The other items were cleared above, so the new item is the only one selected.
                     control.SetIsSelected(e.NewValue, true);
                     // 同步到 SelectionManager
                     control._selectionManager?.UpdateLastSelectedItem(e.NewValue);
-                    // This rebuilds SelectedItems and may assign SelectedItem again. Re-entry with
-                    // the same value raises no change callback, so the loop stops there.
-                    control.UpdateSelectedProperties();
                 }
+                // This rebuilds SelectedItems and may assign SelectedItem again. Re-entry with
+                // the same value raises no change callback, so the loop stops there.
+                control.UpdateSelectedProperties();
             }
         }
         public object SelectedItem
