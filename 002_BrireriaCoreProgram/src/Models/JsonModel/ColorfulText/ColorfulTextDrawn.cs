@@ -116,15 +116,15 @@ public class ColorfulTextDrawn
                         var fs = new FileStream(
                             _contentInfo.TextProperty.EffectTypeInfo.TempTexturePath, FileMode.Open, FileAccess.Read,
                             FileShare.ReadWrite);
-                        // The stream is closed straight after loading, which is why the image is
-                        // copied into a scaled bitmap next and the original disposed.
+                        // The image reads from the stream until it is copied into a scaled bitmap,
+                        // so the stream is closed only after that copy, with the original disposed.
                         effectBkgImage = Image.FromStream(fs);
-                        fs.Close();
-                        fs = null;
                         //texture
                         var effectBkg = new Bitmap(effectBkgImage, width, height);
                         effectBkgImage.Dispose();
                         effectBkgImage = null;
+                        fs.Close();
+                        fs = null;
                         result = creatorBitmap.CreatTextureEffectBitmap(
                             textImage, effectBkg, Color.FromArgb(0, 0, 1), MoveDirection.X, 1);
                         effectBkg.Dispose();
