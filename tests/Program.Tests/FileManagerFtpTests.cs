@@ -33,8 +33,29 @@ namespace Program.Tests
             Assert.Equal(new[] { "b.txt" }, Directory.GetFiles(root).Select(Path.GetFileName));
         }
 
+        [Fact]
+        public void DownloadAfterUploadFetchesTheFile()
+        {
+            var root = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(root, "a.txt"), "hello");
+            using var server = new FtpServer(root);
+            var ftp = new FtpManager("127.0.0.1", server.Port, "admin", "pw");
+            Assert.True(ftp.InitCurl());
+            ftp.ConnectCurl(2, 10);
+            var local = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(local, "c.txt"), "new");
+
+            Assert.Equal(CurlCode.Ok, ftp.UploadFileForCurl(Path.Combine(local, "c.txt"), "/c.txt", (_, _) => { }));
+            Assert.Equal(CurlCode.Ok, ftp.DownloadFileForCurl(Path.Combine(local, "a.txt"), "/a.txt", (_, _) => { }));
+            ftp.CloseCurl();
+
+            Assert.Equal("new", File.ReadAllText(Path.Combine(root, "c.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(root, "a.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(local, "a.txt")));
+        }
+
         /// <summary>
-        /// Passive-mode FTP with the commands libcurl sends for a download, a listing and a quoted DELE.
+        /// Passive-mode FTP with the commands libcurl sends for a download, an upload, a listing and a quoted DELE.
         /// </summary>
         private sealed class FtpServer : IDisposable
         {
@@ -96,6 +117,16 @@ namespace Program.Tests
                                 var bytes = command == "RETR" ? File.ReadAllBytes(path)
                                     : System.Text.Encoding.UTF8.GetBytes(string.Concat(Directory.GetFiles(_root).Select(f => $"-rw-r--r--    1 0        0        {new FileInfo(f).Length,8} Dec 13 16:00 {Path.GetFileName(f)}\r\n")));
                                 await connection.GetStream().WriteAsync(bytes);
+                            }
+                            data.Stop();
+                            await writer.WriteLineAsync("226 done");
+                            break;
+                        case "STOR":
+                            await writer.WriteLineAsync("150 receiving");
+                            using (var connection = await data!.AcceptTcpClientAsync())
+                            using (var file = File.Create(path))
+                            {
+                                await connection.GetStream().CopyToAsync(file);
                             }
                             data.Stop();
                             await writer.WriteLineAsync("226 done");

@@ -264,6 +264,9 @@ namespace BaseComponent.Services.NetworkServices
             finally
             {
                 FileUtil.fclose(localFileHandle);
+                // The shared handle is set back from upload, so the next download, listing or
+                // delete on it does not send the closed file instead.
+                CurlDll.curl_easy_setopt(_curl, CurlOption.Upload, 0L);
             }
         }
 
@@ -314,6 +317,7 @@ namespace BaseComponent.Services.NetworkServices
                 finally
                 {
                     FileUtil.fclose(localFileHandle);
+                    CurlDll.curl_easy_setopt(_curl, CurlOption.Upload, 0L);
                 }
             });
         }
