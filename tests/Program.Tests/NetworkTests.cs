@@ -152,6 +152,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public async Task ChunkedDownloadWithoutLengthIsNotSuccess()
+        {
+            string url = Serve(async c =>
+            {
+                c.Response.SendChunked = true;
+                await c.Response.OutputStream.WriteAsync(new byte[1000]);
+                c.Response.Close();
+            }, out var listener);
+            using (listener)
+            {
+                string local = Path.Combine(Directory.CreateTempSubdirectory().FullName, "log.zip");
+                var result = await Client().Download<object>(url, null, local, "", (_, _) => { }, TimeSpan.FromSeconds(10));
+                Assert.Equal(512, result.Code);
+                Assert.False(File.Exists(local));
+            }
+        }
+
+        [Fact]
         public async Task SlowReplyTimesOutAs513()
         {
             string url = Serve(async c => { await Task.Delay(3000); await Reply(c, "{}"); }, out var listener);

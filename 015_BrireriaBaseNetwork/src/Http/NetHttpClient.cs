@@ -14,9 +14,10 @@ namespace Brireria.Base.Network.Http
 {
     /// <summary>
     /// This wraps an injected HttpClient. The request, download and upload methods report failures
-    /// through HttpResponseData.Code instead of throwing. 512 means any other exception, 513 a
-    /// cancellation, 515 a local file I/O error, 516 a JSON reply to a download, 517 a missing or
-    /// unavailable upload file, and 518 an HttpRequestException.
+    /// through HttpResponseData.Code instead of throwing. 512 means any other exception (or a
+    /// download reply without Content-Length), 513 a cancellation, 515 a local file I/O error,
+    /// 516 a JSON reply to a download, 517 a missing or unavailable upload file, and 518 an
+    /// HttpRequestException.
     /// </summary>
     public class NetHttpClient : IHttpClient
     {
@@ -216,10 +217,11 @@ namespace Brireria.Base.Network.Http
                         {
                             using (var contentStream = await response.Content.ReadAsStreamAsync(cts.Token))
                             {
-                                // Without a Content-Length header this returns with the HTTP
-                                // status as Code, and no file is written.
+                                // Without a Content-Length header this returns 512, and no
+                                // file is written.
                                 if (!response.Content.Headers.ContentLength.HasValue)
                                 {
+                                    UpdateResponse(httpResponse, 512, "no Content-Length");
                                     return httpResponse;
                                 }
                                 var totleBytes = response.Content.Headers.ContentLength.Value;
@@ -321,6 +323,7 @@ namespace Brireria.Base.Network.Http
                             {
                                 if (!response.Content.Headers.ContentLength.HasValue)
                                 {
+                                    UpdateResponse(httpResponse, 512, "no Content-Length");
                                     return httpResponse;
                                 }
                                 var totleBytes = response.Content.Headers.ContentLength.Value;
