@@ -699,8 +699,9 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
             if (file.IsFile)
             {
                 // DeleteFile takes the parent directory and the name as separate arguments, so the
-                // parent directory is taken from the full path here.
-                var filePath = Path.GetDirectoryName(file.FilePath);
+                // parent directory is taken from the full path here, with the remote '/' put back
+                // where Windows' path function gives '\'.
+                var filePath = Path.GetDirectoryName(file.FilePath)?.Replace('\\', '/');
                 if (filePath == null)
                 {
                     return false;
