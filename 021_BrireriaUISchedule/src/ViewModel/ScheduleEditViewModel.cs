@@ -1108,11 +1108,10 @@ namespace Brireria.UI.Schedule.ViewModel
             var deviceModel = (SelectedTreeItemModel as TreeDeviceItemModel)?.DeviceModel;
             if (deviceModel == null) return;
             if (ScheduleModel == null) return;
-            // The second test reads the DeviceModel property, which is the device stored by
-            // LoadPlaylist, not the local deviceModel taken from the tree selection. When the user
-            // cannot publish yet, LoginAction is invoked to show the login popup and nothing is
-            // published.
-            if (deviceModel.Status == DeviceStatus.OnlineNotLogged || DeviceModel.Status == DeviceStatus.Offline)
+            // Both tests read the device taken from the tree selection, the one that is published
+            // to. When the user cannot publish yet, LoginAction is invoked to show the login popup
+            // and nothing is published.
+            if (deviceModel.Status == DeviceStatus.OnlineNotLogged || deviceModel.Status == DeviceStatus.Offline)
             {
                 NLogHelper.LogInfo($"LoginAction == null?{LoginAction == null}");
                 LoginAction?.Invoke();
