@@ -77,7 +77,7 @@ namespace Brireria.UI.Device.View
             // Selects only the program tab before running the terminal-manage command, so exactly
             // one tab button is checked; Dispatcher.Invoke is used because the event can be raised
             // off the UI thread.
-            PlayListService.Instance.NavigateToProgram += () =>
+            _navigateToProgram = () =>
             {
                 Dispatcher.Invoke(() =>
                 {
@@ -93,12 +93,44 @@ namespace Brireria.UI.Device.View
                     }
                 });
             };
+            PlayListService.Instance.NavigateToProgram += _navigateToProgram;
         }
 
+        private readonly Action _navigateToProgram;
+        private bool _isUnsubscribed;
 
         /// <summary>
-        /// Subscriptions are removed only when the finalizer runs, so until then the message center
-        /// can still call into this page.
+        /// A page shown again after an unload takes up the subscriptions the unload released.
+        /// </summary>
+        protected override void OnPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            base.OnPage_Loaded(sender, e);
+            if (_isUnsubscribed)
+            {
+                MessageCenter.Instance.Subscribe(MessageTypeDef.TaskCenterShowMessage, OnTaskCenterShowAction);
+                PlayListService.Instance.NavigateToProgram += _navigateToProgram;
+                _isUnsubscribed = false;
+            }
+        }
+
+        /// <summary>
+        /// The message center and the program service are singletons, so the page lets go of the
+        /// show request and the program navigation when it is unloaded; otherwise every page ever
+        /// created would keep opening its popup and switching its tabs. The tip subscription stays
+        /// until the finalizer, because it stores the marker for tasks that finish while no page
+        /// is shown.
+        /// </summary>
+        protected override void OnPage_UnLoaded(object sender, RoutedEventArgs e)
+        {
+            base.OnPage_UnLoaded(sender, e);
+            MessageCenter.Instance.Unsubscribe(MessageTypeDef.TaskCenterShowMessage, OnTaskCenterShowAction);
+            PlayListService.Instance.NavigateToProgram -= _navigateToProgram;
+            _isUnsubscribed = true;
+        }
+
+        /// <summary>
+        /// The tip subscription is removed only when the finalizer runs, so until then the message
+        /// center can still call into this page; the show subscription is removed on unload already.
         /// </summary>
         ~ScreenControls()
         {
