@@ -24,6 +24,9 @@ namespace brireria.Core.Device
         public Task<int> SetAutomaticSolution(DeviceModel deviceModel, AutoBrightSolution solution) =>
             Send<AutoBrightSolution>(r => new DeviceControlRepositories(deviceModel).BrightnessRepository.SetAutoAdjustSolution(solution, r));
 
+        public Task<int> SetBrightnessAcquicent(DeviceModel deviceModel, BrightnessAcquicent acquicent) =>
+            Send<BrightnessAcquicent>(r => new DeviceControlRepositories(deviceModel).BrightnessRepository.SetBrightnessAcquicent(acquicent, r));
+
         public Task<int> SetBrightValue(DeviceModel deviceModel, BrightValue brightValue) =>
             Send<BrightValue>(r => new DeviceControlRepositories(deviceModel).BrightnessRepository.SetScreenBrightness(brightValue, r));
 

@@ -240,6 +240,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         private static async Task<(DeviceModel deviceModel, int errorCode)> SetSingleAutoBright(DeviceModel deviceModel, (AutoBrightSolution autoBrightSolution, BrightnessAcquicent brightnessAcquicent) info)
         {
             var code = await DeviceControlRepositories.Instance.SetAutomaticSolution(deviceModel, info.autoBrightSolution);
+            // As on a single device, the acquisition settings follow once the mapping is set.
+            if (code == 0)
+            {
+                code = await DeviceControlRepositories.Instance.SetBrightnessAcquicent(deviceModel, info.brightnessAcquicent);
+            }
             return (deviceModel, code);
         }
 
