@@ -50,8 +50,9 @@ namespace Brireria.UI.Toolsmenu.View
             ((DownLoadTaskCenterViewModel)((DownLoadTaskCenterWindow)PopupWindow.Child).DataContext).SetPop(
                 PopupWindow);
             PopupWindow.Closed += PopupWindow_Closed;
-            // Subscriptions go through a shared message center and are removed only in the
-            // finalizer, so the handlers stay reachable until this page is collected.
+            // Subscriptions go through a shared message center. The show request is let go on
+            // unload and taken up again on load; the tip subscription is removed only in the
+            // finalizer, so it stays reachable until this page is collected.
             MessageCenter.Instance.Subscribe("DownLoadTaskCenterShowMessage", OnTaskCenterShowAction);
             MessageCenter.Instance.Subscribe("DownLoadTaskCenterTipMessage", OnTaskCenterTipAction);
             // Restores the saved marker before the page is shown.
@@ -77,6 +78,32 @@ namespace Brireria.UI.Toolsmenu.View
         private void CloseButton_Click(object sender, System.EventArgs e)
         {
             PopupWindow.IsOpen = false; 
+        }
+
+        private bool _isShowUnsubscribed;
+
+        /// <summary>
+        /// A page shown again after an unload takes up the show request the unload released.
+        /// </summary>
+        protected override void OnPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            base.OnPage_Loaded(sender, e);
+            if (_isShowUnsubscribed)
+            {
+                MessageCenter.Instance.Subscribe("DownLoadTaskCenterShowMessage", OnTaskCenterShowAction);
+                _isShowUnsubscribed = false;
+            }
+        }
+
+        /// <summary>
+        /// Each visit builds a new page, so an unloaded page lets go of the show request; otherwise
+        /// every page ever created would keep toggling its popup.
+        /// </summary>
+        protected override void OnPage_UnLoaded(object sender, RoutedEventArgs e)
+        {
+            base.OnPage_UnLoaded(sender, e);
+            MessageCenter.Instance.Unsubscribe("DownLoadTaskCenterShowMessage", OnTaskCenterShowAction);
+            _isShowUnsubscribed = true;
         }
 
         ~DebugTools()
