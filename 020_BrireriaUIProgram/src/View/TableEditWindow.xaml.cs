@@ -189,8 +189,8 @@ namespace Brireria.UI.Program.View
                 cellBorderComboBox.Text = DefaultBorderSize;
             }
 
-            // Black and transparent borders are turned into red. In SetRangBorderStyle, #000000
-            // means no border at all, so black cannot serve as a visible border colour.
+            // A black or transparent border colour is shown as red in the picker. In SetRangBorderStyle,
+            // #000000 means no border at all, so black cannot serve as a visible border colour.
             if (SelectedBorderColorBrush.Color == Colors.Black ||
                 SelectedBorderColorBrush.Color == Colors.Transparent)
             {
@@ -427,7 +427,7 @@ namespace Brireria.UI.Program.View
             // A null brush gives a null colour string.
             var newColor = (e.NewValue as SolidColorBrush)?.Color.ToString();
             NLogHelper.LogDebug($"边框颜色确认 {newColor}");
-            if (d is not TableEditWindow control)
+            if (d is not TableEditWindow control || control._isUpdatingProperty)
             {
                 return;
             }
@@ -748,7 +748,10 @@ namespace Brireria.UI.Program.View
                 if (newBorder != null && _cellBorderWidth != newBorder)
                 {
                     _cellBorderWidth = newBorder;
-                    SetUpBorders();
+                    if (!_isUpdatingProperty)
+                    {
+                        SetUpBorders();
+                    }
                 }
             }
         }
