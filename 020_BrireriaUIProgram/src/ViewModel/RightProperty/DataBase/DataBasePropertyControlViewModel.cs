@@ -310,6 +310,9 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
             return;
         }
 
+        // The editor is not modal, so its callback works on the widget it was opened for, which
+        // may no longer be the selected one when the editor returns.
+        var widget = SelectWidget;
         if (IsJt)
         {
             JtDataBaseEditWindow.GetInstance(
@@ -320,13 +323,13 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 (filePath,dbInfo) =>
                 {
                     //原文件数据移除
-                    if (filePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource)
-                        && SelectWidget.OriginalDataSource.StartsWith(Config.CommonFolderHelper.ConfigFolder, StringComparison.OrdinalIgnoreCase))
+                    if (filePath != widget.OriginalDataSource && File.Exists(widget.OriginalDataSource)
+                        && widget.OriginalDataSource.StartsWith(Config.CommonFolderHelper.ConfigFolder, StringComparison.OrdinalIgnoreCase))
                     {
-                        FileHelper.TryDeleteFile(SelectWidget.OriginalDataSource);
+                        FileHelper.TryDeleteFile(widget.OriginalDataSource);
                     }
 
-                    UpdateWidgetDataByFile(SelectWidget, filePath, dbInfo);
+                    UpdateWidgetDataByFile(widget, filePath, dbInfo);
                 }).Show();
             return;
         }
@@ -339,25 +342,27 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 (filePath,dbInfo) =>
                 {
                     //原文件数据移除
-                    if (filePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource)
-                        && SelectWidget.OriginalDataSource.StartsWith(Config.CommonFolderHelper.ConfigFolder, StringComparison.OrdinalIgnoreCase))
+                    if (filePath != widget.OriginalDataSource && File.Exists(widget.OriginalDataSource)
+                        && widget.OriginalDataSource.StartsWith(Config.CommonFolderHelper.ConfigFolder, StringComparison.OrdinalIgnoreCase))
                     {
-                        FileHelper.TryDeleteFile(SelectWidget.OriginalDataSource);
+                        FileHelper.TryDeleteFile(widget.OriginalDataSource);
                     }
 
-                    UpdateWidgetDataByFile(SelectWidget, filePath, dbInfo);
+                    UpdateWidgetDataByFile(widget, filePath, dbInfo);
                 })
             .Show();
     }
 
     /// <summary>
-    /// Builds new metadata from the edited file but keeps the current display style and sets the
+    /// Builds new metadata from the edited file but keeps the widget's display style and sets the
     /// query from the editor, then reloads the panel and saves. Errors are logged, not shown.
     /// </summary>
     private void UpdateWidgetDataByFile(WidgetData widgetData, string filePath, DBInfo dbInfo)
     {
         try
         {
+            // Read before the helper below replaces the widget's metadata.
+            var displayStyle = widgetData.GetMetadata<DataBaseInfos>()?.Content.DisplayStyle;
             var widgetDataNewInfo = WidgetDataOperationHelper.InitDataBaseWidgetDataByFilePath(widgetData, filePath);
             var mediaInfo = widgetDataNewInfo?.GetMetadata<DataBaseInfos>();
             if (mediaInfo == null)
@@ -366,14 +371,16 @@ public class DataBasePropertyControlViewModel : WidgetPropertyBaseViewModel
                 ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Program_MediaOpenError"), result);
                 return;
             }
-            if (DataBaseMediaInfoData != null)
+            if (displayStyle != null)
             {
-                mediaInfo.Content.DisplayStyle = DataBaseMediaInfoData.Content.DisplayStyle;
+                mediaInfo.Content.DisplayStyle = displayStyle;
             }
 
             mediaInfo.Content.QueryDB = dbInfo;
             widgetData.Metadata = mediaInfo;
-            OnSetWidgetData(widgetData);
+            // The panel is reloaded for the widget it shows, which is the edited one unless the
+            // selection has moved on.
+            OnSetWidgetData(SelectWidget);
             SaveWidgetData();
         }
         catch (Exception e)

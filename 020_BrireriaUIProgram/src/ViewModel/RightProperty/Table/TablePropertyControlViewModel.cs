@@ -587,6 +587,9 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			return;
 		}
 
+		// The editor is not modal, so its callback works on the widget it was opened for, which
+		// may no longer be the selected one when the editor returns.
+		var widget = SelectWidget;
 		TableEditWindow tableEditWindow = TableEditWindow.GetInstance(
 			Convert.ToInt32(SelectWidgetContainer.Layout.width),
 			Convert.ToInt32(SelectWidgetContainer.Layout.height), filePath, delegate(string editedFilePath)
@@ -594,12 +597,12 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 				// When the editor saves to another path, the old source file is deleted before the
 				// widget is reloaded from the new one, but only when it is the program's own file in
 				// the table media folder; a source from outside is never touched.
-				if (editedFilePath != SelectWidget.OriginalDataSource && File.Exists(SelectWidget.OriginalDataSource)
-				    && SelectWidget.OriginalDataSource.StartsWith(CommonFolderHelper.TableMediaFolder, StringComparison.OrdinalIgnoreCase))
+				if (editedFilePath != widget.OriginalDataSource && File.Exists(widget.OriginalDataSource)
+				    && widget.OriginalDataSource.StartsWith(CommonFolderHelper.TableMediaFolder, StringComparison.OrdinalIgnoreCase))
 				{
-					FileHelper.TryDeleteFile(SelectWidget.OriginalDataSource);
+					FileHelper.TryDeleteFile(widget.OriginalDataSource);
 				}
-				UpdateWidgetDataByFile(SelectWidget, editedFilePath);
+				UpdateWidgetDataByFile(widget, editedFilePath);
 			});
 		tableEditWindow.IsJt = IsJt;
 		tableEditWindow.Show();
@@ -667,6 +670,8 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 	{
 		try
 		{
+			// Read before the helper below replaces the widget's metadata.
+			var displayStyle = widgetData.GetMetadata<TableInfo>()?.Content.DisplayStyle;
 			var tableInfoData =
 				WidgetDataOperationHelper.InitTableWidgetDataByFilePath(widgetData, filePath)
 					?.GetMetadata<TableInfo>();
@@ -678,17 +683,18 @@ public class TablePropertyControlViewModel : WidgetPropertyBaseViewModel
 			}
 
 			// A new file replaces the data but keeps the display settings already chosen.
-			if (TabMediaInfoData != null)
+			if (displayStyle != null)
 			{
-				tableInfoData.Content.DisplayStyle = TabMediaInfoData.Content.DisplayStyle;
+				tableInfoData.Content.DisplayStyle = displayStyle;
 			}
 			 
 
 			
 			widgetData.Metadata = tableInfoData;
 
-			// Reloads every field and the preview from the new metadata before saving.
-			OnSetWidgetData(widgetData);
+			// Reloads every field and the preview of the widget the panel shows, which is the
+			// edited one unless the selection has moved on, before saving.
+			OnSetWidgetData(SelectWidget);
 
 
 			
