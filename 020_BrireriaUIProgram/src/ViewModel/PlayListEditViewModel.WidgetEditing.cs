@@ -299,6 +299,9 @@ namespace Brireria.UI.Program.ViewModel
             // The widget now moves into the new container. DeleteWidget below then removes it from
             // the originally selected container and disposes its preview there.
             widgetContainer.Contents.Widgets.Add(widgetData);
+            // A widget carries its container's Layout, as OnAddWidgetToArea gives it, so the moved
+            // widget takes the new container's in place of the old one's.
+            widgetData.Layout = widgetContainer.Layout;
             //节目单中不能存在ZOrder=0的部件，将被选中的小部件的ZOrder设置为1
             widgetData.ZOrder = 1;
             //在选中的画面中添加新创建的容器
