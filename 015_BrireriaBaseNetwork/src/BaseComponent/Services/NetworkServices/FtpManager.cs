@@ -341,6 +341,9 @@ namespace BaseComponent.Services.NetworkServices
                 return fileList;
             }
 
+            // The delegate handed to libcurl is held until the handle is cleaned up, so the GC
+            // cannot free it while libcurl still calls it.
+            CurlDll._CurlGenericCallback writeCallback = null;
             try
             {
                 // 设置 FTP URL
@@ -357,7 +360,7 @@ namespace BaseComponent.Services.NetworkServices
                 CurlDll.curl_easy_setopt(ptrCurl, CurlOption.FtpListOnly, true);
 
                 // 设置主响应写入回调
-                CurlDll.curl_easy_setopt(ptrCurl, CurlOption.WriteFunction, new CurlDll._CurlGenericCallback((buffer, size, nmemb, userdata) =>
+                CurlDll.curl_easy_setopt(ptrCurl, CurlOption.WriteFunction, writeCallback = new CurlDll._CurlGenericCallback((buffer, size, nmemb, userdata) =>
                 {
                     // Each chunk holds size * nmemb bytes. The chunks are appended and decoded as
                     // UTF-8, and the full length is returned so libcurl goes on.
@@ -387,6 +390,7 @@ namespace BaseComponent.Services.NetworkServices
             {
                 // 清理 cURL 句柄
                 CurlDll.curl_easy_cleanup(ptrCurl);
+                GC.KeepAlive(writeCallback);
             }
 
             return fileList;
@@ -411,6 +415,9 @@ namespace BaseComponent.Services.NetworkServices
 
             IntPtr curl = IntPtr.Zero;
             bool success = false;
+            // The delegate handed to libcurl is held until the handle is cleaned up, so the GC
+            // cannot free it while libcurl still calls it.
+            CurlDll._CurlDebugCallback debugCallback = null;
 
             try
             {
@@ -450,7 +457,7 @@ namespace BaseComponent.Services.NetworkServices
 
                 // 4. 设置调试选项
                 CurlDll.curl_easy_setopt(curl, CurlOption.Verbose, 1);
-                CurlDll.curl_easy_setopt(curl, CurlOption.DebugFunction, new CurlDll._CurlDebugCallback((ptrCurl, infoType, message, size, ptrUserData) =>
+                CurlDll.curl_easy_setopt(curl, CurlOption.DebugFunction, debugCallback = new CurlDll._CurlDebugCallback((ptrCurl, infoType, message, size, ptrUserData) =>
                 {
                     // Protocol lines starting with PASS are skipped so the password is never
                     // written to the debug log.
@@ -500,6 +507,7 @@ namespace BaseComponent.Services.NetworkServices
                 {
                     CurlDll.curl_easy_cleanup(curl);
                 }
+                GC.KeepAlive(debugCallback);
             }
 
             return success;
@@ -518,6 +526,10 @@ namespace BaseComponent.Services.NetworkServices
                 return false;
             }
 
+            // The delegates handed to libcurl are held until the handle is cleaned up, so the GC
+            // cannot free them while libcurl still calls them.
+            CurlDll._CurlGenericCallback writeCallback = null;
+            CurlDll._CurlProgressCallback xferInfoCallback = null;
             try
             {
                 // 解析 URI
@@ -543,7 +555,7 @@ namespace BaseComponent.Services.NetworkServices
 
                 try
                 {
-                    CurlDll.curl_easy_setopt(ptrCurl, CurlOption.WriteFunction, new CurlDll._CurlGenericCallback((buffer, size, nmemb, stream) =>
+                    CurlDll.curl_easy_setopt(ptrCurl, CurlOption.WriteFunction, writeCallback = new CurlDll._CurlGenericCallback((buffer, size, nmemb, stream) =>
                     {
                         return FileUtil.fwrite(buffer, size, nmemb, stream);
                     }));
@@ -554,7 +566,7 @@ namespace BaseComponent.Services.NetworkServices
                     // 设置进度回调（如果有提供）
                     if (progressCallback != null)
                     {
-                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.CURLOPT_XFERINFOFUNCTION, new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
+                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.CURLOPT_XFERINFOFUNCTION, xferInfoCallback = new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
                         {
                             // 将当前进度传递给外部的 progressCallback
                             progressCallback(dlNow, dlTotal);
@@ -590,6 +602,8 @@ namespace BaseComponent.Services.NetworkServices
             {
                 // 清理 cURL 句柄
                 CurlDll.curl_easy_cleanup(ptrCurl);
+                GC.KeepAlive(writeCallback);
+                GC.KeepAlive(xferInfoCallback);
             }
         }
 
@@ -646,6 +660,10 @@ namespace BaseComponent.Services.NetworkServices
                 return false;
             }
 
+            // The delegates handed to libcurl are held until the handle is cleaned up, so the GC
+            // cannot free them while libcurl still calls them.
+            CurlDll._CurlGenericCallback readCallback = null;
+            CurlDll._CurlProgressCallback xferInfoCallback = null;
             try
             {
                 // 设置远程URL（自动补全ftp://协议和编码）
@@ -674,14 +692,14 @@ namespace BaseComponent.Services.NetworkServices
                 {
                     // 设置上传数据流
                     CurlDll.curl_easy_setopt(ptrCurl, CurlOption.InFileSizeLarge, new FileInfo(localFilePath).Length);
-                    CurlDll.curl_easy_setopt(ptrCurl, CurlOption.ReadFunction, new CurlDll._CurlGenericCallback((buffer, size, nmemb, stream)
+                    CurlDll.curl_easy_setopt(ptrCurl, CurlOption.ReadFunction, readCallback = new CurlDll._CurlGenericCallback((buffer, size, nmemb, stream)
                         => FileUtil.fread(buffer, size, nmemb, stream)));
                     CurlDll.curl_easy_setopt(ptrCurl, CurlOption.ReadData, localFileHandle);
 
                     // 设置进度条
                     if (progressCallback != null)
                     {
-                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.CURLOPT_XFERINFOFUNCTION, new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
+                        CurlDll.curl_easy_setopt(ptrCurl, CurlOption.CURLOPT_XFERINFOFUNCTION, xferInfoCallback = new CurlDll._CurlProgressCallback((extraData, dlTotal, dlNow, ulTotal, ulNow) =>
                         {
                             progressCallback(ulNow, ulTotal);
                             return 0;
@@ -709,6 +727,8 @@ namespace BaseComponent.Services.NetworkServices
             {
                 // 清理 cURL 句柄
                 CurlDll.curl_easy_cleanup(ptrCurl);
+                GC.KeepAlive(readCallback);
+                GC.KeepAlive(xferInfoCallback);
             }
         }
 
