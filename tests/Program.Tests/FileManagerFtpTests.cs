@@ -54,6 +54,19 @@ namespace Program.Tests
             Assert.Equal("hello", File.ReadAllText(Path.Combine(local, "a.txt")));
         }
 
+        [Fact]
+        public void AsyncUploadOfAFileThatCannotBeOpenedTellsItsCaller()
+        {
+            var ftp = new FtpManager("127.0.0.1", 21, "admin", "pw");
+            var told = new TaskCompletionSource<int>();
+            var missing = Path.Combine(Directory.CreateTempSubdirectory().FullName, "missing.txt");
+
+            ftp.UploadFileForCurlAsync(missing, "/missing.txt", (_, _) => { }, (code, _) => told.TrySetResult(code));
+
+            Assert.True(told.Task.Wait(5000));
+            Assert.Equal(1, told.Task.Result);
+        }
+
         /// <summary>
         /// Passive-mode FTP with the commands libcurl sends for a download, an upload, a listing and a quoted DELE.
         /// </summary>

@@ -285,7 +285,7 @@ namespace BaseComponent.Services.NetworkServices
                 if (localFileHandle == IntPtr.Zero)
                 {
                     NLogHelper.LogInfo(LogModuleType.Export, "UploadFileForCurlAsync: fopen " + localPath + " failed.");
-                    _curlCallback?.Invoke(1, "File open fail");
+                    curlCallback?.Invoke(1, "File open fail");
                     return;
                 }
                 try
