@@ -1,5 +1,6 @@
 using Brireria.Base.Utils.Helper;
 using Brireria.UI.Common.ViewModel;
+using Brireria.UI.MonitorControl.ViewModel.UserControlViewMode;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -96,6 +97,14 @@ namespace Brireria.UI.MonitorControl.View.UserControlView
             {
                 ConfirmSSIDError.Text = ResourceDictionaryManager.GetResource("ScreenCtl_WifiConfig_NameisNull");
             }
+        }
+
+        /// <summary>
+        /// A closed dialog lets go of the subscriptions its model took.
+        /// </summary>
+        private void Window_Closed(object sender, System.EventArgs e)
+        {
+            (this.DataContext as WiFiConnectVM)?.Dispose();
         }
 
         /// <summary>

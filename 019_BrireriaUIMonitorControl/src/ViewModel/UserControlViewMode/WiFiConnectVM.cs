@@ -76,9 +76,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
 
 
 
-            // The subscription is never removed in Dispose. The callback keeps running for as long
-            // as the websocket service keeps it, and it writes into whatever list was received
-            // last.
+            // The subscription is removed in Dispose. Until then the callback writes into
+            // whatever list was received last.
             DeviceWebSocketService.Instance.Subscribe(MessageTopic.wifi_connect_state_changed, true, (topic, sn, data) =>
             {
 
@@ -156,8 +155,9 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         }
 
         /// <summary>
-        /// Standard dispose pattern. Disposing detaches the two static list-changed handlers, which
-        /// would otherwise keep this model alive.
+        /// Standard dispose pattern, run when the dialog closes. Disposing detaches the two static
+        /// list-changed handlers and the Wi-Fi state subscription, which would otherwise keep this
+        /// model alive.
         /// </summary>
         public void Dispose()
         {
@@ -177,6 +177,7 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                     //释放托管资源
                     ControlChildVM.NetworkControlVM.WifiListChanged -= this.NetWorkViewModel_SelectedWifiChanged;
                     NetWorkPageVM.WifiListChanged -= this.NetWorkViewModel_SelectedWifiChanged;
+                    DeviceWebSocketService.Instance.UnSubscribe(MessageTopic.wifi_connect_state_changed);
 
                 }
 
