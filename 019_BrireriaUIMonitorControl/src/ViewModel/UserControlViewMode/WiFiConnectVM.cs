@@ -433,7 +433,11 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
                             {
                                 if (obj != null)
                                 {
+                                    // A successful connect reports 1 to the caller.
+                                    _isNeedNotice = false;
                                     (obj as Window).Close();
+                                    _isNeedNotice = true;
+                                    OprResult?.Invoke(1);
                                 }
                             })));
 
@@ -540,8 +544,8 @@ namespace Brireria.UI.MonitorControl.ViewModel.UserControlViewMode
         public ICommand Closed => new DelegateCommand<object>(OnClosed, (arg) => { return true; });
 
         /// <summary>
-        /// The handler acts only on a close not started by Cancel or Skip, such as the title-bar
-        /// button, and reports 0.
+        /// The handler acts only on a close not started by Cancel, Skip or a successful connect,
+        /// such as the title-bar button, and reports 0.
         /// </summary>
         private void OnClosed(object obj)
         {
