@@ -1,8 +1,11 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using brireria.Core.Device.Control.NetWork;
 using brireria.Core.Device.Model.Device;
 using brireria.Core.Device.Protocol;
 using Brireria.Core.Device.Control.NetWork.model;
 using Brireria.Core.Device.Control.TimeManager.Model;
+using Brireria.UI.MonitorControl.ViewModel.ExternalDevice;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -58,6 +61,22 @@ namespace Program.Tests
             var sent = JObject.Parse(requests[0].Body);
             Assert.Equal((true, "g1", 23), ((bool)sent["enable"], (string)sent["groupId"], (int)sent["channel"]));
             Assert.Equal((RFModel.SLAVE, "g1"), (read.Data.Mode, read.Data.GroupID));
+        }
+
+        /// <summary>
+        /// The peripherals page's read-back (ExternalDeviceVM; the constructor reads WPF resources,
+        /// so it is skipped) on a terminal whose capability report has no card, sensor or RF
+        /// section: nothing to read fails, so the read-back succeeds.
+        /// </summary>
+        [Fact]
+        public async Task PeripheralReadBackSkipsSectionsTheTerminalLacks()
+        {
+            var vm = (ExternalDeviceVM)RuntimeHelpers.GetUninitializedObject(typeof(ExternalDeviceVM));
+            GC.SuppressFinalize(vm);
+            typeof(ExternalDeviceVM).GetProperty("TreeDeviceItemModel", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .SetValue(vm, new DeviceModel { Sn = "SN19H", SFConfig = new SupportedFunctionConfig("1") });
+
+            Assert.True(await vm.OnReadBack());
         }
     }
 }

@@ -2609,9 +2609,9 @@ public override async Task<bool> OnReadBack()
     bool mfState = await LoadMFNInfo();
     bool sensorState = await LoadSensorInfo();
     bool loraState = await LoadRFInfo();
-    // Read-back counts as success only if every section returns true, and an unsupported section
-    // returns false.
-    return mfState && sensorState && loraState;
+    // Read-back counts as success only if every supported section returns true; an unsupported
+    // section returns false, so it is not counted.
+    return (mfState || !IsMFNExsit) && (sensorState || !IsSensorExsit) && (loraState || !IsRFExsit);
 }
 
 public override async Task<bool> OnApply()
