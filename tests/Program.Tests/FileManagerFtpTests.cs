@@ -1,7 +1,10 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using BaseComponent.Services.NetworkServices;
 using Brireria.Base.Network.Ftp;
+using Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem;
+using Config;
 using Xunit;
 
 namespace Program.Tests
@@ -65,6 +68,30 @@ namespace Program.Tests
 
             Assert.True(told.Task.Wait(5000));
             Assert.Equal(1, told.Task.Result);
+        }
+
+        /// <summary>
+        /// The file manager's view model (its constructor waits on the WPF dispatcher, so it is
+        /// skipped) lets go of the static language event when its view unloads, so a view that is
+        /// gone is no longer held and its finalizer closes the FTP session.
+        /// </summary>
+        [Fact]
+        public void FileManagerUnloadReleasesTheLanguageEvent()
+        {
+            var vm = (FileManagementViewModel)RuntimeHelpers.GetUninitializedObject(typeof(FileManagementViewModel));
+            GC.SuppressFinalize(vm);
+            var handler = (EventHandler<LanguageType>)Delegate.CreateDelegate(typeof(EventHandler<LanguageType>), vm, "LanguageChanged");
+            CommonAppConfig.AppLanguageChanged += handler;
+            try
+            {
+                vm.OnUnLoad();
+
+                Assert.DoesNotContain(CommonAppConfig.AppLanguageChanged?.GetInvocationList() ?? [], d => d.Target == vm);
+            }
+            finally
+            {
+                CommonAppConfig.AppLanguageChanged -= handler;
+            }
         }
 
         /// <summary>

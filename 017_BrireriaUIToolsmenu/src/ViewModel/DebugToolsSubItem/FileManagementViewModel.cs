@@ -53,9 +53,32 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
         public FileManagementViewModel() : base(true)
         {
             // Removing the handler before adding it stops it from being attached twice to the
-            // static event. Because the event is static, it keeps this instance alive.
+            // static event. Because the event is static, it keeps this instance alive until the
+            // view unloads, so the handler is let go there and taken up again on load.
             CommonAppConfig.AppLanguageChanged -= LanguageChanged;
             CommonAppConfig.AppLanguageChanged += LanguageChanged;
+        }
+
+        /// <summary>
+        /// Takes the static event up again, and names the root for a language chosen while the view
+        /// was unloaded.
+        /// </summary>
+        public override void OnLoaded()
+        {
+            base.OnLoaded();
+            CommonAppConfig.AppLanguageChanged -= LanguageChanged;
+            CommonAppConfig.AppLanguageChanged += LanguageChanged;
+            LanguageChanged(null, CommonAppConfig.AppCurrentLanguage);
+        }
+
+        /// <summary>
+        /// Letting go of the static event lets a view that is gone be collected, so the finalizer
+        /// closes its FTP session.
+        /// </summary>
+        public override void OnUnLoad()
+        {
+            base.OnUnLoad();
+            CommonAppConfig.AppLanguageChanged -= LanguageChanged;
         }
 
         private void LanguageChanged(object? sender, LanguageType e)
