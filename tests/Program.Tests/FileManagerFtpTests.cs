@@ -1,8 +1,10 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using BaseComponent.Services.NetworkServices;
 using Brireria.Base.Network.Ftp;
+using Brireria.UI.Toolsmenu.Models.DebugToolsSubItem;
 using Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem;
 using Config;
 using Xunit;
@@ -92,6 +94,30 @@ namespace Program.Tests
             {
                 CommonAppConfig.AppLanguageChanged -= handler;
             }
+        }
+
+        /// <summary>
+        /// Preparing a download of a selected folder whose listing fails (here it is not on the
+        /// server) reports the failure rather than leaving the folder's files out.
+        /// </summary>
+        [Fact]
+        public async Task DownloadPreparationReportsAFolderListingThatFails()
+        {
+            var root = Directory.CreateTempSubdirectory().FullName;
+            using var server = new FtpServer(root);
+            var ftp = new FtpManager("127.0.0.1", server.Port, "admin", "pw");
+            Assert.True(ftp.InitCurl());
+            ftp.ConnectCurl(2, 10);
+            var vm = (FileManagementViewModel)RuntimeHelpers.GetUninitializedObject(typeof(FileManagementViewModel));
+            GC.SuppressFinalize(vm);
+            typeof(FileManagementViewModel).GetField("_ftpManager", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(vm, ftp);
+            var collect = typeof(FileManagementViewModel).GetMethod("GetDownloadFilePaths", BindingFlags.NonPublic | BindingFlags.Instance)!;
+
+            var listing = collect.Invoke(vm, [new List<FileInfoItem>(), new List<FileInfoItem> { new("gone", "/gone/", "") }, null]);
+            var listed = await (Task<bool>)listing!;
+            ftp.CloseCurl();
+
+            Assert.False(listed);
         }
 
         /// <summary>

@@ -448,7 +448,7 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
             // 文件夹下所有子文件路径
             List<FileInfoItem> downloadFilePaths = new ();
             // 获取所有子项目的所有文件路径
-            await GetDownloadFilePaths(downloadFilePaths, FileList.Where(x=>x.IsChecked).ToList(),
+            var isListed = await GetDownloadFilePaths(downloadFilePaths, FileList.Where(x=>x.IsChecked).ToList(),
                 (directoryPath) =>
                 {
                     //拼接本地选择路径 组成文件夹在下载文件前就创建好文件夹放到本地
@@ -462,6 +462,12 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                         Directory.CreateDirectory(path);
                     }
                 });
+            // A folder whose listing failed would leave its files out, so nothing is downloaded.
+            if (!isListed)
+            {
+                ResultBox.Instance.ShowResult(ResourceDictionaryManager.GetResource("Download_NetworkError")!, ResultType.Error, 3, ParentWindow);
+                return;
+            }
             //若当前没有可下载的文件 则提示下载成功
             if (downloadFilePaths.Count == 0)
             {
@@ -794,11 +800,12 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
         /// </summary>
         /// <param name="filePaths"></param>
         /// <param name="fileInfoItems"></param>
-        private async Task GetDownloadFilePaths(List<FileInfoItem> filePaths, List<FileInfoItem> fileInfoItems, Action<string>? checkLocalDirectory=null)
+        /// <returns>false when a folder's listing failed</returns>
+        private async Task<bool> GetDownloadFilePaths(List<FileInfoItem> filePaths, List<FileInfoItem> fileInfoItems, Action<string>? checkLocalDirectory=null)
         {
             if (_ftpManager == null)
             {
-                return ;
+                return false;
             }
 
             foreach (var fileInfoItem in fileInfoItems)
@@ -811,12 +818,13 @@ namespace Brireria.UI.Toolsmenu.ViewModel.DebugToolsSubItem
                 {
                     checkLocalDirectory?.Invoke(fileInfoItem.FilePath);
                     var task = await _ftpManager.GetFtpDirectoryListAsync(fileInfoItem.FilePath);
-                    if (task.Item1 == SUCCESS)
+                    if (task.Item1 != SUCCESS || !await GetDownloadFilePaths(filePaths, GetFileInfoItems(task.Item2,fileInfoItem.FilePath),checkLocalDirectory))
                     {
-                        await GetDownloadFilePaths(filePaths, GetFileInfoItems(task.Item2,fileInfoItem.FilePath),checkLocalDirectory);
+                        return false;
                     }
                 }
             }
+            return true;
         }
 
         /// <summary>
