@@ -541,10 +541,9 @@ namespace Brireria.UI.Schedule.ViewModel
             AllPlayListDatas = NormalSingleton<BLL.Program.PlayListService>.Instance.GetPlayListDatasByProgramType(ProgramType.Common);
             ProgramCheckAll(AllPlayListDatas);
             PlayListDatas = SortPlaylist(AllPlayListDatas, deviceModel);
-            // With a null list, PlayListDatas?.Count == 0 is false, so the "no programs" hint
-            // stays hidden when no program exists at all. It shows only for a non-null empty list,
-            // which SortPlaylist never returns.
-            UnExistProgramVisibility = PlayListDatas?.Count == 0;
+            // SortPlaylist returns null when no program exists, so the "no programs" hint covers
+            // both the null and the empty case, as the "not found" hint does.
+            UnExistProgramVisibility = PlayListDatas == null || PlayListDatas.Count == 0;
             UnFindProgramVisibility = false;
         }
 
