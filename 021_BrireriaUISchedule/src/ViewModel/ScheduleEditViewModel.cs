@@ -833,10 +833,11 @@ namespace Brireria.UI.Schedule.ViewModel
                 }
                 else
                 {
-                    // The error-or-success choice depends only on the status of the task in this
-                    // message. If an earlier task in the group failed but the last one ended
-                    // normally, success is shown.
-                    if (TaskStatus_Failure)
+                    // The error is shown when the task in this message or any task of its group
+                    // (same schedule name and publish batch) failed; success only when none did.
+                    if (TaskStatus_Failure || _taskList.Any(t => t.TaskName == ScheduleModel.Name &&
+                                                                 t.BatchId == taskMetadata.BatchId &&
+                                                                 t.TaskStatus == CustomTaskStatus.TaskStatus_Failure))
                     {
                         IsShowTaskError = true;
                         IsShowTaskRunning = false;
