@@ -15,12 +15,11 @@ namespace Brireria.UI.Common.View
         public BatchOperationDetail(string title, ObservableCollection<DeviceOperation> deviceOperations)
         {
             InitializeComponent();
-            // The properties are plain auto-properties with no change notification. They are set
-            // after DataContext, so the bindings only see them if they are read after the
-            // constructor has run.
-            this.DataContext = this;
+            // The properties are plain auto-properties with no change notification, so they are
+            // set before DataContext, when the bindings read them.
             DeviceOperations = deviceOperations;
             WindowTitle = title;
+            this.DataContext = this;
             // The main window is the owner, so CenterOwner centres this window on it.
             this.Owner = System.Windows.Application.Current.MainWindow;
             // 设置窗口在父窗口中居中
