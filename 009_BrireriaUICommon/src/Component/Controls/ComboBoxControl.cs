@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
@@ -83,11 +84,18 @@ namespace Brireria.UI.Common.Component.Controls
         /// </summary>
         public bool FlagSelectChangedDealed { get; set; } = false;
         /// <summary>
-        /// Snapshot of the full item list, taken once from ItemsSource the first time it is needed;
-        /// later filtering rebuilds ItemsSource from this copy. It is never refreshed once filled,
-        /// so items added to the source afterwards are not seen.
+        /// Snapshot of the full item list, taken from ItemsSource the first time it is needed;
+        /// later filtering rebuilds ItemsSource from this copy. Any change to the list that the
+        /// filter or restore did not make empties it, so it is taken again from the new list.
         /// </summary>
         private readonly ObservableCollection<object> DataSoruce = new ObservableCollection<object>();
+        private bool refilling;
+
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            if (!refilling) DataSoruce.Clear();
+        }
 
         public bool IsSearchEnable
         {
@@ -278,6 +286,7 @@ namespace Brireria.UI.Common.Component.Controls
                 // Refills the bound list from the snapshot in order and reselects the item whose
                 // display value matches, case-insensitively; the rest of the snapshot is still added
                 // back after that match.
+                refilling = true;
                 itemsSource.Clear();
                 for (int i = 0; i < DataSoruce.Count; i++)
                 {
@@ -289,6 +298,7 @@ namespace Brireria.UI.Common.Component.Controls
                         selectData = null;
                     }
                 }
+                refilling = false;
             }
         }
 
@@ -358,6 +368,7 @@ namespace Brireria.UI.Common.Component.Controls
             // Clearing the bound list can clear Text through SelectionChanged; the typed text is
             // saved first and put back, with the caret moved to the end.
             var textTemp = Text;
+            refilling = true;
             FlagSelectChangedDealed = true;
             itemsSource?.Clear();
             FlagSelectChangedDealed = false;
@@ -378,6 +389,7 @@ namespace Brireria.UI.Common.Component.Controls
                     itemsSource.Add(item);
                 }
             }
+            refilling = false;
             // Down arrow preselects the first shown item.
             if (e.Key == Key.Down && itemsSource != null && itemsSource.Count > 0)
             {
